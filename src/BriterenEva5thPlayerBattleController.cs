@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base Eva player behaviour unchanged.
+/// </summary>
+public class BriterenEva5thPlayerBattleController : BriterenEvaPlayerBattleController {
+	
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+
+public class GoeCopyRight : GoeOtherBase
+{
+	public GoeCopyRight()
+	{
+
+	}
+
+	void OnEnable() {
+		GoeInputManager.inputBackButtonEvent += TapBackButton;
+	}
+	
+	void OnDisable() {
+		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+	}
+	
+	/**************/
+	/* 戻るボタン */
+	/**************/
+	public override void TapBackButton()
+	{
+		if(GoePopUpManager.Instance.CheckDrawPopUp()) {
+			return ;
+		}
+		if(IsPlayPerform()) {
+			return;
+		}
+		
+		// Leaving returns to the previous screen, blocked while a popup or transition is active.
+		base.TapBackButton();
+		Reverse();
+	}
+}

@@ -1,0 +1,108 @@
+using System;
+using UnityEngine;
+
+public class GoeDianePlayerBattleController : Goe7SinPlayerBattleController
+{
+    [NonSerialized]
+    GoeEnemySearchBox[] tmpEnemySearchBox;
+
+    [SerializeField]
+    GoeEnemySearchBox[] exEnemySearchBox = new GoeEnemySearchBox[5];
+
+    private enum SkinnedMeshRendererIndex
+    {
+        Main = 0, // メイン
+        GroundGladiusHand = 1, // 魔塵の巨剣持ち手
+    };
+
+    /// <summary>
+    /// ステータス変化メッセージ
+    /// </summary>
+    protected override void battleChangeMode(NorvaLix.CharaMode oldmode)
+    {
+        base.battleChangeMode(oldmode);
+        // The search boxes are swapped on every return to Standby, so they follow a weapon change
+        // between turns.
+        if (nowMode == NorvaLix.CharaMode.Standby)
+        {
+            if(IsEquippingSpecialWeapon())
+            {
+                SetExEnemySearchBox();
+            }
+            else if(tmpEnemySearchBox != null)
+            {
+                RevertExEnemySearchBoc();
+            }
+        }
+    }
+
+    private void SetExEnemySearchBox()
+    {
+        if (exEnemySearchBox == null || exEnemySearchBox.Length <= 0)
+            return;
+
+        // Empty ex slots keep the normal box and leave a null in tmp. Reverting assigns the tmp
+        // array directly.
+        tmpEnemySearchBox = new GoeEnemySearchBox[exEnemySearchBox.Length];
+        for (int i = 0; i < exEnemySearchBox.Length; ++i )
+        {
+            if (exEnemySearchBox[i] == null)  // 空だったらスキップ
+                continue;
+
+            tmpEnemySearchBox[i] = enemySeartchBoxs[i];
+            enemySeartchBoxs[i] = exEnemySearchBox[i];
+        }
+    }
+
+    private void RevertExEnemySearchBoc()
+    {
+        enemySeartchBoxs = tmpEnemySearchBox;
+    }
+
+    /// <summary>
+    /// バトル初期化
+    /// </summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        isNotifiedLoaded = true;
+    }
+
+    /// <summary>
+    /// バトルコンティニュー処理
+    /// </summary>
+    /// <param name="powerUpFlag">パワーアップ使用フラグ</param>
+    public override void NotifyBattleContinue(bool powerUpFlag)
+    {
+        base.NotifyBattleContinue(powerUpFlag);
+        isNotifiedLoaded = true;
+    }
+
+    protected override void SetEquipSkinRenderers()
+    {
+        base.SetEquipSkinRenderers();
+        if (myAvatar != null)
+        {
+            var avatarRequest = myAvatar.GetNowEquip();
+            if (avatarRequest != null && avatarRequest.equipSkinRenderers != null && avatarRequest.equipSkinRenderers.Count > 0)
+            {
+                if (IsEquippingSpecialWeapon())
+                {
+                    // Checks the index so an avatar with fewer renderers is skipped instead of
+                    // throwing.
+                    if ((int)SkinnedMeshRendererIndex.GroundGladiusHand < avatarRequest.equipSkinRenderers.Count)
+                    {
+                        avatarRequest.equipSkinRenderers[(int)SkinnedMeshRendererIndex.GroundGladiusHand].gameObject.SetActive(true);
+                    }
+                }
+                else
+                {
+                    if ((int)SkinnedMeshRendererIndex.GroundGladiusHand < avatarRequest.equipSkinRenderers.Count)
+                    {
+                        avatarRequest.equipSkinRenderers[(int)SkinnedMeshRendererIndex.GroundGladiusHand].gameObject.SetActive(false);
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Collections;
+using UnityEngine;
+
+[AddComponentMenu("CalveFen/Battle/Player/LT3BattleController")]
+public class GoeLT3BattleController : GoePlayerBattleController2 {
+    private GoeMagicaPlayerBodyData playrBodyData = null;
+    private bool playerBodyDataFlag = false;
+
+    /// <summary>
+    /// Cached after the first call, even when the lookup returns null.
+    /// </summary>
+    protected GoeMagicaPlayerBodyData getPlayerBodyData() {
+        if (!playerBodyDataFlag) {
+            playerBodyDataFlag = true;
+            playrBodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+        }
+        return playrBodyData;
+    }
+
+    protected IEnumerator waitHitStop() {
+        while (mySkillManager.IsHitStop()) {
+            yield return new WaitForEndOfFrame();
+        }
+    }
+
+    /// <summary>
+    /// Counts down only on frames without hit stop, so hit stop makes the wait longer; a time of
+    /// zero or less returns at once.
+    /// </summary>
+    protected IEnumerator waitTime(float time) {
+        while (time > 0) {
+            yield return new WaitForEndOfFrame();
+            if (!mySkillManager.IsHitStop()) {
+                time -= UnityEngine.Time.deltaTime;
+            }
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using UnityEngine;
+
+[RequireComponent(typeof(GoeSkillManager2))]
+public class NorvaLixSkillGUI : MonoBehaviour
+{
+	public string skillname;
+	// Use this for initialization
+	void Start()
+	{
+		// The one-second delay runs through the method name, so renaming startSkill silently
+		// breaks it.
+		Invoke("startSkill", 1.0f);
+	}
+
+	void startSkill()
+	{
+		GoeSkillManager2 smgr = GetComponent<GoeSkillManager2>();
+		if (smgr)
+		{
+			smgr.ExecMainAssetSkill(skillname);
+		}
+	}
+}
