@@ -27,13 +27,13 @@ public class BriterenAddFriend : BriterenSceneBase
     public Transform		ListTransform;
     public UIPanel			ListPanel;
 	
-    public BriterenIDSearch			IDSearch;
-    public BriterenPopupAddFriend	AddFriend;
+    public GoeIDSearch			IDSearch;
+    public GoePopupAddFriend	AddFriend;
     public BriterenInviteList		InviteList;
-    public BriterenPopupAddFriend	PopupAddFriend;
-    public BriterenBackButton		BackButton;
-    public BriterenPopupSNS			PopupSNS;
-    public BriterenMaskAnimation ma;
+    public GoePopupAddFriend	PopupAddFriend;
+    public GoeBackButton		BackButton;
+    public GoePopupSNS			PopupSNS;
+    public GoeMaskAnimation ma;
 	
     public bool isTwitter = false;
     private bool isIDPopUp = false;
@@ -90,15 +90,15 @@ public class BriterenAddFriend : BriterenSceneBase
 	
 	public override void SceneRelease() 
 	{
-		BriterenSceneManager.Instance.FinSceneRelease();
+		GoeSceneManager.Instance.FinSceneRelease();
 	}
 
-    public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
         if (FriendStatus != null)
         {
             // Only a status view created by DrawFriendStatus needs to follow the rotation.
-            BriterenFrinedStatus fs = FriendStatus.GetComponent<BriterenFrinedStatus>();
+            GoeFrinedStatus fs = FriendStatus.GetComponent<GoeFrinedStatus>();
             fs.ChangeScreenRotation(screenAspect);
         }
     }
@@ -109,8 +109,8 @@ public class BriterenAddFriend : BriterenSceneBase
         // One short frame passes after drawing so the fade starts on a laid-out screen.
         yield return new WaitForSeconds(0.01f);
 
-        BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-        yield return new WaitForSeconds(BriterenDynamicStatusManager.Instance.FadeTime);
+        GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+        yield return new WaitForSeconds(GoeDynamicStatusManager.Instance.FadeTime);
 
         SceneMove = false;
     }
@@ -135,7 +135,7 @@ public class BriterenAddFriend : BriterenSceneBase
         isTwitter = false;
         // An empty account name means the network is not linked, so the link-check popup is shown
         // instead of the invite list.
-        if (BriterenUserStatusManager.Instance.GetMyFaceBookName().CompareTo(string.Empty) != 0)
+        if (GoeUserStatusManager.Instance.GetMyFaceBookName().CompareTo(string.Empty) != 0)
         {
             IDSearchPanel.enabled = false;
             InvitePanel.enabled = true;
@@ -160,7 +160,7 @@ public class BriterenAddFriend : BriterenSceneBase
     {
         SceneType = SCENE_TYPE.INVITE;
         isTwitter = true;
-        if (BriterenUserStatusManager.Instance.GetMyTwitterScreenName().CompareTo(string.Empty) != 0)
+        if (GoeUserStatusManager.Instance.GetMyTwitterScreenName().CompareTo(string.Empty) != 0)
         {
             IDSearchPanel.enabled = false;
             InvitePanel.enabled = true;
@@ -190,24 +190,24 @@ public class BriterenAddFriend : BriterenSceneBase
     {
         if (isTwitter)
         {
-            ResultTitleLabel.text = BriterenDataTableManager.Instance.GetText(2014036);
+            ResultTitleLabel.text = GoeDataTableManager.Instance.GetText(2014036);
         }
         else
         {
-            ResultTitleLabel.text = BriterenDataTableManager.Instance.GetText(2014037);
+            ResultTitleLabel.text = GoeDataTableManager.Instance.GetText(2014037);
         }
 
         ArrayList SNSFriendList = null;
         if (isTwitter)
         {
-            SNSFriendList = BriterenUserStatusManager.Instance.GetOtherTwitterScreenName();
+            SNSFriendList = GoeUserStatusManager.Instance.GetOtherTwitterScreenName();
         }
         else
         {
-            SNSFriendList = BriterenUserStatusManager.Instance.GetFaceBookFriendName();
+            SNSFriendList = GoeUserStatusManager.Instance.GetFaceBookFriendName();
         }
 
-        ArrayList ResultList = BriterenDynamicStatusManager.Instance.FriendResultList;
+        ArrayList ResultList = GoeDynamicStatusManager.Instance.FriendResultList;
         int resultType = 0;
 
         string friendName = string.Empty;
@@ -224,7 +224,7 @@ public class BriterenAddFriend : BriterenSceneBase
                 {
                     friendName += "[0a6eff]" + (string)SNSFriendList[i] + "[-]";
 
-                    friendName += BriterenDataTableManager.Instance.GetText(2014041);
+                    friendName += GoeDataTableManager.Instance.GetText(2014041);
                     friendName += "\n";
 
                     resultType++;
@@ -232,7 +232,7 @@ public class BriterenAddFriend : BriterenSceneBase
             }
 
             // Heading text IDs follow the types: type 1 uses 2014038, type 3 uses 2014040.
-            ResultLabel.text = BriterenDataTableManager.Instance.GetText(2014037 + type);
+            ResultLabel.text = GoeDataTableManager.Instance.GetText(2014037 + type);
         }
 
         if (resultType != 0)
@@ -298,11 +298,11 @@ public class BriterenAddFriend : BriterenSceneBase
     {
         if (_state)
         {
-            BriterenMaskManager.Instance.OpenMask(ma, 0.2f, 0.75f);
+            GoeMaskManager.Instance.OpenMask(ma, 0.2f, 0.75f);
         }
         else
         {
-            BriterenMaskManager.Instance.CloseMask(ma, 0.2f);
+            GoeMaskManager.Instance.CloseMask(ma, 0.2f);
         }
     }
 
@@ -366,9 +366,9 @@ public class BriterenAddFriend : BriterenSceneBase
 
         // The scene is removed only after the fade to black completes, so the swap is never
         // visible.
-        yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+        yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 
-        BriterenSceneManager.Instance.RemoveScene();
+        GoeSceneManager.Instance.RemoveScene();
     }
 
     public void DrawFriendStatus()
@@ -386,10 +386,10 @@ public class BriterenAddFriend : BriterenSceneBase
         {
             FriendStatus.transform.parent = transform;
             FriendStatus.transform.localScale = Vector3.one;
-            BriterenFrinedStatus fs = FriendStatus.GetComponent<BriterenFrinedStatus>();
+            GoeFrinedStatus fs = FriendStatus.GetComponent<GoeFrinedStatus>();
             // The status view calls EraseFriendStatus by name on this transform when it closes, so
             // that method must keep its name.
-            fs.StartDrawFriendStatus(BriterenDynamicStatusManager.Instance.SearchFriendCode, transform, "EraseFriendStatus", new Vector3(0, 0, -700));
+            fs.StartDrawFriendStatus(GoeDynamicStatusManager.Instance.SearchFriendCode, transform, "EraseFriendStatus", new Vector3(0, 0, -700));
         }
     }
 
@@ -403,7 +403,7 @@ public class BriterenAddFriend : BriterenSceneBase
     {
         // The back key is ignored while another popup, a transition, the ID result tween or the
         // status view is active.
-        if (BriterenPopUpManager.Instance.CheckDrawPopUp())
+        if (GoePopUpManager.Instance.CheckDrawPopUp())
 		{
 			return;
 		}
@@ -420,7 +420,7 @@ public class BriterenAddFriend : BriterenSceneBase
             return;
         }
 		
-		BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1f, 1f);
+		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1f, 1f);
 		// Set before dispatching so a fast second press is dropped; every branch below clears it
 		// through WaitTapBackButton or by leaving the scene.
 		SceneMove = true;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Runs a staged special attack as a chain of modes: TargetLock, Dash, FirstAttack, Down,
 /// SecondAttack, then back to None. Each mode runs one coroutine that picks the next mode itself.
 /// </summary>
-public class BriterenAlphonseBattleController : BriterenMagicaPlayerBattleController
+public class BriterenAlphonseBattleController : GoeMagicaPlayerBattleController
 {
     // アルフォンスの攻撃モード.
     public enum AlphonseAttackMode
@@ -76,23 +76,23 @@ public class BriterenAlphonseBattleController : BriterenMagicaPlayerBattleContro
     // ノーマルスキル攻撃開始.
     public override void GoNormalSkill(int index, bool isMain)
     {
-        BriterenMagicaPlayerBattleController.MagicaAttackType attackType = BriterenMagicaPlayerBattleController.MagicaAttackType.NormalSkill;
+        GoeMagicaPlayerBattleController.MagicaAttackType attackType = GoeMagicaPlayerBattleController.MagicaAttackType.NormalSkill;
         magicaAttackType = attackType;
         magicaAttackSkillIndex = index;
 
         // The attack type is stored before the start call because the base start is given
         // magicaAttackType, not the atkType argument.
-        StartMagicaAttack(BriterenMagicaPlayerBattleController.MagicaAttackType.NormalSkill, index);
+        StartMagicaAttack(GoeMagicaPlayerBattleController.MagicaAttackType.NormalSkill, index);
     }
 
     // タップスキル攻撃開始.
     public override void GoTapSkill(int index)
     {
-        BriterenMagicaPlayerBattleController.MagicaAttackType attackType = BriterenMagicaPlayerBattleController.MagicaAttackType.TapSkill;
+        GoeMagicaPlayerBattleController.MagicaAttackType attackType = GoeMagicaPlayerBattleController.MagicaAttackType.TapSkill;
         magicaAttackType = attackType;
         magicaAttackSkillIndex = index;
 
-        StartMagicaAttack(BriterenMagicaPlayerBattleController.MagicaAttackType.TapSkill, index);
+        StartMagicaAttack(GoeMagicaPlayerBattleController.MagicaAttackType.TapSkill, index);
     }
     // マジカスキルステート変数の初期化.
     protected override void resetMagicaData()
@@ -122,7 +122,7 @@ public class BriterenAlphonseBattleController : BriterenMagicaPlayerBattleContro
     }
 
     // マジカスキルのスタート.
-    protected override void StartMagicaAttack(BriterenMagicaPlayerBattleController.MagicaAttackType atkType, int index)
+    protected override void StartMagicaAttack(GoeMagicaPlayerBattleController.MagicaAttackType atkType, int index)
     {
         // The field magicaAttackType is passed instead of atkType, so callers must set the field
         // before calling.
@@ -237,13 +237,13 @@ public class BriterenAlphonseBattleController : BriterenMagicaPlayerBattleContro
         setMagicaMove(true, true, true);
         SetDirMode(NorvaLix.DirMode.Free, false);
 
-        if (magicaAttackType == BriterenMagicaPlayerBattleController.MagicaAttackType.NormalSkill)
+        if (magicaAttackType == GoeMagicaPlayerBattleController.MagicaAttackType.NormalSkill)
         {
             adjustCameraCharacter(0.3f, 0.3f);
         }
         yield return StartCoroutine(waitHitStop());
 
-        if (magicaAttackType == BriterenMagicaPlayerBattleController.MagicaAttackType.TapSkill)
+        if (magicaAttackType == GoeMagicaPlayerBattleController.MagicaAttackType.TapSkill)
         {
             GoDirectSkill(dashMoveSkillNameTap, true, false);
         }
@@ -298,7 +298,7 @@ public class BriterenAlphonseBattleController : BriterenMagicaPlayerBattleContro
         // The skill level is used as a 1-based index, so the array needs at least as many entries
         // as the highest level.
         GameObject skillobj = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), dashAttackHitSkillName[skilllv - 1], GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu());
-        BriterenSkill2 skill = skillobj.GetComponent<BriterenSkill2>();
+        GoeSkill2 skill = skillobj.GetComponent<GoeSkill2>();
         // The hook target stays locked until the hit skill's interval has passed, then it is
         // released before the fall.
         yield return StartCoroutine(waitTime(skill.intervalTime));
@@ -396,7 +396,7 @@ public class BriterenAlphonseBattleController : BriterenMagicaPlayerBattleContro
         int skilllv = magicaAttackSkillLv;
 
         GameObject skillobj = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), downAttackSkillName[skilllv - 1], GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu());
-        BriterenSkill2 skill = skillobj.GetComponent<BriterenSkill2>();
+        GoeSkill2 skill = skillobj.GetComponent<GoeSkill2>();
 
         yield return StartCoroutine(waitTime(skill.intervalTime));
 

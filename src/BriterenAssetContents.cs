@@ -21,8 +21,8 @@ public class BriterenAssetContents : MonoBehaviour
 	/// Objects in use live in fname2aoc; those dropped to zero users move to fname2zero so a later
 	/// load can reuse them without a new GameObject.
 	/// </summary>
-	private Dictionary<string,BriterenAssetObjectContents> fname2aoc = new Dictionary<string,BriterenAssetObjectContents>();
-	private Dictionary<string,BriterenAssetObjectContents> fname2zero = new Dictionary<string,BriterenAssetObjectContents>();
+	private Dictionary<string,GoeAssetObjectContents> fname2aoc = new Dictionary<string,GoeAssetObjectContents>();
+	private Dictionary<string,GoeAssetObjectContents> fname2zero = new Dictionary<string,GoeAssetObjectContents>();
 
 	// 現在ロードしているファイル名。nullが入るとロード完了のシグナルになる
 	private string nowLoadingRequestName = null;
@@ -80,7 +80,7 @@ public class BriterenAssetContents : MonoBehaviour
 		// The caller's value is overwritten, so every object load runs in the background.
 		backgroundLoading = true;
 		
-		BriterenAssetObjectContents aoc = null;
+		GoeAssetObjectContents aoc = null;
 		if ( fname2aoc.ContainsKey(fname) ) {
 			aoc = fname2aoc[fname];
 			// Already in use: only the use count goes up and the object isn't loaded again.
@@ -92,7 +92,7 @@ public class BriterenAssetContents : MonoBehaviour
 			} else {
 				GameObject workObj = new GameObject(fname);
 				workObj.transform.parent = this.transform;
-				aoc = workObj.AddComponent<BriterenAssetObjectContents>();
+				aoc = workObj.AddComponent<GoeAssetObjectContents>();
 			}
 
 			bool isMainObject = false;
@@ -127,7 +127,7 @@ public class BriterenAssetContents : MonoBehaviour
 
 	public void DestroyObject( string assetObjectName ) {
 		if( fname2aoc.ContainsKey(assetObjectName) ) {
-			BriterenAssetObjectContents aoc = fname2aoc[assetObjectName];
+			GoeAssetObjectContents aoc = fname2aoc[assetObjectName];
 			fname2aoc.Remove(assetObjectName);
 			// The contents are kept in fname2zero rather than destroyed, so they can be reused.
 			fname2zero[assetObjectName] = aoc;
@@ -139,7 +139,7 @@ public class BriterenAssetContents : MonoBehaviour
 		}
 	}
 	
-	public BriterenAssetObjectContents GetAssetObjectContents( string assetObjectName ) {
+	public GoeAssetObjectContents GetAssetObjectContents( string assetObjectName ) {
 		if ( fname2aoc.ContainsKey(assetObjectName) ) {
 			return fname2aoc[assetObjectName];
 		}

@@ -26,7 +26,7 @@ public class BriterenAvatar : MonoBehaviour {
     private BriterenAvatarRequest loadingEquip;
     
     // Prefab内にあらかじめ作成しておくObject.
-    public BriterenAvatarBody presetBody;
+    public GoeAvatarBody presetBody;
     
     // 初期Requestリクエスト.
     public string initBodyAssetName;
@@ -54,9 +54,9 @@ public class BriterenAvatar : MonoBehaviour {
     public string baseAnimationName;
     
     // アニメーション関連.
-    private BriterenAnimeLinearFloat alphaFadeAnimation;
+    private GoeAnimeLinearFloat alphaFadeAnimation;
     [System.NonSerialized]
-    private BriterenAnimeLinearFloat alphaFadeAnimation2;
+    private GoeAnimeLinearFloat alphaFadeAnimation2;
     
     // カラーアニメーション.
     private BriterenAnimeColorBase colorAnimation;
@@ -67,7 +67,7 @@ public class BriterenAvatar : MonoBehaviour {
     [System.NonSerialized]
     private string targetBlendWeightAnimationName;
     [System.NonSerialized]
-    private BriterenAnimeLinearFloat blendWeightAnimation;
+    private GoeAnimeLinearFloat blendWeightAnimation;
     
     
     // 自キャラキャッシュ.
@@ -361,8 +361,8 @@ public class BriterenAvatar : MonoBehaviour {
 	/// </summary>
 	protected virtual void OnDestroy()
     {
-        if (!string.IsNullOrEmpty(avatarName) && BriterenAvatarManager.Instance) {
-            BriterenAvatarManager.Instance.DestroyAvatar(this);
+        if (!string.IsNullOrEmpty(avatarName) && GoeAvatarManager.Instance) {
+            GoeAvatarManager.Instance.DestroyAvatar(this);
         }
     }
     
@@ -411,7 +411,7 @@ public class BriterenAvatar : MonoBehaviour {
             }
         }
 
-        BriterenAvatarBody body = GetComponentInChildren<BriterenAvatarBody>();
+        GoeAvatarBody body = GetComponentInChildren<GoeAvatarBody>();
         presetBody = body;
     }
     
@@ -439,7 +439,7 @@ public class BriterenAvatar : MonoBehaviour {
     /// </summary>
     public void SetAutoAvatarName()
     {
-        avatarName = BriterenAvatarManager.Instance.CreateAutoAvatarName();
+        avatarName = GoeAvatarManager.Instance.CreateAutoAvatarName();
     }
     
     /// <summary>
@@ -611,7 +611,7 @@ public class BriterenAvatar : MonoBehaviour {
     public Animation GetAnimation()
     {
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.bodyScr;
+            GoeAvatarBody body = nowEquip.bodyScr;
             if (body) {
                 return body.myAnimation;
             }
@@ -802,7 +802,7 @@ public class BriterenAvatar : MonoBehaviour {
         
         // AvatarBody.
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body) {
                 body.SetColliderLayer(setlayer);
             }
@@ -826,7 +826,7 @@ public class BriterenAvatar : MonoBehaviour {
         
         // AvatarBody.
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body) {
                 body.SetColliderEnable(sw);
             }
@@ -881,7 +881,7 @@ public class BriterenAvatar : MonoBehaviour {
         targetR = 1f;
         
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body && body.myTargetPoint) {
                 // Without a target point the avatar's own position and a base radius of 1 are
                 // used; both cases are then scaled by the z scale.
@@ -903,7 +903,7 @@ public class BriterenAvatar : MonoBehaviour {
         float targetR = 1f;
 
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body && body.myTargetPoint) {
                 targetR = body.myTargetPoint.radius;
             }
@@ -923,7 +923,7 @@ public class BriterenAvatar : MonoBehaviour {
         Vector3 targetPoint = myTransform.position;
         
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body && body.myTargetPoint) {
                 targetPoint = body.myTargetPoint.myTransform.position;
             }
@@ -937,7 +937,7 @@ public class BriterenAvatar : MonoBehaviour {
     public Transform GetTargetTransform()
     {
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body && body.myTargetPoint) {
                 return body.myTargetPoint.myTransform;
             }
@@ -957,7 +957,7 @@ public class BriterenAvatar : MonoBehaviour {
         cameraR = 1f;
         
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body && body.myTargetPoint) {
                 targetPos = body.myTargetPoint.myTransform.position;
                 cameraR = body.myTargetPoint.GetCameraR();
@@ -975,7 +975,7 @@ public class BriterenAvatar : MonoBehaviour {
     {
         Vector3 tPoint = myTransform.position;
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body && body.myNamePoint) {
                 tPoint = body.myNamePoint.GetPosition();
             }
@@ -1007,7 +1007,7 @@ public class BriterenAvatar : MonoBehaviour {
     {
         Transform retTrs = myTransform;
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.GetAvatarBody();
+            GoeAvatarBody body = nowEquip.GetAvatarBody();
             if (body) {
                 // Only colliders closer than about 316 units (a squared distance of 100000) are
                 // considered; if there are none the avatar's own transform is returned.
@@ -1037,7 +1037,7 @@ public class BriterenAvatar : MonoBehaviour {
     public BriterenAvatarWeakPoint GetWeakPoint(Collider col)
     {
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.bodyScr;
+            GoeAvatarBody body = nowEquip.bodyScr;
             if (body) {
                 return body.GetWeakPoint(col);
             }
@@ -1051,7 +1051,7 @@ public class BriterenAvatar : MonoBehaviour {
 	public BriterenAvatarWeakPoint GetNearWeakPoint(Vector3 pos)
     {
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.bodyScr;
+            GoeAvatarBody body = nowEquip.bodyScr;
             if (body) {
                 return body.GetNearWeakPoint(pos);
             }
@@ -1065,7 +1065,7 @@ public class BriterenAvatar : MonoBehaviour {
     public List<BriterenAvatarWeakPoint> GetWeakPointList()
     {
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.bodyScr;
+            GoeAvatarBody body = nowEquip.bodyScr;
             if (body) {
                 return body.GetWeakPointList();
             }
@@ -1076,7 +1076,7 @@ public class BriterenAvatar : MonoBehaviour {
     /// <summary>
     /// 現在のBodyを取得する.
     /// </summary>
-    public BriterenAvatarBody GetAvatarBody()
+    public GoeAvatarBody GetAvatarBody()
     {
         if (nowEquip) {
             return nowEquip.bodyScr;
@@ -1096,7 +1096,7 @@ public class BriterenAvatar : MonoBehaviour {
         }
         
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.bodyScr;
+            GoeAvatarBody body = nowEquip.bodyScr;
             if (body) {
                 body.InactiveWeakPoint(ptype);
             }
@@ -1110,7 +1110,7 @@ public class BriterenAvatar : MonoBehaviour {
     public void ChangeMaterial(Material newMaterial)
     {
         if (nowEquip) {
-            BriterenAvatarBody body = nowEquip.bodyScr;
+            GoeAvatarBody body = nowEquip.bodyScr;
             if (body) {
                 body.ChangeMaterial(newMaterial);
             }
@@ -1129,7 +1129,7 @@ public class BriterenAvatar : MonoBehaviour {
             return;
         }
 
-        BriterenAvatarBody body = nowEquip.bodyScr;
+        GoeAvatarBody body = nowEquip.bodyScr;
         if (body == null) {
             return;
         }
@@ -1245,9 +1245,9 @@ public class BriterenAvatar : MonoBehaviour {
     public void SetAlphaAnimation(float alpha, float animeTime, bool no2 = false)
     {
         if (!no2) {
-            alphaFadeAnimation = new BriterenAnimeLinearFloat ("alpha", nowModelAlpha, alpha, animeTime, BriterenAnimeBase.LoopMode.None);
+            alphaFadeAnimation = new GoeAnimeLinearFloat ("alpha", nowModelAlpha, alpha, animeTime, GoeAnimeBase.LoopMode.None);
         } else {
-            alphaFadeAnimation2 = new BriterenAnimeLinearFloat ("alpha", nowModelAlpha, alpha, animeTime, BriterenAnimeBase.LoopMode.None);
+            alphaFadeAnimation2 = new GoeAnimeLinearFloat ("alpha", nowModelAlpha, alpha, animeTime, GoeAnimeBase.LoopMode.None);
         }
         
         // For a zero or near-zero duration the change is applied at once rather than on the next
@@ -1261,7 +1261,7 @@ public class BriterenAvatar : MonoBehaviour {
     // モデルカラーAnimation設定.
     public void SetColor(string name, Color col, float animeTime)
     {
-        colorAnimation = new BriterenAnimeLinearColor (name, nowModelColor, col, animeTime, BriterenAnimeBase.LoopMode.None);
+        colorAnimation = new BriterenAnimeLinearColor (name, nowModelColor, col, animeTime, GoeAnimeBase.LoopMode.None);
         
         if (animeTime < 0.01f) {
             updateModelColorAnimation ();
@@ -1272,7 +1272,7 @@ public class BriterenAvatar : MonoBehaviour {
     {
         // The ping-pong colour loops and never ends by itself, so it stays until another SetColor
         // replaces it.
-        colorAnimation = new BriterenAnimeLinearPingPongColor (name, cola, colb, nowModelColor, animeTime, BriterenAnimeBase.LoopMode.PingPong);
+        colorAnimation = new BriterenAnimeLinearPingPongColor (name, cola, colb, nowModelColor, animeTime, GoeAnimeBase.LoopMode.PingPong);
         
         if (animeTime < 0.01f) {
             updateModelColorAnimation ();
@@ -1313,7 +1313,7 @@ public class BriterenAvatar : MonoBehaviour {
     
     public void SetEdgeColor(string name, Color col, float animeTime)
     {
-        edgeColorAnimation = new BriterenAnimeLinearColor (name, nowEdgeModelColor, col, animeTime, BriterenAnimeBase.LoopMode.None);
+        edgeColorAnimation = new BriterenAnimeLinearColor (name, nowEdgeModelColor, col, animeTime, GoeAnimeBase.LoopMode.None);
         
         // 即時反映.
         if (animeTime < 0.01f) {
@@ -1323,7 +1323,7 @@ public class BriterenAvatar : MonoBehaviour {
     
     public void SetEdgeColorPingPong(string name, Color cola, Color colb, float animeTime)
     {
-        edgeColorAnimation = new BriterenAnimeLinearPingPongColor (name, cola, colb, nowEdgeModelColor, animeTime, BriterenAnimeBase.LoopMode.PingPong);
+        edgeColorAnimation = new BriterenAnimeLinearPingPongColor (name, cola, colb, nowEdgeModelColor, animeTime, GoeAnimeBase.LoopMode.PingPong);
         
         if (animeTime < 0.01f) {
             updateModelColorAnimation ();
@@ -1338,8 +1338,8 @@ public class BriterenAvatar : MonoBehaviour {
         targetBlendWeightAnimationName = animationName;
         // The weight always starts from 1, not from the current weight, so calling this twice in a
         // row jumps back to full weight before fading again.
-        blendWeightAnimation = new BriterenAnimeLinearFloat (
-            "BlendWeight", 1f, weight, hokanTime, BriterenAnimeBase.LoopMode.None
+        blendWeightAnimation = new GoeAnimeLinearFloat (
+            "BlendWeight", 1f, weight, hokanTime, GoeAnimeBase.LoopMode.None
         );
     }
     
@@ -1353,7 +1353,7 @@ public class BriterenAvatar : MonoBehaviour {
         if (bc) {
             // テンプレートの職種から表示オフセット取得.
             int job = bc.GetJob();
-            BriterenAvatarStatusViewData avaData = BriterenDynamicStatusManager.Instance.GetAvatarStatusViewData(job);
+            GoeAvatarStatusViewData avaData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(job);
             if (avaData != null) {
                 return avaData.statusViewOffsetPos;
             }   
@@ -1767,7 +1767,7 @@ public class BriterenAvatar : MonoBehaviour {
     /// </summary>
     public void StopBodyParticle()
     {
-        BriterenAvatarBody body = GetAvatarBody();
+        GoeAvatarBody body = GetAvatarBody();
         if (body != null) {
             body.StopBodyParticle();
         }
@@ -1778,7 +1778,7 @@ public class BriterenAvatar : MonoBehaviour {
     /// </summary>
     public void EmissonOffBodyParticle()
     {
-        BriterenAvatarBody body = GetAvatarBody();
+        GoeAvatarBody body = GetAvatarBody();
         if (body != null) {
             body.EmissonOffBodyParticle();
         }
@@ -1789,12 +1789,12 @@ public class BriterenAvatar : MonoBehaviour {
     /// </summary>
     public void ResetLookAt()
     {
-        BriterenAvatarBody body = GetAvatarBody();
+        GoeAvatarBody body = GetAvatarBody();
         if (body == null) {
             return;
         }
         
-        BriterenAvatarBodyEx exBody = body as BriterenAvatarBodyEx;
+        GoeAvatarBodyEx exBody = body as GoeAvatarBodyEx;
         if (exBody == null ) {
             return;
         }
@@ -1814,21 +1814,21 @@ public class BriterenAvatar : MonoBehaviour {
 		}
 
 		if (nowEquip != null) {
-			BriterenAvatarBodyEx body = nowEquip.bodyScr as BriterenAvatarBodyEx;
+			GoeAvatarBodyEx body = nowEquip.bodyScr as GoeAvatarBodyEx;
 			if(body){
 				
 				if(string.IsNullOrEmpty(nowCostumeName)){
 					nowCostumeName = body.initCostumeName;
 				}
 
-				BriterenAvatarBodyEx.CostumeInfo info = body.GetCostumeInfo (nowCostumeName);
+				GoeAvatarBodyEx.CostumeInfo info = body.GetCostumeInfo (nowCostumeName);
 				if (info != null) {
 
 					// クリアして呼ぶ.
 					nowEquip.ClearCostumeQueue();
 
 					for (int i = 0; i < info.animationSteps.Length; i++) {
-						BriterenAvatarBodyEx.CostumeAnimeStep step = info.animationSteps [i];
+						GoeAvatarBodyEx.CostumeAnimeStep step = info.animationSteps [i];
 						nowEquip.SetCostumeColor (
 							true, step.rendererIndex, step.sortingOrder, step.targetColor, step.animationTime, step.animationTarget, step.colorAnimationType, step.startTime
 						);
@@ -1863,7 +1863,7 @@ public class BriterenAvatar : MonoBehaviour {
 		List<string> costumeList = new List<string> ();
 
 		if (nowEquip != null) {
-			BriterenAvatarBodyEx body = nowEquip.bodyScr as BriterenAvatarBodyEx;
+			GoeAvatarBodyEx body = nowEquip.bodyScr as GoeAvatarBodyEx;
 			if(body != null && body.costumeInfos != null){
 				for (int i = 0; i < body.costumeInfos.Length; i++) {
 					costumeList.Add (body.costumeInfos [i].costumeName);

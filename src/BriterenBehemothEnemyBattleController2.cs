@@ -3,7 +3,7 @@ using System.Collections;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Battle/BriterenBehemothEnemyBattleController2")]
 [ExecuteInEditMode]
-public class BriterenBehemothEnemyBattleController2 : BriterenEnemyBattleController2 {
+public class BriterenBehemothEnemyBattleController2 : GoeEnemyBattleController2 {
 
 #region behemoth super armor
     [SerializeField]
@@ -61,7 +61,7 @@ public class BriterenBehemothEnemyBattleController2 : BriterenEnemyBattleControl
         // The shield reaction is chosen only when the hit breaks a buff; otherwise the base skill
         // name stands.
         if (damageBuffBreak) {
-            foreach(BriterenBuff2 buff in buffStatus) {
+            foreach(GoeBuff2 buff in buffStatus) {
                 if (buff.buffType == NorvaLix.BuffType.BehemothShield) {
                     // With more than one stack this hit only chips the shield, so the plain damage
                     // skill plays. On the last stack the break skill plays instead.

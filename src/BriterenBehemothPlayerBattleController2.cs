@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 [ExecuteInEditMode]
-public class BriterenBehemothPlayerBattleController2 : BriterenSBPlayerBattleController {
+public class BriterenBehemothPlayerBattleController2 : GoeSBPlayerBattleController {
 
 #region behemoth super armor
     [Header("ベヒーモス専用設定")]
@@ -110,7 +110,7 @@ public class BriterenBehemothPlayerBattleController2 : BriterenSBPlayerBattleCon
         if (damageBuffBreak) {
             // The last BehemothShield buff in buffStatus decides the result if several are
             // present.
-            foreach (BriterenBuff2 buff in buffStatus) {
+            foreach (GoeBuff2 buff in buffStatus) {
                 if (buff.buffType == NorvaLix.BuffType.BehemothShield) {
                     // repeatCount above 1 means a stack survives this hit. At 1 this hit removes
                     // the last stack.
@@ -130,7 +130,7 @@ public class BriterenBehemothPlayerBattleController2 : BriterenSBPlayerBattleCon
         // With no shield buff present, counting starts from zero, so the full amount is added.
         int nowShieldCount = 0;
 
-        BriterenBuff2 buff = GetBuff(NorvaLix.BuffType.BehemothShield);
+        GoeBuff2 buff = GetBuff(NorvaLix.BuffType.BehemothShield);
         if (buff != null) {
             nowShieldCount = buff.repeatCount;
         }

@@ -80,7 +80,7 @@ public class BriterenBehemothSupporterBattleController2 : BriterenSupporterBattl
                                                    blockBuffType, assailantBC);
         // もし現在シールドバフが着いていて、
         if (damageBuffBreak) {
-            foreach (BriterenBuff2 buff in buffStatus) {
+            foreach (GoeBuff2 buff in buffStatus) {
                 if (buff.buffType == NorvaLix.BuffType.BehemothShield) {
                     if (1 < buff.repeatCount) {
                         skillname = buffDamageSkillName;
@@ -97,7 +97,7 @@ public class BriterenBehemothSupporterBattleController2 : BriterenSupporterBattl
     public void RestoreShield() {
         int nowShieldCount = 0;
 
-        BriterenBuff2 buff = GetBuff(NorvaLix.BuffType.BehemothShield);
+        GoeBuff2 buff = GetBuff(NorvaLix.BuffType.BehemothShield);
         if (buff != null) {
             nowShieldCount = buff.repeatCount;
         }

@@ -147,7 +147,7 @@ public class BriterenBulletBattleController2 : NorvaLixController2 {
             pierceTarget = null;
             pierceTargetObject = null;
             BriterenSkillManager2 skillManager =
-                BriterenSkillPoolManager.Instance.GetSkillManager(collision.gameObject.GetInstanceID());
+                GoeSkillPoolManager.Instance.GetSkillManager(collision.gameObject.GetInstanceID());
             if (skillManager) {
                 BriterenAvatar avatar = skillManager.myAvatar;
                 if (avatar) {
@@ -209,7 +209,7 @@ public class BriterenBulletBattleController2 : NorvaLixController2 {
 
     NorvaLixController2 GetBattleController(int instanceId) {
         BriterenSkillManager2 skillManager = 
-            BriterenSkillPoolManager.Instance.GetSkillManager(instanceId);
+            GoeSkillPoolManager.Instance.GetSkillManager(instanceId);
         if (skillManager == null) {
             return null;
         }

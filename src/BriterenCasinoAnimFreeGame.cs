@@ -5,7 +5,7 @@ using System.Collections;
 /// Drives the bonus-round overlays: the remaining-spin counter, the cut-in, the mask effects, and
 /// the award and end announcements.
 /// </summary>
-public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
+public class BriterenCasinoAnimFreeGame : GoeCasinoAnimBase
 {
 	
 	/// <summary>
@@ -26,7 +26,7 @@ public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
 	/// Every entry receives the same animation index, so each element must define all six
 	/// MASK_ANIMATION indices.
 	/// </summary>
-	public BriterenCasinoFrameAnimation[] listAnimMask;
+	public GoeCasinoFrameAnimation[] listAnimMask;
 	public GameObject objSlotCutinRoot;
 	public GameObject objFreeGameMask;
 
@@ -70,7 +70,7 @@ public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
 		else
 			spriteCount [1].alpha = 1.0f;
 		spriteCount [0].gameObject.SetActive (true);
-		spriteCount [0].spriteName = BriterenCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
+		spriteCount [0].spriteName = GoeCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
 		spriteCount [0].transform.localPosition = new Vector3 (138, 0, 0);
 		spriteCount [0].transform.localScale = new Vector3 (63, 63, 1);
 
@@ -106,7 +106,7 @@ public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
 
 		GameObject effectSlotCutIn = (GameObject)Instantiate (_assetSlotCutIn);
 		if (effectSlotCutIn == null) {
-			BriterenLogManager.Instance.LogError ("CreateSlotCutInObjectNone");
+			GoeLogManager.Instance.LogError ("CreateSlotCutInObjectNone");
 			return;
 		}
 
@@ -121,7 +121,7 @@ public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
 		// The instance stays parented even when the component is missing; the Play and Stop
 		// methods then do nothing.
 		if (scrSlotCutIn == null) {
-			BriterenLogManager.Instance.LogError ("CreateSlotCutInScriptNone");
+			GoeLogManager.Instance.LogError ("CreateSlotCutInScriptNone");
 			return;
 		}
 	}
@@ -192,7 +192,7 @@ public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
 	public IEnumerator AnimFreeGameEndPerformCoroutine (int _freeGameCount)
 	{
 		isCountFirst = true;
-		spriteCount [0].spriteName = BriterenCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
+		spriteCount [0].spriteName = GoeCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
 		rootFreeGameCountLabel.localPosition = new Vector3 (0, 207, 0);
 		rootFreeGameCountLabel.localScale = new Vector3 (1, 1, 1);
 
@@ -358,11 +358,11 @@ public class BriterenCasinoAnimFreeGame : BriterenCasinoAnimBase
 		// Writes the new number into the sprite that is not showing. When isCountFirst is true,
 		// that is index 1.
 		if (!isCountFirst) {
-			spriteCount [0].spriteName = BriterenCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
+			spriteCount [0].spriteName = GoeCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
 			newIndex = 0;
 			oldIndex = 1;
 		} else {
-			spriteCount [1].spriteName = BriterenCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
+			spriteCount [1].spriteName = GoeCasinoSlotSymbol.GetFreeGameNumberSpriteName (_freeGameCount);
 			newIndex = 1;
 			oldIndex = 0;
 		}

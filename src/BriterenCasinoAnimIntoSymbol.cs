@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// Plays the intro burst on the symbol that triggers the bonus round, at a given local position.
 /// </summary>
-public class BriterenCasinoAnimIntoSymbol : BriterenCasinoAnimBase
+public class BriterenCasinoAnimIntoSymbol : GoeCasinoAnimBase
 {
 	public GameObject root;
 	public UISprite spriteIntoSymbol;

@@ -4,9 +4,9 @@ using UnityEngine;
 /// Runs in edit mode as well, so the cut-in can be previewed in the editor.
 /// </summary>
 [ExecuteInEditMode]
-public class BriterenCasinoAnimSlotCutin : BriterenCasinoAnimBase
+public class BriterenCasinoAnimSlotCutin : GoeCasinoAnimBase
 {
-	public BriterenCasinoFrameAnimation[] panelMeshs;
+	public GoeCasinoFrameAnimation[] panelMeshs;
 
 	public void Play ()
 	{

@@ -68,7 +68,7 @@ public class BriterenCasinoButtonHoldPress : MonoBehaviour {
 	private bool IsBoxHit() {
 
 		// Only x and y are compared, so the depth from the camera conversion does not matter.
-		Vector3 posS = BriterenSceneManager.Instance.UICamera.ScreenToWorldPoint( Input.mousePosition );
+		Vector3 posS = GoeSceneManager.Instance.UICamera.ScreenToWorldPoint( Input.mousePosition );
 
 		if(  boxColider.bounds.min.x <= posS.x ) {
 			if( posS.x <= boxColider.bounds.max.x ) {

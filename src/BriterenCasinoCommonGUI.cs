@@ -9,7 +9,7 @@ using System.Collections.Generic;
 public class BriterenCasinoCommonGUI : MonoBehaviour
 {
 	// カジノ情報
-	private BriterenCasinoInfo CInfo { get { return BriterenDynamicStatusManager.Instance.casinoInfo; } }
+	private GoeCasinoInfo CInfo { get { return GoeDynamicStatusManager.Instance.casinoInfo; } }
 
 	// スタミナ更新待ち
 	public bool IsStaminaUpdateWait { get; set; }
@@ -20,7 +20,7 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 	//=================================================================================
 	// メダル数
 	[SerializeField]
-	private BriterenNumberAnimationGUI labelMedal = null;
+	private GoeNumberAnimationGUI labelMedal = null;
 
 
 	//=================================================================================
@@ -32,7 +32,7 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 
 	// プレートレート画像
 	[SerializeField]
-	private BriterenImageChangeButtonSprite imageChangeRateButton = null;
+	private GoeImageChangeButtonSprite imageChangeRateButton = null;
 
 	// プレートレート数字
 	[SerializeField]
@@ -110,11 +110,11 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 
 	// Start画像切り替え
 	[SerializeField]
-	private BriterenCasinoImageChangeMainButton imageChangeMainButton = null;
+	private GoeCasinoImageChangeMainButton imageChangeMainButton = null;
 
 	// オートラベルフラッシュアニメーション
 	[SerializeField]
-	private BriterenCasinoFrameAnimation animAutoLabelFlush = null;
+	private GoeCasinoFrameAnimation animAutoLabelFlush = null;
 
 
 	[SerializeField]
@@ -272,7 +272,7 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 	public void RefreshUI()
 	{
 		// メダル
-		SetMedalLabel(BriterenUserStatusManager.Instance.GetCasinoMedal(), false, false);
+		SetMedalLabel(GoeUserStatusManager.Instance.GetCasinoMedal(), false, false);
 
 		// スタミナ
 		SetStaminaValue(CInfo.stamina, CInfo.maxStamina, true);
@@ -501,7 +501,7 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 			Id = 2021219;
 		}
 
-		labelMainButton.text = BriterenDataTableManager.Instance.GetText(Id);
+		labelMainButton.text = GoeDataTableManager.Instance.GetText(Id);
 	}
 
 	/// <summary>
@@ -515,7 +515,7 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 		}
 
 		// The cost number is joined with a text-table string, which comes right after the digits.
-		labelCost.text = (_value + BriterenDataTableManager.Instance.GetText(2021201));
+		labelCost.text = (_value + GoeDataTableManager.Instance.GetText(2021201));
 	}
 
 

@@ -318,7 +318,7 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
 		string[] ary = srString.Split( ',' );
 		// A length mismatch is only logged; a longer string then overruns the array and throws.
 		if( _array.Length != ary.Length ) {
-			BriterenLogManager.Instance.LogError( "ConvertStringToIntArray " + _array.Length +  " " + ary.Length );
+			GoeLogManager.Instance.LogError( "ConvertStringToIntArray " + _array.Length +  " " + ary.Length );
 		}
 
 		for( int i = 0; i < ary.Length; i++ ) {
@@ -366,7 +366,7 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
 	public void UpdateDefeatInfo() {
 		maxDefeatCount = 0;
 		enemyLv = 1;
-		BriterenTableData tableObj = BriterenDataTableManager.Instance.GetTableData( "mst_casino_slot_defeat" );
+		GoeTableData tableObj = GoeDataTableManager.Instance.GetTableData( "mst_casino_slot_defeat" );
 		for( int i = 0; i < tableObj.GetDataCount(); i++ ) {
 			int ei = tableObj.GetIntFromIndex( i, "enemy_id" );
 			if( enemyId != ei ) {
@@ -406,8 +406,8 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
 		}
 
 		// The round's medals are always added first, before any enemy reward.
-		long newMedal = BriterenDynamicStatusManager.Instance.casinoInfo.GetAddCasinoMedal( addMedal );
-		BriterenDynamicStatusManager.Instance.casinoInfo.SetCasinoMedal( newMedal );
+		long newMedal = GoeDynamicStatusManager.Instance.casinoInfo.GetAddCasinoMedal( addMedal );
+		GoeDynamicStatusManager.Instance.casinoInfo.SetCasinoMedal( newMedal );
 
 		// On abort mid free games the death flag is recomputed from the accumulated damage, since
 		// the last result may not have arrived.
@@ -420,8 +420,8 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
 		if( ( false == IsNextFreeGame() && ( false == isFreeGameStart) ) || _isAbort ) {
 			if( isEnemyDead ) {
 
-				newMedal = BriterenDynamicStatusManager.Instance.casinoInfo.GetAddCasinoMedal( enemyCompleteRewardMedal );
-				BriterenDynamicStatusManager.Instance.casinoInfo.SetCasinoMedal( newMedal );
+				newMedal = GoeDynamicStatusManager.Instance.casinoInfo.GetAddCasinoMedal( enemyCompleteRewardMedal );
+				GoeDynamicStatusManager.Instance.casinoInfo.SetCasinoMedal( newMedal );
 				enemyDefeatCount++;
 				enemyAddDefeatCount++;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class BriterenCasinoPurchaseExChangeMedalLimitUpImplementation : BriterenCasinoPurchaseImplementation
 {
-	public BriterenCasinoPurchaseExChangeMedalLimitUpImplementation( BriterenCasinoPurchaseBridgeController _BridgeController ):base( _BridgeController ){}
+	public BriterenCasinoPurchaseExChangeMedalLimitUpImplementation( GoeCasinoPurchaseBridgeController _BridgeController ):base( _BridgeController ){}
 
 	public override void UpdateInfo()
 	{
@@ -15,27 +15,27 @@ public class BriterenCasinoPurchaseExChangeMedalLimitUpImplementation : Briteren
 	public override void InitUIInfo()
 	{
 		// メダル交換の上限を 増やすと　メダルを手に入れるための　機会が　増えます
-		BridgeController.ExChangeMedalLimitUpText.text = BriterenDataTableManager.Instance.GetText( 2021036 );
+		BridgeController.ExChangeMedalLimitUpText.text = GoeDataTableManager.Instance.GetText( 2021036 );
 		
-		BridgeController.NowLimit.text = BriterenDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow.ToString();
+		BridgeController.NowLimit.text = GoeDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow.ToString();
 
 		// The preview adds one upgrade step to the current limit; it is shown only while the
 		// current limit is below the maximum, otherwise a fixed text replaces it.
-		int updateVal = BriterenDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow + BriterenDynamicStatusManager.Instance.casinoInfo.oneTimeUpgradeMedalExchangeNum;
-		if( BriterenDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow >= BriterenDynamicStatusManager.Instance.casinoInfo.MedalExchangeMax ) {
-			BridgeController.AfterLimit.text = BriterenDataTableManager.Instance.GetText( 4000052 );
+		int updateVal = GoeDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow + GoeDynamicStatusManager.Instance.casinoInfo.oneTimeUpgradeMedalExchangeNum;
+		if( GoeDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow >= GoeDynamicStatusManager.Instance.casinoInfo.MedalExchangeMax ) {
+			BridgeController.AfterLimit.text = GoeDataTableManager.Instance.GetText( 4000052 );
 		} else{
 			BridgeController.AfterLimit.text = updateVal.ToString();
 		}
-		BridgeController.HaveTicket.text = BriterenUserStatusManager.Instance.getTicket( true ).ToString();
-		BridgeController.NeedTicket.text = BriterenDynamicStatusManager.Instance.casinoInfo.needUpgradeMedalExchangeTicketNum.ToString();
+		BridgeController.HaveTicket.text = GoeUserStatusManager.Instance.getTicket( true ).ToString();
+		BridgeController.NeedTicket.text = GoeDynamicStatusManager.Instance.casinoInfo.needUpgradeMedalExchangeTicketNum.ToString();
 
 		// Stages are counted in upgrade steps above the first limit, with integer division, e.g.
 		// max 300, first 100, step 50 gives 4 stages; oneTimeUpgradeMedalExchangeNum of 0 would
 		// divide by zero.
-		int MaxStage = ( BriterenDynamicStatusManager.Instance.casinoInfo.MedalExchangeMax - BriterenDynamicStatusManager.Instance.casinoInfo.firstMedalExChangeNum ) / BriterenDynamicStatusManager.Instance.casinoInfo.oneTimeUpgradeMedalExchangeNum;
-		int NowStage = ( BriterenDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow - BriterenDynamicStatusManager.Instance.casinoInfo.firstMedalExChangeNum ) / BriterenDynamicStatusManager.Instance.casinoInfo.oneTimeUpgradeMedalExchangeNum;
-		BridgeController.LimitStage.text = NowStage.ToString() + BriterenDataTableManager.Instance.GetText( 2015031 ) + MaxStage.ToString();
+		int MaxStage = ( GoeDynamicStatusManager.Instance.casinoInfo.MedalExchangeMax - GoeDynamicStatusManager.Instance.casinoInfo.firstMedalExChangeNum ) / GoeDynamicStatusManager.Instance.casinoInfo.oneTimeUpgradeMedalExchangeNum;
+		int NowStage = ( GoeDynamicStatusManager.Instance.casinoInfo.MedalExChangeNow - GoeDynamicStatusManager.Instance.casinoInfo.firstMedalExChangeNum ) / GoeDynamicStatusManager.Instance.casinoInfo.oneTimeUpgradeMedalExchangeNum;
+		BridgeController.LimitStage.text = NowStage.ToString() + GoeDataTableManager.Instance.GetText( 2015031 ) + MaxStage.ToString();
 
 		float progressVal = 0.0f;
 		// Stage 0 leaves the bar empty without dividing; a MaxStage of 0 is only reached when
@@ -60,20 +60,20 @@ public class BriterenCasinoPurchaseExChangeMedalLimitUpImplementation : Briteren
 /// </summary>
 public class BriterenCasinoPurchaseImplementation
 {
-	protected BriterenCasinoPurchaseBridgeController BridgeController;
+	protected GoeCasinoPurchaseBridgeController BridgeController;
 
-	public BriterenCasinoPurchaseImplementation( BriterenCasinoPurchaseBridgeController _BridgeController ){
+	public BriterenCasinoPurchaseImplementation( GoeCasinoPurchaseBridgeController _BridgeController ){
 		BridgeController = _BridgeController;
 	}
 
 	public virtual void UpdateTitle( int id )
 	{
-		BridgeController.Title.text = BriterenDataTableManager.Instance.GetText(id);
+		BridgeController.Title.text = GoeDataTableManager.Instance.GetText(id);
 	}
 
 	public void UpdateOKButtonLabel( int id )
 	{
-		BridgeController.OKButtonLabel.text = BriterenDataTableManager.Instance.GetText(id);
+		BridgeController.OKButtonLabel.text = GoeDataTableManager.Instance.GetText(id);
 	}
 
 	public virtual void InitUIInfo(){}
@@ -84,7 +84,7 @@ public class BriterenCasinoPurchaseImplementation
 
 public class BriterenCasinoPurchaseStaminaRecoveryImplementation : BriterenCasinoPurchaseImplementation
 {
-	public BriterenCasinoPurchaseStaminaRecoveryImplementation( BriterenCasinoPurchaseBridgeController _BridgeController ):base( _BridgeController ){}
+	public BriterenCasinoPurchaseStaminaRecoveryImplementation( GoeCasinoPurchaseBridgeController _BridgeController ):base( _BridgeController ){}
 
 	/// <summary>
 	/// Title and button label are set before the body so the whole dialog is refreshed in one call.
@@ -100,18 +100,18 @@ public class BriterenCasinoPurchaseStaminaRecoveryImplementation : BriterenCasin
 	public override void InitUIInfo()
 	{
 		// スタミナを回復します。
-		BridgeController.StaminaRecoveryText.text = BriterenDataTableManager.Instance.GetText(2021047);
+		BridgeController.StaminaRecoveryText.text = GoeDataTableManager.Instance.GetText(2021047);
 
 		// もっているスタミナ
-		BridgeController.NowStamina.text = BriterenDynamicStatusManager.Instance.casinoInfo.stamina.ToString();
+		BridgeController.NowStamina.text = GoeDynamicStatusManager.Instance.casinoInfo.stamina.ToString();
 		// 上限スタミナ
-		BridgeController.MaxStamina.text = BriterenDynamicStatusManager.Instance.casinoInfo.maxStamina.ToString();
+		BridgeController.MaxStamina.text = GoeDynamicStatusManager.Instance.casinoInfo.maxStamina.ToString();
 		
 		// もっている購入券
-		BridgeController.StaminaHaveTicket.text = BriterenUserStatusManager.Instance.getTicket( true ).ToString();
+		BridgeController.StaminaHaveTicket.text = GoeUserStatusManager.Instance.getTicket( true ).ToString();
 		
 		// 必要な購入券（スタミナ回復）
-		BridgeController.StaminaNeedTicket.text = BriterenDynamicStatusManager.Instance.casinoInfo.needStaminaUpdateTicketNum.ToString();
+		BridgeController.StaminaNeedTicket.text = GoeDynamicStatusManager.Instance.casinoInfo.needStaminaUpdateTicketNum.ToString();
 	
 		// Only the stamina panel stays visible; unassigned panel references are skipped.
 		if(BridgeController.BuyMedalObject) BridgeController.BuyMedalObject.SetActive( false );

@@ -49,14 +49,14 @@ public class BriterenCharaIcon : MonoBehaviour
 		this.isFirstTap = false;
 		this.ButtonHoldPress.SetUIAnchor(_anchor);
 		this.Icon.enabled = true;
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		int intFromId = tableData.GetIntFromId(this.CharaID, "icon");
-		BriterenIconManager2.Instance.ApplyIcon(this.Icon, intFromId);
+		GoeIconManager2.Instance.ApplyIcon(this.Icon, intFromId);
 		this.Level.enabled = true;
 		this.Level.text = _lv.ToString();
 		// Count beyond the first copy; the label text is set even while hidden, so it can show a
 		// negative number.
-		int num = BriterenUserStatusManager.Instance.GetItemNumInfo(BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(this.CharaID)) - 1;
+		int num = GoeUserStatusManager.Instance.GetItemNumInfo(GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(this.CharaID)) - 1;
 		if (num <= 0)
 		{
 			this.Plus.enabled = false;
@@ -70,11 +70,11 @@ public class BriterenCharaIcon : MonoBehaviour
 		int num2 = num;
 		plus.text = str + num2.ToString();
 		// zIcon is left as it was when the check passes but CharaID is 0 or below.
-		if (BriterenGenericFunction.Instance.CheckOpenRank6())
+		if (GoeGenericFunction.Instance.CheckOpenRank6())
 		{
 			if (this.CharaID > 0)
 			{
-				this.zIcon.spriteName = BriterenGenericFunction.Instance.GetCharaAttributeIcon(this.CharaID);
+				this.zIcon.spriteName = GoeGenericFunction.Instance.GetCharaAttributeIcon(this.CharaID);
 				this.zIcon.enabled = true;
 			}
 		}
@@ -195,7 +195,7 @@ public class BriterenCharaIcon : MonoBehaviour
 		{
 			return;
 		}
-		BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1f, 1f);
+		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1f, 1f);
 		// CharaID is passed to the receiver; SendMessage leaves a missing method silent.
 		this.ClickTarget.SendMessage(this.functionNameClick, this.CharaID, SendMessageOptions.DontRequireReceiver);
 	}
@@ -210,7 +210,7 @@ public class BriterenCharaIcon : MonoBehaviour
 		{
 			return;
 		}
-		BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1f, 1f);
+		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1f, 1f);
 		this.KeepPressTarget.SendMessage(this.functionNameKeepPress, this.CharaID, SendMessageOptions.DontRequireReceiver);
 	}
 

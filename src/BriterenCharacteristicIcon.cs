@@ -70,8 +70,8 @@ public class BriterenCharacteristicIcon : MonoBehaviour
 	/// </summary>
 	public void SetCharacteristicIcon(int aid)
 	{
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("characteristic_details_datas");
-		this.Text.text = BriterenDataTableManager.Instance.GetText(tableData.GetIntFromId(aid, "name_text"));
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("characteristic_details_datas");
+		this.Text.text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(aid, "name_text"));
 		this.infoTextID = tableData.GetIntFromId(aid, "info_text");
 		int intFromId = tableData.GetIntFromId(aid, "type");
 		if (intFromId == 6)

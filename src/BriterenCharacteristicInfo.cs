@@ -34,9 +34,9 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 
 	public void CreateCharacteristicInfo(int _jobID)
 	{
-		BriterenInventoryInfo itemInfo = BriterenUserStatusManager.Instance.GetItemInfo(_jobID);
+		GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(_jobID);
 		int itemLevel = itemInfo.itemLevel;
-		int nPCWeapon = BriterenGenericFunction.Instance.GetNPCWeapon(_jobID, itemLevel);
+		int nPCWeapon = GoeGenericFunction.Instance.GetNPCWeapon(_jobID, itemLevel);
 		this.CreateCharacteristicInfo(_jobID, nPCWeapon);
 	}
 
@@ -54,12 +54,12 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 	/// </summary>
 	private int CreateCharacteristicDataID()
 	{
-		BriterenSpecialSkillData specialSkillData = NorvaLixManager.Instance.GetSpecialSkillData(this.JobID);
+		GoeSpecialSkillData specialSkillData = NorvaLixManager.Instance.GetSpecialSkillData(this.JobID);
 		if (specialSkillData != null && specialSkillData.ItemWeaponId == this.WeaponID)
 		{
 			return this.CreateCharacteristicDataID(2);
 		}
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("characteristic_list_datas");
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("characteristic_list_datas");
 		if (tableData.ContainsId(this.WeaponID))
 		{
 			return this.WeaponID;
@@ -79,7 +79,7 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 		this.AbilityIDList.Clear();
 		this.CharacteristicIconList.Clear();
 		this.BriterenCharacteristicIconScriptList.Clear();
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("characteristic_list_datas");
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("characteristic_list_datas");
 		// Reads abi_1 to abi_6, stopping at the first value of zero or less. Later columns are not
 		// read.
 		for (int i = 1; i <= this.MaxAbilityNum; i++)
@@ -93,7 +93,7 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 		}
 		for (int j = 0; j < this.AbilityIDList.Count; j++)
 		{
-			GameObject gameObject = BriterenCharacteristicIconPoolManager.Instance.CreateCharacteristicIcon();
+			GameObject gameObject = GoeCharacteristicIconPoolManager.Instance.CreateCharacteristicIcon();
 			this.CharacteristicIconList.Add(gameObject);
 			gameObject.transform.parent = base.transform;
 			gameObject.transform.localScale = Vector3.one;
@@ -119,9 +119,9 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 	{
 		for (int i = 0; i < this.CharacteristicIconList.Count; i++)
 		{
-			if (BriterenCharacteristicIconPoolManager.Instance != null)
+			if (GoeCharacteristicIconPoolManager.Instance != null)
 			{
-				BriterenCharacteristicIconPoolManager.Instance.RecycleCharacteristicIcon(this.CharacteristicIconList[i]);
+				GoeCharacteristicIconPoolManager.Instance.RecycleCharacteristicIcon(this.CharacteristicIconList[i]);
 			}
 			else
 			{

@@ -47,7 +47,7 @@ public class BriterenCharacteristicInfoText : MonoBehaviour
 	/// </summary>
 	public void StartCharacteristicInfoTextUpdate(int _id, bool _isCreate)
 	{
-		this.Text.text = BriterenDataTableManager.Instance.GetText(_id);
+		this.Text.text = GoeDataTableManager.Instance.GetText(_id);
 		this.StopiTween();
 		base.StartCoroutine(this.StartSetCharacteristicInfoText(_isCreate));
 	}

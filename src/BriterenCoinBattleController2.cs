@@ -27,7 +27,7 @@ public class BriterenCoinBattleController2 : NorvaLixController2 {
             }
             if (col.attachedRigidbody) {
                 BriterenSkillManager2 skillManager =
-                    BriterenSkillPoolManager.Instance.GetSkillManager(col.attachedRigidbody.gameObject.GetInstanceID());
+                    GoeSkillPoolManager.Instance.GetSkillManager(col.attachedRigidbody.gameObject.GetInstanceID());
                 // Assumes every rigidbody that touches a coin is registered with the skill pool;
                 // skillManager is used without a null check.
                 NorvaLixController2 cbc = skillManager.GetBattleController();

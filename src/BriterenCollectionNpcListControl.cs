@@ -6,16 +6,16 @@ using System.Collections.Generic;
 /// Collected-character list screen; the frame slides in only the first time it opens, and picking a
 /// character switches to a detail preview.
 /// </summary>
-public class BriterenCollectionNpcListControl : BriterenCollectionListControl 
+public class BriterenCollectionNpcListControl : GoeCollectionListControl 
 {
-    public BriterenCollectionNpc srcCollectionNpc;
+    public GoeCollectionNpc srcCollectionNpc;
     public GameObject listRoot;
     public TweenPosition tweenFrame;
 
     public float tweenFrameTrueTime;
     public float tweenFrameFalseTime;
     
-    public BriterenCollectionNpc         CollectionNpcSrc;
+    public GoeCollectionNpc         CollectionNpcSrc;
     public UILabel                  labelNpcCount;
     
     public GameObject               objectNpcPreview;
@@ -52,7 +52,7 @@ public class BriterenCollectionNpcListControl : BriterenCollectionListControl
             tweenFrame.enabled = false;
         }
         
-        if(CollectionNpcSrc.NowProgress == BriterenCollectionNpc.COLLECTION_NPC_PROGRESS.CNP_NPC_LIST)
+        if(CollectionNpcSrc.NowProgress == GoeCollectionNpc.COLLECTION_NPC_PROGRESS.CNP_NPC_LIST)
         {
             objectNpcPreview.SetActiveRecursively( false );
         }
@@ -95,7 +95,7 @@ public class BriterenCollectionNpcListControl : BriterenCollectionListControl
         labelNpcCount.text = CollectionNpcSrc.GetNpcCount().ToString() + "/" + CollectionNpcSrc.GetMaxNpcCount().ToString();
     }
 
-    public void EnablePreview( BriterenInventoryInfo inventoryInfo)
+    public void EnablePreview( GoeInventoryInfo inventoryInfo)
     {
         // Picks are ignored while IsPlayPerform() is true.
         if(srcCollectionNpc.IsPlayPerform() == true)
@@ -105,7 +105,7 @@ public class BriterenCollectionNpcListControl : BriterenCollectionListControl
         
         StartPreview( inventoryInfo, false );
     }
-    void StartPreview( BriterenInventoryInfo inventoryInfo, bool layoutChange )
+    void StartPreview( GoeInventoryInfo inventoryInfo, bool layoutChange )
     {       
         if(layoutChange == false)
         {
@@ -114,7 +114,7 @@ public class BriterenCollectionNpcListControl : BriterenCollectionListControl
             StartCoroutine( FadePreviewStart( inventoryInfo ) );
             
             CollectionNpcSrc.NowItemInventoryInfo = inventoryInfo;
-            CollectionNpcSrc.NowProgress = BriterenCollectionNpc.COLLECTION_NPC_PROGRESS.CNP_NPC_PREVIEW;
+            CollectionNpcSrc.NowProgress = GoeCollectionNpc.COLLECTION_NPC_PROGRESS.CNP_NPC_PREVIEW;
         }
         else
         {
@@ -128,20 +128,20 @@ public class BriterenCollectionNpcListControl : BriterenCollectionListControl
         }
     }
     
-    IEnumerator FadePreviewStart( BriterenInventoryInfo inventoryInfo )
+    IEnumerator FadePreviewStart( GoeInventoryInfo inventoryInfo )
     {
         srcCollectionNpc.HideBackButton();
         listRoot.SetActiveRecursively( false );
         IsStop = true;
 
-        BriterenFadeSingleton.Instance.BlackOut( BriterenDynamicStatusManager.Instance.FadeTime );
+        GoeFadeSingleton.Instance.BlackOut( GoeDynamicStatusManager.Instance.FadeTime );
         // Waiting one full FadeTime lets the screen go fully black before the preview is shown
         // behind it.
-        yield return new WaitForSeconds( BriterenDynamicStatusManager.Instance.FadeTime );
+        yield return new WaitForSeconds( GoeDynamicStatusManager.Instance.FadeTime );
 
         objectNpcPreview.SetActiveRecursively( true );
         objectNpcPreview.SendMessage( "SettingNpcPreview", inventoryInfo );
 
-        BriterenFadeSingleton.Instance.FadeIn( BriterenDynamicStatusManager.Instance.FadeTime );
+        GoeFadeSingleton.Instance.FadeIn( GoeDynamicStatusManager.Instance.FadeTime );
     }
 }

@@ -117,8 +117,8 @@ public class BriterenCyborgBattleController2 : BriterenPlayerBattleController2 {
                 string part = eqAsset.Replace("P_", string.Empty);
                 int itemId;
                 if(int.TryParse(part, out itemId)) {
-                    if(BriterenDataTableManager.Instance.ContainsId("itemdatas", itemId)) {
-                        int category = BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", itemId, "category");
+                    if(GoeDataTableManager.Instance.ContainsId("itemdatas", itemId)) {
+                        int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemId, "category");
                         // When the data table knows the item, only category 47 matches, and the
                         // first match wins.
                         if (category == MY_EQUIP_CATEGORY) { // 独自カテゴリ

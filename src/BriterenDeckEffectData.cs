@@ -36,18 +36,18 @@ public class BriterenDeckEffectData
 		CharacterName = characterName;
 
 		// Without the table manager, the text fields stay null and IsNpc stays false.
-		if (BriterenDataTableManager.Instance != null)
+		if (GoeDataTableManager.Instance != null)
 		{
-			EffectGuiText = BriterenDataTableManager.Instance.GetText(EffectTextId);
-			TitleGuiText = BriterenDataTableManager.Instance.GetText(TitleTextId);
+			EffectGuiText = GoeDataTableManager.Instance.GetText(EffectTextId);
+			TitleGuiText = GoeDataTableManager.Instance.GetText(TitleTextId);
 			// The name is looked up only when none was passed in.
 			if (string.IsNullOrEmpty(CharacterName))
 			{
-				CharacterName = BriterenDataTableManager.Instance.GetText(BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", jobId, "text"));
+				CharacterName = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", jobId, "text"));
 			}
 
 			// ＮＰＣにのみ攻略アシストの効果を付与するかどうかの判断
-			var table = BriterenDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
+			var table = GoeDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
 			if (table != null)
 			{
 				// Characters flagged npc_only are always shown as NPC; otherwise only units that

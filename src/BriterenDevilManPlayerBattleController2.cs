@@ -35,7 +35,7 @@ public class BriterenDevilManPlayerBattleController2 : BriterenPlayerBattleContr
         get {
             // The rate is read from the data table text on every call. Text that does not parse
             // gives 1.
-            string text = BriterenDataTableManager.Instance.GetText(ID_SPECIAL_SUMMON);
+            string text = GoeDataTableManager.Instance.GetText(ID_SPECIAL_SUMMON);
             if(int.TryParse(text, out specialRate)) {
                 return specialRate;
             }

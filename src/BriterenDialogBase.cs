@@ -13,8 +13,8 @@ public abstract class BriterenDialogBase : MonoBehaviour
 	/// </summary>
 	public void SetDialog( CallBack.CallBack _cb, int TitleID, int TextID , ArrayList param )
 	{
-		string title = BriterenDataTableManager.Instance.GetText( TitleID );
-		string text = BriterenDataTableManager.Instance.GetText( TextID );
+		string title = GoeDataTableManager.Instance.GetText( TitleID );
+		string text = GoeDataTableManager.Instance.GetText( TextID );
 
 		if( param != null )
 		{

@@ -116,7 +116,7 @@ public class BriterenDialogManager : MonoBehaviour
 				if( !int.TryParse( v.ToString() , out _titleTextID ) )
 				{
 					_titleTextID = -1;
-					BriterenLogManager.Instance.LogWarning( "タイトルID範囲外エラー" );
+					GoeLogManager.Instance.LogWarning( "タイトルID範囲外エラー" );
 				}
 
 				// Texts in these two ranges share the title 100000000.
@@ -136,9 +136,9 @@ public class BriterenDialogManager : MonoBehaviour
 			}
 
 
-			string title = BriterenDataTableManager.Instance.GetText( _titleTextID );
+			string title = GoeDataTableManager.Instance.GetText( _titleTextID );
 			
-			string text = BriterenDataTableManager.Instance.GetText( TextID );
+			string text = GoeDataTableManager.Instance.GetText( TextID );
 
 			if (Debug.isDebugBuild)
 			{
@@ -157,12 +157,12 @@ public class BriterenDialogManager : MonoBehaviour
 				}
 			}
 			
-			string yesstr = BriterenDataTableManager.Instance.GetText( 4000158 );
-			string nostr = BriterenDataTableManager.Instance.GetText( 4000159 );
+			string yesstr = GoeDataTableManager.Instance.GetText( 4000158 );
+			string nostr = GoeDataTableManager.Instance.GetText( 4000159 );
 			
 			// Falls back to the other text IDs when the first yes/no texts are empty.
-			if( yesstr == string.Empty ) yesstr = BriterenDataTableManager.Instance.GetText( 2000000110 );
-			if( nostr == string.Empty ) nostr = BriterenDataTableManager.Instance.GetText( 2000000111 );
+			if( yesstr == string.Empty ) yesstr = GoeDataTableManager.Instance.GetText( 2000000110 );
+			if( nostr == string.Empty ) nostr = GoeDataTableManager.Instance.GetText( 2000000111 );
 			
 			if( Type == NorvaLix.DialogType.YES_NO )
 			{
@@ -232,7 +232,7 @@ public class BriterenDialogManager : MonoBehaviour
 			if( !int.TryParse( v.ToString(), out _titleTextID ) )
 			{
 				_titleTextID = -1;
-				BriterenLogManager.Instance.LogWarning( "タイトルID範囲外エラー" );
+				GoeLogManager.Instance.LogWarning( "タイトルID範囲外エラー" );
 			}
 
 			if (TextID >= 10000001 && TextID < 20000000)
@@ -336,11 +336,11 @@ public class BriterenDialogManager : MonoBehaviour
 		// looked up the same way as when the alert was shown.
 		isDialog = false;
 
-		string yesstr = BriterenDataTableManager.Instance.GetText( 4000158 );
-		string nostr = BriterenDataTableManager.Instance.GetText( 4000159 );
+		string yesstr = GoeDataTableManager.Instance.GetText( 4000158 );
+		string nostr = GoeDataTableManager.Instance.GetText( 4000159 );
 		
-		if( yesstr == string.Empty ) yesstr = BriterenDataTableManager.Instance.GetText( 2000000110 );
-		if( nostr == string.Empty ) nostr = BriterenDataTableManager.Instance.GetText( 2000000111 );
+		if( yesstr == string.Empty ) yesstr = GoeDataTableManager.Instance.GetText( 2000000110 );
+		if( nostr == string.Empty ) nostr = GoeDataTableManager.Instance.GetText( 2000000111 );
 		
 		if( positiveButton == yesstr )
 		{

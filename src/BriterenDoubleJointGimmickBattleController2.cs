@@ -2,7 +2,7 @@ using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Battle/BriterenDoubleJointGimmickBattleController2")]
 [ExecuteInEditMode]
-public class BriterenDoubleJointGimmickBattleController2 : BriterenGimmickBattleController2
+public class BriterenDoubleJointGimmickBattleController2 : GoeGimmickBattleController2
 {
     private enum JointState
     {
@@ -11,9 +11,9 @@ public class BriterenDoubleJointGimmickBattleController2 : BriterenGimmickBattle
         Break,
     }
 
-    public BriterenJointAnchorGimmickBattleController2 anchor1;
+    public GoeJointAnchorGimmickBattleController2 anchor1;
 
-    public BriterenJointAnchorGimmickBattleController2 anchor2;
+    public GoeJointAnchorGimmickBattleController2 anchor2;
 
     private JointState jointState;
 
@@ -42,7 +42,7 @@ public class BriterenDoubleJointGimmickBattleController2 : BriterenGimmickBattle
         anchor2.Init(this);
     }
 
-    public void BreakAnchor(BriterenJointAnchorGimmickBattleController2 brAnchor)
+    public void BreakAnchor(GoeJointAnchorGimmickBattleController2 brAnchor)
     {
         if (brAnchor == null)
         {
@@ -74,7 +74,7 @@ public class BriterenDoubleJointGimmickBattleController2 : BriterenGimmickBattle
         }
     }
 
-    public void NotifyBreakAnchor(BriterenJointAnchorGimmickBattleController2 brAnchor)
+    public void NotifyBreakAnchor(GoeJointAnchorGimmickBattleController2 brAnchor)
     {
         BreakAnchor(brAnchor);
     }

@@ -78,13 +78,13 @@ public class BriterenElzaSystem
     // Component-----------------------------------------------
 
     NorvaLixController2 targetBc;
-    BriterenElzaScarletPlayerBattleController targetPbc;
-    BriterenElzaScarletEnemyBattleController targetEbc;
+    GoeElzaScarletPlayerBattleController targetPbc;
+    GoeElzaScarletEnemyBattleController targetEbc;
     NorvaLixCommon commonSystem = new NorvaLixCommon();
-    BriterenMagicaMove magicaMove = new BriterenMagicaMove();
+    GoeMagicaMove magicaMove = new GoeMagicaMove();
 
     public NorvaLixCommon CommonSystem { get { return commonSystem; } }
-    public BriterenMagicaMove MagicaMove { get { return magicaMove; } }
+    public GoeMagicaMove MagicaMove { get { return magicaMove; } }
 
 
     /// <summary>
@@ -95,8 +95,8 @@ public class BriterenElzaSystem
     public void Init(NorvaLixController2 bc)
     {
         targetBc = bc;
-        targetPbc = bc as BriterenElzaScarletPlayerBattleController;
-        targetEbc = bc as BriterenElzaScarletEnemyBattleController;
+        targetPbc = bc as GoeElzaScarletPlayerBattleController;
+        targetEbc = bc as GoeElzaScarletEnemyBattleController;
         commonSystem.Init(bc);
 
         commonSystem.AddMode(Mode_None, startModeNone);
@@ -378,7 +378,7 @@ public class BriterenElzaSystem
         // The hit skill is placed on the hook target and follows it; an empty name skips the hit.
         string sname = targetBc.normalSkillNames[commonSystem.attackSkillIndex];
         if (string.IsNullOrEmpty (sname) == false) {
-			BriterenSkill2 skill = commonSystem.ExecSkill (false, sname);
+			GoeSkill2 skill = commonSystem.ExecSkill (false, sname);
 			if (skill != null) {
 				skill.myTransform.position = commonSystem.GetHookTargetPosition();
                 commonSystem.TraceHookTarget(skill, true, true, 0f);

@@ -284,10 +284,10 @@ public class BriterenErwinSmithPlayerBattleController : BriterenSingekiPlayerBat
 	/// </summary>
 	/// <param name="skillName"></param>
 	/// <returns></returns>
-	private BriterenSkill2 ExecMainAssetPoolSkill(string skillName)
+	private GoeSkill2 ExecMainAssetPoolSkill(string skillName)
 	{
 		// スキルを発動する
-		BriterenSkill2 skill = null;
+		GoeSkill2 skill = null;
 		if (mySkillManager != null)
 		{
 			// Attack power, attribute, critical power and hit rate are read when the skill fires,
@@ -301,7 +301,7 @@ public class BriterenErwinSmithPlayerBattleController : BriterenSingekiPlayerBat
 																		GetAtkHitRitu());
 			if (obj != null)
 			{
-				skill = obj.GetComponent<BriterenSkill2>();
+				skill = obj.GetComponent<GoeSkill2>();
 			}
 		}
 

@@ -125,7 +125,7 @@ public class BriterenEva2ndPlayerBattleController : BriterenEvaPlayerBattleContr
 	public BriterenPlayerBattleController2.ItemCheckData itemCheckData = new BriterenPlayerBattleController2.ItemCheckData();
 	Vector3 kickPos = Vector3.zero;
 
-	BriterenITweenSystem tweenSys = new BriterenITweenSystem();
+	GoeITweenSystem tweenSys = new GoeITweenSystem();
 
 
 
@@ -334,14 +334,14 @@ public class BriterenEva2ndPlayerBattleController : BriterenEvaPlayerBattleContr
 
 		yield return StartCoroutine( WaitTime( readyWaitTime ) );
 
-		NorvaLixController2 kickTargetBC = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+		NorvaLixController2 kickTargetBC = GoeSkillPoolManager.Instance.GetBattleController(targetId);
 
 		// If the first target is gone, search again and switch only when the new one is running.
 		if( kickTargetBC == null || !kickTargetBC.IsRunning() ) {
 			// 再検索
 			SearchingTarget();
 
-			NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+			NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController(targetId);
 			if( tbc && tbc.IsRunning() ) {
 				kickTargetBC = tbc;
 			}
@@ -487,7 +487,7 @@ public class BriterenEva2ndPlayerBattleController : BriterenEvaPlayerBattleContr
 
 		bool enableWeakPoint = true;	// 弱点設定を反映してよいか
 
-		BriterenEnemyBattleController2 kickTargetEnemy = kickTargetBC as BriterenEnemyBattleController2;
+		GoeEnemyBattleController2 kickTargetEnemy = kickTargetBC as GoeEnemyBattleController2;
 		if( kickTargetEnemy != null ) {
 			int popEnemyID = kickTargetEnemy.popEnemyID;
 			if( invalidWeakPointEnemyIDList.Contains( popEnemyID ) ) {

@@ -5,7 +5,7 @@ using System.Collections;
 /// <summary>
 /// Enemy whose barrier layers absorb hits; the barrier level follows the stage level.
 /// </summary>
-public class BriterenEva9thEnemyBattleController : BriterenWrathEnemyBattleController {
+public class BriterenEva9thEnemyBattleController : GoeWrathEnemyBattleController {
 
 	[SerializeField]
 	[Header("ATフィールド設定")]
@@ -76,8 +76,8 @@ public class BriterenEva9thEnemyBattleController : BriterenWrathEnemyBattleContr
 		return isDelete;
 	}
 
-	protected override BriterenDamageData execDamage( NorvaLixController2 topAssailantBc, float alldamage, float attributeDamage, NorvaLix.PartsType damageTarget,
-		Vector3 hitpos, bool weak, BriterenCriticalData criticalData, bool damageBuffBreak, NorvaLix.BuffType blockBuffType, bool allowReflect,
+	protected override GoeDamageData execDamage( NorvaLixController2 topAssailantBc, float alldamage, float attributeDamage, NorvaLix.PartsType damageTarget,
+		Vector3 hitpos, bool weak, GoeCriticalData criticalData, bool damageBuffBreak, NorvaLix.BuffType blockBuffType, bool allowReflect,
 		NorvaLixDamageGUI.AnimeType animeTypeDamageGUI, bool nonStopRevival, int modifiedHpPower) {
 
 		ATFieldDamageInfo info = new ATFieldDamageInfo();
@@ -87,7 +87,7 @@ public class BriterenEva9thEnemyBattleController : BriterenWrathEnemyBattleContr
 		// untouched.
 		bool guardResult = ATFieldSys.GuardDamage( info );
 		if( guardResult ) {
-			return new BriterenDamageData( true, alldamage, attributeDamage, NorvaLix.NotifyBlockType.Shield );
+			return new GoeDamageData( true, alldamage, attributeDamage, NorvaLix.NotifyBlockType.Shield );
 		}
 
 		return base.execDamage(

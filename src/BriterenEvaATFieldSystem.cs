@@ -76,7 +76,7 @@ public class BriterenEvaATFieldSystem {
 
 		fieldCount = maxCount;
 
-		if( owner as BriterenEnemyBattleController2 ) {
+		if( owner as GoeEnemyBattleController2 ) {
 			isEnemy = true;
 		}
 

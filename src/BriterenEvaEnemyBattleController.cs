@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// Base Eva enemy with barrier layers; it uses the same barrier logic as the 9th enemy.
 /// </summary>
-public class BriterenEvaEnemyBattleController : BriterenEnemyBattleController2 {
+public class BriterenEvaEnemyBattleController : GoeEnemyBattleController2 {
 
 	[SerializeField]
 	BriterenEvaATFieldSystem ATFieldSys = new BriterenEvaATFieldSystem();
@@ -72,8 +72,8 @@ public class BriterenEvaEnemyBattleController : BriterenEnemyBattleController2 {
 		return isDelete;
 	}
 
-	protected override BriterenDamageData execDamage( NorvaLixController2 topAssailantBc, float alldamage, float attributeDamage, NorvaLix.PartsType damageTarget,
-		Vector3 hitpos, bool weak, BriterenCriticalData criticalData, bool damageBuffBreak, NorvaLix.BuffType blockBuffType, bool allowReflect,
+	protected override GoeDamageData execDamage( NorvaLixController2 topAssailantBc, float alldamage, float attributeDamage, NorvaLix.PartsType damageTarget,
+		Vector3 hitpos, bool weak, GoeCriticalData criticalData, bool damageBuffBreak, NorvaLix.BuffType blockBuffType, bool allowReflect,
 		NorvaLixDamageGUI.AnimeType animeTypeDamageGUI, bool nonStopRevival, int modifiedHpPower) {
 
 		ATFieldDamageInfo info = new ATFieldDamageInfo();
@@ -82,7 +82,7 @@ public class BriterenEvaEnemyBattleController : BriterenEnemyBattleController2 {
 		// A guarded hit is returned as blocked without reaching base damage.
 		bool guardResult = ATFieldSys.GuardDamage( info );
 		if( guardResult ) {
-			return new BriterenDamageData( true, alldamage, attributeDamage, NorvaLix.NotifyBlockType.Shield );
+			return new GoeDamageData( true, alldamage, attributeDamage, NorvaLix.NotifyBlockType.Shield );
 		}
 
 		return base.execDamage(

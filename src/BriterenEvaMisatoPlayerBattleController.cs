@@ -28,7 +28,7 @@ public class BriterenEvaMisatoPlayerBattleController : BriterenPlayerBattleContr
 			yield break;
 		}
 
-		BriterenSkill2 skill = mySkillManager.GetRunningSkill();
+		GoeSkill2 skill = mySkillManager.GetRunningSkill();
 		if( skill == null ) {
 			yield break;
 		}

@@ -4,7 +4,7 @@ using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Battle/BriterenExAttributeEnemyBattleController2")]
 [ExecuteInEditMode]
-public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleController2
+public class BriterenExAttributeEnemyBattleController2 : GoeEnemyBattleController2
 {
 	[HideInInspector] public GameObject techArmor;
 	[HideInInspector] public int resistGoo = 100;
@@ -88,7 +88,7 @@ public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleCont
 	public void ClearExtraIdleSkill ()
 	{
 		if (extraIdleSkillObject) {
-			BriterenSkill2 skill = extraIdleSkillObject.GetComponent<BriterenSkill2>();
+			GoeSkill2 skill = extraIdleSkillObject.GetComponent<GoeSkill2>();
 			if (skill) {
 				skill.EndSkill ();
 			}
@@ -135,14 +135,14 @@ public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleCont
 	/// AttributeBreak turns any hit into this enemy's bad attribute. The attribute is stored so the
 	/// later execDamage and damage-skill lookup see it.
 	/// </summary>
-	public override BriterenDamageData AddDamage (NorvaLixController2 topAssailantBc,
+	public override GoeDamageData AddDamage (NorvaLixController2 topAssailantBc,
 	                                         float atk,
 	                                         NorvaLix.AttributeType atkAttribute,
 	                                         NorvaLix.PartsType damageTarget,
 	                                         Vector3 hitpos,
 	                                         bool weak,
 	                                         float weakRitu,
-	                                         BriterenCriticalData criticalData,
+	                                         GoeCriticalData criticalData,
 	                                         int atkHitRitu,
 	                                         bool reflectDamage,
 	                                         bool useBlock,
@@ -154,7 +154,7 @@ public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleCont
 			atkAttribute = GetBadAttribute ();
 		}
 		attackAttribute = atkAttribute;
-		BriterenDamageData damageData = base.AddDamage (topAssailantBc,
+		GoeDamageData damageData = base.AddDamage (topAssailantBc,
 		                                           atk,
 		                                           atkAttribute,
 		                                           damageTarget,
@@ -176,7 +176,7 @@ public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleCont
 		}
 
 		if (!execDamege) {
-			return new BriterenDamageData(false,0.0f,0.0f,NorvaLix.NotifyBlockType.AttributeResist);
+			return new GoeDamageData(false,0.0f,0.0f,NorvaLix.NotifyBlockType.AttributeResist);
 		}
 		else {
 			return damageData;
@@ -205,10 +205,10 @@ public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleCont
 		return reStr;
 	}
 
-	protected override BriterenDamageData execDamage (NorvaLixController2 topAssailantBc,
+	protected override GoeDamageData execDamage (NorvaLixController2 topAssailantBc,
 	                                             float alldamage,float attributeDamage,
 	                                             NorvaLix.PartsType damageTarget,Vector3 hitpos,
-	                                             bool weak,BriterenCriticalData criticalData,
+	                                             bool weak,GoeCriticalData criticalData,
 	                                             bool damageBuffBreak,NorvaLix.BuffType blockBuffType,
 	                                             bool allowReflect,
 	                                             NorvaLixDamageGUI.AnimeType animeTypeDamageGUI,
@@ -220,7 +220,7 @@ public class BriterenExAttributeEnemyBattleController2 : BriterenEnemyBattleCont
 		int resist = GetAttributeRate (attackAttribute);
 		alldamage			*= resist / 100.0f;
 		attributeDamage		*= resist / 100.0f;
-		BriterenDamageData damageData = base.execDamage (topAssailantBc, alldamage, attributeDamage, damageTarget, hitpos,
+		GoeDamageData damageData = base.execDamage (topAssailantBc, alldamage, attributeDamage, damageTarget, hitpos,
 		                             weak, criticalData, damageBuffBreak, blockBuffType, allowReflect,
 		                             animeTypeDamageGUI, nonStopRevival, modifiedHpPower);
 		// Reset after use so a later hit without AddDamage is not scaled by a stale attribute.

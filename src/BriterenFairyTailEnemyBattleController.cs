@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Common base for this title's enemy controllers; it adds nothing yet.
 /// </summary>
-public class BriterenFairyTailEnemyBattleController : BriterenEnemyBattleController2
+public class BriterenFairyTailEnemyBattleController : GoeEnemyBattleController2
 {
 
 }

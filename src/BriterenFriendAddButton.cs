@@ -3,11 +3,11 @@ using UnityEngine;
 /// <summary>
 /// Button in the friend list popup; its tap handler does nothing.
 /// </summary>
-public class BriterenFriendAddButton : BriterenFriendListPopUpBase 
+public class BriterenFriendAddButton : GoeFriendListPopUpBase 
 {
 	public UILabel ButtonLabel;
 	
-	public BriterenFriendList FriendList;
+	public GoeFriendList FriendList;
 	
 	
 	public void TapPopUpButton()

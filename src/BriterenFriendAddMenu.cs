@@ -4,7 +4,7 @@ using UnityEngine;
 /// Menu in the friend list popup with ID search, Twitter and Facebook entries; every tap handler
 /// here is empty.
 /// </summary>
-public class BriterenFriendAddMenu : BriterenFriendListPopUpBase 
+public class BriterenFriendAddMenu : GoeFriendListPopUpBase 
 {
 	public UILabel TitleLabel;
 	public UILabel BackButtonLabel;
@@ -12,7 +12,7 @@ public class BriterenFriendAddMenu : BriterenFriendListPopUpBase
 	public UILabel TwitterButtonLabel;
 	public UILabel FacebookButtonLabel;
 	
-	public BriterenFriendList FriendList;
+	public GoeFriendList FriendList;
 	
 	public void TapIDSearchButton()
 	{

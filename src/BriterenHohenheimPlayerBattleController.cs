@@ -8,7 +8,7 @@ using UnityEngine;
 /// attack, or a landing first. It also owns the revive counter, which is saved for resumed battles
 /// and spent to recover from falling out of the stage.
 /// </summary>
-public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattleController
+public class BriterenHohenheimPlayerBattleController : GoeMagicaPlayerBattleController
 {
 	// ホーエンハイムの攻撃モード.
 	public enum HohenheimAttackMode
@@ -56,7 +56,7 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 
 	[Header("復活関連設定")]
 	[SerializeField]
-	private BriterenReviveController reviveController = new BriterenReviveController();
+	private GoeReviveController reviveController = new GoeReviveController();
 	public bool outDeadKenjaStoneZero;
 	[SerializeField]
 	private int[] reviveCounts = new int[5];
@@ -173,7 +173,7 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 	}
 
 	// 永続化処理に対して、復活するかどうか.
-	public override BriterenReviveController GetReviveController()
+	public override GoeReviveController GetReviveController()
 	{
 		return reviveController;
     }
@@ -237,19 +237,19 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 	// ノーマルスキル攻撃開始.
 	public override void GoNormalSkill(int index, bool isMain)
     {
-		magicaAttackType = BriterenMagicaPlayerBattleController.MagicaAttackType.NormalSkill;
+		magicaAttackType = GoeMagicaPlayerBattleController.MagicaAttackType.NormalSkill;
 		magicaAttackSkillIndex = index;
 
-		StartMagicaAttack(BriterenMagicaPlayerBattleController.MagicaAttackType.NormalSkill, index);
+		StartMagicaAttack(GoeMagicaPlayerBattleController.MagicaAttackType.NormalSkill, index);
 	}
 
 	// タップスキル攻撃開始.
 	public override void GoTapSkill(int index)
     {
-		magicaAttackType = BriterenMagicaPlayerBattleController.MagicaAttackType.TapSkill;
+		magicaAttackType = GoeMagicaPlayerBattleController.MagicaAttackType.TapSkill;
 		magicaAttackSkillIndex = index;
 
-		StartMagicaAttack(BriterenMagicaPlayerBattleController.MagicaAttackType.TapSkill, index);
+		StartMagicaAttack(GoeMagicaPlayerBattleController.MagicaAttackType.TapSkill, index);
 	}
 
 	protected override void resetMagicaData()
@@ -275,7 +275,7 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 	}
 
 	// マジカスキルのスタート.
-	protected override void StartMagicaAttack(BriterenMagicaPlayerBattleController.MagicaAttackType atkType, int index)
+	protected override void StartMagicaAttack(GoeMagicaPlayerBattleController.MagicaAttackType atkType, int index)
     {
 		// The base start is given magicaAttackType, not atkType, so GoNormalSkill and GoTapSkill
 		// set the field first.
@@ -403,13 +403,13 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 		int skilllv = magicaAttackSkillLv;
 		string skillname = tapSkillNames[skilllv - 1];
 		GameObject skillobj = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(),GetID(), skillname, GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu());
-		BriterenSkill2 skill = skillobj.GetComponent<BriterenSkill2>();
+		GoeSkill2 skill = skillobj.GetComponent<GoeSkill2>();
 
 		bool isnull;
 		// Waits up to 5 s while the tap skill it started is still the running skill, and stops
 		// early if it ends or is replaced.
 		float limittime = Time.time + 5.0f;
-		BriterenSkill2 nowskill = null;
+		GoeSkill2 nowskill = null;
 		while (Time.time < limittime)
         {
 			nowskill = mySkillManager.GetRunningSkill();
@@ -471,7 +471,7 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 		int skilllv = magicaAttackSkillLv;
 		string skillname = normalSkillNames[skilllv - 1];
 		GameObject skillobj = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillname, GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu());
-		BriterenSkill2 skill = skillobj.GetComponent<BriterenSkill2>();
+		GoeSkill2 skill = skillobj.GetComponent<GoeSkill2>();
 
 		yield return StartCoroutine(waitTime(skill.intervalTime));
 
@@ -513,7 +513,7 @@ public class BriterenHohenheimPlayerBattleController : BriterenMagicaPlayerBattl
 
 		float scl = mySkillManager.GetSkillScale();
 
-		BriterenStage2 stage = NorvaLixManager.Instance.GetStageScr();
+		GoeStage2 stage = NorvaLixManager.Instance.GetStageScr();
 
 		Vector3 mypos = myTransform.position;
 		// The princess area is the fallback target in case the search loop below leaves tpos

@@ -854,8 +854,8 @@ public class BriterenInputManager : MonoBehaviour {
         // Converts a screen-pixel delta into virtual-screen units. For example, a width of 1080
         // real pixels against 720 virtual gives a 54 px drag of 54 / 1080 * 720 = 36. Only touch
         // deltas go through this; the mouse path sends raw pixels.
-        pos.x = (pos.x / BriterenGenericFunction.Instance.RealWidth) * BriterenGenericFunction.Instance.VirtualWidth;
-        pos.y = (pos.y / BriterenGenericFunction.Instance.RealHeight) * BriterenGenericFunction.Instance.VirtualHeight;
+        pos.x = (pos.x / GoeGenericFunction.Instance.RealWidth) * GoeGenericFunction.Instance.VirtualWidth;
+        pos.y = (pos.y / GoeGenericFunction.Instance.RealHeight) * GoeGenericFunction.Instance.VirtualHeight;
 
         return pos;
     }

@@ -74,14 +74,14 @@ public class BriterenInviteList : MonoBehaviour
 		}
 		if (this.isTwitter)
 		{
-			if (BriterenUserStatusManager.Instance.GetOtherTwitterID() == null || BriterenUserStatusManager.Instance.GetOtherTwitterID().Count == 0)
+			if (GoeUserStatusManager.Instance.GetOtherTwitterID() == null || GoeUserStatusManager.Instance.GetOtherTwitterID().Count == 0)
 			{
 				this.OldType = BriterenInviteList.TYPE.NONE;
 				this.DestroyListOnly();
 				return;
 			}
 		}
-		else if (BriterenUserStatusManager.Instance.GetFaceBookFriendID() == null || BriterenUserStatusManager.Instance.GetFaceBookFriendID().Count == 0)
+		else if (GoeUserStatusManager.Instance.GetFaceBookFriendID() == null || GoeUserStatusManager.Instance.GetFaceBookFriendID().Count == 0)
 		{
 			this.OldType = BriterenInviteList.TYPE.NONE;
 			this.DestroyListOnly();
@@ -92,11 +92,11 @@ public class BriterenInviteList : MonoBehaviour
 		this.ListPanel.enabled = true;
 		if (this.isTwitter)
 		{
-			this.NonPlayID = BriterenDynamicStatusManager.Instance.MutualFollowerID;
+			this.NonPlayID = GoeDynamicStatusManager.Instance.MutualFollowerID;
 		}
 		else
 		{
-			this.NonPlayID = BriterenDynamicStatusManager.Instance.FaceBookFriendID;
+			this.NonPlayID = GoeDynamicStatusManager.Instance.FaceBookFriendID;
 		}
 		if (this.NonPlayID == null)
 		{
@@ -130,11 +130,11 @@ public class BriterenInviteList : MonoBehaviour
 		{
 			if (this.isTwitter)
 			{
-				this.NonPlayID = BriterenDynamicStatusManager.Instance.MutualFollowerID;
+				this.NonPlayID = GoeDynamicStatusManager.Instance.MutualFollowerID;
 			}
 			else
 			{
-				this.NonPlayID = BriterenDynamicStatusManager.Instance.FaceBookFriendID;
+				this.NonPlayID = GoeDynamicStatusManager.Instance.FaceBookFriendID;
 			}
 			this.CreateList();
 		}
@@ -162,7 +162,7 @@ public class BriterenInviteList : MonoBehaviour
 
 	private void StartCreateList()
 	{
-		BriterenLogManager.Instance.Log("StartCreateList");
+		GoeLogManager.Instance.Log("StartCreateList");
 		// This is set before building, so a repeat call for the same network returns early in
 		// CreateList.
 		this.OldType = this.Type;
@@ -171,11 +171,11 @@ public class BriterenInviteList : MonoBehaviour
 		ArrayList arrayList;
 		if (this.isTwitter)
 		{
-			arrayList = BriterenUserStatusManager.Instance.GetOtherTwitterID();
+			arrayList = GoeUserStatusManager.Instance.GetOtherTwitterID();
 		}
 		else
 		{
-			arrayList = BriterenUserStatusManager.Instance.GetFaceBookFriendID();
+			arrayList = GoeUserStatusManager.Instance.GetFaceBookFriendID();
 		}
 		// Rows are built with the container at the origin, then the scroll offset is restored.
 		// This keeps the table layout independent of the current scroll.
@@ -197,19 +197,19 @@ public class BriterenInviteList : MonoBehaviour
 					BriterenInviteMenu component = gameObject.GetComponent<BriterenInviteMenu>();
 					if (this.isTwitter)
 					{
-						component.AccountName.text = BriterenUserStatusManager.Instance.GetOtherTwitterScreenName(i);
+						component.AccountName.text = GoeUserStatusManager.Instance.GetOtherTwitterScreenName(i);
 					}
 					else
 					{
-						component.AccountName.text = BriterenUserStatusManager.Instance.GetFaceBookFriendName(i);
+						component.AccountName.text = GoeUserStatusManager.Instance.GetFaceBookFriendName(i);
 					}
 					if (this.isTwitter)
 					{
-						component.Name = BriterenUserStatusManager.Instance.GetOtherTwitterScreenName(i);
+						component.Name = GoeUserStatusManager.Instance.GetOtherTwitterScreenName(i);
 					}
 					else
 					{
-						component.Name = BriterenUserStatusManager.Instance.GetFaceBookFriendName(i);
+						component.Name = GoeUserStatusManager.Instance.GetFaceBookFriendName(i);
 					}
 					component.DragContents.target = this.InviteList.transform;
 					component.DragContents2.target = this.InviteList.transform;
@@ -218,7 +218,7 @@ public class BriterenInviteList : MonoBehaviour
 					{
 						// For Twitter the screen name serves as the invite ID. For Facebook the
 						// raw friend ID is used.
-						component.ID = BriterenUserStatusManager.Instance.GetOtherTwitterScreenName(i);
+						component.ID = GoeUserStatusManager.Instance.GetOtherTwitterScreenName(i);
 					}
 					else
 					{
@@ -227,23 +227,23 @@ public class BriterenInviteList : MonoBehaviour
 					int num2 = -1;
 					if (this.isTwitter)
 					{
-						num2 = BriterenUserStatusManager.Instance.GetInviteTwitterID().IndexOf((string)arrayList[i]);
+						num2 = GoeUserStatusManager.Instance.GetInviteTwitterID().IndexOf((string)arrayList[i]);
 					}
 					else
 					{
-						num2 = BriterenUserStatusManager.Instance.GetInviteFaceBookID().IndexOf((string)arrayList[i]);
+						num2 = GoeUserStatusManager.Instance.GetInviteFaceBookID().IndexOf((string)arrayList[i]);
 					}
 					// Friends not yet invited get an active button. Already-invited ones get the
 					// other sprite and a disabled collider, so they can't be tapped again.
 					if (num2 == -1)
 					{
-						component.InviteButtonLabel.text = BriterenDataTableManager.Instance.GetText(4000060);
+						component.InviteButtonLabel.text = GoeDataTableManager.Instance.GetText(4000060);
 						component.InviteButtonBG.spriteName = "bt_invite01_a";
 						component.UpdateCollider(true);
 					}
 					else
 					{
-						component.InviteButtonLabel.text = BriterenDataTableManager.Instance.GetText(4000061);
+						component.InviteButtonLabel.text = GoeDataTableManager.Instance.GetText(4000061);
 						component.InviteButtonBG.spriteName = "bt_invite01_c";
 						component.UpdateCollider(false);
 					}
@@ -294,15 +294,15 @@ public class BriterenInviteList : MonoBehaviour
 		this.DrawMessageInput = true;
 		this.SelectID = _id;
 		this.InviteName.text = _name;
-		string text = BriterenDataTableManager.Instance.GetText(4000128);
-		text = text.Replace("%s", BriterenUserStatusManager.Instance.GetFriendCode().ToString());
+		string text = GoeDataTableManager.Instance.GetText(4000128);
+		text = text.Replace("%s", GoeUserStatusManager.Instance.GetFriendCode().ToString());
 		if (this.isTwitter)
 		{
-			text = text.Replace("%n", BriterenUserStatusManager.Instance.GetMyTwitterScreenName());
+			text = text.Replace("%n", GoeUserStatusManager.Instance.GetMyTwitterScreenName());
 		}
 		else
 		{
-			text = text.Replace("%n", BriterenUserStatusManager.Instance.GetMyFaceBookName());
+			text = text.Replace("%n", GoeUserStatusManager.Instance.GetMyFaceBookName());
 		}
 		this.InviteMessage.text = "dummy";
 		this.InputText.text = text;
@@ -333,25 +333,25 @@ public class BriterenInviteList : MonoBehaviour
 		{
 			if (this.isTwitter)
 			{
-				BriterenUserStatusManager.Instance.SetInviteTwitterID(this.SelectID);
+				GoeUserStatusManager.Instance.SetInviteTwitterID(this.SelectID);
 			}
 			else
 			{
-				BriterenUserStatusManager.Instance.SetInviteFaceBookID(this.SelectID);
+				GoeUserStatusManager.Instance.SetInviteFaceBookID(this.SelectID);
 			}
-			BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callBack, 20000046, null);
-			BriterenUserStatusManager.Instance.SetSNSInviteNum();
+			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callBack, 20000046, null);
+			GoeUserStatusManager.Instance.SetSNSInviteNum();
 		}
 		else
 		{
-			BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 20000047, null);
+			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 20000047, null);
 		}
-		BriterenPopUpManager.Instance.DrawWaitCircle(false);
+		GoePopUpManager.Instance.DrawWaitCircle(false);
 	}
 
 	private void FinCallBack(NorvaLix.CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		this.DrawMessageInput = false;
 		this.AddFriend.UpdateMask(false);
 		this.InviteTween.Play(false);

@@ -6,7 +6,7 @@ using System.Collections;
 /// Moves an attack part toward the nearest enemy after a skill, then pulls it back, freezing the
 /// tween during hit stop.
 /// </summary>
-public class BriterenKappaBattleController : BriterenFlightPlayerBattleController
+public class BriterenKappaBattleController : GoeFlightPlayerBattleController
 {
     [Serializable]
     public class PartsMoveSetting

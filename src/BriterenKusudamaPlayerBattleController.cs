@@ -1,13 +1,13 @@
 using UnityEngine;
 
-public class BriterenKusudamaPlayerBattleController : BriterenOdateButaPlayerBattleController2 {
+public class BriterenKusudamaPlayerBattleController : GoeOdateButaPlayerBattleController2 {
 	public static int ID_BASE_COIN_VALUE = 800001510;
 
 	public static int GetExtraCoin(int charaCount) {
 		// One coin unit per character beyond the first, capped at 10: 4 characters give 3 units,
 		// 15 give 10.
 		int num = Mathf.Clamp(charaCount - 1, 0, 10);
-		int intFromTextStartupData = BriterenDataTableManager.Instance.GetIntFromTextStartupData(ID_BASE_COIN_VALUE);
+		int intFromTextStartupData = GoeDataTableManager.Instance.GetIntFromTextStartupData(ID_BASE_COIN_VALUE);
 		int num2 = intFromTextStartupData * num;
 		return num2;
 	}
@@ -20,12 +20,12 @@ public class BriterenKusudamaPlayerBattleController : BriterenOdateButaPlayerBat
         this.myRigidbody.useGravity = true;
     }
 
-    public override BriterenDamageData AddDamage(NorvaLixController2 topAssailantBc, float atk, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, float weakRitu, BriterenCriticalData criticalData, int atkHitRitu, bool reflectDamage, bool useBlock, bool invalidReflect, NorvaLix.AttackFeature attackFeature, bool nonStopRevival)
+    public override GoeDamageData AddDamage(NorvaLixController2 topAssailantBc, float atk, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData, int atkHitRitu, bool reflectDamage, bool useBlock, bool invalidReflect, NorvaLix.AttackFeature attackFeature, bool nonStopRevival)
     {
         // Damage is rejected whenever this unit is not running, reported as already dead.
         if (!this.IsRunning())
         {
-            return new BriterenDamageData(false, 0, 0, NorvaLix.NotifyBlockType.AlreadyDied);
+            return new GoeDamageData(false, 0, 0, NorvaLix.NotifyBlockType.AlreadyDied);
         }
         return base.AddDamage(topAssailantBc, atk, atkAttribute, damageTarget, hitpos, weak, weakRitu, criticalData, atkHitRitu, reflectDamage, useBlock, invalidReflect, attackFeature, nonStopRevival);
     }

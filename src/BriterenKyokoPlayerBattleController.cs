@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [ExecuteInEditMode]
-public class BriterenKyokoPlayerBattleController : BriterenMagicaPlayerBattleController
+public class BriterenKyokoPlayerBattleController : GoeMagicaPlayerBattleController
 {
     // 魔法攻撃モード
     public enum MagicaAttackMode
@@ -308,7 +308,7 @@ public class BriterenKyokoPlayerBattleController : BriterenMagicaPlayerBattleCon
         // entry for each level. The returned object and its BriterenSkill2 are used without a null
         // check.
         GameObject o = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), dashAttackHitSkillName[skilllv - 1], GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu());
-        BriterenSkill2 skill = o.GetComponent<BriterenSkill2>();
+        GoeSkill2 skill = o.GetComponent<GoeSkill2>();
 
         yield return StartCoroutine(waitTime(skill.intervalTime));
 
@@ -428,7 +428,7 @@ public class BriterenKyokoPlayerBattleController : BriterenMagicaPlayerBattleCon
         // The level comes from GetSkillLevel here, while the spear and dash steps use
         // magicaAttackSkillLv.
         string skillName = amikomiSkillNames[skilllv - 1];
-        BriterenSkill2 skill = ExecSkill(true, skillName);
+        GoeSkill2 skill = ExecSkill(true, skillName);
 
         // インターバル時間中は待機
         float wtime = (skill != null) ? skill.GetIntervalTime() : 0.5f;

@@ -53,7 +53,7 @@ public class BriterenLevelBuffAttacher : BriterenBuffAttacher
 				// use index 0.
 				if (TargetBC.myUnitType == NorvaLix.UnitType.Enemy)
 				{
-					BriterenRankUpEnemyBattleController enemy = TargetBC as BriterenRankUpEnemyBattleController;
+					GoeRankUpEnemyBattleController enemy = TargetBC as GoeRankUpEnemyBattleController;
 					if (enemy != null)
 						index = enemy.skillLevel - 1;
 				}

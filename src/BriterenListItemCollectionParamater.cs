@@ -47,7 +47,7 @@ public class BriterenListItemCollectionParamater : MonoBehaviour
 	/// <summary>
 	/// Collection entries grouped under an integer key, one list per key.
 	/// </summary>
-	protected Dictionary<int, List<BriterenCollectionObjectInfo>> itemList = new Dictionary<int, List<BriterenCollectionObjectInfo>>();
+	protected Dictionary<int, List<GoeCollectionObjectInfo>> itemList = new Dictionary<int, List<GoeCollectionObjectInfo>>();
 
 	/// <summary>
 	/// Fixed layout sizes in UI units.
@@ -68,15 +68,15 @@ public class BriterenListItemCollectionParamater : MonoBehaviour
 
 	protected int maxItemCount;
 
-	public BriterenListScene ListScene;
+	public GoeListScene ListScene;
 
-	public BriterenListItemCollection ListItemCollection;
+	public GoeListItemCollection ListItemCollection;
 
-	public BriterenListItemPreView ItemPreView;
+	public GoeListItemPreView ItemPreView;
 
-	public BriterenPetPreView PetPreView;
+	public GoePetPreView PetPreView;
 
-	protected BriterenSlotScene2ItemPreView ItemPreViewScr;
+	protected GoeSlotScene2ItemPreView ItemPreViewScr;
 
 	protected int CreateCount;
 
@@ -137,7 +137,7 @@ public class BriterenListItemCollectionParamater : MonoBehaviour
 		set;
 	}
 
-	public BriterenInventoryInfo NowItemInventoryInfo
+	public GoeInventoryInfo NowItemInventoryInfo
 	{
 		get;
 		set;
@@ -166,7 +166,7 @@ public class BriterenListItemCollectionParamater : MonoBehaviour
 	/// <summary>
 	/// Can return null until something assigns ItemPreViewScr; nothing in this class sets it.
 	/// </summary>
-	public BriterenSlotScene2ItemPreView GetItemPreViewScr()
+	public GoeSlotScene2ItemPreView GetItemPreViewScr()
 	{
 		return this.ItemPreViewScr;
 	}

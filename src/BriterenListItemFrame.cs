@@ -18,17 +18,17 @@ public class BriterenListItemFrame : MonoBehaviour
 
 	public UnityEngine.GameObject ZokuseiPlatePrefab;
 
-	public BriterenRangeSpecification Range;
+	public GoeRangeSpecification Range;
 
 	public UIScrollBar ScrollBar;
 
-	public BriterenScrollBarController ScrollBarController;
+	public GoeScrollBarController ScrollBarController;
 
 	public UISlicedSprite SlicedSpriteScrollBarFor;
 
 	public UISlicedSprite SlicedSpriteScrollBarBack;
 
-	public BriterenListItemCollection ListItemCollection;
+	public GoeListItemCollection ListItemCollection;
 
 	public int rowMaxNum;
 
@@ -46,9 +46,9 @@ public class BriterenListItemFrame : MonoBehaviour
 
 	private Hashtable IconDataList = new Hashtable();
 
-	private Dictionary<int, BriterenItemIcon> dicItemIcon = new Dictionary<int, BriterenItemIcon>();
+	private Dictionary<int, GoeItemIcon> dicItemIcon = new Dictionary<int, GoeItemIcon>();
 
-	public BriterenCalcIconRowArea briterenCalcIconRowArea = new BriterenCalcIconRowArea();
+	public GoeCalcIconRowArea briterenCalcIconRowArea = new GoeCalcIconRowArea();
 
 	private int IconCount
 	{
@@ -84,7 +84,7 @@ public class BriterenListItemFrame : MonoBehaviour
 		set;
 	}
 
-	private List<BriterenCollectionObjectInfo> InfoList;
+	private List<GoeCollectionObjectInfo> InfoList;
 
 	/// <summary>
 	/// Remember the list's starting position so Init and CreateItemIcon can reset scrolling to the
@@ -126,7 +126,7 @@ public class BriterenListItemFrame : MonoBehaviour
 	/// Null or empty input leaves InfoList and the category unchanged. The category is read from
 	/// the first entry only, so the whole list is treated as one category.
 	/// </summary>
-	public void CreateIconList(List<BriterenCollectionObjectInfo> listObject)
+	public void CreateIconList(List<GoeCollectionObjectInfo> listObject)
 	{
 		if (listObject == null)
 		{
@@ -137,9 +137,9 @@ public class BriterenListItemFrame : MonoBehaviour
 			return;
 		}
 		this.InfoList = listObject;
-		this.ListCategory = BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", listObject[0].dataId, "category");
+		this.ListCategory = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", listObject[0].dataId, "category");
 		// Transmigration categories map back to their base category, 200 lower.
-		if (BriterenGenericFunction.Instance.MemberTransmigrationCategoryCheck(this.ListCategory))
+		if (GoeGenericFunction.Instance.MemberTransmigrationCategoryCheck(this.ListCategory))
 		{
 			this.ListCategory -= 200;
 		}
@@ -155,7 +155,7 @@ public class BriterenListItemFrame : MonoBehaviour
 		this.openRank6 = false;
 		// The attribute plate appears only for weapon categories when rank 6 is open. Its height
 		// shifts every icon down 65 units, in CreateIconPosition and in listPosOffset.
-		if (this.ZokuseiPlatePrefab != null && BriterenGenericFunction.Instance.CheckOpenRank6() && BriterenGenericFunction.Instance.WeaponCategoryCheck(this.ListCategory))
+		if (this.ZokuseiPlatePrefab != null && GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck(this.ListCategory))
 		{
 			this.openRank6 = true;
 			UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.ZokuseiPlatePrefab) as UnityEngine.GameObject;
@@ -170,7 +170,7 @@ public class BriterenListItemFrame : MonoBehaviour
 			{
 				gameObject.transform.localPosition = new UnityEngine.Vector3(160f, 40f, -200f);
 			}
-			BriterenZokuseiPlate component = gameObject.GetComponent<BriterenZokuseiPlate>();
+			GoeZokuseiPlate component = gameObject.GetComponent<GoeZokuseiPlate>();
 			component.SetZokusei(this.ListCategory);
 		}
 	}
@@ -207,7 +207,7 @@ public class BriterenListItemFrame : MonoBehaviour
 			this.Range.StopCheckRange = false;
 		}
 		int GUIType = 0;
-		if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
 		{
 			GUIType = 1;
 		}
@@ -293,19 +293,19 @@ public class BriterenListItemFrame : MonoBehaviour
 		{
 			return;
 		}
-		BriterenCollectionObjectInfo collection_info = this.InfoList[index];
+		GoeCollectionObjectInfo collection_info = this.InfoList[index];
 		UnityEngine.GameObject icon;
 		if (collection_info.possessionFlag)
 		{
-			BriterenInventoryInfo inventory = collection_info.dataObject as BriterenInventoryInfo;
-			if (BriterenGenericFunction.Instance.SupporterCategoryCheck(this.ListCategory))
+			GoeInventoryInfo inventory = collection_info.dataObject as GoeInventoryInfo;
+			if (GoeGenericFunction.Instance.SupporterCategoryCheck(this.ListCategory))
 			{
 				// Supporters are shown with level 0 instead of their inventory level.
-				icon = BriterenIconPoolManager.Instance.CreateItemIcon(inventory.itemId, false, false, 0, -1, -1, false, this.iconListTop.transform);
+				icon = GoeIconPoolManager.Instance.CreateItemIcon(inventory.itemId, false, false, 0, -1, -1, false, this.iconListTop.transform);
 			}
 			else
 			{
-				icon = BriterenIconPoolManager.Instance.CreateItemIcon(inventory.itemId, false, false, inventory.itemLevel, -1, -1, false, this.iconListTop.transform);
+				icon = GoeIconPoolManager.Instance.CreateItemIcon(inventory.itemId, false, false, inventory.itemLevel, -1, -1, false, this.iconListTop.transform);
 			}
 			// Data is keyed by item id, not by index. IconClick finds it again through the icon's
 			// iconId.
@@ -313,14 +313,14 @@ public class BriterenListItemFrame : MonoBehaviour
 		}
 		else
 		{
-			icon = BriterenIconPoolManager.Instance.CreateItemIcon(collection_info.dataId, false, false, 0, -1, -1, false, this.iconListTop.transform);
+			icon = GoeIconPoolManager.Instance.CreateItemIcon(collection_info.dataId, false, false, 0, -1, -1, false, this.iconListTop.transform);
 			int flag = 0;
-			if (BriterenGenericFunction.Instance.SupporterCategoryCheck(this.ListCategory))
+			if (GoeGenericFunction.Instance.SupporterCategoryCheck(this.ListCategory))
 			{
 				flag = 1;
 			}
 			// Missing items get a placeholder inventory so tapping them can still open a preview.
-			BriterenInventoryInfo inventory = new BriterenInventoryInfo(collection_info.dataId, flag, 0, 0, 0, 0);
+			GoeInventoryInfo inventory = new GoeInventoryInfo(collection_info.dataId, flag, 0, 0, 0, 0);
 			this.IconDataList[collection_info.dataId] = inventory;
 		}
 		if (icon != null)
@@ -328,8 +328,8 @@ public class BriterenListItemFrame : MonoBehaviour
 			icon.transform.localPosition = this.CreateIconPosition(index, this.openRank6);
 			icon.transform.localRotation = UnityEngine.Quaternion.identity;
 			icon.transform.localScale = new Vector3(1.2f, 1.2f, 1f);
-			BriterenItemIcon refItemIcon = icon.GetComponent<BriterenItemIcon>();
-			if (!BriterenGenericFunction.Instance.SupporterCategoryCheck(this.ListCategory))
+			GoeItemIcon refItemIcon = icon.GetComponent<GoeItemIcon>();
+			if (!GoeGenericFunction.Instance.SupporterCategoryCheck(this.ListCategory))
 			{
 				refItemIcon.DisableZIcon();
 			}
@@ -360,10 +360,10 @@ public class BriterenListItemFrame : MonoBehaviour
 		{
 			return;
 		}
-		BriterenItemIcon itemIcon = this.dicItemIcon[index];
+		GoeItemIcon itemIcon = this.dicItemIcon[index];
 		this.IconObjectList.Remove(itemIcon.gameObject);
 		this.dicItemIcon.Remove(index);
-		BriterenIconPoolManager.Instance.RecycleItemIcon(itemIcon.gameObject);
+		GoeIconPoolManager.Instance.RecycleItemIcon(itemIcon.gameObject);
 	}
 
 	private Vector3 CreateIconPosition(int count, bool openRank6)
@@ -403,11 +403,11 @@ public class BriterenListItemFrame : MonoBehaviour
 		// not open the preview.
 		if (null != gameobj && Time.time - this.pressTime < this.tapApprovalTime && Vector3.Distance(this.pressPosition, Input.mousePosition) < this.tapApprovalDistance)
 		{
-			BriterenItemIcon itemIcon = gameobj.GetComponent<BriterenItemIcon>();
-			BriterenInventoryInfo inventory = (BriterenInventoryInfo)this.IconDataList[itemIcon.iconId];
-			int category = BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", itemIcon.iconId, "category");
-			BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1f, 1f);
-			if (BriterenGenericFunction.Instance.SupporterCategoryCheck(category))
+			GoeItemIcon itemIcon = gameobj.GetComponent<GoeItemIcon>();
+			GoeInventoryInfo inventory = (GoeInventoryInfo)this.IconDataList[itemIcon.iconId];
+			int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemIcon.iconId, "category");
+			GoeSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1f, 1f);
+			if (GoeGenericFunction.Instance.SupporterCategoryCheck(category))
 			{
 				this.ListItemCollection.StartSupporterPreview(inventory);
 			}
@@ -423,7 +423,7 @@ public class BriterenListItemFrame : MonoBehaviour
 		this.Range.StopCheckRange = _state;
 	}
 
-	public void RangeCallBack(BriterenRangeSpecification.TYPE type)
+	public void RangeCallBack(GoeRangeSpecification.TYPE type)
 	{
 		this.ListItemCollection.RangeCallBack(type);
 	}
@@ -439,7 +439,7 @@ public class BriterenListItemFrame : MonoBehaviour
 		{
 			if (null != item)
 			{
-				BriterenIconPoolManager.Instance.RecycleItemIcon(item);
+				GoeIconPoolManager.Instance.RecycleItemIcon(item);
 			}
 		}
 		this.IconObjectList.Clear();

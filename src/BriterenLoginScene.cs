@@ -20,7 +20,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// 管理用メッセージ
 	public UILabel		AdminMessage;
 	/// バックボタン
-	public BriterenBackButton	BackButton;
+	public GoeBackButton	BackButton;
 
 	/// ボタン
 	public BoxCollider[]	Button;
@@ -64,11 +64,11 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// タップコリジョン
 	public BoxCollider[] mTakeoverCollider;
 
-	public BriterenTakeoverLogin mTakeoverLogin;
+	public GoeTakeoverLogin mTakeoverLogin;
 	/// バックボタン
 	public TweenPosition TakeoverBackButtonTween;
 	/// バックボタン
-	public BriterenBackButton TakeoverBackButton;
+	public GoeBackButton TakeoverBackButton;
 	
 	public UISprite Mask;
 	public BoxCollider MaskCollider;
@@ -113,7 +113,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private bool WaitMaskTap = false;
 
 	/// マスクアニメーション
-	public BriterenMaskAnimation ma;
+	public GoeMaskAnimation ma;
 
 	/// すべてのタップ禁止
 	public bool StopAllTap;
@@ -145,12 +145,12 @@ public class BriterenLoginScene : BriterenSceneBase
 		mTakeoverTop.SetActive(false);
 		mTapTakeoverButtonObject.SetActive( mOutTapTakeoverButton );
 
-		BriterenUserStatusManager.Instance.ClearFriendCode();
+		GoeUserStatusManager.Instance.ClearFriendCode();
 
 		MaskPanel.enabled = true;
 		UpdateMask(false);
 
-		NameChangeLabel.text = BriterenDataTableManager.Instance.GetText(StartName);
+		NameChangeLabel.text = GoeDataTableManager.Instance.GetText(StartName);
 		NameInputTop.SetActive(false);
 	}
 
@@ -188,7 +188,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		TakeoverBackButton.SetTitleLabel(2090013);	// 戻る
 
 		// A stored user id means this device is set up, so it goes straight to checking slots.
-		if (BriterenUserStatusManager.Instance.getUIID().Length != 0)
+		if (GoeUserStatusManager.Instance.getUIID().Length != 0)
 		{
 			CheckSlot();
 		}
@@ -203,13 +203,13 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	public override void SceneRelease()
 	{	
-		BriterenSceneManager.Instance.FinSceneRelease();
+		GoeSceneManager.Instance.FinSceneRelease();
 	}
 
 	/// <summary>
 	/// 画面回転
 	/// </summary>
-	public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+	public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
 	{
 		BroadcastMessage("ChangeScreenRotationStretch" , null , SendMessageOptions.DontRequireReceiver);
 	}
@@ -242,23 +242,23 @@ public class BriterenLoginScene : BriterenSceneBase
 		if (UID == null)
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(ErrorCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000013);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000013);
 			return;
 		}
 
-		BriterenUserStatusManager.Instance.setUIID(UID);
+		GoeUserStatusManager.Instance.setUIID(UID);
 
 		for (int index = 0; index < 3; index++)
 		{
 			// Each slot gets its own login id, the device id with "-1", "-2" or "-3" appended.
-			BriterenUserStatusManager.Instance.setLoginID(UID + "-" + (index + 1), index);
+			GoeUserStatusManager.Instance.setLoginID(UID + "-" + (index + 1), index);
 		}
 
-		BriterenCryptPlayerPrefs.Instance.Flash();
-		if(BriterenCryptPlayerPrefs.Instance!=null)
+		GoeCryptPlayerPrefs.Instance.Flash();
+		if(GoeCryptPlayerPrefs.Instance!=null)
 		{
 			// The device id becomes the key for encrypted player prefs.
-			BriterenCryptPlayerPrefs.Instance.SetCryptKey(UID);
+			GoeCryptPlayerPrefs.Instance.SetCryptKey(UID);
 		}
 
 		CheckSlot();
@@ -270,7 +270,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private void ErrorCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		Application.Quit();
 	}
 
@@ -294,7 +294,7 @@ public class BriterenLoginScene : BriterenSceneBase
 			// データの反映
 			for (int index = 0; index < SLotName.Length; index++)
 			{
-				SLotName[index].text = BriterenUserStatusManager.Instance.getUserName(index);
+				SLotName[index].text = GoeUserStatusManager.Instance.getUserName(index);
 
 				// The server returns this name for a slot whose data was reset; it is shown as
 				// empty and flagged so naming it later renames instead of registering.
@@ -312,7 +312,7 @@ public class BriterenLoginScene : BriterenSceneBase
 
 			// The screen fades in only on success; on failure taps are re-enabled without the
 			// fade.
-			BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+			GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
 		}
 		// 失敗通知
 		else
@@ -332,9 +332,9 @@ public class BriterenLoginScene : BriterenSceneBase
 		if (eCode == ErrorCode.NONE)
 		{	
 			// データの反映
-			AdminMessage.text = BriterenDynamicStatusManager.Instance.AdminMessage;
+			AdminMessage.text = GoeDynamicStatusManager.Instance.AdminMessage;
 			// Cleared after showing so the message is not shown again on a later visit.
-			BriterenDynamicStatusManager.Instance.AdminMessage = string.Empty;
+			GoeDynamicStatusManager.Instance.AdminMessage = string.Empty;
 		}
 		// 失敗通知
 		else
@@ -394,7 +394,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		//成功通知
 		if (eCode == ErrorCode.NONE)
 		{	
-			BriterenUserStatusManager.Instance.setUserName(NewName, SlotIndex);
+			GoeUserStatusManager.Instance.setUserName(NewName, SlotIndex);
 			StartLogin(SlotIndex,false);
 		}
 		// 失敗通知
@@ -411,7 +411,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private string CreateStartUserName()
 	{
-		return BriterenDataTableManager.Instance.GetText(0);
+		return GoeDataTableManager.Instance.GetText(0);
 	}
 
 	/// <summary>
@@ -423,9 +423,9 @@ public class BriterenLoginScene : BriterenSceneBase
 		StartStopAllTap(0.31f);
 		
 		SlotIndex = _index;
-		BriterenUserStatusManager.Instance.SelectSlot = _index;
+		GoeUserStatusManager.Instance.SelectSlot = _index;
 
-		BriterenOptionSettings.Instance.SetTargetItemAndMixedRecipeId(0, 0, _index);
+		GoeOptionSettings.Instance.SetTargetItemAndMixedRecipeId(0, 0, _index);
 
 		isNameInput = true;
 		
@@ -444,17 +444,17 @@ public class BriterenLoginScene : BriterenSceneBase
 		StopAllTap = true;	// ログインの成否まで操作をロック
 		
 		// 言語を設定していない時の処理
-		if (BriterenOptionSettings.Instance.GetOptionLaungage(SlotIndex) == global::NorvaLix.LanguageType.NONE)
+		if (GoeOptionSettings.Instance.GetOptionLaungage(SlotIndex) == global::NorvaLix.LanguageType.NONE)
 		{
 			// Androidの時は、端末の言語を設定
 			if (Application.platform == RuntimePlatform.Android)
 			{
 				// The preferred language id from the device is cast straight to LanguageType, so
 				// its values must match.
-				BriterenOptionSettings.Instance.SetOptionLaungage ((global::NorvaLix.LanguageType)AndroidDeviceInfo.GetPreferredLanguageID(), SlotIndex);                
+				GoeOptionSettings.Instance.SetOptionLaungage ((global::NorvaLix.LanguageType)AndroidDeviceInfo.GetPreferredLanguageID(), SlotIndex);                
 			}else
 			{
-				BriterenOptionSettings.Instance.SetOptionLaungage(global::NorvaLix.LanguageType.JPN, SlotIndex);
+				GoeOptionSettings.Instance.SetOptionLaungage(global::NorvaLix.LanguageType.JPN, SlotIndex);
 			}
 		}
 
@@ -467,70 +467,70 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary> 
 	private void StartLogin(int _index, bool _finLogin)
 	{
-		BriterenUserStatusManager.Instance.SelectSlot = _index;
-		BriterenOptionSettings.Instance.SetLastSlot(_index);
+		GoeUserStatusManager.Instance.SelectSlot = _index;
+		GoeOptionSettings.Instance.SetLastSlot(_index);
 		
 		// ダイナミックステータスの設定
 		// 吸血攻撃
-		BriterenDynamicStatusManager.Instance.SetVampireDrainAtkPowerRate();
+		GoeDynamicStatusManager.Instance.SetVampireDrainAtkPowerRate();
 		// 武器取れないカテゴリ登録
-		BriterenDynamicStatusManager.Instance.SetWeaponNGCategory();
+		GoeDynamicStatusManager.Instance.SetWeaponNGCategory();
 		// 武器終了カテゴリ登録
-		BriterenDynamicStatusManager.Instance.SetWeaponCategory();
+		GoeDynamicStatusManager.Instance.SetWeaponCategory();
 		// 強化カテゴリ登録
-		BriterenDynamicStatusManager.Instance.SetUpgradeCategory();
+		GoeDynamicStatusManager.Instance.SetUpgradeCategory();
 		// レシピカテゴリ登録
-		BriterenDynamicStatusManager.Instance.SetRecipeCategory();
+		GoeDynamicStatusManager.Instance.SetRecipeCategory();
 		// 売却不可カテゴリ
-		BriterenDynamicStatusManager.Instance.SetNonSaleCategory();
+		GoeDynamicStatusManager.Instance.SetNonSaleCategory();
 		// 成功率アップ素材カテゴリー
-		BriterenDynamicStatusManager.Instance.SetMixedSucssesUpItemCategory();
+		GoeDynamicStatusManager.Instance.SetMixedSucssesUpItemCategory();
 		// 至高の素材カテゴリ
-		BriterenDynamicStatusManager.Instance.SetUltimateMaterialCategory();
+		GoeDynamicStatusManager.Instance.SetUltimateMaterialCategory();
 		// 守護獣の輪廻転生カテゴリ
-		BriterenDynamicStatusManager.Instance.SetMemberTransmigrationCategory();	// ピックアップを行いリストのインデックスが変わるため
+		GoeDynamicStatusManager.Instance.SetMemberTransmigrationCategory();	// ピックアップを行いリストのインデックスが変わるため
 		// プレイヤーの輪廻転生カテゴリ
-		BriterenDynamicStatusManager.Instance.SetPlayerTransmigrationCategory();	// 同様
+		GoeDynamicStatusManager.Instance.SetPlayerTransmigrationCategory();	// 同様
 		// プレイヤーの輪廻転生レシピID
-		BriterenDynamicStatusManager.Instance.SetPlayerTransmigrationRecipeID();	// 同様
+		GoeDynamicStatusManager.Instance.SetPlayerTransmigrationRecipeID();	// 同様
 		// 守護獣超進化素材指定
-		BriterenDynamicStatusManager.Instance.SetSupporterSpecialEvolutionMaterialID();
+		GoeDynamicStatusManager.Instance.SetSupporterSpecialEvolutionMaterialID();
 		// 通知可能イベント確認
-		BriterenDynamicStatusManager.Instance.SetNotificationEventStageID();
+		GoeDynamicStatusManager.Instance.SetNotificationEventStageID();
 		
 		// 最大エリア数
-		BriterenDynamicStatusManager.Instance.MaxAreaNum = int.Parse (BriterenDataTableManager.Instance.GetText (800000939));
+		GoeDynamicStatusManager.Instance.MaxAreaNum = int.Parse (GoeDataTableManager.Instance.GetText (800000939));
 		// 累計勝利クエスト数、累計探索クエスト数を取得
-		BriterenQuestAchievementManagerParamater.Instance.CheckStageClearAchivementList();
+		GoeQuestAchievementManagerParamater.Instance.CheckStageClearAchivementList();
 		
 		// デッキ拡張可能数
-		BriterenDynamicStatusManager.Instance.MaxExtensionDeckNum = int.Parse(BriterenDataTableManager.Instance.GetText(800002029));
+		GoeDynamicStatusManager.Instance.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
 		
-		BriterenDynamicStatusManager.Instance.SetCharacterIDList();
+		GoeDynamicStatusManager.Instance.SetCharacterIDList();
 
-		BriterenDynamicStatusManager.Instance.SetEvolutionPossibleSupporterList();
+		GoeDynamicStatusManager.Instance.SetEvolutionPossibleSupporterList();
 
-		BriterenDynamicStatusManager.Instance.SetAdvertisementDisplayList();
+		GoeDynamicStatusManager.Instance.SetAdvertisementDisplayList();
 
-		BriterenDynamicStatusManager.Instance.CheckInSessionLimitRanking();
+		GoeDynamicStatusManager.Instance.CheckInSessionLimitRanking();
 		
 		
 		SetColliderEnabled(false);
 
-		BriterenDynamicStatusManager.Instance.isBattleResume = false;
-		BriterenDynamicStatusManager.Instance.isBattleAbort = false;
+		GoeDynamicStatusManager.Instance.isBattleResume = false;
+		GoeDynamicStatusManager.Instance.isBattleAbort = false;
 		
 		// 前回の中断情報が消費仕切れていない場合、再開確認
 		if (NorvaLixResume.Instance.CheckData(_index))
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(ResumeCheckCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.YES_NO, CallBack, 20000051);
+			GoePopUpManager.Instance.CreateDialog(DialogType.YES_NO, CallBack, 20000051);
 		}
 		// カジノ中断充足がある場合はカジノ中断再開確認
-		else if(BriterenDynamicStatusManager.Instance.casinoInfo.CheckData(BriterenUserStatusManager.Instance.SelectSlot))
+		else if(GoeDynamicStatusManager.Instance.casinoInfo.CheckData(GoeUserStatusManager.Instance.SelectSlot))
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(CasinoResumeCheckCallBack);
-			BriterenPopUpManager.Instance.CreateDialog( DialogType.YES_NO, CallBack, 20000115 );
+			GoePopUpManager.Instance.CreateDialog( DialogType.YES_NO, CallBack, 20000115 );
 		}
 		else
 		{
@@ -550,26 +550,26 @@ public class BriterenLoginScene : BriterenSceneBase
 	// 再開確認CallBack
 	private void ResumeCheckCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		
-		BriterenDynamicStatusManager.Instance.isBattleResume = false;
+		GoeDynamicStatusManager.Instance.isBattleResume = false;
 		
 		// YES
 		if (Type == CallBackType.YES)
 		{
 			// 整合性が取れていれば再開
-			if (NorvaLixResume.Instance.LoadAndConsistency(BriterenUserStatusManager.Instance.SelectSlot, BriterenUserStatusManager.Instance.getLoginID()))
+			if (NorvaLixResume.Instance.LoadAndConsistency(GoeUserStatusManager.Instance.SelectSlot, GoeUserStatusManager.Instance.getLoginID()))
 			{
-				BriterenDynamicStatusManager.Instance.isBattleResume = true;
+				GoeDynamicStatusManager.Instance.isBattleResume = true;
 			}
 			// エラーポップアップ
 			else
 			{
 				NorvaLixResume.Instance.Init();
-				NorvaLixResume.Instance.Delete(BriterenUserStatusManager.Instance.SelectSlot);
+				NorvaLixResume.Instance.Delete(GoeUserStatusManager.Instance.SelectSlot);
 				
 				CallBack.CallBack CallBack = new CallBack.CallBack(ResumeErrorCallBack);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000052);
+				GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000052);
 				
 				return;
 			}
@@ -579,21 +579,21 @@ public class BriterenLoginScene : BriterenSceneBase
 		{
 			// Declining still loads consistent data so the battle can be counted as aborted;
 			// inconsistent data is simply discarded.
-			if (NorvaLixResume.Instance.LoadAndConsistency(BriterenUserStatusManager.Instance.SelectSlot, BriterenUserStatusManager.Instance.getLoginID()))
+			if (NorvaLixResume.Instance.LoadAndConsistency(GoeUserStatusManager.Instance.SelectSlot, GoeUserStatusManager.Instance.getLoginID()))
 			{
-				BriterenDynamicStatusManager.Instance.isBattleAbort = true;
+				GoeDynamicStatusManager.Instance.isBattleAbort = true;
 			}
 			else
 			{
 				NorvaLixResume.Instance.Init();
-				NorvaLixResume.Instance.Delete(BriterenUserStatusManager.Instance.SelectSlot);
+				NorvaLixResume.Instance.Delete(GoeUserStatusManager.Instance.SelectSlot);
 			}
 		}
 		
 		// Every branch except the error popup ends in the same login, so login happens whether or
 		// not the player resumes.
 		CallBack.NetWorkCallBack CallBack1 = new CallBack.NetWorkCallBack(LoginCallBack);
-		GalreBexVariable.Instance.Login(CallBack1, BriterenUserStatusManager.Instance.SelectSlot);
+		GalreBexVariable.Instance.Login(CallBack1, GoeUserStatusManager.Instance.SelectSlot);
 	}
 
 	/// <summary>
@@ -601,42 +601,42 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private void CasinoResumeCheckCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		
-		BriterenDynamicStatusManager.Instance.isCasinoResume = false;
+		GoeDynamicStatusManager.Instance.isCasinoResume = false;
 		
 		// YES
 		if (Type == CallBackType.YES)
 		{
 			// 整合性が取れていれば再開
-			if (BriterenDynamicStatusManager.Instance.casinoInfo.LoadAndConsistency(BriterenUserStatusManager.Instance.SelectSlot, BriterenUserStatusManager.Instance.getLoginID()))
+			if (GoeDynamicStatusManager.Instance.casinoInfo.LoadAndConsistency(GoeUserStatusManager.Instance.SelectSlot, GoeUserStatusManager.Instance.getLoginID()))
 			{
 				int resultValue = 0;
 				string errorMessage = string.Empty;
 				// resultValue of 1 means entry conditions for the interrupted game still hold; any
 				// other value drops the casino data after login.
-				ArrayList bodyArr = BriterenGenericFunction.Instance.CasinoAdmissionLimitCheck( (int)BriterenDynamicStatusManager.Instance.casinoInfo.GemeType, out resultValue, out errorMessage );
+				ArrayList bodyArr = GoeGenericFunction.Instance.CasinoAdmissionLimitCheck( (int)GoeDynamicStatusManager.Instance.casinoInfo.GemeType, out resultValue, out errorMessage );
 
 				// 条件達成している場合は
 				if (resultValue == 1)
 				{
-					BriterenDynamicStatusManager.Instance.isCasinoResume = true;
+					GoeDynamicStatusManager.Instance.isCasinoResume = true;
 					
 					CallBack.NetWorkCallBack CallBack1 = new CallBack.NetWorkCallBack(LoginCallBack);	// ログイン
-					GalreBexVariable.Instance.Login(CallBack1, BriterenUserStatusManager.Instance.SelectSlot);
+					GalreBexVariable.Instance.Login(CallBack1, GoeUserStatusManager.Instance.SelectSlot);
 				}
 				// 条件を満たさなくなってしまった場合は
 				else
 				{
 					CallBack.NetWorkCallBack CallBack2 = new CallBack.NetWorkCallBack(DeleateCasinoInterruptionDataLoginCallBack);	// カジノ中断データ削除
-					GalreBexVariable.Instance.Login(CallBack2, BriterenUserStatusManager.Instance.SelectSlot);
+					GalreBexVariable.Instance.Login(CallBack2, GoeUserStatusManager.Instance.SelectSlot);
 				}
 			}
 			// エラーポップアップ
 			else
 			{
 				CallBack.CallBack CallBack = new CallBack.CallBack(CasinoResumeErrorCallBack);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000052);
+				GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000052);
 				
 				return;
 			}
@@ -645,15 +645,15 @@ public class BriterenLoginScene : BriterenSceneBase
 		else
 		{
 			// 整合性が取れていれば中断データ削除
-			if (BriterenDynamicStatusManager.Instance.casinoInfo.LoadAndConsistency(BriterenUserStatusManager.Instance.SelectSlot, BriterenUserStatusManager.Instance.getLoginID()))
+			if (GoeDynamicStatusManager.Instance.casinoInfo.LoadAndConsistency(GoeUserStatusManager.Instance.SelectSlot, GoeUserStatusManager.Instance.getLoginID()))
 			{
 				CallBack.NetWorkCallBack CallBack1 = new CallBack.NetWorkCallBack(DeleateCasinoInterruptionDataLoginCallBack);	// ログイン
-				GalreBexVariable.Instance.Login(CallBack1, BriterenUserStatusManager.Instance.SelectSlot);
+				GalreBexVariable.Instance.Login(CallBack1, GoeUserStatusManager.Instance.SelectSlot);
 			}
 			else
 			{
 				CallBack.CallBack CallBack = new CallBack.CallBack(CasinoResumeErrorCallBack);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000052);
+				GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000052);
 				
 				return;
 			}
@@ -665,7 +665,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private IEnumerator DeleateCasinoInterruptionData()
 	{
-		BriterenCasinoNetwork casinoNetwork = new BriterenCasinoNetwork();
+		GoeCasinoNetwork casinoNetwork = new GoeCasinoNetwork();
 		
 		casinoNetwork.SendCasinoAbort();
 		
@@ -677,7 +677,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		}
 		
 		// Deleted only after the abort is sent so the local record and the server stay in step.
-		BriterenDynamicStatusManager.Instance.casinoInfo.Delete(BriterenUserStatusManager.Instance.SelectSlot);
+		GoeDynamicStatusManager.Instance.casinoInfo.Delete(GoeUserStatusManager.Instance.SelectSlot);
 		
 		StartCoroutine(ChangeScene());
 		
@@ -687,10 +687,10 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// 再開確認エラーCallBack
 	private void ResumeErrorCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		
 		CallBack.NetWorkCallBack CallBack1 = new CallBack.NetWorkCallBack(LoginCallBack);
-		GalreBexVariable.Instance.Login(CallBack1, BriterenUserStatusManager.Instance.SelectSlot);
+		GalreBexVariable.Instance.Login(CallBack1, GoeUserStatusManager.Instance.SelectSlot);
 	}
 
 	/// <summary>
@@ -698,10 +698,10 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private void CasinoResumeErrorCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 
 		CallBack.NetWorkCallBack CallBack = new CallBack.NetWorkCallBack(DeleateCasinoInterruptionDataLoginCallBack);	// カジノ中断データ削除、ログインの順に実行
-		GalreBexVariable.Instance.Login(CallBack, BriterenUserStatusManager.Instance.SelectSlot);
+		GalreBexVariable.Instance.Login(CallBack, GoeUserStatusManager.Instance.SelectSlot);
 	}
 
 	/// <summary>
@@ -733,12 +733,12 @@ public class BriterenLoginScene : BriterenSceneBase
 		{	
 			// The flag is cleared before the popup so a later login does not show the data-cleared
 			// dialog again.
-			if (BriterenDynamicStatusManager.Instance.DeleateCharaData)
+			if (GoeDynamicStatusManager.Instance.DeleateCharaData)
 			{
-				BriterenDynamicStatusManager.Instance.DeleateCharaData = false;
+				GoeDynamicStatusManager.Instance.DeleateCharaData = false;
 
 				CallBack.CallBack CallBack = new CallBack.CallBack(ClearDBCallBack);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000088);
+				GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000088);
 			}
 			else
 			{
@@ -759,7 +759,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private void ClearDBCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		
 		CallBack.NetWorkCallBack CallBack = new CallBack.NetWorkCallBack(NetworkReciver);
 		GalreBexVariable.Instance.DataDelete(CallBack);
@@ -775,9 +775,9 @@ public class BriterenLoginScene : BriterenSceneBase
 		{
 			// After the server deletes character data the slot is shown as empty and both flags
 			// are set, so confirming a name goes through the rename path.
-			SLotName[BriterenUserStatusManager.Instance.SelectSlot].text = string.Empty;
-			DataResetFlg[BriterenUserStatusManager.Instance.SelectSlot] = true;
-			DeleateLogin[BriterenUserStatusManager.Instance.SelectSlot] = true;
+			SLotName[GoeUserStatusManager.Instance.SelectSlot].text = string.Empty;
+			DataResetFlg[GoeUserStatusManager.Instance.SelectSlot] = true;
+			DeleateLogin[GoeUserStatusManager.Instance.SelectSlot] = true;
 			isNameInput = true;
 
 			// UIのON
@@ -805,7 +805,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		// before UserDelete.
 		if (SLotName[index].text.Length != 0)
 		{
-			BriterenUserStatusManager.Instance.SelectSlot = index;
+			GoeUserStatusManager.Instance.SelectSlot = index;
 			CallBack.NetWorkCallBack CallBack = new CallBack.NetWorkCallBack(DeleateLoginCallBack);
 			GalreBexVariable.Instance.Login(CallBack, index);
 		}
@@ -840,7 +840,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		if (eCode == ErrorCode.NONE)
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(DeleateCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 90000000);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 90000000);
 		}
 		// 失敗通知
 		else
@@ -866,10 +866,10 @@ public class BriterenLoginScene : BriterenSceneBase
 	IEnumerator ChangeScene()
 	{
 		// Tips are loaded before the fade so they can show during it.
-		yield return StartCoroutine(BriterenFadeSingleton.Instance.LoadTipsTable(true));
+		yield return StartCoroutine(GoeFadeSingleton.Instance.LoadTipsTable(true));
 		
 		// BGMフェードアウト
-		BriterenSoundManager2.Instance.StopBgm(0.5f);
+		GoeSoundManager2.Instance.StopBgm(0.5f);
 
 		if( NotFadeOut )
 		{
@@ -877,16 +877,16 @@ public class BriterenLoginScene : BriterenSceneBase
 		}
 		else
 		{
-			yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitTipsOut(BriterenDynamicStatusManager.Instance.FadeTime, true));
+			yield return StartCoroutine(GoeFadeSingleton.Instance.WaitTipsOut(GoeDynamicStatusManager.Instance.FadeTime, true));
 		}
 		
 		BriterenPatchManager.Instance.noNetworkError = false;
 		
 		// User data is loaded after the fade starts and the loop waits for icon loading before any
 		// asset bundle is requested.
-		BriterenUserStatusManager.Instance.LoadUserData();
+		GoeUserStatusManager.Instance.LoadUserData();
 		
-		while ( BriterenIconManager2.Instance.CheckIconLoading() == false )
+		while ( GoeIconManager2.Instance.CheckIconLoading() == false )
 		{
 			yield return new WaitForEndOfFrame();
 		}
@@ -910,35 +910,35 @@ public class BriterenLoginScene : BriterenSceneBase
 		// Assumes the bundle holds this prefab; a missing object makes the cast null and
 		// GetComponent then throws.
 		GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_PetSkillIcon") as GameObject;
-		BriterenDynamicStatusManager.Instance.SupporterSkillIconAtlas = AtlasPrefab.GetComponent<UIAtlas>();
+		GoeDynamicStatusManager.Instance.SupporterSkillIconAtlas = AtlasPrefab.GetComponent<UIAtlas>();
 		
 		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_PrincessSKillIcon", false));
 		GameObject PSAtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_PrincessSKillIcon") as GameObject;
-		BriterenDynamicStatusManager.Instance.PrincessSkillIconAtlas = PSAtlasPrefab.GetComponent<UIAtlas>();
+		GoeDynamicStatusManager.Instance.PrincessSkillIconAtlas = PSAtlasPrefab.GetComponent<UIAtlas>();
 		
 		
 		PreLoadPrefab();
 
 		// プレイヤーIDを設定し、報酬受取を行う
-		BriterenPurchaseManager.Instance.EndLoginAccount = true;
+		GoePurchaseManager.Instance.EndLoginAccount = true;
 		
 		// クライアント工程チュートリアル中のデータクリア
 		NorvaLixManager.Instance.ResetClientTutorialData();
 		
 		// カジノ報酬情報ハッシュ初期化
-		BriterenDynamicStatusManager.Instance.CasinoPrizeInfoHash = "-1";
+		GoeDynamicStatusManager.Instance.CasinoPrizeInfoHash = "-1";
 
 		// SS実績の確認
-		BriterenQuestAchievementManagerParamater.Instance.SetCheckALLAchievementWithStageIDList();
+		GoeQuestAchievementManagerParamater.Instance.SetCheckALLAchievementWithStageIDList();
 		
 		// SBGM
-		if (BriterenSpecialItemBGMManager.Instance != null)
-			BriterenSpecialItemBGMManager.Instance.InitData();
+		if (GoeSpecialItemBGMManager.Instance != null)
+			GoeSpecialItemBGMManager.Instance.InitData();
 		// 王女ボイス
-		if (BriterenPrincessVoiceManager.Instance != null)
-			BriterenPrincessVoiceManager.Instance.InitData();
+		if (GoePrincessVoiceManager.Instance != null)
+			GoePrincessVoiceManager.Instance.InitData();
 
-		BriterenSceneManager.Instance.ChangeScene(BriterenSceneManager.SCENE.STAGE_SELECT);
+		GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.STAGE_SELECT);
 	}
 	
 	#region 名前変更
@@ -990,7 +990,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	{
 		// Back input is ignored while a popup is up or any panel tween is running, so the handler
 		// acts only on a settled screen.
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp())
+		if(GoePopUpManager.Instance.CheckDrawPopUp())
 		{
 			return;
 		}
@@ -1061,8 +1061,8 @@ public class BriterenLoginScene : BriterenSceneBase
 		StartStopAllTap(0.31f);
 		
 		SceneMove = true;
-		yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
-		BriterenSceneManager.Instance.ChangeScene(BriterenSceneManager.SCENE.TITLE);
+		yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
+		GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.TITLE);
 	}
 	
 	/// <summary>
@@ -1094,7 +1094,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	void TapGooglePlayAchievements()
 	{
-		BriterenGooglePlayGameServiceManager.Instance.ShowAchievements();
+		GoeGooglePlayGameServiceManager.Instance.ShowAchievements();
 	}
 	
 	/// <summary>
@@ -1102,7 +1102,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	void TapGooglePlayLeaderBoard()
 	{
-		BriterenGooglePlayGameServiceManager.Instance.ShowLeaderBoard();
+		GoeGooglePlayGameServiceManager.Instance.ShowLeaderBoard();
 	}
 
 	/// <summary>
@@ -1263,7 +1263,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		{
 			NameIndex = 0;
 		}
-		NameChangeLabel.text = BriterenDataTableManager.Instance.GetText(StartName + NameIndex);
+		NameChangeLabel.text = GoeDataTableManager.Instance.GetText(StartName + NameIndex);
 	}
 
 	/// <summary>
@@ -1297,10 +1297,10 @@ public class BriterenLoginScene : BriterenSceneBase
 		}
 		
 		// 禁止ワードが含まれている場合は
-		if (BriterenGenericFunction.Instance.NGWordCheck(newName))
+		if (GoeGenericFunction.Instance.NGWordCheck(newName))
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(NameErrorCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000056);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000056);
 
 			return;
 		}
@@ -1309,7 +1309,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		if(strSize <= 0 || strSize > 12)
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(NameErrorCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000011);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 20000011);
 		}
 		else
 		{
@@ -1358,7 +1358,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		//成功通知
 		if (eCode == ErrorCode.NONE)
 		{	
-			BriterenUserStatusManager.Instance.setUserName(NewName);
+			GoeUserStatusManager.Instance.setUserName(NewName);
 			// Passes true so StartLogin skips the second Login call, because this path has already
 			// logged in before changing the name.
 			StartLogin(SlotIndex,true);
@@ -1377,7 +1377,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	/// </summary>
 	private void NameErrorCallBack(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 	}
 
 	/// <summary>
@@ -1410,11 +1410,11 @@ public class BriterenLoginScene : BriterenSceneBase
 	{
 		if(_state)
 		{
-			BriterenMaskManager.Instance.OpenMask(ma , 0.2f , 0.5f);
+			GoeMaskManager.Instance.OpenMask(ma , 0.2f , 0.5f);
 		}
 		else
 		{
-			BriterenMaskManager.Instance.CloseMask(ma , 0.2f);
+			GoeMaskManager.Instance.CloseMask(ma , 0.2f);
 		}
 	}
 
@@ -1464,12 +1464,12 @@ public class BriterenLoginScene : BriterenSceneBase
 			    if(isH)
 			    {
 				    // ChangeScreenRotationStretch(横)メソッドコール
-				    stretchObject.ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL);
+				    stretchObject.ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT.HORIZONTAL);
 			    }
 			    else
 			    {
 				    // ChangeScreenRotationStretch(縦)メソッドコール
-				    stretchObject.ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT.VERTICAL);
+				    stretchObject.ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT.VERTICAL);
 			    }
 			}
 		}

@@ -110,7 +110,7 @@ public class BriterenLucyHeartfiliaEnemyBattleController : BriterenFairyTailEnem
     #endregion
 
 
-	#region BriterenEnemyBattleController2
+	#region GoeEnemyBattleController2
 	/// <summary>
 	/// 戦闘モードが変更された際に呼ばれる関数です。(override)
 	/// </summary>
@@ -269,7 +269,7 @@ public class BriterenLucyHeartfiliaEnemyBattleController : BriterenFairyTailEnem
         if (starSpiritIndex != StarSpiritIndex.None)
         {
             // メインスキニングアセットプールスキル実行
-            BriterenSkill2 skill = ExecMainAssetPoolSkill(GetSummonStartSkillName());
+            GoeSkill2 skill = ExecMainAssetPoolSkill(GetSummonStartSkillName());
             if (skill != null)
             {
                 // スキルのインターバル時間待機
@@ -342,7 +342,7 @@ public class BriterenLucyHeartfiliaEnemyBattleController : BriterenFairyTailEnem
                 if (asset != null)
                 {
                     // BriterenExBulletBattleController取得処理
-                    BriterenExBulletBattleController component = asset.GetComponent<BriterenExBulletBattleController>();
+                    GoeExBulletBattleController component = asset.GetComponent<GoeExBulletBattleController>();
 
                     // BriterenExBulletBattleControllerが存在したら
                     if (component != null)
@@ -476,10 +476,10 @@ public class BriterenLucyHeartfiliaEnemyBattleController : BriterenFairyTailEnem
     /// <param name="skillName">スキル名</param>
     /// <returns>アセットプールスキル</returns>
     //===============================================================================
-    private BriterenSkill2 ExecMainAssetPoolSkill(string skillName)
+    private GoeSkill2 ExecMainAssetPoolSkill(string skillName)
     {
         // スキル変数
-        BriterenSkill2 skill2 = null;
+        GoeSkill2 skill2 = null;
 
         // スキルマネージャーが存在したら
         if (mySkillManager != null)
@@ -500,7 +500,7 @@ public class BriterenLucyHeartfiliaEnemyBattleController : BriterenFairyTailEnem
             if (execMainAssetPoolSkill != null)
             {
                 // スキル取得処理
-                skill2 = execMainAssetPoolSkill.GetComponent<BriterenSkill2>();
+                skill2 = execMainAssetPoolSkill.GetComponent<GoeSkill2>();
             }
         }
 

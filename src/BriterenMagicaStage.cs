@@ -102,11 +102,11 @@ public class BriterenMagicaStage : BriterenStageParticleStop
 
                 if (m_EndLeadEnterCount >= m_MaxInBattleClaraDoll && (NorvaLixManager.Instance != null))
                 {
-                    Briteren2DCameraController cameraScr = NorvaLixManager.Instance.GetCameraScr();
+                    Goe2DCameraController cameraScr = NorvaLixManager.Instance.GetCameraScr();
                 
                     if (cameraScr != null)
                     {
-                        cameraScr.SetAutoCameraToPosition(m_CameraFocusPositionForEndLeadEnter, m_CameraFocusHokanTimeForEndLeadEnter, false, false, Briteren2DCameraController.EndLimitMode.None);
+                        cameraScr.SetAutoCameraToPosition(m_CameraFocusPositionForEndLeadEnter, m_CameraFocusHokanTimeForEndLeadEnter, false, false, Goe2DCameraController.EndLimitMode.None);
                         // Set only after the camera was found, so a missing camera lets a later
                         // call retry.
                         m_IsDoneCameraFocusForEndLeadEnter = true;
@@ -169,7 +169,7 @@ public class BriterenMagicaStage : BriterenStageParticleStop
     {
         if (m_DropPositions.Count <= 0 && (NorvaLixManager.Instance != null))
         {
-            Briteren2DCameraController cameraScr = NorvaLixManager.Instance.GetCameraScr();
+            Goe2DCameraController cameraScr = NorvaLixManager.Instance.GetCameraScr();
 
             if (cameraScr != null)
             {

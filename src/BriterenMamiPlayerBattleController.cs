@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 [ExecuteInEditMode]
-public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleController
+public class BriterenMamiPlayerBattleController : GoeMagicaPlayerBattleController
 {
 	public enum MagicaAttackMode
 	{
@@ -446,11 +446,11 @@ public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleCont
 		trainEndPosition = myTransform.position;
 
 		// 列車砲開始 -> スキル
-		BriterenSkill2 skill = ExecSkill(true, cannonJumpStartSkillName);
+		GoeSkill2 skill = ExecSkill(true, cannonJumpStartSkillName);
 
 		trainEndPosition = myTransform.position;
 
-		BriterenStage2 stage = NorvaLixManager.Instance.GetStageScr();
+		GoeStage2 stage = NorvaLixManager.Instance.GetStageScr();
 		if (stage)
 		{
 			Vector3 princessPos = stage.PrincessAreaObject.transform.position;
@@ -477,7 +477,7 @@ public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleCont
 			if (NorvaLixManager.Instance.battleMode != NorvaLixManager.BattleMode.Preview)//プレビュー以外
 			{
 				Vector3 cpos = trainEndPosition + trainCameraOffsetPosition;
-				NorvaLixManager.Instance.GetCameraScr().setAutoCameraToPosition(cpos, trainCameraFocusSize, trainCameraFocusTime, false, false, true, false, Briteren2DCameraController.EndLimitMode.None);
+				NorvaLixManager.Instance.GetCameraScr().setAutoCameraToPosition(cpos, trainCameraFocusSize, trainCameraFocusTime, false, false, true, false, Goe2DCameraController.EndLimitMode.None);
 			}
 		}
 		yield return StartCoroutine(waitTime(cannonDropDelayTime));
@@ -533,7 +533,7 @@ public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleCont
 
 		if (setToFirePosition)
 		{
-			BriterenStage2 stage = NorvaLixManager.Instance.GetStageScr();
+			GoeStage2 stage = NorvaLixManager.Instance.GetStageScr();
 			if (stage != null)
 			{
 				Vector3 distanceToTarget = firePosition - GetTargetPoint();
@@ -556,7 +556,7 @@ public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleCont
 		else
 		{
 			// ターゲットなしは、敵フィールドの中心位置に
-			BriterenStage2 stage = NorvaLixManager.Instance.GetStageScr();
+			GoeStage2 stage = NorvaLixManager.Instance.GetStageScr();
 			if (stage)
 			{
 				Vector3 enemyGroupPos = stage.enemyAreaObject.transform.position;
@@ -570,7 +570,7 @@ public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleCont
 		{
 			if (NorvaLixManager.Instance.battleMode != NorvaLixManager.BattleMode.Preview)//プレビュー以外
 			{
-				AdjustBattleCamera(NorvaLixCameraFocusInfo.CameraMode.AllEnemy, fireCameraFocusTime, fireCameraFocusSize, null, false, false, Briteren2DCameraController.EndLimitMode.None);
+				AdjustBattleCamera(NorvaLixCameraFocusInfo.CameraMode.AllEnemy, fireCameraFocusTime, fireCameraFocusSize, null, false, false, Goe2DCameraController.EndLimitMode.None);
 			}
 		}
 		yield return StartCoroutine(waitTime(cannonAttackHitDelayTime));
@@ -627,7 +627,7 @@ public class BriterenMamiPlayerBattleController : BriterenMagicaPlayerBattleCont
 		GameObject summonObject = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, asset, pos, rot);
 		if(summonObject)
 		{
-			BriterenExBulletBattleController bulletCtrl = summonObject.GetComponent<BriterenExBulletBattleController>();
+			GoeExBulletBattleController bulletCtrl = summonObject.GetComponent<GoeExBulletBattleController>();
 
 			// The train reports the fighter as top owner and copies her attack power, hit power
 			// and attribute, so its damage counts as hers.

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Shows the player's own profile. The tap handlers do nothing.
 /// </summary>
-public class BriterenMyStatus : BriterenFriendListPopUpBase
+public class BriterenMyStatus : GoeFriendListPopUpBase
 {
 	public NorvaLixRouletteIcon Icon;
 
@@ -31,7 +31,7 @@ public class BriterenMyStatus : BriterenFriendListPopUpBase
 
 	public UILabel TwitterButtonLabel2;
 
-	public BriterenFriendList FriendList;
+	public GoeFriendList FriendList;
 
 	/// <summary>
 	/// Must run after the user status is loaded. An empty Twitter or Facebook name shows the "not
@@ -39,29 +39,29 @@ public class BriterenMyStatus : BriterenFriendListPopUpBase
 	/// </summary>
 	public void SetMyData()
 	{
-		this.PlayerName.text = BriterenUserStatusManager.Instance.getUserName();
-		int titleNameID = BriterenUserStatusManager.Instance.GetTitleNameID();
-		this.Honor.text = BriterenGenericFunction.Instance.GetTitleName(titleNameID);
+		this.PlayerName.text = GoeUserStatusManager.Instance.getUserName();
+		int titleNameID = GoeUserStatusManager.Instance.GetTitleNameID();
+		this.Honor.text = GoeGenericFunction.Instance.GetTitleName(titleNameID);
 		// The time stamp is always blank on this screen.
 		this.TimeStamp.text = string.Empty;
-		if (BriterenUserStatusManager.Instance.GetMyTwitterName().Length > 0)
+		if (GoeUserStatusManager.Instance.GetMyTwitterName().Length > 0)
 		{
-			this.TwitterAccount.text = BriterenUserStatusManager.Instance.GetMyTwitterName();
+			this.TwitterAccount.text = GoeUserStatusManager.Instance.GetMyTwitterName();
 		}
 		else
 		{
-			this.TwitterAccount.text = BriterenDataTableManager.Instance.GetText(4000052);
+			this.TwitterAccount.text = GoeDataTableManager.Instance.GetText(4000052);
 		}
-		if (BriterenUserStatusManager.Instance.GetMyFaceBookName().Length > 0)
+		if (GoeUserStatusManager.Instance.GetMyFaceBookName().Length > 0)
 		{
-			this.FacebookAccount.text = BriterenUserStatusManager.Instance.GetMyFaceBookName();
+			this.FacebookAccount.text = GoeUserStatusManager.Instance.GetMyFaceBookName();
 		}
 		else
 		{
-			this.FacebookAccount.text = BriterenDataTableManager.Instance.GetText(4000052);
+			this.FacebookAccount.text = GoeDataTableManager.Instance.GetText(4000052);
 		}
-		this.Icon.SetLevel(BriterenUserStatusManager.Instance.GetLevel());
-		this.Icon.SetIconJob(BriterenUserStatusManager.Instance.GetJobID(), false);
+		this.Icon.SetLevel(GoeUserStatusManager.Instance.GetLevel());
+		this.Icon.SetIconJob(GoeUserStatusManager.Instance.GetJobID(), false);
 	}
 
 	public void TapPopUpButton()

@@ -35,7 +35,7 @@ public class BriterenNPCEquipChangeMove : BriterenNPCEquipChangeParamater {
 	}
 	
 	protected void PalySE() {
-		BriterenSoundManager2.Instance.PlayAssetSe(sePath, volume, pitch);
+		GoeSoundManager2.Instance.PlayAssetSe(sePath, volume, pitch);
 	}
 	
 	/// <summary>
@@ -184,7 +184,7 @@ public class BriterenNPCEquipChangeMove : BriterenNPCEquipChangeParamater {
 		if ( NotTransItem ) { MoveType = MOVETYPE.V; return; }
 		float Xlen = Mathf.Abs(pos.x);
 		float Ylen = Mathf.Abs(pos.y);
-		if ( Xlen > Ylen+BriterenDynamicStatusManager.Instance.FlickCorrectionY ) { MoveType = MOVETYPE.H; }
+		if ( Xlen > Ylen+GoeDynamicStatusManager.Instance.FlickCorrectionY ) { MoveType = MOVETYPE.H; }
 		else { MoveType = MOVETYPE.V; }
 	}
 	
@@ -255,7 +255,7 @@ public class BriterenNPCEquipChangeMove : BriterenNPCEquipChangeParamater {
 				MovePos = this.Offset.transform.localPosition;
 				// For vertical flicks only a target position is stored; vMove marks it for
 				// movement outside this method.
-				MovePos.y += pos.y*BriterenDynamicStatusManager.Instance.EquipListFlickRatioY;
+				MovePos.y += pos.y*GoeDynamicStatusManager.Instance.EquipListFlickRatioY;
 			}
 		}
 	}

@@ -27,10 +27,10 @@ public class BriterenNPCEquipChangeParamater : MonoBehaviour {
 	public UILabel			NowExp;
 	public UILabel			MaxExp;
 	public UILabel			Slash;
-	public BriterenRangeSpecification		Range;
+	public GoeRangeSpecification		Range;
 	public UISprite			NonWeaponIcon;
 	
-	protected BriterenItemIcon	EquipItemIconScr;
+	protected GoeItemIcon	EquipItemIconScr;
 	protected SORT_TYPE		SortType = SORT_TYPE.DESCENDING;
 
 	protected ArrayList		ItemDataList	= new ArrayList();
@@ -48,9 +48,9 @@ public class BriterenNPCEquipChangeParamater : MonoBehaviour {
 	public GameObject[]		Arrow;
 	
 	protected GameObject	ZokuseiPlate;
-	protected BriterenZokuseiPlate	ZokuseiPlateScr;
+	protected GoeZokuseiPlate	ZokuseiPlateScr;
 	
-	public BriterenNPCEquipChange Mine;
+	public GoeNPCEquipChange Mine;
 	public BriterenNPCUpgradeEquipScene Parent;
 	public BriterenNPCItemConfirmationDialog ItemConfirmationDialog;
 	public UIPanel ListParentPanel;
@@ -61,7 +61,7 @@ public class BriterenNPCEquipChangeParamater : MonoBehaviour {
 	public NorvaLixRouletteIcon cIcon;
 	public BriterenNPCRemoveIcon RemoveIconScr;
 	
-	protected BriterenNPCSortClass SelectClass;
+	protected GoeNPCSortClass SelectClass;
 
 	public int				GUIType;
 
@@ -119,5 +119,5 @@ public class BriterenNPCEquipChangeParamater : MonoBehaviour {
 	protected int FontSize = 14;
 	protected int SlashPos = 128;
 	protected int NowExpPos = 120;
-	protected BriterenNPCWeaponClass.NPCWeaponStr WeaponScr;
+	protected GoeNPCWeaponClass.NPCWeaponStr WeaponScr;
 }

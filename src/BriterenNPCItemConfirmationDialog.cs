@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 	public TweenPosition DialogTween;
-	public BriterenNPCEquipChange NPCEquipChange;
+	public GoeNPCEquipChange NPCEquipChange;
 	public UILabel ItemName;
 	public UILabel Param;
 	public UILabel DiffParam;
@@ -22,7 +22,7 @@ public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 	public GameObject ItemIconBase;
 	private GameObject ItemIcon;
 	
-	private BriterenInventoryInfo ItemInfo;
+	private GoeInventoryInfo ItemInfo;
 
 
 	private int FontSize = 13;
@@ -41,9 +41,9 @@ public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 	}
 	
 	private void UpdateSelectEquipItemParam(int ID) {
-		BriterenTableData table = BriterenDataTableManager.Instance.GetTableData("itemdatas");
-		ItemInfo = BriterenUserStatusManager.Instance.GetItemInfo(ID);
-		ItemName.text = BriterenDataTableManager.Instance.GetText(table.GetIntFromId(ID, "text"));
+		GoeTableData table = GoeDataTableManager.Instance.GetTableData("itemdatas");
+		ItemInfo = GoeUserStatusManager.Instance.GetItemInfo(ID);
+		ItemName.text = GoeDataTableManager.Instance.GetText(table.GetIntFromId(ID, "text"));
 		NowEXP.text = ItemInfo.itemExp.ToString();
 		int maxExp = table.GetIntFromId(ID, "expball_lv" + ItemInfo.itemLevel.ToString());
 		MaxEXP.text = maxExp.ToString();
@@ -64,7 +64,7 @@ public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 		Param.text = "+" + pow.ToString();
 		
 		int rank = table.GetIntFromId(ID, "rank");
-		BriterenGenericFunction.Instance.UpdateRankStarSpriteIconSmall(rank, RankStar);
+		GoeGenericFunction.Instance.UpdateRankStarSpriteIconSmall(rank, RankStar);
 		// Stars 0..rank are shown, so rank 0 shows one star.
 		for (int i = 0; i < RankStar.Length; i++)
 		{
@@ -79,13 +79,13 @@ public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 		
 		// The icon is created once and re-initialised on later openings instead of being rebuilt.
 		if (ItemIcon == null) {
-			ItemIcon = BriterenIconPoolManager.Instance.CreateItemIcon(ID, false, false, ItemInfo.itemLevel, -1, -1, false, ItemIconBase.transform);
+			ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(ID, false, false, ItemInfo.itemLevel, -1, -1, false, ItemIconBase.transform);
 			ItemIcon.transform.localScale = Vector3.one;
 			ItemIcon.transform.localPosition = Vector3.zero;
-			BriterenItemIcon script = ItemIcon.GetComponent<BriterenItemIcon>();
+			GoeItemIcon script = ItemIcon.GetComponent<GoeItemIcon>();
 			if ( script != null ) { script.DisableZIcon(); }
 		}else {
-			BriterenItemIcon icon_script = ItemIcon.GetComponent<BriterenItemIcon>();
+			GoeItemIcon icon_script = ItemIcon.GetComponent<GoeItemIcon>();
 			if (icon_script != null) {
 				icon_script.AllErase();
 				icon_script.Init (ID, false, false, ItemInfo.itemLevel, -1, -1, false);
@@ -96,12 +96,12 @@ public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 		
 		bool TransCheck = false;
 		int AfterPower = table.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel.ToString());
-		BriterenNPCSortClass wClass = NPCEquipChange.GetSelectClass();
-		int nowWeaponID = BriterenGenericFunction.Instance.GetNPCWeapon(wClass.JobID, wClass.LV);
+		GoeNPCSortClass wClass = NPCEquipChange.GetSelectClass();
+		int nowWeaponID = GoeGenericFunction.Instance.GetNPCWeapon(wClass.JobID, wClass.LV);
 		if (nowWeaponID != 0) {
-			BriterenNPCSortClass sClass = NPCEquipChange.GetSelectClass();
-			BriterenNPCWeaponClass.NPCWeaponStr Str = BriterenUserStatusManager.Instance.GetNPCWeaponInfo( sClass.JobID );
-			BriterenInventoryInfo WeaponInfo = BriterenUserStatusManager.Instance.GetItemInfo( nowWeaponID );
+			GoeNPCSortClass sClass = NPCEquipChange.GetSelectClass();
+			GoeNPCWeaponClass.NPCWeaponStr Str = GoeUserStatusManager.Instance.GetNPCWeaponInfo( sClass.JobID );
+			GoeInventoryInfo WeaponInfo = GoeUserStatusManager.Instance.GetItemInfo( nowWeaponID );
 			int Lv = 0;
 			if (WeaponInfo != null) {
 				Lv = WeaponInfo.itemLevel;
@@ -137,7 +137,7 @@ public class BriterenNPCItemConfirmationDialog : MonoBehaviour {
 			DiffParam.text = "[ffffff]" + AfterParam + "([-][00ff00]" + AfterPowerString + "[-][ffffff])[-]";
 		}
 		bool EquipWeaponCheck = false;
-		int nowWeaponIDTrans = BriterenGenericFunction.Instance.GetNPCWeapon(wClass.JobID, wClass.LV);
+		int nowWeaponIDTrans = GoeGenericFunction.Instance.GetNPCWeapon(wClass.JobID, wClass.LV);
 		// Equip is greyed only when the item is the one already worn.
 		if (nowWeaponIDTrans == ID && !TransCheck) { EquipWeaponCheck = true; }
 		if ( EquipWeaponCheck ) {

@@ -21,9 +21,9 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 	private Vector3 pressPosition;
 	private float pressTime { get; set; }
 
-	private BriterenMemberListMove ParentMemberPlus;
+	private GoeMemberListMove ParentMemberPlus;
 	private BriterenNPCUpgradeEquipScene Parent;
-	private BriterenNPCSortClass NPCClass;
+	private GoeNPCSortClass NPCClass;
 
 	public UIDragPanelContents PanelContents;
 
@@ -39,7 +39,7 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 	/// <summary>
 	/// Upgrade-screen setup runs once unless _force, and never shows the double-up gain.
 	/// </summary>
-	public void SettingIconList(BriterenNPCUpgradeEquipScene parent, BriterenNPCSortClass Class, bool _force) {
+	public void SettingIconList(BriterenNPCUpgradeEquipScene parent, GoeNPCSortClass Class, bool _force) {
 		//すでに対象がセットされていたら、何もしない。
 		if ( FinInit && !_force ) { return; }
 		FinInit = true;
@@ -51,7 +51,7 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 		SettingIconList();
 	}
 	
-	public void SettingIconList(BriterenMemberListMove parent, BriterenNPCSortClass Class, bool _doubleup) {
+	public void SettingIconList(GoeMemberListMove parent, GoeNPCSortClass Class, bool _doubleup) {
 		ParentType = PARENT_TYPE.MEMBER_PLUS;
 		ParentMemberPlus = parent;
 		NPCClass = Class;
@@ -63,9 +63,9 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 	private void SettingIconList(){
 		int JobID = NPCClass.JobID;
 		
-		int itemID = BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", NPCClass.ID, "text");
-		labelNpcName.text = BriterenDataTableManager.Instance.GetText( itemID );
-		labelNpcJobName.text = BriterenDataTableManager.Instance.GetText( JobID );
+		int itemID = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", NPCClass.ID, "text");
+		labelNpcName.text = GoeDataTableManager.Instance.GetText( itemID );
+		labelNpcJobName.text = GoeDataTableManager.Instance.GetText( JobID );
 
 		// Per-job label scales narrow long names; all other jobs use 24 by 24.
 		if ( JobID == 73 ) {
@@ -88,11 +88,11 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 		
 		int bornGrade = 0;
 		// Owned copies of the base job minus one: one copy shows no "+n".
-		bornGrade = BriterenUserStatusManager.Instance.GetItemNumInfo( BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID( JobID ) ) - 1;
+		bornGrade = GoeUserStatusManager.Instance.GetItemNumInfo( GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID( JobID ) ) - 1;
 		if ( ParentType == PARENT_TYPE.MEMBER_PLUS && ForceDoubleUp ) {
 			bornGrade += 1; 
 			// The preview adds one grade but never past MaxNPCDoubleCount-1.
-			if ( bornGrade > BriterenDynamicStatusManager.Instance.MaxNPCDoubleCount-1 ) { bornGrade = BriterenDynamicStatusManager.Instance.MaxNPCDoubleCount-1; }
+			if ( bornGrade > GoeDynamicStatusManager.Instance.MaxNPCDoubleCount-1 ) { bornGrade = GoeDynamicStatusManager.Instance.MaxNPCDoubleCount-1; }
 		}else {
 			labelPowerPlus.enabled = false;
 			labelHeartPlus.enabled = false;
@@ -101,7 +101,7 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 		
 		int Lv = 0;
 		// Transmigrated jobs use tLV, others LV.
-		if (BriterenGenericFunction.Instance.CheckTransJobCategory(JobID)) { Lv = NPCClass.tLV; }
+		if (GoeGenericFunction.Instance.CheckTransJobCategory(JobID)) { Lv = NPCClass.tLV; }
 		else{ Lv = NPCClass.LV; }
 		labelLv.text = Lv.ToString();
 		
@@ -109,17 +109,17 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 		int npcActive = 0;
 		int npcHeart = 0;
 		
-		int WeaponID = BriterenGenericFunction.Instance.GetNPCWeapon(JobID, Lv);
-		bool isTrans = BriterenGenericFunction.Instance.CheckTransmigrationItem( WeaponID );
-		BriterenUserStatusManager.Instance.GetCharacterBaseStatus(JobID, Lv, out npcPower, out npcActive, out npcHeart, false, isTrans, ForceDoubleUp);
+		int WeaponID = GoeGenericFunction.Instance.GetNPCWeapon(JobID, Lv);
+		bool isTrans = GoeGenericFunction.Instance.CheckTransmigrationItem( WeaponID );
+		GoeUserStatusManager.Instance.GetCharacterBaseStatus(JobID, Lv, out npcPower, out npcActive, out npcHeart, false, isTrans, ForceDoubleUp);
 		labelPower.text = npcPower.ToString();
 		labelHeart.text = npcHeart.ToString();
 
 		Icon.SetIconJob(JobID, true);
 
 		// Attributes show only once rank 6 is open; -1 hides them.
-		if (BriterenGenericFunction.Instance.CheckOpenRank6()) {
-			Icon.SetAttribute( BriterenGenericFunction.Instance.GetCharaAttributeID(JobID) );
+		if (GoeGenericFunction.Instance.CheckOpenRank6()) {
+			Icon.SetAttribute( GoeGenericFunction.Instance.GetCharaAttributeID(JobID) );
 		}else {
 			Icon.SetAttribute(-1);
 		}
@@ -139,12 +139,12 @@ public class BriterenNPCUpgradeEquipMenu : MonoBehaviour {
 		int Power = 0;
 		int Heart = 0;
 		int Atk = 0;
-		BriterenUserStatusManager.Instance.GetCharacterBaseStatus(job, LV, out Power, out Heart, out Atk, false, isTrans);
+		GoeUserStatusManager.Instance.GetCharacterBaseStatus(job, LV, out Power, out Heart, out Atk, false, isTrans);
 
 		int PowerUp = 0;
 		int HeartUp = 0;
 		int AtkUp = 0;
-		BriterenUserStatusManager.Instance.GetCharacterBaseStatus(job, LV, out PowerUp, out HeartUp, out AtkUp, false, isTrans, true);
+		GoeUserStatusManager.Instance.GetCharacterBaseStatus(job, LV, out PowerUp, out HeartUp, out AtkUp, false, isTrans, true);
 
 		// Gains are base status with the double-up flag minus without it, each shown with a plus
 		// sign.

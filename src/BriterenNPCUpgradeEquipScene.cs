@@ -11,17 +11,17 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	public UIAnchor uiAnchor;
 	
 	public UIScrollBar ScrollBar;
-	public BriterenRangeSpecification Range;
-	public BriterenScrollBarController ScrollBarController;
-	public BriterenBackButton BackButtonScr;
+	public GoeRangeSpecification Range;
+	public GoeScrollBarController ScrollBarController;
+	public GoeBackButton BackButtonScr;
 	public BriterenNPCUpgradeFrame UpgradeFrame;
-	public BriterenNPCEquipChange NPCEquipChange;
-	public BriterenMaskAnimation Transma;
-	public BriterenMaskAnimation ma;
+	public GoeNPCEquipChange NPCEquipChange;
+	public GoeMaskAnimation Transma;
+	public GoeMaskAnimation ma;
 	public BriterenSkillManager2 SkillManager;
 	public UISprite TransMaskSprite;
-	public BriterenHelpButton HelpButton;
-	public BriterenItemEquipUpgradeSupporterTicker SupporterTicker;
+	public GoeHelpButton HelpButton;
+	public GoeItemEquipUpgradeSupporterTicker SupporterTicker;
 	public UIPanel NPCListPanel;
 	public UIPanel LVUPPanel;
 	public UIPanel EquipPanel;
@@ -57,8 +57,8 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	private bool isWeaponChange = false;
 	private bool WaitMaskTap = false;
 	
-	private List<BriterenNPCSortClass> AllNPCList = new List<BriterenNPCSortClass>();
-	private List<BriterenNPCSortClass> SortNPCList = new List<BriterenNPCSortClass>();
+	private List<GoeNPCSortClass> AllNPCList = new List<GoeNPCSortClass>();
+	private List<GoeNPCSortClass> SortNPCList = new List<GoeNPCSortClass>();
 
 	private ArrayList PostNPCID = new ArrayList();
 	private ArrayList PostNPCLV = new ArrayList();
@@ -92,7 +92,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	private int yCount = 4;
 
 	private Vector3 MenuScale = Vector3.one;
-	public BriterenCalcIconRowArea briterenCalcIconRowArea = new BriterenCalcIconRowArea();
+	public GoeCalcIconRowArea briterenCalcIconRowArea = new GoeCalcIconRowArea();
 	private Vector3 velocity = Vector3.zero;
 	private Vector3 MovePos;
 	private Vector3 ListDefaultPos = new Vector3(-420.0f, -56.0f, -50.0f);
@@ -178,12 +178,12 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 		// The layout has to be updated for the current screen orientation before the frames fill
 		// their labels.
-		UpgradeFrame.ChangeScreenRotation(BriterenSceneManager.Instance.ScreenAcpect);
+		UpgradeFrame.ChangeScreenRotation(GoeSceneManager.Instance.ScreenAcpect);
 		NPCEquipChange.ChangeScreenRotation();
 		
 		// This is a local gold balance, debited per level-up and reconciled with the server only
 		// when leaving.
-		NowGold = BriterenUserStatusManager.Instance.GetGold();
+		NowGold = GoeUserStatusManager.Instance.GetGold();
 		UpgradeFrame.SetGoldLabel(NowGold);
 		
 		EraseScene();
@@ -222,7 +222,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		}
 
 		StopCoroutine("CreateNPCList");
-		BriterenSceneManager.Instance.FinSceneRelease();
+		GoeSceneManager.Instance.FinSceneRelease();
 	}
 		
 	public IEnumerator StartDrawScene()
@@ -236,34 +236,34 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		// The screen is being entered from another screen that asked to open a specific companion.
 		// The LV-up coroutine, with skip set, finishes synchronously, and SceneType is then moved
 		// to EQUIP before the equip check, because ErrorDialog resets it to LVUP on failure.
-		if(BriterenDynamicStatusManager.Instance.NextAddScene==BriterenSceneManager.SCENE.MEMBER_UPGRADE && BriterenDynamicStatusManager.Instance.MixedItemCategory!=0)
+		if(GoeDynamicStatusManager.Instance.NextAddScene==GoeSceneManager.SCENE.MEMBER_UPGRADE && GoeDynamicStatusManager.Instance.MixedItemCategory!=0)
 		{
-			BriterenDynamicStatusManager.Instance.NextAddScene = BriterenSceneManager.SCENE.STAGE_SELECT;
-			NowIndex = GetListIndex(BriterenDynamicStatusManager.Instance.MixedItemCategory);			
+			GoeDynamicStatusManager.Instance.NextAddScene = GoeSceneManager.SCENE.STAGE_SELECT;
+			NowIndex = GetListIndex(GoeDynamicStatusManager.Instance.MixedItemCategory);			
 			SceneType = SCENE_TYPE.LVUP;
 			StartCoroutine(ChangeLVUPScene(true));
 			SceneType = SCENE_TYPE.EQUIP;
 			if (CheckNPCEquipChange()==false)
 			{//エラーの為通常画面
-				BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+				GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
 			}
 			StartCoroutine(ChangeEquipScene(true));
-			BriterenDynamicStatusManager.Instance.MixedItemCategory = 0;
+			GoeDynamicStatusManager.Instance.MixedItemCategory = 0;
 		}
-		else if(BriterenDynamicStatusManager.Instance.NextAddScene==BriterenSceneManager.SCENE.MEMBER_UPGRADE && BriterenDynamicStatusManager.Instance.MemberPlusUpGradeCharaID!=0)
+		else if(GoeDynamicStatusManager.Instance.NextAddScene==GoeSceneManager.SCENE.MEMBER_UPGRADE && GoeDynamicStatusManager.Instance.MemberPlusUpGradeCharaID!=0)
 		{
-			BriterenDynamicStatusManager.Instance.NextAddScene = BriterenSceneManager.SCENE.STAGE_SELECT;
-			NowIndex = GetListIndex(BriterenDynamicStatusManager.Instance.MemberPlusUpGradeCharaID);
+			GoeDynamicStatusManager.Instance.NextAddScene = GoeSceneManager.SCENE.STAGE_SELECT;
+			NowIndex = GetListIndex(GoeDynamicStatusManager.Instance.MemberPlusUpGradeCharaID);
 			SceneType = SCENE_TYPE.LVUP;
 			StartCoroutine(ChangeLVUPScene(true));
-			BriterenDynamicStatusManager.Instance.MemberPlusUpGradeCharaID = 0;
-			BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-			WaitBackEffectFunctionFromOther(BriterenDynamicStatusManager.Instance.FadeTime);
+			GoeDynamicStatusManager.Instance.MemberPlusUpGradeCharaID = 0;
+			GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+			WaitBackEffectFunctionFromOther(GoeDynamicStatusManager.Instance.FadeTime);
 		}
 		else
 		{
-			BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-			WaitBackEffectFunctionFromOther(BriterenDynamicStatusManager.Instance.FadeTime);
+			GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+			WaitBackEffectFunctionFromOther(GoeDynamicStatusManager.Instance.FadeTime);
 		}
 	}
 	
@@ -271,7 +271,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	private void SetSelectNPC()
 	{
 		SelectNPCList.Clear();
-		BriterenDeckInfo[] info = BriterenUserStatusManager.Instance.GetDeckInfo();
+		GoeDeckInfo[] info = GoeUserStatusManager.Instance.GetDeckInfo();
 		for(int i=0; i<info.Length; i++)
 		{
 			for(int j=0; j<info[i].NpcIDs.Length; j++)
@@ -290,32 +290,32 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	//全てのキャラをリストに登録
 	private void CheckNPC()
 	{
-		BriterenTableData sData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData sData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 				
-		for(int i=0; i<BriterenDynamicStatusManager.Instance.CharacterIDList.Count; i++)
+		for(int i=0; i<GoeDynamicStatusManager.Instance.CharacterIDList.Count; i++)
 		{
-			int id = BriterenDynamicStatusManager.Instance.CharacterIDList[i];	
+			int id = GoeDynamicStatusManager.Instance.CharacterIDList[i];	
 			// 転生したら出なくなる奴の対策。転生後に変換するからこれ使わない
-			if(BriterenGenericFunction.Instance.CheckTransJobCategory(id))
+			if(GoeGenericFunction.Instance.CheckTransJobCategory(id))
 			{
 				continue;	
 			}	
 			
-			BriterenInventoryInfo Info = BriterenUserStatusManager.Instance.GetItemInfo(id);
+			GoeInventoryInfo Info = GoeUserStatusManager.Instance.GetItemInfo(id);
 			if(Info!=null)
 			{
-				BriterenNPCSortClass Class = new BriterenNPCSortClass();
+				GoeNPCSortClass Class = new GoeNPCSortClass();
 				
 				Class.ID = Info.itemId;
 				Class.JobID = Info.itemId;
 				Class.LV = Info.itemLevel;
 				Class.Sort = sData.GetIntFromId(Info.itemId, "sort");
 				// 転生
-				bool isCheckTrans = BriterenGenericFunction.Instance.CheckEqupTransJobItem(Info.itemId, Info.itemLevel);
+				bool isCheckTrans = GoeGenericFunction.Instance.CheckEqupTransJobItem(Info.itemId, Info.itemLevel);
 				// A transmigrated form is stored as a separate item at id + 600. Its level is kept
 				// in tLV, and it replaces the display id only when the equipped-weapon check
 				// passes.
-				BriterenInventoryInfo Info2 = BriterenUserStatusManager.Instance.GetItemInfo(id+600);
+				GoeInventoryInfo Info2 = GoeUserStatusManager.Instance.GetItemInfo(id+600);
 				if(Info2!=null)
 				{
 					Class.tLV = Info2.itemLevel;
@@ -334,17 +334,17 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	#endregion
 	
 	#region コールバック
-	public void RangeCallBack(BriterenRangeSpecification.TYPE type)
+	public void RangeCallBack(GoeRangeSpecification.TYPE type)
 	{
 		switch (type)
 		{
-		case BriterenRangeSpecification.TYPE.OVER_UP:
+		case GoeRangeSpecification.TYPE.OVER_UP:
 			break;
-		case BriterenRangeSpecification.TYPE.OVER_DOWN:
+		case GoeRangeSpecification.TYPE.OVER_DOWN:
 			break;
-		case BriterenRangeSpecification.TYPE.OVER_RIGHT:
+		case GoeRangeSpecification.TYPE.OVER_RIGHT:
 			break;
-		case BriterenRangeSpecification.TYPE.OVER_LEFT:
+		case GoeRangeSpecification.TYPE.OVER_LEFT:
 			break;
 		}
 	}
@@ -439,7 +439,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	}
 	
 	#region メニュー生成
-	private void CreateEnableMenu(List<BriterenNPCSortClass> list, int newStart, int newEnd, int oldStart, int oldEnd)
+	private void CreateEnableMenu(List<GoeNPCSortClass> list, int newStart, int newEnd, int oldStart, int oldEnd)
 	{								
 		int startIndex = int.MinValue;
 		int endIndex = int.MinValue;
@@ -455,7 +455,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 	}
 
-	private bool CreateIconFromIndex(int index, List<BriterenNPCSortClass> list)
+	private bool CreateIconFromIndex(int index, List<GoeNPCSortClass> list)
 	{	
 		// An icon already shown for this index is kept, which avoids duplicates when the windows
 		// overlap.
@@ -464,9 +464,9 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return false;
 		}
 
-		BriterenNPCSortClass Class = list[index];
+		GoeNPCSortClass Class = list[index];
 
-		GameObject obj = BriterenCharaIconPoolManager.Instance.CreateCharaIcon();
+		GameObject obj = GoeCharaIconPoolManager.Instance.CreateCharaIcon();
 		if(obj!=null)
 		{
 			obj.transform.parent = NPCMenuList.transform;
@@ -520,7 +520,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		NPCMenuObjectList.Remove(scr.gameObject);
 		dicNPCMenu.Remove(index);
 
-		BriterenCharaIconPoolManager.Instance.RecycleCharaIcon(scr.gameObject);
+		GoeCharaIconPoolManager.Instance.RecycleCharaIcon(scr.gameObject);
 	}
 	#endregion
 
@@ -531,8 +531,8 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 
 		for(int i=0; i<AllNPCList.Count; i++)
 		{
-			BriterenNPCSortClass Class = AllNPCList[i];
-			int attribute = BriterenDataTableManager.Instance.GetIntFromLabel("mst_npc_equip_allow_item_categories", Class.JobID, "attribute");
+			GoeNPCSortClass Class = AllNPCList[i];
+			int attribute = GoeDataTableManager.Instance.GetIntFromLabel("mst_npc_equip_allow_item_categories", Class.JobID, "attribute");
 						
 			switch(SortType)
 			{
@@ -599,24 +599,24 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	public void UpdateMask(bool _state)
 	{
-		if(BriterenMaskManager.Instance==null)
+		if(GoeMaskManager.Instance==null)
 		{
 			return;
 		}
 		
 		if(_state)
 		{
-			BriterenMaskManager.Instance.OpenMask(ma, 0.2f, 0.75f);		
+			GoeMaskManager.Instance.OpenMask(ma, 0.2f, 0.75f);		
 		}
 		else
 		{
-			BriterenMaskManager.Instance.CloseMask(ma, 0.2f);
+			GoeMaskManager.Instance.CloseMask(ma, 0.2f);
 		}
 	}
 
 	private void SetMemberUpGradeEventTicker()
 	{
-		if(BriterenDynamicStatusManager.Instance.MemberUpGradeCostOff==true)
+		if(GoeDynamicStatusManager.Instance.MemberUpGradeCostOff==true)
 		{
 			TickerRoot.SetActive(true);
 			SupporterTicker.SetupMemberUpGradeTicker();
@@ -632,12 +632,12 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	{
 		for (int i = 0; i < SortNPCList.Count; i++)
 		{
-			BriterenNPCSortClass info = SortNPCList[i];
+			GoeNPCSortClass info = SortNPCList[i];
 			if (info.JobID == id)
 			{
 				return i;
 			}
-			else if(info.JobID==BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(id))
+			else if(info.JobID==GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(id))
 			{
 				return i;
 			}
@@ -655,7 +655,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	{
 		if(isSKip==false)
 		{
-			yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+			yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 		}
 		
 		DisableNPCList();
@@ -672,7 +672,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 		if(isSKip==false)
 		{
-			BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+			GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
 		}
 	}
 	
@@ -680,10 +680,10 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	{
 		if(isSkip==false)
 		{
-			yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+			yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 		}
 		
-		BriterenNPCSortClass Class = GetSortNPCList()[NowIndex];
+		GoeNPCSortClass Class = GetSortNPCList()[NowIndex];
 		
 		LVUPPanel.enabled = false;
 		LVUPPanel.transform.localPosition = EraseOutPos;
@@ -703,8 +703,8 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 
 		HelpButton.HelpID = 17;
 		
-		BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-		WaitBackEffectFunctionFromOther(BriterenDynamicStatusManager.Instance.FadeTime);
+		GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+		WaitBackEffectFunctionFromOther(GoeDynamicStatusManager.Instance.FadeTime);
 	}
 	#endregion
 	
@@ -715,7 +715,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	/// </summary>
 	public void SetChangeNPCWeapon(int job, int id)
 	{
-		int postJob = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(job);
+		int postJob = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(job);
 		
 		if(PostWeaponNPC.IndexOf(postJob)!=-1)
 		{
@@ -735,7 +735,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		// order may have changed.
 		isWeaponChange = true;
 
-		BriterenTableData sData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData sData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		if(sData.ContainsId(id)==false)
 		{
 			return;	
@@ -745,12 +745,12 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		// equipped. The seen-flag is stored per category minus 200 and is set immediately, so it
 		// is not replayed.
 		int itemcategory = sData.GetIntFromId(id, "category");
-		if(BriterenGenericFunction.Instance.MemberTransmigrationCategoryCheck(itemcategory))
+		if(GoeGenericFunction.Instance.MemberTransmigrationCategoryCheck(itemcategory))
 		{
-			if(BriterenUserStatusManager.Instance.GetMemberTransmigrationEffectList(itemcategory-200)==false)
+			if(GoeUserStatusManager.Instance.GetMemberTransmigrationEffectList(itemcategory-200)==false)
 			{
 				DrawTransEffect = true;
-				BriterenUserStatusManager.Instance.SetMemberTransmigrationEffectList(itemcategory-200);
+				GoeUserStatusManager.Instance.SetMemberTransmigrationEffectList(itemcategory-200);
 			}			
 		}
 		
@@ -759,7 +759,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	// 変更された武器をリストに登録
 	private void UpdateSortNPCList(int job, int id)
 	{
-		BriterenNPCSortClass Class = null;
+		GoeNPCSortClass Class = null;
 		int index = 0;
 		// If no entry has a matching JobID, the loop leaves Class and index at the last element,
 		// and that element gets updated. The method returns only when the list is empty.
@@ -777,25 +777,25 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return;
 		}
 
-		BriterenTableData sData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData sData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		if (sData.ContainsId(id) == false)
 		{
-			Class.JobID = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Class.JobID);
+			Class.JobID = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Class.JobID);
 		}
 		else
 		{
 			int Category = sData.GetIntFromId(id, "category");
 			if(id==0)
 			{
-				Class.JobID = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Class.JobID);	
+				Class.JobID = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Class.JobID);	
 			}
-			else if(BriterenGenericFunction.Instance.CheckTransJobCategory(Category))
+			else if(GoeGenericFunction.Instance.CheckTransJobCategory(Category))
 			{
 				Class.JobID = Category - 200;
 			}
 			else
 			{
-				Class.JobID = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Class.JobID);
+				Class.JobID = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Class.JobID);
 			}
 		}
 		Class.ID = Class.JobID;
@@ -846,9 +846,9 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	private bool CheckNPCEquipChange()
 	{
-		BriterenNPCSortClass Class = GetSortNPCList()[NowIndex];
+		GoeNPCSortClass Class = GetSortNPCList()[NowIndex];
 
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
 		int Category = tableData.GetIntFromId(Class.JobID, "item_category_id");
 		if(Category==0)
 		{
@@ -866,16 +866,16 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			else
 			{			
 				CallBack.CallBack callback = new CallBack.CallBack(ErrorDialog);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000082, null);
+				GoePopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000082, null);
 				return false;
 			}
 		}
 
 		int LV = Class.LV;
-		if(LV<BriterenDynamicStatusManager.Instance.NPCEquipChangeLevel)
+		if(LV<GoeDynamicStatusManager.Instance.NPCEquipChangeLevel)
 		{
 			CallBack.CallBack callback = new CallBack.CallBack(ErrorDialog);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000081, null);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000081, null);
 			return false;
 		}
 		
@@ -884,7 +884,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	private void ErrorDialog(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		SceneType = SCENE_TYPE.LVUP;
 	}
 	
@@ -894,7 +894,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		{
 			SceneType = SCENE_TYPE.LIST;
 		}
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		if(RemoveShopHire==true)
 		{
 			StartCoroutine(ChangeScene());
@@ -996,7 +996,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		{
 			return;
 		}
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp()==true)
+		if(GoePopUpManager.Instance.CheckDrawPopUp()==true)
 		{
 			return;
 		}
@@ -1073,11 +1073,11 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	public void LVUPButtonTap(int index, bool isEffect)
 	{
-		BriterenNPCSortClass Class = SortNPCList[index];
+		GoeNPCSortClass Class = SortNPCList[index];
 		int id = Class.ID;
-		BriterenInventoryInfo Info = BriterenUserStatusManager.Instance.GetItemInfo(id);
-		int WeaponID = BriterenGenericFunction.Instance.GetNPCWeapon(Class.JobID, Class.LV);			
-		bool isTrans = BriterenGenericFunction.Instance.CheckTransmigrationItem(WeaponID);
+		GoeInventoryInfo Info = GoeUserStatusManager.Instance.GetItemInfo(id);
+		int WeaponID = GoeGenericFunction.Instance.GetNPCWeapon(Class.JobID, Class.LV);			
+		bool isTrans = GoeGenericFunction.Instance.CheckTransmigrationItem(WeaponID);
 	
 		// Transmigrated weapons level the separate tLV counter and use the t_npc_gold cost column.
 		// Otherwise LV and npc_gold are used.
@@ -1092,7 +1092,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		}
 		
 		long DefaultNeedGold = 0;
-		BriterenTableData tData = BriterenDataTableManager.Instance.GetTableData("levelups");
+		GoeTableData tData = GoeDataTableManager.Instance.GetTableData("levelups");
 		
 		long dnum=0;
 		if(isTrans)
@@ -1108,20 +1108,20 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 		// The cap checks run after the cost lookup. A level at the cap therefore still needs a
 		// cost row, but no gold is taken.
-		if(LV>=BriterenDynamicStatusManager.Instance.MaxCharaLV)
+		if(LV>=GoeDynamicStatusManager.Instance.MaxCharaLV)
 		{
 			CallBack.CallBack callback = new CallBack.CallBack(ErrorCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000069, null);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000069, null);
 			return;
 		}
 		// A companion may not exceed the player level plus NPCLvUpperLimit. For example, player
 		// level 30 with a limit of 10 blocks the level-up at level 40.
-		if(LV>=BriterenUserStatusManager.Instance.GetLevel()+BriterenDynamicStatusManager.Instance.NPCLvUpperLimit)
+		if(LV>=GoeUserStatusManager.Instance.GetLevel()+GoeDynamicStatusManager.Instance.NPCLvUpperLimit)
 		{			
 			ArrayList paramlist = new ArrayList();
-			paramlist.Add(BriterenDynamicStatusManager.Instance.NPCLvUpperLimit);
+			paramlist.Add(GoeDynamicStatusManager.Instance.NPCLvUpperLimit);
 			CallBack.CallBack callback = new CallBack.CallBack(ErrorCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000068, paramlist);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, callback, 20000068, paramlist);
 			return;
 		}
 
@@ -1136,7 +1136,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			}
 			
 			CallBack.CallBack callback = new CallBack.CallBack(ErrorCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, callback, id2, null);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, callback, id2, null);
 			return;
 		}
 		
@@ -1148,7 +1148,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		FinLevelUpNPC(index, Class, isTrans, isEffect);
 	}
 	
-	private void FinLevelUpNPC(int index, BriterenNPCSortClass Class, bool isTrans, bool isEffect)
+	private void FinLevelUpNPC(int index, GoeNPCSortClass Class, bool isTrans, bool isEffect)
 	{
 		if(isTrans)
 		{
@@ -1203,7 +1203,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	/// This applies a multi-level jump that was already paid elsewhere. gold replaces NowGold
 	/// outright and ngold is added to the total to be posted.
 	/// </summary>
-	public void FinLevelUpNPCOther(int index, BriterenNPCSortClass Class, bool isTrans, int _lv, long gold, long ngold)
+	public void FinLevelUpNPCOther(int index, GoeNPCSortClass Class, bool isTrans, int _lv, long gold, long ngold)
 	{
 		TotalNeedGold += ngold;
 		NowGold = gold;
@@ -1264,7 +1264,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		}		
 	}
 	
-	public void UpdateNPCMenu(int index, BriterenNPCSortClass Class)
+	public void UpdateNPCMenu(int index, GoeNPCSortClass Class)
 	{
 		if(dicNPCMenu.ContainsKey(index)==false)
 		{
@@ -1274,10 +1274,10 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		SetCharaIconInfo(scr, Class);
 	}
 	
-	private void SetCharaIconInfo(BriterenCharaIcon scr, BriterenNPCSortClass Class)
+	private void SetCharaIconInfo(BriterenCharaIcon scr, GoeNPCSortClass Class)
 	{
-		int weapon = BriterenGenericFunction.Instance.GetNPCWeapon(Class.JobID, Class.LV);
-		bool isTrans = BriterenGenericFunction.Instance.CheckTransmigrationItem(weapon);
+		int weapon = GoeGenericFunction.Instance.GetNPCWeapon(Class.JobID, Class.LV);
+		bool isTrans = GoeGenericFunction.Instance.CheckTransmigrationItem(weapon);
 		int lv = 0;
 		if(isTrans)
 		{
@@ -1325,19 +1325,19 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		WaitBackEffectFunctionFromOther(0.31f);
 	}
 
-	private IEnumerator UpdateChangeStatus(BriterenNPCSortClass Class, bool isTrans)
+	private IEnumerator UpdateChangeStatus(GoeNPCSortClass Class, bool isTrans)
 	{
 		string text = string.Empty;
-		string name = BriterenDataTableManager.Instance.GetText(4000133);
-		BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("itemdatas");
-		name = name.Replace("%s", BriterenDataTableManager.Instance.GetText(tdata.GetIntFromId(Class.ID, "text")));
+		string name = GoeDataTableManager.Instance.GetText(4000133);
+		GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("itemdatas");
+		name = name.Replace("%s", GoeDataTableManager.Instance.GetText(tdata.GetIntFromId(Class.ID, "text")));
 
 		text = name;
 		
 		if(UpgradeFrame.ChangeItem==true)
 		{
-			string Item = BriterenDataTableManager.Instance.GetText(4000134);
-			Item = Item.Replace("%s", BriterenDataTableManager.Instance.GetText(tdata.GetIntFromId(UpgradeFrame.OldItemID, "text")));
+			string Item = GoeDataTableManager.Instance.GetText(4000134);
+			Item = Item.Replace("%s", GoeDataTableManager.Instance.GetText(tdata.GetIntFromId(UpgradeFrame.OldItemID, "text")));
 			text = text+ "\n"+Item;
 			UpgradeFrame.ChangeItem = false;
 		}
@@ -1354,11 +1354,11 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 				LV = Class.LV;
 			}
 			
-			int ItemID = BriterenGenericFunction.Instance.GetNPCWeapon(Class.JobID, LV);				
-			string Skill = BriterenDataTableManager.Instance.GetText(4000135);
+			int ItemID = GoeGenericFunction.Instance.GetNPCWeapon(Class.JobID, LV);				
+			string Skill = GoeDataTableManager.Instance.GetText(4000135);
 			// skillID is computed but not used when building the text.
 			int skillID = Class.ID*100+1;
-			Skill = Skill.Replace("%s", BriterenGenericFunction.Instance.GetSkillName(Class.JobID, ItemID));
+			Skill = Skill.Replace("%s", GoeGenericFunction.Instance.GetSkillName(Class.JobID, ItemID));
 			Skill = Skill.Replace("%d", UpgradeFrame.OldSkillLV.ToString());
 			text = text+"\n"+Skill;
 			UpgradeFrame.ChangeSkill = false;
@@ -1386,7 +1386,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		SceneType = SCENE_TYPE.BACK;
 		if(PostNPCID.Count!=0 || PostWeaponNPC.Count!=0)
 		{
-			long nowGold = BriterenUserStatusManager.Instance.GetGold();
+			long nowGold = GoeUserStatusManager.Instance.GetGold();
 			// The gold is re-read from the user status here because the local NowGold was only
 			// debited locally. If the queued total now exceeds it, nothing is posted, and
 			// ErrorCallBack then leaves the scene with RemoveShopHire set.
@@ -1395,14 +1395,14 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 				RemoveShopHire = true;
 				int type = 20000000;
 				CallBack.CallBack callback = new CallBack.CallBack(ErrorCallBack);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, callback, type, null);
+				GoePopUpManager.Instance.CreateDialog(DialogType.OK, callback, type, null);
 				return;
 			}
 			
 			CallBack.NetWorkCallBack post = new CallBack.NetWorkCallBack(FinLevelUpNPCPost);
 			// Only the gold total and the net remainder are sent; the server call is made only
 			// when at least one level-up or weapon change is queued.
-			GalreBexVariable.Instance.LevelUPNPC(TotalNeedGold, nowGold-TotalNeedGold, PostNPCID, PostNPCLV, PostWeaponNPC, PostWeaponID, BriterenDynamicStatusManager.Instance.MemberUpGradeCostOffValGM, post);
+			GalreBexVariable.Instance.LevelUPNPC(TotalNeedGold, nowGold-TotalNeedGold, PostNPCID, PostNPCLV, PostWeaponNPC, PostWeaponID, GoeDynamicStatusManager.Instance.MemberUpGradeCostOffValGM, post);
 		}
 		else
 		{
@@ -1412,20 +1412,20 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	private void FinLevelUpNPCPost(GalreBex.ErrorCode eCode)
 	{		
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		for(int i=0; i<PostNPCID.Count; i++)
 		{
 			int npcId = (int)PostNPCID[i];
-			if(BriterenGenericFunction.Instance.CheckTransJobCategory(npcId))
+			if(GoeGenericFunction.Instance.CheckTransJobCategory(npcId))
 			{
-				BriterenInventoryInfo npcItem = BriterenUserStatusManager.Instance.GetItemInfo(npcId);
+				GoeInventoryInfo npcItem = GoeUserStatusManager.Instance.GetItemInfo(npcId);
 				if(npcItem!=null)
 				{
 					// The condition enum is offset from the NPC id. For example, npcId 601 maps to
 					// condition 1101 and 602 maps to 1102.
-					BriterenQuestAchievementManagerParamater.QuestAchievementCondition condition = (BriterenQuestAchievementManagerParamater.QuestAchievementCondition)(1101+(npcId-600-1));
+					GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = (GoeQuestAchievementManagerParamater.QuestAchievementCondition)(1101+(npcId-600-1));
 					
-					bool isStatusUp = BriterenQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, npcItem.itemLevel, BriterenQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+					bool isStatusUp = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, npcItem.itemLevel, GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
 				}
 			}
 			else if (tableData.ContainsId(npcId))
@@ -1438,23 +1438,23 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 					continue;
 				}
 				
-				BriterenInventoryInfo npcItem = BriterenUserStatusManager.Instance.GetItemInfo(npcId);
+				GoeInventoryInfo npcItem = GoeUserStatusManager.Instance.GetItemInfo(npcId);
 				if(npcItem!=null)
 				{
 					// For example, npcId 1 maps to condition 501 and npcId 5 maps to 505.
-					BriterenQuestAchievementManagerParamater.QuestAchievementCondition condition = (BriterenQuestAchievementManagerParamater.QuestAchievementCondition)(501 + npcId - 1);
+					GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = (GoeQuestAchievementManagerParamater.QuestAchievementCondition)(501 + npcId - 1);
 					
-					bool isStatusUp = BriterenQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, npcItem.itemLevel, BriterenQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+					bool isStatusUp = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, npcItem.itemLevel, GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
 				}
 			}
 		}
 		
-		BriterenQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(null);
+		GoeQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(null);
 		
 		// The level queues and the gold counters are reset whatever eCode is. The weapon queues
 		// are not cleared here.
 		TotalNeedGold = 0;
-		NowGold = BriterenUserStatusManager.Instance.GetGold();
+		NowGold = GoeUserStatusManager.Instance.GetGold();
 
 		PostNPCID.Clear();
 		PostNPCLV.Clear();
@@ -1473,31 +1473,31 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 
 	private void UpdateDeckInfo()
 	{
-		BriterenDeckInfo[] Infos = BriterenUserStatusManager.Instance.GetDeckInfo();
+		GoeDeckInfo[] Infos = GoeUserStatusManager.Instance.GetDeckInfo();
 		for(int i=0; i<Infos.Length; i++)
 		{
 			CheckChangeTransJob(Infos[i]);
 		}
 
 		// The temporary deck copy is converted as well, so it matches the stored decks.
-		Infos = BriterenDynamicStatusManager.Instance.TempDeckInfo;
+		Infos = GoeDynamicStatusManager.Instance.TempDeckInfo;
 		for(int i=0; i<Infos.Length; i++)
 		{
 			CheckChangeTransJob(Infos[i]);
 		}
 		
-		BriterenCharacterInfo Info = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo();
+		GoeCharacterInfo Info = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
 		CheckChangeTransJobCurrent(Info);
 		// partyNpcIds is changed in place and then written back explicitly.
-		BriterenUserStatusManager.Instance.SetPlayerCharacterInfo(Info);
+		GoeUserStatusManager.Instance.SetPlayerCharacterInfo(Info);
 	}
 	
-	private void CheckChangeTransJobCurrent(BriterenCharacterInfo Info)
+	private void CheckChangeTransJobCurrent(GoeCharacterInfo Info)
 	{
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("itemdatas");		
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");		
 		for(int i=0; i<Info.partyNpcIds.Length; i++)
 		{
-			BriterenNPCWeaponClass.NPCWeaponStr NpcWeaponData = BriterenUserStatusManager.Instance.GetNPCWeaponInfo(Info.partyNpcIds[i]); 
+			GoeNPCWeaponClass.NPCWeaponStr NpcWeaponData = GoeUserStatusManager.Instance.GetNPCWeaponInfo(Info.partyNpcIds[i]); 
 
 			if(NpcWeaponData==null)
 			{
@@ -1508,14 +1508,14 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			{
 				// A weapon id of 0 or below means no weapon, so the slot falls back to the normal
 				// job id. Weapon ids missing from the table leave the slot unchanged.
-				Info.partyNpcIds[i] = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.partyNpcIds[i]);
+				Info.partyNpcIds[i] = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.partyNpcIds[i]);
 			}
 			else if(tableData.ContainsId(id))
 			{
 				int category = tableData.GetIntFromId(id, "category");
-				if(BriterenGenericFunction.Instance.CheckTransJobCategory(category))
+				if(GoeGenericFunction.Instance.CheckTransJobCategory(category))
 				{
-					if(BriterenGenericFunction.Instance.CheckTransJobCategory(Info.partyNpcIds[i]))
+					if(GoeGenericFunction.Instance.CheckTransJobCategory(Info.partyNpcIds[i]))
 					{
 						continue;
 					}
@@ -1526,19 +1526,19 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 				}
 				else
 				{
-					Info.partyNpcIds[i] = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.partyNpcIds[i]);				
+					Info.partyNpcIds[i] = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.partyNpcIds[i]);				
 				}
 			}
 		}
 	}
 	
 	
-	private void CheckChangeTransJob(BriterenDeckInfo Info)
+	private void CheckChangeTransJob(GoeDeckInfo Info)
 	{
-		BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("itemdatas");		
+		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");		
 		for(int i=0; i<Info.NpcIDs.Length; i++)
 		{
-			BriterenNPCWeaponClass.NPCWeaponStr NpcWeaponData = BriterenUserStatusManager.Instance.GetNPCWeaponInfo(Info.NpcIDs[i]); 
+			GoeNPCWeaponClass.NPCWeaponStr NpcWeaponData = GoeUserStatusManager.Instance.GetNPCWeaponInfo(Info.NpcIDs[i]); 
 
 			if(NpcWeaponData==null)
 			{
@@ -1547,14 +1547,14 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			int id = NpcWeaponData.Weapon;
 			if(id<=0)
 			{
-				Info.NpcIDs[i] = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.NpcIDs[i]);
+				Info.NpcIDs[i] = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.NpcIDs[i]);
 			}
 			else if(tableData.ContainsId(id))
 			{
 				int category = tableData.GetIntFromId(id, "category");
-				if(BriterenGenericFunction.Instance.CheckTransJobCategory(category))
+				if(GoeGenericFunction.Instance.CheckTransJobCategory(category))
 				{
-					if(BriterenGenericFunction.Instance.CheckTransJobCategory(Info.NpcIDs[i]))
+					if(GoeGenericFunction.Instance.CheckTransJobCategory(Info.NpcIDs[i]))
 					{
 						continue;
 					}
@@ -1562,7 +1562,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 				}
 				else
 				{
-					Info.NpcIDs[i] = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.NpcIDs[i]);				
+					Info.NpcIDs[i] = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(Info.NpcIDs[i]);				
 				}
 			}
 		}
@@ -1604,7 +1604,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	private IEnumerator ChangeListScene()
 	{
-		yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+		yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 		
 		LVUPPanel.enabled = false;
 		LVUPPanel.transform.localPosition = EraseOutPos;
@@ -1626,7 +1626,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			WeaponChangeResetCreateNPCList();
 		}
 		
-		BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+		GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
 	}
 	
 	public void TapEquipBackButton()
@@ -1648,7 +1648,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	
 	private IEnumerator ChangeLVUPScene_Equip()
 	{
-		yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+		yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 		
 		EquipPanel.enabled = false;
 		EquipPanel.transform.localPosition = new Vector3(-5000.0f, 0.0f, 0.0f);
@@ -1673,7 +1673,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 		HelpButton.HelpID = 16;
 		
-		BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+		GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
 	}
 	
 	private IEnumerator StartDrawTransEffect()
@@ -1696,7 +1696,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		yield return new WaitForSeconds(1.0f);
 		
 		TransMaskSprite.enabled = true;
-		BriterenMaskManager.Instance.OpenMask(Transma, 1.0f, 1.0f, Color.white);
+		GoeMaskManager.Instance.OpenMask(Transma, 1.0f, 1.0f, Color.white);
 
 		StartCoroutine(StartKakuseiSpriteEffect(1.8f, TransKakuseiSpriteA, TransKakuseiTweenA, TransKakuseiTweenA2));
 		StartCoroutine(StartKakuseiSpriteEffect(2.3f, TransKakuseiSpriteB, TransKakuseiTweenB, TransKakuseiTweenB2));
@@ -1729,7 +1729,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			yield return new WaitForSeconds(kakuseiSpriteWaitTime-loadTime);
 		}
 		
-		BriterenMaskManager.Instance.CloseMask(Transma, 1.0f, Color.white);
+		GoeMaskManager.Instance.CloseMask(Transma, 1.0f, Color.white);
 
 		StartCoroutine(EndKakuseiSpriteEffect(0.3f, TransKakuseiSpriteA, TransKakuseiTweenA, TransKakuseiTweenA2));
 		StartCoroutine(EndKakuseiSpriteEffect(0.3f, TransKakuseiSpriteB, TransKakuseiTweenB, TransKakuseiTweenB2));
@@ -1763,7 +1763,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 		if (string.IsNullOrEmpty(kakuseiSpriteSound) == false)
 		{
-			BriterenSoundManager2.Instance.PlayPresetSe(kakuseiSpriteSound, 1.0f, 1.0f);
+			GoeSoundManager2.Instance.PlayPresetSe(kakuseiSpriteSound, 1.0f, 1.0f);
 		}
 
 		yield return new WaitForSeconds(0.2f);
@@ -1793,7 +1793,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	{
 		for(int i=0; i<NPCMenuObjectList.Count; i++)
 		{
-			BriterenCharaIconPoolManager.Instance.RecycleCharaIcon(NPCMenuObjectList[i]);
+			GoeCharaIconPoolManager.Instance.RecycleCharaIcon(NPCMenuObjectList[i]);
 		}
 		NPCMenuObjectList.Clear();
 		NPCMenuScriptList.Clear();
@@ -1802,7 +1802,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			
 	private IEnumerator ChangeScene()
 	{
-		yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+		yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 
 		// These coroutines are started by name, so they must be stopped by name before the pooled
 		// icons are recycled.
@@ -1813,12 +1813,12 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		RecycleMenu();
 		NPCEquipChange.RecyclingIcon();
 		
-		if(BriterenDynamicStatusManager.Instance.NextAddScene == BriterenSceneManager.SCENE.MEMBER_UPGRADE)
+		if(GoeDynamicStatusManager.Instance.NextAddScene == GoeSceneManager.SCENE.MEMBER_UPGRADE)
 		{
-			BriterenDynamicStatusManager.Instance.NextAddScene = BriterenSceneManager.SCENE.MEMBER_CHANGE;
+			GoeDynamicStatusManager.Instance.NextAddScene = GoeSceneManager.SCENE.MEMBER_CHANGE;
 		}
 		
-		BriterenSceneManager.Instance.RemoveScene();
+		GoeSceneManager.Instance.RemoveScene();
 	}
 	#endregion
 
@@ -1890,7 +1890,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return;
 		}
 		
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp()==true)
+		if(GoePopUpManager.Instance.CheckDrawPopUp()==true)
 		{
 			return;
 		}
@@ -1914,7 +1914,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return;
 		}
 		
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp()==true)
+		if(GoePopUpManager.Instance.CheckDrawPopUp()==true)
 		{
 			return;
 		}
@@ -1934,7 +1934,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return;
 		}
 		
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp()==true)
+		if(GoePopUpManager.Instance.CheckDrawPopUp()==true)
 		{
 			return;
 		}
@@ -1954,7 +1954,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return;
 		}
 		
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp()==true)
+		if(GoePopUpManager.Instance.CheckDrawPopUp()==true)
 		{
 			return;
 		}
@@ -1973,7 +1973,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		MovePos = NPCMenuList.transform.localPosition;
 		// The flick target is the flick delta scaled by a configurable ratio. Update eases toward
 		// it and stops within 0.001 units.
-		MovePos.y += pos.y*BriterenDynamicStatusManager.Instance.EquipListFlickRatioY;
+		MovePos.y += pos.y*GoeDynamicStatusManager.Instance.EquipListFlickRatioY;
 	}
 	
 	private void inputBackButtonEvent()
@@ -1989,7 +1989,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			return;
 		}
 		
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp()==true)
+		if(GoePopUpManager.Instance.CheckDrawPopUp()==true)
 		{
 			return;
 		}
@@ -1998,7 +1998,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		{
 			if(nowDrawTransEffect==false)
 			{
-				BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
+				GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
 			}
 		}
 		
@@ -2034,7 +2034,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		NowIndex = index;
 	}
 	
-	public List<BriterenNPCSortClass> GetSortNPCList()
+	public List<GoeNPCSortClass> GetSortNPCList()
 	{
 		return SortNPCList;
 	}
@@ -2062,7 +2062,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 	#endregion
 	
 	#region 比較用関数
-	private static int CompareByNPCSortID(BriterenNPCSortClass x, BriterenNPCSortClass y)
+	private static int CompareByNPCSortID(GoeNPCSortClass x, GoeNPCSortClass y)
 	{
 		// Null entries sort first.
 		if (x == null && y == null)
@@ -2091,7 +2091,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		return 0;
 	}
 	
-	private static int CompareByNPCLV(BriterenNPCSortClass x, BriterenNPCSortClass y)
+	private static int CompareByNPCLV(GoeNPCSortClass x, GoeNPCSortClass y)
 	{
 		if (x == null && y == null)
 		{

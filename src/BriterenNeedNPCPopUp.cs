@@ -32,7 +32,7 @@ public UnityEngine.BoxCollider[] bCollider;
 	/// ステージ選択
 	/// </summary>
 
-public BriterenStageSelectManager sManager;
+public GoeStageSelectManager sManager;
 	/// <summary>
 	/// ポップアップ
 	/// </summary>
@@ -90,31 +90,31 @@ public void DisabledNeedNPCPopUp() {
 
 public void SetUp( int _npc ) {
 		// NPC names are stored in the text table at the NPC ID plus 100, so NPC 5 reads text 105.
-		string _npcName = BriterenDataTableManager.Instance.GetText(_npc + 100);
-		this.NPCLabel.text = BriterenDataTableManager.Instance.GetText(2002075).Replace("%s", "[ff9600]" + _npcName + "[-]");
-		BriterenTableData _tStageData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
-		int selectStageId = BriterenDynamicStatusManager.Instance.SelectStageID;
+		string _npcName = GoeDataTableManager.Instance.GetText(_npc + 100);
+		this.NPCLabel.text = GoeDataTableManager.Instance.GetText(2002075).Replace("%s", "[ff9600]" + _npcName + "[-]");
+		GoeTableData _tStageData = GoeDataTableManager.Instance.GetTableData("stagedatas");
+		int selectStageId = GoeDynamicStatusManager.Instance.SelectStageID;
 		this.InfoLabel.text = string.Empty;
 		// A stage missing from stagedatas leaves the info label empty rather than failing the
 		// lookup.
 		if ( _tStageData.ContainsId(selectStageId) ) {
 			int text_id = _tStageData.GetIntFromId(selectStageId, "event_stage_text");
-			this.InfoLabel.text = BriterenDataTableManager.Instance.GetText(text_id);
+			this.InfoLabel.text = GoeDataTableManager.Instance.GetText(text_id);
 		}
-		System.Collections.ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+		System.Collections.ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
 		foreach ( System.Collections.Hashtable obj in stageEventData ) {
 			int stageId = (int)obj["stage_id"];
 			int eventType = (int)obj["event_type"];
 			// Only the first entry for the selected stage with event type 4 is used; time_limit
 			// must be present or the unboxing cast fails.
-			if ( stageId == BriterenDynamicStatusManager.Instance.SelectStageID && eventType == 4 ) {
+			if ( stageId == GoeDynamicStatusManager.Instance.SelectStageID && eventType == 4 ) {
 				int limitTime = (int)obj["time_limit"];
 				// Falls back to 60 when the entry carries no event_playtime.
 				int num =60;
 				if ( obj.ContainsKey("event_playtime") ) {
 					num = (int)obj["event_playtime"];
 				}
-				string text = BriterenDataTableManager.Instance.GetText(2002105);
+				string text = GoeDataTableManager.Instance.GetText(2002105);
 				text = text.Replace("%d0", limitTime.ToString());
 				text = text.Replace("%d1", num.ToString());
 				InfoLabel.text += "\n";
@@ -123,14 +123,14 @@ public void SetUp( int _npc ) {
 			}
 		}
 		// キャラアイコン設定
-		BriterenCharacterInfo playerCharacterInfo = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo();
+		GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
 		// Slot 0 is the player; slots 1 to 4 read partyNpcIds 0 to 3, so CharaIcon needs at least
 		// five entries and partyNpcIds at least four.
 		this.CharaIcon[0].SetLevel(playerCharacterInfo.charaLevel);
 		this.CharaIcon[0].SetIconJob(playerCharacterInfo.charaJob, false);
 		this.CharaIcon[0].SetIconFrame(1);
 		for ( int i = 1; i < 5; i++ ) {
-			BriterenInventoryInfo itemInfo = BriterenUserStatusManager.Instance.GetItemInfo(playerCharacterInfo.partyNpcIds[i - 1]);
+			GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(playerCharacterInfo.partyNpcIds[i - 1]);
 			this.CharaIcon[i].SetLevel(itemInfo.itemLevel);
 			this.CharaIcon[i].SetIconJob(playerCharacterInfo.partyNpcIds[i - 1], true);
 		}
@@ -143,10 +143,10 @@ public void SetUp( int _npc ) {
 public void TapOKButton() {
 		// A null item means the required companion is not owned; the error dialog's callback then
 		// closes the pop-up back to stage selection.
-		BriterenInventoryInfo itemInfo = BriterenUserStatusManager.Instance.GetItemInfo(this.sManager.StageNeedNPC);
+		GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(this.sManager.StageNeedNPC);
 		if ( itemInfo == null ) {
 			CallBack.CallBack pointer = new CallBack.CallBack(CloseNeedNPCError);
-			BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, pointer, 20000058, null);
+			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, pointer, 20000058, null);
 		} else {
 			// A nonzero coin cost sends the player to coin confirmation first, otherwise straight
 			// to helper selection.
@@ -188,7 +188,7 @@ private System.Collections.IEnumerator CloseNeedPopUp( bool isSelectStage ) {
     /// <param name="Type">CallBackTypeタイプ</param>
 
 private void CloseNeedNPCError( NorvaLix.CallBackType Type ) {
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		StartCoroutine(CloseNeedPopUp(true));
 	}
 }

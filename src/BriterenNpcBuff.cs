@@ -205,7 +205,7 @@ public class BriterenNpcBuff
 		string result = string.Empty;
 
 		// The table manager must exist; this is not null-checked.
-		result = BriterenDataTableManager.Instance.GetText(textId);
+		result = GoeDataTableManager.Instance.GetText(textId);
 		if(Type == Types.AntiAir)	// 迎撃システムの場合は、装備武器に応じて %n を置き換える
 		{
 			string wpnName = GetEquipWeaponName();
@@ -231,7 +231,7 @@ public class BriterenNpcBuff
 	/// <returns></returns>
 	private string GetEquipWeaponName()
 	{
-		string name = BriterenDataTableManager.Instance.GetItemNameFromID(EquipID);
+		string name = GoeDataTableManager.Instance.GetItemNameFromID(EquipID);
 		return name;
 	}
 	

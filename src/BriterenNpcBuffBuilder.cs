@@ -52,7 +52,7 @@ public sealed class BriterenNpcBuffBuilder
 			// 初号機
 			case (int)BriterenOrganizedJob2.EVA01:
 				{
-					BriterenEva1stPlayerBattleController eva = pbc as BriterenEva1stPlayerBattleController;
+					GoeEva1stPlayerBattleController eva = pbc as GoeEva1stPlayerBattleController;
 					// EVA01 gets no buff while in rampage mode, even if the rifle is equipped.
 					if (eva != null && !eva.IsRampageMode())
 					{
@@ -149,7 +149,7 @@ public sealed class BriterenNpcBuffBuilder
 				result.charaNpcFlag = pbc.charaNpcFlag;
 
 				// コラボキャラは ヒロイン扱い
-				bool isCollabo = BriterenDataTableManager.Instance.IsCollaborationCharacterByNpcEquipItemCategories(result.JobID);
+				bool isCollabo = GoeDataTableManager.Instance.IsCollaborationCharacterByNpcEquipItemCategories(result.JobID);
 				if ( isCollabo )
 				{
 					// Collaboration characters are always shown as heroines, whatever flag the
@@ -192,7 +192,7 @@ public sealed class BriterenNpcBuffBuilder
 			return null;
 
 		//ブレーカーステージ専用金策 
-		BriterenTableData	juz	= BriterenDataTableManager.Instance.GetTableData("mst_extra_coin_buff");
+		GoeTableData	juz	= GoeDataTableManager.Instance.GetTableData("mst_extra_coin_buff");
 		if (juz == null)
 			return null;
 
@@ -203,22 +203,22 @@ public sealed class BriterenNpcBuffBuilder
 		if (pbc.IsFriend())
 		{
 			// フレンドのスキルレベルが設定されている場合はその値を採用する
-			if (BriterenDynamicStatusManager.Instance.BattleData != null)
+			if (GoeDynamicStatusManager.Instance.BattleData != null)
 			{
 				// Friends use plus value 0 and the friend skill level, but only when battle data
 				// exists; otherwise the defaults of level 1 and plus 1 apply.
 				jobPlusNum = 0;	//	survive_job_plusによる最大値が１だったので
-				skillLevel = BriterenDynamicStatusManager.Instance.BattleData.GetFriendSkillLevel();
+				skillLevel = GoeDynamicStatusManager.Instance.BattleData.GetFriendSkillLevel();
 			}
 		}
 		// ユーザー所持の場合
 		else
 		{
 			// ユーザーのステータスデータより算出する
-			BriterenInventoryInfo playerCharaInfo = BriterenUserStatusManager.Instance.GetItemInfo(pbc.GetJob());
+			GoeInventoryInfo playerCharaInfo = GoeUserStatusManager.Instance.GetItemInfo(pbc.GetJob());
 			if (playerCharaInfo != null)
 			{
-				skillLevel			= BriterenDataTableManager.Instance.GetIntFromLabel("levelups", playerCharaInfo.itemLevel, "npc_skilllv");
+				skillLevel			= GoeDataTableManager.Instance.GetIntFromLabel("levelups", playerCharaInfo.itemLevel, "npc_skilllv");
 				// The plus value is the count owned minus one, clamped to 0..11. For example,
 				// owning 3 gives a plus value of 2.
 				jobPlusNum			= playerCharaInfo.itemNum - 1;	// 性能補正値は 所持数 -1で算出する
@@ -243,7 +243,7 @@ public sealed class BriterenNpcBuffBuilder
 		//【魔法少女まどか☆マギカ】ステージスキルの効果が更新されないバグ修正
 		result.JobID = pbc.GetJob();
 		// コインは npc_only でUI表記を区別する
-		BriterenTableData table = BriterenDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
+		GoeTableData table = GoeDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
 		// This table is not null-checked here, unlike in the deck effect constructor.
 		int	npcOnly	= table.GetIntFromId(result.JobID, "npc_only");
 		if (npcOnly == 1)
@@ -291,7 +291,7 @@ public sealed class BriterenNpcBuffBuilder
 		result.charaName	= pbc.charaName;
 		
 		// 同じキャラはバフを適用しない
-		System.Collections.Generic.List<BriterenNpcBuff> playerBuff = BriterenDynamicStatusManager.Instance.BattleData.NpcBuffs;
+		System.Collections.Generic.List<BriterenNpcBuff> playerBuff = GoeDynamicStatusManager.Instance.BattleData.NpcBuffs;
 		for (int i = 0; i < playerBuff.Count; i++)
 		{
 			if (playerBuff[i] == null)
@@ -301,7 +301,7 @@ public sealed class BriterenNpcBuffBuilder
 			if (playerBuff[i].OwnerJobID == pbc.GetJob())
 			{
 				// 同キャラクターの場合  サブ効果が重複しないようにキャラステ効果から外す（サブの通常攻撃時に発動する）
-				BriterenDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.Add(result);
+				GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.Add(result);
 				return null;
 			}
 		}

@@ -28,7 +28,7 @@ public class BriterenNumaWaterLevel : MonoBehaviour {
 	private int					nowNumaWaterLevelIndex			= -1;
 	public Transform[]			numaWaterTransforms;
 	public BriterenStageHitArea[]	numaHitAreas;
-	public BriterenFloatingObject[]	floatingObjects;
+	public GoeFloatingObject[]	floatingObjects;
 	/// <summary>
 	/// Counts overlapping hit-area contacts per player, so leaving one of two areas keeps the
 	/// player inside.
@@ -60,7 +60,7 @@ public class BriterenNumaWaterLevel : MonoBehaviour {
 			}
 		}
 
-		floatingObjects	= GetComponentsInChildren<BriterenFloatingObject>();
+		floatingObjects	= GetComponentsInChildren<GoeFloatingObject>();
 	}
 
 	public void Init( int waveIndex ) {
@@ -118,7 +118,7 @@ public class BriterenNumaWaterLevel : MonoBehaviour {
 		}
 		if( floatingObjects != null ) {
 			for( int ii = 0; ii < floatingObjects.Length; ii++ ) {
-				BriterenFloatingObject	fo	= floatingObjects[ ii ];
+				GoeFloatingObject	fo	= floatingObjects[ ii ];
 				if( fo != null ) {
 					fo.waterLevel	= level;
 				}
@@ -146,7 +146,7 @@ public class BriterenNumaWaterLevel : MonoBehaviour {
 		if( floatingObjects != null && floatingObjects.Length > 0 ) {
 			int[]	fles	= new int[ floatingObjects.Length ];
 			for( int ii = 0; ii < floatingObjects.Length; ii++ ) {
-				BriterenFloatingObject	fo		= floatingObjects[ ii ];
+				GoeFloatingObject	fo		= floatingObjects[ ii ];
 				if( fo ) {
 					fles[ ii ]		= ( int )( fo.transform.position.y * 100 );
 				} else {
@@ -176,7 +176,7 @@ public class BriterenNumaWaterLevel : MonoBehaviour {
 		if( floatingObjects != null && floatingObjects.Length > 0 ) {
 			int[]	fles	= NorvaLixResume.Instance.RecoveryIntArray( ht, attrName + "floatingObjectsY" );
 			for( int ii = 0; ii < floatingObjects.Length; ii++ ) {
-				BriterenFloatingObject	fo		= floatingObjects[ ii ];
+				GoeFloatingObject	fo		= floatingObjects[ ii ];
 				if( fo ) {
 					// Saved arrays shorter than the current object list leave extra objects
 					// untouched.
@@ -199,7 +199,7 @@ public class BriterenNumaWaterLevel : MonoBehaviour {
 		if( other.attachedRigidbody != null ) {
 			// プレイヤーキャラかどうかを判定.
 			int				uid			= other.attachedRigidbody.gameObject.GetInstanceID();
-			NorvaLixController2	bc			= BriterenSkillPoolManager.Instance.GetBattleController( uid );
+			NorvaLixController2	bc			= GoeSkillPoolManager.Instance.GetBattleController( uid );
 			if( bc && bc.myUnitType == NorvaLix.UnitType.Player ) {
 				// 進入.
 				if( enter ) {

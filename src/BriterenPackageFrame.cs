@@ -115,8 +115,8 @@ public class BriterenPackageFrame : MonoBehaviour
 
 	public IEnumerator UpdateSlotMenu()
 	{
-		BriterenTicketCampainDataClass data = PackageFrameManager.GetTicketCampainData( myIndex );
-		BriterenTableData table = BriterenDataTableManager.Instance.GetTableData( "mst_package_item_datas" );
+		GoeTicketCampainDataClass data = PackageFrameManager.GetTicketCampainData( myIndex );
+		GoeTableData table = GoeDataTableManager.Instance.GetTableData( "mst_package_item_datas" );
 
 		if( table == null || data == null )
 			yield break;
@@ -145,9 +145,9 @@ public class BriterenPackageFrame : MonoBehaviour
 
 		// Finds this product's position in the shop list. Price, buy permission and ticket counts
 		// are read from that entry.
-		for( int i = 0 ; i < BriterenDynamicStatusManager.Instance.SlotData.TicketShopList.Count ; i++ )
+		for( int i = 0 ; i < GoeDynamicStatusManager.Instance.SlotData.TicketShopList.Count ; i++ )
 		{
-			BriterenTicketShopData shopData = (BriterenTicketShopData)BriterenDynamicStatusManager.Instance.SlotData.TicketShopList[i];
+			GoeTicketShopData shopData = (GoeTicketShopData)GoeDynamicStatusManager.Instance.SlotData.TicketShopList[i];
 			if( shopData.productId == data.pid )
 			{
 				TicketShopListIndex = i;
@@ -155,7 +155,7 @@ public class BriterenPackageFrame : MonoBehaviour
 			}
 		}
 
-		string msgText = BriterenDataTableManager.Instance.GetText( table.GetIntFromIndex( dataIndex , "text_id" ) );
+		string msgText = GoeDataTableManager.Instance.GetText( table.GetIntFromIndex( dataIndex , "text_id" ) );
 		Message.text = msgText;
 		InfoButton.SetActive( true );
 
@@ -171,7 +171,7 @@ public class BriterenPackageFrame : MonoBehaviour
 				int day;
 				int hour;
 
-				BriterenGenericFunction.Instance.getDate(data.campain_end_time,out year,out month,out day,out hour,out minute);
+				GoeGenericFunction.Instance.getDate(data.campain_end_time,out year,out month,out day,out hour,out minute);
 				System.DateTime period = new System.DateTime(year, month, day, hour, minute, 0);
 				//終了時間
 				int weekNumber = (int)period.DayOfWeek;
@@ -179,12 +179,12 @@ public class BriterenPackageFrame : MonoBehaviour
 				TimeBG.enabled = true;
 				// Built as month, text, day, text, weekday text, text, hour, text, minute, text.
 				// Numbers are not zero-padded, so 9:05 shows as "9" and "5".
-				TimeLabel.text = period.Month.ToString() + BriterenDataTableManager.Instance.GetText(2015031)
-							   + period.Day.ToString() + BriterenDataTableManager.Instance.GetText(2015032)
-							   + BriterenDataTableManager.Instance.GetText(WeekTextID[weekNumber])
-							   + BriterenDataTableManager.Instance.GetText(2015033)
-							   + period.Hour.ToString() + BriterenDataTableManager.Instance.GetText(2015034)
-							   + period.Minute.ToString() + BriterenDataTableManager.Instance.GetText(2015022);
+				TimeLabel.text = period.Month.ToString() + GoeDataTableManager.Instance.GetText(2015031)
+							   + period.Day.ToString() + GoeDataTableManager.Instance.GetText(2015032)
+							   + GoeDataTableManager.Instance.GetText(WeekTextID[weekNumber])
+							   + GoeDataTableManager.Instance.GetText(2015033)
+							   + period.Hour.ToString() + GoeDataTableManager.Instance.GetText(2015034)
+							   + period.Minute.ToString() + GoeDataTableManager.Instance.GetText(2015022);
 			}
 		}
 		else
@@ -213,11 +213,11 @@ public class BriterenPackageFrame : MonoBehaviour
 			LineupButton.SetActive( true );
 
 		ImageURL = table.GetStringFromIndex( dataIndex , "pict_url" );
-		string topPrice = BriterenDataTableManager.Instance.GetText( 4000094 );
+		string topPrice = GoeDataTableManager.Instance.GetText( 4000094 );
 		PriceLabel.text = topPrice.Replace( "%d" , GetTicketPrice().ToString() );
 
-		string ato = BriterenDataTableManager.Instance.GetText( 2002082 );
-		string kai = BriterenDataTableManager.Instance.GetText( 4000238 );
+		string ato = GoeDataTableManager.Instance.GetText( 2002082 );
+		string kai = GoeDataTableManager.Instance.GetText( 4000238 );
 		int max = table.GetIntFromIndex( dataIndex , "max_buy_count" );
 		// Clamped at zero, e.g. max 3 with 5 purchases shows 0 rather than -2.
 		int remind = max - data.purchase_count;
@@ -225,7 +225,7 @@ public class BriterenPackageFrame : MonoBehaviour
 			remind = 0;
 		RemindCountLabel.text = ato + remind.ToString() + kai;
 
-		BriterenTicketShopData info = (BriterenTicketShopData)BriterenDynamicStatusManager.Instance.SlotData.TicketShopList[TicketShopListIndex];
+		GoeTicketShopData info = (GoeTicketShopData)GoeDynamicStatusManager.Instance.SlotData.TicketShopList[TicketShopListIndex];
 		// Buy is offered only if purchases remain and the shop entry allows buying.
 		if( remind > 0 && info.BuyOKFlg == 1 )
 		{
@@ -281,7 +281,7 @@ public class BriterenPackageFrame : MonoBehaviour
 	{
 		int price = 0;
 
-		BriterenTicketShopData info = (BriterenTicketShopData)BriterenDynamicStatusManager.Instance.SlotData.TicketShopList[TicketShopListIndex];
+		GoeTicketShopData info = (GoeTicketShopData)GoeDynamicStatusManager.Instance.SlotData.TicketShopList[TicketShopListIndex];
 		price = info.GetPrice();
 
 		return price;

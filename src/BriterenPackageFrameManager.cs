@@ -22,16 +22,16 @@ public class BriterenPackageFrameManager : MonoBehaviour
 
 	public	GameObject					ItemPreviewPrafab		= null;
 	private	GameObject					ItemPreviewObject		= null;
-	public	BriterenTicketShop				TicketShop				= null;
+	public	GoeTicketShop				TicketShop				= null;
 	public	BriterenPackageFrmaeTapManager	TapManager				= null;
-	public	BriterenSlotScene2ItemPreView	ItemPreViewScr			= null;
+	public	GoeSlotScene2ItemPreView	ItemPreViewScr			= null;
 
 	public	bool						DrawItemPreViewFlg		= false;
 	public	bool						EndCreateFrame			= false;
 
 
 	// パッケージデータ
-	private List<BriterenTicketCampainDataClass>	TicketCampainData = new List<BriterenTicketCampainDataClass>();
+	private List<GoeTicketCampainDataClass>	TicketCampainData = new List<GoeTicketCampainDataClass>();
 
 	public	float					WindowSizeH				= 800f;
 
@@ -73,9 +73,9 @@ public class BriterenPackageFrameManager : MonoBehaviour
 
 	private void SetPackageItemData()
 	{
-		if( !BriterenDynamicStatusManager.Instance.TicketCampainData.ContainsKey( "c_data" ) )		return;
+		if( !GoeDynamicStatusManager.Instance.TicketCampainData.ContainsKey( "c_data" ) )		return;
 
-		System.Collections.ArrayList A_campain = (System.Collections.ArrayList)BriterenDynamicStatusManager.Instance.TicketCampainData["c_data"];
+		System.Collections.ArrayList A_campain = (System.Collections.ArrayList)GoeDynamicStatusManager.Instance.TicketCampainData["c_data"];
 		if( A_campain == null || A_campain.Count <= 0 )	return;
 
 		for( int i = 0 ; i < A_campain.Count ; i++ )
@@ -83,7 +83,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 			System.Collections.Hashtable H_campain = (System.Collections.Hashtable)A_campain[i];
 			if( H_campain == null )		continue;
 
-			BriterenTicketCampainDataClass BaseData = new BriterenTicketCampainDataClass();
+			GoeTicketCampainDataClass BaseData = new GoeTicketCampainDataClass();
 
 			if( H_campain.ContainsKey( "pid" ) )						BaseData.pid				= (string)H_campain["pid"];
 			// Campaigns whose pid the ticket shop does not list are skipped entirely.
@@ -273,7 +273,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 	//============================================================
 	// 画像DL
 
-	public BriterenTicketCampainDataClass GetTicketCampainData( int _index )
+	public GoeTicketCampainDataClass GetTicketCampainData( int _index )
 	{
 		// Returns null for an index past the end, which UpdateSlotMenu treats as "no data".
 		if( TicketCampainData == null || TicketCampainData.Count <= _index )
@@ -562,8 +562,8 @@ public class BriterenPackageFrameManager : MonoBehaviour
 		{
 			// Refreshes the client-server offset before GetOffsetNowClientTime reads it, so expiry
 			// is judged against server time.
-			BriterenGenericFunction.Instance.SetTimeOffset( true );
-			BriterenTicketCampainDataClass data =  GetTicketCampainData( FrameManager.myIndex );
+			GoeGenericFunction.Instance.SetTimeOffset( true );
+			GoeTicketCampainDataClass data =  GetTicketCampainData( FrameManager.myIndex );
 			if( data != null  && !string.IsNullOrEmpty( data.campain_end_time ) )
 			{
 				int minute = 0;
@@ -572,21 +572,21 @@ public class BriterenPackageFrameManager : MonoBehaviour
 				int day ;
 				int hour;
 
-				BriterenGenericFunction.Instance.getDate( data.campain_end_time , out year , out month , out day , out hour , out minute);
+				GoeGenericFunction.Instance.getDate( data.campain_end_time , out year , out month , out day , out hour , out minute);
 				// Seconds set to 59 keep the whole final minute open, e.g. end 12:30 still allows
 				// buying at 12:30:40.
 				System.DateTime period = new System.DateTime( year , month , day , hour , minute , 59 );
 
 
 
-				System.DateTime now = BriterenGenericFunction.Instance.GetOffsetNowClientTime();
+				System.DateTime now = GoeGenericFunction.Instance.GetOffsetNowClientTime();
 
 				if( period < now )
 				{
 					// An expired campaign shows a notice, and closing it restarts the game instead
 					// of buying.
 					CallBack.CallBack callBack = new CallBack.CallBack( CampainEndDialogCallBack );
-					BriterenPopUpManager.Instance.CreateDialog( NorvaLix.DialogType.OK
+					GoePopUpManager.Instance.CreateDialog( NorvaLix.DialogType.OK
 															, callBack
 															, 2000000080
 															, 2000000081
@@ -596,7 +596,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 				}
 			}
 
-			BriterenPurchaseManager.Instance.BuyNormalTicket = true;
+			GoePurchaseManager.Instance.BuyNormalTicket = true;
 			TicketShop.PushBuyButton( FrameManager.TicketShopListIndex );
 
 		}
@@ -604,7 +604,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 
 	private void CampainEndDialogCallBack( NorvaLix.CallBackType Type )
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		BriterenPatchManager.Instance.restartGame();
 	}
 	//============================================================
@@ -616,7 +616,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 		ItemPreviewObject = Instantiate( ItemPreviewPrafab ) as GameObject;
 		if( ItemPreviewObject == null )
 			return;
-		ItemPreViewScr = ItemPreviewObject.GetComponent<BriterenSlotScene2ItemPreView>();
+		ItemPreViewScr = ItemPreviewObject.GetComponent<GoeSlotScene2ItemPreView>();
 		if( ItemPreViewScr == null )
 		{
 			DestroyObject( ItemPreviewObject );
@@ -627,7 +627,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 		ItemPreviewObject.transform.localScale = Vector3.one;
 		ItemPreviewObject.transform.localPosition = new Vector3( 0.0f , 0.0f , -500.0f );
 		ItemPreViewScr.PackageFrameManager = this;
-		ItemPreViewScr.SceneType = BriterenSlotScene2ItemPreView.SCENE_TYPE.PACKAGE_FRAME;
+		ItemPreViewScr.SceneType = GoeSlotScene2ItemPreView.SCENE_TYPE.PACKAGE_FRAME;
 		ItemPreViewScr.InitItemPreView();
 		ItemPreViewScr.EndTarget = this.gameObject;
 		ItemPreViewScr.EndFunction = "EndDrawItemPreView" ;

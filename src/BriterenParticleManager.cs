@@ -1,6 +1,6 @@
 // @FILE BriterenParticleManager.cs
 using UnityEngine;
-[ExecuteInEditMode, RequireComponent(typeof(BriterenObjectTracer2)), AddComponentMenu("ZenviTia/Kerihime2/Particle/BriterenParticleManager")]
+[ExecuteInEditMode, RequireComponent(typeof(GoeObjectTracer2)), AddComponentMenu("ZenviTia/Kerihime2/Particle/BriterenParticleManager")]
 public class BriterenParticleManager : BriterenAssetBundleCollection
 {
 
@@ -34,7 +34,7 @@ public class BriterenParticleManager : BriterenAssetBundleCollection
 	private int[] originalLayers	= null;
 	
 	[HideInInspector]
-	public BriterenObjectTracer2 myObjectTracer;
+	public GoeObjectTracer2 myObjectTracer;
 
 	protected override void Awake()
 	{
@@ -58,9 +58,9 @@ public class BriterenParticleManager : BriterenAssetBundleCollection
 				}
 			}
 		}
-		if (BriterenSkillPoolManager.Instance)
+		if (GoeSkillPoolManager.Instance)
 		{
-			BriterenSkillPoolManager.Instance.AddParticleManager(this);
+			GoeSkillPoolManager.Instance.AddParticleManager(this);
 		}
 	}
 
@@ -177,9 +177,9 @@ public class BriterenParticleManager : BriterenAssetBundleCollection
 
 	protected override void OnDestroy()
 	{
-		if (BriterenSkillPoolManager.Instance)
+		if (GoeSkillPoolManager.Instance)
 		{
-			BriterenSkillPoolManager.Instance.RemoveParticleManager(this);
+			GoeSkillPoolManager.Instance.RemoveParticleManager(this);
 		}
 	}
 
@@ -203,10 +203,10 @@ public class BriterenParticleManager : BriterenAssetBundleCollection
 				particleSystemRenderers[i] = particleSystems[i].GetComponent<ParticleSystemRenderer>();
 		}
 		
-		myObjectTracer = GetComponent<BriterenObjectTracer2>();
+		myObjectTracer = GetComponent<GoeObjectTracer2>();
 		if (myObjectTracer == null)
 		{
-			myObjectTracer = gameObject.AddComponent<BriterenObjectTracer2>();
+			myObjectTracer = gameObject.AddComponent<GoeObjectTracer2>();
 		}
 	}
 
@@ -343,9 +343,9 @@ public class BriterenParticleManager : BriterenAssetBundleCollection
 	{
 		// Unregisters first so the skill pool no longer reaches an effect that has gone back to
 		// the object pool.
-		if (BriterenSkillPoolManager.Instance)
+		if (GoeSkillPoolManager.Instance)
 		{
-			BriterenSkillPoolManager.Instance.RemoveParticleManager(this);
+			GoeSkillPoolManager.Instance.RemoveParticleManager(this);
 		}
 		if (BriterenObjectPoolManager.Instance)
 		{

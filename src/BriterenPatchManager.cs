@@ -293,7 +293,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		if(req2abc.ContainsKey(assetname) == true){
 			BriterenAssetContents aContents = req2abc[assetname];
 			if(aContents){
-				BriterenAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
+				GoeAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
 				if(oContents){
 					return oContents.resultCode;
 				}
@@ -308,7 +308,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		if(req2abc.ContainsKey(assetname) == true){
 			BriterenAssetContents aContents = req2abc[assetname];
 			if(aContents){
-				BriterenAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
+				GoeAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
 				if(oContents){
 					return oContents.isGameObject;
 				}
@@ -323,7 +323,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		if(req2abc.ContainsKey(assetname) == true){
 			BriterenAssetContents aContents = req2abc[assetname];
 			if(aContents){
-				BriterenAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
+				GoeAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
 				if(oContents){
 					oContents.AddUseCount();
 					return true;
@@ -558,7 +558,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		}
 		BriterenAssetContents aContents = req2abc[assetname];
 		if(aContents){
-			BriterenAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
+			GoeAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
 			if(oContents){
 				oContents.AddUseCount();
 				return oContents.loadObject;
@@ -579,7 +579,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		}
 		BriterenAssetContents aContents = req2abc[assetname];
 		if(aContents){
-			BriterenAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
+			GoeAssetObjectContents oContents = aContents.GetAssetObjectContents(filename);
 			if(oContents){
 				oContents.AddUseCount();
 				return oContents.loadText;
@@ -604,7 +604,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		if(req2abc.ContainsKey(aname) == true){
 			BriterenAssetContents aContents = req2abc[aname];
 			if(aContents){
-				BriterenAssetObjectContents oContents = aContents.GetAssetObjectContents(fname);
+				GoeAssetObjectContents oContents = aContents.GetAssetObjectContents(fname);
 				if(oContents){
 					oContents.DelUseCount();
 				}
@@ -775,7 +775,7 @@ public class BriterenPatchManager : MonoBehaviour {
 	public		IEnumerator			DispRetryDialog(ResultCode resultCode)
 	{
 		if(systemRetryDialog == false){
-			while(BriterenPopUpManager.Instance.DialogManager.isDialog == true)
+			while(GoePopUpManager.Instance.DialogManager.isDialog == true)
 			{
 				yield return new WaitForEndOfFrame();
 			}
@@ -817,7 +817,7 @@ public class BriterenPatchManager : MonoBehaviour {
 				}
 
 				CallBack.CallBack	cb = new CallBack.CallBack(dialogMessage);
-				BriterenPopUpManager.Instance.CreateDialog(DialogType.YES_NO, cb, TID, (int)ErrorTextCode.e_Patch_ErrorDialogTitle, null);
+				GoePopUpManager.Instance.CreateDialog(DialogType.YES_NO, cb, TID, (int)ErrorTextCode.e_Patch_ErrorDialogTitle, null);
 			}
 			isRetryDialog = true;
 			while(isRetryDialog == true){
@@ -833,7 +833,7 @@ public class BriterenPatchManager : MonoBehaviour {
 	}
 	private		void				dialogMessage(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		if(Type == CallBackType.CB_YES){
 			isRetryFlag = true;
 			isRetryDialog = false;
@@ -1269,7 +1269,7 @@ public class BriterenPatchManager : MonoBehaviour {
 	{
 		if(systemRetryDialog == false){
 
-			while(BriterenPopUpManager.Instance.CheckDrawPopUp() == true)
+			while(GoePopUpManager.Instance.CheckDrawPopUp() == true)
 			{
 				yield return new WaitForEndOfFrame();
 			}
@@ -1280,7 +1280,7 @@ public class BriterenPatchManager : MonoBehaviour {
 			int titleid = (int)ErrorTextCode.s_Patch_RestartTitle;
 
 			CallBack.CallBack	cb = new CallBack.CallBack(restartDialogMessage);
-			BriterenPopUpManager.Instance.CreateDialog(DialogType.OK, cb, textid, titleid, null);
+			GoePopUpManager.Instance.CreateDialog(DialogType.OK, cb, textid, titleid, null);
 		}
 		isRetryDialog = true;
 		while(isRetryDialog == true){
@@ -1290,7 +1290,7 @@ public class BriterenPatchManager : MonoBehaviour {
 
 	private		void				restartDialogMessage(CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		restartGame();
 	}
 }

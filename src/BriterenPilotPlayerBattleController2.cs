@@ -143,7 +143,7 @@ public class BriterenPilotPlayerBattleController2 : BriterenPlayerBattleControll
                 // expected to have one.
                 int id = col.attachedRigidbody.gameObject.GetInstanceID();
                 if (id2end.ContainsKey(id) == false) {
-                    NorvaLixController2 controller = BriterenSkillPoolManager.Instance.GetBattleController(id);
+                    NorvaLixController2 controller = GoeSkillPoolManager.Instance.GetBattleController(id);
                     if (controller) {
                         targetList.Add(controller.GetTargetTransform());
                     }
@@ -236,7 +236,7 @@ public class BriterenPilotPlayerBattleController2 : BriterenPlayerBattleControll
     public void ClearHoveringSkill()
     {
         if( nowHoveringSkillObject ) {
-            BriterenSkill2 skill = nowHoveringSkillObject.GetComponent<BriterenSkill2>();
+            GoeSkill2 skill = nowHoveringSkillObject.GetComponent<GoeSkill2>();
             if( skill ) {
                 skill.EndSkill();
             }

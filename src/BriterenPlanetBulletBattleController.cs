@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class BriterenPlanetBulletBattleController : BriterenExBulletBattleController
+public class BriterenPlanetBulletBattleController : GoeExBulletBattleController
 {
     [HeaderAttribute("惑星専用設定")]
 

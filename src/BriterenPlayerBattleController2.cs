@@ -147,7 +147,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	protected int scoreWeakHitCount = 0;
 	///////////////////////////////////////
 	
-	[SerializeField] BriterenPetBattleController myPet;
+	[SerializeField] GoePetBattleController myPet;
 	
 	[System.NonSerialized]
 	protected bool azz = false;
@@ -354,14 +354,14 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 				int instanceId = collision.gameObject.GetInstanceID();
 				
 				// 衝突相手からスキルマネージャを取得する
-				BriterenSkillManager2 skillManager = BriterenSkillPoolManager.Instance.GetSkillManager(instanceId);
+				BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(instanceId);
 				if( skillManager != null ){
 					NorvaLixController2 bc = skillManager.GetBattleController();
 					
 					if( bc != null ){
 						// 衝突先はギミック？
 						if( bc.myUnitType == NorvaLix.UnitType.Gimmick ){
-							BriterenGimmickBattleController2 gbc = bc as BriterenGimmickBattleController2;
+							GoeGimmickBattleController2 gbc = bc as GoeGimmickBattleController2;
 							if (gbc) {
 								// プレイヤーとの接触ダメージは無効か？もしくは死亡済みか？
 								if( gbc.disablePlayerHitAttack || gbc.IsDead() ) {
@@ -532,7 +532,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		
 		if (NorvaLixManager.Instance && NorvaLixManager.Instance.IsScoreAttackActivityBattle() && dead == true) {
 			//　やられた回数を増やしておく
-			BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.AddCharacterDeadCount();
+			GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.AddCharacterDeadCount();
 		}
 	}
 
@@ -657,12 +657,12 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 				break;
 			}
 			
-			Briteren2DCameraController	cameraScript = NorvaLixManager.Instance.GetCameraScr();
+			Goe2DCameraController	cameraScript = NorvaLixManager.Instance.GetCameraScr();
 			if (cameraScript) {
 				switch (tapCameraMode) {
 				case TapCameraMode.AllCharacterCamera:
 					// 全員が画角いっぱいになるように調整
-					cameraScript.SetAutoCameraToAllCharacter(0.6f, myTransform, 5.0f, false, false, Briteren2DCameraController.EndLimitMode.None);
+					cameraScript.SetAutoCameraToAllCharacter(0.6f, myTransform, 5.0f, false, false, Goe2DCameraController.EndLimitMode.None);
 					break;
 					
 				case TapCameraMode.ZoomOut:
@@ -1220,7 +1220,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
         // itself is left alone.
         if (this.deadSkillObj != null)
         {
-            BriterenSkill2 c = this.deadSkillObj.GetComponent<BriterenSkill2>();
+            GoeSkill2 c = this.deadSkillObj.GetComponent<GoeSkill2>();
             for (int i = 0; i < c.skillElements.Length; ++i)
             {
                 BriterenSkillBaseElement2 ele = c.skillElements[i];
@@ -1243,14 +1243,14 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	//----------------------------------------
 	//----------------------------------------
 	public override int GetAtkCriticalPower() {
-		int	power	= BriterenDynamicStatusManager.Instance.battleBaseCriticalRate;
+		int	power	= GoeDynamicStatusManager.Instance.battleBaseCriticalRate;
 
-		power += BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(BriterenPrincessEquipItem.MainEffectType.CriticalUp);
+		power += GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(GoePrincessEquipItem.MainEffectType.CriticalUp);
 
         //サポーターバフ
-        if (BriterenGenericFunction.Instance != null)
+        if (GoeGenericFunction.Instance != null)
         {
-            power += BriterenGenericFunction.Instance.GetSupporterBuffBalue(BriterenPrincessEquipItem.MainEffectType.CriticalUp);
+            power += GoeGenericFunction.Instance.GetSupporterBuffBalue(GoePrincessEquipItem.MainEffectType.CriticalUp);
         }
 
 		power += this.addCriticalPower;
@@ -1262,14 +1262,14 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	}
 
 	public override int GetDefBlockPower() {
-		int	power	= BriterenDynamicStatusManager.Instance.battleBaseBlockRate;
+		int	power	= GoeDynamicStatusManager.Instance.battleBaseBlockRate;
 
-		power += BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(BriterenPrincessEquipItem.MainEffectType.BlockUp);
+		power += GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(GoePrincessEquipItem.MainEffectType.BlockUp);
 
         //サポーターバフ
-        if (BriterenGenericFunction.Instance != null)
+        if (GoeGenericFunction.Instance != null)
         {
-            power += BriterenGenericFunction.Instance.GetSupporterBuffBalue(BriterenPrincessEquipItem.MainEffectType.BlockUp);
+            power += GoeGenericFunction.Instance.GetSupporterBuffBalue(GoePrincessEquipItem.MainEffectType.BlockUp);
         }
 
 		power += this.addBlockPower;
@@ -1643,7 +1643,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 
 		float arrowLen = 0.0f;
 		
-		Briteren2DCameraController	cscr = NorvaLixManager.Instance.GetCameraScr();
+		Goe2DCameraController	cscr = NorvaLixManager.Instance.GetCameraScr();
 		
 		pullStartCameraSize = cscr.GetNowCameraSize();
 		Vector3	startCameraPos	= cscr.GetNowCameraPos();
@@ -1923,7 +1923,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 					if (this.myRigidbody.velocity.magnitude < this.shotEndSpeed) {
 						if (NorvaLixManager.Instance && NorvaLixManager.Instance.IsScoreAttackActivityBattle()) {
 							// 攻撃しなかった事による停止回数
-							BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.AddNoTapNoHitCount();
+							GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.AddNoTapNoHitCount();
 						}
 
 						this.SetNowMode(NorvaLix.CharaMode.Standby);
@@ -1939,7 +1939,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	}
 	
 	//----------------------------------------
-	public void AddForbidShotBuff(BriterenForbidShotBattleData fsData) {
+	public void AddForbidShotBuff(GoeForbidShotBattleData fsData) {
 		//行動不能数のターンは知的にカウントする為、BuffType.ForbidShotに合わせる
 		SetSkillBuff (
 						NorvaLix.BuffType.ForbidShot,
@@ -1947,7 +1947,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 						null, null, null, null, null, null,
 						0);
 
-		BriterenBuff2 buff = GetBuff (NorvaLix.BuffType.ForbidShot);
+		GoeBuff2 buff = GetBuff (NorvaLix.BuffType.ForbidShot);
 		if (buff != null) {
 			// The buff is added with one turn, then its remaining turns are overwritten with the
 			// data's count.
@@ -1961,7 +1961,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	private IEnumerator startHitSkill() {
 		if (NorvaLixManager.Instance && NorvaLixManager.Instance.IsScoreAttackActivityBattle()) {
 			// タップせずに攻撃した回数を増やしておく
-			BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.AddNoTapAddHitCount();
+			GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.AddNoTapAddHitCount();
 		}
 		
 		this.SetDirMode( NorvaLix.DirMode.Right, true );	// プレイヤーはショットから派生する攻撃スキルは右固定となる
@@ -2047,7 +2047,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
     }
 
     protected override bool IsSuccessSweetsShield(float damageValue) {
-		BriterenBuff2 myBuff = GetBuff (NorvaLix.BuffType.SweetsShield);
+		GoeBuff2 myBuff = GetBuff (NorvaLix.BuffType.SweetsShield);
 		if (myBuff != null && myBuff.repeatCount > 0) {
 			// Damage up to buffValue is absorbed without using a charge. Larger damage uses one
 			// charge, and the buff is removed at zero. Either way, true tells the caller that the
@@ -2205,7 +2205,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	//----------------------------------------
 	protected override float GetUltimateAttackPower(NorvaLix.AttributeType attr, NorvaLixController2 targetBc, NorvaLix.AttributeType targetAttr) {
 		bool breakFlag = targetBc.GetBuff(NorvaLix.BuffType.AttributeBreak) == null ? false : true;
-		float power = BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.GetAttributeAttackPower(true, attr, targetAttr, breakFlag);
+		float power = GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.GetAttributeAttackPower(true, attr, targetAttr, breakFlag);
 
 		return power;
 	}
@@ -2255,7 +2255,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		if (this.scoreWeakHitCount == 1) {
 			if (NorvaLixManager.Instance && NorvaLixManager.Instance.IsScoreAttackActivityBattle()) {
 				// ミス数　＠ 攻撃スキルしたが弱点に当たらなかった
-				BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.AddWeakHitCount();
+				GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.AddWeakHitCount();
 			}
 		}
 	}
@@ -2266,12 +2266,12 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	}
 
 	//----------------------------------------
-	public void SetMyPet(BriterenPetBattleController pet) {
+	public void SetMyPet(GoePetBattleController pet) {
 		myPet = pet;
 	}
 	
 	//----------------------------------------
-	public BriterenPetBattleController GetMyPet() {
+	public GoePetBattleController GetMyPet() {
 		return myPet;
 	}
 
@@ -2376,21 +2376,21 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
         int itemId = 0;
 
         if (NorvaLixManager.Instance != null && 
-            BriterenDynamicStatusManager.Instance != null && 
-            BriterenUserStatusManager.Instance != null)
+            GoeDynamicStatusManager.Instance != null && 
+            GoeUserStatusManager.Instance != null)
         {
             if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Main)
             {
                 if (this.IsFriend() == true)
                 {
-                    if (BriterenDynamicStatusManager.Instance.BattleData != null)
+                    if (GoeDynamicStatusManager.Instance.BattleData != null)
                     {
-						itemId = BriterenDynamicStatusManager.Instance.BattleData.GetFriendWeaponItemId();
+						itemId = GoeDynamicStatusManager.Instance.BattleData.GetFriendWeaponItemId();
                     }
                 }
                 else if (this.IsPlayer() == true)
                 {
-                    BriterenCharacterInfo info = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo();
+                    GoeCharacterInfo info = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
                     if (info != null)
                     {
                         itemId = info.weaponItemId;
@@ -2398,7 +2398,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
                 }
                 else
                 {
-                    BriterenNPCWeaponClass.NPCWeaponStr str = BriterenUserStatusManager.Instance.GetNPCWeaponInfo(this.GetJob());
+                    GoeNPCWeaponClass.NPCWeaponStr str = GoeUserStatusManager.Instance.GetNPCWeaponInfo(this.GetJob());
                     if (str != null)
                     {
                         itemId = str.Weapon;
@@ -2439,7 +2439,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		hookTarget = null;
 		
 		if (hookTargetId != 0) {
-			NorvaLixController2 ebc = BriterenSkillPoolManager.Instance.GetBattleController (hookTargetId);
+			NorvaLixController2 ebc = GoeSkillPoolManager.Instance.GetBattleController (hookTargetId);
 			if (ebc == null) {
 				return false;
 			}
@@ -2452,7 +2452,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 					bool searchFlag = true;
 					
 					//-----------------
-					BriterenEnemyBattleController2 enemyBC = ebc as BriterenEnemyBattleController2;
+					GoeEnemyBattleController2 enemyBC = ebc as GoeEnemyBattleController2;
 					if(enemyBC != null)
 					{
 						// Enemies whose pop ID appears in the body data list skip the weak-point

@@ -16,10 +16,10 @@ public class BriterenProfileScene : BriterenSceneBase
     public TweenPosition SNSTween;
     public TweenPosition InviteTween;
 
-    public BriterenProfileMyStatus MyStatus_H;
-    public BriterenProfileMyStatus MyStatus_V;
-    public BriterenProfilePopUpSNS SNS;
-    public BriterenProfileInviteList Invite;
+    public GoeProfileMyStatus MyStatus_H;
+    public GoeProfileMyStatus MyStatus_V;
+    public GoeProfilePopUpSNS SNS;
+    public GoeProfileInviteList Invite;
 
     public UIPanel SNSPanel;
     public UIPanel InvitePanel;
@@ -84,14 +84,14 @@ public class BriterenProfileScene : BriterenSceneBase
     /// </summary>
     public override void SceneRelease()
     {
-        BriterenSceneManager.Instance.FinSceneRelease();
+        GoeSceneManager.Instance.FinSceneRelease();
     }
 
     /// <summary>
     /// スクリーンの回転
     /// </summary>
     /// <param name="screenAspect"></param>
-    public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
         // Only the layout for the current orientation stays active. Its data is reset rather than
         // reloaded.
@@ -107,7 +107,7 @@ public class BriterenProfileScene : BriterenSceneBase
         // This short wait lets the added scene draw one frame before the fade-in starts.
         yield return new WaitForSeconds(0.01f);
 
-        BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+        GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
     }
 
     public void EraseScene()
@@ -174,7 +174,7 @@ public class BriterenProfileScene : BriterenSceneBase
         MyStatus_H.InitFlag = false;
         MyStatus_V.InitFlag = false;
         //データセット
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
         {
             MyStatus_H.SetMyData();
         }
@@ -187,7 +187,7 @@ public class BriterenProfileScene : BriterenSceneBase
 
     public void SetMyStatusEnable()
     {
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
         {
             MyGameObject_H.SetActiveRecursively(true);
             MyGameObject_V.SetActiveRecursively(false);
@@ -201,7 +201,7 @@ public class BriterenProfileScene : BriterenSceneBase
 
     public void SetMyResetData()
     {
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
         {
             MyStatus_H.ResetData();
         }
@@ -218,7 +218,7 @@ public class BriterenProfileScene : BriterenSceneBase
     /// </summary>
     public void TapBackButton()
     {
-        if (BriterenPopUpManager.Instance.CheckDrawPopUp())
+        if (GoePopUpManager.Instance.CheckDrawPopUp())
         {
             return;
         }
@@ -232,7 +232,7 @@ public class BriterenProfileScene : BriterenSceneBase
         {
             return;
         }
-        BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
+        GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
         if (isResultPopUp)
         {
             TapOkButton();
@@ -248,9 +248,9 @@ public class BriterenProfileScene : BriterenSceneBase
 
     private IEnumerator ChangeScene()
     {
-        yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+        yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 
-        BriterenSceneManager.Instance.RemoveScene();
+        GoeSceneManager.Instance.RemoveScene();
     }
 
     /// <summary>
@@ -313,23 +313,23 @@ public class BriterenProfileScene : BriterenSceneBase
     {
         if (isTwitter)
         {
-            ResultTitleLabel.text = BriterenDataTableManager.Instance.GetText(2014036);
+            ResultTitleLabel.text = GoeDataTableManager.Instance.GetText(2014036);
         }
         else
         {
-            ResultTitleLabel.text = BriterenDataTableManager.Instance.GetText(2014037);
+            ResultTitleLabel.text = GoeDataTableManager.Instance.GetText(2014037);
         }
 
         ArrayList result = null;
         if (isTwitter)
         {
-            result = BriterenUserStatusManager.Instance.GetOtherTwitterScreenName();
+            result = GoeUserStatusManager.Instance.GetOtherTwitterScreenName();
         }
         else
         {
-            result = BriterenUserStatusManager.Instance.GetFaceBookFriendName();
+            result = GoeUserStatusManager.Instance.GetFaceBookFriendName();
         }
-        ArrayList list = BriterenDynamicStatusManager.Instance.FriendResultList;
+        ArrayList list = GoeDynamicStatusManager.Instance.FriendResultList;
 
         int count = 0;
         string friendName = string.Empty;
@@ -350,7 +350,7 @@ public class BriterenProfileScene : BriterenSceneBase
                     // The NGUI color tag wraps each name and "[-]" ends the color. Every name gets
                     // the shared suffix text and its own line.
                     friendName += "[0a6eff]" + (string)result[cnt] + "[-]";
-                    friendName += BriterenDataTableManager.Instance.GetText(2014041);
+                    friendName += GoeDataTableManager.Instance.GetText(2014041);
                     friendName += "\n";
                     count++;
                 }
@@ -358,7 +358,7 @@ public class BriterenProfileScene : BriterenSceneBase
 
             // The result text id is 2014037 plus the category, so categories 1 to 3 map to 2014038
             // to 2014040.
-            ResultLabel.text = BriterenDataTableManager.Instance.GetText(2014037 + type);
+            ResultLabel.text = GoeDataTableManager.Instance.GetText(2014037 + type);
         }
 
         if (count > 0)

@@ -116,7 +116,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
         // NPCアバター
         if( !string.IsNullOrEmpty( enemyAvatarName ) )
         {
-            ava = BriterenAvatarManager.Instance.GetAvatar(enemyAvatarName,true);
+            ava = GoeAvatarManager.Instance.GetAvatar(enemyAvatarName,true);
             if( ava )
             {
                 ava.ResetData();
@@ -133,7 +133,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
             }
         }
 
-        BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("enemys");
+        GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("enemys");
 
         // A missing ID ends the coroutine without creating anything, so the wave gets one fewer
         // enemy.
@@ -142,12 +142,12 @@ public class BriterenPutEnemy2 : MonoBehaviour
             Debug.LogWarning("enemys テーブルにモンスター情報がありません！->" + enemyid);
             yield break;
         }
-        int rank = BriterenDynamicStatusManager.Instance.SelectStageLV;
+        int rank = GoeDynamicStatusManager.Instance.SelectStageLV;
         // Column suffix for the selected stage level, e.g. level 3 reads "hp_rank3" and
         // "atk_rank3".
         string ranktag = "rank" + rank;
 
-        EnemyPopInfo2 popinfo = BriterenDynamicStatusManager.Instance.BattleData.GetEnemyPopInfo(waveIndex, popID);
+        EnemyPopInfo2 popinfo = GoeDynamicStatusManager.Instance.BattleData.GetEnemyPopInfo(waveIndex, popID);
         if (popinfo == null)
         {
             Debug.LogWarning("ポップID[" + popID + "]の配置情報 enemyPopInfo2 がありません！->" + enemyid);
@@ -162,10 +162,10 @@ public class BriterenPutEnemy2 : MonoBehaviour
 		
         // エネミーアバター作成
         string avaName = "enemy_" + (waveIndex + 1) + "_" + popid;
-        yield return StartCoroutine( BriterenAvatarManager.Instance.CreateAssetBundleAvatar( gameObject,avaName, assetPath,pos,rot,true ) );
+        yield return StartCoroutine( GoeAvatarManager.Instance.CreateAssetBundleAvatar( gameObject,avaName, assetPath,pos,rot,true ) );
         // The name is recorded only after a successful load, so a failed load leaves the marker
         // ready to retry.
-        ava = BriterenAvatarManager.Instance.GetAvatar( avaName , true );
+        ava = GoeAvatarManager.Instance.GetAvatar( avaName , true );
 		
         if (ava)
         {
@@ -180,7 +180,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
             enemyPutScale = scl / 100.0f;
             ava.SetScale(enemyPutScale,1.0f,1.0f);
             // エネミーコンポーネント取得
-            BriterenEnemyBattleController2 bc = ava.GetBattleController() as BriterenEnemyBattleController2;
+            GoeEnemyBattleController2 bc = ava.GetBattleController() as GoeEnemyBattleController2;
             // Skill effects get the same scale so they match the enemy's size.
             bc.GetSkillManager().SetSkillScale(enemyPutScale);
 			
@@ -286,7 +286,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
             bc.SetDrops(popinfo.hpDropCount,popinfo.deadDropCount,popinfo.coinValue);
 
             // ステータスにエネミー名登録.[IDに%dがあった場合はエネミーLvに切り替え]
-            string ename = BriterenDataTableManager.Instance.GetText(LevelNameTextId);
+            string ename = GoeDataTableManager.Instance.GetText(LevelNameTextId);
             // The check needs "%d" past index 0, so a name that starts with "%d" is not replaced,
             // e.g. "Lv%d" with level 12 becomes "Lv12".
             if (ename.IndexOf("%d") > 0)
@@ -309,7 +309,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
     /// OverwriteHP
     /// </summary>
     /// <param name="ebc">Ebc.</param>
-    void OverwriteHP (BriterenEnemyBattleController2 ebc)
+    void OverwriteHP (GoeEnemyBattleController2 ebc)
     {
         // A failed cast to the enemy controller reaches here as null and is skipped.
         if (ebc == null)
@@ -322,7 +322,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
         if (overwriteEnemyID2HP == null)
         {
             overwriteEnemyID2HP = new Dictionary<int, int>();
-            string enemyIdString = BriterenDataTableManager.Instance.GetText(OVERWRITE_HP_ENEMYS_ID);
+            string enemyIdString = GoeDataTableManager.Instance.GetText(OVERWRITE_HP_ENEMYS_ID);
             if (string.IsNullOrEmpty(enemyIdString))
             {
                 return;
@@ -330,7 +330,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
 
             string [] enemyIds = enemyIdString.Split('$');
 
-            string overwriteValue = BriterenDataTableManager.Instance.GetText(OVERWRITE_HP_VALUE_ID);
+            string overwriteValue = GoeDataTableManager.Instance.GetText(OVERWRITE_HP_VALUE_ID);
             if (string.IsNullOrEmpty(overwriteValue))
             {
                 return;
@@ -364,11 +364,11 @@ public class BriterenPutEnemy2 : MonoBehaviour
     /// </summary>
     public IEnumerator CreateNpcAvatarSkillPreView(int job,bool npc ,int index)
     {
-        string avatarName = BriterenAvatarManager.Instance.CreateAutoAvatarName();
+        string avatarName = GoeAvatarManager.Instance.CreateAutoAvatarName();
         // プリセット名から取得。
         string avatarPresetName = NorvaLixManager.Instance.bchara.GetPresetFromJob(job) + "_PreViewNPC";
         // アバター作成
-        BriterenAvatar ava = BriterenAvatarManager.Instance.CreatePresetAvatar( avatarName,avatarPresetName,transform.position,transform.rotation,true );
+        BriterenAvatar ava = GoeAvatarManager.Instance.CreatePresetAvatar( avatarName,avatarPresetName,transform.position,transform.rotation,true );
         if(ava == null){
             Debug.LogWarning("アバターがおかしい");
             yield break;
@@ -396,10 +396,10 @@ public class BriterenPutEnemy2 : MonoBehaviour
         string label = "npc_weapon_" + job;
         int lv = 1;
         int weaponID = 0;
-        if( BriterenDataTableManager.Instance.ContainsKey( "levelups", label ) ){
+        if( GoeDataTableManager.Instance.ContainsKey( "levelups", label ) ){
             // The weapon ID is read at level 1 and used only when positive, e.g. 1234 gives
             // "P_001234"; otherwise slot 1 stays null.
-            weaponID = BriterenDataTableManager.Instance.GetIntFromLabel("levelups", lv, label);
+            weaponID = GoeDataTableManager.Instance.GetIntFromLabel("levelups", lv, label);
         }
         if (weaponID > 0) {
             playerEquipAssetNames[1] = string.Format("P_{0:D6}", weaponID);
@@ -453,7 +453,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
         // NPCアバター
         if( !string.IsNullOrEmpty( enemyAvatarName ) )
         {
-            ava = BriterenAvatarManager.Instance.GetAvatar(enemyAvatarName,true);
+            ava = GoeAvatarManager.Instance.GetAvatar(enemyAvatarName,true);
             if( ava )
             {
                 ava.ResetData();
@@ -469,7 +469,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
         }
         // Preview version of enemy creation: always uses rank1 columns and a generated avatar
         // name, and sets no drops, pop enemy ID or HP override.
-        BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("enemys");
+        GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("enemys");
 
         if (!tdata.ContainsId (enemyid)) {
             Debug.LogWarning("enemys テーブルにモンスター情報がありません！->" + enemyid);
@@ -483,9 +483,9 @@ public class BriterenPutEnemy2 : MonoBehaviour
         Quaternion rot = Quaternion.AngleAxis(180, Vector3.up);
 		
         // エネミーアバター作成
-        string avaName = BriterenAvatarManager.Instance.CreateAutoAvatarName();
-        yield return StartCoroutine( BriterenAvatarManager.Instance.CreateAssetBundleAvatar( gameObject,avaName, assetPath,pos,rot,true ) );
-        ava = BriterenAvatarManager.Instance.GetAvatar( avaName , true );
+        string avaName = GoeAvatarManager.Instance.CreateAutoAvatarName();
+        yield return StartCoroutine( GoeAvatarManager.Instance.CreateAssetBundleAvatar( gameObject,avaName, assetPath,pos,rot,true ) );
+        ava = GoeAvatarManager.Instance.GetAvatar( avaName , true );
 
         if (ava)
         {
@@ -498,7 +498,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
             enemyPutScale = scl / 100.0f;
             ava.SetScale(enemyPutScale,1.0f,1.0f);
             // エネミーコンポーネント取得
-            BriterenEnemyBattleController2 bc = ava.GetBattleController() as BriterenEnemyBattleController2;
+            GoeEnemyBattleController2 bc = ava.GetBattleController() as GoeEnemyBattleController2;
             bc.GetSkillManager().SetSkillScale(enemyPutScale);
 			
             bc.SetDisplay(false);

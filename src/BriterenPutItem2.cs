@@ -91,7 +91,7 @@ public class BriterenPutItem2 : MonoBehaviour
 			// Registered before its controller is set up, so the index is assigned after
 			// registration.
 			NorvaLixManager.Instance.AddBattleObject( obj, NorvaLix.UnitType.Item );
-            BriterenItemBattleController2 bc = obj.GetComponent<BriterenItemBattleController2>();
+            GoeItemBattleController2 bc = obj.GetComponent<GoeItemBattleController2>();
 
             // ステージコントローラからスキル設定など
             bc.itemIndex = itemIndex;

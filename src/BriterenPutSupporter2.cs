@@ -48,7 +48,7 @@ public class BriterenPutSupporter2 : MonoBehaviour
         // アバター
         if( !string.IsNullOrEmpty( supporterAvatarName ) )
         {
-            ava = BriterenAvatarManager.Instance.GetAvatar( supporterAvatarName,true );
+            ava = GoeAvatarManager.Instance.GetAvatar( supporterAvatarName,true );
             if( ava )
             {
                 ava.ResetData();
@@ -64,7 +64,7 @@ public class BriterenPutSupporter2 : MonoBehaviour
             }
         }
 
-		BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("enemys");
+		GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("enemys");
 		
 		if (!tdata.ContainsId(enemyid))
 		{
@@ -72,7 +72,7 @@ public class BriterenPutSupporter2 : MonoBehaviour
             yield break;
 		}
 		
-        int rank = BriterenDynamicStatusManager.Instance.SelectStageLV;
+        int rank = GoeDynamicStatusManager.Instance.SelectStageLV;
         string ranktag = "rank" + rank;
         
         // エネミーときよほぼ同様
@@ -87,8 +87,8 @@ public class BriterenPutSupporter2 : MonoBehaviour
 		
 			// エネミーアバター作成
 			string avaName = "supporter_" + (waveIndex + 1) + "_" + enemyid;
-            yield return StartCoroutine( BriterenAvatarManager.Instance.CreateAssetBundleAvatar( gameObject,avaName, assetPath,pos,rot ,true) );
-			ava = BriterenAvatarManager.Instance.GetAvatar( avaName , true );
+            yield return StartCoroutine( GoeAvatarManager.Instance.CreateAssetBundleAvatar( gameObject,avaName, assetPath,pos,rot ,true) );
+			ava = GoeAvatarManager.Instance.GetAvatar( avaName , true );
 		
 		if (ava)
 		{
@@ -127,7 +127,7 @@ public class BriterenPutSupporter2 : MonoBehaviour
 			}
 			
 			// ステータスにエネミー名登録.[IDに%dがあった場合はエネミーLvに切り替え]
-			string sname = BriterenDataTableManager.Instance.GetText(this.nameTextId);
+			string sname = GoeDataTableManager.Instance.GetText(this.nameTextId);
 			// "%d" is replaced only past index 0, the same as for enemy names.
 			if(sname.IndexOf("%d")>0)
 			{

@@ -177,7 +177,7 @@ public class BriterenRankingListItemPoolManager : MonoBehaviour
 			if (DrawCount && CheckTime + CheckInterval < Time.time)
 			{
 				CheckTime = Time.time;
-				BriterenLogManager.Instance.Log("CreateIconCount -> " + this.CreateIconCount.ToString());
+				GoeLogManager.Instance.Log("CreateIconCount -> " + this.CreateIconCount.ToString());
 			}
 		}
 	}

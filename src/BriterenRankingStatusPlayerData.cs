@@ -19,7 +19,7 @@ public class BriterenRankingStatusPlayerData : MonoBehaviour
     public UILabel Exp;
     public NorvaLixRouletteIcon Icon;
     public NorvaLixHpAnimation EXPBar;
-    public BriterenEquipItemStatus[] ItemStatus;
+    public GoeEquipItemStatus[] ItemStatus;
 
     //!< スキル情報
     public UISprite SkillIcon;
@@ -55,19 +55,19 @@ public class BriterenRankingStatusPlayerData : MonoBehaviour
         // the panel.
         if (Name.text == "zenvitia")
         {
-            Name.text = BriterenDataTableManager.Instance.GetText(0);
+            Name.text = GoeDataTableManager.Instance.GetText(0);
         }
 
         Name.color = pTitleColor;
         int iTitleId = data.title_name_id;
 
-        Title.text = BriterenGenericFunction.Instance.GetTitleName(iTitleId);
+        Title.text = GoeGenericFunction.Instance.GetTitleName(iTitleId);
         Atk.text = "" + data.chara_atk;
         HP.text = "" + data.chara_hp;
 
         // The cap comes from the "levelups" row for the current level, so the bar fill is exp /
         // cap, e.g. 300 of 1200 gives 0.25; a cap of 0 makes this division yield infinity or NaN.
-        int maxExp = BriterenDataTableManager.Instance.GetIntFromLabel("levelups", data.chara_level, "exp_ball_0");
+        int maxExp = GoeDataTableManager.Instance.GetIntFromLabel("levelups", data.chara_level, "exp_ball_0");
         Exp.text = "" + data.chara_exp.ToString() + "/" + maxExp.ToString();
 
         EXPBar.SetHp(((float)data.chara_exp) / ((float)maxExp), NorvaLixHpAnimation.AnimeType.None);
@@ -80,20 +80,20 @@ public class BriterenRankingStatusPlayerData : MonoBehaviour
         UpdateEquipItemInfo(ItemStatus[1], data.chara_acce.item_id, data.chara_acce.item_level, data.chara_acce.item_exp, BriterenRankingStatusPlayerData.ItemType.ACCSE);
 
         //ランキング用統合アセットだとスキル情報がなかったのでスキル情報を作る
-        SkillIcon.spriteName = BriterenGenericFunction.Instance.GetSpecialSkillIcon(data.chara_job, data.chara_weapon.item_id);
+        SkillIcon.spriteName = GoeGenericFunction.Instance.GetSpecialSkillIcon(data.chara_job, data.chara_weapon.item_id);
         SkillLevel.text = "Lv" + data.skill_lv;
-        SkillName.text = BriterenGenericFunction.Instance.GetSkillName(data.chara_job, data.chara_weapon.item_id);
+        SkillName.text = GoeGenericFunction.Instance.GetSkillName(data.chara_job, data.chara_weapon.item_id);
     }
 
     /// <summary>
     /// Item text, power and experience cap are read from columns suffixed with the item level, e.g.
     /// level 3 reads "power_lv3" and "expball_lv3".
     /// </summary>
-    void UpdateEquipItemInfo(BriterenEquipItemStatus equipItem, int ID, int itemLevel, int itemExp, ItemType type)
+    void UpdateEquipItemInfo(GoeEquipItemStatus equipItem, int ID, int itemLevel, int itemExp, ItemType type)
     {
-        BriterenTableData ItemDatas = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+        GoeTableData ItemDatas = GoeDataTableManager.Instance.GetTableData("itemdatas");
 
-        equipItem.Name.text = BriterenDataTableManager.Instance.GetText(ItemDatas.GetIntFromId(ID, "text"));
+        equipItem.Name.text = GoeDataTableManager.Instance.GetText(ItemDatas.GetIntFromId(ID, "text"));
 
         //!< 攻撃力(効力)
         int value = ItemDatas.GetIntFromId(ID, "power_lv" + itemLevel);

@@ -8,7 +8,7 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
     public UILabel Name;
     public UILabel Param;
     public UILabel Exp;
-    public BriterenPrincessParam PrincessParam;
+    public GoePrincessParam PrincessParam;
     //!< オシャレ度スキル情報
     public UISprite SkillIconImage;
     public UILabel SkillName;
@@ -28,9 +28,9 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
         int exp = data.chara_princess.item_exp;
         int plevel = data.chara_princess.item_level;
 
-        BriterenTableData ItemDatas = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+        GoeTableData ItemDatas = GoeDataTableManager.Instance.GetTableData("itemdatas");
 
-        Name.text = BriterenDataTableManager.Instance.GetText(ItemDatas.GetIntFromId(pid, "text"));
+        Name.text = GoeDataTableManager.Instance.GetText(ItemDatas.GetIntFromId(pid, "text"));
 
         int param = ItemDatas.GetIntFromId(pid, "expball_lv" + plevel);
         Exp.text = "" + exp.ToString() + "/" + param.ToString();
@@ -41,11 +41,11 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
             if (ItemIcon == null)
             {
                 // アイテムアイコンを生成する
-                ItemIcon = BriterenIconPoolManager.Instance.CreateItemIcon(pid, false, false, plevel, -1, -1, false, IconBase.transform);
+                ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(pid, false, false, plevel, -1, -1, false, IconBase.transform);
                 ItemIcon.transform.localScale = Vector3.one;
                 ItemIcon.transform.localPosition = Vector3.zero;
 
-                BriterenItemIcon itemIconObj = ItemIcon.GetComponent<BriterenItemIcon>();
+                GoeItemIcon itemIconObj = ItemIcon.GetComponent<GoeItemIcon>();
                 if (itemIconObj != null)
                 {
                     itemIconObj.DisableMaxSprite();
@@ -54,7 +54,7 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
             }
             else
             {
-                BriterenItemIcon itemIconObj = ItemIcon.GetComponent<BriterenItemIcon>();
+                GoeItemIcon itemIconObj = ItemIcon.GetComponent<GoeItemIcon>();
                 if (itemIconObj != null)
                 {
                     // Reusing the pooled icon needs the full erase, re-init and commit sequence so
@@ -71,7 +71,7 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
         {
             if (ItemIcon != null)
             {
-                BriterenItemIcon itemIconObj = ItemIcon.GetComponent<BriterenItemIcon>();
+                GoeItemIcon itemIconObj = ItemIcon.GetComponent<GoeItemIcon>();
                 if (itemIconObj != null)
                 {
                     itemIconObj.AllErase();
@@ -86,26 +86,26 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
         }
 
         // Runs even when pid is 0, so the dress stats are always rewritten from the current id.
-        BriterenGenericFunction.Instance.SetDressParamater(pid, plevel, PrincessParam.MainIcon, PrincessParam.SubIcon, PrincessParam.MainLabel,PrincessParam.SubLabel);
+        GoeGenericFunction.Instance.SetDressParamater(pid, plevel, PrincessParam.MainIcon, PrincessParam.SubIcon, PrincessParam.MainLabel,PrincessParam.SubLabel);
 
         //!< オシャレ度スキル情報
-        if(BriterenGenericFunction.Instance.CheckItemRankIsOver8(pid) == true)
+        if(GoeGenericFunction.Instance.CheckItemRankIsOver8(pid) == true)
         {
             if (SkillIconImage != null)
             {
-                BriterenGenericFunction.Instance.SetPrincessSkillIconImage(SkillIconImage, pid);        //!< オシャレ度スキルアイコン設定
+                GoeGenericFunction.Instance.SetPrincessSkillIconImage(SkillIconImage, pid);        //!< オシャレ度スキルアイコン設定
             }
 
             if (SkillName != null)
             {
-                SkillName.text = BriterenGenericFunction.Instance.GetPrincessSkillName(pid);             //!< オシャレ度スキル名設定
+                SkillName.text = GoeGenericFunction.Instance.GetPrincessSkillName(pid);             //!< オシャレ度スキル名設定
             }
 
             if (NeedKickCountLabel != null)
             {
-                int iNeedKickCount = BriterenGenericFunction.Instance.GetPrincessSkillNeedKickCount(pid, plevel);
+                int iNeedKickCount = GoeGenericFunction.Instance.GetPrincessSkillNeedKickCount(pid, plevel);
                 // The "%d" in the text is replaced by the kick count for this item and level.
-                NeedKickCountLabel.text = BriterenDataTableManager.Instance.GetText(4000260).Replace("%d", iNeedKickCount.ToString() );
+                NeedKickCountLabel.text = GoeDataTableManager.Instance.GetText(4000260).Replace("%d", iNeedKickCount.ToString() );
             }
         }
     }
@@ -116,7 +116,7 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
         // プールに返す
         if (ItemIcon != null)
         {
-            BriterenIconPoolManager.Instance.RecycleItemIcon(ItemIcon);
+            GoeIconPoolManager.Instance.RecycleItemIcon(ItemIcon);
             // Cleared after recycling so the next UpdatePrincessInfo creates a fresh icon instead
             // of touching one owned by the pool.
             ItemIcon = null;

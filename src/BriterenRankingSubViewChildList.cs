@@ -236,7 +236,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
     /// <summary>
     /// リストビューのアイテムの内容の表示更新
     /// </summary>
-    public void UpdateUIViewData(ref System.Collections.ArrayList refData, BriterenRankingScene.RANKING_SUBVIEW_TYPE subviewType)
+    public void UpdateUIViewData(ref System.Collections.ArrayList refData, GoeRankingScene.RANKING_SUBVIEW_TYPE subviewType)
     {
         System.Collections.ArrayList data = refData;
         // A null list is treated as empty, which hides every slot.
@@ -262,7 +262,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
             {
                 GameObject subViewListItemObj = scrollPanelItemList[j];
                 subViewListItemObj.active = true;
-                BriterenRankingSubViewChildListItem subWProfile = subViewListItemObj.GetComponent<BriterenRankingSubViewChildListItem>();
+                GoeRankingSubViewChildListItem subWProfile = subViewListItemObj.GetComponent<GoeRankingSubViewChildListItem>();
 
                 if (j < dataCount)
                 {
@@ -334,7 +334,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
             UIDragCamera drag = item.GetComponent<UIDragCamera>();
             drag.draggableCamera = draggableCamera.GetComponent<UIDraggableCamera>();
 
-            BriterenRankingSubViewChildListItem profile = item.GetComponent<BriterenRankingSubViewChildListItem>();
+            GoeRankingSubViewChildListItem profile = item.GetComponent<GoeRankingSubViewChildListItem>();
             // Status button messages go to the scene root found in Awake.
             profile.GoToStatusUIButtonMessage.target = topParent;
         }
@@ -351,7 +351,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
             {
                 //!< データにある分だけ表示
                 GameObject item = scrollPanelItemList[dataIndex];
-                BriterenRankingSubViewChildListItem profile = item.GetComponent<BriterenRankingSubViewChildListItem>();
+                GoeRankingSubViewChildListItem profile = item.GetComponent<GoeRankingSubViewChildListItem>();
 
                 Hashtable hashData = (Hashtable)data[dataIndex];
                 int rank = (int)hashData["rank"];
@@ -376,7 +376,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                 {
                     // Recomputing applies only under place 100 or in the friend list; other rows
                     // keep the rank sent with the data.
-                    if (rank < 100 || BriterenRankingScene.Instance._activeSubViewType == BriterenRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_Friend)
+                    if (rank < 100 || GoeRankingScene.Instance._activeSubViewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_Friend)
                     {
                         rank = viewRanking + skipRankCount;
                         skipRankCount = 1;
@@ -411,7 +411,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                     titleId = titleId + 10000; //ID変換
                 }
 
-                if (BriterenDynamicStatusManager.Instance.LimitRankingDataID == 0)
+                if (GoeDynamicStatusManager.Instance.LimitRankingDataID == 0)
                 {
                     profile.SetListItemValue(userName, value, rank, charaLv, careHarajobId, friendcode, titleId);
                 }
@@ -423,10 +423,10 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                     int charaPartyID3 = 0;
                     // The own entry is read from local save data when it is at index 100 or ranked
                     // past 100; a null party list leaves all four ids at 0.
-                    if (friendcode == BriterenUserStatusManager.Instance.GetFriendCode() && (dataIndex == 100 || rank > 100))
+                    if (friendcode == GoeUserStatusManager.Instance.GetFriendCode() && (dataIndex == 100 || rank > 100))
                     {
                         //自分のPartyはセーブデータから取得
-                        BriterenCharacterInfo charaIfo = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo();
+                        GoeCharacterInfo charaIfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
                         if (charaIfo.partyNpcIds != null)
                         {
                             charaPartyID0 = charaIfo.partyNpcIds[0];
@@ -445,9 +445,9 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                     }
 
                     int userPer = (int)hashData["per"];
-                    int charaPerID = BriterenRankingScene.Instance.GetRankingIDIndex(userPer);
-                    string perTxtID0 = BriterenRankingScene.Instance.GetRankingIDTxt(charaPerID, 0);
-                    string perTxtID1 = BriterenRankingScene.Instance.GetRankingIDTxt(charaPerID, 1);
+                    int charaPerID = GoeRankingScene.Instance.GetRankingIDIndex(userPer);
+                    string perTxtID0 = GoeRankingScene.Instance.GetRankingIDTxt(charaPerID, 0);
+                    string perTxtID1 = GoeRankingScene.Instance.GetRankingIDTxt(charaPerID, 1);
 
                     //自分自身のデーターがフレンド一覧に現れない時に補正をかける処理（PartyNPCIDなどのデーターがない）
                     if (friendcode == -1)
@@ -498,10 +498,10 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                 if (dataIndex < 2)
                 {
                     //limitランキングみ
-                    if (subviewType == BriterenRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_OverAll || subviewType == BriterenRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_Over)
+                    if (subviewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_OverAll || subviewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_Over)
                     {
-                        string princessAvatarName = BriterenRankingScene.RankingOverAllOverAllAvataName + BriterenRankingScene.RankingAvataPrincessName;
-                        string soliderAvatarName = BriterenRankingScene.RankingOverAllOverAllAvataName + BriterenRankingScene.RankingAvataSoliderName;
+                        string princessAvatarName = GoeRankingScene.RankingOverAllOverAllAvataName + GoeRankingScene.RankingAvataPrincessName;
+                        string soliderAvatarName = GoeRankingScene.RankingOverAllOverAllAvataName + GoeRankingScene.RankingAvataSoliderName;
                         // Stale avatars must be destroyed before SetMainViewItemAvata, which
                         // reuses any avatar still registered under the same name.
                         ChkDestroyPrincesAvata(dataIndex, princessItem, accseItem1, accseItem2, princessAvatarName + dataIndex);
@@ -512,8 +512,8 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                     else
                     {
                         //それ以外
-                        string princessAvatarName = BriterenRankingScene.RankingOverAllFriendAvataName + BriterenRankingScene.RankingAvataPrincessName;
-                        string soliderAvatarName = BriterenRankingScene.RankingOverAllFriendAvataName + BriterenRankingScene.RankingAvataSoliderName;
+                        string princessAvatarName = GoeRankingScene.RankingOverAllFriendAvataName + GoeRankingScene.RankingAvataPrincessName;
+                        string soliderAvatarName = GoeRankingScene.RankingOverAllFriendAvataName + GoeRankingScene.RankingAvataSoliderName;
 
                         ChkDestroyPrincesAvata(dataIndex, princessItem, accseItem1, accseItem2, princessAvatarName + dataIndex);
                         ChkDestroysoliderAvata(dataIndex, weaponItem, skill_level, soliderAvatarName + dataIndex);
@@ -535,7 +535,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
         {
             if (item1 != p_ItemI_1 || item2 != p_accse1_1 || item3 != p_accse2_1)
             {
-                BriterenAvatarManager.Instance.DestroyAvatar(name);
+                GoeAvatarManager.Instance.DestroyAvatar(name);
             }
             p_ItemI_1 = item1;
             p_accse1_1 = item2;
@@ -545,7 +545,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
         {
             if (item1 != p_ItemI_2 || item2 != p_accse1_2 || item3 != p_accse2_2)
             {
-                BriterenAvatarManager.Instance.DestroyAvatar(name);
+                GoeAvatarManager.Instance.DestroyAvatar(name);
             }
             p_ItemI_2 = item1;
             p_accse1_2 = item2;
@@ -561,13 +561,13 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
     {
         // The job is derived from the weapon, so a weapon change with the same job still triggers
         // a rebuild through the weapon check.
-        int job = BriterenUserStatusManager.Instance.GetJobFromWeaponID(item1);
+        int job = GoeUserStatusManager.Instance.GetJobFromWeaponID(item1);
 
         if (i == 0)
         {
             if (item1 != s_weapon_1 || job != s_Job_1 || item2 != s_skillLv_1)
             {
-                BriterenAvatarManager.Instance.DestroyAvatar(name); // リスト更新の定型操作(ここで一々削除しないと、非アクティブに成っているモデルが表示されてしまいます。)
+                GoeAvatarManager.Instance.DestroyAvatar(name); // リスト更新の定型操作(ここで一々削除しないと、非アクティブに成っているモデルが表示されてしまいます。)
             }
 
             s_weapon_1 = item1;
@@ -578,7 +578,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
         {
             if (item1 != s_weapon_2 || job != s_Job_2 ||  item2 != s_skillLv_2)
             {
-                BriterenAvatarManager.Instance.DestroyAvatar(name);
+                GoeAvatarManager.Instance.DestroyAvatar(name);
             }
             s_weapon_2 = item1;
             s_Job_2 = job;
@@ -593,14 +593,14 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
     public void SetMainViewItemAvata(GameObject parentObj, string princessAvatarName, string soliderAvatarName,
 int pPrincessItemID, int pWeaponID, int pSkillLv, bool IsHorizontal, int index, int pAccseID1, int pAccseID2)
     {
-        avaPrincess = BriterenAvatarManager.Instance.GetAvatar(princessAvatarName);
+        avaPrincess = GoeAvatarManager.Instance.GetAvatar(princessAvatarName);
 		float avaScale = IsHorizontal ? avataScaleH[index] : avataScaleV[index];
 		
         // A missing avatar is created; if creation still fails the method stops, leaving the
         // solider avatar untouched.
         if (avaPrincess == null)
         {
-            avaPrincess = BriterenAvatarManager.Instance.CreatePrincessEmptyAvatar(princessAvatarName, pPrincessItemID, pAccseID1, pAccseID2);
+            avaPrincess = GoeAvatarManager.Instance.CreatePrincessEmptyAvatar(princessAvatarName, pPrincessItemID, pAccseID1, pAccseID2);
         }
 
         if (avaPrincess == null)
@@ -614,12 +614,12 @@ int pPrincessItemID, int pWeaponID, int pSkillLv, bool IsHorizontal, int index, 
         avaPrincess.myTransform.localPosition =  IsHorizontal ? avataLocalPosition_PrincessH[index]:avataLocalPosition_PrincessV[index];
         avaPrincess.SetRendererLayer(8);
 
-        int job = BriterenUserStatusManager.Instance.GetJobFromWeaponID(pWeaponID);
-        avaSolider = BriterenAvatarManager.Instance.GetAvatar(soliderAvatarName);
+        int job = GoeUserStatusManager.Instance.GetJobFromWeaponID(pWeaponID);
+        avaSolider = GoeAvatarManager.Instance.GetAvatar(soliderAvatarName);
 
         if (avaSolider == null)
         {
-            avaSolider = BriterenAvatarManager.Instance.CreatePlayerEmptyAvatar(soliderAvatarName, job, pWeaponID, pSkillLv);
+            avaSolider = GoeAvatarManager.Instance.CreatePlayerEmptyAvatar(soliderAvatarName, job, pWeaponID, pSkillLv);
         }
 
         if (avaSolider == null)
@@ -627,7 +627,7 @@ int pPrincessItemID, int pWeaponID, int pSkillLv, bool IsHorizontal, int index, 
             return;
         }
 
-        avaSolider = BriterenAvatarManager.Instance.CreatePlayerEmptyAvatar(soliderAvatarName, job, pWeaponID, pSkillLv);
+        avaSolider = GoeAvatarManager.Instance.CreatePlayerEmptyAvatar(soliderAvatarName, job, pWeaponID, pSkillLv);
 
         avaSolider.myTransform.parent = parentObj.transform;
         // Job 618 uses its own fixed scale and position instead of the per-slot table values.
@@ -643,7 +643,7 @@ int pPrincessItemID, int pWeaponID, int pSkillLv, bool IsHorizontal, int index, 
         //回転を格好いい状態に調整する為に必要となる調整値の取得
         Vector3 iniRotation = IsHorizontal ? avataLocalRotation_SoliderH[index] : avataLocalRotation_SoliderV[index];
         // The table rotation's y is adjusted per weapon category; x and z are kept.
-        float iniTransRotY = BriterenAvatarManager.Instance.GetInitialRotationFromWeaponCategoryTable(avaSolider.GetBattleController(), iniRotation.y);
+        float iniTransRotY = GoeAvatarManager.Instance.GetInitialRotationFromWeaponCategoryTable(avaSolider.GetBattleController(), iniRotation.y);
         avaSolider.myTransform.localEulerAngles = new Vector3(iniRotation.x, iniTransRotY, iniRotation.z);
 
         //位置情報の調整(タナトスだけ、タナトス以下)
@@ -663,7 +663,7 @@ int pPrincessItemID, int pWeaponID, int pSkillLv, bool IsHorizontal, int index, 
 
     private bool IsHorizontal()
     {
-        return BriterenRankingScene.IsHorizontal();
+        return GoeRankingScene.IsHorizontal();
     }
 
 }

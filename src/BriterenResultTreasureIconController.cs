@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// かきわけアイテムController
 /// </summary>
-public class BriterenResultTreasureIconController : BriterenResultController {
+public class BriterenResultTreasureIconController : GoeResultController {
 	/// <summary>
 	/// Number of the icon stack.
 	/// </summary>
@@ -726,7 +726,7 @@ public class BriterenResultTreasureIconController : BriterenResultController {
 		newItemGet.transform.localRotation = Quaternion.identity;
 		newItemGet.transform.localScale = Vector3.one;
 		
-		BriterenNewItemGet getAnimation = newItemGet.GetComponent<BriterenNewItemGet> ();
+		GoeNewItemGet getAnimation = newItemGet.GetComponent<GoeNewItemGet> ();
 		if (getAnimation == null) 
 		{
 			return false;

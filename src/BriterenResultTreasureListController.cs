@@ -28,7 +28,7 @@ public class BriterenResultTreasureListController : MonoBehaviour {
 	/// <summary>
 	/// かきわけ中スコア表示用
 	/// </summary>
-	public BriterenNumberAnimationGUI coinAnim;
+	public GoeNumberAnimationGUI coinAnim;
 
 	/// <summary>
 	/// UIDraggablePanelコンポーネント
@@ -38,7 +38,7 @@ public class BriterenResultTreasureListController : MonoBehaviour {
 	/// <summary>
 	/// かきわけアイテムデータ参照用
 	/// </summary>
-	private BriterenTableData itemdatas = null;
+	private GoeTableData itemdatas = null;
 
 	public int pushCount = 0;
 
@@ -53,7 +53,7 @@ public class BriterenResultTreasureListController : MonoBehaviour {
 			this.setTreasurePanelIcon(data.itemID, data.isNewItem);
 		}
 		this.coinAnim.SetNumber(0, true);
-		this.itemdatas = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		this.itemdatas = GoeDataTableManager.Instance.GetTableData("itemdatas");
 	}
 
 
@@ -83,7 +83,7 @@ public class BriterenResultTreasureListController : MonoBehaviour {
 		prefabTransform.localScale = Vector3.one * 0.7f;
 		prefabTransform.localPosition = Vector3.zero;
 
-		BriterenItemIconGUI gui = prefab.GetComponent<BriterenItemIconGUI>();
+		GoeItemIconGUI gui = prefab.GetComponent<GoeItemIconGUI>();
 		gui.iconId = itemId;
 		gui.dispNew = isNew;
 		gui.changeComit(true);

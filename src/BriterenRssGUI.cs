@@ -147,7 +147,7 @@ public class BriterenRssGUI : MonoBehaviour {
 	/**
 	 *  @brief  回転（伸長）
 	 */
-	public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa) {
+	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa) {
 		if (SupporterRSS) {
 			StartRSS( SupID, SupLV );
 		} else {
@@ -205,16 +205,16 @@ public class BriterenRssGUI : MonoBehaviour {
 		
 		if(clip_screen_size) {
 			//	画面を左右いっぱいに貼る
-			if((BriterenSceneManager.SCREEN_ACPECT)BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.SA_HORIZONTAL ) {
+			if((GoeSceneManager.SCREEN_ACPECT)GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.SA_HORIZONTAL ) {
 				// Horizontal layout widens the fixed UI height by the aspect factor, while
 				// vertical layout divides by it. This keeps the ticker spanning the screen width
 				// in either orientation.
-				width = BriterenSceneManager.Instance.uiRoot.manualHeight * BriterenGenericFunction.Instance.ScreenAcpect;
+				width = GoeSceneManager.Instance.uiRoot.manualHeight * GoeGenericFunction.Instance.ScreenAcpect;
 			} else {
-				width = BriterenSceneManager.Instance.uiRoot.manualHeight / BriterenGenericFunction.Instance.ScreenAcpect;
+				width = GoeSceneManager.Instance.uiRoot.manualHeight / GoeGenericFunction.Instance.ScreenAcpect;
 			}
 		} else {
-			if((BriterenSceneManager.SCREEN_ACPECT)BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.SA_HORIZONTAL ) {
+			if((GoeSceneManager.SCREEN_ACPECT)GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.SA_HORIZONTAL ) {
 				width = baseWidthH - clipDiffH;
 			} else {
 				width = baseWidthV - clipDiffV;
@@ -269,7 +269,7 @@ public class BriterenRssGUI : MonoBehaviour {
 		if (nowStage != 0) {
 			bool found = false;
 			string sst = NorvaLixManager.Instance.GetSpecialSkillType(nowStage, equipItemID);
-			BriterenSpecialSkillData sd = null;
+			GoeSpecialSkillData sd = null;
 			if(!string.IsNullOrEmpty(sst)) {
 				sd = NorvaLixManager.Instance.GetSpecialSkillData(nowStage);
 			}
@@ -289,7 +289,7 @@ public class BriterenRssGUI : MonoBehaviour {
 						string str = "5" + string.Format("{0:D3}", nowStage) + string.Format("{0:D3}", i);
 						textID = System.Convert.ToInt32(str);
 				}
-				string text = BriterenDataTableManager.Instance.GetText(textID);
+				string text = GoeDataTableManager.Instance.GetText(textID);
 				
 				// Texts that are empty or exactly "-" are skipped. If all three are skipped, the
 				// ticker is hidden.
@@ -332,9 +332,9 @@ public class BriterenRssGUI : MonoBehaviour {
 		int nowSupid = supid;
 		if (nowSupid != 0) {
 			bool found = false;
-			BriterenTableData sdt = BriterenDataTableManager.Instance.GetTableData("supporter_data");
+			GoeTableData sdt = GoeDataTableManager.Instance.GetTableData("supporter_data");
 			for(int i=1; i<4; i++) {
-				int sldID = BriterenDataTableManager.Instance.GetSupporterDataID(nowSupid, lv);
+				int sldID = GoeDataTableManager.Instance.GetSupporterDataID(nowSupid, lv);
 				// A missing supporter row hides the ticker and drops any texts already collected.
 				if (sdt.ContainsId(sldID) == false)
 				{
@@ -343,7 +343,7 @@ public class BriterenRssGUI : MonoBehaviour {
 				}
 				// Adds 1 to 3 to skill_text_id, so the base ID itself is never shown.
 				int textID = sdt.GetIntFromId(sldID, "skill_text_id") + i;
-				string text = BriterenDataTableManager.Instance.GetText(textID);
+				string text = GoeDataTableManager.Instance.GetText(textID);
 				if(!string.IsNullOrEmpty(text) && text != "-") {
 					BriterenRSSClass temp = new BriterenRSSClass(text);
 					RSSList.Add(temp);
@@ -392,7 +392,7 @@ public class BriterenRssGUI : MonoBehaviour {
 		float RSSArea = GetClipRangeWidth( clipScreenSize );
 
 		//  RssLabelをセットする
-		if((BriterenSceneManager.SCREEN_ACPECT)BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.SA_HORIZONTAL ) {
+		if((GoeSceneManager.SCREEN_ACPECT)GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.SA_HORIZONTAL ) {
 			//  横向き稼働
 			{
 				// Half the clip width minus TickerSpace. A width of 680 starts the label at x =

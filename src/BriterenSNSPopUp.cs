@@ -85,10 +85,10 @@ private int SNSType;
 
 public void SetSNS( int _id ) {
 		this.QuestID = _id;
-		BriterenTableData _TQuest = BriterenDataTableManager.Instance.GetTableData("mst_quests");
-		this.QuestContent.text = BriterenDataTableManager.Instance.GetText(_TQuest.GetIntFromId(this.QuestID, "mQuestInfoTxtID"));
-		string text = BriterenDataTableManager.Instance.GetText(4000124);
-		string _questName = BriterenDataTableManager.Instance.GetText(_TQuest.GetIntFromId(this.QuestID, "mGetNameTxtID"));
+		GoeTableData _TQuest = GoeDataTableManager.Instance.GetTableData("mst_quests");
+		this.QuestContent.text = GoeDataTableManager.Instance.GetText(_TQuest.GetIntFromId(this.QuestID, "mQuestInfoTxtID"));
+		string text = GoeDataTableManager.Instance.GetText(4000124);
+		string _questName = GoeDataTableManager.Instance.GetText(_TQuest.GetIntFromId(this.QuestID, "mGetNameTxtID"));
 		text = text.Replace("%d", _questName);
 		this.QuestClear.text = text;
 		this.TwitterButton.spriteName = "bt_post_tw01_a";
@@ -101,7 +101,7 @@ public void SetSNS( int _id ) {
 		int[] array = new int[2];
 		array[0] = _TQuest.GetIntFromId(this.QuestID, "tw_item_id");
 		array[1] = _TQuest.GetIntFromId(this.QuestID, "fb_item_id");
-		BriterenTableData _TItemData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData _TItemData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		for(int i = 0; i < array.Length; i++) {
 			// All three icons are hidden before one is shown, so reusing the pop-up never leaves a
 			// previous quest's icon visible.
@@ -118,9 +118,9 @@ public void SetSNS( int _id ) {
 			else
 				this.RedTicketIcon[i].enabled = true;
 			int _num = _TItemData.GetIntFromId(array[i], "clearance");
-			string _text = BriterenDataTableManager.Instance.GetText(4000125);
+			string _text = GoeDataTableManager.Instance.GetText(4000125);
 			this.RewardLabel[i].text = _text.Replace("%d", _num.ToString());
-			this.ButtonLabel[i].text = BriterenDataTableManager.Instance.GetText(4000129);
+			this.ButtonLabel[i].text = GoeDataTableManager.Instance.GetText(4000129);
 		}
 	}
     /// <summary>
@@ -128,7 +128,7 @@ public void SetSNS( int _id ) {
     /// </summary>
 
 private void CloseTwitterButton() {
-		this.ButtonLabel[0].text = BriterenDataTableManager.Instance.GetText(4000130);
+		this.ButtonLabel[0].text = GoeDataTableManager.Instance.GetText(4000130);
 		this.TwitterButton.spriteName = "bt_post_tw01_c";
 		this.TwitterCollider.enabled = false;
 	}
@@ -137,7 +137,7 @@ private void CloseTwitterButton() {
     /// </summary>
 
 private void CloseFaceBookButton() {
-		this.ButtonLabel[1].text = BriterenDataTableManager.Instance.GetText(4000130);
+		this.ButtonLabel[1].text = GoeDataTableManager.Instance.GetText(4000130);
 		this.FaceBookButton.spriteName = "bt_post_fb01_c";
 		this.FaceBookCollider.enabled = false;
 	}
@@ -177,16 +177,16 @@ private void FinSNSConnect( GalreBex.ErrorCode eCode ) {
 		// The quest is recorded as posted locally before the server request is sent.
 		if ( eCode == GalreBex.ErrorCode.s_OK ) {
 			if ( SNSType == 1 ) {
-				BriterenUserStatusManager.Instance.AddPostTwitterQuestID(QuestID);
+				GoeUserStatusManager.Instance.AddPostTwitterQuestID(QuestID);
 			}
 			else {
-				BriterenUserStatusManager.Instance.AddPostFaceBookQuestID(QuestID);
+				GoeUserStatusManager.Instance.AddPostFaceBookQuestID(QuestID);
 			}
 			CallBack.NetWorkCallBack _pCallBack = new CallBack.NetWorkCallBack(FinPostSNS);
 			GalreBexVariable.Instance.SNSPopup(QuestID, SNSType, _pCallBack);
 		}
 		else {
-			BriterenPopUpManager.Instance.DrawWaitCircle(false);
+			GoePopUpManager.Instance.DrawWaitCircle(false);
 		}
 	}
     /// <summary>
@@ -205,9 +205,9 @@ private void FinPostSNS( GalreBex.ErrorCode eCode ) {
 				CloseFaceBookButton();
 			}
 			CallBack.CallBack pointer = new CallBack.CallBack(FinCallBack);
-			BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, pointer, 20000035, null);
+			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, pointer, 20000035, null);
 		}
-		BriterenPopUpManager.Instance.DrawWaitCircle(false);
+		GoePopUpManager.Instance.DrawWaitCircle(false);
 	}
     /// <summary>
     /// コールバック
@@ -215,7 +215,7 @@ private void FinPostSNS( GalreBex.ErrorCode eCode ) {
     /// <param name="Type">CallBackTypeタイプ</param>
 
 private void FinCallBack( NorvaLix.CallBackType Type ) {
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		// Refreshes the stage select so the new post status is reflected there.
 		this.StageSelect.UpdateParamater();
 	}

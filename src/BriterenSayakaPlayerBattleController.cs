@@ -7,7 +7,7 @@ using AssetBundles;
 /// さやか専用キャラクター Battle用
 /// </summary>
 [ExecuteInEditMode]
-public class BriterenSayakaPlayerBattleController : BriterenMagicaPlayerBattleController {
+public class BriterenSayakaPlayerBattleController : GoeMagicaPlayerBattleController {
 
 	// マジック攻撃モード
 	public enum MagicaAttackMode
@@ -760,7 +760,7 @@ public class BriterenSayakaPlayerBattleController : BriterenMagicaPlayerBattleCo
 			true,
 			true,
 			false,
-			Briteren2DCameraController.EndLimitMode.None,
+			Goe2DCameraController.EndLimitMode.None,
 			false
 		);
 
@@ -843,7 +843,7 @@ public class BriterenSayakaPlayerBattleController : BriterenMagicaPlayerBattleCo
 
 		if (summonGo)
 		{
-			BriterenExBulletBattleController con = summonGo.GetComponent<BriterenExBulletBattleController>();
+			GoeExBulletBattleController con = summonGo.GetComponent<GoeExBulletBattleController>();
 
 			// オクタヴィアの親はさやか。TopOwenerもさやか
 			con.GetSkillManager ().SetTopOwnerID (GetID ());
@@ -913,13 +913,13 @@ public class BriterenSayakaPlayerBattleController : BriterenMagicaPlayerBattleCo
 	/// </summary>
 	private void SelectTargetForOctavia ()
 	{
-		if (BriterenSkillPoolManager.Instance == null)
+		if (GoeSkillPoolManager.Instance == null)
 		{
 			return;
 		}
 
 		// 古いターゲットが生きていればそのまま
-		NorvaLixController2 tBtlCon = BriterenSkillPoolManager.Instance.GetBattleController(attackTargetId);
+		NorvaLixController2 tBtlCon = GoeSkillPoolManager.Instance.GetBattleController(attackTargetId);
 		// Keeps the current target while it is still in battle. Re-targeting only replaces a lost
 		// target.
 		if (tBtlCon != null && tBtlCon.IsBattle() == true)

@@ -36,9 +36,9 @@ public class BriterenScreenRotationGridStretch : MonoBehaviour {
 	{
 		// Does nothing without a scene manager; the overload below can be called with an explicit
 		// orientation instead.
-		if (BriterenSceneManager.Instance)
+		if (GoeSceneManager.Instance)
 		{
-			ChangeScreenRotationStretch(BriterenSceneManager.Instance.ScreenAcpect);
+			ChangeScreenRotationStretch(GoeSceneManager.Instance.ScreenAcpect);
 		}
 	}
 
@@ -46,7 +46,7 @@ public class BriterenScreenRotationGridStretch : MonoBehaviour {
 	/// 指定したScreenAcpectでグリッド間隔を調整する
 	/// </summary>
 	/// <param name="sa">横、縦を示したScreenAcpectの値</param>
-	public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa)
+	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa)
 	{
 		UIGrid myGrid = this.GetComponent<UIGrid>();
 		if (myGrid == null)
@@ -54,7 +54,7 @@ public class BriterenScreenRotationGridStretch : MonoBehaviour {
 			return;
 		}
 		// Any value other than H is treated as portrait.
-		if (sa == BriterenSceneManager.SCREEN_ACPECT.H)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.H)
 		{
 			if (cellSizeStretch)
 			{

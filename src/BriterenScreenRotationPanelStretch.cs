@@ -34,9 +34,9 @@ public class BriterenScreenRotationPanelStretch : MonoBehaviour
 	/// </summary>
 	public void ChangeScreenRotationStretch()
 	{
-		if (BriterenSceneManager.Instance)
+		if (GoeSceneManager.Instance)
 		{
-			ChangeScreenRotationStretch(BriterenSceneManager.Instance.ScreenAcpect);
+			ChangeScreenRotationStretch(GoeSceneManager.Instance.ScreenAcpect);
 		}
 	}
 
@@ -44,7 +44,7 @@ public class BriterenScreenRotationPanelStretch : MonoBehaviour
 	/// 指定したScreenAcpectから値を調整する
 	/// </summary>
 	/// <param name="sa">横、縦を示したScreenAcpectの値</param>
-	public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa)
+	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa)
 	{
 		// Without a UIPanel on this object nothing changes.
 		UIPanel myPanel = this.GetComponent<UIPanel>();
@@ -54,7 +54,7 @@ public class BriterenScreenRotationPanelStretch : MonoBehaviour
 		}
 		// Any value other than H gets the portrait clip. The Vector4 is assigned whole as center
 		// x, y and size width, height.
-		if (sa == BriterenSceneManager.SCREEN_ACPECT.H)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.H)
 		{
 			if (clipingStretch)
 			{

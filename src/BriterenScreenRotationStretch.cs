@@ -89,15 +89,15 @@ public class BriterenScreenRotationStretch : MonoBehaviour
 	/// </summary>
 	public void ChangeScreenRotationStretch()
 	{
-		if (BriterenSceneManager.Instance)
+		if (GoeSceneManager.Instance)
 		{
 			float hscl = 1.0f;
 			if (aspectFit)
 			{
 				// Scale relative to the design height: 614 in landscape, 1024 in portrait.
 				// manualHeight 768 in landscape gives about 1.25, so only position y is scaled.
-				hscl = BriterenSceneManager.Instance.uiRoot.manualHeight;
-				if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.H)
+				hscl = GoeSceneManager.Instance.uiRoot.manualHeight;
+				if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.H)
 				{
 					hscl /= 614.0f;
 				}
@@ -106,7 +106,7 @@ public class BriterenScreenRotationStretch : MonoBehaviour
 					hscl /= 1024.0f;
 				}
 			}
-			ChangeScreenRotationStretch(BriterenSceneManager.Instance.ScreenAcpect, hscl);
+			ChangeScreenRotationStretch(GoeSceneManager.Instance.ScreenAcpect, hscl);
 		}
 	}
 
@@ -114,7 +114,7 @@ public class BriterenScreenRotationStretch : MonoBehaviour
 	/// 指定したScreenAcpectから値を調整する
 	/// </summary>
 	/// <param name="sa">横、縦を示したScreenAcpectの値</param>
-	public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa)
+	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa)
 	{
 		float hscl = 1.0f;
 		ChangeScreenRotationStretch(sa, hscl);
@@ -125,9 +125,9 @@ public class BriterenScreenRotationStretch : MonoBehaviour
 	/// </summary>
 	/// <param name="sa">横、縦を示したScreenAcpectの値</param>
 	/// <param name="hscl">Hscl.</param>
-	public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa, float hscl)
+	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa, float hscl)
 	{
-		if (sa == BriterenSceneManager.SCREEN_ACPECT.H)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.H)
 		{
 			if (activeSwitch && activeTarget)
 			{

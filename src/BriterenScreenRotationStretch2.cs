@@ -184,32 +184,32 @@ public class BriterenScreenRotationStretch2 : MonoBehaviour
     /// </summary>
     public void ChangeScreenRotationStretch()
     {
-        if ((bool)BriterenSceneManager.Instance)
+        if ((bool)GoeSceneManager.Instance)
         {
             float hscl = 1f;
             if (aspectFit)
             {
                 // With aspectFit, Y positions scale by manualHeight over a per-orientation
                 // reference height, e.g. manualHeight 1228 in HORIZONTAL gives 1228 / 614 = 2.
-                hscl = BriterenSceneManager.Instance.uiRoot.manualHeight;
-                hscl = ((BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL) ? (hscl / 614f) : (hscl / 1024f));
+                hscl = GoeSceneManager.Instance.uiRoot.manualHeight;
+                hscl = ((GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) ? (hscl / 614f) : (hscl / 1024f));
             }
-            if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+            if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
             {
-                ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL, hscl);
+                ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT.HORIZONTAL, hscl);
             }
             else
             {
-                ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT.VERTICAL, hscl);
+                ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT.VERTICAL, hscl);
             }
-            ChangeScreenRotationStretch(BriterenSceneManager.Instance.ScreenAcpect, hscl);
+            ChangeScreenRotationStretch(GoeSceneManager.Instance.ScreenAcpect, hscl);
         }
     }
 
     /// <summary>
     /// Uses a Y scale of 1, so no aspect fitting is applied.
     /// </summary>
-    public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa)
+    public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa)
     {
         float hscl = 1f;
         ChangeScreenRotationStretch(sa, hscl);
@@ -219,9 +219,9 @@ public class BriterenScreenRotationStretch2 : MonoBehaviour
     /// Only the Y of positionH or positionV is multiplied by hscl; option positions, rotation and
     /// scale are set as given.
     /// </summary>
-    public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa, float hscl)
+    public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa, float hscl)
     {
-        if (sa == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+        if (sa == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             // Activation changes only when the state differs. A deactivating switch returns before
             // any layout is applied, so a hidden target keeps its last layout.

@@ -23,15 +23,15 @@ public class BriterenScreenRotationUIGridStretch : MonoBehaviour
 
 	public void ChangeScreenRotationStretch()
 	{
-		if ((bool)BriterenSceneManager.Instance)
+		if ((bool)GoeSceneManager.Instance)
 		{
-			ChangeScreenRotationStretch(BriterenSceneManager.Instance.ScreenAcpect);
+			ChangeScreenRotationStretch(GoeSceneManager.Instance.ScreenAcpect);
 		}
 	}
 
-	public void ChangeScreenRotationStretch(BriterenSceneManager.SCREEN_ACPECT sa)
+	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa)
 	{
-		if (sa == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			if (cellSizeStretch)
 			{

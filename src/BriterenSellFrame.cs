@@ -8,13 +8,13 @@ public class BriterenSellFrame :MonoBehaviour{
 	public GameObject ZokuseiPlatePrefab;
 	public UIPanel Panel;
 	public UIPanel BGPanel;
-	public BriterenShopSell ShopSell;
-	public BriterenRangeSpecification Range;
+	public GoeShopSell ShopSell;
+	public GoeRangeSpecification Range;
 	public UIScrollBar ScrollBar;
-	public BriterenScrollBarController ScrollBarController;
+	public GoeScrollBarController ScrollBarController;
 	private ArrayList ScriptList = new ArrayList();
-	private Dictionary<int, BriterenItemIcon> dicItemIcon = new Dictionary<int, BriterenItemIcon>();
-	private List<BriterenItemClass> ItemList;
+	private Dictionary<int, GoeItemIcon> dicItemIcon = new Dictionary<int, GoeItemIcon>();
+	private List<GoeItemClass> ItemList;
 	public Vector3 StartPos;
 	private int GUIType;
 	private int[] XOffset = new int[]{148,184};
@@ -22,7 +22,7 @@ public class BriterenSellFrame :MonoBehaviour{
 	private int[] XListNum = new int[]{ 4, 2 };
 	private float[] YListNum = new float[]{ 2.5f, 4.0f };
 	private int[] CreateAreaYnum = new int[]{ 5, 7 };
-	public BriterenCalcIconRowArea briterenCalcIconRowArea = new BriterenCalcIconRowArea();
+	public GoeCalcIconRowArea briterenCalcIconRowArea = new GoeCalcIconRowArea();
 	public bool TapAll;
 	public bool TapRank;
 	private bool nowRecycle;
@@ -43,28 +43,28 @@ public class BriterenSellFrame :MonoBehaviour{
 	private int ListCategory;
 	public bool AfterSortUpdateRankSell;
 
-	public void UpdateFrame( List<BriterenItemClass> list, int category ) {
+	public void UpdateFrame( List<GoeItemClass> list, int category ) {
 		ListCategory = category;
 		GUIType = 0;
-		if( BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL ) {
+		if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL ) {
 			GUIType = 1;
 		}
 		ItemList = list;
 
 		if( ItemList != null ) {
 			openRank6 = false;
-			if( BriterenGenericFunction.Instance.CheckOpenRank6() && BriterenGenericFunction.Instance.WeaponCategoryCheck( category ) ) {
+			if( GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck( category ) ) {
 				openRank6 = true;
 				ZokuseiPlate = Instantiate( ZokuseiPlatePrefab ) as GameObject;
 				ZokuseiPlate.transform.parent = Range.transform;
 				ZokuseiPlate.transform.localScale = Vector3.one;
-				if( BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
+				if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 					ZokuseiPlate.transform.localPosition = new Vector3( 0.0f, 35.0f, -100.0f );
 				}
 				else {
 					ZokuseiPlate.transform.localPosition = new Vector3( 0.0f, 270.0f, -100.0f );
 				}
-				BriterenZokuseiPlate zokusei = ZokuseiPlate.GetComponent<BriterenZokuseiPlate>();
+				GoeZokuseiPlate zokusei = ZokuseiPlate.GetComponent<GoeZokuseiPlate>();
 				zokusei.SetZokusei( category );
 			}
 		}
@@ -78,7 +78,7 @@ public class BriterenSellFrame :MonoBehaviour{
 		nowRecycle = true;
 		StopCoroutine( "CreateItemIcon" );
 		for( int i = 0; i < ScriptList.Count; i++ ) {
-			BriterenIconPoolManager.Instance.RecycleItemIcon( ( ( BriterenItemIcon )ScriptList[ i ] ).gameObject );
+			GoeIconPoolManager.Instance.RecycleItemIcon( ( ( GoeItemIcon )ScriptList[ i ] ).gameObject );
 		}
 		ScriptList.Clear();
 		dicItemIcon.Clear();
@@ -227,7 +227,7 @@ public class BriterenSellFrame :MonoBehaviour{
 		if( dicItemIcon.ContainsKey( index ) ) {
 			return;
 		}
-		BriterenItemClass item = ItemList[ index ];
+		GoeItemClass item = ItemList[ index ];
 		if( item == null ) {
 			return;
 		}
@@ -242,22 +242,22 @@ public class BriterenSellFrame :MonoBehaviour{
 		int useNum = 0;
 		if( ShopSell.IndexList.IndexOf( item.itemId ) != -1 ) {
 			Hashtable userSoldList = ShopSell.GetSellList();
-			BriterenSellItem itemInfo = ( BriterenSellItem )userSoldList[ item.itemId ];
+			GoeSellItem itemInfo = ( GoeSellItem )userSoldList[ item.itemId ];
 			useNum = itemInfo.Num;
 		}
 		GameObject iconObj;
 		// Supporter icons always get level 0; other categories show the item's level.
-		if( !BriterenGenericFunction.Instance.SupporterCategoryCheck( ListCategory ) ) {
-			iconObj = BriterenIconPoolManager.Instance.CreateItemIcon( item.itemId, false, false, item.itemLevel, item.itemNum, useNum, false, ListBase.transform );
+		if( !GoeGenericFunction.Instance.SupporterCategoryCheck( ListCategory ) ) {
+			iconObj = GoeIconPoolManager.Instance.CreateItemIcon( item.itemId, false, false, item.itemLevel, item.itemNum, useNum, false, ListBase.transform );
 		}
 		else {
-			iconObj = BriterenIconPoolManager.Instance.CreateItemIcon( item.itemId, false, false, 0, item.itemNum, useNum, false, ListBase.transform );
+			iconObj = GoeIconPoolManager.Instance.CreateItemIcon( item.itemId, false, false, 0, item.itemNum, useNum, false, ListBase.transform );
 		}
 		if( iconObj != null ) {
 			iconObj.transform.parent = ListBase.transform;
 			iconObj.transform.localPosition = CreatePosition( iconPosCalcIndex, openRank6 );
 			iconObj.transform.localScale = new Vector3( 1.2f, 1.2f, 1.0f );
-			BriterenItemIcon GIS = iconObj.GetComponent<BriterenItemIcon>();
+			GoeItemIcon GIS = iconObj.GetComponent<GoeItemIcon>();
 			GIS.DisableZIcon();
 			GIS.SetIconDown( ShopSell.gameObject, "SceneTap" );
 			GIS.SetIconClick( gameObject, "IconClick" );
@@ -289,10 +289,10 @@ public class BriterenSellFrame :MonoBehaviour{
 		if( !dicItemIcon.ContainsKey( index ) ) {
 			return;
 		}
-		BriterenItemIcon item = dicItemIcon[ index ];
+		GoeItemIcon item = dicItemIcon[ index ];
 		ScriptList.Remove( item );
 		dicItemIcon.Remove( index );
-		BriterenIconPoolManager.Instance.RecycleItemIcon( item.gameObject );
+		GoeIconPoolManager.Instance.RecycleItemIcon( item.gameObject );
 	}
 
 	/// <summary>
@@ -320,7 +320,7 @@ public class BriterenSellFrame :MonoBehaviour{
 		}
 		if( _state ) {
 			Panel.clipping = UIDrawCall.Clipping.AlphaClip;
-			if( BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
+			if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 				// The clip rectangle depends on the screen orientation, and vertical is taller.
 				Panel.clipRange = new Vector4( 0.0f, 25.0f, 630.0f, 340.0f );
 			}
@@ -345,7 +345,7 @@ public class BriterenSellFrame :MonoBehaviour{
 
 		// Only the built, visible icons are touched. Rows built later take their check state from
 		// ShopSell.IndexList.
-		foreach (BriterenItemIcon gii in ScriptList) {
+		foreach (GoeItemIcon gii in ScriptList) {
 			gii.CheckIconSet (true);
 		}
 	}
@@ -353,7 +353,7 @@ public class BriterenSellFrame :MonoBehaviour{
 	public void AllEraseItem () {
 		TapAll = false;
 
-		foreach (BriterenItemIcon gii in ScriptList) {
+		foreach (GoeItemIcon gii in ScriptList) {
 			gii.CheckIconSet (false);
 		}
 	}
@@ -363,8 +363,8 @@ public class BriterenSellFrame :MonoBehaviour{
 		if (!TapAll) {
 			TapRank = true;
 			
-			BriterenTableData table = BriterenDataTableManager.Instance.GetTableData ("itemdatas");
-			foreach (BriterenItemIcon gii in ScriptList) {
+			GoeTableData table = GoeDataTableManager.Instance.GetTableData ("itemdatas");
+			foreach (GoeItemIcon gii in ScriptList) {
 				// Only caught items of rank 1 or lower, in a category that passes CategoryCheck,
 				// are selected.
 				if( !BriterenSortMain.CaughtFilterItemID[ gii.iconId ] ) {
@@ -374,7 +374,7 @@ public class BriterenSellFrame :MonoBehaviour{
 				int rank = table.GetIntFromId (gii.iconId, "rank");
 				
 				if (rank <= 1) {//ランク1つまでが対象
-					if( BriterenGenericFunction.Instance.CategoryCheck( category ) ) {
+					if( GoeGenericFunction.Instance.CategoryCheck( category ) ) {
 						gii.CheckIconSet (true);
 					}
 				}
@@ -386,15 +386,15 @@ public class BriterenSellFrame :MonoBehaviour{
 		if (!TapAll) {
 			TapRank = false;
 			
-			BriterenTableData table = BriterenDataTableManager.Instance.GetTableData ("itemdatas");
-			foreach (BriterenItemIcon gii in ScriptList) {
+			GoeTableData table = GoeDataTableManager.Instance.GetTableData ("itemdatas");
+			foreach (GoeItemIcon gii in ScriptList) {
 				if( !BriterenSortMain.CaughtFilterItemID[ gii.iconId ] ) {
 					continue;
 				}
 				int category = table.GetIntFromId (gii.iconId, "category");
 				int rank = table.GetIntFromId (gii.iconId, "rank");
 				if (rank <= 1) {
-					if( BriterenGenericFunction.Instance.CategoryCheck( category ) ) {
+					if( GoeGenericFunction.Instance.CategoryCheck( category ) ) {
 						gii.CheckIconSet (false);
 					}
 				}
@@ -403,10 +403,10 @@ public class BriterenSellFrame :MonoBehaviour{
 	}
 
 	public void AllUpdateNum () {
-		BriterenTableData table = BriterenDataTableManager.Instance.GetTableData ("itemdatas");
+		GoeTableData table = GoeDataTableManager.Instance.GetTableData ("itemdatas");
 
-		foreach (BriterenItemIcon gii in ScriptList) {
-			BriterenInventoryInfo info = BriterenUserStatusManager.Instance.GetItemInfo( gii.iconId );
+		foreach (GoeItemIcon gii in ScriptList) {
+			GoeInventoryInfo info = GoeUserStatusManager.Instance.GetItemInfo( gii.iconId );
 			int category = table.GetIntFromId (gii.iconId, "category");
 			int num = 0;
 			int use = 0;
@@ -423,7 +423,7 @@ public class BriterenSellFrame :MonoBehaviour{
 			//売却アイテムの更新
 			Hashtable userSoldList = ShopSell.GetSellList();
 			if( userSoldList.ContainsKey( gii.iconId ) ) {
-				BriterenSellItem itemInfo = ( BriterenSellItem )userSoldList[ gii.iconId ];
+				GoeSellItem itemInfo = ( GoeSellItem )userSoldList[ gii.iconId ];
 				use = itemInfo.Num;
 			}
 			gii.SetHaveNum (num );
@@ -434,10 +434,10 @@ public class BriterenSellFrame :MonoBehaviour{
 	/// <summary>
 	/// Returns null when the id has no built icon, which includes items scrolled out of view.
 	/// </summary>
-	public BriterenItemIcon GetSelectShopIcon ( int id ) {
-		BriterenItemIcon ret = null;
+	public GoeItemIcon GetSelectShopIcon ( int id ) {
+		GoeItemIcon ret = null;
 
-		foreach (BriterenItemIcon gii in ScriptList) {
+		foreach (GoeItemIcon gii in ScriptList) {
 			if (gii.iconId == id) {
 				ret = gii;
 				break;
@@ -451,7 +451,7 @@ public class BriterenSellFrame :MonoBehaviour{
 			if (!ShopSell.TapCheck()) {
 				return;
 			}
-			BriterenItemIcon itemIcon = gameobj.GetComponent<BriterenItemIcon>();
+			GoeItemIcon itemIcon = gameobj.GetComponent<GoeItemIcon>();
 			ShopSell.SetSellItemInfo( itemIcon.iconId, itemIcon );
 			
 		}
@@ -461,15 +461,15 @@ public class BriterenSellFrame :MonoBehaviour{
 		Range.StopCheckRange = _state;
 	}
 
-	public void RangeCallBack( BriterenRangeSpecification.TYPE type ) {
+	public void RangeCallBack( GoeRangeSpecification.TYPE type ) {
 
 		// Only range events other than NORMAL are forwarded to the shop.
-		if( type != BriterenRangeSpecification.TYPE.NORMAL ) {
+		if( type != GoeRangeSpecification.TYPE.NORMAL ) {
 			ShopSell.RangeCallBack();
 		}
 	}
 
-	public List<BriterenItemClass> GetItemList () {
+	public List<GoeItemClass> GetItemList () {
 		return ItemList;
 	}
 

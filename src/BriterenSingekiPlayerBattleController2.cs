@@ -190,7 +190,7 @@ public class BriterenSingekiPlayerBattleController2 : BriterenPlayerBattleContro
 		if(hookTargetId != 0 && hookTarget != null) {
 			// The wire follows the target every frame; if the controller is gone or stopped, the
 			// link is dropped so the wire never points at a stale transform.
-			NorvaLixController2 bc = BriterenSkillPoolManager.Instance.GetBattleController(hookTargetId);
+			NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(hookTargetId);
 			if(bc == null) {
 				hookTargetId = 0;
 				hookTarget = null;
@@ -645,7 +645,7 @@ public class BriterenSingekiPlayerBattleController2 : BriterenPlayerBattleContro
 		hookTargetId = GetEnemyTargetID();
 		hookTarget = null;
 		if(hookTargetId != 0) {
-			NorvaLixController2 targetBc = BriterenSkillPoolManager.Instance.GetBattleController(hookTargetId);
+			NorvaLixController2 targetBc = GoeSkillPoolManager.Instance.GetBattleController(hookTargetId);
 			if(targetBc == null) {
 				return false;
 			}
@@ -660,7 +660,7 @@ public class BriterenSingekiPlayerBattleController2 : BriterenPlayerBattleContro
 
 				// 落ちて攻撃受けてない敵は通常ポイントを指定
 				if(getPlayerBodyData() != null) {
-                    BriterenEnemyBattleController2 en = targetBc as BriterenEnemyBattleController2;
+                    GoeEnemyBattleController2 en = targetBc as GoeEnemyBattleController2;
 					// Enemies in this list are aimed at the normal target point instead of a weak
 					// point.
 					if(en != null && getPlayerBodyData().SearchIdList(en.popEnemyID)) {
@@ -1128,7 +1128,7 @@ public class BriterenSingekiPlayerBattleController2 : BriterenPlayerBattleContro
 		bn.Encapsulate(mng.GetAllPlayerBoundingBox());
 		mng.SetAllCharacterBoundingBox(bn);
 
-		mng.GetCameraScr().SetAutoCameraToAllCharacter(0.5f, myTransform, 3.0f, false, false, Briteren2DCameraController.EndLimitMode.None);
+		mng.GetCameraScr().SetAutoCameraToAllCharacter(0.5f, myTransform, 3.0f, false, false, Goe2DCameraController.EndLimitMode.None);
     }
 
 	/// <summary>

@@ -60,7 +60,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
     private int oldSelectSkillIndex = -1;
 
     [HideInInspector]
-    public BriterenObjectTracer2 myTracerScr;
+    public GoeObjectTracer2 myTracerScr;
 
     public BriterenSkillAreaTargetRange[] generateNormalSkills;
 
@@ -87,7 +87,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
     protected override void editorSetup() {
         base.editorSetup();
 
-        myTracerScr = GetComponent<BriterenObjectTracer2>();
+        myTracerScr = GetComponent<GoeObjectTracer2>();
     }
 
     public override void GetAssetBundles(ArrayList abnames) {
@@ -238,7 +238,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             return;
         }
 
-        NorvaLixController2 battleController = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+        NorvaLixController2 battleController = GoeSkillPoolManager.Instance.GetBattleController(targetId);
         if (battleController == null) {
             return;
         }
@@ -277,7 +277,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             if (generateSkillObject) {
                 Transform transform = generateSkillObject.transform;
 
-                BriterenObjectTracer2 btracer = generateSkillObject.GetComponent<BriterenObjectTracer2>();
+                GoeObjectTracer2 btracer = generateSkillObject.GetComponent<GoeObjectTracer2>();
                 if (btracer) {
                     Transform target = battleController.GetTargetTransform();
                     btracer.SetTraceTarget(target, null, NorvaLix.LinkMode.CenterTrace, null, false, 0f, true);
@@ -417,7 +417,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
     private void hit(int id, Collider weakcol) {
         float num = 1f;
 
-        BriterenSkillManager2 skillManager = BriterenSkillPoolManager.Instance.GetSkillManager(id);
+        BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
         if (skillManager == null) {
             return;
         }

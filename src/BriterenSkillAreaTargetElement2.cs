@@ -111,7 +111,7 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
         if (string.IsNullOrEmpty(assetName)) {
             return;
         }
-        NorvaLixController2 battleController = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+        NorvaLixController2 battleController = GoeSkillPoolManager.Instance.GetBattleController(targetId);
         if (battleController == null) {
             return;
         }
@@ -132,7 +132,7 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
                 Transform transform = generateSkillObject.transform;
                 transform.position = position;
                 transform.rotation = rotation;
-                BriterenObjectTracer2 btracer = generateSkillObject.GetComponent<BriterenObjectTracer2>();
+                GoeObjectTracer2 btracer = generateSkillObject.GetComponent<GoeObjectTracer2>();
                 if (btracer) {
                     Transform target = battleController.GetTargetTransform();
                     btracer.SetTraceTarget(target, null, NorvaLix.LinkMode.CenterTrace, null, false, 0f, true);

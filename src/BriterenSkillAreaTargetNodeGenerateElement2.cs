@@ -43,10 +43,10 @@ public class BriterenSkillAreaTargetNodeGenerateElement2 : BriterenSkillBaseElem
 	public bool stopIfTargetNotFound = true;	// ターゲットが見つからない場合は止める
 	
 	public string[]		spawnNodeNames;		// 指定のノード名
-	public BriterenIndexSelector	nodeSelector;	// ノード指定方法
+	public GoeIndexSelector	nodeSelector;	// ノード指定方法
 	
 	public string[]		generateAssetNames;	// 生成するアセット名
-	public BriterenIndexSelector	generateSelector;	// 生成するアセット指定方法
+	public GoeIndexSelector	generateSelector;	// 生成するアセット指定方法
 	public GenerateType	generateType;	// 生成タイプ
 
 	public bool targetOnlySkillHit;		//スキルのヒット判定をターゲットだけにする
@@ -241,11 +241,11 @@ public class BriterenSkillAreaTargetNodeGenerateElement2 : BriterenSkillBaseElem
 			bool bHit = false;
 			if ( searchAreaType == SearchAreaType.Sphere )
 			{	// 球体.
-				bHit = BriterenPhysics.TestSphereSphereYZ( myTransform, searchAreaCenter, hitSize.x, tarPos, tarRad );
+				bHit = GoePhysics.TestSphereSphereYZ( myTransform, searchAreaCenter, hitSize.x, tarPos, tarRad );
 			}
 			else if ( searchAreaType == SearchAreaType.Box )
 			{	// 箱.
-				bHit = BriterenPhysics.TestBoxSphereYZ( myTransform, searchAreaCenter, hitSize, tarPos, tarRad );
+				bHit = GoePhysics.TestBoxSphereYZ( myTransform, searchAreaCenter, hitSize, tarPos, tarRad );
 			}
 
 			// 当たったら、ターゲットし、対象物と自分との距離を測る.
@@ -470,7 +470,7 @@ public class BriterenSkillAreaTargetNodeGenerateElement2 : BriterenSkillBaseElem
 		if( string.IsNullOrEmpty( assetPath ) && !isDummyGenerate )
 			return;
 			
-		NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController( tarId );
+		NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController( tarId );
 		if( tbc == null && !isDummyGenerate )
 			return;
 			
@@ -522,7 +522,7 @@ public class BriterenSkillAreaTargetNodeGenerateElement2 : BriterenSkillBaseElem
 				if(    generateType == GenerateType.ParallelSkillToTarget
 					&& go )
 				{
-					BriterenObjectTracer2 briterenTracer = go.GetComponent<BriterenObjectTracer2>();
+					GoeObjectTracer2 briterenTracer = go.GetComponent<GoeObjectTracer2>();
 					if( briterenTracer )
 					{
 						// Without a target the tracer follows this unit's own centre.

@@ -31,7 +31,7 @@ public class BriterenSkillAreaTargetSpawnElement : BriterenSkillAreaTargetElemen
 			return;
 		}
 
-		NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController( targetId );
+		NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController( targetId );
 		if( tbc == null )
 			return;
 		//攻撃対象の座標を取得
@@ -119,7 +119,7 @@ public class BriterenSkillAreaTargetSpawnElement : BriterenSkillAreaTargetElemen
 			tbc2.attributeType = parentBattleController.GetAtkAttribute();
 
 			//標的は念のため再確認
-			BriterenExBulletBattleController bollet = tbc2 as BriterenExBulletBattleController;
+			GoeExBulletBattleController bollet = tbc2 as GoeExBulletBattleController;
 			if( bollet != null )
 			{
 				//標的の設定

@@ -2,7 +2,7 @@ using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillAttributeTypeDamageElement")]
 //属性対象のダメージスキルエレメント
-public class BriterenSkillAttributeTypeDamageElement : BriterenSkillFeatureDamageElement
+public class BriterenSkillAttributeTypeDamageElement : GoeSkillFeatureDamageElement
 {
 	[Header("ここから属性用設定")]
 	public NorvaLix.AttributeType	targetAttributeType;						// 効果を受ける対象の属性

@@ -64,7 +64,7 @@ public class BriterenSkillAvatarBodyOffsetElement : BriterenSkillBaseElement2
 		}
     	
      	// アバターボディ.
-     	BriterenAvatarBody avatarBody = avatar.GetAvatarBody();
+     	GoeAvatarBody avatarBody = avatar.GetAvatarBody();
         if ( avatarBody == null )
         {
            	return;
@@ -124,7 +124,7 @@ public class BriterenSkillAvatarBodyOffsetElement : BriterenSkillBaseElement2
         }
         
         // アバターボディ.
-    	BriterenAvatarBody avatarBody = avatar.GetAvatarBody();
+    	GoeAvatarBody avatarBody = avatar.GetAvatarBody();
         if ( avatarBody == null )
         {
            	return;

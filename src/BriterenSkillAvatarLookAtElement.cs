@@ -57,7 +57,7 @@ public class BriterenSkillAvatarLookAtElement : BriterenSkillBaseElement2 {
 		if( avatarBody == null) {
 			return ;
 		}
-		BriterenAvatarBodyEx avatarBodyEx	= avatarBody.GetAvatarBody() as BriterenAvatarBodyEx;
+		GoeAvatarBodyEx avatarBodyEx	= avatarBody.GetAvatarBody() as GoeAvatarBodyEx;
 		if( avatarBodyEx == null) {
 			return ;
 		}

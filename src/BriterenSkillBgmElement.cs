@@ -39,7 +39,7 @@ public class BriterenSkillBgmElement : BriterenSkillBaseElement2{
 		else if( bgmPlayMode == BgmPlayMode.Stop )
 		{
 			//指定停止処理.
-			BriterenSoundManager2.Instance.StopBgm(bgmFadeTime);
+			GoeSoundManager2.Instance.StopBgm(bgmFadeTime);
 		}
 	}
 }

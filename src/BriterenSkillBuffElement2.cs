@@ -85,7 +85,7 @@ public class BriterenSkillBuffElement2 : BriterenSkillBaseElement2
 	
 	protected void addBuff ()
 	{
-		addBuff (new BriterenDamageData (true));
+		addBuff (new GoeDamageData (true));
 	}
 	
 	/// <summary>
@@ -93,7 +93,7 @@ public class BriterenSkillBuffElement2 : BriterenSkillBaseElement2
 	/// through), then AutoNPC invalidation, CheckAddBuff, rarity, and the rate roll. The buff is
 	/// applied only if all of them pass.
 	/// </summary>
-	protected void addBuff (BriterenDamageData damageData)
+	protected void addBuff (GoeDamageData damageData)
 	{
 		if (parentSkillManagerScr == null) {
 			return;

@@ -118,14 +118,14 @@ public class BriterenSkillBuffRemoveElement : BriterenSkillBaseElement2
             // Buffs are deleted while the list is indexed forward. If DeleteSkillBuff shrinks
             // buffStatus, the entry after each removed one is skipped.
             case RemoveType.AllBadStatus:
-                List<BriterenBuff2> targetBuffs = targetBC.buffStatus;
+                List<GoeBuff2> targetBuffs = targetBC.buffStatus;
                 for ( int index = 0; index < targetBuffs.Count; ++index )
                 {
                     if ( targetBuffs[index] == null )
                     {
                         continue;
                     }
-                    if ( !BriterenBuff2.IsBadBuff( targetBuffs[index].buffType ) )
+                    if ( !GoeBuff2.IsBadBuff( targetBuffs[index].buffType ) )
                     {
                         continue;
                     }

@@ -86,7 +86,7 @@ public class BriterenSkillBuffSearchAndRemoveElement : BriterenSkillBuffRemoveEl
         for ( int index = 0; index < hitList.Count; ++index )
         {
             // 検査対象の取得
-            NorvaLixController2 hitBC = BriterenSkillPoolManager.Instance.GetBattleController( hitList[index] );
+            NorvaLixController2 hitBC = GoeSkillPoolManager.Instance.GetBattleController( hitList[index] );
             if ( hitBC == null )
             {
                 continue;

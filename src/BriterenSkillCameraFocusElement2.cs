@@ -38,7 +38,7 @@ public class BriterenSkillCameraFocusElement2 : BriterenSkillBaseElement2
 	public Vector3			focusOffset;
 	public bool				freeY					= false;
 	public bool				limitOff				= false;
-	public Briteren2DCameraController.EndLimitMode	endLimitMode = Briteren2DCameraController.EndLimitMode.Normal;
+	public Goe2DCameraController.EndLimitMode	endLimitMode = Goe2DCameraController.EndLimitMode.Normal;
 	public bool				ignoreCameraLockCheck	= false;
 	public bool				ignoreBattleWin			= false;
 	public bool				disableIfDead			= false;

@@ -120,7 +120,7 @@ public class BriterenSkillCyclopsStageGimmickElement2 :BriterenSkillBaseElement2
 					}
 
 					// 型変換して待機状態かを見る
-					BriterenGimmickBattleController2 tGimmickControll = gimmickUnits[elementNo] as BriterenGimmickBattleController2;
+					GoeGimmickBattleController2 tGimmickControll = gimmickUnits[elementNo] as GoeGimmickBattleController2;
 
 					// ギミック：待機中で、検索する名前がギミックと同じなら
 					if(isActiveSleepGimmick(tGimmickControll)) 
@@ -173,7 +173,7 @@ public class BriterenSkillCyclopsStageGimmickElement2 :BriterenSkillBaseElement2
 		for(int i = 0; i < gimmickUnits.Count; i++) 
 		{
 			// 型変換
-			BriterenGimmickBattleController2 tGimmickControll = gimmickUnits[i] as BriterenGimmickBattleController2;
+			GoeGimmickBattleController2 tGimmickControll = gimmickUnits[i] as GoeGimmickBattleController2;
 
 			// ギミックが待機状態なら
 			// ギミック：待機中で、検索する名前がギミックと同じなら
@@ -200,7 +200,7 @@ public class BriterenSkillCyclopsStageGimmickElement2 :BriterenSkillBaseElement2
 	/// ギミックの状態が待機中からチャージ状態に決めていいか.
 	/// (ギミック：待機中で、検索する名前がギミックと同じならtrue)
 	/// </summary>
-	private bool isActiveSleepGimmick(BriterenGimmickBattleController2 gbc ) 
+	private bool isActiveSleepGimmick(GoeGimmickBattleController2 gbc ) 
 	{
 		// 空チェック
 		if(gbc == null) {

@@ -60,7 +60,7 @@ public class BriterenSkillDamageAndBuffElement : BriterenSkillPercentBuffElement
 		}
 		
 		// ダメージを加算する
-		BriterenDamageData damageData = addDamage();
+		GoeDamageData damageData = addDamage();
 
 		// The buff and the follow-up skill happen only when the damage succeeds.
 		if (damageData.IsSuccessDamage) {
@@ -75,10 +75,10 @@ public class BriterenSkillDamageAndBuffElement : BriterenSkillPercentBuffElement
 	}
 	
 	//! ダメージを加算する
-	protected virtual BriterenDamageData addDamage() {
+	protected virtual GoeDamageData addDamage() {
 		
 		// Stays a failed result when the manager or controller is missing.
-		BriterenDamageData damageData = new BriterenDamageData(false, 0, 0, NorvaLix.NotifyBlockType.None);
+		GoeDamageData damageData = new GoeDamageData(false, 0, 0, NorvaLix.NotifyBlockType.None);
 		
 		if(parentSkillManagerScr != null) {
 			
@@ -102,8 +102,8 @@ public class BriterenSkillDamageAndBuffElement : BriterenSkillPercentBuffElement
 				NorvaLix.AttributeType atkAttribute = parentSkill.GetSkillAtkAttribute();
 				
 				// クリティカル
-				BriterenCriticalData critical = new BriterenCriticalData(parentSkill.GetSkillCriticalPower()
-																, BriterenCriticalData.Type.Critical
+				GoeCriticalData critical = new GoeCriticalData(parentSkill.GetSkillCriticalPower()
+																, GoeCriticalData.Type.Critical
 																, false);
 				
 				// 命中率
@@ -130,7 +130,7 @@ public class BriterenSkillDamageAndBuffElement : BriterenSkillPercentBuffElement
 				   abortIfBlockByBuff == true && 
 				   aeBlock == true) {
 					// Reported as BlockBuff, so the buff and the follow-up skill are skipped.
-					damageData = new BriterenDamageData(false, 0, 0, NorvaLix.NotifyBlockType.BlockBuff);
+					damageData = new GoeDamageData(false, 0, 0, NorvaLix.NotifyBlockType.BlockBuff);
 				}
 			}
 		}

@@ -43,8 +43,8 @@ public class BriterenSkillDamageElement2 : BriterenSkillBaseElement2 {
                 NorvaLix.AttributeType atkAttribute = parentSkill.GetSkillAtkAttribute();
 
                 // クリティカル
-                BriterenCriticalData critical =new BriterenCriticalData(parentSkill.GetSkillCriticalPower()
-                                                                    , BriterenCriticalData.Type.Critical
+                GoeCriticalData critical =new GoeCriticalData(parentSkill.GetSkillCriticalPower()
+                                                                    , GoeCriticalData.Type.Critical
 																	, false);
 
                 // 命中率

@@ -99,7 +99,7 @@ public class BriterenSkillDeadDropMovingElement2 : BriterenSkillBaseElement2 {
 		// Example: player z 0, enemy z 10, start z 5 gives the midpoint, with x forced to 0.
 		if(NorvaLixManager.Instance.CheckStageOut(startPos)){
 			// X軸修正入れないと実装場所がズレるので変える
-			BriterenStage2 tStageScr = NorvaLixManager.Instance.GetStageScr();
+			GoeStage2 tStageScr = NorvaLixManager.Instance.GetStageScr();
 			Vector3 tPlayerPos = tStageScr.playerAreaObject.transform.position;
 			Vector3 tEnemyPos = tStageScr.enemyAreaObject.transform.position;
 

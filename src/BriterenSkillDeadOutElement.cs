@@ -28,7 +28,7 @@ public class BriterenSkillDeadOutElement : BriterenSkillBaseElement2 {
 			// 死を無効化フラグがたっている場合
 			if(battleController.CheckFeature(NorvaLix.UnitFeature.InvalidInstantDeath)) {
 				// 状態異常無効バフを所持しているか
-				BriterenBuff2 invalidInstantDeathBuff = battleController.GetBuff(NorvaLix.BuffType.InvalidBadStatus);
+				GoeBuff2 invalidInstantDeathBuff = battleController.GetBuff(NorvaLix.BuffType.InvalidBadStatus);
 
 				// 持っていた場合
 				if(invalidInstantDeathBuff != null) {

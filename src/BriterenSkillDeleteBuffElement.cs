@@ -36,12 +36,12 @@ public class BriterenSkillDeleteBuffElement : BriterenSkillBaseElement2
                 }
                 else
                 {
-                    BriterenLogManager.Instance.LogError("BriterenSkillDeleteBuffElement->RunElement DeleteBuffs->" + DeleteBuffs);
+                    GoeLogManager.Instance.LogError("BriterenSkillDeleteBuffElement->RunElement DeleteBuffs->" + DeleteBuffs);
                 }
             }
             else
             {
-                BriterenLogManager.Instance.LogError("BriterenSkillDeleteBuffElement->RunElement battleController->" + battleController);
+                GoeLogManager.Instance.LogError("BriterenSkillDeleteBuffElement->RunElement battleController->" + battleController);
             }
         }
     }

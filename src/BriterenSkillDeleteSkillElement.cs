@@ -36,7 +36,7 @@ public class BriterenSkillDeleteSkillElement : BriterenSkillBaseElement2
         base.RunElement();
         // This removes by name through the pool manager, so every pooled skill with a listed name
         // is affected, not only this skill's own.
-        BriterenSkillPoolManager.Instance.RemoveSkillsByName(m_DeleteSkillNames, m_IsInstant);
+        GoeSkillPoolManager.Instance.RemoveSkillsByName(m_DeleteSkillNames, m_IsInstant);
     }
 
     #endregion

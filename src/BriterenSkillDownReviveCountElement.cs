@@ -51,7 +51,7 @@ public class BriterenSkillDownReviveCountElement : BriterenSkillBaseElement2
         }
 
         // 最上位親の reviveController に対して処理する
-        BriterenReviveController controller = parentBattleController.GetReviveController();
+        GoeReviveController controller = parentBattleController.GetReviveController();
         if (controller == null)
         {
             return;
@@ -72,7 +72,7 @@ public class BriterenSkillDownReviveCountElement : BriterenSkillBaseElement2
             return;
         }
 
-        BriterenRevivalEnemyBattleController czBattleController = parentBattleController as BriterenRevivalEnemyBattleController;
+        GoeRevivalEnemyBattleController czBattleController = parentBattleController as GoeRevivalEnemyBattleController;
         if (czBattleController == null)
         {
             return;

@@ -75,7 +75,7 @@ public class BriterenSkillDragElement : BriterenSkillBaseElement2
         m_TargetId = GetTargetId();
         if (m_TargetId != 0)
         {
-            var controller = BriterenSkillPoolManager.Instance.GetBattleController(m_TargetId);
+            var controller = GoeSkillPoolManager.Instance.GetBattleController(m_TargetId);
             if (controller != null)
             {
                 // Only m_AddDrag is applied; the angular drag field is not used here.
@@ -139,9 +139,9 @@ public class BriterenSkillDragElement : BriterenSkillBaseElement2
     {
         // The id is cleared only after a successful removal, so OnDestroy after EndElement does
         // not subtract the drag twice.
-        if(m_TargetId != 0 && BriterenSkillPoolManager.Instance != null)
+        if(m_TargetId != 0 && GoeSkillPoolManager.Instance != null)
         {
-            var controller = BriterenSkillPoolManager.Instance.GetBattleController(m_TargetId);
+            var controller = GoeSkillPoolManager.Instance.GetBattleController(m_TargetId);
             if(controller != null)
             {
                 controller.AddRigidbodyDrag(-m_AddDrag);

@@ -45,7 +45,7 @@ public class BriterenSkillDrainDamageElement2 : BriterenSkillDamageElement2
                 var isWeak = parentSkill.GetSkillDamageWeak();
                 var weakRitu = parentSkill.GetSkillDamageWeakRitu();
                 var attribute = parentSkill.GetSkillAtkAttribute();
-                var critData = new BriterenCriticalData(parentSkill.GetSkillCriticalPower());
+                var critData = new GoeCriticalData(parentSkill.GetSkillCriticalPower());
                 var ritu = parentSkill.GetSkillHitRitu();
                 var data = controller.AddDamage(
                     GetTopOwnerBattleController(), 

@@ -4,7 +4,7 @@ using UnityEngine;
 /// BriterenSkillExForceElement
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillExForceElement")]
-public class BriterenSkillExForceElement : BriterenSkillForceElement3
+public class BriterenSkillExForceElement : GoeSkillForceElement3
 {
     // デフォルトで最高速度以上にさせるかの設定
     public bool invalidSpeedLimit = false;

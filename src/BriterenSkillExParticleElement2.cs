@@ -38,11 +38,11 @@ public class BriterenSkillExParticleElement2 : BriterenSkillBaseElement2
     {
         // Fade-out is skipped if the pool manager is already gone, as can happen during scene
         // teardown.
-        if (BriterenSkillPoolManager.Instance && particleFadeoutAtTheDestroy)
+        if (GoeSkillPoolManager.Instance && particleFadeoutAtTheDestroy)
         {
             foreach (int id in effIds)
             {
-                BriterenParticleManager ps = BriterenSkillPoolManager.Instance.GetParticleManager(id);
+                BriterenParticleManager ps = GoeSkillPoolManager.Instance.GetParticleManager(id);
                 if (ps)
                 {
                     ps.RunFadeOut();
@@ -112,7 +112,7 @@ public class BriterenSkillExParticleElement2 : BriterenSkillBaseElement2
             {
                 if (linkMode != LinkMode.None && parentSkillManagerScr)
                 {
-                    BriterenObjectTracer2 tracer = effGObj.GetComponent<BriterenObjectTracer2>();
+                    GoeObjectTracer2 tracer = effGObj.GetComponent<GoeObjectTracer2>();
                     if (tracer)
                     {
                         // Link target order: the set linkTarget, then the manager's avatar, then

@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillHitCollisionElement2")]
-[RequireComponent(typeof(BriterenObjectTracer2))]
+[RequireComponent(typeof(GoeObjectTracer2))]
 public class BriterenSkillHitCollisionElement2 : BriterenSkillBaseElement2
 {
 	// 処理
@@ -30,7 +30,7 @@ public class BriterenSkillHitCollisionElement2 : BriterenSkillBaseElement2
 	public bool WallWithoutBullet = false;
 	
 	[HideInInspector]
-	public BriterenObjectTracer2 myTracerScr = null;
+	public GoeObjectTracer2 myTracerScr = null;
 	public NorvaLix.LinkMode linkMode;
 	public string linkNodeName;
 	private LayerMask hitLayerMask;
@@ -40,7 +40,7 @@ public class BriterenSkillHitCollisionElement2 : BriterenSkillBaseElement2
 	protected override void editorSetup()
 	{
 		base.editorSetup();
-		myTracerScr = GetComponent<BriterenObjectTracer2>();
+		myTracerScr = GetComponent<GoeObjectTracer2>();
 		hitColliders = GetComponentsInChildren<Collider>();
 		if (hitColliders != null) {
 			foreach (Collider col in hitColliders) {

@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 [RequireComponent(typeof(Rigidbody))]
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillHitElement2")]
-[RequireComponent(typeof(BriterenObjectTracer2))]
+[RequireComponent(typeof(GoeObjectTracer2))]
 public class BriterenSkillHitElement2 : BriterenSkillBaseElement2
 {
 	private const float YZ_RANDOM_LENGTH = 0.5f;
@@ -25,7 +25,7 @@ public class BriterenSkillHitElement2 : BriterenSkillBaseElement2
 	public NorvaLix.UnitFeature hitTargetFeature;
 
 	[HideInInspector]
-	public BriterenObjectTracer2 myTracerScr = null;
+	public GoeObjectTracer2 myTracerScr = null;
 	
 	public Collider[] hitColliders;
 	private Transform[] hitTransforms;
@@ -47,7 +47,7 @@ public class BriterenSkillHitElement2 : BriterenSkillBaseElement2
 	protected override void editorSetup()
 	{
 		base.editorSetup();
-		myTracerScr = GetComponent<BriterenObjectTracer2>();
+		myTracerScr = GetComponent<GoeObjectTracer2>();
 		hitColliders = GetComponentsInChildren<Collider>();
 		if (hitColliders != null) {
 			foreach (Collider col in hitColliders) {
@@ -191,7 +191,7 @@ public class BriterenSkillHitElement2 : BriterenSkillBaseElement2
 				id_to_weak[id] = col;
 			} else {
 				// 通常と弱点両方判定してたらどうするよ―
-				BriterenAvatar avatar = BriterenSkillPoolManager.Instance.GetAvatar(id);
+				BriterenAvatar avatar = GoeSkillPoolManager.Instance.GetAvatar(id);
 				if (avatar != null) {
 					BriterenAvatarWeakPoint wp = avatar.GetWeakPoint(col);
 					if (wp != null && wp.pointType == NorvaLix.PointType.WeakDamagePoint) {
@@ -310,7 +310,7 @@ public class BriterenSkillHitElement2 : BriterenSkillBaseElement2
 		float wp = 1.0f;
 
 		//キャラクタ取得
-		BriterenSkillManager2 skillScr = BriterenSkillPoolManager.Instance.GetSkillManager(id);	//--ref
+		BriterenSkillManager2 skillScr = GoeSkillPoolManager.Instance.GetSkillManager(id);	//--ref
 		if(skillScr == null) { return; }
 		
 		//Controlスクリプト取得

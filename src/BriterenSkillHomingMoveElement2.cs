@@ -188,7 +188,7 @@ public class BriterenSkillHomingMoveElement2 : BriterenSkillBaseElement2 {
 		nowMoveTime += Time.deltaTime;
 		if (targetRealtimeHorming) {
 			if (targetID != 0) {
-				NorvaLixController2 enemybc = BriterenSkillPoolManager.Instance.GetBattleController(targetID);
+				NorvaLixController2 enemybc = GoeSkillPoolManager.Instance.GetBattleController(targetID);
 				if (enemybc) {
 					targetPosition = enemybc.GetTargetPoint();
 					// X is zeroed like every move in this element, so steering and travel stay in

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[RequireComponent (typeof(BriterenObjectTracer2))]
+[RequireComponent (typeof(GoeObjectTracer2))]
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillItemCapsuleHitElement2")]
 public class BriterenSkillItemCapsuleHitElement2 : BriterenSkillBaseElement2 {
 
@@ -12,7 +12,7 @@ public class BriterenSkillItemCapsuleHitElement2 : BriterenSkillBaseElement2 {
 	public string linkNodeName;					// 付属ノード
 
 	[HideInInspector]
-	public BriterenObjectTracer2 myTracerScr;
+	public GoeObjectTracer2 myTracerScr;
 
 	public float hitRadius = 3.0f;
 	public Vector3 center = Vector3.zero;
@@ -36,7 +36,7 @@ public class BriterenSkillItemCapsuleHitElement2 : BriterenSkillBaseElement2 {
 	protected override void editorSetup() {
 		base.editorSetup();
 		
-		myTracerScr			= GetComponent<BriterenObjectTracer2>();
+		myTracerScr			= GetComponent<GoeObjectTracer2>();
 		// Layer 27 is set each time editorSetup runs, whatever the layer was before.
 		gameObject.layer	= 27;
 	}

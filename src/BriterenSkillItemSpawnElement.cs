@@ -52,7 +52,7 @@ public class BriterenSkillItemSpawnElement : BriterenSkillBaseElement2 {
 			int idx = NorvaLixManager.Instance.itemUnits.Count;
 			NorvaLixManager.Instance.AddBattleObject(newone, NorvaLix.UnitType.Item);
 
-			BriterenItemBattleController2 itembc = newone.GetComponent<BriterenItemBattleController2>();
+			GoeItemBattleController2 itembc = newone.GetComponent<GoeItemBattleController2>();
 			itembc.itemIndex = idx;
 			itembc.SetItemAssetPath(assetfullname);
 

@@ -29,7 +29,7 @@ public class BriterenSkillModelAnimationElement2 : BriterenSkillBaseElement2{
 	private float nowStatusTime = 0.0f;
 
 	// モデルが使用する予定のアニメーション
-	private BriterenAnimeLinearFloat alphaFadeAnimation;
+	private GoeAnimeLinearFloat alphaFadeAnimation;
 	private BriterenAnimeColorBase colorAnimation;
 	
 	// 現在値
@@ -183,12 +183,12 @@ public class BriterenSkillModelAnimationElement2 : BriterenSkillBaseElement2{
 	 */
 	private void setAlphaAnimation( float alpha, float animeTime){
 
-		alphaFadeAnimation = new BriterenAnimeLinearFloat(
+		alphaFadeAnimation = new GoeAnimeLinearFloat(
 			"alpha",
 			nowModelAlpha,
 			alpha,
 			animeTime,
-			BriterenAnimeBase.LoopMode.None
+			GoeAnimeBase.LoopMode.None
 			);
 		
 		// 1Fも経過させない場合は即座に更新させる
@@ -281,7 +281,7 @@ public class BriterenSkillModelAnimationElement2 : BriterenSkillBaseElement2{
 				tarModel.materials[0].color = col;
 				
 				// シェーダを取得する
-				Shader curShader = BriterenAvatarManager.Instance.GetAvatarShader( 
+				Shader curShader = GoeAvatarManager.Instance.GetAvatarShader( 
 					tarModel.materials[0].shader.name,
 					col.a);
 				if( curShader){

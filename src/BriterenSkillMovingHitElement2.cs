@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// フレーム付きで当たったらスキルを発動する.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillMovingHitElement2")]
-[RequireComponent(typeof(BriterenObjectTracer2))]
+[RequireComponent(typeof(GoeObjectTracer2))]
 public class BriterenSkillMovingHitElement2 : BriterenSkillBaseElement2 {
 	/// <summary>当たり判定半径にスキルのスケールをかけるか.</summary>
 	public enum RadiusMode {
@@ -36,7 +36,7 @@ public class BriterenSkillMovingHitElement2 : BriterenSkillBaseElement2 {
 	public NorvaLix.HitSkillPos	hitSkillPosition;	//!< スキル発生座標の参照先.
 	
 	[HideInInspector]
-	public BriterenObjectTracer2 myTracerScr;		//!< 追従用コンポーネント.
+	public GoeObjectTracer2 myTracerScr;		//!< 追従用コンポーネント.
 
 	private Vector3 oldPos;							//!< 前回フレームの座標.
 
@@ -55,7 +55,7 @@ public class BriterenSkillMovingHitElement2 : BriterenSkillBaseElement2 {
 		base.editorSetup();
 		
 		// The tracer is cached at edit time, and RequireComponent makes sure it exists.
-		myTracerScr = GetComponent<BriterenObjectTracer2>();
+		myTracerScr = GetComponent<GoeObjectTracer2>();
 		gameObject.layer = 27;	// スキル用当たり判定レイヤ.
 	}
 
@@ -260,7 +260,7 @@ public class BriterenSkillMovingHitElement2 : BriterenSkillBaseElement2 {
 		}
 		
 		float weakRate = 1f;
-		BriterenSkillManager2 target_sksc = BriterenSkillPoolManager.Instance.GetSkillManager(id);
+		BriterenSkillManager2 target_sksc = GoeSkillPoolManager.Instance.GetSkillManager(id);
 		if (target_sksc == null) {
 			return;
 		}

@@ -167,7 +167,7 @@ public class BriterenSkillNodeSpawnElement : BriterenSkillBaseElement2 {
 			}
 			
 			// 亜種弾.
-			BriterenExBulletBattleController eeScr = (bcScr) as BriterenExBulletBattleController;
+			GoeExBulletBattleController eeScr = (bcScr) as GoeExBulletBattleController;
 			if (eeScr) {
 				// Move speed is scaled by the same factor as the transform, so paths keep their
 				// proportions.
@@ -177,7 +177,7 @@ public class BriterenSkillNodeSpawnElement : BriterenSkillBaseElement2 {
 				case TargetType.DependOnSkillManager:
 					// スキルマネージャから取れるならそちらを優先.
 					if (parentSkillManagerScr != null) {
-						BriterenSkill2 skill = parentSkillManagerScr.GetRunningSkill();
+						GoeSkill2 skill = parentSkillManagerScr.GetRunningSkill();
 						if (skill != null) {
 							eeScr.SetEnemyTargetData(skill.GetSkillTargetId());
 						}

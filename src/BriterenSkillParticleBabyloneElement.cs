@@ -14,7 +14,7 @@ public class BriterenSkillParticleBabyloneElement : BriterenSkillParticleElement
 		if (effIds.Count > 0) {
 			// Only the first particle gets the cut target node.
 			int id = (int)effIds[0];
-			BriterenParticleManager pmanage = BriterenSkillPoolManager.Instance.GetParticleManager(id);
+			BriterenParticleManager pmanage = GoeSkillPoolManager.Instance.GetParticleManager(id);
 			if (pmanage) {
 				BriterenBabyloneDirection bab = pmanage.GetComponent<BriterenBabyloneDirection>();
 				if (bab && parentBattleController.myAvatar) {

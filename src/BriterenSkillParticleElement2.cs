@@ -43,11 +43,11 @@ public class BriterenSkillParticleElement2 : BriterenSkillBaseElement2
 	/// </summary>
 	private void OnDestroy()
 	{
-		if(BriterenSkillPoolManager.Instance != null && particleFadeoutAtTheDestroy)
+		if(GoeSkillPoolManager.Instance != null && particleFadeoutAtTheDestroy)
 		{
 			foreach(int id in effIds)
 			{
-				BriterenParticleManager manager = BriterenSkillPoolManager.Instance.GetParticleManager(id);
+				BriterenParticleManager manager = GoeSkillPoolManager.Instance.GetParticleManager(id);
 				if(manager != null)
 				{
 					manager.RunFadeOut();
@@ -116,7 +116,7 @@ public class BriterenSkillParticleElement2 : BriterenSkillBaseElement2
 				// effect stays where it spawned.
 				if( linkMode != NorvaLix.LinkMode.WorldSpace && parentSkillManagerScr != null )
 				{
-					BriterenObjectTracer2 tracer = effect.GetComponent<BriterenObjectTracer2>();
+					GoeObjectTracer2 tracer = effect.GetComponent<GoeObjectTracer2>();
 					if( tracer != null )
 					{
 						//リンクをかける.
@@ -163,7 +163,7 @@ public class BriterenSkillParticleElement2 : BriterenSkillBaseElement2
 		// them.
 		foreach( int id in effIds )
 		{
-			BriterenParticleManager manager = BriterenSkillPoolManager.Instance.GetParticleManager(id);
+			BriterenParticleManager manager = GoeSkillPoolManager.Instance.GetParticleManager(id);
 			if( manager != null )
 			{
 				manager.UnlinkTracer();

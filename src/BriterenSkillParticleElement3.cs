@@ -157,7 +157,7 @@ public class BriterenSkillParticleElement3 : BriterenSkillParticleElement2
 
 				if( linkMode != NorvaLix.LinkMode.WorldSpace && parentSkillManagerScr != null )
 				{
-					BriterenObjectTracer2 tracer = effect.GetComponent<BriterenObjectTracer2>();
+					GoeObjectTracer2 tracer = effect.GetComponent<GoeObjectTracer2>();
 					if( tracer != null )
 					{
 						//リンクをかける.

@@ -10,7 +10,7 @@ using BriterenParticle;
 public class BriterenSkillParticleStopElement : BriterenSkillBaseElement2
 {
 	public string particleName;
-	public BriterenSkillPoolManager.ParticleStopMode stopMode;
+	public GoeSkillPoolManager.ParticleStopMode stopMode;
 
 	public override void RunElement()
 	{
@@ -18,9 +18,9 @@ public class BriterenSkillParticleStopElement : BriterenSkillBaseElement2
 			return;
 
 		// An empty name or a missing pool manager makes this a no-op.
-		if( !string.IsNullOrEmpty( particleName ) && BriterenSkillPoolManager.Instance )
+		if( !string.IsNullOrEmpty( particleName ) && GoeSkillPoolManager.Instance )
 		{
-			BriterenSkillPoolManager.Instance.RemoveParticleManager( particleName, stopMode );
+			GoeSkillPoolManager.Instance.RemoveParticleManager( particleName, stopMode );
 		}
 	}
 

@@ -35,11 +35,11 @@ public class BriterenSkillParticleToAvatarBodyEement2 : BriterenSkillBaseElement
 
 	private void OnDestroy()
 	{
-		if(BriterenSkillPoolManager.Instance != null && particleFadeoutAtTheDestroy)
+		if(GoeSkillPoolManager.Instance != null && particleFadeoutAtTheDestroy)
 		{
 			foreach(int id in effIds)
 			{
-				BriterenParticleManager manager = BriterenSkillPoolManager.Instance.GetParticleManager(id);
+				BriterenParticleManager manager = GoeSkillPoolManager.Instance.GetParticleManager(id);
 				if(manager != null)
 				{
 					manager.RunFadeOut();

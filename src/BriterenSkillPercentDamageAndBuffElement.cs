@@ -19,15 +19,15 @@ public class BriterenSkillPercentDamageAndBuffElement : BriterenSkillDamageAndBu
 	[SerializeField]
 	private bool nonStopRevival = false;
 
-	protected override BriterenDamageData addDamage()
+	protected override GoeDamageData addDamage()
 	{
 		//パーセント指定ダメージを付与.
 		return this.AddPercentDamage();
 	}
 
-	BriterenDamageData AddPercentDamage()
+	GoeDamageData AddPercentDamage()
 	{
-		BriterenDamageData res = new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.None);
+		GoeDamageData res = new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.None);
 
 		bool flg = false;
 		if( parentSkillManagerScr != null )
@@ -62,7 +62,7 @@ public class BriterenSkillPercentDamageAndBuffElement : BriterenSkillDamageAndBu
 				//攻撃属性.
 				NorvaLix.AttributeType attribute = parentSkill.GetSkillAtkAttribute();
 				//クリティカル.
-				BriterenCriticalData criticalData = new BriterenCriticalData(parentSkill.GetSkillCriticalPower(), BriterenCriticalData.Type.Critical, false);
+				GoeCriticalData criticalData = new GoeCriticalData(parentSkill.GetSkillCriticalPower(), GoeCriticalData.Type.Critical, false);
 				//ヒット率.
 				int hitRitu = parentSkill.GetSkillHitRitu();
 
@@ -109,6 +109,6 @@ public class BriterenSkillPercentDamageAndBuffElement : BriterenSkillDamageAndBu
 			}
 		}
 		// Any failure or block returns a fresh empty result rather than the partial one.
-		return flg ? res : new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.None);
+		return flg ? res : new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.None);
 	}
 }

@@ -78,7 +78,7 @@ public class BriterenSkillPercentDamageElement2 : BriterenSkillBaseElement2
 				//攻撃属性
 				NorvaLix.AttributeType attribute = parentSkill.GetSkillAtkAttribute();
 				//クリティカル
-				BriterenCriticalData criticalData = new BriterenCriticalData( parentSkill.GetSkillCriticalPower(), BriterenCriticalData.Type.Critical, false);
+				GoeCriticalData criticalData = new GoeCriticalData( parentSkill.GetSkillCriticalPower(), GoeCriticalData.Type.Critical, false);
 				//ヒット率.
 				int hitRitu = parentSkill.GetSkillHitRitu();
 

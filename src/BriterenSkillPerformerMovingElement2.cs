@@ -535,7 +535,7 @@ public class BriterenSkillPerformerMovingElement2 : BriterenSkillBaseElement2
 
         // Searches down by radius plus len and sets the centre one radius above the hit. This uses
         // the model scale even when hitPowerUpScaling is off, unlike getHitRadius.
-        bool hit = BriterenPhysics.RaycastNoTrigger(t.position, Vector3.down, out hitInfo, r + len, hitLayerMask);
+        bool hit = GoePhysics.RaycastNoTrigger(t.position, Vector3.down, out hitInfo, r + len, hitLayerMask);
         if (hit == true)
         {
             Vector3 pt = hitInfo.point + Vector3.up * r;
@@ -1049,7 +1049,7 @@ public class BriterenSkillPerformerMovingElement2 : BriterenSkillBaseElement2
         // is not applied.
         if (r < 0.01f)
         {
-            ret = BriterenPhysics.RaycastNoTrigger(oldpos, direction, out hitInfo, distance, hitmask);
+            ret = GoePhysics.RaycastNoTrigger(oldpos, direction, out hitInfo, distance, hitmask);
         }
         else
         {

@@ -140,7 +140,7 @@ public class BriterenSkillPoisonBuffElement2 : BriterenSkillBaseElement2
 		// as 12.
 		int onceCount = NorvaLixManager.Instance.poisonTable.GetPoisonAdd((int)(apow), poisonType);
 
-		BriterenBuff2 buff;
+		GoeBuff2 buff;
 
 		if (type == NorvaLix.BuffType.Poison) {
 			// Normal poison on a target already holding deadly poison stacks into the deadly buff

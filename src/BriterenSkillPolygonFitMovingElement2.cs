@@ -168,7 +168,7 @@ public class BriterenSkillPolygonFitMovingElement2 : BriterenSkillBaseElement2
 		Vector3 newpos;
 		RaycastHit hitInfo;
 		// Probe length equals one step, so only a wall reached this frame switches to fit moving.
-		if (BriterenPhysics.RaycastNoTrigger(pos, moveDirection, out hitInfo, moveSpeed * Time.fixedDeltaTime, hitLayerMask)) {
+		if (GoePhysics.RaycastNoTrigger(pos, moveDirection, out hitInfo, moveSpeed * Time.fixedDeltaTime, hitLayerMask)) {
 			newpos = hitInfo.point;
 			calcMoveDirection(ref hitInfo);
 			movingMode = MovingMode.FitMoving;
@@ -255,7 +255,7 @@ public class BriterenSkillPolygonFitMovingElement2 : BriterenSkillBaseElement2
 			}
 		}
 		RaycastHit hitInfo;
-		if (BriterenPhysics.RaycastNoTrigger(pos, moveDirection, out hitInfo, moveDist, hitLayerMask)) {
+		if (GoePhysics.RaycastNoTrigger(pos, moveDirection, out hitInfo, moveDist, hitLayerMask)) {
 			// 当たった場合移動先を止める
 			float dot = Vector3.Dot(moveDirection, hitInfo.normal);
 			// Only a surface facing against the movement counts as a new wall; grazing contacts
@@ -329,7 +329,7 @@ public class BriterenSkillPolygonFitMovingElement2 : BriterenSkillBaseElement2
 		// inside still registers.
 		Vector3 testpos = newpos + vec * 0.2f;
 		RaycastHit hitInfo;
-		if (BriterenPhysics.RaycastNoTrigger(testpos, -vec, out hitInfo, testDistance, hitLayerMask)) {
+		if (GoePhysics.RaycastNoTrigger(testpos, -vec, out hitInfo, testDistance, hitLayerMask)) {
 			newpos = hitInfo.point;
 			calcMoveDirection(ref hitInfo);
 			return true;

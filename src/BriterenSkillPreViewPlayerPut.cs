@@ -43,7 +43,7 @@ public class BriterenSkillPreViewPlayerPut : MonoBehaviour
 			job = customAvatarID;
 		}
 		
-		avatarName = BriterenAvatarManager.Instance.CreateAutoAvatarName();
+		avatarName = GoeAvatarManager.Instance.CreateAutoAvatarName();
 		avatarPresetName = NorvaLixManager.Instance.bchara.GetPresetFromJob(job);
 		if (string.IsNullOrEmpty(avatarPresetName)) {
 			UnityEngine.Debug.Log("プレビュージョブがおかしい->" + job);
@@ -52,7 +52,7 @@ public class BriterenSkillPreViewPlayerPut : MonoBehaviour
 		// The preview preset name is the job preset plus "_PreView".
 		avatarPresetName += "_PreView";
 				
-		ava = BriterenAvatarManager.Instance.CreatePresetAvatar(avatarName, avatarPresetName, this.transform.position, this.transform.rotation, true);
+		ava = GoeAvatarManager.Instance.CreatePresetAvatar(avatarName, avatarPresetName, this.transform.position, this.transform.rotation, true);
 		if (ava == null)
 		{
 			Debug.LogWarning("アバターがおかしい");
@@ -60,26 +60,26 @@ public class BriterenSkillPreViewPlayerPut : MonoBehaviour
 		}
 
 
-		bool isEvolved = BriterenGenericFunction.Instance.IsEvolvedJob(job);
-		avatarBodyAssetName = BriterenAvatarManager.Instance.GetBodyAssetName(job, isEvolved);
+		bool isEvolved = GoeGenericFunction.Instance.IsEvolvedJob(job);
+		avatarBodyAssetName = GoeAvatarManager.Instance.GetBodyAssetName(job, isEvolved);
 		// Slot 2 is never filled, and slot 1 only when a weapon item is found.
 		playerEquipAssetNames = new String[3];
-		playerEquipAssetNames[0] = BriterenAvatarManager.Instance.GetSkinEquipAssetname(job, npc,isEvolved);
+		playerEquipAssetNames[0] = GoeAvatarManager.Instance.GetSkinEquipAssetname(job, npc,isEvolved);
 
 
 		//NPCの種別から表示ウエポンIDを取得
 		if( itemid == 0 ) {
 			string lblKey = "npc_weapon_"+job;
-			if( BriterenDataTableManager.Instance.ContainsKey("levelups",lblKey) ) {
-				itemid = BriterenDataTableManager.Instance.GetIntFromLabel("levelups", 0, lblKey);
+			if( GoeDataTableManager.Instance.ContainsKey("levelups",lblKey) ) {
+				itemid = GoeDataTableManager.Instance.GetIntFromLabel("levelups", 0, lblKey);
 			}
 		}
 		// For jobs that do not load a weapon model, any weapon ID is discarded.
-		if( BriterenGenericFunction.Instance.CheckLoadingWeaponModel(job) == false ) {
+		if( GoeGenericFunction.Instance.CheckLoadingWeaponModel(job) == false ) {
 			itemid = 0;
 		}
 		if( itemid > 0 ) {
-			playerEquipAssetNames[1] = BriterenAvatarManager.Instance.GetWeaponEquipAssetName(itemid);
+			playerEquipAssetNames[1] = GoeAvatarManager.Instance.GetWeaponEquipAssetName(itemid);
 		}
 		bc = ava.GetBattleController() as BriterenPlayerBattleController2;
 		// The preview unit is made invulnerable and registered as a player so battle systems see
@@ -116,8 +116,8 @@ public class BriterenSkillPreViewPlayerPut : MonoBehaviour
 	/// </summary>
 	public IEnumerator PutAvatar()
 	{
-		avatarName = BriterenAvatarManager.Instance.CreateAutoAvatarName();
-		ava = BriterenAvatarManager.Instance.CreatePresetAvatar(avatarName, avatarPresetName, this.transform.position, this.transform.rotation, true);
+		avatarName = GoeAvatarManager.Instance.CreateAutoAvatarName();
+		ava = GoeAvatarManager.Instance.CreatePresetAvatar(avatarName, avatarPresetName, this.transform.position, this.transform.rotation, true);
 		if (ava == null)
 		{
 			Debug.LogWarning("アバターがおかしい");

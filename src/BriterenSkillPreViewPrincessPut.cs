@@ -13,7 +13,7 @@ public class BriterenSkillPreViewPrincessPut : MonoBehaviour
 	string avatarPresetName = "PresetPrincess";
 	string avatarName;
 	BriterenAvatar ava;
-	BriterenPrincessBattleController2 bc;
+	GoePrincessBattleController2 bc;
 	
 	public float shotAngle = 45.0f;
 	public float shotPower = 10.0f;
@@ -41,7 +41,7 @@ public class BriterenSkillPreViewPrincessPut : MonoBehaviour
 		avatarName = "PreView_Princess";
 		avatarPresetName = "PresetPrincess_PreView";
 		
-		ava = BriterenAvatarManager.Instance.CreatePresetAvatar(avatarName, avatarPresetName, this.transform.position, this.transform.rotation, true);
+		ava = GoeAvatarManager.Instance.CreatePresetAvatar(avatarName, avatarPresetName, this.transform.position, this.transform.rotation, true);
 		if (ava == null)
 		{
 			Debug.LogWarning("アバターがおかしい");
@@ -53,7 +53,7 @@ public class BriterenSkillPreViewPrincessPut : MonoBehaviour
 		princessEquipAssetNames[0] = "P_20010000";
 		
 		
-		bc = ava.GetBattleController() as BriterenPrincessBattleController2;
+		bc = ava.GetBattleController() as GoePrincessBattleController2;
 		bc.SetMuteki(true);
 		// Colliders are turned off so the preview princess is not hit by demo skills.
 		bc.SetColliderEnable(false);
@@ -72,7 +72,7 @@ public class BriterenSkillPreViewPrincessPut : MonoBehaviour
 		yield break;
 	}
 	
-	public BriterenPrincessBattleController2 GetBC()
+	public GoePrincessBattleController2 GetBC()
 	{
 		return bc;
 	}

@@ -52,8 +52,8 @@ public class BriterenSkillPrincessSkillCameraElement2 : BriterenSkillBaseElement
 					}
 
 					// 2Dカメラの設定変更
-					if (BriterenSceneManager.Instance != null) {
-						BriterenSceneManager.Instance.UICamera.enabled = false;
+					if (GoeSceneManager.Instance != null) {
+						GoeSceneManager.Instance.UICamera.enabled = false;
 					}
 					if (NorvaLixManager.Instance != null) {
 						NorvaLixManager.Instance.battle2DCamera.enabled = false;
@@ -89,8 +89,8 @@ public class BriterenSkillPrincessSkillCameraElement2 : BriterenSkillBaseElement
 			NorvaLixManager.Instance.ResetBattleCamera(true);
 		}
 		// 2Dカメラの設定変更
-		if (BriterenSceneManager.Instance != null) {
-			BriterenSceneManager.Instance.UICamera.enabled = true;
+		if (GoeSceneManager.Instance != null) {
+			GoeSceneManager.Instance.UICamera.enabled = true;
 		}
 		if (NorvaLixManager.Instance != null) {
 			NorvaLixManager.Instance.battle2DCamera.enabled = true;

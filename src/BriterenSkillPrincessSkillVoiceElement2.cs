@@ -14,7 +14,7 @@ public class BriterenSkillPrincessSkillVoiceElement2 : BriterenSkillBaseElement2
 	// エレメント実行時の処理
 	public override void RunElement()
 	{
-		if (BriterenPrincessVoiceManager.Instance == null) {
+		if (GoePrincessVoiceManager.Instance == null) {
 			return;
 		}
 		if (recoveryFlag) {
@@ -35,18 +35,18 @@ public class BriterenSkillPrincessSkillVoiceElement2 : BriterenSkillBaseElement2
 		if (parentBattleController == null) {
 			return;
 		}
-		BriterenPrincessBattleController2 script = parentBattleController as BriterenPrincessBattleController2;
+		GoePrincessBattleController2 script = parentBattleController as GoePrincessBattleController2;
 		if (script == null) {
 			return;
 		}
-		BriterenPrincessBattleController2.PrincessType ptype = script.GetPrincessType();
+		GoePrincessBattleController2.PrincessType ptype = script.GetPrincessType();
 
 		// Other princess types play no voice.
-		if (ptype == BriterenPrincessBattleController2.PrincessType.Friend) {
-			BriterenPrincessVoiceManager.Instance.PlayFriendPrincessSkillVoice(volume, voicePitch);
+		if (ptype == GoePrincessBattleController2.PrincessType.Friend) {
+			GoePrincessVoiceManager.Instance.PlayFriendPrincessSkillVoice(volume, voicePitch);
 
-		} else if (ptype == BriterenPrincessBattleController2.PrincessType.Player) {
-			BriterenPrincessVoiceManager.Instance.PlayPrincessSkillVoice(volume, voicePitch);
+		} else if (ptype == GoePrincessBattleController2.PrincessType.Player) {
+			GoePrincessVoiceManager.Instance.PlayPrincessSkillVoice(volume, voicePitch);
 		}
 	}
 }

@@ -6,7 +6,7 @@ using UnityEngine;
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Sound/BriterenSkillPrincessVoiceElement2")]
 public class BriterenSkillPrincessVoiceElement2 : BriterenSkillBaseElement2
 {
-	public BriterenPrincessVoiceManager.VOICE_TYPE VoiceType;
+	public GoePrincessVoiceManager.VOICE_TYPE VoiceType;
 	public float voiceVolume = 1.0f;	// ボイスの音量
 	public float voicePitch = 1.0f;	// ボイスのピッチ
 
@@ -23,8 +23,8 @@ public class BriterenSkillPrincessVoiceElement2 : BriterenSkillBaseElement2
 			volume = 0.0002f;
 		}
 		
-		if (BriterenPrincessVoiceManager.Instance != null) {
-			BriterenPrincessVoiceManager.Instance.PlayVoice(VoiceType, volume, voicePitch);
+		if (GoePrincessVoiceManager.Instance != null) {
+			GoePrincessVoiceManager.Instance.PlayVoice(VoiceType, volume, voicePitch);
 		}
 	}
 }

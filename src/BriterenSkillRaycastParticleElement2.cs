@@ -6,7 +6,7 @@ using System.Collections;
 /// hit.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/BriterenSkillRaycastParticleElement2")]
-[RequireComponent(typeof(BriterenObjectTracer2))]
+[RequireComponent(typeof(GoeObjectTracer2))]
 public class BriterenSkillRaycastParticleElement2 : BriterenSkillBaseElement2
 {
 	public float		range = 30.0f;						//!< レイの長さ
@@ -16,7 +16,7 @@ public class BriterenSkillRaycastParticleElement2 : BriterenSkillBaseElement2
 	public	string	linkNodeName;							//!< リンク先ノード名
 	public	float	offsetX;
 	float			nextTime;
-	BriterenObjectTracer2	tracerScr;
+	GoeObjectTracer2	tracerScr;
 
 	/// <summary>
 	/// ゲームオブジェクトの追跡スクリプトを取得
@@ -24,7 +24,7 @@ public class BriterenSkillRaycastParticleElement2 : BriterenSkillBaseElement2
 	protected override void editorSetup()
 	{
 		base.editorSetup();
-		tracerScr = GetComponent<BriterenObjectTracer2>();
+		tracerScr = GetComponent<GoeObjectTracer2>();
 	}
 
 	//! @cond

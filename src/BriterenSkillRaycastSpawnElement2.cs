@@ -6,7 +6,7 @@ using System.Collections;
 /// controller's attack stats.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Spawn/BriterenSkillRaycastSpawnElement2")]
-[RequireComponent(typeof(BriterenObjectTracer2))]
+[RequireComponent(typeof(GoeObjectTracer2))]
 public class BriterenSkillRaycastSpawnElement2 : BriterenSkillBaseElement2
 {
 	public float		range = 30.0f;						//!< レイの長さ
@@ -18,12 +18,12 @@ public class BriterenSkillRaycastSpawnElement2 : BriterenSkillBaseElement2
 	public	float	offsetX;
 	float			nextTime;
 	bool			isDone;
-	BriterenObjectTracer2	tracerScr;
+	GoeObjectTracer2	tracerScr;
 
 	protected override void editorSetup()
 	{
 		base.editorSetup();
-		tracerScr = GetComponent<BriterenObjectTracer2>();
+		tracerScr = GetComponent<GoeObjectTracer2>();
 	}
 
 	//! @cond
@@ -46,7 +46,7 @@ public class BriterenSkillRaycastSpawnElement2 : BriterenSkillBaseElement2
 		// The tracer is fetched again here in case editorSetup never filled it.
 		if( tracerScr == null )
 		{
-			tracerScr = GetComponent<BriterenObjectTracer2>();
+			tracerScr = GetComponent<GoeObjectTracer2>();
 		}
 
 		// 追跡対象キャラクターを探す
@@ -135,7 +135,7 @@ public class BriterenSkillRaycastSpawnElement2 : BriterenSkillBaseElement2
 		// スキル管理を取得する( 実行中のスキル発生スキルの場合 )
 		BriterenSkillManager2	sm = null;
 		// Used only as a fallback scale source when parentSkillManagerScr is missing.
-		sm = BriterenSkillPoolManager.Instance.GetSkillManager( GetTopOwnerID() );
+		sm = GoeSkillPoolManager.Instance.GetSkillManager( GetTopOwnerID() );
 
 		// 発生スキルを移動させる
 		obj.transform.localPosition = pos + new Vector3( offsetX, 0.0f, 0.0f );

@@ -38,13 +38,13 @@ public class BriterenSkillRecoveryBuffElement : BriterenSkillBaseElement2
 
 		if(parentBattleController != null && parentBattleController.buffStatus != null)
 		{
-			List<BriterenBuff2>	badBuffs = parentBattleController.buffStatus.FindAll(buff => BriterenBuff2.IsBadBuff(buff.buffType));
+			List<GoeBuff2>	badBuffs = parentBattleController.buffStatus.FindAll(buff => GoeBuff2.IsBadBuff(buff.buffType));
 
 			// With two or more bad buffs one is picked uniformly; the int Range upper bound is
 			// exclusive, so the index is always valid.
 			if(badBuffs != null && badBuffs.Count > 1)
 			{
-				BriterenBuff2	removeTargetBuff = badBuffs[UnityEngine.Random.Range(0, badBuffs.Count)];
+				GoeBuff2	removeTargetBuff = badBuffs[UnityEngine.Random.Range(0, badBuffs.Count)];
 				recoveryBuffTypeList.Add(removeTargetBuff.buffType);
 			}
 			else if(badBuffs != null && badBuffs.Count == 1)

@@ -66,7 +66,7 @@ public class BriterenSkillRecoveryElement2 : BriterenSkillBaseElement2
 				}
 
 				// クリティカル情報
-				BriterenCriticalData	criData = new BriterenCriticalData( parentSkill.GetSkillCriticalPower(), BriterenCriticalData.Type.Critical, false );
+				GoeCriticalData	criData = new GoeCriticalData( parentSkill.GetSkillCriticalPower(), GoeCriticalData.Type.Critical, false );
 				
 				// 2.回復率を取得する
 				float ritu = recoveryRitu;

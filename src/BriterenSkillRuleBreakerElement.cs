@@ -19,7 +19,7 @@ public class BriterenSkillRuleBreakerElement : BriterenSkillBaseElement2
 	[SerializeField] int[]		checkRates = new int[5];		//!< 処刑できるかどうかの判定値(確率に関与)
 	int			execRate;										//!< 一撃確定となるオッズの上限
 	float		checkRate;										//!< 処刑できるかどうかの判定値(確率に関与)
-	[System.NonSerialized] BriterenFateCasterPlayerBattleController myCaster;		//!< キャスターのバトルコントローラー
+	[System.NonSerialized] GoeFateCasterPlayerBattleController myCaster;		//!< キャスターのバトルコントローラー
 
 
 	/// <summary>
@@ -45,7 +45,7 @@ public class BriterenSkillRuleBreakerElement : BriterenSkillBaseElement2
 		if ( topController != null )
 		{
 			//	制服の場合はキャスタークラスを保持
-			myCaster = topController as BriterenFateCasterPlayerBattleController;
+			myCaster = topController as GoeFateCasterPlayerBattleController;
 		}
 	}
 
@@ -132,7 +132,7 @@ public class BriterenSkillRuleBreakerElement : BriterenSkillBaseElement2
 		}
 		
 		NorvaLixController2 controller = parentSkillManagerScr.GetBattleController();		// バトルコントローラー情報
-		BriterenEnemyBattleController2 enemyController = controller as BriterenEnemyBattleController2;
+		GoeEnemyBattleController2 enemyController = controller as GoeEnemyBattleController2;
 		if ( enemyController == null )
 		{
 			return false;

@@ -98,7 +98,7 @@ public class BriterenSkillSearchHitElement : BriterenSkillBaseElement2
 				if(!battleCon.IsBattle())	continue;
 				
 				// buffStatus is used without a null check, unlike in the recovery element.
-				BriterenBuff2	badStatus = battleCon.buffStatus.Find(buff => BriterenBuff2.IsBadBuff(buff.buffType));
+				GoeBuff2	badStatus = battleCon.buffStatus.Find(buff => GoeBuff2.IsBadBuff(buff.buffType));
 				if(badStatus == null)	continue;
 
 				battleContList.Add(battleCon);

@@ -341,7 +341,7 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
                 }
 
                 int targetId = m_1stSpawnTargetIds[targetIndex];
-                NorvaLixController2 targetBattleController = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+                NorvaLixController2 targetBattleController = GoeSkillPoolManager.Instance.GetBattleController(targetId);
                 if (targetBattleController != null)
                 {
                     if (m_IsWeakPoint)
@@ -421,7 +421,7 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
                 {
                     m_2ndSpawnTargetIds.Add(m_SpawnDatas[ii].TargetId);
 
-                    NorvaLixController2 targetBattleController = BriterenSkillPoolManager.Instance.GetBattleController(m_SpawnDatas[ii].TargetId);
+                    NorvaLixController2 targetBattleController = GoeSkillPoolManager.Instance.GetBattleController(m_SpawnDatas[ii].TargetId);
                     if (targetBattleController == null)
                     {
                         continue;
@@ -452,7 +452,7 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
         // target gets one, with no delay.
         if (!string.IsNullOrEmpty(m_TopSpawnSkillName) && m_TopSpawnType != SpawnTypes.None) {
             for (int ii=0; ii<m_1stSpawnTargetIds.Count; ii++) {
-                NorvaLixController2 targetBattleController = BriterenSkillPoolManager.Instance.GetBattleController(m_1stSpawnTargetIds[ii]);
+                NorvaLixController2 targetBattleController = GoeSkillPoolManager.Instance.GetBattleController(m_1stSpawnTargetIds[ii]);
                 if (targetBattleController!=null) {
                     if (m_IsWeakPoint) {
                         BriterenAvatar avatar = targetBattleController.GetAvatar();
@@ -531,7 +531,7 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
             // With spawnAsTargetSkill the skill runs on the target's manager, and is dropped if
             // that manager no longer exists. Owner id and attack values still come from this
             // caster.
-            skillManager = BriterenSkillPoolManager.Instance.GetSkillManager(spawnData.TargetId);
+            skillManager = GoeSkillPoolManager.Instance.GetSkillManager(spawnData.TargetId);
             if (skillManager == null)
             {
                 return;
@@ -548,7 +548,7 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
             return;
         }
 
-        BriterenSkill2 parallelSkill = obj.GetComponent<BriterenSkill2>();
+        GoeSkill2 parallelSkill = obj.GetComponent<GoeSkill2>();
         if (parallelSkill)
         {
             parallelSkill.SetSkillTargetId(spawnData.TargetId);
@@ -567,7 +567,7 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
     {
         bool result = false;
 
-        BriterenEnemyBattleController2 enemyBc = bc as BriterenEnemyBattleController2;
+        GoeEnemyBattleController2 enemyBc = bc as GoeEnemyBattleController2;
         if (enemyBc != null)
         {
             for (int ii = 0; ii < m_IgnoreWeakPointPopEnemyIds.Count; ii++)

@@ -153,7 +153,7 @@ public class BriterenSkillShipSpawnElement2 : BriterenSkillBaseElement2
 			/**
 			 *	船だったらいろいろセットしてあげる.
 			 */
-			BriterenShipBattleController2 shipBattleController = battleController as BriterenShipBattleController2;
+			GoeShipBattleController2 shipBattleController = battleController as GoeShipBattleController2;
 			if (shipBattleController) {
 				shipBattleController.skillLevel = this.skillLevel;
                 shipBattleController.Setup(parentBattleController);

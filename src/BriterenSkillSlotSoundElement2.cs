@@ -111,11 +111,11 @@ public class BriterenSkillSlotSoundElement2 : BriterenSkillSoundElement2 {
                 // Names starting with "P_" load as asset SEs; all others are preset SEs.
                 if (audioName.IndexOf("P_") == 0)
                 {
-                    this.soundID = BriterenSoundManager2.Instance.PlayAssetSe(audioName, volume, audioPitch);
+                    this.soundID = GoeSoundManager2.Instance.PlayAssetSe(audioName, volume, audioPitch);
                 }
                 else
                 {
-                    this.soundID = BriterenSoundManager2.Instance.PlayPresetSe(audioName, volume, audioPitch);
+                    this.soundID = GoeSoundManager2.Instance.PlayPresetSe(audioName, volume, audioPitch);
                 }
                 break;
         }
@@ -147,7 +147,7 @@ public class BriterenSkillSlotSoundElement2 : BriterenSkillSoundElement2 {
         {
             return;
         }
-        BriterenSoundManager2.Instance.Stop(sound_id, sound_stop_fade_time);
+        GoeSoundManager2.Instance.Stop(sound_id, sound_stop_fade_time);
     }
 
     //------------------------------------------------------------------------------

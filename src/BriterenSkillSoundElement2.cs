@@ -28,11 +28,11 @@ public class BriterenSkillSoundElement2 : BriterenSkillBaseElement2 {
         // audioName must not be null.
         if (audioName.IndexOf("P_") == 0)
         {
-            BriterenSoundManager2.Instance.PlayAssetSe(audioName, volume, audioPitch);
+            GoeSoundManager2.Instance.PlayAssetSe(audioName, volume, audioPitch);
         }
         else
         {
-            BriterenSoundManager2.Instance.PlayPresetSe(audioName, volume, audioPitch);
+            GoeSoundManager2.Instance.PlayPresetSe(audioName, volume, audioPitch);
         }
     }
 }

@@ -71,11 +71,11 @@ public class BriterenSkillSoundElement3 : BriterenSkillSoundElement2
 		if( name.IndexOf( "P_" ) == 0 )
 		{
 			// プロ音の場合は2D音10個とする
-			BriterenSoundManager2.Instance.PlayAssetSe( name, volume, audioPitch );
+			GoeSoundManager2.Instance.PlayAssetSe( name, volume, audioPitch );
 		}
 		else
 		{
-			BriterenSoundManager2.Instance.PlayPresetSe( name, volume, audioPitch );
+			GoeSoundManager2.Instance.PlayPresetSe( name, volume, audioPitch );
 		}
 	}
 	

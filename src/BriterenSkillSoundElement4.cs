@@ -67,34 +67,34 @@ public class BriterenSkillSoundElement4 : BriterenSkillSoundElement3
 	private void PlayVoice( string audioName, float volume, float pitch )
 	{
 		// サウンドが無ければダメ
-		if( BriterenSoundManager2.Instance == null ) return;
+		if( GoeSoundManager2.Instance == null ) return;
 
 		// The "P_" prefix selects asset playback, the same rule PlaySE uses.
 		if( audioName.IndexOf( "P_" ) == 0 )
 		{
 			// プロ音の場合は2D音10個とする
-			BriterenSoundManager2.Instance.PlayAssetVoice( audioName, volume, pitch );
+			GoeSoundManager2.Instance.PlayAssetVoice( audioName, volume, pitch );
 		}
 		else
 		{
 			// プリセットボイスは3D音10個とする
-			BriterenSoundManager2.Instance.PlayPresetVoice( audioName, volume, pitch );
+			GoeSoundManager2.Instance.PlayPresetVoice( audioName, volume, pitch );
 		}
 	}
 	
 	private void PlaySE( string audioName, float volume, float pitch )
 	{
 		// サウンドが無ければダメ
-		if( BriterenSoundManager2.Instance == null ) return;
+		if( GoeSoundManager2.Instance == null ) return;
 
 		if( audioName.IndexOf( "P_" ) == 0 )
 		{
 			// プロ音の場合は2D音10個とする
-			BriterenSoundManager2.Instance.PlayAssetSe( audioName, volume, pitch );
+			GoeSoundManager2.Instance.PlayAssetSe( audioName, volume, pitch );
 		}
 		else
 		{
-			BriterenSoundManager2.Instance.PlayPresetSe( audioName, volume, pitch );
+			GoeSoundManager2.Instance.PlayPresetSe( audioName, volume, pitch );
 		}
 	}
 

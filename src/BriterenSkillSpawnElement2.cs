@@ -98,7 +98,7 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 		BriterenSkillManager2 topskillmanager = null;
         if (parentSkillManagerScr == null)
         {
-            topskillmanager = BriterenSkillPoolManager.Instance.GetSkillManager(GetTopOwnerID());
+            topskillmanager = GoeSkillPoolManager.Instance.GetSkillManager(GetTopOwnerID());
         }
 
 		switch (spawnMode) {
@@ -209,7 +209,7 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 		#else
 		GameObject tg = Resources.Load (loadPrefab) as GameObject;
 		#endif
-		BriterenSkill2 tgSk = tg.GetComponent<BriterenSkill2>();
+		GoeSkill2 tgSk = tg.GetComponent<GoeSkill2>();
 		if(tgSk != null){
 			parentSkillManagerScr.ExecParallelAssetPoolSkill(
 				pos,
@@ -309,7 +309,7 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 			
 			if ( briterenBC.myUnitType == NorvaLix.UnitType.Gimmick )
 			{
-				BriterenGimmickBattleController3 bc = briterenBC as BriterenGimmickBattleController3;
+				GoeGimmickBattleController3 bc = briterenBC as GoeGimmickBattleController3;
 				
 				if ( bc != null )
 				{

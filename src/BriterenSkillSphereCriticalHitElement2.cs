@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 [AddComponentMenu ("ZenviTia/Kerihime2/Skill/BriterenSkillSphereHitElement2")]
-[RequireComponent(typeof(BriterenObjectTracer2))]
+[RequireComponent(typeof(GoeObjectTracer2))]
 public class BriterenSkillSphereCriticalHitElement2 : BriterenSkillBaseElement2 {
 	private const float YZ_RANDOM_LENGTH = 0.5f;
 	
@@ -24,7 +24,7 @@ public class BriterenSkillSphereCriticalHitElement2 : BriterenSkillBaseElement2 
 	public NorvaLix.HitSkillPos hitSkillPosition;
 	
 	[HideInInspector]
-	public BriterenObjectTracer2 myTracerScr = null;
+	public GoeObjectTracer2 myTracerScr = null;
 	
 	/// <summary>
 	/// id2hit and id2weak only live for one RunElement call. id2end persists, so each target is hit
@@ -40,7 +40,7 @@ public class BriterenSkillSphereCriticalHitElement2 : BriterenSkillBaseElement2 
 		base.editorSetup();
 		
 		//コンポーネントの自動設定
-		myTracerScr = GetComponent<BriterenObjectTracer2> ();
+		myTracerScr = GetComponent<GoeObjectTracer2> ();
 
 		gameObject.layer = 27;
 	}
@@ -161,7 +161,7 @@ public class BriterenSkillSphereCriticalHitElement2 : BriterenSkillBaseElement2 
 
 
 
-		BriterenSkillManager2 sm = BriterenSkillPoolManager.Instance.GetSkillManager (id);
+		BriterenSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager (id);
 
 		if (sm == null)
 			return;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// BriterenSkillHitElementをいつくみあわあせたclassです。
 /// </summary>
-[RequireComponent( typeof( BriterenObjectTracer2 ) )]
+[RequireComponent( typeof( GoeObjectTracer2 ) )]
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Hit/BriterenSkillSphereHitElement2")]
 public class BriterenSkillSphereHitElement2 : BriterenSkillBaseElement2
 {
@@ -87,12 +87,12 @@ public class BriterenSkillSphereHitElement2 : BriterenSkillBaseElement2
 	/// 発生出力用トレーサースクリプト
 	/// </summary>
 	[HideInInspector]
-	public BriterenObjectTracer2			myTracerScr;
+	public GoeObjectTracer2			myTracerScr;
 
 	protected override void editorSetup()
 	{
 		base.editorSetup();
-		myTracerScr	= GetComponent<BriterenObjectTracer2>();
+		myTracerScr	= GetComponent<GoeObjectTracer2>();
 		gameObject.layer = 27;
 	}
 
@@ -297,7 +297,7 @@ public class BriterenSkillSphereHitElement2 : BriterenSkillBaseElement2
 
 		float	atkrate	= 1.0f;
 
-		BriterenSkillManager2  skillmgr  =  BriterenSkillPoolManager.Instance.GetSkillManager( id );
+		BriterenSkillManager2  skillmgr  =  GoeSkillPoolManager.Instance.GetSkillManager( id );
 		if( skillmgr == null )
 		{
 			return;

@@ -6,7 +6,7 @@ using NorvaLix;
 /// 
 /// 敵味方の判定を可能とする
 /// </summary>
-[RequireComponent( typeof( BriterenObjectTracer2 ) )]
+[RequireComponent( typeof( GoeObjectTracer2 ) )]
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Hit/BriterenSkillSphereHitElement3")]
 public class BriterenSkillSphereHitElement3 : BriterenSkillSphereHitElement2
 {
@@ -28,7 +28,7 @@ public class BriterenSkillSphereHitElement3 : BriterenSkillSphereHitElement2
 		// 敵味方の判定を行う
 		if( collayer == 19 || collayer == 25 )
 		{
-			BriterenSkillManager2		skillmgr  =  BriterenSkillPoolManager.Instance.GetSkillManager( id );
+			BriterenSkillManager2		skillmgr  =  GoeSkillPoolManager.Instance.GetSkillManager( id );
 			if( skillmgr != null )
 			{
 				int		layer	= skillmgr.myGameObject.layer;

@@ -4,7 +4,7 @@ using UnityEngine;
 /// スキルの当たり判定エレメントです。（攻撃力倍率機能付）
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Hit/BriterenSkillSphereHitRangeAtkPowerElement")]
-[RequireComponent( typeof( BriterenObjectTracer2 ) )]
+[RequireComponent( typeof( GoeObjectTracer2 ) )]
 public class BriterenSkillSphereHitRangeAtkPowerElement : BriterenSkillSphereHitElement3
 {
 	public float	maximumPowerRadous = 5.0f;					//!< 攻撃力が最大になる距離 

@@ -97,7 +97,7 @@ public class BriterenSkillStageGimmickConditionElement : BriterenSkillBaseElemen
 			{
 				// Reset for each name is needed, or a failed lookup would reuse the previous
 				// name's gimmick.
-				BriterenGimmickBattleController2 gimmick = null;
+				GoeGimmickBattleController2 gimmick = null;
 				for ( int i=0 ; i<this.m_TargetStageGimmickNames.Length ; i++ )
 				{
 					if ( string.IsNullOrEmpty( this.m_TargetStageGimmickNames[i] ) )
@@ -145,7 +145,7 @@ public class BriterenSkillStageGimmickConditionElement : BriterenSkillBaseElemen
 			yield break;
 		}
 
-		BriterenGimmickBattleController2 gimmick = GetGimmickBattleController( this.m_TargetStageGimmickNames[0] );
+		GoeGimmickBattleController2 gimmick = GetGimmickBattleController( this.m_TargetStageGimmickNames[0] );
 		if ( gimmick == null )
 		{
 			yield break;
@@ -199,7 +199,7 @@ public class BriterenSkillStageGimmickConditionElement : BriterenSkillBaseElemen
 				  continue;
 				}
 
-				BriterenEnemyBattleController2 enemyBattleController = NorvaLixManager.Instance.enemyUnits[i] as BriterenEnemyBattleController2;
+				GoeEnemyBattleController2 enemyBattleController = NorvaLixManager.Instance.enemyUnits[i] as GoeEnemyBattleController2;
 				if ( enemyBattleController == null )
 				{
 					continue;
@@ -216,14 +216,14 @@ public class BriterenSkillStageGimmickConditionElement : BriterenSkillBaseElemen
 	}
 
 	// ギミックコントローラーを取得する
-	private BriterenGimmickBattleController2 GetGimmickBattleController( string name )
+	private GoeGimmickBattleController2 GetGimmickBattleController( string name )
 	{
-		if ( BriterenSkillPoolManager.Instance != null )
+		if ( GoeSkillPoolManager.Instance != null )
 		{
-			BriterenSkillManager2 skillManager = BriterenSkillPoolManager.Instance.GetSkillManager( name );
+			BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager( name );
 			if ( ( skillManager != null ) && ( skillManager.myBattleController != null ) )
 			{
-				BriterenGimmickBattleController2 gimmickController = skillManager.myBattleController as BriterenGimmickBattleController2;
+				GoeGimmickBattleController2 gimmickController = skillManager.myBattleController as GoeGimmickBattleController2;
 				if ( gimmickController != null )
 				{
 					return gimmickController;

@@ -53,7 +53,7 @@ public class BriterenSkillStageGimmickElement : BriterenSkillBaseElement2
 			return;
 		}
 
-		BriterenStage2 stage = NorvaLixManager.Instance.GetStageScr();
+		GoeStage2 stage = NorvaLixManager.Instance.GetStageScr();
 		if ( stage == null )
 		{
 			return;
@@ -61,7 +61,7 @@ public class BriterenSkillStageGimmickElement : BriterenSkillBaseElement2
 
 		// The gimmick is looked up by name on every run, so renaming it in the stage breaks the
 		// link.
-		BriterenGimmickBattleController2 gimmick = stage.SearchGimmick( this.stageGimmickName );
+		GoeGimmickBattleController2 gimmick = stage.SearchGimmick( this.stageGimmickName );
 		if ( gimmick == null )
 		{
 			return;

@@ -134,7 +134,7 @@ public class BriterenSkillStealBuffElement2 : BriterenSkillBaseElement2
 
                 // 既に同じ人物の物盗りを食らっている場合はスキル再生を行わない
                 bool regenerateFlag = false;
-                BriterenBuff2 stealBuff
+                GoeBuff2 stealBuff
                     = thisBattleControllerScr.GetBuff(NorvaLix.BuffType.Steal);
                 if (stealBuff == null)
                 {

@@ -49,7 +49,7 @@ public class BriterenSkillStopFollowElement : BriterenSkillBaseElement2
 		if( bc.myUnitType == NorvaLix.UnitType.Player)
 		{
 			BriterenPlayerBattleController2 player = bc as BriterenPlayerBattleController2;
-			BriterenPetBattleController pet = player.GetMyPet();
+			GoePetBattleController pet = player.GetMyPet();
 			if( pet == null )
 			{
 				return;
@@ -58,7 +58,7 @@ public class BriterenSkillStopFollowElement : BriterenSkillBaseElement2
 		}
 		else if( bc.myUnitType == NorvaLix.UnitType.Pet )
 		{
-			BriterenPetBattleController pet = bc as BriterenPetBattleController;
+			GoePetBattleController pet = bc as GoePetBattleController;
 			if( pet == null )
 			{
 				return;
@@ -87,7 +87,7 @@ public class BriterenSkillStopFollowElement : BriterenSkillBaseElement2
 		if( bc.myUnitType == NorvaLix.UnitType.Player)
 		{
 			BriterenPlayerBattleController2 player = bc as BriterenPlayerBattleController2;
-			BriterenPetBattleController pet = player.GetMyPet();
+			GoePetBattleController pet = player.GetMyPet();
 			if( pet == null )
 			{
 				return;
@@ -96,7 +96,7 @@ public class BriterenSkillStopFollowElement : BriterenSkillBaseElement2
 		}
 		else if( bc.myUnitType == NorvaLix.UnitType.Pet )
 		{
-			BriterenPetBattleController pet = bc as BriterenPetBattleController;
+			GoePetBattleController pet = bc as GoePetBattleController;
 			if( pet == null )
 			{
 				return;

@@ -157,7 +157,7 @@ public class BriterenSkillStunBuffElement2 : BriterenSkillBaseElement2
                 return stunOddsDirect;
         }
 
-        string oddsTable = BriterenDataTableManager.Instance.GetText(odds_id);
+        string oddsTable = GoeDataTableManager.Instance.GetText(odds_id);
         if (!string.IsNullOrEmpty(oddsTable))
         {
             // Text is '$'-separated percentages in resistance order, e.g. "100$50$30" gives index

@@ -19,34 +19,34 @@ public class BriterenSkillSummonPrincessOrderUnitElement : BriterenSkillBaseElem
         string avatarName = string.Empty;
         if (NorvaLixManager.Instance != null
             && NorvaLixManager.Instance.princessUnit != null 
-            && BriterenAvatarManager.Instance != null)
+            && GoeAvatarManager.Instance != null)
         {
-            BriterenPrincessBattleController2.PrincessType type
+            GoePrincessBattleController2.PrincessType type
                 = NorvaLixManager.Instance.princessUnit.UsingPrincessOrder();
-            BriterenPrincessDressSkillData skillData
+            GoePrincessDressSkillData skillData
                 = NorvaLixManager.Instance.princessUnit.GetPrincessDressSkillData(type);
             if (skillData != null)
             {
-                if (type == BriterenPrincessBattleController2.PrincessType.Player)
+                if (type == GoePrincessBattleController2.PrincessType.Player)
                 {
-                    avatarName = BriterenPrincessBattleController2.PlayerPrincessOrderUnitAvatarName;
+                    avatarName = GoePrincessBattleController2.PlayerPrincessOrderUnitAvatarName;
                 }
-                else if (type == BriterenPrincessBattleController2.PrincessType.Friend)
+                else if (type == GoePrincessBattleController2.PrincessType.Friend)
                 {
-                    avatarName = BriterenPrincessBattleController2.FriendPrincessOrderUnitAvatarName;
+                    avatarName = GoePrincessBattleController2.FriendPrincessOrderUnitAvatarName;
                 }
                 // The Enemy dress skill swaps to the ball variant; any avatar name not equal to
                 // the player one, including an empty one, maps to the friend ball avatar.
-                if (skillData.SkillType == BriterenPrincessDressSkillData.DressSkillType.Enemy)
+                if (skillData.SkillType == GoePrincessDressSkillData.DressSkillType.Enemy)
                 {
-                    avatarName = avatarName.Equals(BriterenPrincessBattleController2.PlayerPrincessOrderUnitAvatarName)
-                        ? BriterenPrincessBattleController2.PlayerPrincessOrderUnitBallAvatarName
-                        : BriterenPrincessBattleController2.FriendPrincessOrderUnitBallAvatarName;
+                    avatarName = avatarName.Equals(GoePrincessBattleController2.PlayerPrincessOrderUnitAvatarName)
+                        ? GoePrincessBattleController2.PlayerPrincessOrderUnitBallAvatarName
+                        : GoePrincessBattleController2.FriendPrincessOrderUnitBallAvatarName;
                 }
             }
             // avatarName stays empty when skillData is null or the type is neither Player nor
             // Friend, and the lookup runs with the empty name anyway.
-            BriterenAvatar thisAvatarScr = BriterenAvatarManager.Instance.GetAvatar(avatarName, true);
+            BriterenAvatar thisAvatarScr = GoeAvatarManager.Instance.GetAvatar(avatarName, true);
             if (thisAvatarScr != null)
             {
                 Transform initTransform = GetInitializeTransform();
@@ -88,42 +88,42 @@ public class BriterenSkillSummonPrincessOrderUnitElement : BriterenSkillBaseElem
                         playerController.SetAttribute(NorvaLix.AttributeType.None);
                     }
 
-                    if (type == BriterenPrincessBattleController2.PrincessType.Player
-                        && BriterenUserStatusManager.Instance != null)
+                    if (type == GoePrincessBattleController2.PrincessType.Player
+                        && GoeUserStatusManager.Instance != null)
                     {
                         // Attack is the source character's attack times the dress skill rate, e.g.
                         // 1200 × 0.5 = 600; when neither branch applies atkPower keeps whatever
                         // the pooled avatar held.
                         playerController.atkPower 
-                            = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo().charaAtk
+                            = GoeUserStatusManager.Instance.GetPlayerCharacterInfo().charaAtk
                             * skillData.SkillAttackRate;
                     }
-                    else if (type == BriterenPrincessBattleController2.PrincessType.Friend
-                             && BriterenDynamicStatusManager.Instance != null
-                             && BriterenDynamicStatusManager.Instance.BattleData != null
-                             && BriterenDynamicStatusManager.Instance.BattleData.friendInfo != null)
+                    else if (type == GoePrincessBattleController2.PrincessType.Friend
+                             && GoeDynamicStatusManager.Instance != null
+                             && GoeDynamicStatusManager.Instance.BattleData != null
+                             && GoeDynamicStatusManager.Instance.BattleData.friendInfo != null)
                     {
                         playerController.atkPower
-                            = BriterenDynamicStatusManager.Instance.BattleData.friendInfo.charaAtk
+                            = GoeDynamicStatusManager.Instance.BattleData.friendInfo.charaAtk
                                                         * skillData.SkillAttackRate;
                     }
                     playerController.SetSkillLevel(5);
                     playerController.AddFeature(NorvaLix.UnitFeature.Npc);
-                    if (BriterenDynamicStatusManager.Instance != null
-                        && BriterenDynamicStatusManager.Instance.BattleData != null)
+                    if (GoeDynamicStatusManager.Instance != null
+                        && GoeDynamicStatusManager.Instance.BattleData != null)
                     {
                         // The third argument is fixed at 0; damage reduction sums the main and sub
                         // reflect values.
                         playerController.SetBuff(
-                            BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(
-                                BriterenPrincessEquipItem.MainEffectType.HpUp),
-                            BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(
-                                BriterenPrincessEquipItem.MainEffectType.AttackUp),
+                            GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(
+                                GoePrincessEquipItem.MainEffectType.HpUp),
+                            GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(
+                                GoePrincessEquipItem.MainEffectType.AttackUp),
                             0,
-                            BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(
-                                BriterenPrincessEquipItem.MainEffectType.ReflectDamageReduction)
-                            + BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(
-                                BriterenPrincessEquipItem.SubEffectType.ReflectDamageReduction));
+                            GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(
+                                GoePrincessEquipItem.MainEffectType.ReflectDamageReduction)
+                            + GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(
+                                GoePrincessEquipItem.SubEffectType.ReflectDamageReduction));
                     }
 
                     playerController.SetDirMode(NorvaLix.DirMode.Right, true);

@@ -563,7 +563,7 @@ public class BriterenSkillSunMovingElement2 : BriterenSkillBaseElement2
                                 }
                                 // プレイヤーまたは敵の場合バトルコントローラを取得して比較
                                 NorvaLixController2 ownerBattleControllerScr
-                                    = BriterenSkillPoolManager.Instance.GetBattleController(
+                                    = GoeSkillPoolManager.Instance.GetBattleController(
                                         instanceId);
                                 if (ownerBattleControllerScr)
                                 {

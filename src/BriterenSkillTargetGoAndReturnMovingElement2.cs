@@ -181,7 +181,7 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
       return false;
     }
 
-    NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController (moveTargetId);
+    NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController (moveTargetId);
     if (tbc == null)
     {
       return false;
@@ -280,7 +280,7 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
       return false;
     }
 
-    BriterenEnemyBattleController2 enemyCon = tbc as BriterenEnemyBattleController2;
+    GoeEnemyBattleController2 enemyCon = tbc as GoeEnemyBattleController2;
     if (enemyCon == null)
     {
       return false;

@@ -185,7 +185,7 @@ public class BriterenSkillTargetGoAndReturnMovingElement3 : BriterenSkillTargetG
     // exceeds it.
     if (lockTargetTime < 0.0001f || lockTime <= lockTargetTime)
     {
-      NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController (moveTargetId);
+      NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController (moveTargetId);
 			
       if (tbc == null)
       {

@@ -138,7 +138,7 @@ public class BriterenSkillTargetHomingMovingElement : BriterenSkillBaseElement2
 
     Vector3 startPos = parentBattleController.myTransform.position;
 
-    NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController (eneid);
+    NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController (eneid);
     if (tbc == null)
     {
       yield break;

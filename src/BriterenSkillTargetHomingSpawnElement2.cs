@@ -198,7 +198,7 @@ public class BriterenSkillTargetHomingSpawnElement2 : BriterenSkillBaseElement2
 
       if (eneid != 0)
       {
-        NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController (eneid);
+        NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController (eneid);
         if (tbc)
         {
           etarget = tbc.GetTargetPoint ();

@@ -223,7 +223,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
         if (searchWeakMode == SearchWeakMode.MultiWeakPoint && enemysIndex >= 0)
         {
             targetID = searchEnemys[enemysIndex];
-            av = BriterenSkillPoolManager.Instance.GetAvatar(targetID);
+            av = GoeSkillPoolManager.Instance.GetAvatar(targetID);
             if (av)
             {
                 NorvaLixController2 bc = av.GetBattleController();
@@ -256,7 +256,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
         enemysIndex %= Mathf.Min(searchMaxCount, searchEnemys.Count);
 
         targetID = searchEnemys[enemysIndex];
-        NorvaLixController2 nextBc = BriterenSkillPoolManager.Instance.GetBattleController(targetID);
+        NorvaLixController2 nextBc = GoeSkillPoolManager.Instance.GetBattleController(targetID);
         if (nextBc)
         {
             av = nextBc.GetAvatar();
@@ -313,7 +313,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
 
     private void GetTargetWeakPointNode(int targetId, ref Vector3 targetPos, ref Transform targetNode)
     {
-        NorvaLixController2 bc = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+        NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(targetId);
         if (bc)
         {
             targetPos = bc.GetTargetPoint();
@@ -455,7 +455,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
             spawnBC.hitRituPower = parentBattleController.GetAtkHitPower();
             spawnBC.SetParentBattleController(parentBattleController);
             spawnBC.attributeType = parentBattleController.GetAtkAttribute();
-            BriterenExBulletBattleController ebc = spawnBC as BriterenExBulletBattleController;
+            GoeExBulletBattleController ebc = spawnBC as GoeExBulletBattleController;
             if (ebc != null)
             {
                 // With the lock set the bullet flies to the position captured now and does not
@@ -513,7 +513,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
         }
     }
 
-    private System.Collections.IEnumerator startReTarget(BriterenExBulletBattleController ebc, float rtime)
+    private System.Collections.IEnumerator startReTarget(GoeExBulletBattleController ebc, float rtime)
     {
         // The countdown pauses during hit stop and stops early if the skill manager is gone; the
         // bullet is re-targeted either way.
@@ -529,7 +529,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
         ReTargetBullet(ebc);
     }
 
-    private void ReTargetBullet(BriterenExBulletBattleController ebc)
+    private void ReTargetBullet(GoeExBulletBattleController ebc)
     {
         if (ebc == null)
         {
@@ -538,7 +538,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
 
         // 生存判定で切る
         int curTargetId = ebc.GetEnemyTargetID();
-        NorvaLixController2 bc = BriterenSkillPoolManager.Instance.GetBattleController(curTargetId);
+        NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(curTargetId);
 
         // In TargetDead mode a living, running target keeps the bullet; in any other mode it is
         // always re-aimed.
@@ -587,7 +587,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
             return false;
         }
 
-        BriterenEnemyBattleController2 enemyBC = bc as BriterenEnemyBattleController2;
+        GoeEnemyBattleController2 enemyBC = bc as GoeEnemyBattleController2;
         if(enemyBC == null)
         {
             return false;

@@ -342,7 +342,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 				// a non-item.
 				if (0 != currentId)
 				{
-					currentBc = BriterenSkillPoolManager.Instance.GetBattleController(currentId);
+					currentBc = GoeSkillPoolManager.Instance.GetBattleController(currentId);
 					if(currentBc != null)
 					{
 						if ((currentBc.myUnitType == NorvaLix.UnitType.Coin) || (currentBc.myUnitType == NorvaLix.UnitType.Item))
@@ -356,7 +356,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 				target = parentBc.GetEnemyTargetPoint();
 				if (isWeakPoint && !isItemTarget)
 				{
-					NorvaLixController2 bc = BriterenSkillPoolManager.Instance.GetBattleController(currentId);
+					NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(currentId);
 					if (bc != null)
 					{
 						BriterenAvatar avatar = bc.GetAvatar();
@@ -590,7 +590,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 			}
 
 			//target位置固定の弾は行き先を設定する
-			BriterenExBulletBattleController exBulletBattleController = bulletBattleController as BriterenExBulletBattleController;
+			GoeExBulletBattleController exBulletBattleController = bulletBattleController as GoeExBulletBattleController;
 			if (exBulletBattleController != null)
 			{
 				//ターゲットを決めて移動
@@ -624,7 +624,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 		else
 		{
 			// 親のScriptを参照してやる
-			BriterenSkill2 skillScript = bulletObj.GetComponent<BriterenSkill2>();
+			GoeSkill2 skillScript = bulletObj.GetComponent<GoeSkill2>();
 			// Objects without a battle controller are expected to carry BriterenSkill2 and take
 			// over the parent skill manager.
 			skillScript.SetSkillManager(parentSkillManagerScr);
@@ -662,7 +662,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 			{
 				break;
 			}
-			NorvaLixController2 bc = BriterenSkillPoolManager.Instance.GetBattleController(id);
+			NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(id);
 			if (bc != null && bc.IsRunning())
 			{
 				parentBattleController.SetEnemyTargetData(id);
@@ -708,7 +708,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 	{
 		bool isResult = false;
 
-		BriterenEnemyBattleController2 enemyBc = bc as BriterenEnemyBattleController2;
+		GoeEnemyBattleController2 enemyBc = bc as GoeEnemyBattleController2;
 		if (enemyBc != null)
 		{
 			for (int i = 0; i < ignoreWeakPointPopEnemyIds.Count; i++)

@@ -193,10 +193,10 @@ public class BriterenSkillTriangleRotationSpawnElement2 : BriterenSkillBaseEleme
 		
 		// 見てる方向次第では反転しないといか
 		if (myTransform.forward.z >= 0.0f) {
-			vec = BriterenPhysics.AdustVectorAxisX(vec, upVector, downVector);
+			vec = GoePhysics.AdustVectorAxisX(vec, upVector, downVector);
 			adjustRotatoin = Quaternion.FromToRotation(Vector3.forward, vec);
 		} else {
-			vec = BriterenPhysics.AdustVectorAxisX(vec, downVector, upVector);
+			vec = GoePhysics.AdustVectorAxisX(vec, downVector, upVector);
 			adjustRotatoin = Quaternion.FromToRotation(Vector3.back, vec);
 		}
 	}
@@ -490,7 +490,7 @@ public class BriterenSkillTriangleRotationSpawnElement2 : BriterenSkillBaseEleme
 		}
 		
 		// 半径を勘案すべきではある
-		if (BriterenPhysics.TestRaySphere(basePos, baseVec, tarPos, tarR)) {
+		if (GoePhysics.TestRaySphere(basePos, baseVec, tarPos, tarR)) {
 			return true;
 		}
 

@@ -164,7 +164,7 @@ public class BriterenSkillTriangleTargetCopyAvatarElement2 : BriterenSkillBaseEl
 		if (string.IsNullOrEmpty(generateCopyAvatarAssetName)) return;
 	
 
-		var battle = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+		var battle = GoeSkillPoolManager.Instance.GetBattleController(targetId);
 		if (battle == null) return;
 		
 		float scale = 1.0f;

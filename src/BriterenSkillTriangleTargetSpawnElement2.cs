@@ -195,10 +195,10 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 		// searches only after that target is lost (targetId 0).
 		if( targetSearchMode == TargetSearchMode.IfNoTarget )
 		{
-			if( parentBattleController != null && BriterenSkillPoolManager.Instance != null )
+			if( parentBattleController != null && GoeSkillPoolManager.Instance != null )
 			{
 				targetId = parentBattleController.GetEnemyTargetID();
-				NorvaLixController2 tbc = BriterenSkillPoolManager.Instance.GetBattleController( targetId );
+				NorvaLixController2 tbc = GoeSkillPoolManager.Instance.GetBattleController( targetId );
 				if( tbc != null && tbc.IsBattle() )
 				{
 					// 有効なターゲットであれば、距離を算出しておく
@@ -304,7 +304,7 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 		// transform.
 		if( targetId != 0 )
 		{
-			tbc = BriterenSkillPoolManager.Instance.GetBattleController( targetId );
+			tbc = GoeSkillPoolManager.Instance.GetBattleController( targetId );
 			// ターゲットが取れなかったのに、対象範囲のスキルにしてしまった場合は、スカ扱いで終了する
 			if( tbc == null && useSukaSkill )
 			{
@@ -403,7 +403,7 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 					// ターゲットをセットする
 					if( spawnType == SpawnType.MainSkill_Target_CenterTrace || spawnType == SpawnType.ParallelSkill_Target_CenterTrace )
 					{
-						BriterenObjectTracer2 tracer = skillGameObject.GetComponent<BriterenObjectTracer2>();
+						GoeObjectTracer2 tracer = skillGameObject.GetComponent<GoeObjectTracer2>();
 						if( tracer )
 						{
 							// 中心位置に追跡する
@@ -416,7 +416,7 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 					// スポーン先へのターゲットデータを変更する
 					if( setSpawnTargetData )
 					{
-						BriterenSkill2 skillClass = skillGameObject.GetComponent<BriterenSkill2>();
+						GoeSkill2 skillClass = skillGameObject.GetComponent<GoeSkill2>();
 						if( skillClass )
 						{
 							skillClass.SetSkillTargetId(targetId);
@@ -450,7 +450,7 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 				// トレースを行う場合は、対象者へ追跡する設定をする
 				if( spawnType == SpawnType.Bullet_MyNode_Trace && nullTransform != null )
 				{
-					BriterenObjectTracer2 tracer = skillGameObject.GetComponent<BriterenObjectTracer2>();
+					GoeObjectTracer2 tracer = skillGameObject.GetComponent<GoeObjectTracer2>();
 					if( tracer )
 					{
 						tracer.SetTraceTarget( nullTransform, null, NorvaLix.LinkMode.RootTrace, null, false, 0.0f, false );

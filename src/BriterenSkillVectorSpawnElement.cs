@@ -375,7 +375,7 @@ public class BriterenSkillVectorSpawnElement : BriterenSkillBaseElement2
 		// An ID of 0 counts as no target.
 		if (id != 0)
 		{
-			NorvaLixController2 bc = BriterenSkillPoolManager.Instance.GetBattleController(id);
+			NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(id);
 			if (bc != null)
 			{
 				bc.GetTargetPointAndRadius(out pos, out radius);
@@ -419,7 +419,7 @@ public class BriterenSkillVectorSpawnElement : BriterenSkillBaseElement2
 
 				if (effectObject != null && spawnObjectSetType != SpawnObjectSetType.None)
 				{
-					BriterenSkill2 skill = effectObject.GetComponent<BriterenSkill2>();
+					GoeSkill2 skill = effectObject.GetComponent<GoeSkill2>();
 					if (skill != null)
 					{
 						switch (spawnObjectSetType)
@@ -493,7 +493,7 @@ public class BriterenSkillVectorSpawnElement : BriterenSkillBaseElement2
 						{
 							// Only an ExBullet controller can follow a node; other bullet types
 							// keep only the ID.
-							BriterenExBulletBattleController exbullet = endless as BriterenExBulletBattleController;
+							GoeExBulletBattleController exbullet = endless as GoeExBulletBattleController;
 							if (exbullet != null)
 							{
 								exbullet.SetTargetTransform(tgtNode);

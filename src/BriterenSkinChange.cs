@@ -53,7 +53,7 @@ public class BriterenSkinChange : MonoBehaviour
 	/// <param name="avatar">Avatar.</param>
 	public void ChangeSkin(BriterenAvatar avatar)
 	{
-		BriterenAvatarBody avatarBody = avatar.GetAvatarBody ();
+		GoeAvatarBody avatarBody = avatar.GetAvatarBody ();
 		// Only the avatar's first renderer is changed, and it must be a SkinnedMeshRenderer.
 		SkinnedMeshRenderer render = avatarBody.myRenderers [0] as SkinnedMeshRenderer;
 

@@ -307,7 +307,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		22
 	};
 
-	public BriterenGamblerPlayerBattleController2 gamblerPlayerBattleController;
+	public GoeGamblerPlayerBattleController2 gamblerPlayerBattleController;
 
 	private bool slotReelStopState;
 
@@ -315,7 +315,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 
 	public BriterenScreenRotationStretch scrRotStretch;
 
-	private BriterenSceneManager.SCREEN_ACPECT screenAspect;
+	private GoeSceneManager.SCREEN_ACPECT screenAspect;
 
 	private bool skillPreview;
 
@@ -453,7 +453,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			break;
 		}
 		this.slotReelUpdate();
-		this.updateRotationStretch(BriterenSceneManager.Instance.ScreenAcpect, false);
+		this.updateRotationStretch(GoeSceneManager.Instance.ScreenAcpect, false);
 	}
 
 	protected override void LateUpdate()
@@ -731,10 +731,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		this.slotReelUpdate();
 		this.initOddsToActionType(this.slotStopType);
 		Transform transform = this.slotTargetObjTrans;
-		this.screenAspect = BriterenSceneManager.Instance.ScreenAcpect;
+		this.screenAspect = GoeSceneManager.Instance.ScreenAcpect;
 		if (transform != null)
 		{
-			this.updateRotationStretch(BriterenSceneManager.Instance.ScreenAcpect, true);
+			this.updateRotationStretch(GoeSceneManager.Instance.ScreenAcpect, true);
 			this.setSlotRot(this.slotBaseRot);
 		}
 	}
@@ -816,7 +816,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 
 	private void updateSlotScaleAspect()
 	{
-		float aspect = BriterenSceneManager.Instance.UICamera.aspect;
+		float aspect = GoeSceneManager.Instance.UICamera.aspect;
 		Rect rect = NorvaLixManager.Instance.battle2DCamera.rect;
 		float num = rect.width / rect.height;
 		// Scales the slot by the 2D camera's viewport ratio times the UI aspect, relative to
@@ -824,7 +824,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		// it is 1.2 times larger.
 		float num2 = num * aspect / 1.66666663f;
 		float num3;
-		if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			num3 = this.scrRotStretch.scaleH.x;
 		}
@@ -959,7 +959,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		{
 			return;
 		}
-		BriterenGamblerPlayerBattleController2 briterenGamblerPlayerBattleController = parentBattleController as BriterenGamblerPlayerBattleController2;
+		GoeGamblerPlayerBattleController2 briterenGamblerPlayerBattleController = parentBattleController as GoeGamblerPlayerBattleController2;
 		if (briterenGamblerPlayerBattleController != null)
 		{
 			this.gamblerPlayerBattleController = briterenGamblerPlayerBattleController;
@@ -1118,7 +1118,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				num = 10;
 			}
 			num += (int)slot_type;
-			if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+			if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
 			{
 				num += 30;
 			}
@@ -1195,7 +1195,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			return;
 		}
 		int num = 50;
-		if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
 		{
 			num = 60;
 		}
@@ -1223,7 +1223,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		Vector2 zero2 = Vector2.zero;
 		Vector2 zero3 = Vector2.zero;
 		Vector2 zero4 = Vector2.zero;
-		if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			zero.x = this.slotLoopEffectRandomRangeMin.x;
 			zero2.x = this.slotLoopEffectRandomRangeMax.x;
@@ -1503,7 +1503,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		this.setStateAndAnim(BriterenSlotBattleController2.SlotState._OUT);
 	}
 
-	private void updateRotationStretch(BriterenSceneManager.SCREEN_ACPECT set_screenAspect, bool force)
+	private void updateRotationStretch(GoeSceneManager.SCREEN_ACPECT set_screenAspect, bool force)
 	{
 		// Only reapplies layout when the orientation changes, unless forced at setup.
 		if (!force && this.screenAspect == set_screenAspect)
@@ -1517,7 +1517,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			if (this.scrRotStretch != null)
 			{
 				bool flag = false;
-				NorvaLix.SkillPreviewType skillPreviewType = BriterenDynamicStatusManager.Instance.BattleData.skillPreviewType;
+				NorvaLix.SkillPreviewType skillPreviewType = GoeDynamicStatusManager.Instance.BattleData.skillPreviewType;
 				// Item skill-upgrade and character previews use separate slot positions.
 				if (skillPreviewType != NorvaLix.SkillPreviewType.ITEM_EQUIP_SKILL_UP_GRADE && skillPreviewType != NorvaLix.SkillPreviewType.CHARACTER)
 				{
@@ -1527,7 +1527,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				{
 					flag = true;
 				}
-				if (set_screenAspect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+				if (set_screenAspect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 				{
 					if (!flag)
 					{

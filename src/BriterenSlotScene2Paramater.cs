@@ -47,13 +47,13 @@ public class BriterenSlotScene2Paramater : BriterenSceneBase
 	public BoxCollider[] TicketShopCollider;
 	public BoxCollider BackButtonCollider;
 
-	public BriterenNumberAnimationGUI redTicketNumberGUI;
-	public BriterenNumberAnimationGUI whiteTicketNumberGUI;
-	public BriterenNumberAnimationGUI blueTicketNumberGUI;
-	public BriterenNumberAnimationGUI coinNumberGUI;
+	public GoeNumberAnimationGUI redTicketNumberGUI;
+	public GoeNumberAnimationGUI whiteTicketNumberGUI;
+	public GoeNumberAnimationGUI blueTicketNumberGUI;
+	public GoeNumberAnimationGUI coinNumberGUI;
 
-	public BriterenNumberAnimationGUI CoinLabel;
-	public BriterenNumberAnimationGUI TicketLabel;
+	public GoeNumberAnimationGUI CoinLabel;
+	public GoeNumberAnimationGUI TicketLabel;
 	public UISlicedSprite TicketSprite;
 
 	public UISlicedSprite UISlicedSpriteSymbol;
@@ -84,13 +84,13 @@ public class BriterenSlotScene2Paramater : BriterenSceneBase
 
 	public GameObject TicketBuyButton;
 
-	public BriterenTicketShop ticketShopScr;
+	public GoeTicketShop ticketShopScr;
 
 	public BriterenSloScene2TutorialManager TutorialManager;
 
 	public BriterenSlotScene2TapManager TapManager;
 
-	public BriterenSlotRun SlotRun;
+	public GoeSlotRun SlotRun;
 
 	public TweenPosition RootTween;
 	public TweenPosition Root2Tween;
@@ -99,11 +99,11 @@ public class BriterenSlotScene2Paramater : BriterenSceneBase
 
 	public BriterenRssGUI BriterenRssGui;
 
-	public BriterenMaskAnimation Slotma;
+	public GoeMaskAnimation Slotma;
 	#endregion
 
 
-	protected BriterenSlotScene2ItemPreView ItemPreViewScr;
+	protected GoeSlotScene2ItemPreView ItemPreViewScr;
 
 	public bool DrawItemPreViewFlg = false;
 	public bool DrawTicketInfo = false;
@@ -113,7 +113,7 @@ public class BriterenSlotScene2Paramater : BriterenSceneBase
 
 	protected bool isEnjoySlot = false;
 
-	public BriterenHelpButton HelpButton;
+	public GoeHelpButton HelpButton;
 
 	public enum SLOT_TYPE
 	{

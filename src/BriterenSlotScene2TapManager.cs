@@ -11,7 +11,7 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 	public GameObject MainFrame;
 	public GameObject SlotNumRoot;
 	public GameObject NumBallPrefab;
-	public BriterenSlotScene2 SlotScene;
+	public GoeSlotScene2 SlotScene;
 
 	public TweenPosition FrameTween;
 
@@ -263,7 +263,7 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 
 		isMoveList = true;
 
-		BriterenSoundManager2.Instance.PlayAssetSe(sePath, volume, pitch);
+		GoeSoundManager2.Instance.PlayAssetSe(sePath, volume, pitch);
 
 		int oldIndex = NowIndex;
 
@@ -334,7 +334,7 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 	/// </summary>
 	private void CheckNextMove(int dir)
 	{
-		if(BriterenDynamicStatusManager.Instance.SlotData.SlotInfos.Length <= 1)
+		if(GoeDynamicStatusManager.Instance.SlotData.SlotInfos.Length <= 1)
 		{
 			// SlotListが無いor１つの場合は移動できない
 			return;
@@ -432,7 +432,7 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 
 		NowIndex = Pos;
 
-		BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1.0f, 1.0f);
+		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1.0f, 1.0f);
 
 		StartMoveList(OldIndex);
 	}
@@ -507,12 +507,12 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 			return;
 		}
 
-		if(BriterenPopUpManager.Instance.CheckDrawPopUp())
+		if(GoePopUpManager.Instance.CheckDrawPopUp())
 		{
 			return;
 		}
 
-		if(BriterenDynamicStatusManager.Instance.SlotData.SlotInfos.Length <= 1)
+		if(GoeDynamicStatusManager.Instance.SlotData.SlotInfos.Length <= 1)
 		{
 			// SlotListが無いor１つの場合は移動できない
 			return;

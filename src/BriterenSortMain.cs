@@ -75,14 +75,14 @@ public class BriterenSortMain : MonoBehaviour
 
 	public static int CcatchFilterItemIDCount = 0;
 
-	public static BriterenSortController.SCENE_TYPE SceneType = BriterenSortController.SCENE_TYPE.ITEM_SELL;
+	public static GoeSortController.SCENE_TYPE SceneType = GoeSortController.SCENE_TYPE.ITEM_SELL;
 
 	/// <summary>
 	/// Call after SetSortSettings, because the chain is chosen from the SortType in force now. It
 	/// also wipes the cached filter results, so SetFilterState must run again for every item before
 	/// sorting.
 	/// </summary>
-	public static void SetSortFunction(BriterenSortController.SCENE_TYPE _sceneType, bool _isDress)
+	public static void SetSortFunction(GoeSortController.SCENE_TYPE _sceneType, bool _isDress)
 	{
 		BriterenSortMain.SceneType = _sceneType;
 		BriterenSortMain.isDressSort = _isDress;
@@ -266,7 +266,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// Returns the first nonzero result in chain order. 0 means every key tied, and List.Sort gives
 	/// no fixed order for such pairs.
 	/// </summary>
-	public static int CompareItem(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareItem(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		for (int i = 0; i < BriterenSortMain.SortFunction.Length; i++)
@@ -283,7 +283,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// <summary>
 	/// Descending on Point: the higher Point gets -1 and sorts first.
 	/// </summary>
-	public static int ItemUpGradePointSort(BriterenItemClass x, BriterenItemClass y)
+	public static int ItemUpGradePointSort(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.Point < y.Point)
@@ -301,7 +301,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// 0x3E7 means both items are non-null; a caller must check for it before treating the result
 	/// as an order.
 	/// </summary>
-	public static int DefaultCheck(BriterenItemClass x, BriterenItemClass y)
+	public static int DefaultCheck(GoeItemClass x, GoeItemClass y)
 	{
 		if (x == null && y == null)
 		{
@@ -321,7 +321,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// <summary>
 	/// Items that passed the filter sort before those that did not.
 	/// </summary>
-	public static int CompareFilter(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareFilter(GoeItemClass x, GoeItemClass y)
 	{
 		bool flag = BriterenSortMain.CaughtFilterItemID[x.itemId];
 		bool flag2 = BriterenSortMain.CaughtFilterItemID[y.itemId];
@@ -336,7 +336,7 @@ public class BriterenSortMain : MonoBehaviour
 		return 0;
 	}
 
-	public static int CompareRankDescending(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareRankDescending(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.Rank < y.Rank)
@@ -350,7 +350,7 @@ public class BriterenSortMain : MonoBehaviour
 		return result;
 	}
 
-	public static int CompareRankAscending(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareRankAscending(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.Rank > y.Rank)
@@ -364,7 +364,7 @@ public class BriterenSortMain : MonoBehaviour
 		return result;
 	}
 
-	public static int ComparePowerDescending(BriterenItemClass x, BriterenItemClass y)
+	public static int ComparePowerDescending(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.Power < y.Power)
@@ -378,7 +378,7 @@ public class BriterenSortMain : MonoBehaviour
 		return result;
 	}
 
-	public static int ComparePowerAscending(BriterenItemClass x, BriterenItemClass y)
+	public static int ComparePowerAscending(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.Power > y.Power)
@@ -396,9 +396,9 @@ public class BriterenSortMain : MonoBehaviour
 	/// Despite the name, the key depends on SceneType: itemLevel when levelling up, Point when
 	/// upgrading, otherwise SellValue.
 	/// </summary>
-	public static int CompareLevelDescending(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareLevelDescending(GoeItemClass x, GoeItemClass y)
 	{
-		if (BriterenSortMain.SceneType == BriterenSortController.SCENE_TYPE.ITEM_LEVELUP)
+		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_LEVELUP)
 		{
 			int result = 0;
 			if (x.itemLevel < y.itemLevel)
@@ -411,7 +411,7 @@ public class BriterenSortMain : MonoBehaviour
 			}
 			return result;
 		}
-		if (BriterenSortMain.SceneType == BriterenSortController.SCENE_TYPE.ITEM_UPGRADE)
+		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_UPGRADE)
 		{
 			int result = 0;
 			if (x.Point < y.Point)
@@ -436,9 +436,9 @@ public class BriterenSortMain : MonoBehaviour
 		return result2;
 	}
 
-	public static int CompareLevelAscending(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareLevelAscending(GoeItemClass x, GoeItemClass y)
 	{
-		if (BriterenSortMain.SceneType == BriterenSortController.SCENE_TYPE.ITEM_LEVELUP)
+		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_LEVELUP)
 		{
 			int result = 0;
 			if (x.itemLevel > y.itemLevel)
@@ -451,7 +451,7 @@ public class BriterenSortMain : MonoBehaviour
 			}
 			return result;
 		}
-		if (BriterenSortMain.SceneType == BriterenSortController.SCENE_TYPE.ITEM_UPGRADE)
+		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_UPGRADE)
 		{
 			int result = 0;
 			if (x.Point > y.Point)
@@ -476,7 +476,7 @@ public class BriterenSortMain : MonoBehaviour
 		return result2;
 	}
 
-	public static int CompareSortIDDescending(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareSortIDDescending(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.SortID < y.SortID)
@@ -490,7 +490,7 @@ public class BriterenSortMain : MonoBehaviour
 		return result;
 	}
 
-	public static int CompareSortIDAscending(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareSortIDAscending(GoeItemClass x, GoeItemClass y)
 	{
 		int result = 0;
 		if (x.SortID > y.SortID)
@@ -508,7 +508,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// Ascending on the DressPowerSortOrdering rank, so a type mapped to 1 comes before one mapped
 	/// to 10.
 	/// </summary>
-	public static int CompareDressPower(BriterenItemClass x, BriterenItemClass y)
+	public static int CompareDressPower(GoeItemClass x, GoeItemClass y)
 	{
 		int num = BriterenSortMain.DressPowerSortOrdering[x.DressType];
 		int num2 = BriterenSortMain.DressPowerSortOrdering[y.DressType];
@@ -527,7 +527,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// The first result for an itemId is kept, but the counter and flag still update for every
 	/// call, so a repeated itemId is counted again.
 	/// </summary>
-	public static void SetFilterState(BriterenItemClass Class)
+	public static void SetFilterState(GoeItemClass Class)
 	{
 		bool flag = BriterenSortMain.CheckFilter(Class);
 		if (!BriterenSortMain.CaughtFilterItemID.ContainsKey(Class.itemId))
@@ -548,7 +548,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// Only flags 0 to 2 are read in the loop; a flag of 1 there skips that check. Fewer than 3
 	/// flags means nothing passes.
 	/// </summary>
-	public static bool CheckFilter(BriterenItemClass Class)
+	public static bool CheckFilter(GoeItemClass Class)
 	{
 		if (BriterenSortMain.ItemFilterState == null)
 		{
@@ -597,7 +597,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// MaxItemLevel, type 1 drops mastered items at or above it, and type 2 drops rank 1 or lower
 	/// on level-up and rank 4 or higher elsewhere.
 	/// </summary>
-	public static bool CheckedWhetherTheStuckOnFilterSettings(BriterenItemClass Class, int filtertype)
+	public static bool CheckedWhetherTheStuckOnFilterSettings(GoeItemClass Class, int filtertype)
 	{
 		switch (filtertype)
 		{
@@ -605,7 +605,7 @@ public class BriterenSortMain : MonoBehaviour
 			if (Class.itemMaster != 0)
 			{
 				int itemLevel = Class.itemLevel;
-				int maxItemLevel = BriterenDynamicStatusManager.Instance.MaxItemLevel;
+				int maxItemLevel = GoeDynamicStatusManager.Instance.MaxItemLevel;
 				if (itemLevel < maxItemLevel)
 				{
 					return true;
@@ -613,7 +613,7 @@ public class BriterenSortMain : MonoBehaviour
 			}
 			break;
 		case 1:
-			if (Class.itemLevel >= BriterenDynamicStatusManager.Instance.MaxItemLevel)
+			if (Class.itemLevel >= GoeDynamicStatusManager.Instance.MaxItemLevel)
 			{
 				if (Class.itemMaster != 0)
 				{
@@ -622,7 +622,7 @@ public class BriterenSortMain : MonoBehaviour
 			}
 			break;
 		case 2:
-			if (BriterenSortMain.SceneType == BriterenSortController.SCENE_TYPE.ITEM_LEVELUP)
+			if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_LEVELUP)
 			{
 				if (Class.Rank <= 1)
 				{
@@ -665,5 +665,5 @@ public class BriterenSortMain : MonoBehaviour
 		MAX
 	}
 
-	public delegate int OFD(BriterenItemClass x, BriterenItemClass y);
+	public delegate int OFD(GoeItemClass x, GoeItemClass y);
 }

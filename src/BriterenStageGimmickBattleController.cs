@@ -5,7 +5,7 @@ using System.Collections;
 /// Gimmick that hides its extra objects at start and, on FadeOut, reveals them and fades the target
 /// mesh out when the gimmick dies.
 /// </summary>
-public class BriterenStageGimmickBattleController : BriterenGimmickBattleController3
+public class BriterenStageGimmickBattleController : GoeGimmickBattleController3
 {
 	public enum ControlType
 	{

@@ -4,9 +4,9 @@ using UnityEngine;
 /// ヒットストップ時、パーティクルを止める
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Stage/BriterenStageParticleStop")]
-public class BriterenStageParticleStop : BriterenStage2
+public class BriterenStageParticleStop : GoeStage2
 {
-	public	BriterenStageBulletSpawn[] stageBulletSpawns;
+	public	GoeStageBulletSpawn[] stageBulletSpawns;
 	
 	
 	/// <summary>
@@ -16,7 +16,7 @@ public class BriterenStageParticleStop : BriterenStage2
 	{
 		base.editorSetup();
 		
-		stageBulletSpawns	=	gameObject.GetComponentsInChildren<BriterenStageBulletSpawn>();
+		stageBulletSpawns	=	gameObject.GetComponentsInChildren<GoeStageBulletSpawn>();
 	}
 
     /// <summary>

@@ -8,7 +8,7 @@ using UnityEngine;
 /// scene.
 /// </summary>
 [ExecuteInEditMode]
-public class BriterenStageSelect : BriterenStageSelectVariable
+public class BriterenStageSelect : GoeStageSelectVariable
 {
     /// <summary>
     /// Stage-icon debugging is forced off outside debug builds, whatever the serialized value is,
@@ -61,13 +61,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public override void SceneInit()
     {
-        BriterenPopUpManager.Instance.DrawWaitCircleForce(true);
+        GoePopUpManager.Instance.DrawWaitCircleForce(true);
         UIScr.ButtonList[UIScr.MenuButtonIndex].enabled = false;
         UIScr.ButtonList[UIScr.TickeBtuttonIndex].enabled = false;
         // GUIType 0 is the horizontal layout and 1 the vertical one; later code picks
         // LevelBaseScriptH or LevelBaseScriptV by this value.
         GUIType = 0;
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
             GUIType = 1;
         }
@@ -76,64 +76,64 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         if (StageIconBase != null)
         {
             StageIconBase.transform.parent = UIScr.StageScale.transform;
-            StageIcon = StageIconBase.GetComponent<BriterenStageIconBase>();
+            StageIcon = StageIconBase.GetComponent<GoeStageIconBase>();
             IconBaseTween = StageIconBase.GetComponent<TweenPosition>();
-            Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+            Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
             foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
             {
                 // The looked-up icon is never used; this loop only walks the clear data.
-                BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as BriterenStageIcon;
+                GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
             }
             StageIconBase.transform.localScale = UnityEngine.Vector3.one;
         }
         MVPBossInfo.SetEnable(false);
         changeStageSelectState(PHASE.INIT);
-        BriterenAdMobManager.Instance.DispBunner();
+        GoeAdMobManager.Instance.DispBunner();
         // Result effects only play when the scene is reached from a battle (GotoBattle) and a
         // result was recorded.
-        if (BriterenDynamicStatusManager.Instance.SelectBattleResult != BriterenDynamicStatusManager.BattleResult.None && BriterenDynamicStatusManager.Instance.GotoBattle)
+        if (GoeDynamicStatusManager.Instance.SelectBattleResult != GoeDynamicStatusManager.BattleResult.None && GoeDynamicStatusManager.Instance.GotoBattle)
         {
             ResultEffect = true;
-            if (BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win)
+            if (GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win)
             {
                 ResultState = true;
             }
             // Stage ID modulo 100 is the stage number inside its area, for example 307 gives area
             // 3, stage 7. The review pop-up is flagged only after winning stage 7 of an area at
             // level 1 while no review has been recorded yet.
-            if (BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win && BriterenDynamicStatusManager.Instance.SelectStageID % 100 == 7 && BriterenDynamicStatusManager.Instance.SelectStageLV == 1 && BriterenUserStatusManager.Instance.GetPreReviewed() == 0)
+            if (GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win && GoeDynamicStatusManager.Instance.SelectStageID % 100 == 7 && GoeDynamicStatusManager.Instance.SelectStageLV == 1 && GoeUserStatusManager.Instance.GetPreReviewed() == 0)
             {
                 DrawReVirwPopUp = true;
             }
             // IDs at or above StartEventStageID are event stages; a collaboration result pop-up is
             // flagged only when the stage table sets a non-zero result title and the win was at
             // level 1.
-            if (BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win && BriterenDynamicStatusManager.Instance.SelectStageID >= BriterenUserStatusManager.Instance.StartEventStageID)
+            if (GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win && GoeDynamicStatusManager.Instance.SelectStageID >= GoeUserStatusManager.Instance.StartEventStageID)
             {
-                BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
-                int intVal = BriterenDynamicStatusManager.Instance.SelectStageID;
-                if (tableData.ContainsId(intVal) && tableData.GetIntFromId(intVal, "event_stage_result_title") != 0 && BriterenDynamicStatusManager.Instance.SelectStageLV == 1)
+                GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
+                int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
+                if (tableData.ContainsId(intVal) && tableData.GetIntFromId(intVal, "event_stage_result_title") != 0 && GoeDynamicStatusManager.Instance.SelectStageLV == 1)
                 {
                     DrawCollaborationPopUp = true;
                 }
             }
         }
         DrawLimitStageUsedTime = false;
-        if (BriterenUserStatusManager.Instance.GetLimitStageUsedTime() != 0)
+        if (GoeUserStatusManager.Instance.GetLimitStageUsedTime() != 0)
         {
             DrawLimitStageUsedTime = true;
         }
         // Anything other than a win clears the pending open-stage effect, so no unlock animation
         // plays after a loss or abort.
-        if (BriterenDynamicStatusManager.Instance.SelectBattleResult != BriterenDynamicStatusManager.BattleResult.Win)
+        if (GoeDynamicStatusManager.Instance.SelectBattleResult != GoeDynamicStatusManager.BattleResult.Win)
         {
-            BriterenDynamicStatusManager.Instance.OpenStageID = 0;
-            BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
+            GoeDynamicStatusManager.Instance.OpenStageID = 0;
+            GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
         }
         UIScr.EraseTutorials();
         LoginBonus.transform.localPosition = LoginBonusTween.from;
         LoginBonus.EraseLoginBonus();
-        StartCoroutine(BriterenFadeSingleton.Instance.LoadTipsTable(false));
+        StartCoroutine(GoeFadeSingleton.Instance.LoadTipsTable(false));
         UpdateMask(false);
     }
 
@@ -144,23 +144,23 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (eCode == GalreBex.ErrorCode.e_Success)
         {
-            BriterenUserStatusManager.Instance.SetGetQuestID();
+            GoeUserStatusManager.Instance.SetGetQuestID();
         }
     }
 
     public override void SceneRelease()
     {
-        BriterenSceneManager.Instance.FinSceneRelease();
+        GoeSceneManager.Instance.FinSceneRelease();
     }
 
     /// <summary>
     /// Recomputes GUIType from the scene manager's aspect rather than from the argument, so both
     /// must agree.
     /// </summary>
-    public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
         GUIType = 0;
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
             GUIType = 1;
         }
@@ -177,7 +177,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
-            BriterenStageIcon briterenStageIcon = iObj.GetComponent<BriterenStageIcon>();
+            GoeStageIcon briterenStageIcon = iObj.GetComponent<GoeStageIcon>();
             if (briterenStageIcon != null)
             {
                 briterenStageIcon.UpdateEventEffect(true);
@@ -195,7 +195,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             SetChildPanelState(false);
             foreach (UnityEngine.GameObject iObj2 in EventStageIcon.Values)
             {
-                BriterenStageIcon briterenStageIcon2 = iObj2.GetComponent<BriterenStageIcon>();
+                GoeStageIcon briterenStageIcon2 = iObj2.GetComponent<GoeStageIcon>();
                 if (briterenStageIcon2 != null)
                 {
                     briterenStageIcon2.UpdateEventEffect(false);
@@ -204,7 +204,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         }
         if (FriendStatus != null)
         {
-            BriterenFrinedStatus component = FriendStatus.GetComponent<BriterenFrinedStatus>();
+            GoeFrinedStatus component = FriendStatus.GetComponent<GoeFrinedStatus>();
             component.ChangeScreenRotation(screenAspect);
         }
     }
@@ -215,10 +215,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void SceneReStart()
     {
-        if (BriterenDynamicStatusManager.Instance.NextAddScene != BriterenSceneManager.SCENE.STAGE_SELECT)
+        if (GoeDynamicStatusManager.Instance.NextAddScene != GoeSceneManager.SCENE.STAGE_SELECT)
         {
-            BriterenSceneManager.Instance.FinishSceneReStartToNext();
-            BriterenSceneManager.Instance.AddingScene(BriterenDynamicStatusManager.Instance.NextAddScene);
+            GoeSceneManager.Instance.FinishSceneReStartToNext();
+            GoeSceneManager.Instance.AddingScene(GoeDynamicStatusManager.Instance.NextAddScene);
             return;
         }
         UpdateAnchorPos(true);
@@ -231,14 +231,14 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         UIScr.UpdateMenuButtonDrawState(MenuType);
         SetChildPanelState(true);
         StageIcon.UpdateBasePanel(true);
-        BriterenSceneManager.Instance.StageSelectBG.enabled = true;
+        GoeSceneManager.Instance.StageSelectBG.enabled = true;
         CharaIcon.gameObject.SetActiveRecursively(true);
         PartyVerification.ResetPanel();
         UIScr.UpdateMenuPanel();
         UpdateParamater();
         // Avatars are fetched again because the sub-scene may have recycled or replaced them.
-        Princess = BriterenAvatarManager.Instance.GetAvatar("princess", true);
-        Player = BriterenAvatarManager.Instance.GetAvatar("player", true);
+        Princess = GoeAvatarManager.Instance.GetAvatar("princess", true);
+        Player = GoeAvatarManager.Instance.GetAvatar("player", true);
         if (MVPBossList.Count != 0)
         {
             foreach (BriterenAvatar briterenAvatar in MVPBossList.Values)
@@ -295,10 +295,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             CheckNextStageEffect();
         }
-        BriterenSceneManager.Instance.FinishSceneReStart();
-        BriterenAdMobManager.Instance.DispBunner();
+        GoeSceneManager.Instance.FinishSceneReStart();
+        GoeAdMobManager.Instance.DispBunner();
         HelperCamera.active = true;
-        if (BriterenOptionSettings.Instance.GetOptionRSS())
+        if (GoeOptionSettings.Instance.GetOptionRSS())
         {
             UIScr.UpdateRSSState(true);
             UIScr.StartRSS();
@@ -307,7 +307,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             UIScr.UpdateRSSState(false);
         }
-        if (BriterenDynamicStatusManager.Instance.GetHelperList)
+        if (GoeDynamicStatusManager.Instance.GetHelperList)
         {
             startReGetHelperList();
         }
@@ -338,8 +338,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private IEnumerator ReleaseAddScene()
     {
         yield return new WaitForSeconds(0.6f);
-        BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-        yield return new WaitForSeconds(BriterenDynamicStatusManager.Instance.FadeTime);
+        GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+        yield return new WaitForSeconds(GoeDynamicStatusManager.Instance.FadeTime);
         UIScr.ButtonList[UIScr.MenuButtonIndex].enabled = true;
     }
 
@@ -369,28 +369,28 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (eCode == GalreBex.ErrorCode.e_Success)
         {
-            BriterenDynamicStatusManager.Instance.GameStart = false;
-            BriterenDynamicStatusManager.Instance.SetLastGetFriendListTime();
+            GoeDynamicStatusManager.Instance.GameStart = false;
+            GoeDynamicStatusManager.Instance.SetLastGetFriendListTime();
             // A receipt request is sent only on the first load, not when start data is fetched
             // again.
-            if (!BriterenDynamicStatusManager.Instance.ReGetStartGameData && BriterenPurchaseManager.Instance)
+            if (!GoeDynamicStatusManager.Instance.ReGetStartGameData && GoePurchaseManager.Instance)
             {
-                BriterenPurchaseManager.Instance.ReceiptRequest();
+                GoePurchaseManager.Instance.ReceiptRequest();
             }
-            BriterenDynamicStatusManager.Instance.ReGetStartGameData = false;
-            if (BriterenDynamicStatusManager.Instance.TicketCampaignID != 0 && BriterenUserStatusManager.Instance.GetFirstBillingCampaignInfo() == 0)
+            GoeDynamicStatusManager.Instance.ReGetStartGameData = false;
+            if (GoeDynamicStatusManager.Instance.TicketCampaignID != 0 && GoeUserStatusManager.Instance.GetFirstBillingCampaignInfo() == 0)
             {
                 DrawFirstBillingCampaignInfo = true;
-                FirstBillingCampaignInfoPopUp.SetUp(BriterenFirstBillingCampaignInfoPopUp.INFO_TYPE.FIRST_BILING);
+                FirstBillingCampaignInfoPopUp.SetUp(GoeFirstBillingCampaignInfoPopUp.INFO_TYPE.FIRST_BILING);
             }
             if (UnityEngine.Application.platform == RuntimePlatform.Android)
             {
                 // Notifications are checked once per install, tracked by a saved flag.
                 // Registration itself is repeated on every start.
-                if (BriterenUserStatusManager.Instance.GetFinishGcmInit() == false)
+                if (GoeUserStatusManager.Instance.GetFinishGcmInit() == false)
                 {
                     GoogleCloudMessaging.checkForNotifications();
-                    BriterenUserStatusManager.Instance.SetFinishGcmInit(true);
+                    GoeUserStatusManager.Instance.SetFinishGcmInit(true);
                 }
                 // The sender ID here is a literal string.
                 GoogleCloudMessaging.register("YOUR_GCM_SENDER_ID");
@@ -401,15 +401,15 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             // Order of precedence: pending campaign purchases first, then battle resume, then
             // battle abort, else normal data loading. The campaign path falls through to the same
             // checks once its queue is empty.
-            if (BriterenUserStatusManager.Instance.GetisBuyCampaignProductID().Count != 0)
+            if (GoeUserStatusManager.Instance.GetisBuyCampaignProductID().Count != 0)
             {
                 StartPostCheckTicketBonusCampaign();
             }
-            else if (BriterenDynamicStatusManager.Instance.isBattleResume)
+            else if (GoeDynamicStatusManager.Instance.isBattleResume)
             {
                 StartCoroutine(StartBattleResume());
             }
-            else if (BriterenDynamicStatusManager.Instance.isBattleAbort)
+            else if (GoeDynamicStatusManager.Instance.isBattleAbort)
             {
                 StartCoroutine(StartBattleAbort());
             }
@@ -419,7 +419,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             }
             // The quest list is refreshed no matter which branch was taken above.
             CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack(FinGetQuestID);
-            BriterenQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(cb);
+            GoeQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(cb);
         }
         else
         {
@@ -445,14 +445,14 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void gcmRegistrationSucceededEvent(string registrationId)
     {
-        BriterenLogManager.Instance.Log("gcmRegistrationSucceededEvent: " + registrationId);
+        GoeLogManager.Instance.Log("gcmRegistrationSucceededEvent: " + registrationId);
         CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack(FinPostApnsDevice);
         GalreBexVariable.Instance.PostApnsDevice(registrationId, cb);
     }
 
     private void gcmRegistrationFailedEvent(string error)
     {
-        BriterenLogManager.Instance.Log("gcmRegistrationFailedEvent: " + error);
+        GoeLogManager.Instance.Log("gcmRegistrationFailedEvent: " + error);
     }
 
     /// <summary>
@@ -462,11 +462,11 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void StartPostCheckTicketBonusCampaign()
     {
         isBuyCampaignProductIDCount.Clear();
-        ArrayList isBuyCampaignProductID = BriterenUserStatusManager.Instance.GetisBuyCampaignProductID();
+        ArrayList isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
         for (int i = 0; i < isBuyCampaignProductID.Count; i++)
         {
             string text = (string)isBuyCampaignProductID[i];
-            if (!BriterenUserStatusManager.Instance.GetAccountingCommunication(text))
+            if (!GoeUserStatusManager.Instance.GetAccountingCommunication(text))
             {
                 isBuyCampaignProductIDCount.Add(text);
             }
@@ -485,7 +485,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             WaitCheckTicketBonusCampaign = true;
             // The campaign ID always comes from index 0 of the stock list, whichever product is
             // being sent.
-            BriterenDynamicStatusManager.Instance.TicketCampaignID = (int)BriterenUserStatusManager.Instance.GetStockBuyCampaignID()[0];
+            GoeDynamicStatusManager.Instance.TicketCampaignID = (int)GoeUserStatusManager.Instance.GetStockBuyCampaignID()[0];
             CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack(FinCheckTicketBonusCampaign);
             // The literal 2 is passed to CheckTicketBonusCampaign as its second argument.
             GalreBexVariable.Instance.CheckTicketBonusCampaign(cb, 2, (string)isBuyCampaignProductIDCount[0]);
@@ -506,17 +506,17 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         // The wait coroutine is stopped before the next one is started by name; otherwise two
         // could poll the same flag.
         StopCoroutine("PostCheckTicketBonusCampaign");
-        BriterenUserStatusManager.Instance.RemoveisBuyCampaignProductID((string)isBuyCampaignProductIDCount[0]);
+        GoeUserStatusManager.Instance.RemoveisBuyCampaignProductID((string)isBuyCampaignProductIDCount[0]);
         isBuyCampaignProductIDCount.RemoveAt(0);
         if (isBuyCampaignProductIDCount.Count > 0)
         {
             StartCoroutine("PostCheckTicketBonusCampaign");
         }
-        else if (BriterenDynamicStatusManager.Instance.isBattleResume)
+        else if (GoeDynamicStatusManager.Instance.isBattleResume)
         {
             StartCoroutine(StartBattleResume());
         }
-        else if (BriterenDynamicStatusManager.Instance.isBattleAbort)
+        else if (GoeDynamicStatusManager.Instance.isBattleAbort)
         {
             StartCoroutine(StartBattleAbort());
         }
@@ -533,26 +533,26 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private IEnumerator StartBattleResume()
     {
         yield return StartCoroutine(NorvaLixManager.Instance.SendBattleRecovery());
-        if (BriterenDynamicStatusManager.Instance.BattleData.state != NorvaLixData2.DataState.Success)
+        if (GoeDynamicStatusManager.Instance.BattleData.state != NorvaLixData2.DataState.Success)
         {
             NorvaLixResume.Instance.Init();
-            BriterenDynamicStatusManager.Instance.isBattleResume = false;
-            BriterenDynamicStatusManager.Instance.isBattleAbort = false;
+            GoeDynamicStatusManager.Instance.isBattleResume = false;
+            GoeDynamicStatusManager.Instance.isBattleAbort = false;
             changeStageSelectState(PHASE.GET_ALWAYS_DATA);
         }
         else
         {
-            BriterenSceneManager.SCENE resumeScene = NorvaLixResume.Instance.GetReopenScene();
-            BriterenDynamicStatusManager.Instance.GotoBattle = true;
+            GoeSceneManager.SCENE resumeScene = NorvaLixResume.Instance.GetReopenScene();
+            GoeDynamicStatusManager.Instance.GotoBattle = true;
             // Player and princess models are needed only when resuming straight into the battle
             // scene.
-            if (resumeScene == BriterenSceneManager.SCENE.BATTLE)
+            if (resumeScene == GoeSceneManager.SCENE.BATTLE)
             {
                 NorvaLixManager.Instance.LoadAllPlayerAndPrincess(true);
             }
             PartyVerification.RecycleItemIcon();
-            BriterenSceneManager.Instance.ChangeScene(resumeScene);
-            BriterenAdMobManager.Instance.HideBunner();
+            GoeSceneManager.Instance.ChangeScene(resumeScene);
+            GoeAdMobManager.Instance.HideBunner();
         }
     }
 
@@ -563,8 +563,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private IEnumerator StartBattleAbort()
     {
         yield return StartCoroutine(NorvaLixManager.Instance.SendBattleAbort2(NorvaLixResume.Instance.GetBattleAbortData()));
-        NorvaLixResume.Instance.Delete(BriterenUserStatusManager.Instance.SelectSlot);
-        if (BriterenUserStatusManager.Instance.GetLimitStageUsedTime() != 0)
+        NorvaLixResume.Instance.Delete(GoeUserStatusManager.Instance.SelectSlot);
+        if (GoeUserStatusManager.Instance.GetLimitStageUsedTime() != 0)
         {
             DrawLimitStageUsedTime = true;
         }
@@ -584,7 +584,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void startGetAlwaysData()
     {
-        BriterenSoundManager2.Instance.PlayAssetBgm("P_BGM_MapSelect", 0.5f);
+        GoeSoundManager2.Instance.PlayAssetBgm("P_BGM_MapSelect", 0.5f);
         BriterenPatchManager.Instance.CheckHashList();
         CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack(FinGetUserPopup);
         GalreBexVariable.Instance.WorldMap(cb);
@@ -609,16 +609,16 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (eCode == GalreBex.ErrorCode.e_Success)
         {
-            if (BriterenDynamicStatusManager.Instance.FriendRequstCount != 0)
+            if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0)
             {
-                BriterenDynamicStatusManager.Instance.GetBattleFreeTicket = true;
+                GoeDynamicStatusManager.Instance.GetBattleFreeTicket = true;
             }
             CheckNewQuestClear();
             CheckOpenTechnicalBattle();
             PremiumSlotLimitTime.Clear();
-            BriterenDynamicStatusManager.Instance.DrawSlotLimit = false;
-            BriterenSlotData slotData = BriterenDynamicStatusManager.Instance.SlotData;
-            foreach (BriterenSlotInfo briterenSlotInfo in slotData.SlotInfos)
+            GoeDynamicStatusManager.Instance.DrawSlotLimit = false;
+            GoeSlotData slotData = GoeDynamicStatusManager.Instance.SlotData;
+            foreach (GoeSlotInfo briterenSlotInfo in slotData.SlotInfos)
             {
                 int limitTime = briterenSlotInfo.LimitTime;
                 // A limit of -1 means no limit. 18000 seconds is 5 hours, so only slots ending
@@ -664,7 +664,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void FinReGetHelperList(GalreBex.ErrorCode eCode)
     {
-        BriterenDynamicStatusManager.Instance.GetHelperList = false;
+        GoeDynamicStatusManager.Instance.GetHelperList = false;
         ResetHelperList = true;
     }
 
@@ -690,24 +690,24 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (eCode == GalreBex.ErrorCode.e_Success)
         {
-            if (BriterenDynamicStatusManager.Instance.FriendRequstCount != 0)
+            if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0)
             {
-                BriterenDynamicStatusManager.Instance.GetBattleFreeTicket = true;
+                GoeDynamicStatusManager.Instance.GetBattleFreeTicket = true;
             }
             HelpList.StartCerateHelpList();
             CheckNewQuestClear();
             // The wait circle stays up until WaitStartOpenEffectCheck removes it after the
             // fade-in.
-            BriterenPopUpManager.Instance.DrawWaitCircle(true);
+            GoePopUpManager.Instance.DrawWaitCircle(true);
             CheckOpenTechnicalBattle();
             PremiumSlotLimitTime.Clear();
             // Slot warnings are collected only when the server flagged them; the flag is cleared
             // so they are shown once.
-            if (BriterenDynamicStatusManager.Instance.DrawSlotLimit)
+            if (GoeDynamicStatusManager.Instance.DrawSlotLimit)
             {
-                BriterenDynamicStatusManager.Instance.DrawSlotLimit = false;
-                BriterenSlotData slotData = BriterenDynamicStatusManager.Instance.SlotData;
-                foreach (BriterenSlotInfo briterenSlotInfo in slotData.SlotInfos)
+                GoeDynamicStatusManager.Instance.DrawSlotLimit = false;
+                GoeSlotData slotData = GoeDynamicStatusManager.Instance.SlotData;
+                foreach (GoeSlotInfo briterenSlotInfo in slotData.SlotInfos)
                 {
                     int limitTime = briterenSlotInfo.LimitTime;
                     if (briterenSlotInfo.DisplayLimitTime == 1 && limitTime != -1 && limitTime <= 18000)
@@ -730,15 +730,15 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void CheckNewQuestClear()
     {
-        if (BriterenDynamicStatusManager.Instance.TotalFriendRequstCount != 0)
+        if (GoeDynamicStatusManager.Instance.TotalFriendRequstCount != 0)
         {
-            BriterenUserStatusManager.Instance.SetTotalFriendRequstCount(BriterenDynamicStatusManager.Instance.TotalFriendRequstCount);
-            BriterenQuestAchievementManagerParamater.QuestAchievementCondition condition = BriterenQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes;
-            bool flag = BriterenQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, BriterenUserStatusManager.Instance.GetTotalFriendRequstCount(), BriterenQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+            GoeUserStatusManager.Instance.SetTotalFriendRequstCount(GoeDynamicStatusManager.Instance.TotalFriendRequstCount);
+            GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes;
+            bool flag = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, GoeUserStatusManager.Instance.GetTotalFriendRequstCount(), GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
             if (flag)
             {
                 // A null callback means the quest refresh result is ignored.
-                BriterenQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(null);
+                GoeQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(null);
             }
         }
     }
@@ -749,18 +749,18 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void CheckOpenTechnicalBattle()
     {
-        BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
+        GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
         TechnicalBattleOoenNoticeList.Clear();
-        for (int i = 0; i < (int)BriterenDynamicStatusManager.Instance.MaxAreaNum; i++)
+        for (int i = 0; i < (int)GoeDynamicStatusManager.Instance.MaxAreaNum; i++)
         {
             // The first stage of each area: area 3 gives 3 * 100 + 1 = 301.
             int intVal = (i + 1) * 100 + 1;
-            if (tableData.GetIntFromId(intVal, "open_flg_rank6") != 0 && tableData.GetIntFromId(intVal, "open_rank6_text") != 0 && !BriterenUserStatusManager.Instance.GetTechnicalBattleOoenNotice(i + 1) && BriterenDynamicStatusManager.Instance.OpenUltimateBattle.IndexOf(i + 1) != -1)
+            if (tableData.GetIntFromId(intVal, "open_flg_rank6") != 0 && tableData.GetIntFromId(intVal, "open_rank6_text") != 0 && !GoeUserStatusManager.Instance.GetTechnicalBattleOoenNotice(i + 1) && GoeDynamicStatusManager.Instance.OpenUltimateBattle.IndexOf(i + 1) != -1)
             {
                 TechnicalBattleOoenNoticeList.Add(i + 1);
             }
         }
-        ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+        ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
         foreach (object obj in stageEventData)
         {
             Hashtable hashtable = (Hashtable)obj;
@@ -768,18 +768,18 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             int num2 = (int)hashtable["event_type"];
             // Event types 1, 3 and 5 are excluded, matching the event icon filter in
             // CreateEventStageIcon.
-            if (num >= BriterenUserStatusManager.Instance.StartEventStageID && num2 != 1 && num2 != 5 && num2 != 3 && tableData.GetIntFromId(num, "open_flg_rank6") != 0 && tableData.GetIntFromId(num, "open_rank6_text") != 0)
+            if (num >= GoeUserStatusManager.Instance.StartEventStageID && num2 != 1 && num2 != 5 && num2 != 3 && tableData.GetIntFromId(num, "open_flg_rank6") != 0 && tableData.GetIntFromId(num, "open_rank6_text") != 0)
             {
-                StageStatusClass.StageStatusStr stageClearData = BriterenUserStatusManager.Instance.GetStageClearData(num);
+                StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(num);
                 if (stageClearData != null && stageClearData.OpenRank >= 6)
                 {
-                    if (BriterenDynamicStatusManager.Instance.OpenUltimateBattle.IndexOf(num) == -1)
+                    if (GoeDynamicStatusManager.Instance.OpenUltimateBattle.IndexOf(num) == -1)
                     {
                         // Event stages reaching rank 6 are added to OpenUltimateBattle here; area
                         // stages are expected to be there already.
-                        BriterenDynamicStatusManager.Instance.OpenUltimateBattle.Add(num);
+                        GoeDynamicStatusManager.Instance.OpenUltimateBattle.Add(num);
                     }
-                    if (!BriterenUserStatusManager.Instance.GetTechnicalBattleOoenNotice(num))
+                    if (!GoeUserStatusManager.Instance.GetTechnicalBattleOoenNotice(num))
                     {
                         TechnicalBattleOoenNoticeList.Add(num);
                     }
@@ -798,24 +798,24 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (eCode == GalreBex.ErrorCode.e_Success)
         {
-            BriterenUserStatusManager.Instance.SetPreReviewed();
+            GoeUserStatusManager.Instance.SetPreReviewed();
             CloseDrawReView();
             if (UnityEngine.Application.platform == RuntimePlatform.Android)
             {
-                UnityEngine.Application.OpenURL(BriterenDynamicStatusManager.Instance.GooglePlayURL);
+                UnityEngine.Application.OpenURL(GoeDynamicStatusManager.Instance.GooglePlayURL);
             }
             else if (UnityEngine.Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                UnityEngine.Application.OpenURL(BriterenDynamicStatusManager.Instance.iTunesURL);
+                UnityEngine.Application.OpenURL(GoeDynamicStatusManager.Instance.iTunesURL);
             }
             else
             {
-                UnityEngine.Application.OpenURL(BriterenDynamicStatusManager.Instance.ZenvitiaMobileURL);
+                UnityEngine.Application.OpenURL(GoeDynamicStatusManager.Instance.ZenvitiaMobileURL);
             }
         }
         else if (eCode == GalreBex.ErrorCode.e_ReViewError)
         {
-            BriterenUserStatusManager.Instance.SetPreReviewed();
+            GoeUserStatusManager.Instance.SetPreReviewed();
             CloseDrawReView();
         }
     }
@@ -827,12 +827,12 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (eCode == GalreBex.ErrorCode.e_Success)
         {
-            BriterenLogManager.Instance.Log("FinPostApnsDevice success!!");
-            BriterenUserStatusManager.Instance.SetFinishCheckPush(1);
+            GoeLogManager.Instance.Log("FinPostApnsDevice success!!");
+            GoeUserStatusManager.Instance.SetFinishCheckPush(1);
         }
         else
         {
-            BriterenLogManager.Instance.Log("FinPostApnsDevice failed... eCode: " + eCode);
+            GoeLogManager.Instance.Log("FinPostApnsDevice failed... eCode: " + eCode);
         }
     }
 
@@ -902,7 +902,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void startStageSelect()
     {
-        BriterenDynamicStatusManager.Instance.SelectBattleResult = BriterenDynamicStatusManager.BattleResult.None;
+        GoeDynamicStatusManager.Instance.SelectBattleResult = GoeDynamicStatusManager.BattleResult.None;
         if (MenuState != MENU_STATE.CLOSE)
         {
             UIScr.UpdateDragStageState(false);
@@ -921,9 +921,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             changeStageSelectState(PHASE.PARTY_INFO);
         }
         // The one-shot Goto104 flag opens stage 104 directly, as if its button had been tapped.
-        if (BriterenDynamicStatusManager.Instance.Goto104)
+        if (GoeDynamicStatusManager.Instance.Goto104)
         {
-            BriterenDynamicStatusManager.Instance.Goto104 = false;
+            GoeDynamicStatusManager.Instance.Goto104 = false;
             TapStageButton("Button104");
         }
         UIScr.CheckTutorials();
@@ -935,16 +935,16 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void SetStartStagePotition()
     {
-        BriterenStageIcon briterenStageIcon = null;
-        if (BriterenDynamicStatusManager.Instance.OpenStageID != 0)
+        GoeStageIcon briterenStageIcon = null;
+        if (GoeDynamicStatusManager.Instance.OpenStageID != 0)
         {
-            briterenStageIcon = (StageIcon.StageIconTable[BriterenDynamicStatusManager.Instance.OpenStageID.ToString()] as BriterenStageIcon);
-            StageIconBaseMoveController.SetSelectAreaID(BriterenDynamicStatusManager.Instance.OpenStageID);
+            briterenStageIcon = (StageIcon.StageIconTable[GoeDynamicStatusManager.Instance.OpenStageID.ToString()] as GoeStageIcon);
+            StageIconBaseMoveController.SetSelectAreaID(GoeDynamicStatusManager.Instance.OpenStageID);
         }
-        else if (BriterenUserStatusManager.Instance.GetSelectStageID() < BriterenUserStatusManager.Instance.StartEventStageID)
+        else if (GoeUserStatusManager.Instance.GetSelectStageID() < GoeUserStatusManager.Instance.StartEventStageID)
         {
-            briterenStageIcon = (StageIcon.StageIconTable[BriterenUserStatusManager.Instance.GetSelectStageID().ToString()] as BriterenStageIcon);
-            StageIconBaseMoveController.SetSelectAreaID(BriterenUserStatusManager.Instance.GetSelectStageID());
+            briterenStageIcon = (StageIcon.StageIconTable[GoeUserStatusManager.Instance.GetSelectStageID().ToString()] as GoeStageIcon);
+            StageIconBaseMoveController.SetSelectAreaID(GoeUserStatusManager.Instance.GetSelectStageID());
         }
         if (briterenStageIcon != null)
         {
@@ -969,20 +969,20 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         UIScr.UpdateMenuButtonState(false);
         UIScr.UpdateDragStageState(false);
         UpdateCameraSize();
-        foreach (BriterenStageIcon briterenStageIcon in StageIcon.StageIconTable.Values)
+        foreach (GoeStageIcon briterenStageIcon in StageIcon.StageIconTable.Values)
         {
             briterenStageIcon.UpdateColliderState(false);
         }
         // GameStart and ReGetStartGameData take the full path through character info; the
         // similarly named ReGetStartGamaData is a separate one-shot flag for a start-data refetch
         // only.
-        if (BriterenDynamicStatusManager.Instance.GameStart || BriterenDynamicStatusManager.Instance.ReGetStartGameData)
+        if (GoeDynamicStatusManager.Instance.GameStart || GoeDynamicStatusManager.Instance.ReGetStartGameData)
         {
             changeStageSelectState(PHASE.GET_CHARACTER_INFO);
         }
-        else if (BriterenDynamicStatusManager.Instance.ReGetStartGamaData)
+        else if (GoeDynamicStatusManager.Instance.ReGetStartGamaData)
         {
-            BriterenDynamicStatusManager.Instance.ReGetStartGamaData = false;
+            GoeDynamicStatusManager.Instance.ReGetStartGamaData = false;
             changeStageSelectState(PHASE.RE_GET_FIRST_DATA);
         }
         else
@@ -999,9 +999,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void UpdateCameraSize()
     {
-        if (BriterenGenericFunction.Instance.ScreenAcpect >= 1.5f)
+        if (GoeGenericFunction.Instance.ScreenAcpect >= 1.5f)
         {
-            if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+            if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
             {
                 UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale, H_Scale, H_Scale);
             }
@@ -1010,17 +1010,17 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(V_Scale, V_Scale, V_Scale);
             }
         }
-        else if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.HORIZONTAL)
+        else if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
-            float num = (float)BriterenSceneManager.Instance.uiRoot.manualHeight / 614f;
+            float num = (float)GoeSceneManager.Instance.uiRoot.manualHeight / 614f;
             UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * num, H_Scale * num, H_Scale * num);
         }
         else
         {
-            float num2 = (float)BriterenSceneManager.Instance.uiRoot.manualHeight / 1024f;
+            float num2 = (float)GoeSceneManager.Instance.uiRoot.manualHeight / 1024f;
             UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * num2, H_Scale * num2, H_Scale * num2);
         }
-        BriterenAvatarManager.Instance.AdjustAllAvatarEdgeSize();
+        GoeAvatarManager.Instance.AdjustAllAvatarEdgeSize();
     }
 
     /// <summary>
@@ -1029,9 +1029,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void GetClearQuestIDList()
     {
-        BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("mst_quests");
+        GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_quests");
         ClearQuestList.Clear();
-        int[] array = BriterenQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
+        int[] array = GoeQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
         if (array != null)
         {
             for (int i = 0; i < array.Length; i++)
@@ -1064,8 +1064,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             NorvaLixManager.Instance.LoadAllPlayerAndPrincess(false);
         }
-        Princess = BriterenAvatarManager.Instance.GetAvatar("princess", true);
-        Player = BriterenAvatarManager.Instance.GetAvatar("player", true);
+        Princess = GoeAvatarManager.Instance.GetAvatar("princess", true);
+        Player = GoeAvatarManager.Instance.GetAvatar("player", true);
         Princess.SetRendererLayer(8);
         Player.SetRendererLayer(8);
         PrincessSkill = Princess.GetBattleController();
@@ -1087,11 +1087,11 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         float scale = 80f;
         Princess.SetScale(scale, scale, 1f);
         Player.SetScale(scale, scale, 0.7f);
-        BriterenGenericFunction.Instance.RotateObject(Princess.transform, 13f, 160f, 350f);
-        BriterenGenericFunction.Instance.RotateObject(Player.transform, 12f, 157f, 0f);
-        if (BriterenUserStatusManager.Instance.GetSelectStageID() < BriterenUserStatusManager.Instance.StartEventStageID)
+        GoeGenericFunction.Instance.RotateObject(Princess.transform, 13f, 160f, 350f);
+        GoeGenericFunction.Instance.RotateObject(Player.transform, 12f, 157f, 0f);
+        if (GoeUserStatusManager.Instance.GetSelectStageID() < GoeUserStatusManager.Instance.StartEventStageID)
         {
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[BriterenUserStatusManager.Instance.GetSelectStageID().ToString()] as BriterenStageIcon;
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[GoeUserStatusManager.Instance.GetSelectStageID().ToString()] as GoeStageIcon;
             if (briterenStageIcon != null)
             {
                 SetModelPos(briterenStageIcon.transform.localPosition);
@@ -1099,7 +1099,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             else
             {
                 // If the saved stage has no icon, the first stage, "101", is used as the fallback.
-                briterenStageIcon = (StageIcon.StageIconTable["101"] as BriterenStageIcon);
+                briterenStageIcon = (StageIcon.StageIconTable["101"] as GoeStageIcon);
                 if (briterenStageIcon != null)
                 {
                     SetModelPos(briterenStageIcon.transform.localPosition);
@@ -1128,7 +1128,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
 
     private void CreateMVPBoss()
     {
-        ArrayList entryMVPBoass = BriterenDynamicStatusManager.Instance.EntryMVPBoass;
+        ArrayList entryMVPBoass = GoeDynamicStatusManager.Instance.EntryMVPBoass;
         if (entryMVPBoass != null && entryMVPBoass.Count != 0)
         {
             StartCoroutine(CreateMVPBossModel(entryMVPBoass));
@@ -1156,13 +1156,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             int rTime = (int)ht["remaining_time"];
             int rHP = (int)ht["remaining_hp"];
             int AreaID = (int)ht["area_id"];
-            int uid = BriterenUserStatusManager.Instance.GetMVPBossAppearance(AreaID);
+            int uid = GoeUserStatusManager.Instance.GetMVPBossAppearance(AreaID);
             // A boss ID different from the saved one is a new boss for this area, so its
             // appearance is saved and the entry effect plays.
             if (rTime > 0 && rHP > 0 && uid != (int)ht["boss_id"])
             {
                 EffectMVPBoss.Add(AreaID);
-                BriterenUserStatusManager.Instance.SetMVPBossAppearance(AreaID, (int)ht["boss_id"]);
+                GoeUserStatusManager.Instance.SetMVPBossAppearance(AreaID, (int)ht["boss_id"]);
             }
             else if (rHP > 0)
             {
@@ -1170,9 +1170,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 {
                     MoveMVPBoss.Add(AreaID);
                 }
-                else if (BriterenUserStatusManager.Instance.GetMVPBossEffect(AreaID) == 0 && uid != 0)
+                else if (GoeUserStatusManager.Instance.GetMVPBossEffect(AreaID) == 0 && uid != 0)
                 {
-                    BriterenUserStatusManager.Instance.SetMVPBossEffect(AreaID, 1);
+                    GoeUserStatusManager.Instance.SetMVPBossEffect(AreaID, 1);
                     EscapeMVPBoss.Add(AreaID);
                 }
                 else
@@ -1180,9 +1180,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     ModelCreate = false;
                 }
             }
-            else if (BriterenUserStatusManager.Instance.GetMVPBossEffect(AreaID) == 0 && uid != 0)
+            else if (GoeUserStatusManager.Instance.GetMVPBossEffect(AreaID) == 0 && uid != 0)
             {
-                BriterenUserStatusManager.Instance.SetMVPBossEffect(AreaID, 1);
+                GoeUserStatusManager.Instance.SetMVPBossEffect(AreaID, 1);
                 DeadMVPBoss.Add(AreaID);
             }
             else
@@ -1197,11 +1197,11 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             {
                 // All bosses share the avatar key "map_kame", so a second area reuses the first
                 // one's avatar.
-                BriterenAvatar ava = BriterenAvatarManager.Instance.GetAvatar("map_kame", true);
+                BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar("map_kame", true);
                 if (ava == null)
                 {
-                    yield return StartCoroutine(BriterenAvatarManager.Instance.CreateAssetBundleAvatar(base.gameObject, "map_kame", "P_Map_MagmaTortoise_01", base.transform.position, base.transform.rotation, true));
-                    ava = BriterenAvatarManager.Instance.GetAvatar("map_kame", true);
+                    yield return StartCoroutine(GoeAvatarManager.Instance.CreateAssetBundleAvatar(base.gameObject, "map_kame", "P_Map_MagmaTortoise_01", base.transform.position, base.transform.rotation, true));
+                    ava = GoeAvatarManager.Instance.GetAvatar("map_kame", true);
                 }
                 ava.SetRendererLayer(8);
                 ava.myTransform.parent = StageIconBase.transform;
@@ -1209,22 +1209,22 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 // upper bound is exclusive, hence +1. A known boss goes back to its saved stage.
                 if (uid == 0 || uid != (int)ht["boss_id"])
                 {
-                    int StageNum = BriterenDataTableManager.Instance.GetIntFromLabel("areadata", AreaID, "stage_num");
+                    int StageNum = GoeDataTableManager.Instance.GetIntFromLabel("areadata", AreaID, "stage_num");
                     int StageID = UnityEngine.Random.Range(1, StageNum + 1);
-                    BriterenStageIcon Icon = StageIcon.StageIconTable[(AreaID * 100 + StageID).ToString()] as BriterenStageIcon;
+                    GoeStageIcon Icon = StageIcon.StageIconTable[(AreaID * 100 + StageID).ToString()] as GoeStageIcon;
                     ava.transform.localPosition = new UnityEngine.Vector3(Icon.transform.localPosition.x, Icon.transform.localPosition.y, MVPBossZPos);
-                    BriterenUserStatusManager.Instance.SetMVPBossPosition(AreaID, StageID);
-                    BriterenUserStatusManager.Instance.SetMVPBossEffect(AreaID, 0);
+                    GoeUserStatusManager.Instance.SetMVPBossPosition(AreaID, StageID);
+                    GoeUserStatusManager.Instance.SetMVPBossEffect(AreaID, 0);
                     MVPBossStageID.Add(AreaID * 100 + StageID);
                 }
                 else
                 {
-                    int StageID = BriterenUserStatusManager.Instance.GetMVPBossPosition(AreaID);
-                    BriterenStageIcon Icon = StageIcon.StageIconTable[(AreaID * 100 + StageID).ToString()] as BriterenStageIcon;
+                    int StageID = GoeUserStatusManager.Instance.GetMVPBossPosition(AreaID);
+                    GoeStageIcon Icon = StageIcon.StageIconTable[(AreaID * 100 + StageID).ToString()] as GoeStageIcon;
                     ava.transform.localPosition = new UnityEngine.Vector3(Icon.transform.localPosition.x, Icon.transform.localPosition.y, MVPBossZPos);
                 }
                 ava.SetScale(100f);
-                BriterenGenericFunction.Instance.RotateObject(ava.transform, 15f, 227f, 16f);
+                GoeGenericFunction.Instance.RotateObject(ava.transform, 15f, 227f, 16f);
                 // A disabled tween is attached for the later move animation; it is played by
                 // MoveMVPBossFunction.
                 TweenPosition tPos = ava.gameObject.AddComponent<TweenPosition>();
@@ -1258,13 +1258,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void CreateTreasureShip()
     {
         ArrayList arrayList = new ArrayList();
-        ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+        ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
         foreach (object obj in stageEventData)
         {
             Hashtable hashtable = (Hashtable)obj;
             int num = (int)hashtable["stage_id"];
             int num2 = (int)hashtable["event_type"];
-            if (num < BriterenUserStatusManager.Instance.StartEventStageID && (num2 == 3 || num2 == 5))
+            if (num < GoeUserStatusManager.Instance.StartEventStageID && (num2 == 3 || num2 == 5))
             {
                 arrayList.Add(num);
             }
@@ -1289,14 +1289,14 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         TreasureShipStageID.Clear();
         EventStageID.Clear();
         TreasureEventID.Clear();
-        BriterenTableData sdata = BriterenDataTableManager.Instance.GetTableData("stagedatas");
-        BriterenTableData adata = BriterenDataTableManager.Instance.GetTableData("areadata");
+        GoeTableData sdata = GoeDataTableManager.Instance.GetTableData("stagedatas");
+        GoeTableData adata = GoeDataTableManager.Instance.GetTableData("areadata");
         while (cnt < arr.Count)
         {
             bool ModelCreate = false;
             int ID = (int)arr[cnt];
             int AreaID = ID / 100;
-            if (BriterenDynamicStatusManager.Instance.OpenAreaList.IndexOf(AreaID) == -1 || AreaID > BriterenDynamicStatusManager.Instance.MaxAreaNum)
+            if (GoeDynamicStatusManager.Instance.OpenAreaList.IndexOf(AreaID) == -1 || AreaID > GoeDynamicStatusManager.Instance.MaxAreaNum)
             {
                 cnt++;
             }
@@ -1305,7 +1305,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 // Set for every area that passes the filter, before knowing whether a model can be
                 // built.
                 DraeEventInfoMark = true;
-                BriterenAvatar ava = BriterenAvatarManager.Instance.GetAvatar("map_treasure_ship" + ID, true);
+                BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar("map_treasure_ship" + ID, true);
                 if (ava == null)
                 {
                     string ModelName = string.Empty;
@@ -1314,7 +1314,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                         ModelName = sdata.GetStringFromId(ID, "event_stage_model_name");
                         if (ModelName != "none" && !string.IsNullOrEmpty(ModelName))
                         {
-                            yield return StartCoroutine(BriterenAvatarManager.Instance.CreateAssetBundleAvatar(base.gameObject, "map_treasure_ship" + ID, ModelName, base.transform.position, base.transform.rotation, true));
+                            yield return StartCoroutine(GoeAvatarManager.Instance.CreateAssetBundleAvatar(base.gameObject, "map_treasure_ship" + ID, ModelName, base.transform.position, base.transform.rotation, true));
                         }
                         else
                         {
@@ -1331,7 +1331,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                         UnityEngine.Debug.LogError("Not Area Treasure Ship stagedatas!!");
                         continue;
                     }
-                    ava = BriterenAvatarManager.Instance.GetAvatar("map_treasure_ship" + ID, true);
+                    ava = GoeAvatarManager.Instance.GetAvatar("map_treasure_ship" + ID, true);
                     ModelCreate = true;
                 }
                 ava.SetRendererLayer(8);
@@ -1353,7 +1353,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                         {
                             StageID = UnityEngine.Random.Range(1, StageNum + 1);
                         }
-                        if (BriterenDynamicStatusManager.Instance.OpenStageID != AreaID * 100 + StageID)
+                        if (GoeDynamicStatusManager.Instance.OpenStageID != AreaID * 100 + StageID)
                         {
                             if (!TreasureEventID.ContainsKey(AreaID * 100 + StageID))
                             {
@@ -1361,17 +1361,17 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                             }
                         }
                     }
-                    BriterenStageIcon Icon = StageIcon.StageIconTable[(AreaID * 100 + StageID).ToString()] as BriterenStageIcon;
+                    GoeStageIcon Icon = StageIcon.StageIconTable[(AreaID * 100 + StageID).ToString()] as GoeStageIcon;
                     // Ships sit 100 units to the right of their stage icon.
                     ava.transform.localPosition = new UnityEngine.Vector3(Icon.transform.localPosition.x + 100f, Icon.transform.localPosition.y, TreasureShipZPos);
-                    BriterenUserStatusManager.Instance.SetTreasureShipPosition(ID, AreaID * 100 + StageID);
+                    GoeUserStatusManager.Instance.SetTreasureShipPosition(ID, AreaID * 100 + StageID);
                     TreasureShipStageID.Add(AreaID * 100 + StageID);
                     TreasureEventID[AreaID * 100 + StageID] = ID;
                 }
                 else
                 {
-                    int BeforeID = BriterenUserStatusManager.Instance.GetTreasureShipPosition(ID);
-                    BriterenStageIcon BeforeIcon = StageIcon.StageIconTable[BeforeID.ToString()] as BriterenStageIcon;
+                    int BeforeID = GoeUserStatusManager.Instance.GetTreasureShipPosition(ID);
+                    GoeStageIcon BeforeIcon = StageIcon.StageIconTable[BeforeID.ToString()] as GoeStageIcon;
                     ava.transform.localPosition = new UnityEngine.Vector3(BeforeIcon.transform.localPosition.x + 100f, BeforeIcon.transform.localPosition.y, TreasureShipZPos);
                     // On scene init the ship is queued to sail away from its saved stage. On a
                     // rebuild it stays, and its stage mapping is restored so taps still resolve to
@@ -1389,7 +1389,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     }
                 }
                 ava.SetScale(100f);
-                BriterenGenericFunction.Instance.RotateObject(ava.transform, 15f, 227f, 16f);
+                GoeGenericFunction.Instance.RotateObject(ava.transform, 15f, 227f, 16f);
                 TweenPosition tPos = ava.gameObject.AddComponent<TweenPosition>();
                 tPos.enabled = false;
                 // EventStageIcon is keyed by area ID here, while CreateEventStageIcon keys the
@@ -1429,25 +1429,25 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void UpdateParamater()
     {
-        BriterenCharacterInfo playerCharacterInfo = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo();
-        UserName.text = BriterenUserStatusManager.Instance.getUserName();
-        UserGold.text = BriterenUserStatusManager.Instance.GetGold().ToString();
+        GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
+        UserName.text = GoeUserStatusManager.Instance.getUserName();
+        UserGold.text = GoeUserStatusManager.Instance.GetGold().ToString();
         FreeTicket.text = playerCharacterInfo.charaAtk.ToString();
         ChargedTicket.text = playerCharacterInfo.charaHp.ToString();
-        CharaIcon.SetLevel(BriterenUserStatusManager.Instance.GetLevel());
-        CharaIcon.SetIconJob(BriterenUserStatusManager.Instance.GetJobID(), false);
-        if (BriterenDynamicStatusManager.Instance.NewNewsCount == 0)
+        CharaIcon.SetLevel(GoeUserStatusManager.Instance.GetLevel());
+        CharaIcon.SetIconJob(GoeUserStatusManager.Instance.GetJobID(), false);
+        if (GoeDynamicStatusManager.Instance.NewNewsCount == 0)
         {
             NewInfoLabel.text = string.Empty;
             NewInfoSprite.enabled = false;
         }
         else
         {
-            NewInfoLabel.text = BriterenDynamicStatusManager.Instance.NewNewsCount.ToString();
+            NewInfoLabel.text = GoeDynamicStatusManager.Instance.NewNewsCount.ToString();
             NewInfoSprite.enabled = true;
         }
-        NewTicketSprite.enabled = BriterenDynamicStatusManager.Instance.SlotData.GetPresentEnableFlag();
-        if (BriterenDynamicStatusManager.Instance.SlotData.GetSlotCampaignFlag())
+        NewTicketSprite.enabled = GoeDynamicStatusManager.Instance.SlotData.GetPresentEnableFlag();
+        if (GoeDynamicStatusManager.Instance.SlotData.GetSlotCampaignFlag())
         {
             SlotCampaignSlotSprite.enabled = true;
         }
@@ -1456,15 +1456,15 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             SlotCampaignSlotSprite.enabled = false;
             // When the slot campaign is over, its "seen" flag is reset so the next campaign marks
             // the menu again.
-            if (BriterenUserStatusManager.Instance.GetSlotEventCampaignIconFlg() == 1)
+            if (GoeUserStatusManager.Instance.GetSlotEventCampaignIconFlg() == 1)
             {
-                BriterenUserStatusManager.Instance.SetSlotEventCampaignIconFlg(0);
+                GoeUserStatusManager.Instance.SetSlotEventCampaignIconFlg(0);
             }
         }
         SlotCampaignMenuSprite.enabled = false;
         // The menu badge shows when any cost-off or slot campaign is running and its icon has not
         // been seen yet.
-        if ((BriterenDynamicStatusManager.Instance.ItemUpGradeCostOff && BriterenUserStatusManager.Instance.GetItemUpgradeCampaignIconFlg() == 0) || (BriterenDynamicStatusManager.Instance.SkillUpGradeCostOff && BriterenUserStatusManager.Instance.GetSkillUpgradeCampaignIconFlg() == 0) || (BriterenDynamicStatusManager.Instance.MemberUpGradeCostOff && BriterenUserStatusManager.Instance.GetMemberUpgradeCampaignIconFlg() == 0) || (BriterenDynamicStatusManager.Instance.SlotData.GetSlotCampaignFlag() && BriterenUserStatusManager.Instance.GetSlotEventCampaignIconFlg() == 0))
+        if ((GoeDynamicStatusManager.Instance.ItemUpGradeCostOff && GoeUserStatusManager.Instance.GetItemUpgradeCampaignIconFlg() == 0) || (GoeDynamicStatusManager.Instance.SkillUpGradeCostOff && GoeUserStatusManager.Instance.GetSkillUpgradeCampaignIconFlg() == 0) || (GoeDynamicStatusManager.Instance.MemberUpGradeCostOff && GoeUserStatusManager.Instance.GetMemberUpgradeCampaignIconFlg() == 0) || (GoeDynamicStatusManager.Instance.SlotData.GetSlotCampaignFlag() && GoeUserStatusManager.Instance.GetSlotEventCampaignIconFlg() == 0))
         {
             SlotCampaignMenuSprite.enabled = true;
         }
@@ -1493,7 +1493,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             yield return new WaitForEndOfFrame();
         }
-        if (BriterenOptionSettings.Instance.GetOptionRSS())
+        if (GoeOptionSettings.Instance.GetOptionRSS())
         {
             UIScr.UpdateRSSState(true);
             UIScr.StartRSS();
@@ -1505,10 +1505,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         if (isSceneInit)
         {
             isSceneInit = false;
-            BriterenPopUpManager.Instance.DrawWaitCircle(false);
-            BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+            GoePopUpManager.Instance.DrawWaitCircle(false);
+            GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
             // Waits slightly less than the full fade before enabling buttons.
-            yield return new WaitForSeconds(BriterenDynamicStatusManager.Instance.FadeTime - 0.05f);
+            yield return new WaitForSeconds(GoeDynamicStatusManager.Instance.FadeTime - 0.05f);
         }
         UIScr.ButtonList[UIScr.MenuButtonIndex].enabled = true;
         UIScr.ButtonList[UIScr.TickeBtuttonIndex].enabled = true;
@@ -1520,7 +1520,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void UpadteHelpButtonCampaignIcon(bool _state)
     {
-        if (!_state && !BriterenUserStatusManager.Instance.AllViewedCharacterHelpPreView())
+        if (!_state && !GoeUserStatusManager.Instance.AllViewedCharacterHelpPreView())
         {
             _state = true;
         }
@@ -1533,13 +1533,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void InitStageIcon()
     {
-        Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+        Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as BriterenStageIcon;
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
             if (briterenStageIcon != null)
             {
-                if (stageStatusStr.StageID == BriterenDynamicStatusManager.Instance.OpenStageID)
+                if (stageStatusStr.StageID == GoeDynamicStatusManager.Instance.OpenStageID)
                 {
                     briterenStageIcon.EraseIcon();
                 }
@@ -1547,7 +1547,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 {
                     briterenStageIcon.EraseIcon();
                 }
-                else if (stageStatusStr.Open && stageStatusStr.StageID / 100 > (int)BriterenDynamicStatusManager.Instance.MaxAreaNum)
+                else if (stageStatusStr.Open && stageStatusStr.StageID / 100 > (int)GoeDynamicStatusManager.Instance.MaxAreaNum)
                 {
                     briterenStageIcon.EraseIcon();
                 }
@@ -1575,7 +1575,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             {
                 return true;
             }
-            BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
+            GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
             string text = string.Empty;
             if (tableData.ContainsId(stageId))
             {
@@ -1614,11 +1614,11 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private IEnumerator CreateEventStageIcon()
     {
-        ArrayList Arr = BriterenDynamicStatusManager.Instance.StageEventData;
+        ArrayList Arr = GoeDynamicStatusManager.Instance.StageEventData;
         int EventStagePosCnt = 0;
-        List<BriterenStageSelectVariable.BriterenEventStagePointInfo> ListInfo = new List<BriterenStageSelectVariable.BriterenEventStagePointInfo>();
+        List<GoeStageSelectVariable.BriterenEventStagePointInfo> ListInfo = new List<GoeStageSelectVariable.BriterenEventStagePointInfo>();
         ListInfo.Clear();
-        BriterenTableData sdata = BriterenDataTableManager.Instance.GetTableData("stagedatas");
+        GoeTableData sdata = GoeDataTableManager.Instance.GetTableData("stagedatas");
         if (Arr != null && Arr.Count > 0)
         {
             string assetPath = string.Empty;
@@ -1634,7 +1634,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 int type = (int)stage["event_type"];
                 // Excludes event types 1, 3 and 5; ships (3 and 5) are built in
                 // CreateTreasureShip.
-                if (ID >= BriterenUserStatusManager.Instance.StartEventStageID && type != 1 && type != 5 && type != 3)
+                if (ID >= GoeUserStatusManager.Instance.StartEventStageID && type != 1 && type != 5 && type != 3)
                 {
                     if (type == 4)
                     {
@@ -1681,7 +1681,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                         // pass places them.
                         EventIcon.transform.localPosition = new UnityEngine.Vector3(0f, -5000f, 0f);
                         EventIcon.SetActiveRecursively(false);
-                        BriterenStageIcon Icon = EventIcon.GetComponent<BriterenStageIcon>();
+                        GoeStageIcon Icon = EventIcon.GetComponent<GoeStageIcon>();
                         if (Icon != null)
                         {
                             assetPath = string.Empty;
@@ -1707,7 +1707,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                                 }
                                 EventModel.transform.localPosition = UnityEngine.Vector3.zero;
                                 EventIcon.transform.localPosition = new UnityEngine.Vector3(0f, -5000f, 0f);
-                                BriterenStageSelectVariable.BriterenEventStagePointInfo Info = new BriterenStageSelectVariable.BriterenEventStagePointInfo();
+                                GoeStageSelectVariable.BriterenEventStagePointInfo Info = new GoeStageSelectVariable.BriterenEventStagePointInfo();
                                 Info.Id = ID;
                                 Info.sortId = sdata.GetIntFromId(ID, "event_sort");
                                 ListInfo.Add(Info);
@@ -1725,7 +1725,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                                 ItemInfoObject.transform.localScale = new UnityEngine.Vector3(0.5f, 0.5f, 1f);
                                 ItemInfoObject.transform.localPosition = UnityEngine.Vector3.zero;
                                 ItemInfoObject.transform.localEulerAngles = new UnityEngine.Vector3(0f, 0f, 12f);
-                                BriterenEventItemInfo briterenEventItemInfo = ItemInfoObject.GetComponent<BriterenEventItemInfo>();
+                                GoeEventItemInfo briterenEventItemInfo = ItemInfoObject.GetComponent<GoeEventItemInfo>();
                                 // The info object's transforms are appended to the icon
                                 // controller's list so both move as one.
                                 UnityEngine.Transform[] mergedArray = new UnityEngine.Transform[Icon.AreaIconController.ObjectList.Length + briterenEventItemInfo.ObjectList.Length];
@@ -1763,7 +1763,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                                     {
                                         MaxTime = (int)stage["event_playtime"];
                                     }
-                                    BriterenTimeLimit TimeLimitScr = TimeLimitObject.GetComponent<BriterenTimeLimit>();
+                                    GoeTimeLimit TimeLimitScr = TimeLimitObject.GetComponent<GoeTimeLimit>();
                                 }
                             }
                         }
@@ -1784,18 +1784,18 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     Pos.y = 0f;
                     Icon.transform.localPosition = Pos;
                     Icon.SetActiveRecursively(true);
-                    BriterenStageIcon Scr = Icon.GetComponent<BriterenStageIcon>();
+                    GoeStageIcon Scr = Icon.GetComponent<GoeStageIcon>();
                     Scr.UpdateEventEffect(true);
                 }
             }
             // Subtraction is fine here because sort IDs are small table values.
-            ListInfo.Sort(delegate(BriterenStageSelectVariable.BriterenEventStagePointInfo c1, BriterenStageSelectVariable.BriterenEventStagePointInfo c2)
+            ListInfo.Sort(delegate(GoeStageSelectVariable.BriterenEventStagePointInfo c1, GoeStageSelectVariable.BriterenEventStagePointInfo c2)
             {
                 return c1.sortId - c2.sortId;
             });
             foreach (object obj2 in ListInfo)
             {
-                BriterenStageSelectVariable.BriterenEventStagePointInfo listInfo = (BriterenStageSelectVariable.BriterenEventStagePointInfo)obj2;
+                GoeStageSelectVariable.BriterenEventStagePointInfo listInfo = (GoeStageSelectVariable.BriterenEventStagePointInfo)obj2;
                 EventStageIDList.Add(listInfo.Id);
             }
             // The slot count passed to the move controller equals the number of groups.
@@ -1813,7 +1813,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             UIScr.EventButtonCampaignIcon.enabled = false;
         }
-        if (BriterenDynamicStatusManager.Instance.DrawCaptureInformationMark)
+        if (GoeDynamicStatusManager.Instance.DrawCaptureInformationMark)
         {
             UpadteHelpButtonCampaignIcon(true);
         }
@@ -1841,16 +1841,16 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void CheckEventStagePosition()
     {
-        if (BriterenUserStatusManager.Instance.GetSelectStageID() >= BriterenUserStatusManager.Instance.StartEventStageID)
+        if (GoeUserStatusManager.Instance.GetSelectStageID() >= GoeUserStatusManager.Instance.StartEventStageID)
         {
-            if (EventStageID.IndexOf(BriterenUserStatusManager.Instance.GetSelectStageID()) != -1 || WeakStageIDList.IndexOf(BriterenUserStatusManager.Instance.GetSelectStageID()) != -1 || LimitStageIDList.IndexOf(BriterenUserStatusManager.Instance.GetSelectStageID()) != -1)
+            if (EventStageID.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1 || WeakStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1 || LimitStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1)
             {
-                int num = BriterenUserStatusManager.Instance.GetSelectStageID();
-                if (WeakStageIDList.IndexOf(BriterenUserStatusManager.Instance.GetSelectStageID()) != -1)
+                int num = GoeUserStatusManager.Instance.GetSelectStageID();
+                if (WeakStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1)
                 {
                     num = WeakStageTopID;
                 }
-                if (LimitStageIDList.IndexOf(BriterenUserStatusManager.Instance.GetSelectStageID()) != -1)
+                if (LimitStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1)
                 {
                     num = LimitStageTopID;
                 }
@@ -1858,7 +1858,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 if (gameObject != null)
                 {
                     bool flag = false;
-                    BriterenStageIcon component = gameObject.GetComponent<BriterenStageIcon>();
+                    GoeStageIcon component = gameObject.GetComponent<GoeStageIcon>();
                     if (component != null && component.StandPoint != null)
                     {
                         flag = true;
@@ -1886,7 +1886,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             }
             else
             {
-                BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable["101"] as BriterenStageIcon;
+                GoeStageIcon briterenStageIcon = StageIcon.StageIconTable["101"] as GoeStageIcon;
                 StageIconBaseMoveController.SetSelectAreaID(101);
                 int stageID = briterenStageIcon.GetStageID();
                 int num3 = stageID / 100 - 1;
@@ -1905,10 +1905,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     private void startFirstOpenStage()
     {
-        BriterenUserStatusManager.Instance.SetFirstPlayEffect();
-        BriterenDynamicStatusManager.Instance.OpenStageID = 101;
-        BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.AREA;
-        BriterenDynamicStatusManager.Instance.NextArea = 1;
+        GoeUserStatusManager.Instance.SetFirstPlayEffect();
+        GoeDynamicStatusManager.Instance.OpenStageID = 101;
+        GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.AREA;
+        GoeDynamicStatusManager.Instance.NextArea = 1;
         changeStageSelectState(PHASE.OPEN_STAGE);
     }
 
@@ -1923,47 +1923,47 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         }
         UIScr.UpdateMenuButtonState(false);
         UIScr.UpdateDragStageState(false);
-        if (BriterenDynamicStatusManager.Instance.OpenStageType == BriterenDynamicStatusManager.OPEN_STAGE_TYPE.LEVEL)
+        if (GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.LEVEL)
         {
             LevelState = MENU_STATE.OPEN;
             UIScr.UpdateLevelBase();
             UIScr.OpenLevelBase(true);
             UIScr.OpenLevelBaseStart(true);
-            BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
+            GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
             base.Invoke("CheckNextStageEffect", 1f);
         }
-        else if (BriterenDynamicStatusManager.Instance.OpenStageType == BriterenDynamicStatusManager.OPEN_STAGE_TYPE.RANK6)
+        else if (GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.RANK6)
         {
-            if (BriterenDynamicStatusManager.Instance.SelectStageID < BriterenUserStatusManager.Instance.StartEventStageID)
+            if (GoeDynamicStatusManager.Instance.SelectStageID < GoeUserStatusManager.Instance.StartEventStageID)
             {
-                BriterenDynamicStatusManager.Instance.SelectBattleType = BriterenDynamicStatusManager.BattleType.NormalBattle;
+                GoeDynamicStatusManager.Instance.SelectBattleType = GoeDynamicStatusManager.BattleType.NormalBattle;
             }
             else
             {
-                BriterenDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(BriterenDynamicStatusManager.Instance.SelectStageID);
+                GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(GoeDynamicStatusManager.Instance.SelectStageID);
             }
             LevelState = MENU_STATE.OPEN;
             UIScr.UpdateLevelBase();
             UIScr.OpenLevelBase(true);
-            if (BriterenDynamicStatusManager.Instance.SelectStageID < BriterenUserStatusManager.Instance.StartEventStageID)
+            if (GoeDynamicStatusManager.Instance.SelectStageID < GoeUserStatusManager.Instance.StartEventStageID)
             {
-                BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[BriterenDynamicStatusManager.Instance.SelectStageID.ToString()] as BriterenStageIcon;
+                GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[GoeDynamicStatusManager.Instance.SelectStageID.ToString()] as GoeStageIcon;
                 SetModelPos(briterenStageIcon.transform.localPosition);
                 SetStartStagePotition();
             }
             else
             {
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[BriterenDynamicStatusManager.Instance.SelectStageID];
+                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[GoeDynamicStatusManager.Instance.SelectStageID];
                 SetModelPos(gameObject.transform.localPosition);
                 CheckEventStagePosition();
             }
             StartCoroutine(EfffectMoveLevelBasePosition());
-            BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
+            GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
         }
-        else if (BriterenDynamicStatusManager.Instance.OpenStageType == BriterenDynamicStatusManager.OPEN_STAGE_TYPE.STAGE || BriterenDynamicStatusManager.Instance.OpenStageType == BriterenDynamicStatusManager.OPEN_STAGE_TYPE.AREA)
+        else if (GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.STAGE || GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.AREA)
         {
-            int num = BriterenDynamicStatusManager.Instance.OpenStageID;
-            BriterenStageIcon briterenStageIcon2 = StageIcon.StageIconTable[num.ToString()] as BriterenStageIcon;
+            int num = GoeDynamicStatusManager.Instance.OpenStageID;
+            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[num.ToString()] as GoeStageIcon;
         }
     }
 
@@ -2005,8 +2005,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void FinIconOpenEffect()
     {
-        BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
-        SetSelectStageInfo(BriterenDynamicStatusManager.Instance.OpenStageID);
+        GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
+        SetSelectStageInfo(GoeDynamicStatusManager.Instance.OpenStageID);
         CheckNextStageEffect();
     }
 
@@ -2020,27 +2020,27 @@ public class BriterenStageSelect : BriterenStageSelectVariable
 
     private void UpdateStageIconState(bool _enabled)
     {
-        Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+        Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as BriterenStageIcon;
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
-            BriterenStageIcon briterenStageIcon2 = iObj.GetComponent<BriterenStageIcon>();
+            GoeStageIcon briterenStageIcon2 = iObj.GetComponent<GoeStageIcon>();
         }
     }
 
     private void UpdateStageObjectState(bool _enabled)
     {
-        Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+        Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as BriterenStageIcon;
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
-            BriterenStageIcon component = iObj.GetComponent<BriterenStageIcon>();
+            GoeStageIcon component = iObj.GetComponent<GoeStageIcon>();
             iObj.SetActiveRecursively(_enabled);
             if (component != null)
             {
@@ -2202,32 +2202,32 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         // Many checks below require !flag, but flag is always true, so those pop-ups never show
         // from this method.
         bool flag = true;
-        if (BriterenDynamicStatusManager.Instance.DrawLoginBonus == 1 && !flag)
+        if (GoeDynamicStatusManager.Instance.DrawLoginBonus == 1 && !flag)
         {
             changeStageSelectState(PHASE.LOGIN_BONUS);
             return;
         }
-        if (BriterenDynamicStatusManager.Instance.FriendRequstCount != 0 && !flag)
+        if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0 && !flag)
         {
             changeStageSelectState(PHASE.REQUEST_COUNT);
             return;
         }
-        if (BriterenDynamicStatusManager.Instance.NewNewsCount != 0 && !flag)
+        if (GoeDynamicStatusManager.Instance.NewNewsCount != 0 && !flag)
         {
             changeStageSelectState(PHASE.NEW_INFO_NUM);
             return;
         }
         // A friend request is offered after a win without a friend selected, or when the UI forces
         // it, and only when the server's helper_stat is 1.
-        if ((BriterenDynamicStatusManager.Instance.GotoBattle && BriterenDynamicStatusManager.Instance.SelectFriendFlag == 0 && BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win) || UIScr.ForceRequestFriends)
+        if ((GoeDynamicStatusManager.Instance.GotoBattle && GoeDynamicStatusManager.Instance.SelectFriendFlag == 0 && GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win) || UIScr.ForceRequestFriends)
         {
-            if (BriterenDynamicStatusManager.Instance.BattleData.BattleResultHash != null)
+            if (GoeDynamicStatusManager.Instance.BattleData.BattleResultHash != null)
             {
-                int num = (int)BriterenDynamicStatusManager.Instance.BattleData.BattleResultHash["helper_stat"];
+                int num = (int)GoeDynamicStatusManager.Instance.BattleData.BattleResultHash["helper_stat"];
                 if (num == 1)
                 {
-                    BriterenDynamicStatusManager.Instance.SelectBattleResult = BriterenDynamicStatusManager.BattleResult.None;
-                    FriendRequestData = BriterenDynamicStatusManager.Instance.BattleData.friendInfo;
+                    GoeDynamicStatusManager.Instance.SelectBattleResult = GoeDynamicStatusManager.BattleResult.None;
+                    FriendRequestData = GoeDynamicStatusManager.Instance.BattleData.friendInfo;
                     changeStageSelectState(PHASE.FRIEND_REQUEST);
                     return;
                 }
@@ -2243,10 +2243,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             changeStageSelectState(PHASE.COLLABORATION);
             return;
         }
-        if (BriterenDynamicStatusManager.Instance.GetBattleFreeTicket && !flag)
+        if (GoeDynamicStatusManager.Instance.GetBattleFreeTicket && !flag)
         {
-            BriterenDynamicStatusManager.Instance.GetBattleFreeTicket = false;
-            if (BriterenDynamicStatusManager.Instance.SlotData.CheckSlotPopup(false, BriterenUserStatusManager.Instance.getTicket(false)))
+            GoeDynamicStatusManager.Instance.GetBattleFreeTicket = false;
+            if (GoeDynamicStatusManager.Instance.SlotData.CheckSlotPopup(false, GoeUserStatusManager.Instance.getTicket(false)))
             {
                 changeStageSelectState(PHASE.GET_FREE_TICKET);
                 return;
@@ -2268,13 +2268,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             return;
         }
         // Everything from here runs on every call once the pop-ups are done.
-        BriterenUserStatusManager.Instance.SetFirstPlayEffect();
+        GoeUserStatusManager.Instance.SetFirstPlayEffect();
         if (TechnicalBattleOoenNoticeList.Count != 0)
         {
             changeStageSelectState(PHASE.OPEN_RANK6);
             return;
         }
-        if (BriterenDynamicStatusManager.Instance.OpenStageType != BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE)
+        if (GoeDynamicStatusManager.Instance.OpenStageType != GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE)
         {
             changeStageSelectState(PHASE.OPEN_STAGE);
             return;
@@ -2389,8 +2389,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         }
         yield return new WaitForSeconds(1.5f);
         MVPBossInfo.SetEnable(false);
-        int StageID = BriterenUserStatusManager.Instance.GetMVPBossPosition(_area);
-        BriterenStageIcon Icon = StageIcon.StageIconTable[(_area * 100 + StageID).ToString()] as BriterenStageIcon;
+        int StageID = GoeUserStatusManager.Instance.GetMVPBossPosition(_area);
+        GoeStageIcon Icon = StageIcon.StageIconTable[(_area * 100 + StageID).ToString()] as GoeStageIcon;
         IconBaseTween.duration = 0.3f;
         IconBaseTween.from = StageIconBase.transform.localPosition;
         IconBaseTween.to = Icon.transform.localPosition * -1f;
@@ -2434,10 +2434,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void DecisionMVPBossMove(int _area)
     {
         int num = UnityEngine.Random.Range(1, 3);
-        int num2 = _area * 100 + BriterenUserStatusManager.Instance.GetMVPBossPosition(_area);
+        int num2 = _area * 100 + GoeUserStatusManager.Instance.GetMVPBossPosition(_area);
         int num3 = num2;
         int num4 = 0;
-        int intFromLabel = BriterenDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
+        int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
         ArrayList arrayList = new ArrayList();
         ArrayList arrayList2 = new ArrayList();
         ArrayList arrayList3 = new ArrayList();
@@ -2475,8 +2475,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         for (int i = 0; i < arrayList.Count; i++)
         {
             int num6 = (int)arrayList[i];
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[num6.ToString()] as BriterenStageIcon;
-            BriterenStageIcon briterenStageIcon2 = StageIcon.StageIconTable[num3.ToString()] as BriterenStageIcon;
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[num6.ToString()] as GoeStageIcon;
+            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[num3.ToString()] as GoeStageIcon;
             float f = briterenStageIcon2.transform.localPosition.x - briterenStageIcon.transform.localPosition.x;
             float f2 = briterenStageIcon2.transform.localPosition.y - briterenStageIcon.transform.localPosition.y;
             // 57.29578 converts radians to degrees. The angle is measured from the new stage to
@@ -2484,19 +2484,19 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             float num7 = UnityEngine.Mathf.Atan2(f2, f) * 57.29578f;
             if (num7 >= 0f && num7 <= 90f)
             {
-                arrayList3.Add(BriterenStageSelectVariable.DIRECTION.BL);
+                arrayList3.Add(GoeStageSelectVariable.DIRECTION.BL);
             }
             else if (num7 > 90f && num7 <= 180f)
             {
-                arrayList3.Add(BriterenStageSelectVariable.DIRECTION.BR);
+                arrayList3.Add(GoeStageSelectVariable.DIRECTION.BR);
             }
             else if (num7 < 0f && num7 >= -90f)
             {
-                arrayList3.Add(BriterenStageSelectVariable.DIRECTION.TL);
+                arrayList3.Add(GoeStageSelectVariable.DIRECTION.TL);
             }
             else
             {
-                arrayList3.Add(BriterenStageSelectVariable.DIRECTION.TR);
+                arrayList3.Add(GoeStageSelectVariable.DIRECTION.TR);
             }
             UnityEngine.Vector3 localPosition = briterenStageIcon.transform.localPosition;
             localPosition.z = MVPBossZPos;
@@ -2510,7 +2510,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         }
         MoveStageIDList[_area] = arrayList2;
         MVPDirection[_area] = arrayList3;
-        BriterenUserStatusManager.Instance.SetMVPBossPosition(_area, num3 % 100);
+        GoeUserStatusManager.Instance.SetMVPBossPosition(_area, num3 % 100);
         MVPBossStageID.Add(num3);
     }
 
@@ -2541,7 +2541,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private IEnumerator EffectMVPBossEscape(int _area)
     {
         yield return new WaitForSeconds(1f);
-        BriterenAvatarManager.Instance.RecycleAvatar("map_kame");
+        GoeAvatarManager.Instance.RecycleAvatar("map_kame");
         EscapeMVPBoss.RemoveAt(0);
         startEscapeMVPBoss();
         yield break;
@@ -2561,8 +2561,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
 
     private IEnumerator EffectMVPBossDead(int _area)
     {
-        int StageID = BriterenUserStatusManager.Instance.GetMVPBossPosition(_area);
-        BriterenStageIcon Icon = StageIcon.StageIconTable[(_area * 100 + StageID).ToString()] as BriterenStageIcon;
+        int StageID = GoeUserStatusManager.Instance.GetMVPBossPosition(_area);
+        GoeStageIcon Icon = StageIcon.StageIconTable[(_area * 100 + StageID).ToString()] as GoeStageIcon;
         IconBaseTween.duration = 0.3f;
         IconBaseTween.from = StageIconBase.transform.localPosition;
         IconBaseTween.to = Icon.transform.localPosition * -1f;
@@ -2574,27 +2574,27 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             bc.GoDeadSkill();
         }
         yield return new WaitForSeconds(2f);
-        BriterenAvatarManager.Instance.RecycleAvatar("map_kame");
+        GoeAvatarManager.Instance.RecycleAvatar("map_kame");
         DeadMVPBoss.RemoveAt(0);
         startDeadMVPBoss();
         yield break;
     }
 
-    private void ChangeMVPBossDirection(BriterenStageSelectVariable.DIRECTION _dic, BriterenAvatar ava)
+    private void ChangeMVPBossDirection(GoeStageSelectVariable.DIRECTION _dic, BriterenAvatar ava)
     {
         switch (_dic)
         {
-            case BriterenStageSelectVariable.DIRECTION.BL:
-                BriterenGenericFunction.Instance.RotateObject(ava.transform, 15f, 227f, 16f);
+            case GoeStageSelectVariable.DIRECTION.BL:
+                GoeGenericFunction.Instance.RotateObject(ava.transform, 15f, 227f, 16f);
                 break;
-            case BriterenStageSelectVariable.DIRECTION.BR:
-                BriterenGenericFunction.Instance.RotateObject(ava.transform, 24f, 131f, 340f);
+            case GoeStageSelectVariable.DIRECTION.BR:
+                GoeGenericFunction.Instance.RotateObject(ava.transform, 24f, 131f, 340f);
                 break;
-            case BriterenStageSelectVariable.DIRECTION.TL:
-                BriterenGenericFunction.Instance.RotateObject(ava.transform, 336f, 312f, 10f);
+            case GoeStageSelectVariable.DIRECTION.TL:
+                GoeGenericFunction.Instance.RotateObject(ava.transform, 336f, 312f, 10f);
                 break;
-            case BriterenStageSelectVariable.DIRECTION.TR:
-                BriterenGenericFunction.Instance.RotateObject(ava.transform, 347f, 50f, 330f);
+            case GoeStageSelectVariable.DIRECTION.TR:
+                GoeGenericFunction.Instance.RotateObject(ava.transform, 347f, 50f, 330f);
                 break;
         }
     }
@@ -2624,7 +2624,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     tPos.Play(true);
                 }
                 ArrayList darr = MVPDirection[Area] as ArrayList;
-                ChangeMVPBossDirection((BriterenStageSelectVariable.DIRECTION)((int)darr[MoveMVPBossCount]), ava);
+                ChangeMVPBossDirection((GoeStageSelectVariable.DIRECTION)((int)darr[MoveMVPBossCount]), ava);
                 i++;
             }
             yield return new WaitForSeconds(1f);
@@ -2640,7 +2640,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             {
                 int Area = (int)MoveMVPBoss[i];
                 BriterenAvatar ava = MVPBossList[Area] as BriterenAvatar;
-                ChangeMVPBossDirection(BriterenStageSelectVariable.DIRECTION.BL, ava);
+                ChangeMVPBossDirection(GoeStageSelectVariable.DIRECTION.BL, ava);
                 NorvaLixController2 bc = MVPBossSkill[Area] as NorvaLixController2;
                 if (bc != null)
                 {
@@ -2663,12 +2663,12 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void DecisionTreasureShipMove(int _area, int _eventid, int _stageid)
     {
         int num = 0;
-        int num2 = BriterenUserStatusManager.Instance.GetTreasureShipPosition(_eventid);
+        int num2 = GoeUserStatusManager.Instance.GetTreasureShipPosition(_eventid);
         // Retries until a free stage turns up; this never ends if every stage in the area holds a
         // ship.
         for (;;)
         {
-            int intFromLabel = BriterenDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
+            int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
             int num3 = UnityEngine.Random.Range(1, intFromLabel + 1);
             int num4 = _area * 100 + num3;
             if (!TreasureEventID.ContainsKey(num4) && num4 != _stageid)
@@ -2691,7 +2691,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 num5++;
             }
             int intVal = num5;
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[intVal.ToString()] as BriterenStageIcon;
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[intVal.ToString()] as GoeStageIcon;
             UnityEngine.Vector3 localPosition = briterenStageIcon.transform.localPosition;
             localPosition.x += 100f;
             localPosition.z = TreasureShipZPos;
@@ -2708,7 +2708,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             MaxMoveTreasureShipCount = arrayList.Count;
         }
         MoveShipStageIDList[_eventid] = arrayList;
-        BriterenUserStatusManager.Instance.SetTreasureShipPosition(_eventid, num5);
+        GoeUserStatusManager.Instance.SetTreasureShipPosition(_eventid, num5);
         TreasureShipStageID.Add(num5);
     }
 
@@ -2767,8 +2767,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         PopUpPhase = PHASE.ADMIN_MESSAGE;
         PopUpPanel.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -100f);
-        PopUpTitle.text = BriterenDataTableManager.Instance.GetText(4000115);
-        PopUpText.text = BriterenDynamicStatusManager.Instance.AdminMessage;
+        PopUpTitle.text = GoeDataTableManager.Instance.GetText(4000115);
+        PopUpText.text = GoeDynamicStatusManager.Instance.AdminMessage;
         PopUpTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
@@ -2782,9 +2782,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         PopUpPhase = PHASE.REQUEST_COUNT;
         PopUpPanel.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -100f);
         PopUpPanel.clipRange = new UnityEngine.Vector4(0f, 25f, 500f, 270f);
-        PopUpTitle.text = BriterenDataTableManager.Instance.GetText(4000116);
-        string text = BriterenDataTableManager.Instance.GetText(4000113);
-        text = text.Replace("%d", BriterenDynamicStatusManager.Instance.FriendRequstCount.ToString());
+        PopUpTitle.text = GoeDataTableManager.Instance.GetText(4000116);
+        string text = GoeDataTableManager.Instance.GetText(4000113);
+        text = text.Replace("%d", GoeDynamicStatusManager.Instance.FriendRequstCount.ToString());
         PopUpText.text = text;
         PopUpTween.Play(true);
         UpdateMask(true);
@@ -2796,9 +2796,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         PopUpPhase = PHASE.NEW_INFO_NUM;
         PopUpPanel.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -100f);
         PopUpPanel.clipRange = new UnityEngine.Vector4(0f, 25f, 500f, 270f);
-        PopUpTitle.text = BriterenDataTableManager.Instance.GetText(4000117);
-        string text = BriterenDataTableManager.Instance.GetText(4000114);
-        text = text.Replace("%d", BriterenDynamicStatusManager.Instance.NewNewsCount.ToString());
+        PopUpTitle.text = GoeDataTableManager.Instance.GetText(4000117);
+        string text = GoeDataTableManager.Instance.GetText(4000114);
+        text = text.Replace("%d", GoeDynamicStatusManager.Instance.NewNewsCount.ToString());
         PopUpText.text = text;
         PopUpTween.Play(true);
         UpdateMask(true);
@@ -2824,13 +2824,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         switch (StagePhase)
         {
             case PHASE.ADMIN_MESSAGE:
-                BriterenDynamicStatusManager.Instance.AdminMessage = string.Empty;
+                GoeDynamicStatusManager.Instance.AdminMessage = string.Empty;
                 break;
             case PHASE.REQUEST_COUNT:
-                BriterenDynamicStatusManager.Instance.FriendRequstCount = 0;
+                GoeDynamicStatusManager.Instance.FriendRequstCount = 0;
                 break;
             case PHASE.NEW_INFO_NUM:
-                BriterenDynamicStatusManager.Instance.NewNewsCount = 0;
+                GoeDynamicStatusManager.Instance.NewNewsCount = 0;
                 break;
         }
         UpdateMask(false);
@@ -2854,13 +2854,13 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startDrawLimitStageUsed()
     {
         PopUpPhase = PHASE.DRAW_LIMIT_USED;
-        LimitStageUsedTimeLabel03.text = BriterenUserStatusManager.Instance.GetLimitStageUsedTime().ToString() + BriterenDataTableManager.Instance.GetText(2002109);
-        LimitStageUsedTimeLabel05.text = BriterenUserStatusManager.Instance.GetLimitSTagePenaltyTime().ToString() + BriterenDataTableManager.Instance.GetText(2002111);
+        LimitStageUsedTimeLabel03.text = GoeUserStatusManager.Instance.GetLimitStageUsedTime().ToString() + GoeDataTableManager.Instance.GetText(2002109);
+        LimitStageUsedTimeLabel05.text = GoeUserStatusManager.Instance.GetLimitSTagePenaltyTime().ToString() + GoeDataTableManager.Instance.GetText(2002111);
         LimitStageUsedTimeTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
         DrawLimitStageUsedTime = false;
-        BriterenUserStatusManager.Instance.SetLimitStageTime(0, 0);
+        GoeUserStatusManager.Instance.SetLimitStageTime(0, 0);
     }
 
     public void TapUsedOkButton()
@@ -2892,8 +2892,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         bool flag = false;
         bool flag2 = false;
         bool flag3 = false;
-        text = BriterenDataTableManager.Instance.GetText(2002101) + "\n";
-        foreach (BriterenSlotInfo briterenSlotInfo in PremiumSlotLimitTime)
+        text = GoeDataTableManager.Instance.GetText(2002101) + "\n";
+        foreach (GoeSlotInfo briterenSlotInfo in PremiumSlotLimitTime)
         {
             if (!string.IsNullOrEmpty(briterenSlotInfo.SlotName))
             {
@@ -2902,7 +2902,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     if (!flag)
                     {
                         flag = true;
-                        text += BriterenDataTableManager.Instance.GetText(2002102);
+                        text += GoeDataTableManager.Instance.GetText(2002102);
                         text += "\n";
                     }
                 }
@@ -2911,22 +2911,22 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     if (!flag2)
                     {
                         flag2 = true;
-                        text += BriterenDataTableManager.Instance.GetText(2002103);
+                        text += GoeDataTableManager.Instance.GetText(2002103);
                         text += "\n";
                     }
                 }
                 else if (!flag3)
                 {
                     flag3 = true;
-                    text += BriterenDataTableManager.Instance.GetText(2002104);
+                    text += GoeDataTableManager.Instance.GetText(2002104);
                     text += "\n";
                 }
                 text += briterenSlotInfo.SlotName;
                 text += "[ffaa00]";
-                string text2 = BriterenDataTableManager.Instance.GetText(4000166);
+                string text2 = GoeDataTableManager.Instance.GetText(4000166);
                 int num = briterenSlotInfo.LimitTime / 60 / 60 + 1;
                 text += text2.Replace("%d", num.ToString());
-                text += BriterenDataTableManager.Instance.GetText(2002116);
+                text += GoeDataTableManager.Instance.GetText(2002116);
             }
         }
         SlotInfoPopUpText.text = text;
@@ -2956,7 +2956,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startFirstBillingInfo()
     {
         DrawFirstBillingCampaignInfo = false;
-        BriterenUserStatusManager.Instance.SetFirstBillingCampaignInfo(1);
+        GoeUserStatusManager.Instance.SetFirstBillingCampaignInfo(1);
         PopUpPhase = PHASE.FIRST_BILLING_INFO;
         FirstBillingCampaignInfoPopUpTween.Play(true);
         UpdateMask(true);
@@ -2992,7 +2992,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startTicketTutorial()
     {
         PopUpPhase = PHASE.TICKET_TUTORIAL;
-        FirstBillingCampaignInfoPopUp.SetUp(BriterenFirstBillingCampaignInfoPopUp.INFO_TYPE.TUTORIAL);
+        FirstBillingCampaignInfoPopUp.SetUp(GoeFirstBillingCampaignInfoPopUp.INFO_TYPE.TUTORIAL);
         FirstBillingCampaignInfoPopUpTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
@@ -3001,15 +3001,15 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startGetRedTicket()
     {
         PopUpPhase = PHASE.GET_RED_TICKET;
-        BriterenDynamicStatusManager.Instance.GetBattleRedTicket = false;
-        DrawBonusPopUp(BriterenBonusPopUp.BONUS_TYPE.CHARGED);
+        GoeDynamicStatusManager.Instance.GetBattleRedTicket = false;
+        DrawBonusPopUp(GoeBonusPopUp.BONUS_TYPE.CHARGED);
     }
 
     private void startGetFreeTicket()
     {
         PopUpPhase = PHASE.GET_FREE_TICKET;
-        BriterenDynamicStatusManager.Instance.GetBattleFreeTicket = false;
-        DrawBonusPopUp(BriterenBonusPopUp.BONUS_TYPE.FREE);
+        GoeDynamicStatusManager.Instance.GetBattleFreeTicket = false;
+        DrawBonusPopUp(GoeBonusPopUp.BONUS_TYPE.FREE);
     }
 
     /// <summary>
@@ -3018,10 +3018,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startGetTutorialsBonus()
     {
         PopUpPhase = PHASE.TUTORIALS_BONUS;
-        DrawBonusPopUp(BriterenBonusPopUp.BONUS_TYPE.TUTORIALS);
-        if (BriterenUserStatusManager.Instance.GetTutorialsBonusEffect() == 0)
+        DrawBonusPopUp(GoeBonusPopUp.BONUS_TYPE.TUTORIALS);
+        if (GoeUserStatusManager.Instance.GetTutorialsBonusEffect() == 0)
         {
-            BriterenUserStatusManager.Instance.SetTutorialsBonusEffect();
+            GoeUserStatusManager.Instance.SetTutorialsBonusEffect();
             UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(ticketGetPerformPrefab) as UnityEngine.GameObject;
             gameObject.transform.parent = base.transform;
             gameObject.transform.localPosition = UnityEngine.Vector3.zero;
@@ -3041,7 +3041,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         changeStageSelectState(PHASE.TUTORIALS_BONUS);
     }
 
-    private void DrawBonusPopUp(BriterenBonusPopUp.BONUS_TYPE _type)
+    private void DrawBonusPopUp(GoeBonusPopUp.BONUS_TYPE _type)
     {
         BonusPopUp.SetUp(_type);
         BonusPopUpTween.Play(true);
@@ -3076,7 +3076,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startLimitCheck()
     {
         PopUpPhase = PHASE.LIMIT_CHECK;
-        FirstBillingCampaignInfoPopUp.SetUp(BriterenFirstBillingCampaignInfoPopUp.INFO_TYPE.LIMIT_STAGE);
+        FirstBillingCampaignInfoPopUp.SetUp(GoeFirstBillingCampaignInfoPopUp.INFO_TYPE.LIMIT_STAGE);
         FirstBillingCampaignInfoPopUpTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
@@ -3099,8 +3099,8 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         yield return new WaitForSeconds(0.51f);
         UIScr.UpdateAllButtonState(true);
         bool gotoLevelBase = true;
-        BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
-        int intVal = BriterenDynamicStatusManager.Instance.SelectStageID;
+        GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
+        int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
         if (tableData.ContainsId(intVal) && tableData.ContainsKey("need_npc_id"))
         {
             int intFromId = tableData.GetIntFromId(intVal, "need_npc_id");
@@ -3171,17 +3171,17 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (EventStageisSecond)
         {
-            if (BriterenDynamicStatusManager.Instance.NeedEventStageTicketNum > BriterenUserStatusManager.Instance.getTicket(true))
+            if (GoeDynamicStatusManager.Instance.NeedEventStageTicketNum > GoeUserStatusManager.Instance.getTicket(true))
             {
                 CallBack.CallBack cb = new CallBack.CallBack(CloseNeedCoinError);
-                BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000066, null);
+                GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000066, null);
                 return;
             }
         }
-        else if ((long)StageNeedCoin > BriterenUserStatusManager.Instance.GetGold())
+        else if ((long)StageNeedCoin > GoeUserStatusManager.Instance.GetGold())
         {
             CallBack.CallBack cb2 = new CallBack.CallBack(CloseNeedCoinError);
-            BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000017, null);
+            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000017, null);
             return;
         }
         PopUpPhase = PHASE.NONE;
@@ -3195,15 +3195,15 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void gotoHelperListNPC()
     {
-        BriterenInventoryInfo itemInfo = BriterenUserStatusManager.Instance.GetItemInfo(StageNeedNPC);
+        GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(StageNeedNPC);
         if (itemInfo == null)
         {
             CallBack.CallBack cb = new CallBack.CallBack(CloseNeedNPCError);
-            BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000058, null);
+            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000058, null);
             return;
         }
         bool flag = false;
-        BriterenCharacterInfo playerCharacterInfo = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo();
+        GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
         for (int i = 0; i < playerCharacterInfo.partyNpcIds.Length; i++)
         {
             if (playerCharacterInfo.partyNpcIds[i] == StageNeedNPC)
@@ -3214,7 +3214,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         if (!flag)
         {
             CallBack.CallBack cb2 = new CallBack.CallBack(CloseNeedNPCError);
-            BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000058, null);
+            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000058, null);
             return;
         }
         PopUpPhase = PHASE.NONE;
@@ -3226,7 +3226,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
 
     private void CloseNeedCoinError(NorvaLix.CallBackType Type)
     {
-        BriterenPopUpManager.Instance.RemoveDialog();
+        GoePopUpManager.Instance.RemoveDialog();
         PopUpPhase = PHASE.NONE;
         UpdateMask(false);
         NeedCoinPopUpTween.Play(false);
@@ -3244,7 +3244,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
 
     private void CloseNeedNPCError(NorvaLix.CallBackType Type)
     {
-        BriterenPopUpManager.Instance.RemoveDialog();
+        GoePopUpManager.Instance.RemoveDialog();
         PopUpPhase = PHASE.NONE;
         DrawNeedNPCPopup = false;
         UpdateMask(false);
@@ -3346,7 +3346,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void startDrawCollabo()
     {
         PopUpPhase = PHASE.COLLABORATION;
-        CollaborationPopUp.UpdatePopUp(BriterenDynamicStatusManager.Instance.SelectStageID);
+        CollaborationPopUp.UpdatePopUp(GoeDynamicStatusManager.Instance.SelectStageID);
     }
 
     public void CloseDrawCollabo()
@@ -3366,7 +3366,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         PopUpPhase = PHASE.OPEN_RANK6;
         penRank6Tween.Play(true);
         UpdateMask(true);
-        BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.RANK6;
+        GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.RANK6;
     }
 
     public void startCloseRank6()
@@ -3374,20 +3374,20 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         PopUpPhase = PHASE.NONE;
         penRank6Tween.Play(false);
         UpdateMask(false);
-        BriterenUserStatusManager.Instance.SetTechnicalBattleOoenNotice((int)TechnicalBattleOoenNoticeList[0]);
+        GoeUserStatusManager.Instance.SetTechnicalBattleOoenNotice((int)TechnicalBattleOoenNoticeList[0]);
         // Entries below StartEventStageID are area numbers, mapped to their first stage: area 3
         // gives 301. Event entries are used as they are. Both open at level 5.
-        if ((int)TechnicalBattleOoenNoticeList[0] < BriterenUserStatusManager.Instance.StartEventStageID)
+        if ((int)TechnicalBattleOoenNoticeList[0] < GoeUserStatusManager.Instance.StartEventStageID)
         {
-            BriterenDynamicStatusManager.Instance.SelectStageID = (int)TechnicalBattleOoenNoticeList[0] * 100 + 1;
-            BriterenDynamicStatusManager.Instance.SelectStageLV = 5;
+            GoeDynamicStatusManager.Instance.SelectStageID = (int)TechnicalBattleOoenNoticeList[0] * 100 + 1;
+            GoeDynamicStatusManager.Instance.SelectStageLV = 5;
         }
         else
         {
-            BriterenDynamicStatusManager.Instance.SelectStageID = (int)TechnicalBattleOoenNoticeList[0];
-            BriterenDynamicStatusManager.Instance.SelectStageLV = 5;
+            GoeDynamicStatusManager.Instance.SelectStageID = (int)TechnicalBattleOoenNoticeList[0];
+            GoeDynamicStatusManager.Instance.SelectStageLV = 5;
         }
-        BriterenUserStatusManager.Instance.SetSelectStageID(BriterenDynamicStatusManager.Instance.SelectStageID);
+        GoeUserStatusManager.Instance.SetSelectStageID(GoeDynamicStatusManager.Instance.SelectStageID);
         StartCoroutine(WaitCloseRank6Notic());
     }
 
@@ -3412,7 +3412,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         UIScr.UpdateDragStageState(false);
         int num = 0;
         int n;
-        if (ListStageType == BriterenStageSelectList.STAGE_TYPE.WEAK)
+        if (ListStageType == GoeStageSelectList.STAGE_TYPE.WEAK)
         {
             n = WeakStageWeak;
         }
@@ -3420,7 +3420,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             n = LimitStageWeak;
         }
-        if (ListStageType == BriterenStageSelectList.STAGE_TYPE.WEAK)
+        if (ListStageType == GoeStageSelectList.STAGE_TYPE.WEAK)
         {
             switch (n)
             {
@@ -3530,7 +3530,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void TapMenuOpenButton()
     {
-        if (BriterenUserStatusManager.Instance.GetLevel() < 3)
+        if (GoeUserStatusManager.Instance.GetLevel() < 3)
         {
             UnityEngine.Debug.LogWarning("TapMenuOpenButton() don't player level 3!");
             return;
@@ -3583,49 +3583,49 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         switch (name)
         {
             case "Friend":
-                ChangeMenuButtonDraw(BriterenStageSelectUI.MENU_TYPE.FRIEND);
+                ChangeMenuButtonDraw(GoeStageSelectUI.MENU_TYPE.FRIEND);
                 return;
             case "Member":
-                ChangeMenuButtonDraw(BriterenStageSelectUI.MENU_TYPE.MEMBER);
+                ChangeMenuButtonDraw(GoeStageSelectUI.MENU_TYPE.MEMBER);
                 return;
             case "Slot":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.SLOT));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.SLOT));
                 break;
             case "Other":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.OTHER));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.OTHER));
                 break;
             case "Info":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.INFOLIST));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.INFOLIST));
                 break;
             case "Ranking":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.RANKING));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.RANKING));
                 break;
             case "EquipUpGrade":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.EQUIP));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.EQUIP));
                 break;
             case "Party":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.MEMBER_CHANGE));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.MEMBER_CHANGE));
                 break;
             case "Quest":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.QUEST));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.QUEST));
                 break;
             case "MemberUpGrade":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.MEMBER_UPGRADE));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.MEMBER_UPGRADE));
                 break;
             case "FriendList":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.FRIEND_LIST));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.FRIEND_LIST));
                 break;
             case "AddFriend":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.ADD_FRIEND));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.ADD_FRIEND));
                 break;
             case "Profile":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.PROFILE));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.PROFILE));
                 break;
             case "ItemSell":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.ITEMSELL));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.ITEMSELL));
                 break;
             case "Ticket":
-                this.StartCoroutine(ChangeAddingScene(BriterenSceneManager.SCENE.TICKET));
+                this.StartCoroutine(ChangeAddingScene(GoeSceneManager.SCENE.TICKET));
                 break;
             case "FriendInfo":
                 DrawFriendStatus();
@@ -3636,11 +3636,11 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         UpdatePopUpCollider(false);
         UIScr.UpdateMenuButtonState(false);
         UIScr.UpdateDragStageState(false);
-        PartyVerification.UpdateButtonState(false, BriterenDynamicStatusManager.Instance.FadeTime);
+        PartyVerification.UpdateButtonState(false, GoeDynamicStatusManager.Instance.FadeTime);
         BackButtonCollider.enabled = false;
         // Map objects are hidden once the fade is finished, so they do not vanish on screen.
-        base.Invoke("EraseStageSelectObject", BriterenDynamicStatusManager.Instance.FadeTime);
-        BriterenAdMobManager.Instance.HideBunner();
+        base.Invoke("EraseStageSelectObject", GoeDynamicStatusManager.Instance.FadeTime);
+        GoeAdMobManager.Instance.HideBunner();
     }
 
     /// <summary>
@@ -3654,17 +3654,17 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         string name = _name;
         if (name != null && name == "MemberUpGrade")
         {
-            if (BriterenUserStatusManager.Instance.GetLevel() < (int)BriterenDynamicStatusManager.Instance.DrawNPCUpGradeLevel)
+            if (GoeUserStatusManager.Instance.GetLevel() < (int)GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel)
             {
                 flag = true;
-                arrayList.Add(BriterenDynamicStatusManager.Instance.DrawNPCUpGradeLevel);
+                arrayList.Add(GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel);
                 intVal = 20000039;
             }
         }
         if (flag)
         {
             CallBack.CallBack cb = new CallBack.CallBack(LVisnotEnough);
-            BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, intVal, arrayList);
+            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, intVal, arrayList);
             return false;
         }
         return true;
@@ -3672,7 +3672,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
 
     private void LVisnotEnough(NorvaLix.CallBackType Type)
     {
-        BriterenPopUpManager.Instance.RemoveDialog();
+        GoePopUpManager.Instance.RemoveDialog();
         UIScr.UpdateMenuButtonState(true);
         UIScr.UpdateDragStageState(true);
         UpdateMask(false);
@@ -3694,7 +3694,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             OldPhase = StagePhase;
             FriendStatus.transform.parent = base.transform;
             FriendStatus.transform.localScale = UnityEngine.Vector3.one;
-            BriterenFrinedStatus component = FriendStatus.GetComponent<BriterenFrinedStatus>();
+            GoeFrinedStatus component = FriendStatus.GetComponent<GoeFrinedStatus>();
             component.StartDrawFriendStatus(cd, base.transform, "EraseFriendStatus", new UnityEngine.Vector3(0f, 0f, -700f));
         }
     }
@@ -3713,7 +3713,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         FriendStatus = null;
         SetChildPanelState(true);
         StageIcon.UpdateBasePanel(true);
-        BriterenSceneManager.Instance.StageSelectBG.enabled = true;
+        GoeSceneManager.Instance.StageSelectBG.enabled = true;
         CharaIcon.gameObject.SetActiveRecursively(true);
         PartyVerification.ResetPanel();
         UIScr.UpdateMenuPanel();
@@ -3752,7 +3752,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         UIScr.ButtonList[UIScr.MenuButtonIndex].enabled = true;
         UIScr.ButtonList[UIScr.TickeBtuttonIndex].enabled = true;
         HelperCamera.active = true;
-        if (BriterenOptionSettings.Instance.GetOptionRSS())
+        if (GoeOptionSettings.Instance.GetOptionRSS())
         {
             UIScr.UpdateRSSState(true);
             UIScr.StartRSS();
@@ -3768,7 +3768,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         }
     }
 
-    private void ChangeMenuButtonDraw(BriterenStageSelectUI.MENU_TYPE _type)
+    private void ChangeMenuButtonDraw(GoeStageSelectUI.MENU_TYPE _type)
     {
         MenuType = _type;
         UIScr.StartMenuButtonTween(_type);
@@ -3779,12 +3779,12 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// <summary>
     /// Waits 0.2 s past the fade so the screen is fully black before the anchors move.
     /// </summary>
-    private IEnumerator ChangeAddingScene(BriterenSceneManager.SCENE Scene)
+    private IEnumerator ChangeAddingScene(GoeSceneManager.SCENE Scene)
     {
         FadeInOut = true;
-        yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime + 0.2f));
+        yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime + 0.2f));
         UpdateAnchorPos(false);
-        BriterenSceneManager.Instance.AddingScene(Scene);
+        GoeSceneManager.Instance.AddingScene(Scene);
         yield break;
     }
 
@@ -3830,7 +3830,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 briterenAvatar2.gameObject.SetActiveRecursively(false);
             }
         }
-        BriterenSceneManager.Instance.StageSelectBG.enabled = false;
+        GoeSceneManager.Instance.StageSelectBG.enabled = false;
         UpdateStageObjectState(false);
         CharaIcon.gameObject.SetActiveRecursively(false);
         UIScr.EraseTutorials();
@@ -4022,28 +4022,28 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         EventStageisSecond = false;
         StageNeedNPC = -1;
-        BriterenDynamicStatusManager.Instance.SelectStageWeek = -1;
-        BriterenDynamicStatusManager.Instance.SelectStageRatioEnt = 0;
-        BriterenDynamicStatusManager.Instance.SelectStageRatioCoin = 100;
+        GoeDynamicStatusManager.Instance.SelectStageWeek = -1;
+        GoeDynamicStatusManager.Instance.SelectStageRatioEnt = 0;
+        GoeDynamicStatusManager.Instance.SelectStageRatioCoin = 100;
         // Reads .Open straight from the result, so every valid sID must have clear data.
-        if (!BriterenUserStatusManager.Instance.GetStageClearData(sID).Open)
+        if (!GoeUserStatusManager.Instance.GetStageClearData(sID).Open)
         {
             return;
         }
         StageIconBaseMoveController.SetSelectAreaID(sID);
         UIScr.UpdateMenuButtonState(false);
-        BriterenDynamicStatusManager.Instance.SelectStageID = sID;
-        Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+        GoeDynamicStatusManager.Instance.SelectStageID = sID;
+        Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         StageStatusClass.StageStatusStr stageStatusStr = (StageStatusClass.StageStatusStr)hashtable[sID.ToString()];
         if (stageStatusStr != null)
         {
-            BriterenDynamicStatusManager.Instance.SelectStageRatioEnt = stageStatusStr.RatioEnt;
-            BriterenDynamicStatusManager.Instance.SelectStageRatioCoin = stageStatusStr.RatioCoin;
+            GoeDynamicStatusManager.Instance.SelectStageRatioEnt = stageStatusStr.RatioEnt;
+            GoeDynamicStatusManager.Instance.SelectStageRatioCoin = stageStatusStr.RatioCoin;
         }
-        BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[sID.ToString()] as BriterenStageIcon;
+        GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[sID.ToString()] as GoeStageIcon;
         SetModelPos(briterenStageIcon.transform.localPosition);
         changeStageSelectState(PHASE.LEVEL_SELECT);
-        BriterenUserStatusManager.Instance.SetSelectStageID(sID);
+        GoeUserStatusManager.Instance.SetSelectStageID(sID);
         isMVPBossStage = false;
         int num = MVPBossStageID.IndexOf(sID);
         isTreasureShipStage = false;
@@ -4055,32 +4055,32 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             isTreasureShipStage = true;
             int num3 = (int)TreasureEventID[sID];
-            BriterenDynamicStatusManager.Instance.SelectStageID = num3;
-            BriterenDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(num3);
-            BriterenDynamicStatusManager.Instance.SelectStory = string.Empty;
+            GoeDynamicStatusManager.Instance.SelectStageID = num3;
+            GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(num3);
+            GoeDynamicStatusManager.Instance.SelectStory = string.Empty;
         }
         else
         {
-            BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
+            GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
             if (tableData.ContainsId(sID))
             {
                 if (tableData.GetStringFromId(sID, "story_before") != "none")
                 {
-                    BriterenDynamicStatusManager.Instance.SelectStory = tableData.GetStringFromId(sID, "story_before");
-                    BriterenDynamicStatusManager.Instance.isAfterBattle = false;
+                    GoeDynamicStatusManager.Instance.SelectStory = tableData.GetStringFromId(sID, "story_before");
+                    GoeDynamicStatusManager.Instance.isAfterBattle = false;
                 }
                 else
                 {
-                    BriterenDynamicStatusManager.Instance.SelectStory = string.Empty;
+                    GoeDynamicStatusManager.Instance.SelectStory = string.Empty;
                 }
             }
             if (EventStageID.IndexOf(sID) == -1 && WeakStageIDList.IndexOf(sID) == -1 && LimitStageIDList.IndexOf(sID) == -1)
             {
-                BriterenDynamicStatusManager.Instance.SelectBattleType = BriterenDynamicStatusManager.BattleType.NormalBattle;
+                GoeDynamicStatusManager.Instance.SelectBattleType = GoeDynamicStatusManager.BattleType.NormalBattle;
             }
             else
             {
-                BriterenDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(sID);
+                GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(sID);
             }
         }
         UpdateLevelBase();
@@ -4116,20 +4116,20 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             return;
         }
-        BriterenDynamicStatusManager.Instance.SelectStageWeek = -1;
-        BriterenDynamicStatusManager.Instance.SelectStageRatioEnt = 0;
-        BriterenDynamicStatusManager.Instance.SelectStageRatioCoin = 100;
+        GoeDynamicStatusManager.Instance.SelectStageWeek = -1;
+        GoeDynamicStatusManager.Instance.SelectStageRatioEnt = 0;
+        GoeDynamicStatusManager.Instance.SelectStageRatioCoin = 100;
         if (MenuState == MENU_STATE.CLOSE && StagePhase >= PHASE.INIT && StagePhase < PHASE.FIRST_OPEN_STAGE && HelpState == MENU_STATE.CLOSE)
         {
             if (SelectStageID == WeakButtonID || SelectStageID == LimitButtonID)
             {
                 if (SelectStageID == WeakButtonID)
                 {
-                    ListStageType = BriterenStageSelectList.STAGE_TYPE.WEAK;
+                    ListStageType = GoeStageSelectList.STAGE_TYPE.WEAK;
                 }
                 else
                 {
-                    ListStageType = BriterenStageSelectList.STAGE_TYPE.LIMIT;
+                    ListStageType = GoeStageSelectList.STAGE_TYPE.LIMIT;
                 }
                 changeStageSelectState(PHASE.STAGE_SELECT_LIST);
                 int num;
@@ -4144,7 +4144,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[num];
                 if (gameObject != null)
                 {
-                    BriterenStageIcon component = gameObject.GetComponent<BriterenStageIcon>();
+                    GoeStageIcon component = gameObject.GetComponent<GoeStageIcon>();
                     if (component != null && component.StandPoint != null)
                     {
                         SetModelPos(gameObject.transform.localPosition + component.StandPoint.transform.localPosition);
@@ -4158,10 +4158,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 {
                     SetModelPos(UnityEngine.Vector3.zero);
                 }
-                BriterenUserStatusManager.Instance.SetSelectStageID(num);
+                GoeUserStatusManager.Instance.SetSelectStageID(num);
                 return;
             }
-            ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+            ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
             Hashtable hashtable = null;
             foreach (object obj in stageEventData)
             {
@@ -4179,10 +4179,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 if (num3 <= 0)
                 {
                     CallBack.CallBack cb = new CallBack.CallBack(LVisnotEnough);
-                    BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000080, null);
+                    GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000080, null);
                     return;
                 }
-                BriterenDynamicStatusManager.Instance.SelectStageWeek = (int)hashtable["weekday"];
+                GoeDynamicStatusManager.Instance.SelectStageWeek = (int)hashtable["weekday"];
             }
             StageIconBaseMoveController.TapHitArea();
             StageIconBaseMoveController.TapScreen = false;
@@ -4199,21 +4199,21 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         EventStageisSecond = false;
         StageNeedNPC = -1;
         UIScr.UpdateMenuButtonState(false);
-        BriterenDynamicStatusManager.Instance.SelectStageID = sID;
-        Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+        GoeDynamicStatusManager.Instance.SelectStageID = sID;
+        Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         StageStatusClass.StageStatusStr stageStatusStr = (StageStatusClass.StageStatusStr)hashtable[sID.ToString()];
         if (stageStatusStr != null)
         {
-            BriterenDynamicStatusManager.Instance.SelectStageRatioEnt = stageStatusStr.RatioEnt;
-            BriterenDynamicStatusManager.Instance.SelectStageRatioCoin = stageStatusStr.RatioCoin;
+            GoeDynamicStatusManager.Instance.SelectStageRatioEnt = stageStatusStr.RatioEnt;
+            GoeDynamicStatusManager.Instance.SelectStageRatioCoin = stageStatusStr.RatioCoin;
         }
-        BriterenUserStatusManager.Instance.SetSelectStageID(sID);
+        GoeUserStatusManager.Instance.SetSelectStageID(sID);
         if (!NotUpdateModelPos)
         {
             UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[sID];
             if (gameObject != null)
             {
-                BriterenStageIcon component = gameObject.GetComponent<BriterenStageIcon>();
+                GoeStageIcon component = gameObject.GetComponent<GoeStageIcon>();
                 if (component != null)
                 {
                     if (component.StandPoint != null)
@@ -4240,32 +4240,32 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             NotUpdateModelPos = false;
         }
         changeStageSelectState(PHASE.LEVEL_SELECT);
-        BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
+        GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
         if (tableData.ContainsId(sID))
         {
             if (tableData.GetStringFromId(sID, "story_before") != "none")
             {
-                BriterenDynamicStatusManager.Instance.SelectStory = tableData.GetStringFromId(sID, "story_before");
-                BriterenDynamicStatusManager.Instance.isAfterBattle = false;
+                GoeDynamicStatusManager.Instance.SelectStory = tableData.GetStringFromId(sID, "story_before");
+                GoeDynamicStatusManager.Instance.isAfterBattle = false;
             }
             else
             {
-                BriterenDynamicStatusManager.Instance.SelectStory = string.Empty;
+                GoeDynamicStatusManager.Instance.SelectStory = string.Empty;
             }
         }
         if (EventStageID.IndexOf(sID) == -1 && WeakStageIDList.IndexOf(sID) == -1 && LimitStageIDList.IndexOf(sID) == -1)
         {
-            BriterenDynamicStatusManager.Instance.SelectBattleType = BriterenDynamicStatusManager.BattleType.NormalBattle;
+            GoeDynamicStatusManager.Instance.SelectBattleType = GoeDynamicStatusManager.BattleType.NormalBattle;
         }
         else
         {
-            BriterenDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(sID);
+            GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(sID);
         }
         bool flag = true;
-        int intVal = BriterenDynamicStatusManager.Instance.SelectStageID;
+        int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
         if (tableData.ContainsId(intVal))
         {
-            ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+            ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
             Hashtable hashtable2 = null;
             foreach (object obj in stageEventData)
             {
@@ -4305,10 +4305,10 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// <summary>
     /// Defaults to EventStage. Types 4, 3, 5 and 13 map to special battle types.
     /// </summary>
-    private BriterenDynamicStatusManager.BattleType GetEventStageType(int sID)
+    private GoeDynamicStatusManager.BattleType GetEventStageType(int sID)
     {
-        BriterenDynamicStatusManager.BattleType result = BriterenDynamicStatusManager.BattleType.EventStage;
-        ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+        GoeDynamicStatusManager.BattleType result = GoeDynamicStatusManager.BattleType.EventStage;
+        ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
         foreach (object obj in stageEventData)
         {
             Hashtable hashtable = (Hashtable)obj;
@@ -4318,19 +4318,19 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                 int num2 = (int)hashtable["event_type"];
                 if (num2 == 4)
                 {
-                    result = BriterenDynamicStatusManager.BattleType.Guerrilla;
+                    result = GoeDynamicStatusManager.BattleType.Guerrilla;
                 }
                 else if (num2 == 3)
                 {
-                    result = BriterenDynamicStatusManager.BattleType.TreasureShip;
+                    result = GoeDynamicStatusManager.BattleType.TreasureShip;
                 }
                 else if (num2 == 5)
                 {
-                    result = BriterenDynamicStatusManager.BattleType.ExTreasureShip;
+                    result = GoeDynamicStatusManager.BattleType.ExTreasureShip;
                 }
                 else if (num2 == 13)
                 {
-                    result = BriterenDynamicStatusManager.BattleType.ChaseTreasureShip;
+                    result = GoeDynamicStatusManager.BattleType.ChaseTreasureShip;
                 }
                 break;
             }
@@ -4350,7 +4350,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     {
         if (!isMVPBossStage && !isTreasureShipStage)
         {
-            BriterenDynamicStatusManager.Instance.SelectStageLV = 1;
+            GoeDynamicStatusManager.Instance.SelectStageLV = 1;
             MoveLevelBase = true;
             UIScr.UpdateLevelBase();
             if (LevelState == MENU_STATE.CLOSE)
@@ -4390,7 +4390,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         WindowType = WINDOW_TYPE.PARTY;
         changeStageSelectState(PHASE.PARTY_INFO);
         PartyVerification.SetPartyData(SelectBackerScr.SelectFriendData);
-        BriterenDynamicStatusManager.Instance.SelectFriendData = SelectBackerScr.SelectFriendData;
+        GoeDynamicStatusManager.Instance.SelectFriendData = SelectBackerScr.SelectFriendData;
         BattlePlanTween.from = new UnityEngine.Vector3(-1512f, 0f, 0f);
         BattlePlanTween.to = new UnityEngine.Vector3(-3024f, 0f, 0f);
         BattlePlanTween.Reset();
@@ -4403,18 +4403,18 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     /// </summary>
     public void TapKickButton()
     {
-        BriterenDeckInfo selectDeck = PartyVerification.GetSelectDeck();
+        GoeDeckInfo selectDeck = PartyVerification.GetSelectDeck();
         int[] npcIDs = selectDeck.NpcIDs;
         if (npcIDs[0] <= 0 || npcIDs[1] <= 0 || npcIDs[2] <= 0 || npcIDs[3] <= 0)
         {
             CallBack.CallBack cb = new CallBack.CallBack(LVisnotEnough);
-            BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000075, null);
+            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000075, null);
             return;
         }
         if (StageNeedNPC != -1)
         {
             bool flag = false;
-            BriterenDeckInfo deckInfo = BriterenUserStatusManager.Instance.GetDeckInfo(PartyVerification.NowIndex);
+            GoeDeckInfo deckInfo = GoeUserStatusManager.Instance.GetDeckInfo(PartyVerification.NowIndex);
             for (int i = 0; i < deckInfo.NpcIDs.Length; i++)
             {
                 if (deckInfo.NpcIDs[i] == StageNeedNPC)
@@ -4425,7 +4425,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             if (!flag)
             {
                 CallBack.CallBack cb2 = new CallBack.CallBack(LVisnotEnough);
-                BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000058, null);
+                GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000058, null);
                 return;
             }
         }
@@ -4439,7 +4439,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             return;
         }
         PopUpPhase = PHASE.NONE;
-        BriterenDynamicStatusManager.Instance.DrawLoginBonus = 0;
+        GoeDynamicStatusManager.Instance.DrawLoginBonus = 0;
         LoginBonusTween.Play(false);
         UpdateMask(false);
         StartCoroutine(WaitEraseLoginBonus());
@@ -4467,37 +4467,37 @@ public class BriterenStageSelect : BriterenStageSelectVariable
     private void TapStageStartButton(string ID)
     {
         int num = int.Parse(ID.Replace("LevelBase", string.Empty));
-        BriterenDynamicStatusManager.Instance.SelectStageLV = num;
+        GoeDynamicStatusManager.Instance.SelectStageLV = num;
         if (num != 1)
         {
-            BriterenDynamicStatusManager.Instance.SelectStory = string.Empty;
+            GoeDynamicStatusManager.Instance.SelectStory = string.Empty;
         }
-        BriterenDynamicStatusManager.Instance.eventStagePrice = 0L;
+        GoeDynamicStatusManager.Instance.eventStagePrice = 0L;
         LevelState = MENU_STATE.CLOSE;
         UIScr.CloseLevelBase();
         bool flag = true;
-        BriterenTableData tableData = BriterenDataTableManager.Instance.GetTableData("stagedatas");
-        int intVal = BriterenDynamicStatusManager.Instance.SelectStageID;
+        GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
+        int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
         if (tableData.ContainsId(intVal))
         {
             string col = "need_coin_rank" + num.ToString();
             if (tableData.ContainsKey(col))
             {
                 int intFromId = tableData.GetIntFromId(intVal, col);
-                StageStatusClass.StageStatusStr stageClearData = BriterenUserStatusManager.Instance.GetStageClearData(BriterenDynamicStatusManager.Instance.SelectStageID);
+                StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(GoeDynamicStatusManager.Instance.SelectStageID);
                 if (stageClearData != null && stageClearData.RatioEnt != 0)
                 {
                     intFromId -= intFromId * stageClearData.RatioEnt / 100;
                 }
                 if (intFromId != 0)
                 {
-                    ArrayList stageEventData = BriterenDynamicStatusManager.Instance.StageEventData;
+                    ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
                     foreach (object obj in stageEventData)
                     {
                         Hashtable hashtable = (Hashtable)obj;
                         int num2 = (int)hashtable["stage_id"];
                         int num3 = (int)hashtable["event_type"];
-                        if (num2 == BriterenDynamicStatusManager.Instance.SelectStageID)
+                        if (num2 == GoeDynamicStatusManager.Instance.SelectStageID)
                         {
                             if (num3 == 4 && hashtable.ContainsKey("second_time") && (int)hashtable["second_time"] == 1)
                             {
@@ -4508,7 +4508,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
                     }
                     flag = false;
                     UpdateNeedCoinPopUp(intFromId, EventStageisSecond);
-                    BriterenDynamicStatusManager.Instance.eventStagePrice = (long)intFromId;
+                    GoeDynamicStatusManager.Instance.eventStagePrice = (long)intFromId;
                 }
             }
         }
@@ -4531,18 +4531,18 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         SceneMove = true;
         if (EventStageisSecond)
         {
-            BriterenUserStatusManager.Instance.setTicket(true, -1);
+            GoeUserStatusManager.Instance.setTicket(true, -1);
             NorvaLixManager.Instance.EventStageisSecond = true;
         }
         else
         {
             NorvaLixManager.Instance.EventStageisSecond = false;
         }
-        BriterenDynamicStatusManager.Instance.OpenStageID = 0;
+        GoeDynamicStatusManager.Instance.OpenStageID = 0;
         WindowType = WINDOW_TYPE.NONE;
-        BriterenSoundManager2.Instance.StopBgm(0.5f);
-        yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitTipsOut(BriterenDynamicStatusManager.Instance.FadeTime, true));
-        BriterenPopUpManager.Instance.DrawWaitCircle(true);
+        GoeSoundManager2.Instance.StopBgm(0.5f);
+        yield return StartCoroutine(GoeFadeSingleton.Instance.WaitTipsOut(GoeDynamicStatusManager.Instance.FadeTime, true));
+        GoePopUpManager.Instance.DrawWaitCircle(true);
         if (!NorvaLixManager.Instance.CheckBattleInitData())
         {
             yield return StartCoroutine(NorvaLixManager.Instance.StartBattleInitErrorDialog(20000089, true));
@@ -4551,40 +4551,40 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             NorvaLixManager.Instance.UpdateNpcAvatar();
             yield return StartCoroutine(NorvaLixManager.Instance.SendBattlePlanning(null, null));
-            if (BriterenDynamicStatusManager.Instance.BattleData.state != NorvaLixData2.DataState.Success)
+            if (GoeDynamicStatusManager.Instance.BattleData.state != NorvaLixData2.DataState.Success)
             {
                 TapBattlePlanBackButton();
-                BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
+                GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
             }
             else
             {
-                BriterenAvatarManager.Instance.RecycleAvatar("princess");
-                BriterenAvatarManager.Instance.RecycleAvatar("player");
+                GoeAvatarManager.Instance.RecycleAvatar("princess");
+                GoeAvatarManager.Instance.RecycleAvatar("player");
                 if (MVPBossList.Count != 0)
                 {
                     foreach (BriterenAvatar briterenAvatar in MVPBossList.Values)
                     {
-                        BriterenAvatarManager.Instance.RecycleAvatar(briterenAvatar);
+                        GoeAvatarManager.Instance.RecycleAvatar(briterenAvatar);
                     }
                 }
                 if (TreasureShipList.Count != 0)
                 {
                     foreach (BriterenAvatar briterenAvatar2 in TreasureShipList.Values)
                     {
-                        BriterenAvatarManager.Instance.RecycleAvatar(briterenAvatar2);
+                        GoeAvatarManager.Instance.RecycleAvatar(briterenAvatar2);
                     }
                 }
                 PartyVerification.RecycleItemIcon();
-                BriterenDynamicStatusManager.Instance.GotoBattle = true;
-                if (BriterenDynamicStatusManager.Instance.SelectStory.Length == 0)
+                GoeDynamicStatusManager.Instance.GotoBattle = true;
+                if (GoeDynamicStatusManager.Instance.SelectStory.Length == 0)
                 {
-                    BriterenSceneManager.Instance.ChangeScene(BriterenSceneManager.SCENE.BATTLE);
+                    GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.BATTLE);
                 }
                 else
                 {
-                    BriterenSceneManager.Instance.ChangeScene(BriterenSceneManager.SCENE.STORY);
+                    GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.STORY);
                 }
-                BriterenAdMobManager.Instance.HideBunner();
+                GoeAdMobManager.Instance.HideBunner();
             }
         }
         yield break;
@@ -4597,14 +4597,14 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             yield break;
         }
         SceneMove = true;
-        BriterenDynamicStatusManager.Instance.GameStart = true;
-        yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
-        BriterenAvatarManager.Instance.DestroyAllAvatar();
-        BriterenUserStatusManager.Instance.ClearAllData();
-        BriterenDynamicStatusManager.Instance.ClearAllData();
+        GoeDynamicStatusManager.Instance.GameStart = true;
+        yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
+        GoeAvatarManager.Instance.DestroyAllAvatar();
+        GoeUserStatusManager.Instance.ClearAllData();
+        GoeDynamicStatusManager.Instance.ClearAllData();
         PartyVerification.RecycleItemIcon();
         yield return new WaitForEndOfFrame();
-        BriterenSceneManager.Instance.ChangeScene(BriterenSceneManager.SCENE.LOGIN);
+        GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.LOGIN);
         yield break;
     }
 
@@ -4674,7 +4674,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
             if (ResumeTime + 300 < ReturnTime)
             {
                 yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
-                BriterenDynamicStatusManager.Instance.DrawCaptureInformationMark = false;
+                GoeDynamicStatusManager.Instance.DrawCaptureInformationMark = false;
                 if (StagePhase != PHASE.ADD_SCENE)
                 {
                     CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack(FinReGetStageInfo);
@@ -4701,7 +4701,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             foreach (BriterenAvatar ava in TreasureShipList.Values)
             {
-                BriterenAvatarManager.Instance.RecycleAvatar(ava);
+                GoeAvatarManager.Instance.RecycleAvatar(ava);
             }
         }
         if (DstroyEventList.Count != 0)
@@ -4719,11 +4719,11 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         DraeEventInfoMark = false;
         StageIconBaseMoveController.ReSetEventGUI();
         StageIconBaseMoveController.SetAreaGUI(StageIcon, IconBaseTween);
-        Hashtable hashtable = BriterenUserStatusManager.Instance.GetAllStageClearData();
+        Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            BriterenStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as BriterenStageIcon;
-            if (briterenStageIcon != null && stageStatusStr.Open && stageStatusStr.StageID / 100 <= BriterenDynamicStatusManager.Instance.MaxAreaNum)
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
+            if (briterenStageIcon != null && stageStatusStr.Open && stageStatusStr.StageID / 100 <= GoeDynamicStatusManager.Instance.MaxAreaNum)
             {
                 briterenStageIcon.ResetStageBuff();
             }
@@ -4732,7 +4732,7 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         StartCoroutine(CreateEventStageIcon());
         StartCoroutine(WaitCreateEventStageIcon());
         EventStageList.SetUpEventStageList();
-        if (BriterenOptionSettings.Instance.GetOptionRSS())
+        if (GoeOptionSettings.Instance.GetOptionRSS())
         {
             UIScr.InitRSS();
             UIScr.UpdateRSSState(true);
@@ -4750,9 +4750,9 @@ public class BriterenStageSelect : BriterenStageSelectVariable
         {
             yield return new WaitForEndOfFrame();
         }
-        if (BriterenDynamicStatusManager.Instance.FriendRequstCount != 0)
+        if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0)
         {
-            BriterenDynamicStatusManager.Instance.GetBattleFreeTicket = true;
+            GoeDynamicStatusManager.Instance.GetBattleFreeTicket = true;
         }
         CheckNewQuestClear();
         GetClearQuestIDList();

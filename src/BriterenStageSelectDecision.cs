@@ -8,7 +8,7 @@ using System.Collections.Generic;
 public class BriterenStageSelectDecision : MonoBehaviour {
 
 	/// <summary>ステージセレクトマネージャースクリプト</summary>
-	public BriterenStageSelectManager	sManager = null;
+	public GoeStageSelectManager	sManager = null;
 
 	/// <summary>
 	/// Stageselect演出処理(アイテム錬成クリア処理：ガチャ処理：称号クリア処理)
@@ -20,38 +20,38 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		}
 
 		/// ログインボーナス演出
-		if(BriterenDynamicStatusManager.Instance.DrawLoginBonus == 1 && !sManager.sTutorialManager.IsTutorial) {
+		if(GoeDynamicStatusManager.Instance.DrawLoginBonus == 1 && !sManager.sTutorialManager.IsTutorial) {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.LOGIN_BONUS);
 		}
-		else if(BriterenDynamicStatusManager.Instance.DrawLoginBonus == 1 && sManager.sTutorialManager.IsTutorial) {
-			BriterenDynamicStatusManager.Instance.AfterLoginBonus = true;
+		else if(GoeDynamicStatusManager.Instance.DrawLoginBonus == 1 && sManager.sTutorialManager.IsTutorial) {
+			GoeDynamicStatusManager.Instance.AfterLoginBonus = true;
 		}
 
 		/// フレンド申請演出処理
-		if(BriterenDynamicStatusManager.Instance.FriendRequstCount != 0 && !sManager.sTutorialManager.IsTutorial) {
+		if(GoeDynamicStatusManager.Instance.FriendRequstCount != 0 && !sManager.sTutorialManager.IsTutorial) {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.REQUEST_COUNT);
 		}
 
 		/// お知らせ通知
-		if(BriterenDynamicStatusManager.Instance.NewNewsCount != 0) {
-			sManager.NewInfoNum = BriterenDynamicStatusManager.Instance.NewNewsCount;
+		if(GoeDynamicStatusManager.Instance.NewNewsCount != 0) {
+			sManager.NewInfoNum = GoeDynamicStatusManager.Instance.NewNewsCount;
 			if(!sManager.sTutorialManager.IsTutorial) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.NEW_INFO_NUM);
 			}
 			else if(sManager.sTutorialManager.IsTutorial) {
-				BriterenDynamicStatusManager.Instance.AfterInfoNum = true;
+				GoeDynamicStatusManager.Instance.AfterInfoNum = true;
 			}
 		}
 
 		/// 称号クリア処理
-		if(BriterenDynamicStatusManager.Instance.ClearAchievementList.Count != 0) {
-			int count = BriterenDynamicStatusManager.Instance.ClearAchievementList.Count;
+		if(GoeDynamicStatusManager.Instance.ClearAchievementList.Count != 0) {
+			int count = GoeDynamicStatusManager.Instance.ClearAchievementList.Count;
 			for (int i = 0; i < count; i++) {
-				BriterenAcievementSalariesClass clearAchievement = (BriterenAcievementSalariesClass) BriterenDynamicStatusManager.Instance.ClearAchievementList[i];
+				GoeAcievementSalariesClass clearAchievement = (GoeAcievementSalariesClass) GoeDynamicStatusManager.Instance.ClearAchievementList[i];
 
-				if (BriterenDynamicStatusManager.Instance.ClearAchievementIDList.IndexOf (clearAchievement.AcievementID) == -1) {
+				if (GoeDynamicStatusManager.Instance.ClearAchievementIDList.IndexOf (clearAchievement.AcievementID) == -1) {
 					sManager.SetTask (NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR);
-					BriterenDynamicStatusManager.Instance.ClearAchievementIDList.Add (clearAchievement.AcievementID);
+					GoeDynamicStatusManager.Instance.ClearAchievementIDList.Add (clearAchievement.AcievementID);
 				}
 			}
 		}
@@ -77,7 +77,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		}
 		
 		/// アイテム錬成アピール
-		CheckItemMixedAppeal(BriterenOptionSettings.Instance.GetOptionNoticeUnionItem());
+		CheckItemMixedAppeal(GoeOptionSettings.Instance.GetOptionNoticeUnionItem());
 
 		/// Enjoy Slot作品 ポップアップ表示処理
 		CheckEnjoySlotPopUp ();
@@ -101,11 +101,11 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		CheckAdvertisementDisplay();
 
 
-		BriterenDynamicStatusManager.Instance.SelectBattleResult = BriterenDynamicStatusManager.BattleResult.None;
-		BriterenDynamicStatusManager.Instance.GotoBattle = false;
+		GoeDynamicStatusManager.Instance.SelectBattleResult = GoeDynamicStatusManager.BattleResult.None;
+		GoeDynamicStatusManager.Instance.GotoBattle = false;
 
 		//ローカル通知関連の設定
-		if(BriterenDynamicStatusManager.Instance.DrawLoginBonus == 1) {
+		if(GoeDynamicStatusManager.Instance.DrawLoginBonus == 1) {
 			sManager.sMiscellaneous.CheckLoginBonusLocalNotification();
 			sManager.sMiscellaneous.SetAutoCamBackLocalNotification();
 		}
@@ -126,20 +126,20 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 
 		/// 戦闘結果がvictoryではない場合は処理しない
 		if(!_force) {
-			if(!BriterenDynamicStatusManager.Instance.GotoBattle
-				|| BriterenDynamicStatusManager.Instance.SelectBattleResult != BriterenDynamicStatusManager.BattleResult.Win)
+			if(!GoeDynamicStatusManager.Instance.GotoBattle
+				|| GoeDynamicStatusManager.Instance.SelectBattleResult != GoeDynamicStatusManager.BattleResult.Win)
 			{
 				return;
 			}
 		}
 
 		/// アイテム錬成は終了しているか
-		if(BriterenUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.FinishTutorial) == 1) {
+		if(GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.FinishTutorial) == 1) {
 			bool isShowedItemMaster;
 			bool isShowedItemForceBuff;
 			bool isShowedItemCounter;
 			bool isShowedBattleStageAddTime = false;
-			BriterenGenericFunction.Instance.CheckCurrnetEquipItemMaster(out isShowedItemMaster, out isShowedItemForceBuff, out isShowedItemCounter, out isShowedBattleStageAddTime);
+			GoeGenericFunction.Instance.CheckCurrnetEquipItemMaster(out isShowedItemMaster, out isShowedItemForceBuff, out isShowedItemCounter, out isShowedBattleStageAddTime);
 			if(isShowedItemMaster || isShowedItemForceBuff || isShowedItemCounter || isShowedBattleStageAddTime) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.ITEMMASTER_NOTICE);
 			}
@@ -155,28 +155,28 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	public void CheckNewQuestClear()
 	{
 		//強襲ガチャの報酬条件はWS側で行っているので、ここではクライアント側が持っているデータを送信する
-		if(BriterenDynamicStatusManager.Instance.TotalFriendRequstCount != 0) {
-			BriterenUserStatusManager.Instance.SetTotalFriendRequstCount(BriterenDynamicStatusManager.Instance.TotalFriendRequstCount);
+		if(GoeDynamicStatusManager.Instance.TotalFriendRequstCount != 0) {
+			GoeUserStatusManager.Instance.SetTotalFriendRequstCount(GoeDynamicStatusManager.Instance.TotalFriendRequstCount);
 
-			BriterenQuestAchievementManagerParamater.QuestAchievementCondition condition = BriterenQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes;
-			bool isUpdate = BriterenQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, BriterenUserStatusManager.Instance.GetTotalFriendRequstCount(),
-			                                                                                             BriterenQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+			GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes;
+			bool isUpdate = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, GoeUserStatusManager.Instance.GetTotalFriendRequstCount(),
+			                                                                                             GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
 		}
 
 		//ステージクリア称号でクリアしていないものを、カウントが進んでいるので再度判定処理を通す
-		BriterenQuestAchievementManagerParamater.Instance.CheckStageClearAchivement();
+		GoeQuestAchievementManagerParamater.Instance.CheckStageClearAchivement();
 		//集計している称号クリアを確認する
-		BriterenQuestAchievementManagerParamater.Instance.CheckAchivementGroupClear();
+		GoeQuestAchievementManagerParamater.Instance.CheckAchivementGroupClear();
 
 		//新規クリアされたクエスト称号のIDリストをセット
-		int[] questIdArray = BriterenQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
+		int[] questIdArray = GoeQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
 		if(questIdArray != null) {
 			for (int i = 0; i < questIdArray.Length; i++) {
-				BriterenDynamicStatusManager.Instance.SetClearAchievementID(questIdArray[i]);
+				GoeDynamicStatusManager.Instance.SetClearAchievementID(questIdArray[i]);
 			}
 			//クリアされた称号情報が取得中にクエスト称号がクリアされた場合、クエストで取得されたものだけソートする
-			BriterenAcievementSalariesSortAscendingOrderClass sortStatus = new BriterenAcievementSalariesSortAscendingOrderClass();
-			BriterenDynamicStatusManager.Instance.ClearAchievementList.Sort(sortStatus);
+			GoeAcievementSalariesSortAscendingOrderClass sortStatus = new GoeAcievementSalariesSortAscendingOrderClass();
+			GoeDynamicStatusManager.Instance.ClearAchievementList.Sort(sortStatus);
 		}
 	}
 
@@ -187,29 +187,29 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	public void CheckNewQuestClearRestart()
 	{
 		// ユーザーのクリスタル所持数を取得し、クリア称号を確認する
-		BriterenQuestAchievementManagerParamater.Instance.CheckGetCharaAchievement();
+		GoeQuestAchievementManagerParamater.Instance.CheckGetCharaAchievement();
 		//集計している称号クリアを確認する
-		BriterenQuestAchievementManagerParamater.Instance.CheckAchivementGroupClear();
+		GoeQuestAchievementManagerParamater.Instance.CheckAchivementGroupClear();
 		//新規クリアされたクエスト称号のIDリストをセット
-		int[] questIdArray = BriterenQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
+		int[] questIdArray = GoeQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
 		if(questIdArray != null) {
 			for (int i = 0; i < questIdArray.Length; i++) {
-				BriterenDynamicStatusManager.Instance.SetClearAchievementID(questIdArray[i]);
+				GoeDynamicStatusManager.Instance.SetClearAchievementID(questIdArray[i]);
 			}
 			//クリアされた称号情報が取得中にクエスト称号がクリアされた場合、クエストで取得されたものだけソートする
-			BriterenAcievementSalariesSortAscendingOrderClass sortStatus = new BriterenAcievementSalariesSortAscendingOrderClass();
-			BriterenDynamicStatusManager.Instance.ClearAchievementList.Sort(sortStatus);
+			GoeAcievementSalariesSortAscendingOrderClass sortStatus = new GoeAcievementSalariesSortAscendingOrderClass();
+			GoeDynamicStatusManager.Instance.ClearAchievementList.Sort(sortStatus);
 		}
 
 
-		if(BriterenDynamicStatusManager.Instance.ClearAchievementList.Count != 0) {
-			int count = BriterenDynamicStatusManager.Instance.ClearAchievementList.Count;
+		if(GoeDynamicStatusManager.Instance.ClearAchievementList.Count != 0) {
+			int count = GoeDynamicStatusManager.Instance.ClearAchievementList.Count;
 			for (int i = 0; i < count; i++) {
-				BriterenAcievementSalariesClass clearAchievement = (BriterenAcievementSalariesClass) BriterenDynamicStatusManager.Instance.ClearAchievementList[i];
+				GoeAcievementSalariesClass clearAchievement = (GoeAcievementSalariesClass) GoeDynamicStatusManager.Instance.ClearAchievementList[i];
 				
-				if (BriterenDynamicStatusManager.Instance.ClearAchievementIDList.IndexOf (clearAchievement.AcievementID) == -1) {
+				if (GoeDynamicStatusManager.Instance.ClearAchievementIDList.IndexOf (clearAchievement.AcievementID) == -1) {
 					sManager.SetTask (NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR);
-					BriterenDynamicStatusManager.Instance.ClearAchievementIDList.Add (clearAchievement.AcievementID);
+					GoeDynamicStatusManager.Instance.ClearAchievementIDList.Add (clearAchievement.AcievementID);
 				}
 			}
 		}
@@ -224,11 +224,11 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	{
 		/// バトルに行って勝利した場合
 		/// フレンドの承認を行っていないかつ新規フレンドの場合、フレンド申請演出セット
-		if(BriterenDynamicStatusManager.Instance.GotoBattle 
-			&& BriterenDynamicStatusManager.Instance.SelectFriendFlag == 0 
-			&& BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win
-			&& BriterenDynamicStatusManager.Instance.BattleData.BattleResultHash != null) {
-			int helper_stat = (int) BriterenDynamicStatusManager.Instance.BattleData.BattleResultHash["helper_stat"];
+		if(GoeDynamicStatusManager.Instance.GotoBattle 
+			&& GoeDynamicStatusManager.Instance.SelectFriendFlag == 0 
+			&& GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win
+			&& GoeDynamicStatusManager.Instance.BattleData.BattleResultHash != null) {
+			int helper_stat = (int) GoeDynamicStatusManager.Instance.BattleData.BattleResultHash["helper_stat"];
 			if(helper_stat == 1) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.FRIEND_REQUEST);
 			}
@@ -252,13 +252,13 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	private void CheckCollabo()
 	{
 		/// バトルに行って勝利した場合
-		if(BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win
-			&& BriterenDynamicStatusManager.Instance.SelectStageID >= BriterenUserStatusManager.Instance.StartEventStageID) {
-			BriterenTableData stageDatas = BriterenDataTableManager.Instance.GetTableData("stagedatas");
-			int selectStageID = BriterenDynamicStatusManager.Instance.SelectStageID;
+		if(GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win
+			&& GoeDynamicStatusManager.Instance.SelectStageID >= GoeUserStatusManager.Instance.StartEventStageID) {
+			GoeTableData stageDatas = GoeDataTableManager.Instance.GetTableData("stagedatas");
+			int selectStageID = GoeDynamicStatusManager.Instance.SelectStageID;
 			if (stageDatas.ContainsId(selectStageID)) {
 				int result_title = stageDatas.GetIntFromId(selectStageID, "event_stage_result_title");
-				int selectStageLv = BriterenDynamicStatusManager.Instance.SelectStageLV;
+				int selectStageLv = GoeDynamicStatusManager.Instance.SelectStageLV;
 				if(result_title != 0 && selectStageLv == 1) {
 					/// 演出を開始
 					sManager.SetTask(NorvaLix.STAGE_PHASE.COLLABORATION);
@@ -271,9 +271,9 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	#region フリーコインチケット結果表示
 	private void CheckFreeTicket() {
 		/// 無料のチケットを獲得したかどうか
-		if(BriterenDynamicStatusManager.Instance.GetBattleFreeTicket) {
-			BriterenDynamicStatusManager.Instance.GetBattleFreeTicket = false;
-			if(BriterenDynamicStatusManager.Instance.SlotData.CheckSlotPopup(false , BriterenUserStatusManager.Instance.getTicket(false))) {
+		if(GoeDynamicStatusManager.Instance.GetBattleFreeTicket) {
+			GoeDynamicStatusManager.Instance.GetBattleFreeTicket = false;
+			if(GoeDynamicStatusManager.Instance.SlotData.CheckSlotPopup(false , GoeUserStatusManager.Instance.getTicket(false))) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GET_FREE_TICKET);
 			}
 		}
@@ -283,9 +283,9 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	#region レッドコインチケット結果表示
 	private void CheckRedTicket() {
 		/// 無料のチケットを獲得したかどうか
-		if(BriterenDynamicStatusManager.Instance.GetBattleRedTicket) {
-			BriterenDynamicStatusManager.Instance.GetBattleRedTicket = false;
-			if(BriterenDynamicStatusManager.Instance.SlotData.CheckSlotPopup(true , BriterenUserStatusManager.Instance.getTicket(true))) {
+		if(GoeDynamicStatusManager.Instance.GetBattleRedTicket) {
+			GoeDynamicStatusManager.Instance.GetBattleRedTicket = false;
+			if(GoeDynamicStatusManager.Instance.SlotData.CheckSlotPopup(true , GoeUserStatusManager.Instance.getTicket(true))) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GET_RED_TICKET);
 			}
 		}
@@ -295,9 +295,9 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	#region 初回課金時のウインドウ表示
 	private void CheckFirstBillingCampaignInfo() {
 		/// 初回課金キャンペーン期間中かどうか
-		if(BriterenDynamicStatusManager.Instance.TicketCampaignID != 0) {
+		if(GoeDynamicStatusManager.Instance.TicketCampaignID != 0) {
 			/// 初回購入情報が表示されていないかどうか
-			if(BriterenUserStatusManager.Instance.GetFirstBillingCampaignInfo() == 0) {
+			if(GoeUserStatusManager.Instance.GetFirstBillingCampaignInfo() == 0) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.FIRST_BILLING_INFO);
 			}
 		}
@@ -307,7 +307,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	#region 制限ステージ表示
 	private void CheckDrawLimitStageUsed() {
 		/// 最後に使用した制限付きパーティを表示するか
-		if(BriterenUserStatusManager.Instance.GetLimitStageUsedTime() != 0) {
+		if(GoeUserStatusManager.Instance.GetLimitStageUsedTime() != 0) {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.DRAW_LIMIT_USED);
 		}
 	}
@@ -316,10 +316,10 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	#region プレミアムスロット時間制限通知表示
 	private void CheckPremiumSlot(){
 		sManager.PremiumSlotLimitTime.Clear();
-		if(BriterenDynamicStatusManager.Instance.DrawSlotLimit) {
-			BriterenDynamicStatusManager.Instance.DrawSlotLimit = false;
-			BriterenSlotData SlotData = BriterenDynamicStatusManager.Instance.SlotData;
-			foreach(BriterenSlotInfo SlotInfo in SlotData.SlotInfos) {
+		if(GoeDynamicStatusManager.Instance.DrawSlotLimit) {
+			GoeDynamicStatusManager.Instance.DrawSlotLimit = false;
+			GoeSlotData SlotData = GoeDynamicStatusManager.Instance.SlotData;
+			foreach(GoeSlotInfo SlotInfo in SlotData.SlotInfos) {
 				int limitTime = SlotInfo.LimitTime;
 				if (SlotInfo.DisplayLimitTime == 1 && limitTime != -1 && limitTime <= 18000) {	// 5時間 = 60秒 x 60分 x 5時間 = 18000秒
 					sManager.PremiumSlotLimitTime.Add(SlotInfo);
@@ -344,16 +344,16 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		int sortIndex = 999999999;
 		
 		/// チュートリアルが終了しているか
-		if(BriterenUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.ItemMixed) != 1)
+		if(GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.ItemMixed) != 1)
 			return;
 		
 		/// 錬成アイテムがあるか確認
-		BriterenTableData itemData;
-		itemData = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData itemData;
+		itemData = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		
-		Dictionary<int , BriterenInventoryInfo> inventory_scheme = BriterenUserStatusManager.Instance.InventoryInfoDict;
+		Dictionary<int , GoeInventoryInfo> inventory_scheme = GoeUserStatusManager.Instance.InventoryInfoDict;
 		
-		foreach (BriterenInventoryInfo inventoryInfo in inventory_scheme.Values) 
+		foreach (GoeInventoryInfo inventoryInfo in inventory_scheme.Values) 
 		{
 			
 			if(inventoryInfo == null)
@@ -363,14 +363,14 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 				continue;
 
 			int category = itemData.GetIntFromId(inventoryInfo.itemId , "category");
-			if(!BriterenGenericFunction.Instance.RecipeCategoryCheck(category))
+			if(!GoeGenericFunction.Instance.RecipeCategoryCheck(category))
 				continue;
 
 			if(inventoryInfo.itemNum <= 0)
 				continue;
 			
 			/// 錬成条件を満たしているか
-			if(!BriterenGenericFunction.Instance.CheckItemCanBeCreated(inventoryInfo.itemId))
+			if(!GoeGenericFunction.Instance.CheckItemCanBeCreated(inventoryInfo.itemId))
 				continue;
 
 			/// 錬成可能なレシピの総数
@@ -389,11 +389,11 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		bool isPrm = false;
 		int currentTime = (int)((System.DateTime.UtcNow.Ticks - new System.DateTime(1970 , 1 , 1 , 0 , 0 , 0).Ticks) / 10000000);
 		/// 前回ポップアップ表示した日時
-		int popupDisplayTime = BriterenUserStatusManager.Instance.GetItemsCreatedAppealPopupDisplayTime();
+		int popupDisplayTime = GoeUserStatusManager.Instance.GetItemsCreatedAppealPopupDisplayTime();
 		/// 24時間経過したらポップアップ表示
 		if(popupDisplayTime + sManager.OverItemsCreatedAppealPopupDisplayTime <= currentTime && isPopup) {
 			isPrm = true;
-			BriterenUserStatusManager.Instance.SetItemsCreatedAppealPopupDisplayTime(currentTime);
+			GoeUserStatusManager.Instance.SetItemsCreatedAppealPopupDisplayTime(currentTime);
 		}
 		
 		if(sManager.ItemMixedAppealID != 0 && isPrm) { 
@@ -435,11 +435,11 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		}
 		
 		// 解放ステージIDが0かつ解放タイプがNONEの場合は演出なし
-		if(BriterenDynamicStatusManager.Instance.SelectBattleResult != BriterenDynamicStatusManager.BattleResult.Win) {
-			BriterenDynamicStatusManager.Instance.OpenStageID = 0;
-			BriterenDynamicStatusManager.Instance.OpenStageType = BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
+		if(GoeDynamicStatusManager.Instance.SelectBattleResult != GoeDynamicStatusManager.BattleResult.Win) {
+			GoeDynamicStatusManager.Instance.OpenStageID = 0;
+			GoeDynamicStatusManager.Instance.OpenStageType = GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE;
 		}
-		else if(BriterenDynamicStatusManager.Instance.OpenStageType != BriterenDynamicStatusManager.OPEN_STAGE_TYPE.NONE) {
+		else if(GoeDynamicStatusManager.Instance.OpenStageType != GoeDynamicStatusManager.OPEN_STAGE_TYPE.NONE) {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.OPEN_STAGE);
 		}
 	}
@@ -456,25 +456,25 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		}
 		
 		// 戦闘結果がvictoryではない場合
-		if(BriterenDynamicStatusManager.Instance.SelectBattleResult != BriterenDynamicStatusManager.BattleResult.Win) {
+		if(GoeDynamicStatusManager.Instance.SelectBattleResult != GoeDynamicStatusManager.BattleResult.Win) {
 			return;
 		}
 
-		if(BriterenDynamicStatusManager.Instance.SelectBattleType == BriterenDynamicStatusManager.BattleType.None) {
+		if(GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.None) {
 			return;
 		}
 
 		// 強襲ガチャの場合は例外処理
-		if(BriterenDynamicStatusManager.Instance.SelectBattleType == BriterenDynamicStatusManager.BattleType.Guerrilla) return;
+		if(GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.Guerrilla) return;
 		
 		//宝船ガチャ撃破の場合は例外処理
-		if(BriterenDynamicStatusManager.Instance.SelectBattleType == BriterenDynamicStatusManager.BattleType.TreasureShip) return;
+		if(GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.TreasureShip) return;
 		
 		//ドリーム宝船ガチャ撃破の場合は例外処理
-		if(BriterenDynamicStatusManager.Instance.SelectBattleType == BriterenDynamicStatusManager.BattleType.ExTreasureShip) return;
+		if(GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.ExTreasureShip) return;
 		
 		//カジノの場合は例外処理
-		if(BriterenDynamicStatusManager.Instance.SelectBattleType == BriterenDynamicStatusManager.BattleType.Casino) return;
+		if(GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.Casino) return;
 		
 		// 期間限定ステージリストをセットしていない場合
 		if(sManager.AllEventStageIDList == null || sManager.AllEventStageIDList.Count <= 0) {
@@ -482,7 +482,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		}
 		
 		// クリアしたステージが期間限定ステージリストになかった場合
-		if(sManager.AllEventStageIDList.IndexOf(BriterenDynamicStatusManager.Instance.SelectStageID) == -1) {
+		if(sManager.AllEventStageIDList.IndexOf(GoeDynamicStatusManager.Instance.SelectStageID) == -1) {
 			return;
 		}
 		
@@ -505,12 +505,12 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		sManager.ResultEffect = false;
 		
 		// 戦闘結果がTRANSITIONだった場合
-		if(BriterenDynamicStatusManager.Instance.SelectBattleResult != BriterenDynamicStatusManager.BattleResult.None 
-			&& BriterenDynamicStatusManager.Instance.GotoBattle) {
+		if(GoeDynamicStatusManager.Instance.SelectBattleResult != GoeDynamicStatusManager.BattleResult.None 
+			&& GoeDynamicStatusManager.Instance.GotoBattle) {
 			sManager.ResultEffect = true;
 			
 			// 戦闘結果がvictoryだった場合
-			if(BriterenDynamicStatusManager.Instance.SelectBattleResult == BriterenDynamicStatusManager.BattleResult.Win) {
+			if(GoeDynamicStatusManager.Instance.SelectBattleResult == GoeDynamicStatusManager.BattleResult.Win) {
 				sManager.BattleResultState = true;
 			}
 			else {
@@ -553,49 +553,49 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		break;
 		/// スロット起動
 		case NorvaLix.TutorialsType2.SlotRun: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.SlotOpenAchievement;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.SlotOpenAchievement;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// 装備変更
 		case NorvaLix.TutorialsType2.EquipChange: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.gotoEquipTutorial;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.gotoEquipTutorial;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// タイプ変更
 		case NorvaLix.TutorialsType2.FinishTutorial: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.FinishTutorial;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.FinishTutorial;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// メンバー強化
 		case NorvaLix.TutorialsType2.MemberUpgrade: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.MemberUpGrade;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.MemberUpGrade;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// スキル強化
 		case NorvaLix.TutorialsType2.SkillUpgrade: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.SkillUpGrade;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.SkillUpGrade;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// アイテム強化
 		case NorvaLix.TutorialsType2.ItemUpgrade: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.ItemUpGrade;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.ItemUpGrade;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// アイテム錬成
 		case NorvaLix.TutorialsType2.ItemMixed: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.ItemMixed;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.ItemMixed;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
 		/// アイテム装備
 		case NorvaLix.TutorialsType2.MemberEquip: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.MemberEquip;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.MemberEquip;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
@@ -611,7 +611,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		break;
 			/// 捜索者
 		case NorvaLix.TutorialsType2.SearchSupporter: {
-				sManager.GenericMessagePopUp.AchievementID = BriterenStageSelectTutorialManager.SearchSupporter;
+				sManager.GenericMessagePopUp.AchievementID = GoeStageSelectTutorialManager.SearchSupporter;
 				sManager.SetTask(NorvaLix.STAGE_PHASE.GENERIC_MESSAGE);
 		}
 		break;
@@ -625,9 +625,9 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	/// <param name="_id">Identifier.</param>
 	private bool CheckAchievementList(int _id)
 	{
-		for(int i = 0; i < BriterenDynamicStatusManager.Instance.ClearAchievementList.Count; i ++)
+		for(int i = 0; i < GoeDynamicStatusManager.Instance.ClearAchievementList.Count; i ++)
 		{
-			BriterenAcievementSalariesClass achData = (BriterenAcievementSalariesClass)BriterenDynamicStatusManager.Instance.ClearAchievementList[i];
+			GoeAcievementSalariesClass achData = (GoeAcievementSalariesClass)GoeDynamicStatusManager.Instance.ClearAchievementList[i];
 			if(achData.AcievementID == _id)
 			{
 				return true;
@@ -644,10 +644,10 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	/// <param name="_item">Item.</param>
 	private void SetAchievementList(int _id, int _item)
 	{
-		BriterenAcievementSalariesClass clearAchievement = new BriterenAcievementSalariesClass();
+		GoeAcievementSalariesClass clearAchievement = new GoeAcievementSalariesClass();
 		clearAchievement.AcievementID = _id;
 		clearAchievement.ItemID = _item;
-		BriterenDynamicStatusManager.Instance.ClearAchievementList.Add(clearAchievement);
+		GoeDynamicStatusManager.Instance.ClearAchievementList.Add(clearAchievement);
 		sManager.SetTaskTop(NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR);
 	}
 	#endregion
@@ -658,7 +658,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	/// </summary>
 	private void CheckEnjoySlotPopUp() {
 
-		string text = BriterenDataTableManager.Instance.GetText(800002030);
+		string text = GoeDataTableManager.Instance.GetText(800002030);
 
 		if(text != "1")
 		{
@@ -666,17 +666,17 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		}
 
 		/// 最新の称号IDを取得
-		int achievment_id = BriterenGenericFunction.Instance.GetEnjoySlotAchienvementID();
+		int achievment_id = GoeGenericFunction.Instance.GetEnjoySlotAchienvementID();
 
 		/// 最新の称号を取得しているかどうか
-		if(BriterenUserStatusManager.Instance.GetClearAchievementList(achievment_id)) return;
+		if(GoeUserStatusManager.Instance.GetClearAchievementList(achievment_id)) return;
 
-		if(BriterenDynamicStatusManager.Instance.GotoBattle) {
+		if(GoeDynamicStatusManager.Instance.GotoBattle) {
 			if(!sManager.sTutorialManager.IsTutorial) {
 				sManager.SetTask(NorvaLix.STAGE_PHASE.ENJOY_SLOT_POPUP);
 			}
 			else {
-				BriterenDynamicStatusManager.Instance.AfterEnjoySlot = true;	
+				GoeDynamicStatusManager.Instance.AfterEnjoySlot = true;	
 			}
 		}
 	}
@@ -689,11 +689,11 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	private void CheckWorldMapEventBuffIconHelp() {
 	
 		/// 表示済みの場合はスルー(最初の演出にだけ表示させたいのでFirstDisplaySupportをみている)
-		if(PlayerPrefs.GetInt("wmebih" + BriterenUserStatusManager.Instance.SelectSlot.ToString() ,0) == 1) return;
+		if(PlayerPrefs.GetInt("wmebih" + GoeUserStatusManager.Instance.SelectSlot.ToString() ,0) == 1) return;
 
 
 		/// イベント緊急クエスト対象のステージリストに要素が入っていない場合スルー
-		if(BriterenDynamicStatusManager.Instance.WorldMapEventBuffStageIDList.Count <= 0) return;
+		if(GoeDynamicStatusManager.Instance.WorldMapEventBuffStageIDList.Count <= 0) return;
 		
 		
 		/// ポップアップが出た後に表示させる。
@@ -701,7 +701,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.EVENT_ICON_HELP);
 		}
 		else {
-			BriterenDynamicStatusManager.Instance.AfterWorldMapEventBuffIconHelp = true;	
+			GoeDynamicStatusManager.Instance.AfterWorldMapEventBuffIconHelp = true;	
 		}
 	}
 	#endregion
@@ -712,7 +712,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	/// </summary>
 	public void CheckSpecialRaidHelp() {
 		/// 表示済みの場合はスルー
-		if(PlayerPrefs.GetInt("srh" + BriterenUserStatusManager.Instance.SelectSlot.ToString() ,0) == 1) return;
+		if(PlayerPrefs.GetInt("srh" + GoeUserStatusManager.Instance.SelectSlot.ToString() ,0) == 1) return;
 		
 		
 		/// ステージ情報が無ければスルー
@@ -724,20 +724,20 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.SPECIAL_RAID_HELP);
 		}
 		else {
-			BriterenDynamicStatusManager.Instance.AfterSpecialRaidHelp = true;
+			GoeDynamicStatusManager.Instance.AfterSpecialRaidHelp = true;
 		}
 	}
 	#endregion
 
 	#region  「獣神化収穫祭」でクリアを行っているかチェック
 	private void CheckGrantEXPHelp() {
-		if(BriterenUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.GrantExpHelp) == 1) return;
+		if(GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.GrantExpHelp) == 1) return;
 
 		if(!sManager.sTutorialManager.IsTutorial) {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.GRANT_EXP_HELP);
 		}
 		else {
-			BriterenDynamicStatusManager.Instance.AfterGrantEXPHelp = true;	
+			GoeDynamicStatusManager.Instance.AfterGrantEXPHelp = true;	
 		}
 	}
 	#endregion
@@ -749,7 +749,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	private void CheckSearchEnd()
 	{
 		/// 表示済みの場合はスルー
-		if(BriterenDynamicStatusManager.Instance.SearchToken == -1) {
+		if(GoeDynamicStatusManager.Instance.SearchToken == -1) {
 			return;
 		}
 		
@@ -759,17 +759,17 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		int searchEndTimeHour = 0;
 		int searchEndTimeMinute = 0;
 		int searchEndTimeSecond = 0;
-		BriterenGenericFunction.Instance.GetFreeWordNotificationYMD(BriterenDynamicStatusManager.Instance.SSD.SearchEndTime, out searchEndTimeYear, out searchEndTimeMonth, out searchEndTimeDay, out searchEndTimeHour, out searchEndTimeMinute, out searchEndTimeSecond);
-		int remainingTime = BriterenGenericFunction.Instance.GetReainingTime(searchEndTimeYear, searchEndTimeMonth, searchEndTimeDay,searchEndTimeHour, searchEndTimeMinute, searchEndTimeSecond);
+		GoeGenericFunction.Instance.GetFreeWordNotificationYMD(GoeDynamicStatusManager.Instance.SSD.SearchEndTime, out searchEndTimeYear, out searchEndTimeMonth, out searchEndTimeDay, out searchEndTimeHour, out searchEndTimeMinute, out searchEndTimeSecond);
+		int remainingTime = GoeGenericFunction.Instance.GetReainingTime(searchEndTimeYear, searchEndTimeMonth, searchEndTimeDay,searchEndTimeHour, searchEndTimeMinute, searchEndTimeSecond);
 
 		/// 捜索終了時刻を超えていなければ、終了処理を行わない
 		if(remainingTime > 0) {
 			return;
 		}
 		
-		int oldToken = BriterenCryptPlayerPrefs.Instance.GetIntCrypt("enolseto" + BriterenUserStatusManager.Instance.SelectSlot.ToString());
+		int oldToken = GoeCryptPlayerPrefs.Instance.GetIntCrypt("enolseto" + GoeUserStatusManager.Instance.SelectSlot.ToString());
 		/// 以前の捜索者を表示済みの場合はスルー
-		if(BriterenDynamicStatusManager.Instance.SearchToken == oldToken) {
+		if(GoeDynamicStatusManager.Instance.SearchToken == oldToken) {
 			return;
 		}
 		
@@ -785,7 +785,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	private void CheckLatestInformationDisplay() {
 		
 		int cngflg = 0;
-		if(int.TryParse(BriterenDataTableManager.Instance.GetText(800002056) , out cngflg)){
+		if(int.TryParse(GoeDataTableManager.Instance.GetText(800002056) , out cngflg)){
 			if(cngflg != 1) return;
 		}
 		else return;
@@ -794,7 +794,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 		
 		/// 日付確認
 		int myday = -1;
-		System.DateTime nowTime = BriterenGenericFunction.Instance.GetNowClientTime();
+		System.DateTime nowTime = GoeGenericFunction.Instance.GetNowClientTime();
 		myday = nowTime.Day;
 		
 		/// 日付確認
@@ -807,7 +807,7 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 			sManager.SetTask(NorvaLix.STAGE_PHASE.LATEST_INFO_DISPLAY);
 		}
 		else {
-			BriterenDynamicStatusManager.Instance.AfterLatestInfoDisplay = true;	
+			GoeDynamicStatusManager.Instance.AfterLatestInfoDisplay = true;	
 		}
 	}
 	#endregion
@@ -819,74 +819,74 @@ public class BriterenStageSelectDecision : MonoBehaviour {
 	/// </summary>
 	private void CheckAdvertisementDisplay() {
 		int cngflg = 0;
-		if(int.TryParse(BriterenDataTableManager.Instance.GetText(800002057) , out cngflg)){
+		if(int.TryParse(GoeDataTableManager.Instance.GetText(800002057) , out cngflg)){
 			if(cngflg != 1) return;
 		}
 		else return;
 		
-		if(BriterenDynamicStatusManager.Instance.AdvertisementDisplayList == null || BriterenDynamicStatusManager.Instance.AdvertisementDisplayList.Count <= 0) return;
+		if(GoeDynamicStatusManager.Instance.AdvertisementDisplayList == null || GoeDynamicStatusManager.Instance.AdvertisementDisplayList.Count <= 0) return;
 		
 		bool isMD5 = BriterenPatchManager.Instance.IsChangeMD5();
 		
 		/// 日付確認
 		int myday = -1;
-		System.DateTime nowTime = BriterenGenericFunction.Instance.GetNowClientTime();
+		System.DateTime nowTime = GoeGenericFunction.Instance.GetNowClientTime();
 		myday = nowTime.Day;
 		
 
 		int oldday = PlayerPrefs.GetInt("oaddtd" , 0);
 		if(myday != oldday || isMD5){
-			BriterenDynamicStatusManager.Instance.VisitedAdvertisementIDList.Clear();
+			GoeDynamicStatusManager.Instance.VisitedAdvertisementIDList.Clear();
 			PlayerPrefs.DeleteKey("vail");
-			BriterenDynamicStatusManager.Instance.LastDrawAdvertisementDisplayTime = 0;
+			GoeDynamicStatusManager.Instance.LastDrawAdvertisementDisplayTime = 0;
 		}
 		
 		long currentTime = (System.DateTime.UtcNow.Ticks - new System.DateTime(1970 , 1 , 1 , 0 , 0 , 0).Ticks) / 10000000;
 		
 		/// 設定(1時間おき)以下だったら素通り
-		if (BriterenDynamicStatusManager.Instance.LastDrawAdvertisementDisplayTime + 3600 > currentTime) { 
+		if (GoeDynamicStatusManager.Instance.LastDrawAdvertisementDisplayTime + 3600 > currentTime) { 
 			return;
 		}
 		
 		/// 順番に回って、表示IDがなくて見てないIDがあったら、
-		BriterenTableData madTableData = BriterenDataTableManager.Instance.GetTableData("mst_advertisement_datas");
+		GoeTableData madTableData = GoeDataTableManager.Instance.GetTableData("mst_advertisement_datas");
 
-		for(int i = 0; i < BriterenDynamicStatusManager.Instance.AdvertisementDisplayList.Count; i++) {
+		for(int i = 0; i < GoeDynamicStatusManager.Instance.AdvertisementDisplayList.Count; i++) {
 			
-			int aid = BriterenDynamicStatusManager.Instance.AdvertisementDisplayList[i];
+			int aid = GoeDynamicStatusManager.Instance.AdvertisementDisplayList[i];
 			
 			//BotderでIDが取得できていたら
-			if(BriterenDynamicStatusManager.Instance.VisitedAdvertisementIDList.IndexOf(aid) == -1) {
+			if(GoeDynamicStatusManager.Instance.VisitedAdvertisementIDList.IndexOf(aid) == -1) {
 				
 				int type = madTableData.GetIntFromId(aid, "type");
 				if(type == 3) {
-					if(!BriterenDynamicStatusManager.Instance.SlotData.GetPresentItemEnableFlag()) continue;
+					if(!GoeDynamicStatusManager.Instance.SlotData.GetPresentItemEnableFlag()) continue;
 					
 					/// セットで購入できない場合は除く
 					if(!CheckPurchaseCount(madTableData,aid)) continue;
 				}
 				
-				BriterenDynamicStatusManager.Instance.DrawAdvertisementDisplayID = aid;
+				GoeDynamicStatusManager.Instance.DrawAdvertisementDisplayID = aid;
 				
 				/// ポップアップが出た後に表示させる。
 				if(!sManager.sTutorialManager.IsTutorial) {
 					sManager.SetTask(NorvaLix.STAGE_PHASE.AD_DISPLAY);
 				}
 				else {
-					BriterenDynamicStatusManager.Instance.AfterAdDisplay = true;	
+					GoeDynamicStatusManager.Instance.AfterAdDisplay = true;	
 				}
 				break;
 			}
 		}
 	}
 
-	private bool CheckPurchaseCount(BriterenTableData tdata , int aid){
+	private bool CheckPurchaseCount(GoeTableData tdata , int aid){
 		if(tdata == null) return false;
-		if(!BriterenDynamicStatusManager.Instance.TicketCampainData.ContainsKey("c_data")) return false;
-		ArrayList dataList = (ArrayList)BriterenDynamicStatusManager.Instance.TicketCampainData["c_data"];
+		if(!GoeDynamicStatusManager.Instance.TicketCampainData.ContainsKey("c_data")) return false;
+		ArrayList dataList = (ArrayList)GoeDynamicStatusManager.Instance.TicketCampainData["c_data"];
 		if(dataList == null || dataList.Count <= 0) return false;
 		
-		BriterenTableData purchaseData = BriterenDataTableManager.Instance.GetTableData("mst_package_item_datas");
+		GoeTableData purchaseData = GoeDataTableManager.Instance.GetTableData("mst_package_item_datas");
 		if(purchaseData == null) return false;
 		
 		string product_id = tdata.GetStringFromId(aid , "product_id");

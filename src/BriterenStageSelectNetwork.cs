@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class BriterenStageSelectNetwork : MonoBehaviour
 {
-	public BriterenStageSelectManager sManager;
+	public GoeStageSelectManager sManager;
 
 	private bool isLimitRankingNetWorkWait;
 
@@ -17,7 +17,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		// Start data is fetched only on first entry or when a re-fetch was asked for. Otherwise
 		// the chain goes straight to the achievement list by passing an OK code.
-		if (BriterenDynamicStatusManager.Instance.GameStart || BriterenDynamicStatusManager.Instance.ReGetStartGameData)
+		if (GoeDynamicStatusManager.Instance.GameStart || GoeDynamicStatusManager.Instance.ReGetStartGameData)
 		{
 			CallBack.NetWorkCallBack call_back = FinGetStartGameData;
 			GalreBexVariable.Instance.GetStartGameData(call_back);
@@ -35,9 +35,9 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		}
 		// The flags are cleared only after a successful fetch, so a failed one is tried again on
 		// the next entry.
-		BriterenDynamicStatusManager.Instance.GameStart = false;
-		BriterenDynamicStatusManager.Instance.SetLastGetFriendListTime();
-		BriterenDynamicStatusManager.Instance.ReGetStartGameData = false;
+		GoeDynamicStatusManager.Instance.GameStart = false;
+		GoeDynamicStatusManager.Instance.SetLastGetFriendListTime();
+		GoeDynamicStatusManager.Instance.ReGetStartGameData = false;
 		sManager.sMiscellaneous.EndGetStartGameDataFunc();
 		sManager.sMiscellaneous.CheckHavePlayerTransWeapon();
 		CallBack.NetWorkCallBack call_back = FinGetCharacterData;
@@ -53,9 +53,9 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		// The purchase campaign is requested only when some ticket shop entry has presentItemId
 		// above zero. Otherwise the chain goes straight to the achievement list.
 		bool flag = false;
-		if ((bool)BriterenDynamicStatusManager.Instance && BriterenDynamicStatusManager.Instance.SlotData != null && BriterenDynamicStatusManager.Instance.SlotData.TicketShopList != null)
+		if ((bool)GoeDynamicStatusManager.Instance && GoeDynamicStatusManager.Instance.SlotData != null && GoeDynamicStatusManager.Instance.SlotData.TicketShopList != null)
 		{
-			foreach (BriterenTicketShopData ticketShopDatum in BriterenDynamicStatusManager.Instance.SlotData.TicketShopList)
+			foreach (GoeTicketShopData ticketShopDatum in GoeDynamicStatusManager.Instance.SlotData.TicketShopList)
 			{
 				if (ticketShopDatum.presentItemId > 0)
 				{
@@ -89,7 +89,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		{
 			return;
 		}
-		List<int> isBuyCampaignProductID = BriterenUserStatusManager.Instance.GetisBuyCampaignProductID();
+		List<int> isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
 		int count = isBuyCampaignProductID.Count;
 		// Order of priority: ticket bonus campaign, then battle resume, then battle abort. Only
 		// when none applies does the world map chain start here; the other paths must start it
@@ -98,11 +98,11 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		{
 			sManager.sMiscellaneous.StartPostCheckTicketBonusCampaign();
 		}
-		else if (BriterenDynamicStatusManager.Instance.isBattleResume)
+		else if (GoeDynamicStatusManager.Instance.isBattleResume)
 		{
 			StartCoroutine(sManager.sMiscellaneous.StartBattleResume());
 		}
-		else if (BriterenDynamicStatusManager.Instance.isBattleAbort)
+		else if (GoeDynamicStatusManager.Instance.isBattleAbort)
 		{
 			StartCoroutine(sManager.sMiscellaneous.StartBattleAbort());
 		}
@@ -143,16 +143,16 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		}
 		// Turns the time offset on for the map, deck, ticker and search calls; FinGetSearchResult
 		// turns it off again.
-		BriterenGenericFunction.Instance.SetTimeOffset(true);
-		if (BriterenSpecialItemBGMManager.Instance != null)
+		GoeGenericFunction.Instance.SetTimeOffset(true);
+		if (GoeSpecialItemBGMManager.Instance != null)
 		{
-			BriterenSpecialItemBGMManager.Instance.StartScpecialItemBGM("P_BGM_MapSelect", use_random_delay: true);
+			GoeSpecialItemBGMManager.Instance.StartScpecialItemBGM("P_BGM_MapSelect", use_random_delay: true);
 		}
 		else
 		{
-			BriterenSoundManager2.Instance.PlayAssetBgm("P_BGM_MapSelect", 0.5f);
+			GoeSoundManager2.Instance.PlayAssetBgm("P_BGM_MapSelect", 0.5f);
 		}
-		BriterenQuestAchievementManagerParamater.Instance.SetCheckAchievementList();
+		GoeQuestAchievementManagerParamater.Instance.SetCheckAchievementList();
 		sManager.sDecision.CheckNewQuestClear();
 		CallBack.NetWorkCallBack call_back = FinGetUserDeck;
 		GalreBexVariable.Instance.GetUserDeck(call_back);
@@ -182,20 +182,20 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	/// </summary>
 	private void FinGetSearchResult(GalreBex.ErrorCode eCode)
 	{
-		BriterenGenericFunction.Instance.SetTimeOffset(false);
+		GoeGenericFunction.Instance.SetTimeOffset(false);
 		CallBack.NetWorkCallBack call_back = FinCheckGetItemCategory;
-		BriterenQuestAchievementManagerParamater.Instance.CheckGetItemCategory_PossessionNumber(call_back);
+		GoeQuestAchievementManagerParamater.Instance.CheckGetItemCategory_PossessionNumber(call_back);
 	}
 
 	private void FinCheckGetItemCategory(GalreBex.ErrorCode eCode)
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenQuestAchievementManagerParamater.Instance.ClearNewQuestSaveDataAll();
+			GoeQuestAchievementManagerParamater.Instance.ClearNewQuestSaveDataAll();
 			if (CheckDiffEventStageLocalNotificationHash())
 			{
 				CallBack.NetWorkCallBack call_back = FinGetEventStageLocalNotification;
-				GalreBexVariable.Instance.GetEventStageLocalNotification(BriterenDynamicStatusManager.Instance.NowEventStageLocalNotificationHash, call_back);
+				GalreBexVariable.Instance.GetEventStageLocalNotification(GoeDynamicStatusManager.Instance.NowEventStageLocalNotificationHash, call_back);
 			}
 			else
 			{
@@ -218,26 +218,26 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		// With every event notice option off, no refresh is made, and the stored hash and time are
 		// left as they are.
-		if (!BriterenOptionSettings.Instance.GetnoticeTreasureBoxAttack() && !BriterenOptionSettings.Instance.GetnoticeNightMareHalloween() && !BriterenOptionSettings.Instance.GetnoticeTreasureHouse() && !BriterenOptionSettings.Instance.GetnoticeIceLand() && !BriterenOptionSettings.Instance.GetnoticePurpleFlame() && !BriterenOptionSettings.Instance.GetnoticeGuerrillaBoss())
+		if (!GoeOptionSettings.Instance.GetnoticeTreasureBoxAttack() && !GoeOptionSettings.Instance.GetnoticeNightMareHalloween() && !GoeOptionSettings.Instance.GetnoticeTreasureHouse() && !GoeOptionSettings.Instance.GetnoticeIceLand() && !GoeOptionSettings.Instance.GetnoticePurpleFlame() && !GoeOptionSettings.Instance.GetnoticeGuerrillaBoss())
 		{
 			return false;
 		}
 		// The new hash is saved before the request is sent. A failed request is therefore not
 		// repeated until the hash changes again or the interval passes.
-		if (BriterenUserStatusManager.Instance.GetEventStageLocalNotificationHash() != BriterenDynamicStatusManager.Instance.NowEventStageLocalNotificationHash)
+		if (GoeUserStatusManager.Instance.GetEventStageLocalNotificationHash() != GoeDynamicStatusManager.Instance.NowEventStageLocalNotificationHash)
 		{
-			BriterenUserStatusManager.Instance.SetEventStageLocalNotificationHash(BriterenDynamicStatusManager.Instance.NowEventStageLocalNotificationHash);
+			GoeUserStatusManager.Instance.SetEventStageLocalNotificationHash(GoeDynamicStatusManager.Instance.NowEventStageLocalNotificationHash);
 			return true;
 		}
 		// Whole seconds since 1970-01-01. For example, 15,000,000,000,000,000 ticks past the epoch
 		// gives 1,500,000,000.
 		int num = (int)((DateTime.UtcNow.Ticks - new DateTime(1970, 1, 1).Ticks) / 10000000);
-		int eventStageLocalNotificationHashSetTime = BriterenUserStatusManager.Instance.GetEventStageLocalNotificationHashSetTime();
+		int eventStageLocalNotificationHashSetTime = GoeUserStatusManager.Instance.GetEventStageLocalNotificationHashSetTime();
 		// Refreshes once the interval has passed. For example, a set time of 1000 and an interval
 		// of 3600 returns true from 4600 on.
 		if (eventStageLocalNotificationHashSetTime + sManager.OverIEventStageLocalNotificationTime <= num)
 		{
-			BriterenUserStatusManager.Instance.SetEventStageLocalNotificationHashSetTime(num);
+			GoeUserStatusManager.Instance.SetEventStageLocalNotificationHashSetTime(num);
 			return true;
 		}
 		return false;
@@ -253,13 +253,13 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenLogManager.Instance.Log("FinPostApnsDevice success!!");
+			GoeLogManager.Instance.Log("FinPostApnsDevice success!!");
 			// Marked as done only on success, so a failed post leaves the push check open.
-			BriterenUserStatusManager.Instance.SetFinishCheckPush(1);
+			GoeUserStatusManager.Instance.SetFinishCheckPush(1);
 		}
 		else
 		{
-			BriterenLogManager.Instance.Log("FinPostApnsDevice failed... eCode: " + eCode);
+			GoeLogManager.Instance.Log("FinPostApnsDevice failed... eCode: " + eCode);
 		}
 	}
 
@@ -275,18 +275,18 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		{
 			// The review is marked before the store page opens; any platform other than Android
 			// and iPhone uses ZenvitiaMobileURL.
-			BriterenUserStatusManager.Instance.SetPreReviewed();
+			GoeUserStatusManager.Instance.SetPreReviewed();
 			if (Application.platform == RuntimePlatform.Android)
 			{
-				Application.OpenURL(BriterenDynamicStatusManager.Instance.GooglePlayURL);
+				Application.OpenURL(GoeDynamicStatusManager.Instance.GooglePlayURL);
 			}
 			else if (Application.platform == RuntimePlatform.IPhonePlayer)
 			{
-				Application.OpenURL(BriterenDynamicStatusManager.Instance.iTunesURL);
+				Application.OpenURL(GoeDynamicStatusManager.Instance.iTunesURL);
 			}
 			else
 			{
-				Application.OpenURL(BriterenDynamicStatusManager.Instance.ZenvitiaMobileURL);
+				Application.OpenURL(GoeDynamicStatusManager.Instance.ZenvitiaMobileURL);
 			}
 		}
 	}
@@ -300,7 +300,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	private void FinReGetHelperList(GalreBex.ErrorCode eCode)
 	{
 		// Runs whatever the code, so the helper list is always flagged for reset.
-		BriterenDynamicStatusManager.Instance.GetHelperList = false;
+		GoeDynamicStatusManager.Instance.GetHelperList = false;
 		sManager.ResetHelperList = true;
 	}
 
@@ -343,8 +343,8 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenGenericFunction.Instance.SetTimeOffset(true);
-			BriterenQuestAchievementManagerParamater.Instance.SetCheckAchievementList();
+			GoeGenericFunction.Instance.SetTimeOffset(true);
+			GoeQuestAchievementManagerParamater.Instance.SetCheckAchievementList();
 			CallBack.NetWorkCallBack call_back = FinGetResumeTicker;
 			GalreBexVariable.Instance.GetTicker(call_back);
 		}
@@ -372,7 +372,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenGenericFunction.Instance.SetTimeOffset(false);
+			GoeGenericFunction.Instance.SetTimeOffset(false);
 			sManager.sResumeController.UpdateResumeScene();
 			sManager.NotifyFinishResumeUpdate();
 		}
@@ -392,7 +392,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenGenericFunction.Instance.SetTimeOffset(true);
+			GoeGenericFunction.Instance.SetTimeOffset(true);
 			CallBack.NetWorkCallBack call_back = FinGetResumeTickerSecond;
 			GalreBexVariable.Instance.GetTicker(call_back);
 		}
@@ -420,7 +420,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenGenericFunction.Instance.SetTimeOffset(false);
+			GoeGenericFunction.Instance.SetTimeOffset(false);
 			sManager.IsStartResumeAction = false;
 			sManager.sResumeController.UpdateResumeScene();
 		}
@@ -436,28 +436,28 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
-			BriterenGenericFunction.Instance.SetTimeOffset(true);
+			GoeGenericFunction.Instance.SetTimeOffset(true);
 		}
 	}
 
 	public IEnumerator GetLimitRankingData()
 	{
 		// Nothing is requested when no ranking is in session or the ID is not positive.
-		if (BriterenDynamicStatusManager.Instance.InSessionLimitRankingIDList.Count <= 0)
+		if (GoeDynamicStatusManager.Instance.InSessionLimitRankingIDList.Count <= 0)
 		{
 			yield break;
 		}
-		if (BriterenDynamicStatusManager.Instance.InSessionLimitRankingID <= 0)
+		if (GoeDynamicStatusManager.Instance.InSessionLimitRankingID <= 0)
 		{
 			yield break;
 		}
 		isLimitRankingNetWorkWait = true;
-		BriterenDynamicStatusManager.Instance.requestRankingWorldMapTime = Time.time;
+		GoeDynamicStatusManager.Instance.requestRankingWorldMapTime = Time.time;
 		CallBack.NetWorkCallBack call_back = FinGetLimitRankigData;
 		// Turns off the error dialog for this request; failures are handled silently in
 		// FinGetLimitRankigData.
 		GalreBexVariable.Instance.NonDrawErrorDialog = true;
-		GalreBexVariable.Instance.GetLimitRankingListData(1, BriterenDynamicStatusManager.Instance.InSessionLimitRankingID, 1, call_back);
+		GalreBexVariable.Instance.GetLimitRankingListData(1, GoeDynamicStatusManager.Instance.InSessionLimitRankingID, 1, call_back);
 		// The caller's coroutine waits here until the callback clears the flag. Both result
 		// branches clear it, so a failure cannot block the wait.
 		while (isLimitRankingNetWorkWait)
@@ -472,13 +472,13 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		{
 			isLimitRankingNetWorkWait = false;
 			// Set on both success and failure, so the overall ranking timer is reset either way.
-			BriterenDynamicStatusManager.Instance.requestLimitRankingOverAllTime = -300f;
+			GoeDynamicStatusManager.Instance.requestLimitRankingOverAllTime = -300f;
 			sManager.sMiscellaneous.UpdateLimitRankingUI();
 		}
 		else
 		{
 			isLimitRankingNetWorkWait = false;
-			BriterenDynamicStatusManager.Instance.requestLimitRankingOverAllTime = -300f;
+			GoeDynamicStatusManager.Instance.requestLimitRankingOverAllTime = -300f;
 		}
 	}
 }

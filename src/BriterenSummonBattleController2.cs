@@ -123,7 +123,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 				}
 				else
 				{
-					NorvaLixController2 topOwner = BriterenSkillPoolManager.Instance.GetBattleController( GetTopOwnerID() );
+					NorvaLixController2 topOwner = GoeSkillPoolManager.Instance.GetBattleController( GetTopOwnerID() );
 					if( topOwner != null )
 					{
 						// With no target found, faces a point 100 units along the owner's facing.
@@ -208,7 +208,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 			}
 			else
 			{
-				NorvaLixController2 attachBC = BriterenSkillPoolManager.Instance.GetBattleController( attachObjectId );
+				NorvaLixController2 attachBC = GoeSkillPoolManager.Instance.GetBattleController( attachObjectId );
 				if( attachBC && !attachBC.IsBattle() )
 				{
 					RunDestroy();
@@ -264,7 +264,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 	{
 		NorvaLix.UnitType unitType = NorvaLix.UnitType.Enemy;
 
-		NorvaLixController2 topOwner = BriterenSkillPoolManager.Instance.GetBattleController( GetTopOwnerID() );
+		NorvaLixController2 topOwner = GoeSkillPoolManager.Instance.GetBattleController( GetTopOwnerID() );
 		if( topOwner != null )
 		{
 			if( topOwner.myUnitType == NorvaLix.UnitType.Enemy )
@@ -304,7 +304,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 
 		GameObject obj = GoDirectSkill( customSearchSkill, false, false );
 		// Throws if GoDirectSkill returns null.
-		BriterenSkill2 skill = obj.GetComponent<BriterenSkill2>();
+		GoeSkill2 skill = obj.GetComponent<GoeSkill2>();
 		if( skill == null )
 		{
 			yield break;
@@ -482,7 +482,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		if( attachTransform && attachObjectId != 0 )
 		{
 			string nodeName = attachTransform.name;
-			NorvaLixController2 attachBC = BriterenSkillPoolManager.Instance.GetBattleController( attachObjectId );
+			NorvaLixController2 attachBC = GoeSkillPoolManager.Instance.GetBattleController( attachObjectId );
 			if ( attachBC )
 			{
 				bres.SetString( key + "attachObjectName", attachBC.name );
@@ -517,7 +517,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		}
 		if ( !string.IsNullOrEmpty( parentUnitName ) )
 		{
-			BriterenAvatar	parentAvatar	=	BriterenAvatarManager.Instance.GetAvatar( parentUnitName, false );
+			BriterenAvatar	parentAvatar	=	GoeAvatarManager.Instance.GetAvatar( parentUnitName, false );
 			if ( parentAvatar )
 			{
 				NorvaLixController2 parentBC = parentAvatar.GetBattleController();
@@ -545,7 +545,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		
 		if( !string.IsNullOrEmpty( attachNodeName ) && !string.IsNullOrEmpty( attachObjectName ) )
 		{
-			BriterenSkillManager2 skillmanager = BriterenSkillPoolManager.Instance.GetSkillManager( attachObjectName );
+			BriterenSkillManager2 skillmanager = GoeSkillPoolManager.Instance.GetSkillManager( attachObjectName );
 			if( skillmanager )
 			{
 				BriterenAvatar attachAvatar = skillmanager.GetAvatar();
@@ -597,7 +597,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		MeshFilter mf = null;
 		if ( meAva )
 		{
-			BriterenAvatarBody body = meAva.GetAvatarBody();
+			GoeAvatarBody body = meAva.GetAvatarBody();
 			if ( body && body.myRenderers != null && body.myRenderers.Length > 0 )
 			{
 				mr = body.myRenderers[0];
@@ -624,7 +624,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		}
 	}
 	
-	protected override BriterenDamageData execDamage( NorvaLixController2 topAssailantBc, float alldamage, float attributeDamage, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, BriterenCriticalData criticalData, 
+	protected override GoeDamageData execDamage( NorvaLixController2 topAssailantBc, float alldamage, float attributeDamage, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, GoeCriticalData criticalData, 
 		bool damageBuffBreak, NorvaLix.BuffType blockBuffType, bool allowReflect, NorvaLixDamageGUI.AnimeType animeTypeDamageGUI, bool nonStopRevival, int modifiedHpPower )
 	{
 		if( allowReflect && EnableReflectDamage( topAssailantBc ) )
@@ -668,7 +668,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		NotifyReflectDamage();
 	}
 	
-	public override void HpRecovery(int useid, float recoveryRitu, Vector3 hitpos, BriterenCriticalData criticalData)
+	public override void HpRecovery(int useid, float recoveryRitu, Vector3 hitpos, GoeCriticalData criticalData)
 	{
 		// forceMuteki also blocks all healing.
 		if ( forceMuteki )
@@ -678,7 +678,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 		base.HpRecovery( useid, recoveryRitu, hitpos, criticalData );
 	}
 	
-	public override void HpRecoveryValue(int useid, float recoveryValue, Vector3 hitpos, BriterenCriticalData criticalData)
+	public override void HpRecoveryValue(int useid, float recoveryValue, Vector3 hitpos, GoeCriticalData criticalData)
 	{
 		if ( forceMuteki )
 		{
@@ -691,7 +691,7 @@ public class BriterenSummonBattleController2 : NorvaLixController2
 	{
 		if ( isParent )
 		{
-			NorvaLixController2 ownerBC = BriterenSkillPoolManager.Instance.GetBattleController( GetTopOwnerID() );
+			NorvaLixController2 ownerBC = GoeSkillPoolManager.Instance.GetBattleController( GetTopOwnerID() );
 			if ( ownerBC != null )
 			{
 				return ownerBC.GetAtkCriticalPower();

@@ -144,7 +144,7 @@ public class BriterenSupporterBattleController2 : NorvaLixController2
 
         // Only the attribute pair and an AttributeBreak buff on the target decide the power. The
         // unit's own stats are not used.
-        float   power = BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.GetAttributeAttackPower( true, attr, targetAttr, attributeBreak );  
+        float   power = GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.GetAttributeAttackPower( true, attr, targetAttr, attributeBreak );  
 
         return power;
     }

@@ -88,7 +88,7 @@ public class BriterenThiefPlayerBattleController2 : BriterenPlayerBattleControll
         {
             foreach( NorvaLixController2 bc2 in enemyList )
             {
-                BriterenBuff2 sb = bc2.GetBuff( BuffType.Steal );
+                GoeBuff2 sb = bc2.GetBuff( BuffType.Steal );
                 if( sb == null ) continue;
 
                 if( !sb.sourceCharaIDList.Contains( GetID() ) ) continue;

@@ -18,15 +18,15 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 	public UILabel NoteForTicket;
 	public UILabel CautionForTicket;
 
-	private BriterenTicketCampainDataClass TicketCampainDataClass;
+	private GoeTicketCampainDataClass TicketCampainDataClass;
 
 	private List<GameObject> ItemIcon = new List<GameObject>();
 
 	public GameObject[] ItemIconBase;
 
-	public BriterenTicketCampainPopUp TicketCampainPopUp;
+	public GoeTicketCampainPopUp TicketCampainPopUp;
 
-	public BriterenRangeGUI RangeGUI;
+	public GoeRangeGUI RangeGUI;
 
 	/// <summary>
 	/// Items in this category add to the tickets granted per purchase. When the campaign offers
@@ -44,22 +44,22 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 		4000206, // Sunday        
 	};
 
-	public bool SetTicketCampainInfo(BriterenTicketCampainDataClass cls)
+	public bool SetTicketCampainInfo(GoeTicketCampainDataClass cls)
 	{
 		TicketCampainDataClass = cls;
 
-		string TicketNumStr = BriterenDataTableManager.Instance.GetText(2015040);
+		string TicketNumStr = GoeDataTableManager.Instance.GetText(2015040);
 		
 		// Check for the extra ticket bonus applicability condition
 		int TicketCount			= 0;	// Ticket ratio defined in Campaign Table
 		int AdditionalTicketCount		= 0;	// Additional ratio specified by the player
-		if ( BriterenDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
+		if ( GoeDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
 		{
 			// If SlotData is null here, TicketNum keeps its previous text.
-			if ( BriterenDynamicStatusManager.Instance.SlotData != null )
+			if ( GoeDynamicStatusManager.Instance.SlotData != null )
 			{
 				TicketCount = cls.ticket_count;
-				AdditionalTicketCount = BriterenDynamicStatusManager.Instance.SlotData.GetTicketBonusCount(cls.pid);
+				AdditionalTicketCount = GoeDynamicStatusManager.Instance.SlotData.GetTicketBonusCount(cls.pid);
 				
 				// Add "Normal Ticket Count" + "Additional Slot Count"
 				int PurchaseTicketCount = ( TicketCount + AdditionalTicketCount );
@@ -85,7 +85,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 			string sMinute = string.Format("{0:D2}", Minute);
 			// Built only so the weekday can be found; invalid parts throw here.
 			System.DateTime date = new System.DateTime(Year, Month, Day, Hour, Minute, 0);
-			TicketNumStr = BriterenDataTableManager.Instance.GetText(2015045);
+			TicketNumStr = GoeDataTableManager.Instance.GetText(2015045);
 			TicketNumStr = TicketNumStr.Replace("%d0", Month.ToString());
 			TicketNumStr = TicketNumStr.Replace("%d1", Day.ToString());
 			TicketNumStr = TicketNumStr.Replace("%d2", GetDayofTheWeek(date));
@@ -94,13 +94,13 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 			Period.text = TicketNumStr;
 		}
 
-		TicketNumStr = BriterenDataTableManager.Instance.GetText(2015041);
+		TicketNumStr = GoeDataTableManager.Instance.GetText(2015041);
 		BuyNum.text = TicketNumStr.Replace("%d", cls.purchase_count.ToString());
 
 		bool isAddPutSlotCountCasflg = false;
 		NoteForTicket.enabled = false;
 		CautionForTicket.enabled = false;
-		if ( BriterenDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
+		if ( GoeDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
 		{
 			// next_count -1 means there is no next reward; the same sentinel drives every branch
 			// below and the return value.
@@ -108,7 +108,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 			{
 				for ( int index = 0; index < cls.item.Count; index++ )
 				{
-					int Category = BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", cls.item[index], "category");
+					int Category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", cls.item[index], "category");
 					if ( Category == AddPutSlotCountCategory )
 					{
 						isAddPutSlotCountCasflg = true;
@@ -118,7 +118,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 
 			if ( isAddPutSlotCountCasflg == true )
 			{
-				string txt = BriterenDataTableManager.Instance.GetText(2015050);
+				string txt = GoeDataTableManager.Instance.GetText(2015050);
 				NoteForTicket.text = txt.Replace("%d0",TicketCount.ToString()).Replace("%d1",AdditionalTicketCount.ToString());
 				NoteForTicket.enabled = true;
 				CautionForTicket.enabled = true;
@@ -127,7 +127,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 			}
 			else if ( cls.next_count != -1 )
 			{
-				TicketNumStr = BriterenDataTableManager.Instance.GetText(2015042);
+				TicketNumStr = GoeDataTableManager.Instance.GetText(2015042);
 				// Example: next_count 10 with purchase_count 7 shows 3.
 				int Next = (cls.next_count - cls.purchase_count);
 				NeedNum.text = TicketNumStr.Replace("%d", Next.ToString());
@@ -142,7 +142,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 		}
 		else if ( cls.next_count != -1 )
 		{
-			TicketNumStr = BriterenDataTableManager.Instance.GetText(2015042);
+			TicketNumStr = GoeDataTableManager.Instance.GetText(2015042);
 			int Next = (cls.next_count - cls.purchase_count);
 			NeedNum.text = TicketNumStr.Replace("%d", Next.ToString());
 			NeedNum.enabled = true;
@@ -167,10 +167,10 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 				{
 					continue;
 				}
-				GameObject item = BriterenIconPoolManager.Instance.CreateItemIcon(cls.item[i], false, false, -1, -1, 0, false, ItemIconBase[i].transform);
+				GameObject item = GoeIconPoolManager.Instance.CreateItemIcon(cls.item[i], false, false, -1, -1, 0, false, ItemIconBase[i].transform);
 				item.transform.localScale = Vector3.one;
 				item.transform.localPosition = Vector3.zero;
-				BriterenItemIcon icon = item.GetComponent<BriterenItemIcon>();
+				GoeItemIcon icon = item.GetComponent<GoeItemIcon>();
 				icon.DisableZIcon();
 				icon.bCollider.enabled = false;
 				icon.SetDisableAllText();
@@ -229,25 +229,25 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 		switch(week.DayOfWeek)
 		{
 		case System.DayOfWeek.Monday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000200);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000200);
 			break;
 		case System.DayOfWeek.Tuesday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000201);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000201);
 			break;
 		case System.DayOfWeek.Wednesday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000202);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000202);
 			break;
 		case System.DayOfWeek.Thursday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000203);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000203);
 			break;
 		case System.DayOfWeek.Friday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000204);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000204);
 			break;
 		case System.DayOfWeek.Saturday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000205);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000205);
 			break;
 		case System.DayOfWeek.Sunday:
-			dayOfTheWeek = BriterenDataTableManager.Instance.GetText(4000206);
+			dayOfTheWeek = GoeDataTableManager.Instance.GetText(4000206);
 			break;
 		}
 		return dayOfTheWeek;
@@ -260,7 +260,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 	{
 		for(int i = 0; i < ItemIcon.Count; i++)
 		{
-			BriterenIconPoolManager.Instance.RecycleItemIcon(ItemIcon[i]);
+			GoeIconPoolManager.Instance.RecycleItemIcon(ItemIcon[i]);
 		}
 	}
 
@@ -294,9 +294,9 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 			return;
 		}
 		
-		if ( BriterenDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
+		if ( GoeDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
 		{
-			int Category = BriterenDataTableManager.Instance.GetIntFromLabel("itemdatas", itemid, "category");
+			int Category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemid, "category");
 			// Bonus-ticket items open no preview.
 			if ( Category == AddPutSlotCountCategory )
 			{

@@ -8,7 +8,7 @@ public class BriterenTicketCampainNoteOfCaution : MonoBehaviour {
 
 	public UILabel URL;
 
-	public BriterenTicketCampainPopUp TicketCampainPopUp;
+	public GoeTicketCampainPopUp TicketCampainPopUp;
 	
     [SerializeField]
     private UILabel m_OldLabel;
@@ -17,7 +17,7 @@ public class BriterenTicketCampainNoteOfCaution : MonoBehaviour {
 
 	void Awake()
 	{
-		string URLStr = BriterenDataTableManager.Instance.GetText(800002007);
+		string URLStr = GoeDataTableManager.Instance.GetText(800002007);
 		URL.text = URLStr;
 	}
 	
@@ -39,7 +39,7 @@ public class BriterenTicketCampainNoteOfCaution : MonoBehaviour {
 	public void Initialize()
 	{
 		// Normal Ticket NoteItem off
-        if ( BriterenDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
+        if ( GoeDynamicStatusManager.Instance.IsEnableBuyPremiumTicketForFirstTime() )
         {
             if(m_OldLabel != null)
             {

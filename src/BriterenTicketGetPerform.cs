@@ -67,7 +67,7 @@ public class BriterenTicketGetPerform : MonoBehaviour
     private bool AutoDeleteFlag{ get; set; }//自動削除フラグ
     private bool EnableTap{ get; set; }//Tap可能フラグ
 
-    public BriterenRank8StarFlash[] Rank8StarFlash;
+    public GoeRank8StarFlash[] Rank8StarFlash;
 
     /// <summary>
     /// The touch handler is only subscribed while enabled, so a disabled screen ignores taps.
@@ -144,11 +144,11 @@ public class BriterenTicketGetPerform : MonoBehaviour
     private void RestrictionControll( bool flag){
         if(flag){
             MaskObject.active = true;
-            BriterenSceneManager.Instance.LockScreenRotation();
+            GoeSceneManager.Instance.LockScreenRotation();
         }
         else{
             MaskObject.active = false;
-            BriterenSceneManager.Instance.UnlockScreenRotation();
+            GoeSceneManager.Instance.UnlockScreenRotation();
         }
     }
 
@@ -181,12 +181,12 @@ public class BriterenTicketGetPerform : MonoBehaviour
         yield return new WaitForSeconds(0.2f);
 
         // カテゴリの取得
-        BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+        GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("itemdatas");
         int category = tdata.GetIntFromId(ticketItemId, "category");
-        if( BriterenGenericFunction.Instance.CheckStackItem(category) )
+        if( GoeGenericFunction.Instance.CheckStackItem(category) )
         {
             // カテゴリがスタックアイテムだった場合
-            BriterenInventoryInfo info = BriterenUserStatusManager.Instance.GetItemInfo(ticketItemId);
+            GoeInventoryInfo info = GoeUserStatusManager.Instance.GetItemInfo(ticketItemId);
             if( info == null )
             {
                 // かつ、未持ちだった場合
@@ -217,7 +217,7 @@ public class BriterenTicketGetPerform : MonoBehaviour
         starRankOver6SkillEfcPlay(Rank);
 
         // ランク8以上の場合、★演出エフェクトを再生する
-        if (BriterenGenericFunction.Instance.CheckItemRankIsOver8( ticketItemId ) )
+        if (GoeGenericFunction.Instance.CheckItemRankIsOver8( ticketItemId ) )
         {
             startRank8FlashEfefct();
         }
@@ -235,19 +235,19 @@ public class BriterenTicketGetPerform : MonoBehaviour
             return;
                 
         //アイテムテーブルに登録されていない場合
-        BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+        GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("itemdatas");
         if (!tdata.ContainsId(ticketItemId))
             return;
         int category = tdata.GetIntFromId(ticketItemId, "category");
         
         //カテゴリがスタックアイテムでは無い場合
-        if (!BriterenGenericFunction.Instance.CheckStackItem(category))
+        if (!GoeGenericFunction.Instance.CheckStackItem(category))
             return;
         
         // 未所持アイテムの場合
         bool flag = false;
         
-        BriterenInventoryInfo info = BriterenUserStatusManager.Instance.GetItemInfo(ticketItemId);
+        GoeInventoryInfo info = GoeUserStatusManager.Instance.GetItemInfo(ticketItemId);
         if( info == null )
         {
             flag = true;
@@ -258,17 +258,17 @@ public class BriterenTicketGetPerform : MonoBehaviour
 
         bool isRankSE = false;
 
-        switch ((BriterenNewItemGet.RankInfo)rank) {
-            case BriterenNewItemGet.RankInfo.Rank06:
+        switch ((GoeNewItemGet.RankInfo)rank) {
+            case GoeNewItemGet.RankInfo.Rank06:
                 Rank6OverEfcPlay(Rank6SkillAssetPathBG);
                 isRankSE = true;
                 break;
-            case BriterenNewItemGet.RankInfo.Rank07:
+            case GoeNewItemGet.RankInfo.Rank07:
                 Rank6OverEfcPlay(Rank7SkillAssetPathBG);
                 Rank6OverEfcPlay(Rank7SkillAssetPathObj);
                 isRankSE = true;
                 break;
-            case BriterenNewItemGet.RankInfo.Rank08:
+            case GoeNewItemGet.RankInfo.Rank08:
                 Rank6OverEfcPlay(Rank8SkillAssetPathBG);
                 Rank6OverEfcPlay(Rank8SkillAssetPathObj);
                 isRankSE = true;
@@ -314,7 +314,7 @@ public class BriterenTicketGetPerform : MonoBehaviour
         float zPos = Rank6OverEfcPosZH;
         // The effect's z follows the current screen orientation, using the vertical value when the
         // screen is vertical.
-        if( BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL )
+        if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL )
         {
             zPos = Rank6OverEfcPosZV;
         }
@@ -387,10 +387,10 @@ public class BriterenTicketGetPerform : MonoBehaviour
 
     #region 演出開始に伴う設定
     private bool SettingStart( int itemId){
-        BriterenTableData tdata = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+        GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("itemdatas");
         if( !tdata.ContainsId( itemId ))
         {
-            BriterenLogManager.Instance.LogError("ItemDataError");
+            GoeLogManager.Instance.LogError("ItemDataError");
             return false;          
         }
 
@@ -405,7 +405,7 @@ public class BriterenTicketGetPerform : MonoBehaviour
         if( tdata.ContainsKey("text") )
         {
             int textId = tdata.GetIntFromId( itemId, "text");
-            itemName = BriterenDataTableManager.Instance.GetText( textId );
+            itemName = GoeDataTableManager.Instance.GetText( textId );
         }
 
         // レアリティの取得
@@ -446,15 +446,15 @@ public class BriterenTicketGetPerform : MonoBehaviour
         itemIconPostTransform.localPosition = Vector3.zero;
         itemNameLabel.text = itemName;
         itemClearanceLabel.text = itemClearance;
-        BriterenIconManager2.Instance.ApplyIcon(itemIconSprite, iconId);
-        BriterenGenericFunction.Instance.UpdateDressSubParamIcon( ticketItemId, SubIcon, 1.8f );
+        GoeIconManager2.Instance.ApplyIcon(itemIconSprite, iconId);
+        GoeGenericFunction.Instance.UpdateDressSubParamIcon( ticketItemId, SubIcon, 1.8f );
     }
     private void SettingStar(int rank){      //星の左端を決める  
         // Centers the stars on zero. For example, rank 2 with distance 40 starts at -40 and places
         // stars at -40, 0 and 40.
         int firstPos = (starDistance * rank ) / -2;
 
-        BriterenGenericFunction.Instance.UpdateRankStarSpriteIconBig( rank, StarSprite );
+        GoeGenericFunction.Instance.UpdateRankStarSpriteIconBig( rank, StarSprite );
 
         for( byte i = 0; i < starObjects.Length ; ++i){
             GameObject obj = starObjects[i];
@@ -540,7 +540,7 @@ public class BriterenTicketGetPerform : MonoBehaviour
             EnableTap = false;      
             StopCoroutine("startEvent");
             StartCoroutine("enbdEvent");
-            BriterenSoundManager2.Instance.PlayAssetSe(soundEndAssetPath ,soundEndVolume, 1f);
+            GoeSoundManager2.Instance.PlayAssetSe(soundEndAssetPath ,soundEndVolume, 1f);
         }
     }
     #endregion

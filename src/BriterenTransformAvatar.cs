@@ -48,8 +48,8 @@ public class BriterenTransformAvatar : BriterenAvatar {
 			var linkObj = linkAvatar;
 			linkAvatar = null;
 			if(!string.IsNullOrEmpty(linkObj.avatarName)) {
-				if(BriterenAvatarManager.Instance) {
-					BriterenAvatarManager.Instance.DestroyAvatar(linkObj);
+				if(GoeAvatarManager.Instance) {
+					GoeAvatarManager.Instance.DestroyAvatar(linkObj);
 				}
 			}
 		}
@@ -103,7 +103,7 @@ public class BriterenTransformAvatar : BriterenAvatar {
 		if(deleteSelf) {
 			// The skill is fired on the linked avatar's controller but removed from this avatar's
 			// own skill manager.
-			BriterenSkillPoolManager.Instance.RemoveSkillsBySkillManager(GetSkillManager(), 
+			GoeSkillPoolManager.Instance.RemoveSkillsBySkillManager(GetSkillManager(), 
 				new List<string> { actSkillName });
 		}
 	}

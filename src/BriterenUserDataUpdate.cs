@@ -6,14 +6,14 @@ using System.Collections.Generic;
 /// Per-slot save data for one player. Most setters write straight through to PlayerPrefs, or to the
 /// encrypted store, under a key that ends in SelectSlot, so each save slot keeps its own copy.
 /// </summary>
-public class BriterenUserDataUpdate : BriterenUserData
+public class BriterenUserDataUpdate : GoeUserData
 {
 	/// <summary>
 	/// Cache of the player's levelled or mastered items, grouped by category. It is rebuilt only
 	/// when UpdateMasterItemList is set. SortedDictionary keeps the categories in ascending order
 	/// when they are listed.
 	/// </summary>
-	private SortedDictionary<int, List<BriterenItemSortClass>> masterItemList;
+	private SortedDictionary<int, List<GoeItemSortClass>> masterItemList;
 	/// <summary>
 	/// Cache of the summed evolution-supporter bonuses, keyed by item rank. Each value is {atk,
 	/// hp}. It is rebuilt only when UpdateEvolutionItemList is set.
@@ -46,7 +46,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	//Language
 	public NorvaLix.LanguageType getLaungage()
 	{
-		return BriterenOptionSettings.Instance.GetOptionLaungage();
+		return GoeOptionSettings.Instance.GetOptionLaungage();
 	}
 
 	//Platform
@@ -103,7 +103,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		UIID = uiid;
 		// The key has no slot suffix, so all slots share one UIID.
-		BriterenCryptPlayerPrefs.Instance.SetStringFixedCrypt("UIID", UIID);
+		GoeCryptPlayerPrefs.Instance.SetStringFixedCrypt("UIID", UIID);
 	}
 	public string getUIID()
 	{
@@ -117,9 +117,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void setLoginID( string _loginid, int _index )
 	{
 		LoginID[_index] = _loginid;
-		BriterenCryptPlayerPrefs.Instance.SetStringFixedCrypt("LoginID-"+_index, _loginid);
+		GoeCryptPlayerPrefs.Instance.SetStringFixedCrypt("LoginID-"+_index, _loginid);
 		// Flushed at once so that a new login ID is not lost if the app is killed.
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	public string getLoginID( int _index )
 	{
@@ -312,7 +312,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		// A weapon ID of 0 or less, or a weapon whose category is not positive, falls back to job
 		// 1.
 		if (_weaponId > 0) {
-			int category = BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", _weaponId, "category" );
+			int category = GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", _weaponId, "category" );
 			if (category > 0) {
 				// Categories above 800 are shifted down by 200. For example, category 812 becomes
 				// job 612, which brings them into the 600 range of the other job IDs.
@@ -329,40 +329,40 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public int GetItemCategory( int _itemId )
 	{
 		if (_itemId > 0) {
-			int category = BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", _itemId, "category" );
+			int category = GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", _itemId, "category" );
 			return category;
 		}
 		return 0;
 	}
 
 	// item判別用
-	public bool GetEquipItemCategory( int _itemId, out BriterenItemEquipChangeParamater.ITEM_CATEGORY out_category ) {
-		out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
+	public bool GetEquipItemCategory( int _itemId, out GoeItemEquipChangeParamater.ITEM_CATEGORY out_category ) {
+		out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
 		if( _itemId <= 0 ) {
 			return false;
 		}
 
-		int category = BriterenUserStatusManager.Instance.GetItemCategory( _itemId );
+		int category = GoeUserStatusManager.Instance.GetItemCategory( _itemId );
 		if( category <= 0 ) {
 			return false;
 		}
 		// The princess accessory categories are folded into one value first, so that case 201 can
 		// match them all.
-		category = BriterenGenericFunction.Instance.RoundingPrincessAccseCategory( category );
+		category = GoeGenericFunction.Instance.RoundingPrincessAccseCategory( category );
 
 		switch( category ) {
-		case 97: out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.ACCSE; break;
-		case 98: out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS; break;
-		case 201: out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE; break;
+		case 97: out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE; break;
+		case 98: out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS; break;
+		case 201: out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE; break;
 		default:
 			// Three weapon ranges are accepted: 1–89, 600–689 and 800–889. Categories 90–99 other
 			// than 97 and 98 are rejected.
 			if( category >= 1 && category <= 89 ) {
-				out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
+				out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
 			} else if( category >= 800 && category <= 889 ) {
-				out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
+				out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
 			} else if( category >= 600 && category <= 689 ) {
-				out_category = BriterenItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
+				out_category = GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON;
 			} else {
 				return false;
 			}
@@ -375,7 +375,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	// 強化可能かカテゴリーで判別する追加 cj_4.0
 	public bool CheckUpgradeBallCategory( int _category )
 	{
-		if(BriterenGenericFunction.Instance.UpgradeCategoryCheck( _category ))
+		if(GoeGenericFunction.Instance.UpgradeCategoryCheck( _category ))
 		{
 			return true;
 		}
@@ -397,22 +397,22 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public int GetItemClearance( int _itemId )
 	{
 		if (_itemId > 0) {
-			int clearance = BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", _itemId, "clearance" );
+			int clearance = GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", _itemId, "clearance" );
 			return clearance;
 		}
 		return 0;
 	}
 
 	// clearance計算(level依存)
-	public int GetCoinClearanceRateLevel(int _itemId, BriterenSlotScene.SlotType _slotType,bool _unitTenThousand)
+	public int GetCoinClearanceRateLevel(int _itemId, GoeSlotScene.SlotType _slotType,bool _unitTenThousand)
 	{
 		int cl = GetItemClearance( _itemId );
 
 		int count;
-		int slv = BriterenUserStatusManager.Instance.GetPlayerCharacterInfo().charaLevel;
+		int slv = GoeUserStatusManager.Instance.GetPlayerCharacterInfo().charaLevel;
 		// Characters below level 20 are paid as if they were level 20.
 		slv = Mathf.Max(slv, 20);		// Lv20以下の場合はLv20の点数にする
-		int intervalSpan = BriterenDynamicStatusManager.Instance.SlotData.GetLatestSlotCoinLevelInterval();
+		int intervalSpan = GoeDynamicStatusManager.Instance.SlotData.GetLatestSlotCoinLevelInterval();
 		// intervalSpan must be non-zero. Dividing by zero as floats gives infinity here rather
 		// than an exception.
 		count = Mathf.CeilToInt((float)slv/(float)intervalSpan);	// levelup_count
@@ -423,7 +423,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		return cl_n;
 	}
 
-	public string GetCoinClearanceRateLevelString(int _itemId, BriterenSlotScene.SlotType _slotType, bool _unitTenThousand,string itemname)
+	public string GetCoinClearanceRateLevelString(int _itemId, GoeSlotScene.SlotType _slotType, bool _unitTenThousand,string itemname)
 	{
 		int coin_rate = GetCoinClearanceRateLevel(_itemId,_slotType,_unitTenThousand);
 		// When _unitTenThousand is false, itemname is returned unchanged and no "%d" is filled in.
@@ -439,12 +439,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 				{
 					int s_calc = coin_rate/10000;
 					// 万枚 
-					itemname = BriterenDataTableManager.Instance.GetText( 930002 );
+					itemname = GoeDataTableManager.Instance.GetText( 930002 );
 					itemname = itemname.Replace( "%d", s_calc.ToString() );
 				}else{
 
 					// 万と枚
-					itemname = BriterenDataTableManager.Instance.GetText( 930003 );
+					itemname = GoeDataTableManager.Instance.GetText( 930003 );
 					int x_calc1 = coin_rate/10000;
 					int x_calc2 = coin_rate - x_calc1*10000;
 					// "%d1" is replaced before "%d2". This method never replaces a bare "%d" here,
@@ -462,7 +462,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	}
 
 	// 強化 コイン : 1000枚:%d1 100万枚:%d2 1000万枚:%d3 
-	public string GetCoinClearanceRateLevelStringMultiple(BriterenSlotScene.SlotType _slotType, bool _unitTenThousand, string itemname)
+	public string GetCoinClearanceRateLevelStringMultiple(GoeSlotScene.SlotType _slotType, bool _unitTenThousand, string itemname)
 	{
 		// These three IDs go to GetCoinClearanceRateLevel as item IDs and fill the placeholders
 		// "%d1" to "%d3" of itemname, in the same order.
@@ -479,7 +479,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 					{
 						int s_calc = coin_rate/10000;
 						// 万枚 
-						string str = BriterenDataTableManager.Instance.GetText( 930005 );
+						string str = GoeDataTableManager.Instance.GetText( 930005 );
 						str = str.Replace( "%d", s_calc.ToString() );
 						// The slot placeholder "%dN" is replaced by a text in which its own "%d"
 						// has already been filled in. The number therefore never lands on a
@@ -488,7 +488,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 					}else{
 
 						// 万と枚
-						string str =BriterenDataTableManager.Instance.GetText( 930006 );
+						string str =GoeDataTableManager.Instance.GetText( 930006 );
 						int x_calc1 = coin_rate/10000;
 						int x_calc2 = coin_rate - x_calc1*10000;
 						str = str.Replace( "%d1", x_calc1.ToString() );	// 万
@@ -497,7 +497,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 					}
 				}else{
 					// 枚
-					string str = BriterenDataTableManager.Instance.GetText( 930004 );
+					string str = GoeDataTableManager.Instance.GetText( 930004 );
 					str = str.Replace("%d",coin_rate.ToString());
 					itemname = itemname.Replace("%d"+n.ToString(), str);
 				}
@@ -588,7 +588,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 	public string GetPrincessDressModelID(int itemId)
 	{
-		int ppmodelId = BriterenDataTableManager.Instance.GetIntFromLabel( "mst_princess_datas", itemId, "model_id" );
+		int ppmodelId = GoeDataTableManager.Instance.GetIntFromLabel( "mst_princess_datas", itemId, "model_id" );
 		// The table's model_id is used when it is positive. Otherwise the name comes from the last
 		// four digits of the item ID. For example, 1230045 gives "P_20010045".
 		if (ppmodelId > 0) {
@@ -603,14 +603,14 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 	public int GetItemRank( int _itemId)
 	{
-		return BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", _itemId, "rank" );
+		return GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", _itemId, "rank" );
 	}
 
 	public int GetItemMasterBonus( int _itemId, bool isAtk )
 	{
 		// The bonus row key is a category base plus the item rank. For example, an accessory (97)
 		// of rank 3 reads row 203, and an ordinary weapon of rank 3 reads row 103.
-		BriterenTableData td = BriterenDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData td = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		if(td.ContainsId(_itemId))
 		{
 			int category = td.GetIntFromId(_itemId, "category");
@@ -625,13 +625,13 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				key = 300;
 			}
-			else if( BriterenGenericFunction.Instance.CheckPrinncessAccseCategory(category) )
+			else if( GoeGenericFunction.Instance.CheckPrinncessAccseCategory(category) )
 			{
 				// For princess accessory categories, the base is the category × 100, so each such
 				// category has its own block of rows.
 				key = category * 100;
 			}
-			else if( BriterenGenericFunction.Instance.CheckTransJobCategory(category) )
+			else if( GoeGenericFunction.Instance.CheckTransJobCategory(category) )
 			{
 				key = 60100;
 			}
@@ -652,7 +652,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			
 			key += rank;
 
-			return BriterenDataTableManager.Instance.GetIntFromLabel("item_master_bonus", key, bonuskey);
+			return GoeDataTableManager.Instance.GetIntFromLabel("item_master_bonus", key, bonuskey);
 		}
 		
 		// An item that is missing from itemdatas has no bonus.
@@ -666,16 +666,16 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public int GetAllItemMasterCount()
 	{
 		int count = 0;
-		foreach( BriterenInventoryInfo _inventory in InventoryInfoDict.Values ) {
+		foreach( GoeInventoryInfo _inventory in InventoryInfoDict.Values ) {
 
 			int id = _inventory.itemId;
 			// Here the category is taken from the ID (ID ÷ 10000, rounded down), not from the
 			// table. For example, ID 970012 gives 97.
 			int category = (int)System.Math.Floor( id / 10000.0 );
-			if( BriterenGenericFunction.Instance.WeaponCategoryCheck( category )
+			if( GoeGenericFunction.Instance.WeaponCategoryCheck( category )
 			    || category == 97	// accse
 			    || category == 98	// princess dress
-			    || BriterenGenericFunction.Instance.CheckPrinncessAccseCategory( category )
+			    || GoeGenericFunction.Instance.CheckPrinncessAccseCategory( category )
 			    ) {
 				count += (_inventory.itemLevel + _inventory.itemMaster);
 			}
@@ -723,9 +723,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 		// IDs above MaxOriginalNPCID are reincarnated jobs. They are mapped to their normal job ID
 		// and read from TSkillLevel, not from SkillLevel.
-		if(_index > BriterenDynamicStatusManager.Instance.MaxOriginalNPCID)
+		if(_index > GoeDynamicStatusManager.Instance.MaxOriginalNPCID)
 		{
-			_index = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(_index);
+			_index = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(_index);
 			if (TSkillLevel.Count <= _index) {
 				return 1 ;
 			}
@@ -809,7 +809,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public string GetTitleName()
 	{
 		int titleID = GetTitleNameID();
-		return BriterenGenericFunction.Instance.GetTitleName( titleID );
+		return GoeGenericFunction.Instance.GetTitleName( titleID );
 	}
 	#endregion	 
 	#region  Friend
@@ -943,7 +943,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 		// The percentage is recomputed after the mission flags are stored, because it is derived
 		// from them.
-		str.ClearPercent = BriterenGenericFunction.Instance.GetClearStageMissionPercent(_stageid);
+		str.ClearPercent = GoeGenericFunction.Instance.GetClearStageMissionPercent(_stageid);
 	}
 
 	public StageStatusClass.StageStatusStr GetStageClearData(int _stageid)
@@ -969,7 +969,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		FriendDataList	= _list;
 	}
 
-	public void SetFriendData(BriterenFriendStatusClass.FriendStatusStr Str)
+	public void SetFriendData(GoeFriendStatusClass.FriendStatusStr Str)
 	{
 		if(null == FriendDataList)
 		{
@@ -984,11 +984,11 @@ public class BriterenUserDataUpdate : BriterenUserData
 		return FriendDataList;
 	}
 
-	public BriterenFriendStatusClass.FriendStatusStr GetFriendData(string _code)
+	public GoeFriendStatusClass.FriendStatusStr GetFriendData(string _code)
 	{
 		for(int i=0 ; i<FriendDataList.Count ; i++)
 		{
-			BriterenFriendStatusClass.FriendStatusStr str = (BriterenFriendStatusClass.FriendStatusStr)FriendDataList[i];
+			GoeFriendStatusClass.FriendStatusStr str = (GoeFriendStatusClass.FriendStatusStr)FriendDataList[i];
 			if(str.FriendCode == _code)
 			{
 				return str;
@@ -1002,7 +1002,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		for(int i=0 ; i<FriendDataList.Count ; i++)
 		{
-			BriterenFriendStatusClass.FriendStatusStr str = (BriterenFriendStatusClass.FriendStatusStr)FriendDataList[i];
+			GoeFriendStatusClass.FriendStatusStr str = (GoeFriendStatusClass.FriendStatusStr)FriendDataList[i];
 			if(str.FriendCode == _code)
 			{
 				FriendDataList.RemoveAt(i);
@@ -1061,10 +1061,10 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			myTwitterScreenName = _screen_name;
 		}
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("myTwitterID" + SelectSlot.ToString(), myTwitterID);
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("myTwitterName" + SelectSlot.ToString(), myTwitterName);
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("myTwitterScreenName" + SelectSlot.ToString(), myTwitterScreenName);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("myTwitterID" + SelectSlot.ToString(), myTwitterID);
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("myTwitterName" + SelectSlot.ToString(), myTwitterName);
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("myTwitterScreenName" + SelectSlot.ToString(), myTwitterScreenName);
+		GoeCryptPlayerPrefs.Instance.Flash();
 
 	}
 
@@ -1133,16 +1133,16 @@ public class BriterenUserDataUpdate : BriterenUserData
 			FollowEachOtherScreenName		= _screen_name;
 		}
 
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(FollowEachOtherID);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("FollowEachOtherID"+ SelectSlot.ToString(),listarr);
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(FollowEachOtherID);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("FollowEachOtherID"+ SelectSlot.ToString(),listarr);
 		
-		string[] Namelistarr = BriterenGenericFunction.Instance.SetDataListForString(FollowEachOtherName);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("FollowEachOtherName"+ SelectSlot.ToString(),Namelistarr);  
+		string[] Namelistarr = GoeGenericFunction.Instance.SetDataListForString(FollowEachOtherName);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("FollowEachOtherName"+ SelectSlot.ToString(),Namelistarr);  
 		
-		string[] ScreenNamelistarr = BriterenGenericFunction.Instance.SetDataListForString(FollowEachOtherScreenName);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("FollowEachOtherScreenName"+ SelectSlot.ToString(),ScreenNamelistarr);
+		string[] ScreenNamelistarr = GoeGenericFunction.Instance.SetDataListForString(FollowEachOtherScreenName);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("FollowEachOtherScreenName"+ SelectSlot.ToString(),ScreenNamelistarr);
 		
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 
 	public ArrayList GetOtherTwitterID()
@@ -1182,8 +1182,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			InviteTwitterID.Add(_id);
 
-			string[] listarr = BriterenGenericFunction.Instance.SetDataListForString( InviteTwitterID );
-			BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("InviteTwitterID" + SelectSlot.ToString(), listarr);
+			string[] listarr = GoeGenericFunction.Instance.SetDataListForString( InviteTwitterID );
+			GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("InviteTwitterID" + SelectSlot.ToString(), listarr);
 		}
 	}
 
@@ -1204,16 +1204,16 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 		InviteTwitterID.Clear();
 		
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("myTwitterID"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("myTwitterName"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("myTwitterScreenName"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("myTwitterID"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("myTwitterName"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("myTwitterScreenName"+ SelectSlot.ToString ());
 		
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherID"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherName"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherScreenName"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherID"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherName"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherScreenName"+ SelectSlot.ToString ());
 		
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("tInviteID"+ SelectSlot.ToString ());		
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("tInviteID"+ SelectSlot.ToString ());		
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 
 	public void SetMyFaceBookData( string _id, string _name )
@@ -1228,9 +1228,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 			myFaceBookName = _name;
 		}
 
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("myFaceBookID" + SelectSlot.ToString(), myFaceBookID);
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("myFaceBookName" + SelectSlot.ToString(), myFaceBookName);
-		BriterenCryptPlayerPrefs.Instance.Flash();		
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("myFaceBookID" + SelectSlot.ToString(), myFaceBookID);
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("myFaceBookName" + SelectSlot.ToString(), myFaceBookName);
+		GoeCryptPlayerPrefs.Instance.Flash();		
 	}
 	
 	public string GetMyFaceBookID()
@@ -1279,11 +1279,11 @@ public class BriterenUserDataUpdate : BriterenUserData
 			FaceBookFriendName				= _name;
 		}
 
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(FaceBookFriendID);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("FaceBookFriendID" + SelectSlot.ToString(), listarr);
-		string[] Namelistarr = BriterenGenericFunction.Instance.SetDataListForString(FaceBookFriendName);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("FaceBookFriendName"+ SelectSlot.ToString(), Namelistarr);
-		BriterenCryptPlayerPrefs.Instance.Flash();		
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(FaceBookFriendID);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("FaceBookFriendID" + SelectSlot.ToString(), listarr);
+		string[] Namelistarr = GoeGenericFunction.Instance.SetDataListForString(FaceBookFriendName);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("FaceBookFriendName"+ SelectSlot.ToString(), Namelistarr);
+		GoeCryptPlayerPrefs.Instance.Flash();		
 	}
 	
 	public ArrayList GetFaceBookFriendID()
@@ -1317,8 +1317,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			InviteFaceBookID.Add(_id);
 			
-			string[] listarr = BriterenGenericFunction.Instance.SetDataListForString( InviteFaceBookID );
-			BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("InviteFaceBookID" + SelectSlot.ToString(), listarr);
+			string[] listarr = GoeGenericFunction.Instance.SetDataListForString( InviteFaceBookID );
+			GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("InviteFaceBookID" + SelectSlot.ToString(), listarr);
 		}
 	}
 	
@@ -1335,12 +1335,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 		FaceBookFriendName.Clear();
 		InviteFaceBookID.Clear();
 		
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("myFaceBookID"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("myFaceBookName"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("FaceBookFriendID" + SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("FaceBookFriendName"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("fInviteID"+ SelectSlot.ToString ());
-		BriterenCryptPlayerPrefs.Instance.Flash();		
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("myFaceBookID"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("myFaceBookName"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FaceBookFriendID" + SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FaceBookFriendName"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("fInviteID"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.Flash();		
 	}
 	#endregion	 
 	#region  PlayStatus
@@ -1351,38 +1351,38 @@ public class BriterenUserDataUpdate : BriterenUserData
 	#endregion
 	#region LocalCharacterData
 	//クライアントサイドのキャラクターデータを保持
-	public void SetPlayerCharacterInfo(BriterenCharacterInfo _info)
+	public void SetPlayerCharacterInfo(GoeCharacterInfo _info)
 	{
 		CharaInfo = _info;
 	}
 	
 	//キャラクター情報を取得
-	public BriterenCharacterInfo GetPlayerCharacterInfo()
+	public GoeCharacterInfo GetPlayerCharacterInfo()
 	{
 		return CharaInfo;
 	}
 	
-	public void SetDeckInfo(BriterenDeckInfo[] _info)
+	public void SetDeckInfo(GoeDeckInfo[] _info)
 	{
 		DeckInfo = _info;
 	}
 	
-	public void SetDeckInfo(BriterenDeckInfo _info, int _index)
+	public void SetDeckInfo(GoeDeckInfo _info, int _index)
 	{
 		DeckInfo[_index] = _info;
 	}
 	
-	public BriterenDeckInfo[] GetDeckInfo()
+	public GoeDeckInfo[] GetDeckInfo()
 	{
 		return DeckInfo;
 	}
 	
-	public BriterenDeckInfo GetDeckInfo(int _index)
+	public GoeDeckInfo GetDeckInfo(int _index)
 	{
 		return DeckInfo[_index];
 	}
 	
-	public void SetItemInfo(int itemid, BriterenInventoryInfo info)
+	public void SetItemInfo(int itemid, GoeInventoryInfo info)
 	{
 		// Storing any item invalidates the evolution cache. The master cache is invalidated only
 		// when the item is mastered.
@@ -1393,7 +1393,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		UpdateEvolutionItemList = true;
 	}
 	
-	public BriterenInventoryInfo GetItemInfo(int itemid)
+	public GoeInventoryInfo GetItemInfo(int itemid)
 	{
 		NorvaLixResultManager bm = NorvaLixResultManager.Instance;
 		if(InventoryInfoDict.ContainsKey(itemid))
@@ -1405,7 +1405,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		if(InventoryInfoDict.ContainsKey(itemid))
 		{
-			BriterenInventoryInfo info = InventoryInfoDict[itemid];
+			GoeInventoryInfo info = InventoryInfoDict[itemid];
 			info.itemNum = num;
 			InventoryInfoDict[itemid] = info;
 		}
@@ -1415,7 +1415,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		if(InventoryInfoDict.ContainsKey(itemid))
 		{
-			BriterenInventoryInfo info = InventoryInfoDict[itemid];
+			GoeInventoryInfo info = InventoryInfoDict[itemid];
 			return info.itemNum;
 		}
 		return 0;
@@ -1449,8 +1449,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetMVPBossAppearance( int _area, int _uid)
 	{
 		MVPBossUID[_area] = _uid;
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("MVPBossAppearance" + _area.ToString() + SelectSlot.ToString(), _uid);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("MVPBossAppearance" + _area.ToString() + SelectSlot.ToString(), _uid);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public int GetMVPBossAppearance(int _area)
@@ -1463,7 +1463,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		}
 		else
 		{
-			int uid = BriterenCryptPlayerPrefs.Instance.GetIntCrypt("MVPBossAppearance" + _area.ToString() + SelectSlot.ToString(), 0);
+			int uid = GoeCryptPlayerPrefs.Instance.GetIntCrypt("MVPBossAppearance" + _area.ToString() + SelectSlot.ToString(), 0);
 			MVPBossUID[_area] = uid;
 			return uid;
 		}
@@ -1472,8 +1472,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetMVPBossPosition( int _area, int _stage)
 	{
 		MVPBossPosition[_area] = _stage;
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("MVPBossPosition" + _area.ToString() + SelectSlot.ToString(), _stage);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("MVPBossPosition" + _area.ToString() + SelectSlot.ToString(), _stage);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 
 	public int GetMVPBossPosition(int _area)
@@ -1485,7 +1485,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		else
 		{
 			// A position defaults to 1, not 0, when nothing is stored.
-			int pos = BriterenCryptPlayerPrefs.Instance.GetIntCrypt("MVPBossPosition" + _area.ToString() + SelectSlot.ToString(), 1);
+			int pos = GoeCryptPlayerPrefs.Instance.GetIntCrypt("MVPBossPosition" + _area.ToString() + SelectSlot.ToString(), 1);
 			MVPBossPosition[_area] = pos;
 			return pos;
 		}
@@ -1494,8 +1494,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetMVPBossEffect( int _area, int _state)
 	{
 		MVPBossEffect[_area] = _state;
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("MVPBossEffect" + _area.ToString() + SelectSlot.ToString(), _state);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("MVPBossEffect" + _area.ToString() + SelectSlot.ToString(), _state);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public int GetMVPBossEffect(int _area)
@@ -1506,7 +1506,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		}
 		else
 		{
-			int get = BriterenCryptPlayerPrefs.Instance.GetIntCrypt("MVPBossEffect" + _area.ToString() + SelectSlot.ToString(), 0);
+			int get = GoeCryptPlayerPrefs.Instance.GetIntCrypt("MVPBossEffect" + _area.ToString() + SelectSlot.ToString(), 0);
 			MVPBossEffect[_area] = get;
 			return get;
 		}
@@ -1516,8 +1516,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetTreasureShipPosition( int _area, int _stage)
 	{
 		TreasureShipPosition[_area] = _stage;
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("TreasureShipPosition" + _area.ToString() + SelectSlot.ToString(), _stage);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("TreasureShipPosition" + _area.ToString() + SelectSlot.ToString(), _stage);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public int GetTreasureShipPosition(int _area)
@@ -1528,7 +1528,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		}
 		else
 		{
-			int pos = BriterenCryptPlayerPrefs.Instance.GetIntCrypt("TreasureShipPosition" + _area.ToString() + SelectSlot.ToString(), 1);
+			int pos = GoeCryptPlayerPrefs.Instance.GetIntCrypt("TreasureShipPosition" + _area.ToString() + SelectSlot.ToString(), 1);
 			TreasureShipPosition[_area] = pos;
 			return pos;
 		}
@@ -1539,7 +1539,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public int GetItemPower(int itemid)
 	{
 		int level = 0;
-		BriterenInventoryInfo info = GetItemInfo(itemid);
+		GoeInventoryInfo info = GetItemInfo(itemid);
 		if( info == null )
 		{
 			level = 0;		
@@ -1551,7 +1551,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 		// The table column name carries the level. For example, level 3 reads "power_lv3".
 		string label = "power_lv"+level;
-		int power = BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", itemid, label );
+		int power = GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", itemid, label );
 		return power;
 	}
 	#endregion	 
@@ -1602,7 +1602,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			hp_name = "t_add_hp";
 		}
 
-		BriterenTableData td = BriterenDataTableManager.Instance.GetTableData("levelups");
+		GoeTableData td = GoeDataTableManager.Instance.GetTableData("levelups");
 
 		// Rows 0 to level−1 are summed. A level of 0 or less gives all zeros, and a missing row
 		// adds nothing.
@@ -1627,29 +1627,29 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if (job == 0 || onlyBase)		// player=0 or サンプル攻撃力＆少女（ボス戦用)
 			return ;
 		
-		BriterenNPCWeaponClass.NPCWeaponStr weaponstr = BriterenUserStatusManager.Instance.GetNPCWeaponInfo( job );
-		int weaponid = BriterenGenericFunction.Instance.GetNPCWeapon(job,level);
-		BriterenInventoryInfo info = BriterenUserStatusManager.Instance.GetItemInfo(weaponid);
+		GoeNPCWeaponClass.NPCWeaponStr weaponstr = GoeUserStatusManager.Instance.GetNPCWeaponInfo( job );
+		int weaponid = GoeGenericFunction.Instance.GetNPCWeapon(job,level);
+		GoeInventoryInfo info = GoeUserStatusManager.Instance.GetItemInfo(weaponid);
 		if( info != null )
 		{
 			// The weapon level counts only when the NPC has a weapon set and the item is owned.
 			// Otherwise the level-0 power is used.
 			if( weaponstr != null && weaponstr.Weapon != 0 )
 			{	
-				atk = atk+ BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv" + info.itemLevel.ToString() );
+				atk = atk+ GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv" + info.itemLevel.ToString() );
 			}
 			else
 			{
-				atk = atk+ BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv0" );
+				atk = atk+ GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv0" );
 			}
 		}
 		else
 		{
-			atk = atk+ BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv0" );
+			atk = atk+ GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv0" );
 		}
 
 		//テーブルから取得する
-		td = BriterenDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");//対象のテーブルを取ってくる
+		td = GoeDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");//対象のテーブルを取ってくる
 		int itemcat = 0;
 		int itemcat2 = 0;
 		if(td.ContainsId(job))
@@ -1663,21 +1663,21 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if( itemcat != 0 || itemcat2 != 0 )
 		{
 			//指定されたカテゴリーのマスター武器のATK合計を取得する処理
-			List<BriterenItemSortClass> itemList = GetCategoryMasterItemList(job);
+			List<GoeItemSortClass> itemList = GetCategoryMasterItemList(job);
 			if( null != itemList )
 				atk = atk + GetTotalMaxBonusValueFromList( itemList, true );
 
 			//転生ジョブの場合
 			if( job > 600 )
 			{
-				itemList = GetCategoryMasterItemList( BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID( job ) );
+				itemList = GetCategoryMasterItemList( GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID( job ) );
 				if( null != itemList )
 					atk = atk + GetTotalMaxBonusValueFromList( itemList, true );
 			}
 		}
 		
 		// Accessory mastery (category 97) always adds to HP for NPCs.
-		List<BriterenItemSortClass> acceItemList = GetCategoryMasterItemList( 97 );
+		List<GoeItemSortClass> acceItemList = GetCategoryMasterItemList( 97 );
 		if( null != acceItemList )
 			hp = hp + GetTotalMaxBonusValueFromList( acceItemList, false );
 
@@ -1686,17 +1686,17 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			// Only a mastered weapon at MaxItemLevel or above earns the rank multiplier. For
 			// example, power 100 at rank 2 adds ceil(100 × 1.3) = 130 more attack.
-			if(info != null && info.itemLevel >= BriterenDynamicStatusManager.Instance.MaxItemLevel && info.itemMaster == 1)
+			if(info != null && info.itemLevel >= GoeDynamicStatusManager.Instance.MaxItemLevel && info.itemMaster == 1)
 			{
-				int itempower = BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv" + info.itemLevel.ToString() );
-				int itemrank = BriterenDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "rank" );
+				int itempower = GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "power_lv" + info.itemLevel.ToString() );
+				int itemrank = GoeDataTableManager.Instance.GetIntFromLabel( "itemdatas", weaponid, "rank" );
 				float maxBonusRate = GetNpcMaxWeaponBonusRate(itemrank);
 				atk = atk + Mathf.CeilToInt( itempower * maxBonusRate);
 			}
 		}
 
 		//倍加ボーナス
-		int key = BriterenGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(job);
+		int key = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(job);
 		// The count of the item whose ID equals the job ID drives the bonus. Owning 1 copy gives 0
 		// steps, 2 copies give step 1 (+20%), and 0 copies give −1, which means no bonus.
 		int cnt = GetItemNumInfo(key) - 1;	// １個目の倍加が所持数１の時
@@ -1716,17 +1716,17 @@ public class BriterenUserDataUpdate : BriterenUserData
 	}
 
 	public void SetCollabpCharaPowerUpRatio( ref int atk, ref int def, ref int hp, int job, bool isFriend ) {
-		BriterenSpecialSkillData specialSkilldata = NorvaLixManager.Instance.GetSpecialSkillData( job );
+		GoeSpecialSkillData specialSkilldata = NorvaLixManager.Instance.GetSpecialSkillData( job );
 		if( null != specialSkilldata ) {
 
 			int weaponItemId = 0;
 
 			if( isFriend ) {
-				if( null != BriterenDynamicStatusManager.Instance.BattleData ) {
-					weaponItemId = BriterenDynamicStatusManager.Instance.BattleData.GetFriendWeaponItemId();
+				if( null != GoeDynamicStatusManager.Instance.BattleData ) {
+					weaponItemId = GoeDynamicStatusManager.Instance.BattleData.GetFriendWeaponItemId();
 				}
 			} else {
-				BriterenNPCWeaponClass.NPCWeaponStr weaponstr = BriterenUserStatusManager.Instance.GetNPCWeaponInfo( job );
+				GoeNPCWeaponClass.NPCWeaponStr weaponstr = GoeUserStatusManager.Instance.GetNPCWeaponInfo( job );
 				if( null != weaponstr ) {
 					weaponItemId = weaponstr.Weapon;
 				}
@@ -1781,10 +1781,10 @@ public class BriterenUserDataUpdate : BriterenUserData
 		}
 	}
 
-	public List<BriterenItemSortClass> GetCategoryMasterItemList( int category )
+	public List<GoeItemSortClass> GetCategoryMasterItemList( int category )
 	{
-		SortedDictionary<int, List<BriterenItemSortClass>> itemlist = GetAllMasterItemList();
-		List<BriterenItemSortClass> templist = null;
+		SortedDictionary<int, List<GoeItemSortClass>> itemlist = GetAllMasterItemList();
+		List<GoeItemSortClass> templist = null;
 		// Returns null, not an empty list, when the player has no mastered items in that category.
 		if( itemlist.ContainsKey( category ) )
 		{
@@ -1794,7 +1794,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		return templist;
 	}
 
-	public SortedDictionary<int, List<BriterenItemSortClass>> GetAllMasterItemList()
+	public SortedDictionary<int, List<GoeItemSortClass>> GetAllMasterItemList()
 	{
 		// 更新リストが必要なのかチェック
 		if(UpdateMasterItemList)
@@ -1807,12 +1807,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 			}
 
 			// カテゴリごとにアイテムを並び替えする
-			masterItemList = new SortedDictionary<int, List<BriterenItemSortClass>>();
-			Dictionary<int,BriterenInventoryInfo> itemList = BriterenUserStatusManager.Instance.InventoryInfoDict; // プレイヤーのアイテムリスト
-			BriterenTableData table = BriterenDataTableManager.Instance.GetTableData("itemdatas");		// アイテムマスターデータ
-			foreach( BriterenInventoryInfo _info in itemList.Values  )
+			masterItemList = new SortedDictionary<int, List<GoeItemSortClass>>();
+			Dictionary<int,GoeInventoryInfo> itemList = GoeUserStatusManager.Instance.InventoryInfoDict; // プレイヤーのアイテムリスト
+			GoeTableData table = GoeDataTableManager.Instance.GetTableData("itemdatas");		// アイテムマスターデータ
+			foreach( GoeInventoryInfo _info in itemList.Values  )
 			{
-				BriterenItemSortClass _class = new BriterenItemSortClass();
+				GoeItemSortClass _class = new GoeItemSortClass();
 				
 				// IDs below 10000 are not equipment. Items of level 0 that are not mastered are
 				// left out because they add no bonus.
@@ -1822,7 +1822,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 				if( _info.itemLevel == 0 && _info.itemMaster != 1 ) {
 					continue;
 				}
-				if( BriterenGenericFunction.Instance.SupporterCategoryCheckforID(_info.itemId) )	continue;// 例外処理
+				if( GoeGenericFunction.Instance.SupporterCategoryCheckforID(_info.itemId) )	continue;// 例外処理
 				
 				_class.itemId = _info.itemId;
 				_class.itemLevel = _info.itemLevel;
@@ -1846,15 +1846,15 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 				// All princess accessory categories go into bucket 201, matching
 				// GetEquipItemCategory.
-				if( BriterenGenericFunction.Instance.CheckPrinncessAccseCategory( _class.Category ) ) {
+				if( GoeGenericFunction.Instance.CheckPrinncessAccseCategory( _class.Category ) ) {
 					_class.Category = 201;
 				}
 				
 				if(!masterItemList.ContainsKey(_class.Category))
 				{
-					masterItemList[_class.Category] = new List<BriterenItemSortClass>();
+					masterItemList[_class.Category] = new List<GoeItemSortClass>();
 				}
-				List<BriterenItemSortClass> list = masterItemList[_class.Category];
+				List<GoeItemSortClass> list = masterItemList[_class.Category];
 				list.Add(_class);
 				masterItemList[_class.Category] = list;
 			}
@@ -1867,13 +1867,13 @@ public class BriterenUserDataUpdate : BriterenUserData
 		return masterItemList;
 	}
 
-	public int GetTotalMaxBonusValueFromList( List<BriterenItemSortClass> itemList, bool isAtk )
+	public int GetTotalMaxBonusValueFromList( List<GoeItemSortClass> itemList, bool isAtk )
 	{
 		int bonus = 0;
 		for( int i=0; i<itemList.Count; i++ )
 		{
-			BriterenItemSortClass _class = itemList[i];
-			int value = BriterenUserStatusManager.Instance.GetItemMasterBonus( _class.itemId, isAtk );
+			GoeItemSortClass _class = itemList[i];
+			int value = GoeUserStatusManager.Instance.GetItemMasterBonus( _class.itemId, isAtk );
 			if( _class.itemMaster == 1 )
 			{
 				// A mastered item counts one level higher. For example, value 10 at level 4 gives
@@ -1919,14 +1919,14 @@ public class BriterenUserDataUpdate : BriterenUserData
 			}
 			
 			// 進化ボーナス計算（ID=int[]{atk,hp}）
-			Dictionary<int, BriterenInventoryInfo> itemList = BriterenUserStatusManager.Instance.InventoryInfoDict; // プレイヤーのアイテムリスト
-			BriterenTableData tableMaster = BriterenDataTableManager.Instance.GetTableData("mst_supporter_master_bonus");// サポーターのマスターボーナス
+			Dictionary<int, GoeInventoryInfo> itemList = GoeUserStatusManager.Instance.InventoryInfoDict; // プレイヤーのアイテムリスト
+			GoeTableData tableMaster = GoeDataTableManager.Instance.GetTableData("mst_supporter_master_bonus");// サポーターのマスターボーナス
 			// Without the bonus table, the list is returned empty and the update flag stays set,
 			// so a later call tries again.
 			if( null == tableMaster )	return evolutionSupporterBonusList;
 			
-			BriterenTableData table = BriterenDataTableManager.Instance.GetTableData("itemdatas");	// アイテムマスターデータ
-			foreach( BriterenInventoryInfo _info in itemList.Values  )
+			GoeTableData table = GoeDataTableManager.Instance.GetTableData("itemdatas");	// アイテムマスターデータ
+			foreach( GoeInventoryInfo _info in itemList.Values  )
 			{
 				if(_info.itemId < 10000) continue;			// 例外処理
 				if(false == table.ContainsId(_info.itemId)) continue;
@@ -1967,7 +1967,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 				ReadInfoID.RemoveAt(0);
 			}
 			ReadInfoID.Add(_id);
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(ReadInfoID);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(ReadInfoID);
 			PlayerPrefsX.SetIntArray( "ReadInfoID"+ SelectSlot.ToString (), listarr);
 			PlayerPrefs.Save();
 		}
@@ -2009,7 +2009,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			DeleateInfoID.RemoveAt(0);
 		}
 		DeleateInfoID.Add(_id);
-		int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(DeleateInfoID);
+		int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(DeleateInfoID);
 		PlayerPrefsX.SetIntArray( "DeleateInfoID"+ SelectSlot.ToString (), listarr);
 		PlayerPrefs.Save();
 	}
@@ -2043,7 +2043,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		atk = 0;
 		def = 0;
 		hp  = 0;
-		bool isTransmigrationWeapon = BriterenGenericFunction.Instance.CheckTransmigrationItem( CharaInfo.weaponItemId );
+		bool isTransmigrationWeapon = GoeGenericFunction.Instance.CheckTransmigrationItem( CharaInfo.weaponItemId );
 		// The player's stats are job 0 base stats, plus the weapon power into atk and the
 		// accessory power into hp. Def comes from levels only.
 		GetCharacterBaseStatus( 0, CharaInfo.charaLevel, out atk, out def, out hp, isTransmigrationWeapon );
@@ -2095,7 +2095,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		if(itemid > 0)
 		{
-			BriterenInventoryInfo info = null;
+			GoeInventoryInfo info = null;
 			if(InventoryInfoDict.ContainsKey(itemid))
 			{
 				info = InventoryInfoDict[itemid];
@@ -2122,7 +2122,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 				if( itemexp < 0 )		itemexp = 0;
 				if( masterflg < 0 )		masterflg = 0;
 				if( itemGage < 0 )		itemGage = 0;
-				info = new BriterenInventoryInfo(itemid, itemlevel, itemnum, itemexp , masterflg, itemGage);
+				info = new GoeInventoryInfo(itemid, itemlevel, itemnum, itemexp , masterflg, itemGage);
 				// Only newly added items are flagged as new, and only they invalidate the
 				// evolution cache.
 				info.SetItemNewFlg();
@@ -2136,12 +2136,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 	/// Unlike the player's version, this uses the character's own job, so the NPC bonuses in
 	/// GetCharacterBaseStatus apply. The result is written into cinfo.
 	/// </summary>
-	public void SetOtherCharacterStatus(BriterenCharacterInfo cinfo)
+	public void SetOtherCharacterStatus(GoeCharacterInfo cinfo)
 	{
 		int ns_atk = 0;
 		int ns_def = 0;
 		int ns_hp = 0;
-		bool isTransmigrationWeapon = BriterenGenericFunction.Instance.CheckTransmigrationItem( cinfo.weaponItemId );
+		bool isTransmigrationWeapon = GoeGenericFunction.Instance.CheckTransmigrationItem( cinfo.weaponItemId );
 		GetCharacterBaseStatus( cinfo.charaJob, cinfo.charaLevel, out ns_atk, out ns_def, out ns_hp, isTransmigrationWeapon );
 		int weaponPower = GetItemPower(cinfo.weaponItemId);//武器の威力
 		int accePower = GetItemPower(cinfo.acceItemId);//アクセサリー威力
@@ -2152,28 +2152,28 @@ public class BriterenUserDataUpdate : BriterenUserData
 	}
 	
 	//ログインしたPlayerのCHARA情報生成
-	public void SetPlayerDeckCharacterStatus( BriterenCharacterInfo cinfo )
+	public void SetPlayerDeckCharacterStatus( GoeCharacterInfo cinfo )
 	{
 		SetPlayerDeckCharacterStatus( cinfo, cinfo.supporterItemId );
 	}
 	
 	//ログインしたPlayerのCHARA情報生成
-	public void SetPlayerDeckCharacterStatus( BriterenCharacterInfo cinfo, int _supID )
+	public void SetPlayerDeckCharacterStatus( GoeCharacterInfo cinfo, int _supID )
 	{
 		int ns_atk = 0;
 		int ns_def = 0;
 		int ns_hp = 0;
-		bool isTransmigrationWeapon = BriterenGenericFunction.Instance.CheckTransmigrationItem( cinfo.weaponItemId );
+		bool isTransmigrationWeapon = GoeGenericFunction.Instance.CheckTransmigrationItem( cinfo.weaponItemId );
 		GetCharacterBaseStatus( 0, cinfo.charaLevel, out ns_atk, out ns_def, out ns_hp, isTransmigrationWeapon );
 		int weaponPower = GetItemPower(cinfo.weaponItemId);
 		int accePower = GetItemPower(cinfo.acceItemId);
 
 		// Every category in the mastery cache adds to the player: weapons to atk, accessories to
 		// hp, and dresses and princess accessories to both.
-		SortedDictionary<int, List<BriterenItemSortClass>> allItemList = GetAllMasterItemList();
+		SortedDictionary<int, List<GoeItemSortClass>> allItemList = GetAllMasterItemList();
 		foreach( var _item in allItemList )
 		{
-			if( BriterenGenericFunction.Instance.WeaponCategoryCheck( _item.Key ) )
+			if( GoeGenericFunction.Instance.WeaponCategoryCheck( _item.Key ) )
 			{
 				ns_atk += GetTotalMaxBonusValueFromList( _item.Value, true );
 			}
@@ -2186,7 +2186,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 				ns_atk += GetTotalMaxBonusValueFromList( _item.Value, true );
 				ns_hp += GetTotalMaxBonusValueFromList( _item.Value, false );
 			}
-			else if( BriterenGenericFunction.Instance.CheckPrinncessAccseCategory( _item.Key ) )
+			else if( GoeGenericFunction.Instance.CheckPrinncessAccseCategory( _item.Key ) )
 			{
 				ns_atk += GetTotalMaxBonusValueFromList( _item.Value, true );
 				ns_hp += GetTotalMaxBonusValueFromList( _item.Value, false );
@@ -2202,9 +2202,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 		// inventory entry is read with no null check.
 		if( tempSupID != 0 )
 		{
-			BriterenInventoryInfo tempSupInfo = BriterenUserStatusManager.Instance.GetItemInfo(tempSupID);//アイテム取得
-			plusAtk = BriterenGenericFunction.Instance.GetSupporterPlusParam(tempSupID, tempSupInfo.itemLevel, true, true);
-			plusHp = BriterenGenericFunction.Instance.GetSupporterPlusParam(tempSupID, tempSupInfo.itemLevel, false, true);
+			GoeInventoryInfo tempSupInfo = GoeUserStatusManager.Instance.GetItemInfo(tempSupID);//アイテム取得
+			plusAtk = GoeGenericFunction.Instance.GetSupporterPlusParam(tempSupID, tempSupInfo.itemLevel, true, true);
+			plusHp = GoeGenericFunction.Instance.GetSupporterPlusParam(tempSupID, tempSupInfo.itemLevel, false, true);
 		}
 
 		cinfo.charaAtk = ns_atk + weaponPower + plusAtk;
@@ -2284,8 +2284,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetFriendPassCode(string friendPassCode)
 	{
 		FriendPassCode = friendPassCode;
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("FriendPassCode" + SelectSlot.ToString(), FriendPassCode);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("FriendPassCode" + SelectSlot.ToString(), FriendPassCode);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public string GetFriendPassCode()
@@ -2296,7 +2296,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void DeleteFriendPassCode()
 	{
 		FriendPassCode = string.Empty;
-		BriterenCryptPlayerPrefs.Instance.DeleteKeyCrypt("FriendPassCode" + SelectSlot.ToString());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FriendPassCode" + SelectSlot.ToString());
 	}
 	
 	public void SetGetQuestID()
@@ -2370,8 +2370,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		// Casino data is cleared through casinoInfo for the current slot, in both its regular and
 		// mini forms.
-		BriterenDynamicStatusManager.Instance.casinoInfo.Delete( SelectSlot );
-		BriterenDynamicStatusManager.Instance.casinoInfo.DeleteMini( SelectSlot );
+		GoeDynamicStatusManager.Instance.casinoInfo.Delete( SelectSlot );
+		GoeDynamicStatusManager.Instance.casinoInfo.DeleteMini( SelectSlot );
 	}
 
 
@@ -2391,17 +2391,17 @@ public class BriterenUserDataUpdate : BriterenUserData
 
 
 	public void DeleateTreasureChallengeData() {
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("ltotcnot" + SelectSlot.ToString(),string.Empty);
-		BriterenCryptPlayerPrefs.Instance.SetStringCrypt("nutcnot" + SelectSlot.ToString(), string.Empty);
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("ltotcoaid" + SelectSlot.ToString(), 0);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("ltotcnot" + SelectSlot.ToString(),string.Empty);
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt("nutcnot" + SelectSlot.ToString(), string.Empty);
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("ltotcoaid" + SelectSlot.ToString(), 0);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 
 
 	public void DeleateSelectStageIDRank()
 	{
 		PlayerPrefs.DeleteKey("ChallengedStageIDList" + SelectSlot.ToString());
-		BriterenCryptPlayerPrefs.Instance.SetString("trotsl" + SelectSlot.ToString(), string.Empty);
+		GoeCryptPlayerPrefs.Instance.SetString("trotsl" + SelectSlot.ToString(), string.Empty);
 	}
 
 
@@ -2413,14 +2413,14 @@ public class BriterenUserDataUpdate : BriterenUserData
 		TapMoreNum++;
 		// This key has no slot suffix, so the tap count is shared across slots.
 		PlayerPrefs.SetInt("TapMoreNum", TapMoreNum);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public void ResetTapMoreNum()
 	{
 		TapMoreNum = 0;
 		PlayerPrefs.SetInt("TapMoreNum", TapMoreNum);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public int GetTapMoreNum()
@@ -2446,12 +2446,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 		
 		if(type == 0)
 		{
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(TapTitleBannerNum_H);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(TapTitleBannerNum_H);
 			PlayerPrefsX.SetIntArray( "TapTitleBannerNum_H", listarr);
 		}
 		else
 		{
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(TapTitleBannerNum_V);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(TapTitleBannerNum_V);
 			PlayerPrefsX.SetIntArray( "TapTitleBannerNum_V", listarr);
 		}
 		
@@ -2468,10 +2468,10 @@ public class BriterenUserDataUpdate : BriterenUserData
 		TapTitleBannerNum_V.Clear();
 		TapTitleBannerNum_V.Add( - 1 );
 		
-		int[] listarr_H = BriterenGenericFunction.Instance.SetDataListForInt( TapTitleBannerNum_H );
+		int[] listarr_H = GoeGenericFunction.Instance.SetDataListForInt( TapTitleBannerNum_H );
 		PlayerPrefsX.SetIntArray( "TapTitleBannerNum_H", listarr_H);
 		
-		int[] listarr_V = BriterenGenericFunction.Instance.SetDataListForInt( TapTitleBannerNum_V );
+		int[] listarr_V = GoeGenericFunction.Instance.SetDataListForInt( TapTitleBannerNum_V );
 		PlayerPrefsX.SetIntArray( "TapTitleBannerNum_V", listarr_V);
 		
 		PlayerPrefs.Save();
@@ -2503,12 +2503,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 		
 		if(type == 0)
 		{
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_H );
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_H );
 			PlayerPrefsX.SetIntArray( "TapBattleBannerNum_H", listarr);
 		}
 		else
 		{
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_V );
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_V );
 			PlayerPrefsX.SetIntArray( "TapBattleBannerNum_V", listarr);
 		}
 		
@@ -2524,10 +2524,10 @@ public class BriterenUserDataUpdate : BriterenUserData
 		TapBattleBannerNum_V.Clear();
 		TapBattleBannerNum_V.Add( - 1 );
 		
-		int[] listarr_H = BriterenGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_H );
+		int[] listarr_H = GoeGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_H );
 		PlayerPrefsX.SetIntArray( "TapBattleBannerNum_H", listarr_H);
 		
-		int[] listarr_V = BriterenGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_V );
+		int[] listarr_V = GoeGenericFunction.Instance.SetDataListForInt( TapBattleBannerNum_V );
 		PlayerPrefsX.SetIntArray( "TapBattleBannerNum_V", listarr_V);
 		
 		PlayerPrefs.Save();
@@ -2549,15 +2549,15 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetSNSInviteNum()
 	{
 		SNSInviteNum++;
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("SNSInviteNum" + SelectSlot.ToString(), SNSInviteNum);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("SNSInviteNum" + SelectSlot.ToString(), SNSInviteNum);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public void ResetSNSInviteNum()
 	{
 		SNSInviteNum = 0;
-		BriterenCryptPlayerPrefs.Instance.SetIntCrypt("SNSInviteNum" + SelectSlot.ToString(), SNSInviteNum);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetIntCrypt("SNSInviteNum" + SelectSlot.ToString(), SNSInviteNum);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public int GetSNSInviteNum()
@@ -2670,7 +2670,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	}
 
 	public void DeleteNewQuestIDList() {
-		PlayerPrefs.DeleteKey( BriterenQuestAchievementManagerParamater.NewQuestIDList + SelectSlot );
+		PlayerPrefs.DeleteKey( GoeQuestAchievementManagerParamater.NewQuestIDList + SelectSlot );
 	}
 	
 	public void SetFinishCheckPush( int flg )
@@ -2705,7 +2705,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			TechnicalBattleOoenNotice.Add(_id);
 
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(TechnicalBattleOoenNotice);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(TechnicalBattleOoenNotice);
 			PlayerPrefsX.SetIntArray( "TechnicalBattleOoenNotice"+ SelectSlot.ToString (), listarr);
 			PlayerPrefs.Save();
 		}
@@ -2742,7 +2742,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			UltimateBattleOoenNotice.Add(_id);
 			
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(UltimateBattleOoenNotice);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(UltimateBattleOoenNotice);
 			PlayerPrefsX.SetIntArray( "UltimateBattleOoenNotice"+ SelectSlot.ToString (), listarr);
 			PlayerPrefs.Save();
 		}
@@ -2787,10 +2787,10 @@ public class BriterenUserDataUpdate : BriterenUserData
 	
 	public bool AllViewedCharacterHelpPreView()
 	{
-		ArrayList _charaMovieData = BriterenDynamicStatusManager.Instance.CharacterMovieList;
+		ArrayList _charaMovieData = GoeDynamicStatusManager.Instance.CharacterMovieList;
 		if( null == _charaMovieData || _charaMovieData.Count <= 0 )
 		{
-			BriterenLogManager.Instance.LogError( "ItemDataError" );
+			GoeLogManager.Instance.LogError( "ItemDataError" );
 			// No movie data counts as "all viewed", so the caller does not wait on missing data.
 			return true;
 		}
@@ -2814,7 +2814,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			int movieId = (int)characterMovieQue[ "id" ];
 			// This key puts the slot first ("0CharacterHelp12"), unlike the other keys here. Any
 			// movie that is enabled and not yet viewed gives false.
-			if( PlayerPrefs.GetInt( BriterenUserStatusManager.Instance.SelectSlot.ToString() + "CharacterHelp" + movieId.ToString(), 0) == 0 )
+			if( PlayerPrefs.GetInt( GoeUserStatusManager.Instance.SelectSlot.ToString() + "CharacterHelp" + movieId.ToString(), 0) == 0 )
 			{
 				return false;
 			}
@@ -2902,8 +2902,8 @@ public class BriterenUserDataUpdate : BriterenUserData
 			SetFirstBillingCampaignInfo(0);
 		}
 		isBuyCampaignID = id;
-		BriterenCryptPlayerPrefs.Instance.SetInt("isBuyCampaignID" + SelectSlot.ToString(), isBuyCampaignID);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		GoeCryptPlayerPrefs.Instance.SetInt("isBuyCampaignID" + SelectSlot.ToString(), isBuyCampaignID);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	//product_idがリストに存在しない場合はリストに追加、idをリストに追加（シンクロチケット購入）
@@ -2921,12 +2921,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 			StockBuyCampaignID.Add(id);
 		}
 		
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(isBuyCampaignProductID);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("isBuyCampaignProductID"+ SelectSlot.ToString(),listarr);
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(isBuyCampaignProductID);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("isBuyCampaignProductID"+ SelectSlot.ToString(),listarr);
 		
-		int[] arrID = BriterenGenericFunction.Instance.SetDataListForInt(StockBuyCampaignID);
-		BriterenCryptPlayerPrefs.Instance.SetIntArrayCrypt("StockBuyCampaignID"+ SelectSlot.ToString(),arrID);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		int[] arrID = GoeGenericFunction.Instance.SetDataListForInt(StockBuyCampaignID);
+		GoeCryptPlayerPrefs.Instance.SetIntArrayCrypt("StockBuyCampaignID"+ SelectSlot.ToString(),arrID);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public void RemoveisBuyCampaignProductID( string product_id)
@@ -2944,12 +2944,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 			StockBuyCampaignID.RemoveAt(tempIndex);
 		}
 		
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(isBuyCampaignProductID);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("isBuyCampaignProductID"+ SelectSlot.ToString(),listarr);
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(isBuyCampaignProductID);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("isBuyCampaignProductID"+ SelectSlot.ToString(),listarr);
 		
-		int[] arrID = BriterenGenericFunction.Instance.SetDataListForInt(StockBuyCampaignID);
-		BriterenCryptPlayerPrefs.Instance.SetIntArrayCrypt("StockBuyCampaignID"+ SelectSlot.ToString(),arrID);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		int[] arrID = GoeGenericFunction.Instance.SetDataListForInt(StockBuyCampaignID);
+		GoeCryptPlayerPrefs.Instance.SetIntArrayCrypt("StockBuyCampaignID"+ SelectSlot.ToString(),arrID);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public ArrayList GetisBuyCampaignProductID()
@@ -2976,9 +2976,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 			AccountingCommunication.Add( product_id );
 		}
 		
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(AccountingCommunication);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("AccountingCommunication"+ SelectSlot.ToString(),listarr);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(AccountingCommunication);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("AccountingCommunication"+ SelectSlot.ToString(),listarr);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public void RemoveAccountingCommunication( string product_id )
@@ -2989,9 +2989,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 			AccountingCommunication.RemoveAt( tempIndex );
 		}
 		
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(AccountingCommunication);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("AccountingCommunication"+ SelectSlot.ToString(),listarr);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(AccountingCommunication);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("AccountingCommunication"+ SelectSlot.ToString(),listarr);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public ArrayList GetAccountingCommunication()
@@ -3017,12 +3017,12 @@ public class BriterenUserDataUpdate : BriterenUserData
 		isBuyCampaignProductID.Clear();
 		AccountingCommunication.Clear();
 		
-		string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(isBuyCampaignProductID);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("isBuyCampaignProductID"+ SelectSlot.ToString(),listarr);
+		string[] listarr = GoeGenericFunction.Instance.SetDataListForString(isBuyCampaignProductID);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("isBuyCampaignProductID"+ SelectSlot.ToString(),listarr);
 		
-		string[] listarr2 = BriterenGenericFunction.Instance.SetDataListForString(AccountingCommunication);
-		BriterenCryptPlayerPrefs.Instance.SetStringArrayCrypt("AccountingCommunication"+ SelectSlot.ToString(),listarr2);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		string[] listarr2 = GoeGenericFunction.Instance.SetDataListForString(AccountingCommunication);
+		GoeCryptPlayerPrefs.Instance.SetStringArrayCrypt("AccountingCommunication"+ SelectSlot.ToString(),listarr2);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public int GetSlotEventCampaignIconFlg()
@@ -3068,7 +3068,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if( EquipItemIDList.IndexOf( _id ) == -1 )
 		{
 			EquipItemIDList.Add( _id );
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt( EquipItemIDList );
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt( EquipItemIDList );
 			PlayerPrefsX.SetIntArray( "EquipItemIDList"+ SelectSlot.ToString (), listarr);
 			
 			PlayerPrefs.Save();
@@ -3111,7 +3111,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if( ChallengedStageIDList.IndexOf( _id ) == -1 )
 		{
 			ChallengedStageIDList.Add( _id );
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt( ChallengedStageIDList );
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt( ChallengedStageIDList );
 			PlayerPrefsX.SetIntArray( "ChallengedStageIDList"+ SelectSlot.ToString (), listarr);
 			
 			PlayerPrefs.Save();
@@ -3190,10 +3190,10 @@ public class BriterenUserDataUpdate : BriterenUserData
 		}		
 	}
 
-	public BriterenNPCWeaponClass.NPCWeaponStr GetNPCWeaponInfo( int id )
+	public GoeNPCWeaponClass.NPCWeaponStr GetNPCWeaponInfo( int id )
 	{
 		// Evolved jobs share the weapon entry of their base job.
-		if( BriterenGenericFunction.Instance.IsEvolvedJob( id ) )	id = BriterenGenericFunction.Instance.GetBaseJobID(id);
+		if( GoeGenericFunction.Instance.IsEvolvedJob( id ) )	id = GoeGenericFunction.Instance.GetBaseJobID(id);
 
 		if(id >= 1 )
 		{
@@ -3288,7 +3288,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if(CheckNewAchievementList.IndexOf(_id) == -1)
 		{
 			CheckNewAchievementList.Add(_id);
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(CheckNewAchievementList);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(CheckNewAchievementList);
 			PlayerPrefsX.SetIntArray( "CheckNewAchievementList"+ SelectSlot.ToString (), listarr);
 			PlayerPrefs.Save();
 		}
@@ -3327,7 +3327,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				LoginBonusNotificationIDPremium.Add(_id);
 
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDPremium);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDPremium);
 				PlayerPrefsX.SetStringArray( "LoginBonusNotificationIDPremium",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3338,7 +3338,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				LoginBonusNotificationIDChallenge.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDChallenge);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDChallenge);
 				PlayerPrefsX.SetStringArray( "LoginBonusNotificationIDChallenge",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3349,7 +3349,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				LoginBonusNotificationIDUpgrade.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDUpgrade);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDUpgrade);
 				PlayerPrefsX.SetStringArray( "LoginBonusNotificationIDUpgrade",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3360,7 +3360,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				LoginBonusNotificationIDSpporter.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDSpporter);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(LoginBonusNotificationIDSpporter);
 				PlayerPrefsX.SetStringArray( "LoginBonusNotificationIDSpporter",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3475,7 +3475,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	{
 		// Only the store is written here. The cached AutoCamBackNotificationID field is left
 		// unchanged.
-		BriterenCryptPlayerPrefs.Instance.SetString("AutoCamBackNotificationID", _id);
+		GoeCryptPlayerPrefs.Instance.SetString("AutoCamBackNotificationID", _id);
 	}
 	
 	public string GetAutoCamBackNotificationID()
@@ -3500,7 +3500,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		{
 			FreeWordNotificationID.Add(_id);
 
-			string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(FreeWordNotificationID);
+			string[] listarr = GoeGenericFunction.Instance.SetDataListForString(FreeWordNotificationID);
 			PlayerPrefsX.SetStringArray( "FreeWordNotificationID",  listarr);
 			PlayerPrefs.Save();
 		}
@@ -3537,7 +3537,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				TreasureBoxAttackNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(TreasureBoxAttackNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(TreasureBoxAttackNotificationID);
 				PlayerPrefsX.SetStringArray( "TreasureBoxAttackNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3548,7 +3548,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				NightMareHalloweenNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(NightMareHalloweenNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(NightMareHalloweenNotificationID);
 				PlayerPrefsX.SetStringArray( "NightMareHalloweenNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3559,7 +3559,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				TreasureHouseNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(TreasureHouseNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(TreasureHouseNotificationID);
 				PlayerPrefsX.SetStringArray( "TreasureHouseNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3570,7 +3570,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				IceLandNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(IceLandNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(IceLandNotificationID);
 				PlayerPrefsX.SetStringArray( "IceLandNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3581,7 +3581,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				PurpleFlameNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(PurpleFlameNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(PurpleFlameNotificationID);
 				PlayerPrefsX.SetStringArray( "PurpleFlameNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3592,7 +3592,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				GuerrillaBossNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(GuerrillaBossNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(GuerrillaBossNotificationID);
 				PlayerPrefsX.SetStringArray( "GuerrillaBossNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3751,7 +3751,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				SearchEndNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(SearchEndNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(SearchEndNotificationID);
 				PlayerPrefsX.SetStringArray( "SearchEndNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3762,7 +3762,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				TreasureChallengeNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(TreasureChallengeNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(TreasureChallengeNotificationID);
 				PlayerPrefsX.SetStringArray( "TreasureChallengeNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3773,7 +3773,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 			{
 				CPFullNotificationID.Add(_id);
 				
-				string[] listarr = BriterenGenericFunction.Instance.SetDataListForString(CPFullNotificationID);
+				string[] listarr = GoeGenericFunction.Instance.SetDataListForString(CPFullNotificationID);
 				PlayerPrefsX.SetStringArray( "CPFullNotificationID",  listarr);
 				PlayerPrefs.Save();
 			}
@@ -3887,7 +3887,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if(PlayerTransmigrationEffectList.IndexOf(_id) == -1)
 		{
 			PlayerTransmigrationEffectList.Add(_id);
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(PlayerTransmigrationEffectList);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(PlayerTransmigrationEffectList);
 			PlayerPrefsX.SetIntArray( "PlayerTransmigrationEffectList"+ SelectSlot.ToString (), listarr);
 			PlayerPrefs.Save();
 		}
@@ -3925,7 +3925,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 		if(MemberTransmigrationEffectList.IndexOf(_id) == -1)
 		{
 			MemberTransmigrationEffectList.Add(_id);
-			int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(MemberTransmigrationEffectList);
+			int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(MemberTransmigrationEffectList);
 			PlayerPrefsX.SetIntArray( "MemberTransmigrationEffectList"+ SelectSlot.ToString (), listarr);
 			PlayerPrefs.Save();
 		}
@@ -4008,7 +4008,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetItemFilterSettings(ArrayList _id)
 	{
 		ItemFilterSettings = _id;
-		int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(ItemFilterSettings);
+		int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(ItemFilterSettings);
 		PlayerPrefsX.SetIntArray( "ItemFilterSettings"+ SelectSlot.ToString (), listarr);
 		PlayerPrefs.Save();
 	}
@@ -4049,7 +4049,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetItemUpGrageFilterSettings(ArrayList _id)
 	{
 		ItemUpGrageFilterSettings = _id;
-		int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(ItemUpGrageFilterSettings);
+		int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(ItemUpGrageFilterSettings);
 		PlayerPrefsX.SetIntArray( "ItemUpGrageFilterSettings"+ SelectSlot.ToString (), listarr);
 		PlayerPrefs.Save();
 	}
@@ -4090,7 +4090,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetItemSellFilterSettings(ArrayList _id)
 	{
 		ItemSellFilterSettings = _id;
-		int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(ItemSellFilterSettings);
+		int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(ItemSellFilterSettings);
 		PlayerPrefsX.SetIntArray( "ItemSellFilterSettings"+ SelectSlot.ToString (), listarr);
 		PlayerPrefs.Save();
 	}
@@ -4117,7 +4117,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetFilterSortAutoHelpFlg(ArrayList _id)
 	{
 		FilterSortAutoHelpFlg = _id;
-		int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt(FilterSortAutoHelpFlg);
+		int[] listarr = GoeGenericFunction.Instance.SetDataListForInt(FilterSortAutoHelpFlg);
 		PlayerPrefsX.SetIntArray( "FilterSortAutoHelpFlg"+ SelectSlot.ToString (), listarr);
 		PlayerPrefs.Save();
 	}
@@ -4125,7 +4125,7 @@ public class BriterenUserDataUpdate : BriterenUserData
 	public void SetFilterSortAutoHelpFlg( int _id, int index )
 	{
 		FilterSortAutoHelpFlg[ index ] = _id;
-		int[] listarr = BriterenGenericFunction.Instance.SetDataListForInt( FilterSortAutoHelpFlg );
+		int[] listarr = GoeGenericFunction.Instance.SetDataListForInt( FilterSortAutoHelpFlg );
 		PlayerPrefsX.SetIntArray( "FilterSortAutoHelpFlg" + SelectSlot.ToString (), listarr );
 		PlayerPrefs.Save();
 	}
@@ -4254,9 +4254,9 @@ public class BriterenUserDataUpdate : BriterenUserData
 		TapRankofTheStageList[stage.ToString()] = result;
 
 		// The whole table is saved as JSON under the slot's key on every change.
-		string list = BriterenJsonDecoder.jsonEncode(TapRankofTheStageList);
-		BriterenCryptPlayerPrefs.Instance.SetString("trotsl"+ SelectSlot.ToString(), list);
-		BriterenCryptPlayerPrefs.Instance.Flash();
+		string list = GoeJsonDecoder.jsonEncode(TapRankofTheStageList);
+		GoeCryptPlayerPrefs.Instance.SetString("trotsl"+ SelectSlot.ToString(), list);
+		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 	
 	public bool GetTapRankofTheStageList(int stage, int rank)

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 // バルプルギスの救う者用
 [AddComponentMenu("ZenviTia/Kerihime2/Battle/BriterenValpurgijosEnemyBattleController")]
 [ExecuteInEditMode]
-public class BriterenValpurgijosEnemyBattleController : BriterenEnemyBattleController2
+public class BriterenValpurgijosEnemyBattleController : GoeEnemyBattleController2
 {
     [SerializeField]
     private UnityEngine.Transform gearLarge;

@@ -237,7 +237,7 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 	/// </summary>
 	public void ClearHoveringSkill() {
 		if (nowHoveringSkillObject) {
-			BriterenSkill2 skillScr = nowHoveringSkillObject.GetComponent<BriterenSkill2>();
+			GoeSkill2 skillScr = nowHoveringSkillObject.GetComponent<GoeSkill2>();
 
 			if (skillScr) {
 				skillScr.EndSkill();
@@ -322,11 +322,11 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 	public override float GetAtkPower() {
 		// Clamped to the last rate entry so drain power above the table length keeps the top rate.
 		int addAtkBaseIndex = AtkDrainPower;
-		if (addAtkBaseIndex >= BriterenDynamicStatusManager.Instance.VampireAtkPowerRate[skillLevel-1].Length) {
-			addAtkBaseIndex = BriterenDynamicStatusManager.Instance.VampireAtkPowerRate[skillLevel-1].Length -1;
+		if (addAtkBaseIndex >= GoeDynamicStatusManager.Instance.VampireAtkPowerRate[skillLevel-1].Length) {
+			addAtkBaseIndex = GoeDynamicStatusManager.Instance.VampireAtkPowerRate[skillLevel-1].Length -1;
 		}
 		// Example: base 100, rate 1.5, buff 10, power-up 1.2 gives (150 + 10) * 1.2 = 192.
-		float newAtk = (base.GetAtkPower() * BriterenDynamicStatusManager.Instance.VampireAtkPowerRate[skillLevel-1][addAtkBaseIndex] + GetatkBuffPower()) * GetatkPowerUp();
+		float newAtk = (base.GetAtkPower() * GoeDynamicStatusManager.Instance.VampireAtkPowerRate[skillLevel-1][addAtkBaseIndex] + GetatkBuffPower()) * GetatkPowerUp();
 		return newAtk;
 	}
 
@@ -468,11 +468,11 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 		
 		//カメラ処理
 		if (tapCameraMode != TapCameraMode.None) {
-			Briteren2DCameraController cameraScr = NorvaLixManager.Instance.GetCameraScr();
+			Goe2DCameraController cameraScr = NorvaLixManager.Instance.GetCameraScr();
 			if (cameraScr) {
 				switch (tapCameraMode) {
 					case TapCameraMode.AllCharacterCamera:
-						cameraScr.SetAutoCameraToAllCharacter(0.6f, myTransform, 3f, false, false, Briteren2DCameraController.EndLimitMode.None);
+						cameraScr.SetAutoCameraToAllCharacter(0.6f, myTransform, 3f, false, false, Goe2DCameraController.EndLimitMode.None);
 						break;
 					case TapCameraMode.ZoomOut:
 						// サイズ

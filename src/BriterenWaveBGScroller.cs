@@ -5,7 +5,7 @@ using UnityEngine;
 [AddComponentMenu("ZenviTia/Kerihime2/Stage/BriterenWaveBGScroller")]
 public class BriterenWaveBGScroller : MonoBehaviour
 {
-	public BriterenStage2 myStage;
+	public GoeStage2 myStage;
 	public GameObject[] BG;
 	public float[] BGMoveVal;
 	public Transform BGCenter;
@@ -45,7 +45,7 @@ public class BriterenWaveBGScroller : MonoBehaviour
 			return;
 		}
 
-		Briteren2DCameraController camscr = NorvaLixManager.Instance.GetCameraScr();
+		Goe2DCameraController camscr = NorvaLixManager.Instance.GetCameraScr();
 
 		Camera scrcam = camscr.GetCamera();
 		if(scrcam == null)
@@ -87,10 +87,10 @@ public class BriterenWaveBGScroller : MonoBehaviour
 	/// </summary>
 	void editorSetup()
 	{
-		myStage = GetComponent<BriterenStage2>();
+		myStage = GetComponent<GoeStage2>();
 		if(myStage == null)
 		{
-			myStage = GetComponent<BriterenStage3>();
+			myStage = GetComponent<GoeStage3>();
 		}
 	}
 

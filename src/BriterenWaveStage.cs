@@ -55,7 +55,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
     public string customStageBCoinAssetPath = string.Empty;
     [SerializeField]
     private List<string> customStageItemAssetPaths = new List<string>();
-    public BriterenStage2[] waveStages;
+    public GoeStage2[] waveStages;
     public BriterenCameraParticle[] cameraParticles;
     [NonSerialized]
     private List<Camera> cameraParticleCameras;
@@ -72,7 +72,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
     [NonSerialized]
     private int nowBgId = 0;
     [NonSerialized]
-    private BriterenAvatarManager.BgShaderType nowBgShaderType = BriterenAvatarManager.BgShaderType.Light;
+    private GoeAvatarManager.BgShaderType nowBgShaderType = GoeAvatarManager.BgShaderType.Light;
     [NonSerialized]
     private float nowBgChangeValue = 0f;
     [NonSerialized]
@@ -83,7 +83,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
     [NonSerialized]
     private int nextBgId = 0;
     [NonSerialized]
-    private BriterenAvatarManager.BgShaderType nextBgShaderType = BriterenAvatarManager.BgShaderType.Light;
+    private GoeAvatarManager.BgShaderType nextBgShaderType = GoeAvatarManager.BgShaderType.Light;
     [NonSerialized]
     private float nextBgValue = 0f;
     [NonSerialized]
@@ -104,18 +104,18 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
     /// <summary>
     /// Added in Awake when the object has none, so it is set after Awake on any instance.
     /// </summary>
-    public BriterenWaveStageExtensionData WaveStageExtensionData { get; private set; }
+    public GoeWaveStageExtensionData WaveStageExtensionData { get; private set; }
 
     #region MonoBehaviour Functions
     protected override void Awake()
     {
         base.Awake();
 
-        WaveStageExtensionData = GetComponent<BriterenWaveStageExtensionData>();
+        WaveStageExtensionData = GetComponent<GoeWaveStageExtensionData>();
         if (WaveStageExtensionData == null)
         {
-            gameObject.AddComponent<BriterenWaveStageExtensionData>();
-            WaveStageExtensionData = GetComponent<BriterenWaveStageExtensionData>();
+            gameObject.AddComponent<GoeWaveStageExtensionData>();
+            WaveStageExtensionData = GetComponent<GoeWaveStageExtensionData>();
         }
 
         if (waveStages != null)
@@ -264,7 +264,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
     /// </summary>
     /// <param name="waveIndex"></param>
     /// <returns></returns>
-    public BriterenStage2 GetStageScr(int waveIndex)
+    public GoeStage2 GetStageScr(int waveIndex)
     {
         return waveStages[waveIndex];
     }
@@ -299,19 +299,19 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
         {
             if (i < waveIndex - 1 || i > waveIndex + 1)
             {
-                waveStages[i].SetStageMode(BriterenStage2.StageMode.AllOff);
+                waveStages[i].SetStageMode(GoeStage2.StageMode.AllOff);
             }
             else if (i == waveIndex)
             {
-                waveStages[i].SetStageMode(BriterenStage2.StageMode.AllOn);
+                waveStages[i].SetStageMode(GoeStage2.StageMode.AllOn);
             }
             else if (sideDrawType == SideDrawType.ArtDraw)
             {
-                waveStages[i].SetStageMode(BriterenStage2.StageMode.ArtOnly);
+                waveStages[i].SetStageMode(GoeStage2.StageMode.ArtOnly);
             }
             else if (sideDrawType == SideDrawType.AllOff)
             {
-                waveStages[i].SetStageMode(BriterenStage2.StageMode.AllOff);
+                waveStages[i].SetStageMode(GoeStage2.StageMode.AllOff);
             }
         }
 
@@ -631,7 +631,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
         {
             for (int i = 0; i < waveStages.Length; i++)
             {
-                BriterenStage2 st = waveStages[i];
+                GoeStage2 st = waveStages[i];
                 if (st != null)
                 {
                     st.StartTimeStop();
@@ -651,7 +651,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
         {
             for (int i = 0; i < waveStages.Length; i++)
             {
-                BriterenStage2 st = waveStages[i];
+                GoeStage2 st = waveStages[i];
                 if (st != null)
                 {
                     st.EndTimeStop();
@@ -671,7 +671,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
         {
             for (int i = 0; i < waveStages.Length; i++)
             {
-                BriterenStage2 st = waveStages[i];
+                GoeStage2 st = waveStages[i];
                 if (st != null)
                 {
                     st.PlayWaveParticle(sw);
@@ -686,7 +686,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
     /// no fade running, continues from its current values. A different shader type while a fade
     /// runs first fades the old one to zero over 0.2s and queues this request.
     /// </summary>
-    public void StartBgValueAnimation(int id, BriterenAvatarManager.BgShaderType shaderType, float value, float time, Color col, float delay = 0f, iTween.EaseType easeType = iTween.EaseType.linear)
+    public void StartBgValueAnimation(int id, GoeAvatarManager.BgShaderType shaderType, float value, float time, Color col, float delay = 0f, iTween.EaseType easeType = iTween.EaseType.linear)
     {
         if (!isBgChange || (isBgChange && nowBgShaderType == shaderType))
         {
@@ -810,7 +810,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
             return;
         }
 
-        if (nowBgShaderType == BriterenAvatarManager.BgShaderType.Ambient)
+        if (nowBgShaderType == GoeAvatarManager.BgShaderType.Ambient)
         {
             // The Ambient color goes out every frame, even while the value is not changing.
             Shader.SetGlobalColor("_BgCol", bgColor);
@@ -824,7 +824,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
 
         var isMainSet = false;
 
-        if (nowBgShaderType == BriterenAvatarManager.BgShaderType.Light)
+        if (nowBgShaderType == GoeAvatarManager.BgShaderType.Light)
         {
             isMainSet = true;
         }
@@ -885,7 +885,7 @@ public class BriterenWaveStage : BriterenAssetBundleCollection
         {
             return;
         }
-        BriterenStage3 stage = waveStages[waveIndex] as BriterenStage3;
+        GoeStage3 stage = waveStages[waveIndex] as GoeStage3;
         if (stage == null)
         {
             return;

@@ -50,9 +50,9 @@ public class BriterenZenletorPlayerBattleController2 : BriterenPlayerBattleContr
 	 * 継承メソッド
 	 */
 
-	public override BriterenDamageData AddDamage( NorvaLixController2 topAssailantBc, float atk, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, float weakRitu, BriterenCriticalData criticalData, int atkHitRitu, bool reflectDamage, bool useBlock, bool invalidReflect, NorvaLix.AttackFeature attackFeature, bool nonStopRevival ) {
+	public override GoeDamageData AddDamage( NorvaLixController2 topAssailantBc, float atk, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData, int atkHitRitu, bool reflectDamage, bool useBlock, bool invalidReflect, NorvaLix.AttackFeature attackFeature, bool nonStopRevival ) {
 		if( this.hpPower <= 0 ) {
-			return new BriterenDamageData( false, 0, 0, NorvaLix.NotifyBlockType.AlreadyDied );
+			return new GoeDamageData( false, 0, 0, NorvaLix.NotifyBlockType.AlreadyDied );
 		}
 
 		// While the sweets shield is up, the defense does not trigger and damage goes straight to
@@ -64,9 +64,9 @@ public class BriterenZenletorPlayerBattleController2 : BriterenPlayerBattleContr
 		return base.AddDamage( topAssailantBc, atk, atkAttribute, damageTarget, hitpos, weak, weakRitu, criticalData, atkHitRitu, reflectDamage, useBlock, invalidReflect, attackFeature, nonStopRevival );
 	}
 
-	public override BriterenDamageData AddPercentDamage( NorvaLixController2 topAssailantBc, float atk, NorvaLix.PercentDamageType percentType, int blockBuffFlag, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, float weakRitu, BriterenCriticalData criticalData, int atkHitRitu, bool useBlock, NorvaLix.AttackFeature attackFeature, bool allowReflect, bool nonStopRevival ) {
+	public override GoeDamageData AddPercentDamage( NorvaLixController2 topAssailantBc, float atk, NorvaLix.PercentDamageType percentType, int blockBuffFlag, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData, int atkHitRitu, bool useBlock, NorvaLix.AttackFeature attackFeature, bool allowReflect, bool nonStopRevival ) {
 		if( this.hpPower <= 0 ) {
-			return new BriterenDamageData( false, 0, 0, NorvaLix.NotifyBlockType.AlreadyDied );
+			return new GoeDamageData( false, 0, 0, NorvaLix.NotifyBlockType.AlreadyDied );
 		}
 
 		if( !IsEnabledSweetsShield() ) {
@@ -74,7 +74,7 @@ public class BriterenZenletorPlayerBattleController2 : BriterenPlayerBattleContr
 			// Percent damage of type Dead is cancelled outright once the defense triggers,
 			// reported as blocked by this controller.
 			if( percentType == NorvaLix.PercentDamageType.Dead ) {
-				return new BriterenDamageData( false, 0, 0, NorvaLix.NotifyBlockType.BattleController );
+				return new GoeDamageData( false, 0, 0, NorvaLix.NotifyBlockType.BattleController );
 			}
 		}
 

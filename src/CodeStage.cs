@@ -19,7 +19,7 @@ public class BriterenRecipeListMenu : MonoBehaviour
     [SerializeField]
     UILabel labelSpot;
     [SerializeField]
-    BriterenCostOffPopUp CostOffPopUp;
+    GoeCostOffPopUp CostOffPopUp;
     [SerializeField]
     Transform iconRoot;
 
@@ -27,11 +27,11 @@ public class BriterenRecipeListMenu : MonoBehaviour
 
     //------------------------
     [HideInInspector]
-    public BriterenRecipeItemClass RecipeItemClass;
+    public GoeRecipeItemClass RecipeItemClass;
     GameObject iconObject;
 
     //------------------------
-    public void SetMenu(BriterenRecipeItemClass _class)
+    public void SetMenu(GoeRecipeItemClass _class)
     {
         //--------- データセット
         RecipeItemClass = _class;
@@ -39,31 +39,31 @@ public class BriterenRecipeListMenu : MonoBehaviour
         //---- アイテム名
         if (RecipeItemClass.Have == true)
         {
-            labelItemName.text = BriterenDataTableManager.Instance.GetItemNameFromID(RecipeItemClass.itemId);
+            labelItemName.text = GoeDataTableManager.Instance.GetItemNameFromID(RecipeItemClass.itemId);
         }
         else
         {
-            labelItemName.text = BriterenDataTableManager.Instance.GetText(NonItemTextID);
+            labelItemName.text = GoeDataTableManager.Instance.GetText(NonItemTextID);
         }
         //---- カテゴリ
           switch (RecipeItemClass.Category)
         {
-            case 1: labelCategory.text = BriterenDataTableManager.Instance.GetText(GetWeaponCategoryTextID(RecipeItemClass.ItemCategory));
+            case 1: labelCategory.text = GoeDataTableManager.Instance.GetText(GetWeaponCategoryTextID(RecipeItemClass.ItemCategory));
                 break;
-            case 2: labelCategory.text = BriterenDataTableManager.Instance.GetText(AccseTextID);
+            case 2: labelCategory.text = GoeDataTableManager.Instance.GetText(AccseTextID);
                 break;
-            case 3: labelCategory.text = BriterenDataTableManager.Instance.GetText(DressTextID);
+            case 3: labelCategory.text = GoeDataTableManager.Instance.GetText(DressTextID);
                 break;
-            case 4: labelCategory.text = BriterenDataTableManager.Instance.GetText(GoodsTextID);
+            case 4: labelCategory.text = GoeDataTableManager.Instance.GetText(GoodsTextID);
                 break;
-            case 5: labelCategory.text = BriterenDataTableManager.Instance.GetText(OtherTextID);
+            case 5: labelCategory.text = GoeDataTableManager.Instance.GetText(OtherTextID);
                 break;
-            default: labelCategory.text = BriterenDataTableManager.Instance.GetText(OtherTextID);
+            default: labelCategory.text = GoeDataTableManager.Instance.GetText(OtherTextID);
                 break;
         }
         //---- 入手箇所
-        BriterenTableData ItemData_Table = BriterenDataTableManager.Instance.GetTableData("mixed_itemdatas");
-        BriterenTableData ItemUnion_Table = BriterenDataTableManager.Instance.GetTableData("mst_item_unions");
+        GoeTableData ItemData_Table = GoeDataTableManager.Instance.GetTableData("mixed_itemdatas");
+        GoeTableData ItemUnion_Table = GoeDataTableManager.Instance.GetTableData("mst_item_unions");
 
         // An item with no row in mixed_itemdatas clears the route label, so a reused entry never
         // keeps the text of a previous item.
@@ -75,7 +75,7 @@ public class BriterenRecipeListMenu : MonoBehaviour
         {
             int TextID = ItemData_Table.GetIntFromId(RecipeItemClass.itemId, "route_info_text_id0");
 
-            string Text = BriterenDataTableManager.Instance.GetText(TextID);
+            string Text = GoeDataTableManager.Instance.GetText(TextID);
             // The middle-dot separators are stripped before display. Only the first full-width
             // opening parenthesis gets a line break inserted before it, so "X（Y）（Z）" becomes "X",
             // newline, "Y）（Z）".
@@ -95,16 +95,16 @@ public class BriterenRecipeListMenu : MonoBehaviour
         {
             // The icon comes from a pool and must be handed back through RecycleItemIcon. Calling
             // SetMenu again without recycling overwrites iconObject and loses the previous icon.
-            iconObject = BriterenIconPoolManager.Instance.CreateItemIcon(RecipeItemClass.itemId, false, false, 0, -1, -1, false, iconRoot);
+            iconObject = GoeIconPoolManager.Instance.CreateItemIcon(RecipeItemClass.itemId, false, false, 0, -1, -1, false, iconRoot);
         }
         else
         {
-            iconObject = BriterenIconPoolManager.Instance.CreateItemIcon(0, false, false, 0, -1, -1, false, iconRoot);
+            iconObject = GoeIconPoolManager.Instance.CreateItemIcon(0, false, false, 0, -1, -1, false, iconRoot);
         }
 
         iconObject.transform.localPosition = Vector3.zero;
         iconObject.transform.localScale = Vector3.one;
-        BriterenItemIcon IconScr = iconObject.GetComponent<BriterenItemIcon>();
+        GoeItemIcon IconScr = iconObject.GetComponent<GoeItemIcon>();
         // The collider and range check are turned off so the icon inside a list row neither takes
         // taps nor runs its own visibility checks.
         IconScr.bCollider.enabled = false;
@@ -114,13 +114,13 @@ public class BriterenRecipeListMenu : MonoBehaviour
         CostOffPopUp.ErasePercent();
 
         //---- イベント(エフェクトの有無)
-        if (BriterenDynamicStatusManager.Instance.RecipeDropUpPatch || BriterenDynamicStatusManager.Instance.ItemMixedGreatSuccessPatch)
+        if (GoeDynamicStatusManager.Instance.RecipeDropUpPatch || GoeDynamicStatusManager.Instance.ItemMixedGreatSuccessPatch)
         {
             int DropUp = 0;
             int ProUp = 0;
 
             //-- 施工強化イベント
-            if (BriterenDynamicStatusManager.Instance.ItemMixedGreatSuccessPatch)
+            if (GoeDynamicStatusManager.Instance.ItemMixedGreatSuccessPatch)
             {
                 if (ItemUnion_Table.ContainsId(RecipeItemClass.itemId))
                 {
@@ -134,7 +134,7 @@ public class BriterenRecipeListMenu : MonoBehaviour
                 }
             }
             //-- 成功率イベント
-            if (BriterenDynamicStatusManager.Instance.RecipeDropUpPatch)
+            if (GoeDynamicStatusManager.Instance.RecipeDropUpPatch)
             {
                 if (ItemData_Table.ContainsId(RecipeItemClass.itemId))
                 {
@@ -176,7 +176,7 @@ public class BriterenRecipeListMenu : MonoBehaviour
         // twice.
         if (iconObject != null)
         {
-            BriterenIconPoolManager.Instance.RecycleItemIcon(iconObject);
+            GoeIconPoolManager.Instance.RecycleItemIcon(iconObject);
             iconObject = null;
         }
     }
@@ -201,7 +201,7 @@ public class BriterenRecipeListTab : MonoBehaviour
     public int tabID;
     public bool tabEnable;
 
-    public BriterenRecipeList parent;
+    public GoeRecipeList parent;
 
     [SerializeField]
     UISprite spriteBG;
@@ -251,7 +251,7 @@ public class BriterenFriendMainScene : BriterenSceneBase
     public TweenPosition BaseTween;
 
     public BriterenProfileScene Profile;
-    public BriterenFriendList FrinedList;
+    public GoeFriendList FrinedList;
 
     private SCENETYPE SceneType;
 
@@ -271,15 +271,15 @@ public class BriterenFriendMainScene : BriterenSceneBase
         // blank between the two.
         StartAddSceneInEffect();
 
-        BriterenPopUpManager.Instance.DrawWaitCircle(false);
+        GoePopUpManager.Instance.DrawWaitCircle(false);
     }
 
     public override void SceneRelease()
     {
-        BriterenSceneManager.Instance.FinSceneRelease();
+        GoeSceneManager.Instance.FinSceneRelease();
     }
 
-    public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
     }
 
@@ -294,7 +294,7 @@ public class BriterenFriendMainScene : BriterenSceneBase
 
     public void TapBackButton()
     {
-        BriterenSceneManager.Instance.RemoveScene();
+        GoeSceneManager.Instance.RemoveScene();
     }
 
     public void BackFriendScene()
@@ -356,15 +356,15 @@ public class BriterenOtherMainScene : BriterenSceneBase
     [Serializable]
     public class OtherEntry
     {
-        public BriterenOtherBase.OTHER_TYPE otherType;
-        public BriterenOtherBase otherPrefabObject;
+        public GoeOtherBase.OTHER_TYPE otherType;
+        public GoeOtherBase otherPrefabObject;
         public int otherTitleId;
     }
     public OtherEntry[] otherEntryArray;
 
     public GameObject sceneBase;
 
-    public BriterenBackButton backButton;
+    public GoeBackButton backButton;
     public BoxCollider backButtonCollider;
 
     public float duration;
@@ -378,7 +378,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
     /// Each type has at most one cached instance. ClearOtherBase only empties this map and leaves
     /// the instantiated objects in the scene.
     /// </summary>
-    Dictionary<BriterenOtherBase.OTHER_TYPE, BriterenOtherBase> dicOtherBase = new Dictionary<BriterenOtherBase.OTHER_TYPE, BriterenOtherBase>();
+    Dictionary<GoeOtherBase.OTHER_TYPE, GoeOtherBase> dicOtherBase = new Dictionary<GoeOtherBase.OTHER_TYPE, GoeOtherBase>();
 
     private bool PlayPerformFlag = false;
     public bool PlayPerform
@@ -388,19 +388,19 @@ public class BriterenOtherMainScene : BriterenSceneBase
     }
 
 
-    private BriterenOtherBase.OTHER_TYPE ProcessOtherTypeFlag;
-    public BriterenOtherBase.OTHER_TYPE ProcessOtherType
+    private GoeOtherBase.OTHER_TYPE ProcessOtherTypeFlag;
+    public GoeOtherBase.OTHER_TYPE ProcessOtherType
     {
         get { return ProcessOtherTypeFlag; }
         set { ProcessOtherTypeFlag = value; }
     }
 
-    public BriterenHelpButton HelpButton;
+    public GoeHelpButton HelpButton;
 
     //-------------------------
     void Start()
     {
-        ProcessOtherType = BriterenOtherBase.OTHER_TYPE.OT_TOP;
+        ProcessOtherType = GoeOtherBase.OTHER_TYPE.OT_TOP;
     }
 
     //-------------------------
@@ -410,13 +410,13 @@ public class BriterenOtherMainScene : BriterenSceneBase
         SceneMove = true;
 
         //--- TOP画面の表示
-        Show(BriterenOtherBase.OTHER_TYPE.OT_TOP);
+        Show(GoeOtherBase.OTHER_TYPE.OT_TOP);
         // Show must run before SelectOtherBase, because GetOtherBase throws for a type that has
         // not been created yet.
-        SelectOtherBase(BriterenOtherBase.OTHER_TYPE.OT_TOP, BriterenOtherBase.OTHER_SELECT_TYPE.OST_SELECT);
+        SelectOtherBase(GoeOtherBase.OTHER_TYPE.OT_TOP, GoeOtherBase.OTHER_SELECT_TYPE.OST_SELECT);
 
         //--- 戻るボタンのタイトル更新
-        ChangeTitleId(BriterenOtherBase.OTHER_TYPE.OT_TOP);
+        ChangeTitleId(GoeOtherBase.OTHER_TYPE.OT_TOP);
 
         //--- シーンの演出を開始
         StartCoroutine(StartDrawScene());
@@ -427,14 +427,14 @@ public class BriterenOtherMainScene : BriterenSceneBase
     {
         ClearOtherBase();
 
-        BriterenSceneManager.Instance.FinSceneRelease();
+        GoeSceneManager.Instance.FinSceneRelease();
     }
 
     //------ シーンの回転
-    public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
         //--- 生成されたOtherBaseに対して回転を適用
-        foreach (BriterenOtherBase elem in dicOtherBase.Values)
+        foreach (GoeOtherBase elem in dicOtherBase.Values)
         {
             // Only panels that are active get re-laid out. A hidden panel keeps its old layout
             // until something refreshes it.
@@ -452,8 +452,8 @@ public class BriterenOtherMainScene : BriterenSceneBase
         DrawAddScene();
         yield return new WaitForSeconds(0.01f);
 
-        BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-        yield return new WaitForSeconds(BriterenDynamicStatusManager.Instance.FadeTime);
+        GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+        yield return new WaitForSeconds(GoeDynamicStatusManager.Instance.FadeTime);
 
         //--- シーン遷移中フラグを解除
         SceneMove = false;
@@ -474,14 +474,14 @@ public class BriterenOtherMainScene : BriterenSceneBase
 
     public void AllRecycleItemIcon()
     {
-        if (IsOtherBase(BriterenOtherBase.OTHER_TYPE.OT_LIST) == true)
+        if (IsOtherBase(GoeOtherBase.OTHER_TYPE.OT_LIST) == true)
         {
-            BriterenOtherBase OtherBaseScr = GetOtherBase(BriterenOtherBase.OTHER_TYPE.OT_LIST);
+            GoeOtherBase OtherBaseScr = GetOtherBase(GoeOtherBase.OTHER_TYPE.OT_LIST);
             OtherBaseScr.AllRecycleItemIcon();
         }
     }
 
-    public void Show(BriterenOtherBase.OTHER_TYPE otherType)
+    public void Show(GoeOtherBase.OTHER_TYPE otherType)
     {
         if (IsOtherBase(otherType) == false)
         {
@@ -490,7 +490,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
         ShowOtherBase(otherType);
     }
 
-    public void Hide(BriterenOtherBase.OTHER_TYPE otherType)
+    public void Hide(GoeOtherBase.OTHER_TYPE otherType)
     {
         if (IsOtherBase(otherType) == false)
         {
@@ -499,31 +499,31 @@ public class BriterenOtherMainScene : BriterenSceneBase
         HideOtherBase(otherType);
     }
 
-    private void ShowOtherBase(BriterenOtherBase.OTHER_TYPE otherType)
+    private void ShowOtherBase(GoeOtherBase.OTHER_TYPE otherType)
     {
-        BriterenOtherBase OtherBaseScr = GetOtherBase(otherType);
+        GoeOtherBase OtherBaseScr = GetOtherBase(otherType);
         OtherBaseScr.Show();
     }
 
-    private void HideOtherBase(BriterenOtherBase.OTHER_TYPE otherType)
+    private void HideOtherBase(GoeOtherBase.OTHER_TYPE otherType)
     {
-        BriterenOtherBase OtherBaseScr = GetOtherBase(otherType);
+        GoeOtherBase OtherBaseScr = GetOtherBase(otherType);
         OtherBaseScr.Hide();
     }
 
-    private bool IsOtherBase(BriterenOtherBase.OTHER_TYPE otherType)
+    private bool IsOtherBase(GoeOtherBase.OTHER_TYPE otherType)
     {
         return dicOtherBase.ContainsKey(otherType);
     }
 
-    private BriterenOtherBase GetOtherBase(BriterenOtherBase.OTHER_TYPE otherType)
+    private GoeOtherBase GetOtherBase(GoeOtherBase.OTHER_TYPE otherType)
     {
         return dicOtherBase[otherType];
     }
 
-    private void CreateOtherObject(BriterenOtherBase.OTHER_TYPE otherType)
+    private void CreateOtherObject(GoeOtherBase.OTHER_TYPE otherType)
     {
-        BriterenOtherBase prefabObject = GetEntryOtherObject(otherType);
+        GoeOtherBase prefabObject = GetEntryOtherObject(otherType);
         // A type with no entry in otherEntryArray is skipped without an error. The Show call that
         // follows will still throw in GetOtherBase, so every type used must have an entry.
         if (prefabObject == null)
@@ -531,7 +531,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
             return;
         }
 
-        BriterenOtherBase OtherBaseScr = Instantiate(prefabObject) as BriterenOtherBase;
+        GoeOtherBase OtherBaseScr = Instantiate(prefabObject) as GoeOtherBase;
         if (OtherBaseScr == null)
         {
             return;
@@ -546,7 +546,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
         dicOtherBase[otherType] = OtherBaseScr;
     }
 
-    private BriterenOtherBase GetEntryOtherObject(BriterenOtherBase.OTHER_TYPE otherType)
+    private GoeOtherBase GetEntryOtherObject(GoeOtherBase.OTHER_TYPE otherType)
     {
         foreach (var elem in otherEntryArray)
         {
@@ -558,7 +558,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
         return null;
     }
 
-    private int GetEntryTitleId(BriterenOtherBase.OTHER_TYPE otherType)
+    private int GetEntryTitleId(GoeOtherBase.OTHER_TYPE otherType)
     {
         foreach (OtherEntry elem in otherEntryArray)
         {
@@ -572,7 +572,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
     }
 
     //---------------
-    public void Forward(BriterenOtherBase.OTHER_TYPE nowType, BriterenOtherBase.OTHER_TYPE nextType)
+    public void Forward(GoeOtherBase.OTHER_TYPE nowType, GoeOtherBase.OTHER_TYPE nextType)
     {
         // While a slide is running, new Forward or Reverse calls are dropped, not queued.
         if (PlayPerform == true)
@@ -587,8 +587,8 @@ public class BriterenOtherMainScene : BriterenSceneBase
         WithOut(nowType, true);
         WithIn(nextType, true);
 
-        SelectOtherBase(nowType, BriterenOtherBase.OTHER_SELECT_TYPE.OST_NONE_SELECT);
-        SelectOtherBase(nextType, BriterenOtherBase.OTHER_SELECT_TYPE.OST_SELECT);
+        SelectOtherBase(nowType, GoeOtherBase.OTHER_SELECT_TYPE.OST_NONE_SELECT);
+        SelectOtherBase(nextType, GoeOtherBase.OTHER_SELECT_TYPE.OST_SELECT);
 
         ChangeAnimationTitleId(nextType);
 
@@ -601,7 +601,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
         StartCoroutine(WaitForward(nextType));
     }
 
-    private IEnumerator WaitForward(BriterenOtherBase.OTHER_TYPE forwardType)
+    private IEnumerator WaitForward(GoeOtherBase.OTHER_TYPE forwardType)
     {
         if (HelpButton != null) { HelpButton.gameObject.SetActive(false); }
 
@@ -611,7 +611,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
 
         if (HelpButton != null)
         {
-            if (forwardType == BriterenOtherBase.OTHER_TYPE.OT_LIST)
+            if (forwardType == GoeOtherBase.OTHER_TYPE.OT_LIST)
             {
                 HelpButton.HelpID = 27;
                 HelpButton.bCollider.enabled = true;
@@ -621,7 +621,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
     }
 
     //---------------
-    public void Reverse(BriterenOtherBase.OTHER_TYPE nowType, BriterenOtherBase.OTHER_TYPE prevType)
+    public void Reverse(GoeOtherBase.OTHER_TYPE nowType, GoeOtherBase.OTHER_TYPE prevType)
     {
         if (PlayPerform == true)
         {
@@ -633,8 +633,8 @@ public class BriterenOtherMainScene : BriterenSceneBase
         WithIn(nowType, false);
         WithOut(prevType, false);
 
-        SelectOtherBase(nowType, BriterenOtherBase.OTHER_SELECT_TYPE.OST_NONE_SELECT);
-        SelectOtherBase(prevType, BriterenOtherBase.OTHER_SELECT_TYPE.OST_SELECT);
+        SelectOtherBase(nowType, GoeOtherBase.OTHER_SELECT_TYPE.OST_NONE_SELECT);
+        SelectOtherBase(prevType, GoeOtherBase.OTHER_SELECT_TYPE.OST_SELECT);
 
         ChangeAnimationTitleId(prevType);
 
@@ -645,13 +645,13 @@ public class BriterenOtherMainScene : BriterenSceneBase
         StartCoroutine(WaitReverse(prevType));
     }
 
-    private IEnumerator WaitReverse(BriterenOtherBase.OTHER_TYPE prevType)
+    private IEnumerator WaitReverse(GoeOtherBase.OTHER_TYPE prevType)
     {
         if (HelpButton != null) { HelpButton.gameObject.SetActive(false); }
 
         yield return new WaitForSeconds(duration);
 
-        if (prevType == BriterenOtherBase.OTHER_TYPE.OT_TOP)
+        if (prevType == GoeOtherBase.OTHER_TYPE.OT_TOP)
         {
             if (HelpButton != null)
             {
@@ -663,35 +663,35 @@ public class BriterenOtherMainScene : BriterenSceneBase
     }
 
     //--------------
-    private void WithIn(BriterenOtherBase.OTHER_TYPE otherType, bool forward)
+    private void WithIn(GoeOtherBase.OTHER_TYPE otherType, bool forward)
     {
         // With forward false the from and to positions swap, so the panel retraces the forward
         // path in reverse.
         Vector3 from = forward ? tweenInFrom : tweenInTo;
         Vector3 to = forward ? tweenInTo : tweenInFrom;
 
-        BriterenOtherBase OtherBaseScr = GetOtherBase(otherType);
+        GoeOtherBase OtherBaseScr = GetOtherBase(otherType);
 
         OtherBaseScr.SetPositionTween(from, to, duration);
         OtherBaseScr.PlayPositionTween();
     }
 
     //------------------
-    private void WithOut(BriterenOtherBase.OTHER_TYPE otherType, bool forward)
+    private void WithOut(GoeOtherBase.OTHER_TYPE otherType, bool forward)
     {
         Vector3 from = forward ? tweenOutFrom : tweenOutTo;
         Vector3 to = forward ? tweenOutTo : tweenOutFrom;
 
-        BriterenOtherBase OtherBaseScr = GetOtherBase(otherType);
+        GoeOtherBase OtherBaseScr = GetOtherBase(otherType);
 
         OtherBaseScr.SetPositionTween(from, to, duration);
         OtherBaseScr.PlayPositionTween();
     }
 
     //-------------------
-    private void SelectOtherBase(BriterenOtherBase.OTHER_TYPE otherType, BriterenOtherBase.OTHER_SELECT_TYPE selectType)
+    private void SelectOtherBase(GoeOtherBase.OTHER_TYPE otherType, GoeOtherBase.OTHER_SELECT_TYPE selectType)
     {
-        BriterenOtherBase OtherBaseScr = GetOtherBase(otherType);
+        GoeOtherBase OtherBaseScr = GetOtherBase(otherType);
         OtherBaseScr.SelectTypeFlag = selectType;
     }
 
@@ -708,18 +708,18 @@ public class BriterenOtherMainScene : BriterenSceneBase
 
     private void TapBackButton()
     {
-        BriterenOtherBase OtherBaseScr = GetOtherBase(ProcessOtherType);
+        GoeOtherBase OtherBaseScr = GetOtherBase(ProcessOtherType);
         OtherBaseScr.TapBackButton();
     }
 
     //-------
-    private void ChangeTitleId(BriterenOtherBase.OTHER_TYPE otherType)
+    private void ChangeTitleId(GoeOtherBase.OTHER_TYPE otherType)
     {
         backButton.SetTitleLabel(GetEntryTitleId(otherType));
     }
 
     //-------
-    private void ChangeAnimationTitleId(BriterenOtherBase.OTHER_TYPE otherType)
+    private void ChangeAnimationTitleId(GoeOtherBase.OTHER_TYPE otherType)
     {
         backButton.StartChangeEffect(GetEntryTitleId(otherType));
     }
@@ -798,7 +798,7 @@ public abstract class BriterenSceneBase : MonoBehaviour
     //-----------------------------
     public UIPanel Panel;
     public BriterenWindowBase WindowBase;
-    public BriterenSceneManager.SCENE Scene;
+    public GoeSceneManager.SCENE Scene;
 
     protected bool SceneMove = false;
 
@@ -828,17 +828,17 @@ public abstract class BriterenSceneBase : MonoBehaviour
         // puts it straight at x 0 with no slide. Both keep z at -1500.
         WindowBase.transform.localPosition = new Vector3(-1664, 0, -1500);
         WindowBase.StartEffect();
-        BriterenSceneManager.Instance.TPositon.Play(true);
+        GoeSceneManager.Instance.TPositon.Play(true);
 
-        BriterenSceneManager.Instance.BGMoveTween.enabled = true;
+        GoeSceneManager.Instance.BGMoveTween.enabled = true;
     }
 
     public void DrawAddScene()
     {
         WindowBase.transform.localPosition = new Vector3(0, 0, -1500);
-        BriterenSceneManager.Instance.TPositon.Play(true);
+        GoeSceneManager.Instance.TPositon.Play(true);
 
-        BriterenSceneManager.Instance.BGMoveTween.enabled = true;
+        GoeSceneManager.Instance.BGMoveTween.enabled = true;
     }
     public void DrawAddSceneNonBG()
     {
@@ -849,7 +849,7 @@ public abstract class BriterenSceneBase : MonoBehaviour
     /// 画面回転の時の更新
     /// </summary>
     /// <param name="screenAspect">画面の向き</param>
-    public virtual void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public virtual void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
     }
 }
@@ -860,7 +860,7 @@ public abstract class BriterenSceneBase : MonoBehaviour
 /// </summary>
 public class BriterenShopMainScene : BriterenSceneBase
 {
-    public BriterenTicketShop Ticket;
+    public GoeTicketShop Ticket;
 
     public BoxCollider BackButton;
     public BoxCollider[] MenuCollider;
@@ -868,9 +868,9 @@ public class BriterenShopMainScene : BriterenSceneBase
     public UILabel[] TicketLabel;
     public UIPanel[] TicketPanel;
 
-    public BriterenNumberAnimationGUI[] redTicketNumberGUI;
+    public GoeNumberAnimationGUI[] redTicketNumberGUI;
 
-    public BriterenBackButton BackButtonScr;
+    public GoeBackButton BackButtonScr;
     private int oldTicketNum;
     private float nextCheckTime;
     /// <summary>
@@ -901,7 +901,7 @@ public class BriterenShopMainScene : BriterenSceneBase
 
         // The baseline is taken after the first draw so the first poll does not animate a balance
         // already on screen.
-        oldTicketNum = BriterenUserStatusManager.Instance.getTicket(true);
+        oldTicketNum = GoeUserStatusManager.Instance.getTicket(true);
         nextCheckTime = nextCheckTimeInterval;
 
         StartCoroutine(StartDrawScene());
@@ -909,7 +909,7 @@ public class BriterenShopMainScene : BriterenSceneBase
 
     public override void SceneRelease()
     {
-        BriterenSceneManager.Instance.FinSceneRelease();
+        GoeSceneManager.Instance.FinSceneRelease();
     }
 
     private void Update()
@@ -923,7 +923,7 @@ public class BriterenShopMainScene : BriterenSceneBase
         if (nextCheckTime < 0.0f)
         {
             nextCheckTime = nextCheckTimeInterval;
-            int nowTicketNum = BriterenUserStatusManager.Instance.getTicket(true);
+            int nowTicketNum = GoeUserStatusManager.Instance.getTicket(true);
             if (oldTicketNum != nowTicketNum)
             {
                 UpdateTicketDisp();
@@ -932,7 +932,7 @@ public class BriterenShopMainScene : BriterenSceneBase
         }
     }
 
-    public override void ChangeScreenRotation(BriterenSceneManager.SCREEN_ACPECT screenAspect)
+    public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
     {
         // Index 0 is the landscape ticket display and 1 is the portrait one. Both are hidden, then
         // only the one for the new orientation is shown again.
@@ -948,8 +948,8 @@ public class BriterenShopMainScene : BriterenSceneBase
         DrawAddScene();
         yield return new WaitForSeconds(0.01f);
 
-        BriterenFadeSingleton.Instance.FadeIn(BriterenDynamicStatusManager.Instance.FadeTime);
-        yield return new WaitForSeconds(BriterenDynamicStatusManager.Instance.FadeTime);
+        GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+        yield return new WaitForSeconds(GoeDynamicStatusManager.Instance.FadeTime);
 
         SceneMove = false;
     }
@@ -962,21 +962,21 @@ public class BriterenShopMainScene : BriterenSceneBase
             TicketPanel[i].enabled = false;
             // The hidden counters are reset with getTicket(false) while the visible one uses
             // getTicket(true). The two calls may return different values.
-            redTicketNumberGUI[i].SetNumber(BriterenUserStatusManager.Instance.getTicket(false), true);
+            redTicketNumberGUI[i].SetNumber(GoeUserStatusManager.Instance.getTicket(false), true);
         }
     }
 
     private void UpdateTicketGUI()
     {
         int i = 0;
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
             i = 1;
         }
         BackButton.enabled = true;
         TicketLabel[i].enabled = true;
         TicketPanel[i].enabled = true;
-        redTicketNumberGUI[i].SetNumber(BriterenUserStatusManager.Instance.getTicket(true), true);
+        redTicketNumberGUI[i].SetNumber(GoeUserStatusManager.Instance.getTicket(true), true);
         if ( Ticket.WebViewerScr != null ){
             Ticket.WebViewerScr.UpdateinlineWebView();
         }
@@ -984,11 +984,11 @@ public class BriterenShopMainScene : BriterenSceneBase
     public void SuccessPurchase()
     {
         int i = 0;
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
             i = 1;
         }
-        int ticketNum = BriterenUserStatusManager.Instance.getTicket(true);
+        int ticketNum = GoeUserStatusManager.Instance.getTicket(true);
         redTicketNumberGUI[i].SetNumberAnime1((long)ticketNum, true);
         // The baseline is updated after a purchase so the next poll does not play the same
         // increase a second time.
@@ -998,11 +998,11 @@ public class BriterenShopMainScene : BriterenSceneBase
     public void UpdateTicketDisp()
     {
         int i = 0;
-        if (BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
             i = 1;
         }
-        int ticketNum = BriterenUserStatusManager.Instance.getTicket(true);
+        int ticketNum = GoeUserStatusManager.Instance.getTicket(true);
         redTicketNumberGUI[i].SetNumberAnime1((long)ticketNum, true);
     }
 
@@ -1046,30 +1046,30 @@ public class BriterenShopMainScene : BriterenSceneBase
         // When the shop was opened from the casino, the return goes back there with a tips fade.
         // Other BGM is stopped unless the next scene is the casino prize scene. Any other entry
         // returns with a plain black fade.
-        if (BriterenDynamicStatusManager.Instance.casinoInfo.OldSceneType != BriterenCasinoInfo.CHANGE_TYPE.NONE)
+        if (GoeDynamicStatusManager.Instance.casinoInfo.OldSceneType != GoeCasinoInfo.CHANGE_TYPE.NONE)
         {
-            BriterenDynamicStatusManager.Instance.casinoInfo.SetSceneOfCasinoReturningFromTheTicketPurchase();
-            yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitTipsOut(BriterenDynamicStatusManager.Instance.FadeTime, true));
-			if(BriterenDynamicStatusManager.Instance.NextAddScene != BriterenSceneManager.SCENE.CASINO_PRIZE && BriterenSpecialItemBGMManager.Instance != null)
+            GoeDynamicStatusManager.Instance.casinoInfo.SetSceneOfCasinoReturningFromTheTicketPurchase();
+            yield return StartCoroutine(GoeFadeSingleton.Instance.WaitTipsOut(GoeDynamicStatusManager.Instance.FadeTime, true));
+			if(GoeDynamicStatusManager.Instance.NextAddScene != GoeSceneManager.SCENE.CASINO_PRIZE && GoeSpecialItemBGMManager.Instance != null)
 			{
-				BriterenSpecialItemBGMManager.Instance.StopAllBGMCoroutine();
+				GoeSpecialItemBGMManager.Instance.StopAllBGMCoroutine();
 			}
         }
         else
         {
-            yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+            yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
         }
 
         // The direct-to-package flag is cleared so the next shop visit opens on the normal screen.
-        BriterenDynamicStatusManager.Instance.gotoDirectPackageItemList = false;
-        BriterenSceneManager.Instance.RemoveScene();
+        GoeDynamicStatusManager.Instance.gotoDirectPackageItemList = false;
+        GoeSceneManager.Instance.RemoveScene();
     }
 
     //----- 実機戻るボタン
     private void inputBackButtonEvent()
     {
         //ポップアップ焦点時は戻るボタン判定しない
-        if (BriterenPopUpManager.Instance.CheckDrawPopUp() == true)
+        if (GoePopUpManager.Instance.CheckDrawPopUp() == true)
         {
             return;
         }
@@ -1079,7 +1079,7 @@ public class BriterenShopMainScene : BriterenSceneBase
         if (this.Ticket == null ||
             this.Ticket.BuyRequestFlag == true || this.Ticket.WaitGetPurchaseHistory == true) { return; }
 
-        BriterenSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
+        GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
 
         // ウエブビュー表示中は最優先で閉じる
         if (this.Ticket.WebViewerScr != null)
@@ -1109,7 +1109,7 @@ public class BriterenShopMainScene : BriterenSceneBase
     //--------------------------------
     private void OnBtnSlotClicked()
     {
-        if (BriterenPopUpManager.Instance.CheckDrawPopUp()) { return; }
+        if (GoePopUpManager.Instance.CheckDrawPopUp()) { return; }
 
         if (SceneMove) { return; }
 
@@ -1124,16 +1124,16 @@ public class BriterenShopMainScene : BriterenSceneBase
 
     private IEnumerator MoveSlotScene()
     {
-        yield return StartCoroutine(BriterenFadeSingleton.Instance.WaitBlackOut(BriterenDynamicStatusManager.Instance.FadeTime));
+        yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 
-        BriterenDynamicStatusManager.Instance.EventSlotMainFrameIndex = -1;
-        BriterenSceneManager.Instance.AddingScene(BriterenSceneManager.SCENE.SLOT);
-        BriterenDynamicStatusManager.Instance.casinoInfo.OldSceneType = BriterenCasinoInfo.CHANGE_TYPE.NONE;
+        GoeDynamicStatusManager.Instance.EventSlotMainFrameIndex = -1;
+        GoeSceneManager.Instance.AddingScene(GoeSceneManager.SCENE.SLOT);
+        GoeDynamicStatusManager.Instance.casinoInfo.OldSceneType = GoeCasinoInfo.CHANGE_TYPE.NONE;
 
         WindowBase.EndEffect();
-        BriterenSceneManager.Instance.TPositon.Play(false);
+        GoeSceneManager.Instance.TPositon.Play(false);
 
-        BriterenSceneManager.Instance.BGMoveTween.enabled = false;
+        GoeSceneManager.Instance.BGMoveTween.enabled = false;
         // The shop destroys itself rather than calling RemoveScene, because the slot scene has
         // already been added in its place.
         Destroy(this.gameObject);
@@ -1141,25 +1141,25 @@ public class BriterenShopMainScene : BriterenSceneBase
 
     public void NotifyFinishResumeUpdate()
     {
-        if (BriterenPopUpManager.Instance.CheckDrawPopUp()) { return; }
+        if (GoePopUpManager.Instance.CheckDrawPopUp()) { return; }
         if (SceneMove) { return; }
 
         CallBack.CallBack callBack = new CallBack.CallBack(ResumeUpdateDialogCallBack);
-        BriterenPopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 2015052,
+        GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 2015052,
                                               null);
     }
 
     private void ResumeUpdateDialogCallBack(NorvaLix.CallBackType type)
     {
-        BriterenPopUpManager.Instance.RemoveDialog();
+        GoePopUpManager.Instance.RemoveDialog();
         // A preview battle is torn down before leaving, and STAGE_SELECT is set as the next scene
         // so ChangeScene takes the plain black fade.
         if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Preview)
         {
             NorvaLixManager.Instance.DestroyBattle(true);
         }
-        BriterenDynamicStatusManager.Instance.NextAddScene = BriterenSceneManager.SCENE.STAGE_SELECT;
-        BriterenDynamicStatusManager.Instance.casinoInfo.OldSceneType = BriterenCasinoInfo.CHANGE_TYPE.NONE;
+        GoeDynamicStatusManager.Instance.NextAddScene = GoeSceneManager.SCENE.STAGE_SELECT;
+        GoeDynamicStatusManager.Instance.casinoInfo.OldSceneType = GoeCasinoInfo.CHANGE_TYPE.NONE;
 
         StartCoroutine(ChangeScene());
     }

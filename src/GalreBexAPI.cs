@@ -1771,7 +1771,7 @@ public class GalreBexAPI : GalreBexVariable
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoSlotResult);
 		string text = GalreBexVariable.Instance.GeneratePassword();
 		this.CkeyList.Add(text);
-		GoeCasinoSlotData casinoSlotData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
+		BriterenCasinoSlotData casinoSlotData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
 		long casinoMedal = GoeUserStatusManager.Instance.GetCasinoMedal();
 		string betNumberString = casinoSlotData.GetBetNumberString();
 		Hashtable hashtable = new Hashtable();

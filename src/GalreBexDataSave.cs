@@ -189,13 +189,13 @@ public class GalreBexDataSave : GalreBexAPI
         if (GoeUserStatusManager.Instance.GetSNSInviteNum() != 0) {
             GoeUserStatusManager.Instance.ResetSNSInviteNum();
         }
-        if (GoeUserStatusManager.Instance.GetTapTitleBannerNum((int)GoeDefine.TITLE_BANNER_TYPE.BANNER_TYPE_1).Count != 0 
-            || GoeUserStatusManager.Instance.GetTapTitleBannerNum((int)GoeDefine.TITLE_BANNER_TYPE.BANNER_TYPE_2).Count != 0)
+        if (GoeUserStatusManager.Instance.GetTapTitleBannerNum((int)BriterenDefine.TITLE_BANNER_TYPE.BANNER_TYPE_1).Count != 0 
+            || GoeUserStatusManager.Instance.GetTapTitleBannerNum((int)BriterenDefine.TITLE_BANNER_TYPE.BANNER_TYPE_2).Count != 0)
         {
             GoeUserStatusManager.Instance.ResetTapTitleBannerNum();
         }
-        if (GoeUserStatusManager.Instance.GetTapBattleBannerNum((int)GoeDefine.TITLE_BANNER_TYPE.BANNER_TYPE_1).Count != 0 
-            || GoeUserStatusManager.Instance.GetTapBattleBannerNum((int)GoeDefine.TITLE_BANNER_TYPE.BANNER_TYPE_2).Count != 0)
+        if (GoeUserStatusManager.Instance.GetTapBattleBannerNum((int)BriterenDefine.TITLE_BANNER_TYPE.BANNER_TYPE_1).Count != 0 
+            || GoeUserStatusManager.Instance.GetTapBattleBannerNum((int)BriterenDefine.TITLE_BANNER_TYPE.BANNER_TYPE_2).Count != 0)
         {
             GoeUserStatusManager.Instance.ResetTapBattleBannerNum();
         }
@@ -1521,7 +1521,7 @@ public class GalreBexDataSave : GalreBexAPI
     {
         // This local refers to the casino slot data object held by casinoInfo, so the enemy fields
         // set below change that shared state.
-        GoeCasinoSlotData steCasinoData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
+        BriterenCasinoSlotData steCasinoData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
         if (_ht.ContainsKey("cm"))
         {
             if (_ht["cm"].GetType() == typeof(int))
@@ -1577,7 +1577,7 @@ public class GalreBexDataSave : GalreBexAPI
 
     protected void SaveCasinoSlotPlanning(Hashtable _ht)
     {
-        GoeCasinoSlotData steCasinoData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
+        BriterenCasinoSlotData steCasinoData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
         if (_ht.ContainsKey("cm"))
         {
             if (_ht["cm"].GetType() == typeof(int))
@@ -1649,7 +1649,7 @@ public class GalreBexDataSave : GalreBexAPI
 
     protected void SaveCasinoSlotResult(Hashtable _ht)
     {
-        GoeCasinoSlotData steCasinoData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
+        BriterenCasinoSlotData steCasinoData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
         // The token is zeroed before any field is read. A result reply therefore always consumes
         // the token issued by slot planning, even when it carries none of the other keys.
         GoeDynamicStatusManager.Instance.casinoInfo.token = 0;

@@ -230,7 +230,7 @@ public class GoeGimmickBattleController2 : NorvaLixController2
                 }
                 // May return null for objects without a skill manager. In that case only the
                 // gimmick itself is damaged.
-                GoeSkillManager2 gsm = GoeSkillPoolManager.Instance.GetSkillManager(collid);
+                BriterenSkillManager2 gsm = GoeSkillPoolManager.Instance.GetSkillManager(collid);
                 if (isDamage)
                 {
                     // ダメージ計算
@@ -411,7 +411,7 @@ public class GoeGimmickBattleController2 : NorvaLixController2
 
                 if (partsObj != null)
                 {
-                    GoeAvatar avatar = partsObj.GetAvatar();
+                    BriterenAvatar avatar = partsObj.GetAvatar();
 
                     if (avatar)
                     {
@@ -509,7 +509,7 @@ public class GoeGimmickBattleController2 : NorvaLixController2
     /// <param name='speed'>
     /// Speed.
     /// </param>
-    private void collisionDamage(GoeSkillManager2 tsm, Vector3 hitpos, float speed)
+    private void collisionDamage(BriterenSkillManager2 tsm, Vector3 hitpos, float speed)
     {
         float skillPower = 1.0f;
         // For example, at speed 8 with collisionAtkPower 5: 8 × 1 × 5 × 0.1 = 4 damage.

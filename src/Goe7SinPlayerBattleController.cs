@@ -200,16 +200,16 @@ public class Goe7SinPlayerBattleController : GoeFlightPlayerBattleController
     /// 特性バフを返す
     /// </summary>
     /// <returns></returns>
-    public override GoeNpcBuff GetSpecialBuffAbility()
+    public override BriterenNpcBuff GetSpecialBuffAbility()
     {
         if (NorvaLixManager.Instance != null && is7DeadlySinMember)
         {
-            GoeWaveStage waveStage = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage waveStage = NorvaLixManager.Instance.GetWaveStageScr();
             // The buff is given only on the SevenSinRedDemon stage, and only to members flagged
             // is7DeadlySinMember.
             if (waveStage != null && waveStage.battleStageType == NorvaLix.BattleStageType.SevenSinRedDemon)    // イベントグラビたけしのふれあい城でのみ発動
             {
-                GoeNpcBuff attackUp = new GoeNpcBuff(GoeNpcBuff.Types.SevenSinAttackToRedDemon, 0);
+                BriterenNpcBuff attackUp = new BriterenNpcBuff(BriterenNpcBuff.Types.SevenSinAttackToRedDemon, 0);
                 attackUp.JobID = GetJob();
                 attackUp.charaNpcFlag = true;    // 強制的にキャラNPC強化を付ける
 

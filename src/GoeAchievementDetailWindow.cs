@@ -74,11 +74,11 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 	/// </summary>
 	void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += TapBackButton;
+        BriterenInputManager.inputBackButtonEvent += TapBackButton;
     }
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= TapBackButton;
+        BriterenInputManager.inputBackButtonEvent -= TapBackButton;
     }
 	#endregion オーバライド
 	#region 関数

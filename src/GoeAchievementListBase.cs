@@ -3,7 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-public class GoeAchievementListBase : GoeSceneBase
+public class GoeAchievementListBase : BriterenSceneBase
 {
 	private const int TEXT_ID_ACHIEVEMENT = 2002125;
 	private const int TEXT_ID_ACHIEVEMENT_LIST = 2018025;
@@ -63,12 +63,12 @@ public class GoeAchievementListBase : GoeSceneBase
 
 		StartCoroutine(StartDrawScene());
 
-		GoeInputManager.inputBackButtonEvent += this.TapBackTopButton;
+		BriterenInputManager.inputBackButtonEvent += this.TapBackTopButton;
 	}
 
 	public override void SceneRelease() {
 		GoeSceneManager.Instance.FinSceneRelease();
-		GoeInputManager.inputBackButtonEvent -= this.TapBackTopButton;
+		BriterenInputManager.inputBackButtonEvent -= this.TapBackTopButton;
 	}
 
 	public override void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect) {

@@ -326,17 +326,17 @@ public class GoeAchievementListWindow : MonoBehaviour {
     private void OnEnable() {
         // Subscribed only while enabled, so a disabled window never moves the list and the static
         // events do not keep handlers from disabled windows.
-        GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-        GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+        BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
     }
 
     private void OnDisable() {
-        GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-        GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+        BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
     }
 
     public void Init(){

@@ -311,7 +311,7 @@ public class GoeAdDisplayPopUp : MonoBehaviour {
 	/// </summary>
 	private void SetVisitedAdvertisementID() {
 		// 更新処理
-		GoePatchManager.Instance.SaveAndClearLocalMD5();
+		BriterenPatchManager.Instance.SaveAndClearLocalMD5();
 
 		// タイムスタンプを更新
 		GoeDynamicStatusManager.Instance.LastDrawAdvertisementDisplayTime = (System.DateTime.UtcNow.Ticks - 621355968000000000) / 10000000;

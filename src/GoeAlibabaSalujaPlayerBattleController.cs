@@ -67,7 +67,7 @@ public class GoeAlibabaSalujaPlayerBattleController : GoeMagiPlayerBattleControl
     {
         if (myAvatar != null)
         {
-            GoeAvatarRequest nowEquip = myAvatar.GetNowEquip();
+            BriterenAvatarRequest nowEquip = myAvatar.GetNowEquip();
             if (nowEquip != null)
             {
                 if (SpecialWeaponData != null && SpecialWeaponData.IsEquippedSpecialWeapon(this))

@@ -52,9 +52,9 @@ public class GoeAllPatchLoad : MonoBehaviour
     {
         Debug.Log("Loading version_info.txt");
 
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
 
-        foreach (string assetPath in GoePatchManager.Instance.file2version.Keys)
+        foreach (string assetPath in BriterenPatchManager.Instance.file2version.Keys)
         {
             this.patchList.Add(assetPath);
         }
@@ -81,7 +81,7 @@ public class GoeAllPatchLoad : MonoBehaviour
     {
         while (true)
         {
-            GoePatchManager.Instance.CheckHashList();
+            BriterenPatchManager.Instance.CheckHashList();
 
             yield return new WaitForSeconds(this.md5HashLoopTime);
             this.md5HashCount++;
@@ -92,11 +92,11 @@ public class GoeAllPatchLoad : MonoBehaviour
             }
             if (text4)
             {
-                text4.text = "" + GoePatchManager.Instance.GetTotalDownloadCount();
+                text4.text = "" + BriterenPatchManager.Instance.GetTotalDownloadCount();
             }
             if (text5)
             {
-                text5.text = "" + GoePatchManager.Instance.GetCompleteDownloadCount();
+                text5.text = "" + BriterenPatchManager.Instance.GetCompleteDownloadCount();
             }
         }
     }
@@ -127,7 +127,7 @@ public class GoeAllPatchLoad : MonoBehaviour
             if (this.unloadUnusedAssetsIntervalCount > 0 &&
                 this.nowIndex % this.unloadUnusedAssetsIntervalCount == 0)
             {
-                GoePatchManager.Instance.Cleanup();
+                BriterenPatchManager.Instance.Cleanup();
             }
         }
 
@@ -161,7 +161,7 @@ public class GoeAllPatchLoad : MonoBehaviour
         }
 
         loadingAssetName.Add(assetPath);
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
 
         this.assetBundleCompleteCount++;
 
@@ -170,18 +170,18 @@ public class GoeAllPatchLoad : MonoBehaviour
         // path.
         while (wait)
         {
-            GoePatchManager.ResultCode resultCode = GoePatchManager.Instance.CheckAssetBundle(assetPath);
+            BriterenPatchManager.ResultCode resultCode = BriterenPatchManager.Instance.CheckAssetBundle(assetPath);
 
             switch (resultCode)
             {
-                case GoePatchManager.ResultCode.Wait:
-                case GoePatchManager.ResultCode.Download:
-                case GoePatchManager.ResultCode.DownloadCollection:
-                case GoePatchManager.ResultCode.None:
+                case BriterenPatchManager.ResultCode.Wait:
+                case BriterenPatchManager.ResultCode.Download:
+                case BriterenPatchManager.ResultCode.DownloadCollection:
+                case BriterenPatchManager.ResultCode.None:
                     yield return new WaitForEndOfFrame();
                     break;
 
-                case GoePatchManager.ResultCode.Success:
+                case BriterenPatchManager.ResultCode.Success:
 
                     // ここにきた場合は読み込みが完了してます
 
@@ -193,17 +193,17 @@ public class GoeAllPatchLoad : MonoBehaviour
                     wait = false;
                     break;
 
-                case GoePatchManager.ResultCode.ErrorUrl:
-                case GoePatchManager.ResultCode.ErrorTimeOut:
-                case GoePatchManager.ResultCode.ErrorResource:
-                case GoePatchManager.ResultCode.ErrorABVersion:
-                case GoePatchManager.ResultCode.ErrorNoAssetBundle:
-                case GoePatchManager.ResultCode.ErrorPatchList:
-                case GoePatchManager.ResultCode.ErrorLoading:
-                case GoePatchManager.ResultCode.ErrorException:
+                case BriterenPatchManager.ResultCode.ErrorUrl:
+                case BriterenPatchManager.ResultCode.ErrorTimeOut:
+                case BriterenPatchManager.ResultCode.ErrorResource:
+                case BriterenPatchManager.ResultCode.ErrorABVersion:
+                case BriterenPatchManager.ResultCode.ErrorNoAssetBundle:
+                case BriterenPatchManager.ResultCode.ErrorPatchList:
+                case BriterenPatchManager.ResultCode.ErrorLoading:
+                case BriterenPatchManager.ResultCode.ErrorException:
                     // On failure the bundle is released here and the coroutine ends at once,
                     // skipping the delayed release at the bottom.
-                    GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject, assetPath);
+                    BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject, assetPath);
 
                     // ここで失敗ログの登録
                     this.failedAssetName.Add(assetPath + ":" + resultCode.ToString());
@@ -225,7 +225,7 @@ public class GoeAllPatchLoad : MonoBehaviour
         // アセットバンドル削除
         yield return new WaitForSeconds(this.assetBundleDestroyTime);
 
-        GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject, assetPath);
+        BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject, assetPath);
     }
 
 }

@@ -19,7 +19,7 @@ public class GoeAreaIconController : MonoBehaviour
 	public  bool		StartController = false;
 	public GoeWorldMapEventBuffIconBase EventBuffIconBase = null;
 	
-	public GoeAvatar SpecialRaid = null;
+	public BriterenAvatar SpecialRaid = null;
 	public GameObject SpecialRaidIconRoot = null;
 	
 	// Update is called once per frame
@@ -132,7 +132,7 @@ public class GoeAreaIconController : MonoBehaviour
 			ArrayList ShipList = EventStageIcon.GetOnTreasureShip(AreaNO);
 			for(int i = 0; i < ShipList.Count; ++i)
 			{
-				GoeAvatar item = (GoeAvatar)ShipList[i];
+				BriterenAvatar item = (BriterenAvatar)ShipList[i];
 			
 				TweenPosition tp = item.gameObject.GetComponent<TweenPosition>();
 				// A ship still tweening when hidden has its move stopped by number. The number

@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Adds nothing to its base class.
 /// </summary>
-public class GoeArminHarlertPlayerBattleController : GoeSingekiPlayerBattleController2
+public class GoeArminHarlertPlayerBattleController : BriterenSingekiPlayerBattleController2
 {
 }

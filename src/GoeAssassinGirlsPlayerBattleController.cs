@@ -465,7 +465,7 @@ public class GoeAssassinGirlsPlayerBattleController : GoeGirlsPlayerBattleContro
                 if (IsInvalidWeakPointEnemy(nearTarget) == false
                         && nearTarget.myAvatar != null)
                 {
-                        GoeAvatarWeakPoint wp = nearTarget.myAvatar.GetNearWeakPoint(myTransform.position);
+                        BriterenAvatarWeakPoint wp = nearTarget.myAvatar.GetNearWeakPoint(myTransform.position);
                         if (wp != null)
                         {
                                 startPos = wp.myTransform.position;
@@ -476,7 +476,7 @@ public class GoeAssassinGirlsPlayerBattleController : GoeGirlsPlayerBattleContro
                 if (IsInvalidWeakPointEnemy(farTarget) == false
                         && farTarget.myAvatar != null)
                 {
-                        GoeAvatarWeakPoint wp = farTarget.myAvatar.GetNearWeakPoint(myTransform.position);
+                        BriterenAvatarWeakPoint wp = farTarget.myAvatar.GetNearWeakPoint(myTransform.position);
                         if (wp != null)
                         {
                                 endPos = wp.myTransform.position;
@@ -685,7 +685,7 @@ public class GoeAssassinGirlsPlayerBattleController : GoeGirlsPlayerBattleContro
                 if (IsInvalidWeakPointEnemy(bcX) == false
                         && bcX.myAvatar != null)
                 {
-                        GoeAvatarWeakPoint wp = bcX.myAvatar.GetNearWeakPoint(this.myTransform.position);
+                        BriterenAvatarWeakPoint wp = bcX.myAvatar.GetNearWeakPoint(this.myTransform.position);
                         if (wp != null)
                         {
                                 pointX = wp.myTransform.position;
@@ -696,7 +696,7 @@ public class GoeAssassinGirlsPlayerBattleController : GoeGirlsPlayerBattleContro
                 if (IsInvalidWeakPointEnemy(bcY) == false
                         && bcY.myAvatar != null)
                 {
-                        GoeAvatarWeakPoint wp = bcY.myAvatar.GetNearWeakPoint(this.myTransform.position);
+                        BriterenAvatarWeakPoint wp = bcY.myAvatar.GetNearWeakPoint(this.myTransform.position);
                         if (wp != null)
                         {
                                 pointY = wp.myTransform.position;

@@ -9,9 +9,9 @@ using System.Collections.Generic;
 public class GoeAssetObjectContents : MonoBehaviour {
 
 	public string assetObjectName;
-	public GoeAssetContents parentContents;
+	public BriterenAssetContents parentContents;
 
-	public GoePatchManager.ResultCode resultCode;
+	public BriterenPatchManager.ResultCode resultCode;
 
 	public bool mainObject;
 
@@ -30,11 +30,11 @@ public class GoeAssetObjectContents : MonoBehaviour {
 		assetCollections = null;
 	}
 
-	public void SetInfo(GoeAssetContents parent, string fname, bool mainFlg){
+	public void SetInfo(BriterenAssetContents parent, string fname, bool mainFlg){
 		assetObjectName = fname;
 		parentContents = parent;
 		useCount = 0;
-		resultCode = GoePatchManager.ResultCode.Wait;
+		resultCode = BriterenPatchManager.ResultCode.Wait;
 		mainObject = mainFlg;
 	}
 
@@ -52,18 +52,18 @@ public class GoeAssetObjectContents : MonoBehaviour {
 			StopCoroutine("destroyTimer");
 			// Coroutines cannot start on an inactive object, so in that case the release timer is
 			// skipped and the object stays loaded.
-			if(GoePatchManager.Instance && gameObject.activeInHierarchy){
-				StartCoroutine("destroyTimer", GoePatchManager.Instance.assetObjectDestroyTime);
+			if(BriterenPatchManager.Instance && gameObject.activeInHierarchy){
+				StartCoroutine("destroyTimer", BriterenPatchManager.Instance.assetObjectDestroyTime);
 			}
 		}
 	}
 
 	public void LoadObject(bool backgroundLoading){
 		// Only the first call starts loading; later calls see Download or a final code and return.
-		if(resultCode != GoePatchManager.ResultCode.Wait){
+		if(resultCode != BriterenPatchManager.ResultCode.Wait){
 			return;
 		}
-		resultCode = GoePatchManager.ResultCode.Download;
+		resultCode = BriterenPatchManager.ResultCode.Download;
 		StartCoroutine(loadingProcess(backgroundLoading));		
 	}
 
@@ -71,7 +71,7 @@ public class GoeAssetObjectContents : MonoBehaviour {
 	public bool CheckCollection(){
 		if(assetCollections != null){
 			foreach(string ap in assetCollections){
-				if(!GoePatchManager.Instance.IsDoneAssetBundleObject(ap)){
+				if(!BriterenPatchManager.Instance.IsDoneAssetBundleObject(ap)){
 					return false;
 				}
 			}
@@ -81,14 +81,14 @@ public class GoeAssetObjectContents : MonoBehaviour {
 
 	IEnumerator loadingProcess(bool backgroundLoading){
 		string pname = parentContents.assetName + ":" + assetObjectName;
-		GoePatchManager.Instance.SetProgress(pname, 0);
+		BriterenPatchManager.Instance.SetProgress(pname, 0);
 		// Polls each frame until the parent package succeeds; failure ends the wait only when
 		// noNetworkError is set, otherwise it keeps waiting.
 		while(!parentContents.IsSuccess()){
-			if(GoePatchManager.Instance.noNetworkError && parentContents.IsError()){
+			if(BriterenPatchManager.Instance.noNetworkError && parentContents.IsError()){
 				Debug.LogWarning("アセットバンドルオブジェクトの読み込みに失敗しました！ ->" + pname);
 				resultCode = parentContents.resultCode;
-				GoePatchManager.Instance.DelProgress(pname);
+				BriterenPatchManager.Instance.DelProgress(pname);
 				yield break;			
 			}
 			yield return new WaitForEndOfFrame();
@@ -101,29 +101,29 @@ public class GoeAssetObjectContents : MonoBehaviour {
 			//テキストだったらAssetBundleオブジェクト無し
 			if(!string.IsNullOrEmpty(parentContents.assetText)){
 				loadText = parentContents.assetText;
-				resultCode = GoePatchManager.ResultCode.Success;
-				GoePatchManager.Instance.SetProgress(pname, 1);
+				resultCode = BriterenPatchManager.ResultCode.Success;
+				BriterenPatchManager.Instance.SetProgress(pname, 1);
 			}else{
 				Debug.LogError("loadAssetBundleObject error. Null asset bundle->" + parentContents.assetName + ":" + assetObjectName);
-				resultCode = GoePatchManager.ResultCode.ErrorNoAssetBundle;
+				resultCode = BriterenPatchManager.ResultCode.ErrorNoAssetBundle;
 			}
 
-			GoePatchManager.Instance.DelProgress(pname);
+			BriterenPatchManager.Instance.DelProgress(pname);
 			yield break;
 		}
 
-		GoeAssetBundleCollection abc = null;
+		BriterenAssetBundleCollection abc = null;
 		// A main object whose name is absent from the bundle still succeeds, with loadObject left
 		// null.
 		if(mainObject && !ab.Contains(assetObjectName)){
 
 			loadObject = null;
-			resultCode = GoePatchManager.ResultCode.Success;
-			GoePatchManager.Instance.SetProgress(pname, 1);
+			resultCode = BriterenPatchManager.ResultCode.Success;
+			BriterenPatchManager.Instance.SetProgress(pname, 1);
 		}else{
 
 			//最大カウントなら待つ
-			while(GoePatchManager.Instance.IsMaxLoadingAssetBundleObjectCount()){
+			while(BriterenPatchManager.Instance.IsMaxLoadingAssetBundleObjectCount()){
 				yield return new WaitForEndOfFrame();
 			}
 
@@ -133,16 +133,16 @@ public class GoeAssetObjectContents : MonoBehaviour {
 				if(loadObject != null){
 					obj = loadObject;
 				}else{
-					GoePatchManager.Instance.IncLoadingAssetBundleObjectCount();
+					BriterenPatchManager.Instance.IncLoadingAssetBundleObjectCount();
 					AssetBundleRequest request = ab.LoadAssetAsync(assetObjectName, typeof(Object));
 					yield return request;
-					GoePatchManager.Instance.DecLoadingAssetBundleObjectCount();
+					BriterenPatchManager.Instance.DecLoadingAssetBundleObjectCount();
 					if (request.isDone) {
 						obj = request.asset;
 					}else{
 						Debug.LogError("loadAssetBundle error LoadAsync! Damage->" + parentContents.assetName + ":" + assetObjectName);
 						//ここでエラーへ
-						resultCode = GoePatchManager.ResultCode.ErrorNoAssetBundle;
+						resultCode = BriterenPatchManager.ResultCode.ErrorNoAssetBundle;
 					}
 				}
 
@@ -152,17 +152,17 @@ public class GoeAssetObjectContents : MonoBehaviour {
 			
 			if(obj == null){
 				Debug.LogWarning("次のアセットバンドルの読み込みに失敗しました！ ->" + parentContents.assetName + ":" + assetObjectName);
-				resultCode = GoePatchManager.ResultCode.ErrorNoAssetBundle;
+				resultCode = BriterenPatchManager.ResultCode.ErrorNoAssetBundle;
 
 			}else{
 				loadObject = obj;
-				resultCode = GoePatchManager.ResultCode.Success;
-				GoePatchManager.Instance.SetProgress(pname, 1);
+				resultCode = BriterenPatchManager.ResultCode.Success;
+				BriterenPatchManager.Instance.SetProgress(pname, 1);
 
 				if(loadObject is GameObject){
 					isGameObject = true;
 					GameObject gobj = loadObject as GameObject;
-					abc = gobj.GetComponent<GoeAssetBundleCollection>();
+					abc = gobj.GetComponent<BriterenAssetBundleCollection>();
 					if(abc && abc.useAssetBundleNames != null){
 						assetCollections = new string[abc.useAssetBundleNames.Length];
 						// Copied so later changes to the component's array do not alter this list.
@@ -176,26 +176,26 @@ public class GoeAssetObjectContents : MonoBehaviour {
 
 		//アセットバンドルオブジェクトならば、親であるアセットバンドルと、
 		//AssetBundleCollectionで設定しているアセットバンドルをダウンロードする
-		if(resultCode == GoePatchManager.ResultCode.Success && assetCollections != null && assetCollections.Length > 0){
+		if(resultCode == BriterenPatchManager.ResultCode.Success && assetCollections != null && assetCollections.Length > 0){
 
 			// DownloadCollection tells other objects that depend on this one that it is still in
 			// progress, so they count it rather than load it again.
-			resultCode = GoePatchManager.ResultCode.DownloadCollection;
+			resultCode = BriterenPatchManager.ResultCode.DownloadCollection;
 			List<string> loadnames = new List<string>();
 
 			for(int i=0; i<assetCollections.Length; i++){
 				string apath = assetCollections[i];
 				if(!string.IsNullOrEmpty(apath)){
 					//今現在読み込み中か以下をチェック
-					GoePatchManager.ResultCode ccode = GoePatchManager.Instance.CheckAssetBundleObject(apath);
+					BriterenPatchManager.ResultCode ccode = BriterenPatchManager.Instance.CheckAssetBundleObject(apath);
 					switch(ccode){
 						//着手中　次の処理が始まるまでウエイトさせる
-						case GoePatchManager.ResultCode.DownloadCollection:
+						case BriterenPatchManager.ResultCode.DownloadCollection:
 						//読み込みが完了しているならインクリメント
-						case GoePatchManager.ResultCode.Success:
+						case BriterenPatchManager.ResultCode.Success:
 							// Already loading or loaded dependencies only gain a use count, so
 							// each dependency is held once per dependent.
-							GoePatchManager.Instance.AddAssetBundleObjectCount(apath);
+							BriterenPatchManager.Instance.AddAssetBundleObjectCount(apath);
 							continue;
 					}
 
@@ -203,7 +203,7 @@ public class GoeAssetObjectContents : MonoBehaviour {
 					loadnames.Add(apath);
 
 					//バックグラウンドローディング
-					GoePatchManager.Instance.LoadAssetBundleObject(null, apath, false);
+					BriterenPatchManager.Instance.LoadAssetBundleObject(null, apath, false);
 				}
 			}
 
@@ -212,20 +212,20 @@ public class GoeAssetObjectContents : MonoBehaviour {
 				string apath = loadnames[i];
 
 				// Waits only on dependencies this call started; counted ones are not awaited.
-				while(!GoePatchManager.Instance.IsDoneAssetBundleObject(apath)){
+				while(!BriterenPatchManager.Instance.IsDoneAssetBundleObject(apath)){
 					yield return new WaitForEndOfFrame();
 				}
 			}
 			//終わり
-			resultCode = GoePatchManager.ResultCode.Success;
+			resultCode = BriterenPatchManager.ResultCode.Success;
 		}
 
 		// Progress is removed only after the dependencies finish, so reported progress covers
 		// them.
-		GoePatchManager.Instance.DelProgress(pname);
+		BriterenPatchManager.Instance.DelProgress(pname);
 
 		//ワンス復旧
-		if(resultCode == GoePatchManager.ResultCode.Success && abc && abc.onceDispFlag){
+		if(resultCode == BriterenPatchManager.ResultCode.Success && abc && abc.onceDispFlag){
 			// A temporary copy on an invisible layer receives OnceDisp and is destroyed after 0.5
 			// seconds.
 			GameObject gobj = Instantiate(loadObject) as GameObject;
@@ -237,7 +237,7 @@ public class GoeAssetObjectContents : MonoBehaviour {
 	}
 	//全てのレイヤーを不可視レイヤーに設定
 	void setInvisibleLayer(GameObject obj){
-		int ilayer = GoePatchManager.Instance.onceDispLayer;
+		int ilayer = BriterenPatchManager.Instance.onceDispLayer;
 		Transform[] ts = obj.GetComponentsInChildren<Transform>();
 		foreach(Transform t in ts){
 			t.gameObject.layer = ilayer;
@@ -263,11 +263,11 @@ public class GoeAssetObjectContents : MonoBehaviour {
 
 		// Releases every dependency counted while loading, then clears the list so a second timer
 		// run cannot release them again.
-		if(assetCollections != null && GoePatchManager.Instance){
+		if(assetCollections != null && BriterenPatchManager.Instance){
 			for(int i=0; i<assetCollections.Length; i++){
 				string apath = assetCollections[i];
 				if(!string.IsNullOrEmpty(apath)){
-					GoePatchManager.Instance.ReleaseAssetBundleObject(null, apath);
+					BriterenPatchManager.Instance.ReleaseAssetBundleObject(null, apath);
 				}
 			}
 		}

@@ -287,7 +287,7 @@ public class GoeAstrologerEnemyBattleController : GoeRankUpEnemyBattleController
 		base.NotifySpawnedBullet(bulletID);
 
 		NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(bulletID);
-		GoePlanetBulletBattleController pBC = bc as GoePlanetBulletBattleController;
+		BriterenPlanetBulletBattleController pBC = bc as BriterenPlanetBulletBattleController;
 		if (pBC == null) {
 			return;
 		}

@@ -313,7 +313,7 @@ public class GoeAstrologerPlayerBattleController : GoeEvolvedPlayerBattleControl
 		base.NotifySpawnedBullet(bulletID);
 
 		NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(bulletID);
-		GoePlanetBulletBattleController pBC = bc as GoePlanetBulletBattleController;
+		BriterenPlanetBulletBattleController pBC = bc as BriterenPlanetBulletBattleController;
 		if (pBC == null) {
 			return;
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 /// Computer-controlled sequence: walks up behind the target, carries it to a point off stage, makes
 /// it lose the wave, then restores the target's settings.
 /// </summary>
-public sealed class GoeAutoZenigata : GoeAutoNPCController {
+public sealed class GoeAutoZenigata : BriterenAutoNPCController {
 
     /// <summary>
     /// Target settings saved before the carry so they can be restored after the wave is lost.
@@ -260,7 +260,7 @@ public sealed class GoeAutoZenigata : GoeAutoNPCController {
 
         if (battleController != null) {
 
-            GoePlayerBattleController2 playerBattleController = battleController as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 playerBattleController = battleController as BriterenPlayerBattleController2;
 
             if (playerBattleController != null) {
                 playerBattleController.StartBodyScalingOut(true);
@@ -305,7 +305,7 @@ public sealed class GoeAutoZenigata : GoeAutoNPCController {
             m_Target.disableOutCheck = true;
 
             // プレイヤーのスピードを通常に戻す
-            GoePlayerBattleController2 playerBattleController = m_Target as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 playerBattleController = m_Target as BriterenPlayerBattleController2;
             if (playerBattleController != null) {
                 m_PrevParameterTarget.IsSpecialSpeedLimitForPBC = playerBattleController.isSpecialSpeedLimit;
                 playerBattleController.isSpecialSpeedLimit = false;
@@ -328,12 +328,12 @@ public sealed class GoeAutoZenigata : GoeAutoNPCController {
             m_Target.disableOutCheck = m_PrevParameterTarget.DisableOutCheckForBC;
 
             // プレイヤーのスピードを通常に戻す
-            GoePlayerBattleController2 playerBattleController = m_Target as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 playerBattleController = m_Target as BriterenPlayerBattleController2;
             if (playerBattleController != null) {
                 playerBattleController.isSpecialSpeedLimit = m_PrevParameterTarget.IsSpecialSpeedLimitForPBC;
 
                 if (playerBattleController.myAvatar != null) {
-                    GoeTransformAvatar avatar = playerBattleController.myAvatar as GoeTransformAvatar;
+                    BriterenTransformAvatar avatar = playerBattleController.myAvatar as BriterenTransformAvatar;
                     if (avatar != null) {
                         // プレイヤーの変身状態解除
                         avatar.TransformedSkillName = string.Empty;

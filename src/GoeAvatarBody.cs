@@ -11,9 +11,9 @@ public class GoeAvatarBody : MonoBehaviour {
   public Collider[] myColliders;
 
   public Renderer[] myRenderers;
-  public GoeAvatarTargetPoint myTargetPoint;
+  public BriterenAvatarTargetPoint myTargetPoint;
   public GoeAvatarNamePoint myNamePoint;
-  public GoeAvatarWeakPoint[] myWeakPoints;
+  public BriterenAvatarWeakPoint[] myWeakPoints;
 
   [SerializeField]
   public Animation myAnimation;
@@ -37,22 +37,22 @@ public class GoeAvatarBody : MonoBehaviour {
   protected virtual void editorSetup() {
     myAnimation = GetComponent<Animation>();
     myTransforms = GetComponentsInChildren<Transform>();
-    myWeakPoints = GetComponentsInChildren<GoeAvatarWeakPoint>();
+    myWeakPoints = GetComponentsInChildren<BriterenAvatarWeakPoint>();
     myColliders = GetComponentsInChildren<Collider>();
     // Weak point and target point colliders are set to null here, not removed, so the array keeps
     // its length and every loop over it has to skip null entries.
     for(int i=0; i < myColliders.Length; ++i) {
       Collider c = myColliders[i];
-      if (c.GetComponent<GoeAvatarWeakPoint>()){
+      if (c.GetComponent<BriterenAvatarWeakPoint>()){
         myColliders[i] = null;
         continue;
       }
-      if (c.GetComponent<GoeAvatarTargetPoint>()){
+      if (c.GetComponent<BriterenAvatarTargetPoint>()){
         myColliders[i] = null;
       }
     }
     myRenderers = GetComponentsInChildren<Renderer>();
-    myTargetPoint = GetComponentInChildren<GoeAvatarTargetPoint>();
+    myTargetPoint = GetComponentInChildren<BriterenAvatarTargetPoint>();
     myNamePoint = GetComponentInChildren<GoeAvatarNamePoint>();
   }
 
@@ -102,12 +102,12 @@ public class GoeAvatarBody : MonoBehaviour {
   }
 
 
-  public GoeAvatarWeakPoint GetWeakPoint(Collider col) {
+  public BriterenAvatarWeakPoint GetWeakPoint(Collider col) {
     if (col == null) return null;
 
     if (myWeakPoints != null) {
       for (int i = 0; i < myWeakPoints.Length; ++i) {
-        GoeAvatarWeakPoint point = myWeakPoints[i];
+        BriterenAvatarWeakPoint point = myWeakPoints[i];
 
         if (point && point.myCollider == col) {
           return point;
@@ -121,13 +121,13 @@ public class GoeAvatarBody : MonoBehaviour {
   /// Picks a weak damage point over a normal one whatever the distance; among points of the same
   /// kind the nearest one wins.
   /// </summary>
-  public GoeAvatarWeakPoint GetNearWeakPoint(Vector3 pos) {
+  public BriterenAvatarWeakPoint GetNearWeakPoint(Vector3 pos) {
     if (myWeakPoints != null) {
-      GoeAvatarWeakPoint near = null;
+      BriterenAvatarWeakPoint near = null;
       // Starting value only; the first active point always replaces it, whatever its distance.
       float frange = 100000.0f;
       for (int i = 0; i < myWeakPoints.Length; ++i) {
-        GoeAvatarWeakPoint point = myWeakPoints[i];
+        BriterenAvatarWeakPoint point = myWeakPoints[i];
 
         if (point && point.gameObject.active) {
           Vector3 to = point.myTransform.position - pos;
@@ -160,7 +160,7 @@ public class GoeAvatarBody : MonoBehaviour {
   public void InactiveWeakPoint(NorvaLix.PartsType ptype) {
     if (myWeakPoints != null) {
       for (int i = 0; i < myWeakPoints.Length; ++i) {
-        GoeAvatarWeakPoint point = myWeakPoints[i];
+        BriterenAvatarWeakPoint point = myWeakPoints[i];
 
         if (point && point.damagePartsTarget == ptype) {
           if(point.gameObject!=null)
@@ -170,12 +170,12 @@ public class GoeAvatarBody : MonoBehaviour {
     }
   }
 
-  public List<GoeAvatarWeakPoint> GetWeakPointList() {
+  public List<BriterenAvatarWeakPoint> GetWeakPointList() {
     if (myWeakPoints != null) {
-      List<GoeAvatarWeakPoint> points = new List<GoeAvatarWeakPoint>();
+      List<BriterenAvatarWeakPoint> points = new List<BriterenAvatarWeakPoint>();
 
       for (int i = 0; i < myWeakPoints.Length; ++i) {
-        GoeAvatarWeakPoint point = myWeakPoints[i];
+        BriterenAvatarWeakPoint point = myWeakPoints[i];
 
         if (point != null && point.gameObject.active) {
           points.Add(point);
@@ -297,7 +297,7 @@ public class GoeAvatarBody : MonoBehaviour {
   virtual public void StopBodyParticle() {
     // Searches the children again on every call, so particle scalers added at runtime are also
     // found.
-    GoeAvatarParticleScaling[] scalings = GetComponentsInChildren<GoeAvatarParticleScaling>();
+    BriterenAvatarParticleScaling[] scalings = GetComponentsInChildren<BriterenAvatarParticleScaling>();
     if (scalings != null) {
       for (int i = 0; i < scalings.Length; ++i) {
         scalings[i].Stop();
@@ -305,7 +305,7 @@ public class GoeAvatarBody : MonoBehaviour {
     }
   }
   virtual public void EmissonOffBodyParticle() {
-    GoeAvatarParticleScaling[] scalings = GetComponentsInChildren<GoeAvatarParticleScaling>();
+    BriterenAvatarParticleScaling[] scalings = GetComponentsInChildren<BriterenAvatarParticleScaling>();
     if (scalings != null) {
       for (int i = 0; i < scalings.Length; ++i) {
         scalings[i].EmissonOff();

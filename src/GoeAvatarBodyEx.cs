@@ -13,8 +13,8 @@ public class GoeAvatarBodyEx : GoeAvatarBody {
     bool isBody;
     public int rendererIndex;
     public int sortingOrder;
-    public GoeAvatarRequest.CostumeAnimationTarget animationTarget;
-    public GoeAvatarRequest.CostumeAnimationType colorAnimationType;
+    public BriterenAvatarRequest.CostumeAnimationTarget animationTarget;
+    public BriterenAvatarRequest.CostumeAnimationType colorAnimationType;
     public float animationTime;
     public Color targetColor = Color.white;
   }
@@ -25,7 +25,7 @@ public class GoeAvatarBodyEx : GoeAvatarBody {
   }
   //-----------------------------------------------------------
   public GoeAvatarNodeDirection[] myNodeDirections;
-  public GoeParticleManager[] myParticleManagers;
+  public BriterenParticleManager[] myParticleManagers;
   public CostumeInfo[] costumeInfos;
   public string initCostumeName;
   
@@ -34,7 +34,7 @@ public class GoeAvatarBodyEx : GoeAvatarBody {
   protected override void editorSetup() {
     base.editorSetup();
     myNodeDirections = GetComponentsInChildren<GoeAvatarNodeDirection>();
-    myParticleManagers = GetComponentsInChildren<GoeParticleManager>();
+    myParticleManagers = GetComponentsInChildren<BriterenParticleManager>();
   }
 
   void OnDestroy()
@@ -100,7 +100,7 @@ public class GoeAvatarBodyEx : GoeAvatarBody {
     
     if (myParticleManagers != null) {
       for (int i = 0; i < myParticleManagers.Length; ++i) {
-          GoeParticleManager manager = myParticleManagers[i];
+          BriterenParticleManager manager = myParticleManagers[i];
           if (manager) {
             if (fadeOut) {
               manager.RunFadeOut();

@@ -64,7 +64,7 @@ public class GoeAvatarTest : MonoBehaviour
 
 	IEnumerator testAvatar()
 	{
-		GoeAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
+		BriterenAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
 		ava.LoadAvatar(bodyAssetName, equipAssetNames);
 
 		yield return new WaitForSeconds(5f);
@@ -76,7 +76,7 @@ public class GoeAvatarTest : MonoBehaviour
 	{
 		do
 		{
-			GoeAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
+			BriterenAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
 			ava.LoadAvatar(bodyAssetName, equipAssetNames);
 
 			yield return new WaitForSeconds(2f);
@@ -92,7 +92,7 @@ public class GoeAvatarTest : MonoBehaviour
 	{
 		do
 		{
-			GoeAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
+			BriterenAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
 			ava.LoadAvatar(bodyAssetName, equipAssetNames);
 
 			yield return new WaitForSeconds(Random.Range(0.1f, 2f));
@@ -110,7 +110,7 @@ public class GoeAvatarTest : MonoBehaviour
 		{
 			// When looptest is on, each pass creates another avatar under the same name and never
 			// destroys it, so avatars pile up.
-			GoeAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
+			BriterenAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testAvatar", true);
 			ava.LoadAvatar(bodyAssetName, equipAssetNames);
 
 			yield return new WaitForSeconds(2f);
@@ -128,7 +128,7 @@ public class GoeAvatarTest : MonoBehaviour
 	{
 		do
 		{
-			GoeAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testPlayer", new Vector3(-1.4f, 0.7f, 0f), Quaternion.identity, true);
+			BriterenAvatar ava = GoeAvatarManager.Instance.CreateAvatar("testPlayer", new Vector3(-1.4f, 0.7f, 0f), Quaternion.identity, true);
 			ava.LoadAvatar(playerBodyAssetName, playerEquipAssetNames);
 			
 			yield return new WaitForSeconds(2.5f);
@@ -144,7 +144,7 @@ public class GoeAvatarTest : MonoBehaviour
 	{
 		// The name must match the one passed to CreateAvatar in testAvatarPlayer; if no avatar is
 		// found, nothing happens.
-		GoeAvatar a = GoeAvatarManager.Instance.GetAvatar("testPlayer", true);
+		BriterenAvatar a = GoeAvatarManager.Instance.GetAvatar("testPlayer", true);
 		if(a) 
 			a.SetSkillAnimation("dash_attack", WrapMode.Once, 0.1f, false);
 	}

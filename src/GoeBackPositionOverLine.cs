@@ -29,7 +29,7 @@ public class GoeBackPositionOverLine
 	private StateType m_StateType = StateType.None;
 
 	private NorvaLixController2 m_BattleController = null;
-	private GoeSkillManager2 m_SkillManager = null;
+	private BriterenSkillManager2 m_SkillManager = null;
 
 	private IEnumerator m_CurrentCoroutine = null;
 	private NorvaLix.DirMode m_OriginalDirMode = NorvaLix.DirMode.Front;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GoeCasinoAnimBase : MonoBehaviour {
 
-  protected void StartSkill( GoeSkillManager2 _skillManager, string _skillName ) {
+  protected void StartSkill( BriterenSkillManager2 _skillManager, string _skillName ) {
 
     // A null manager or an empty name silently does nothing.
     if( _skillManager != null && string.IsNullOrEmpty( _skillName ) == false ) {

@@ -20,10 +20,10 @@ public class GoeCasinoAnimDefeatComplete : GoeCasinoAnimBase
 	private UISprite		spriteMask;			//!< 暗幕
 	
 	[SerializeField]
-	private GoeSkillManager2 skillToubatuSeikou;
+	private BriterenSkillManager2 skillToubatuSeikou;
 	
 	[SerializeField]
-	private GoeSkillManager2 skillIntensiveLine;
+	private BriterenSkillManager2 skillIntensiveLine;
 	
 	[SerializeField]
 	private GameObject			prefabNumberObject;		// create object

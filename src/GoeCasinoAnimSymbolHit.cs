@@ -32,8 +32,8 @@ public class GoeCasinoAnimSymbolHit : GoeCasinoAnimBase {
 	public void Init () {
 		listHitMedalEffect.Clear();
 		listHitItemLightEffect.Clear();
-		cacheAssetMedalEffect = GoePatchManager.Instance.GetAssetBundleObject(gameObject, "P_Prefab_Casino_Medal_Big") as GameObject;
-		cacheAssetItemLight = GoePatchManager.Instance.GetAssetBundleObject(gameObject, "P_Prefab_Casino_Item_Light_003") as GameObject;
+		cacheAssetMedalEffect = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, "P_Prefab_Casino_Medal_Big") as GameObject;
+		cacheAssetItemLight = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, "P_Prefab_Casino_Item_Light_003") as GameObject;
 
 		// Pre-creates 10 medal and 5 light effects so the first plays need little instantiation.
 		// Play grows the pools to at most 30 and 15.
@@ -282,7 +282,7 @@ public class GoeCasinoAnimSymbolHit : GoeCasinoAnimBase {
 		tr.localScale = Vector3.one;
 
 		// ホーミングスキルの取得して起動
-		GoeHomingSkill scHoming = moveObj.GetComponent<GoeHomingSkill>();
+		BriterenHomingSkill scHoming = moveObj.GetComponent<BriterenHomingSkill>();
 		// The callback is named by string, so getAction2End must keep its name and its single int
 		// parameter.
 		scHoming.SetNotifyFunction(gameObject, "getAction2End", 0);

@@ -2,9 +2,9 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class GoeCasinoEntrance : GoeSceneBase {
+public class GoeCasinoEntrance : BriterenSceneBase {
 	
-	public GoeCasinoCommonGUI CasinoCommonGUI;
+	public BriterenCasinoCommonGUI CasinoCommonGUI;
 	
 	private bool WaitAPI = false;
 	
@@ -16,12 +16,12 @@ public class GoeCasinoEntrance : GoeSceneBase {
 	
 	void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 	
 	public override void SceneInit()
@@ -68,8 +68,8 @@ public class GoeCasinoEntrance : GoeSceneBase {
 			yield return new WaitForEndOfFrame();
 		}
 		
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_CasinoStage_Model"));
-		GameObject prefab = GoePatchManager.Instance.GetAssetBundleObject(gameObject, "P_CasinoStage_Model") as GameObject;
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_CasinoStage_Model"));
+		GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, "P_CasinoStage_Model") as GameObject;
 		GameObject StageModel = Instantiate(prefab) as GameObject;
 		StageModel.transform.parent = StageRoot.transform;
 		StageModel.transform.localScale = StageScale;

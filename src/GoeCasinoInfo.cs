@@ -69,7 +69,7 @@ public class GoeCasinoInfo
     public int ExchangeRateCoin;             // 1000メダルで交換できるコイン
 
     // ゲーム情報
-    public GoeCasinoSlotData casinoSlotData = new GoeCasinoSlotData( true );
+    public BriterenCasinoSlotData casinoSlotData = new BriterenCasinoSlotData( true );
     // 景品交換所
     public List<PrizeInfo> PrizeInfoList = new List<PrizeInfo>();
 

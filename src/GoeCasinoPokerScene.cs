@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class GoeCasinoPokerScene : GoeSceneBase
+public class GoeCasinoPokerScene : BriterenSceneBase
 {
     //-------------------------------------------------------------------
     // 定数定義.
@@ -81,7 +81,7 @@ public class GoeCasinoPokerScene : GoeSceneBase
     // スキル.
     //--------------------------
     public string[] resultSkillAssetPath;           // ダブルアップスキル.
-    public GoeSkillManager2 resultSkillManager;     // スキル管理マネージャ.
+    public BriterenSkillManager2 resultSkillManager;     // スキル管理マネージャ.
 
     private GameObject atlasObject;                 // アトラス.
 
@@ -113,7 +113,7 @@ public class GoeCasinoPokerScene : GoeSceneBase
 
     public override void SceneRelease()
     {
-        GoePatchManager.Instance.ReleaseAssetBundleObject(gameObject);
+        BriterenPatchManager.Instance.ReleaseAssetBundleObject(gameObject);
         GoeSceneManager.Instance.FinSceneRelease();
     }
 
@@ -126,9 +126,9 @@ public class GoeCasinoPokerScene : GoeSceneBase
     //-------------------------------------------------------------------
     IEnumerator StartDrawScene()
     {
-        GoePatchManager.Instance.LoadAssetBundleObject(gameObject, POKER_DEFAULT_ATLAS_NAME, false);
+        BriterenPatchManager.Instance.LoadAssetBundleObject(gameObject, POKER_DEFAULT_ATLAS_NAME, false);
 
-        while (!GoePatchManager.Instance.IsDoneAssetBundleObject(gameObject))
+        while (!BriterenPatchManager.Instance.IsDoneAssetBundleObject(gameObject))
         {
             yield return new WaitForSeconds(0.1f);
         }
@@ -146,7 +146,7 @@ public class GoeCasinoPokerScene : GoeSceneBase
     void CreatePokerCardObject()
     {
         UIAtlas atlas = null;
-        atlasObject = GoePatchManager.Instance.GetAssetBundleObject(gameObject, POKER_DEFAULT_ATLAS_NAME) as GameObject;
+        atlasObject = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, POKER_DEFAULT_ATLAS_NAME) as GameObject;
         if (atlasObject)
         {
             atlas = atlasObject.GetComponent<UIAtlas>();

@@ -27,8 +27,8 @@ public class GoeCasinoPokerTest : MonoBehaviour
         yield return StartCoroutine(GoeIconManager2.Instance.WaitInit());
         yield return new WaitForEndOfFrame();
 
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundle("P_Common"));
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundle("P_Common"));
 
         // Assigns a random friend code in 100..2099999999, since Range's int max is exclusive, so
         // this standalone test can enter the poker scene without a real user profile.

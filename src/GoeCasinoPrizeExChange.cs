@@ -6,7 +6,7 @@ using System;
 //=================================================================================================
 //! カジノ交換所シーン
 //-------------------------------------------------------------------------------------------------
-public class GoeCasinoPrizeExChange : GoeSceneBase {
+public class GoeCasinoPrizeExChange : BriterenSceneBase {
 
 //=================================================================================================
 //変数定義
@@ -53,7 +53,7 @@ public class GoeCasinoPrizeExChange : GoeSceneBase {
 	private GameObject CasinoStageList;
 
 	public UIPanel ListRootPanel;
-	public GoeCasinoCommonGUI CasinoCommonGUI;
+	public BriterenCasinoCommonGUI CasinoCommonGUI;
 	public UIScrollBar ScrollBar;
 	public GoeScrollBarController ScrollBarController;
 
@@ -102,19 +102,19 @@ public class GoeCasinoPrizeExChange : GoeSceneBase {
 	}
 
 	void OnEnable () {
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 
 	void OnDisable () {
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 
 	public override void SceneInit() {

@@ -40,11 +40,11 @@ public class GoeCasinoPurchase : MonoBehaviour {
 	}
 
     private void OnEnable() {
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
     private void OnDisable() {
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 	
 	public void SetCasinoPurchase(NorvaLix.CasinoGameType _type, GameObject _target, string _function,  string _updatefunction) {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class GoeCasinoPurchaseBetLimitUpImplementation : GoeCasinoPurchaseImplementation
+public class GoeCasinoPurchaseBetLimitUpImplementation : BriterenCasinoPurchaseImplementation
 {
 	public GoeCasinoPurchaseBetLimitUpImplementation(GoeCasinoPurchaseBridgeController _BridgeController) : base(_BridgeController)
 	{

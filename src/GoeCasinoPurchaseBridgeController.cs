@@ -89,7 +89,7 @@ public class GoeCasinoPurchaseBridgeController : MonoBehaviour
 		}
 		else if(PurchaseType == GoeCasinoPurchase.PURCHASE_TYPE.EXCHANGE_MEDAL_LIMIT_UP)
 		{
-			pf = new GoeCasinoPurchaseFunction(new GoeCasinoPurchaseExChangeMedalLimitUpImplementation(this), CasinoPurchase);
+			pf = new GoeCasinoPurchaseFunction(new BriterenCasinoPurchaseExChangeMedalLimitUpImplementation(this), CasinoPurchase);
 		}
 		else if(PurchaseType == GoeCasinoPurchase.PURCHASE_TYPE.BET_LIMIT_UP)
 		{
@@ -97,7 +97,7 @@ public class GoeCasinoPurchaseBridgeController : MonoBehaviour
 		}
 		else if(PurchaseType == GoeCasinoPurchase.PURCHASE_TYPE.STAMINA_RECOVERY)
 		{
-			pf = new GoeCasinoPurchaseFunction(new GoeCasinoPurchaseStaminaRecoveryImplementation(this), CasinoPurchase);
+			pf = new GoeCasinoPurchaseFunction(new BriterenCasinoPurchaseStaminaRecoveryImplementation(this), CasinoPurchase);
 		}
 
 		pf.UpdateInfo();

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class GoeCasinoPurchaseBuyMedalFunction : GoeCasinoPurchaseFunction {
 
-	public GoeCasinoPurchaseBuyMedalFunction(GoeCasinoPurchaseImplementation _impl, GoeCasinoPurchase _purchase) : base(_impl, _purchase) {}
+	public GoeCasinoPurchaseBuyMedalFunction(BriterenCasinoPurchaseImplementation _impl, GoeCasinoPurchase _purchase) : base(_impl, _purchase) {}
 
 	public void TapArrowButton(GameObject gameobject) {
 		string str = gameobject.name.Replace("ArrowButton", string.Empty);

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GoeCasinoPurchaseBuyMedalImplementation : GoeCasinoPurchaseImplementation
+public class GoeCasinoPurchaseBuyMedalImplementation : BriterenCasinoPurchaseImplementation
 {
 	public GoeCasinoPurchaseBuyMedalImplementation(GoeCasinoPurchaseBridgeController _BridgeController) : base(_BridgeController)
 	{

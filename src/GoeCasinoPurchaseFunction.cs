@@ -6,10 +6,10 @@ using UnityEngine;
 /// </summary>
 public class GoeCasinoPurchaseFunction {
 
-	protected GoeCasinoPurchaseImplementation impl;
+	protected BriterenCasinoPurchaseImplementation impl;
 	protected GoeCasinoPurchase CasinoPurchase;
 
-	public GoeCasinoPurchaseFunction(GoeCasinoPurchaseImplementation _impl, GoeCasinoPurchase _purchase) {
+	public GoeCasinoPurchaseFunction(BriterenCasinoPurchaseImplementation _impl, GoeCasinoPurchase _purchase) {
 		impl = _impl;
 		CasinoPurchase = _purchase;
 	}

@@ -20,10 +20,10 @@ public class GoeCasinoSlotDefeatGUI : MonoBehaviour {
 	public Transform rootAvatar;
 	public Transform rootPrincess;          // 姫アバターの設定位置
 	public Transform rootEnemy;             // 敵アバターの設定位置
-	private GoeAvatar avaPrincess;          // 姫アバターの実体
-	private GoeCasinoBattleController2 bcPrincess;  // 姫アバターの操作
+	private BriterenAvatar avaPrincess;          // 姫アバターの実体
+	private BriterenCasinoBattleController2 bcPrincess;  // 姫アバターの操作
 
-	private GoeCasinoBattleController2 bcAvatarEnemy;       // 敵の制御
+	private BriterenCasinoBattleController2 bcAvatarEnemy;       // 敵の制御
 
 	public UILabel labelEnemyLv;            // 敵のレベル
 	public UISlider fillEnemyHp;            // 敵の体力バーのFill
@@ -71,7 +71,7 @@ public class GoeCasinoSlotDefeatGUI : MonoBehaviour {
 		avaPrincess.transform.localEulerAngles = new Vector3(0.0f, 90.0f, 0.0f);
 		avaPrincess.SetScale(120.0f, 120.0f, 0.9f);
 
-		bcPrincess = avaPrincess.gameObject.GetComponent<GoeCasinoBattleController2>();
+		bcPrincess = avaPrincess.gameObject.GetComponent<BriterenCasinoBattleController2>();
 	}
 
 
@@ -93,7 +93,7 @@ public class GoeCasinoSlotDefeatGUI : MonoBehaviour {
 		avaEnemy.transform.localScale = new Vector3(120.0f, 120.0f, 120.0f);
 		avaEnemy.transform.localEulerAngles = new Vector3(0.0f, 280.0f, 0.0f);
 
-		bcAvatarEnemy = avaEnemy.GetComponent<GoeCasinoBattleController2>();
+		bcAvatarEnemy = avaEnemy.GetComponent<BriterenCasinoBattleController2>();
 	}
 
 

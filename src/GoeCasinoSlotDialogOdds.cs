@@ -48,7 +48,7 @@ public class GoeCasinoSlotDialogOdds : MonoBehaviour {
 
 		workContent = CreateContents(i++);
 		if (workContent == null) yield break;
-		GoeCasinoSlotData _data = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
+		BriterenCasinoSlotData _data = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
 		int nameTextId = GetEnemyModelNameTextId(_data.enemyId);	// 敵の名前
 		workContent.InitDefeat(_data.enemyCompleteRewardMedal, nameTextId);
 

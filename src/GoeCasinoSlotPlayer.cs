@@ -8,11 +8,11 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 	private readonly int HIGH_PRIZE = 1000;
 
 	// スロットデータが変更前になっている時に操作しないように、スロットに渡す中だけで使用するデータを作る
-	private GoeCasinoSlotData workSlotData = new GoeCasinoSlotData(false);
+	private BriterenCasinoSlotData workSlotData = new BriterenCasinoSlotData(false);
 
 	public GameObject slotReelPrefab;
 
-	public GoeCasinoCommonGUI guiCommon;	// スロットも掛け金を変更するのでいる
+	public BriterenCasinoCommonGUI guiCommon;	// スロットも掛け金を変更するのでいる
 	public GoeCasinoSlotGUI guiSlot;
 	public GoeCasinoSlotDefeatGUI guiDefeat;
 	
@@ -27,21 +27,21 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 
 	private int reelSpinSoundId = 0;
 
-	public GoeSkillManager2[] skillHitLineEffect;
-	public GoeSkillManager2 skillHitEffect;
+	public BriterenSkillManager2[] skillHitLineEffect;
+	public BriterenSkillManager2 skillHitEffect;
 
 	// フリーゲーム演出スキル
-	public GoeSkillManager2 skillFreeGameStart;
-	public GoeSkillManager2 skillFreeGameLoopVerticalLine;
-	public GoeSkillManager2 skillFreeGameNumberHit;
-	public GoeSkillManager2 skillFreeGameNumber;
-	public GoeSkillManager2 skillFreeGameDrumSpin;
-	public GoeSkillManager2 skillFreeGameHitEffect;
-	public GoeSkillManager2 skillFreeGameSpinVerticalLineBG;
-	public GoeSkillManager2 skillFreeGameHitIntensiveLineBG;
+	public BriterenSkillManager2 skillFreeGameStart;
+	public BriterenSkillManager2 skillFreeGameLoopVerticalLine;
+	public BriterenSkillManager2 skillFreeGameNumberHit;
+	public BriterenSkillManager2 skillFreeGameNumber;
+	public BriterenSkillManager2 skillFreeGameDrumSpin;
+	public BriterenSkillManager2 skillFreeGameHitEffect;
+	public BriterenSkillManager2 skillFreeGameSpinVerticalLineBG;
+	public BriterenSkillManager2 skillFreeGameHitIntensiveLineBG;
 
-	public GoeCasinoAnimIntoSymbol animIntoSymbol;
-	public GoeCasinoAnimFreeGame animFreeGame;
+	public BriterenCasinoAnimIntoSymbol animIntoSymbol;
+	public BriterenCasinoAnimFreeGame animFreeGame;
 	public GoeCasinoAnimDefeatComplete animDefeatComplete;
 
 	private List<string> stopSkillNamelist = new List<string>();
@@ -122,22 +122,22 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 		bitHit = _bitHit;
 		isHit = _isHit;
 
-		if(GetSlotState() == GoeCasinoSlotData.SLOT_STATE.SS_SPIN_REEL)
+		if(GetSlotState() == BriterenCasinoSlotData.SLOT_STATE.SS_SPIN_REEL)
 		{
 			SpinReel(_isResume);
 		}
 
-		if(GetSlotState() == GoeCasinoSlotData.SLOT_STATE.SS_IDLE)
+		if(GetSlotState() == BriterenCasinoSlotData.SLOT_STATE.SS_IDLE)
 		{
 			yield return StartCoroutine(IdleCoroutine(_isResume));
 		}
 
-		if(GetSlotState() == GoeCasinoSlotData.SLOT_STATE.SS_STOP)
+		if(GetSlotState() == BriterenCasinoSlotData.SLOT_STATE.SS_STOP)
 		{
 			yield return StartCoroutine(StopCoroutine(_isResume));
 		}
 
-		if(GetSlotState() == GoeCasinoSlotData.SLOT_STATE.SS_FREE_GAME_LOT)
+		if(GetSlotState() == BriterenCasinoSlotData.SLOT_STATE.SS_FREE_GAME_LOT)
 		{
 			yield return StartCoroutine(StartFreeGameCountPerformCoroutine());
 		}
@@ -178,7 +178,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 		}
 
 		//状態遷移
-		SetSlotState(GoeCasinoSlotData.SLOT_STATE.SS_IDLE);
+		SetSlotState(BriterenCasinoSlotData.SLOT_STATE.SS_IDLE);
 	}
 
 	private IEnumerator IdleCoroutine(bool _isResume)
@@ -196,7 +196,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 
 		yield return new WaitForSeconds(stopWaitTime);
 
-		SetSlotState(GoeCasinoSlotData.SLOT_STATE.SS_STOP);
+		SetSlotState(BriterenCasinoSlotData.SLOT_STATE.SS_STOP);
 	}
 
 	private IEnumerator StopCoroutine(bool _isResume)
@@ -265,7 +265,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 		// リザルトへ
 		if(workSlotData.isFreeGameStart)
 		{
-			SetSlotState(GoeCasinoSlotData.SLOT_STATE.SS_FREE_GAME_LOT);
+			SetSlotState(BriterenCasinoSlotData.SLOT_STATE.SS_FREE_GAME_LOT);
 		}
 		else
 		{
@@ -294,7 +294,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 				}
 			}
 
-			SetSlotState(GoeCasinoSlotData.SLOT_STATE.SS_RESULT);
+			SetSlotState(BriterenCasinoSlotData.SLOT_STATE.SS_RESULT);
 		}
 	}
 
@@ -534,7 +534,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 		yield return new WaitForSeconds(1f);
 
 		// リザルトへ
-		SetSlotState(GoeCasinoSlotData.SLOT_STATE.SS_RESULT);
+		SetSlotState(BriterenCasinoSlotData.SLOT_STATE.SS_RESULT);
 	}
 	
 	private void SetReelFreeGame(bool _flag)
@@ -564,7 +564,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 
 	#region スキル管理
 
-	private void StartSkill(GoeSkillManager2 _skillManager, string _skillName)
+	private void StartSkill(BriterenSkillManager2 _skillManager, string _skillName)
 	{
 		if(_skillManager && !string.IsNullOrEmpty(_skillName))
 		{
@@ -594,8 +594,8 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 		return false;
 	}
 
-	private GoeCasinoSlotData.SLOT_STATE GetSlotState()					{ return GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData.slotState; }
-	private void SetSlotState(GoeCasinoSlotData.SLOT_STATE _slotState)	{ GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData.slotState = _slotState; }
+	private BriterenCasinoSlotData.SLOT_STATE GetSlotState()					{ return GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData.slotState; }
+	private void SetSlotState(BriterenCasinoSlotData.SLOT_STATE _slotState)	{ GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData.slotState = _slotState; }
 
 	/*
 	 * スロットプレイが可能かチェック実施

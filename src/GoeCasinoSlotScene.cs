@@ -6,12 +6,12 @@ using UnityEngine;
 ////////////////////////////////////////////////////////////////////////////////
 // スロット
 ////////////////////////////////////////////////////////////////////////////////
-public class GoeCasinoSlotScene : GoeSceneBase
+public class GoeCasinoSlotScene : BriterenSceneBase
 {
 	// カジノ関連
 	private GoeCasinoNetwork	casinoNetwork;						// カジノ通信関連クラス
 	public	GoeCasinoSlotPlayer slotPlayer;							// スロット再生クラス
-	public	GoeCasinoCommonGUI	guiCommon;							// ミニゲーム共通スクリプト
+	public	BriterenCasinoCommonGUI	guiCommon;							// ミニゲーム共通スクリプト
 	public	GoeCasinoSlotGUI	guiSlot;							// スロット専用スクリプト
 	public	GoeCasinoSlotDefeatGUI	guiDefeat;						// 撃破専用スクリプト
 
@@ -94,7 +94,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		if (pause && isCanPauseSave)
 		{
 			// 再開場所が終了時であれば、情報を保存する。
-			if (CInfo.casinoSlotData.slotState == GoeCasinoSlotData.SLOT_STATE.SS_BET &&
+			if (CInfo.casinoSlotData.slotState == BriterenCasinoSlotData.SLOT_STATE.SS_BET &&
 				CNetwork != null &&
 				!CNetwork.IsSendCasinoSlotResult() &&
 				!guiSlot.IsOpenMovePrizeDialog &&
@@ -121,7 +121,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 			isCanPauseSave = true;
 		}
 
-		GoeInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
 		GoeSoundManager2.Instance.PlayAssetBgm("P_Casino", 0.25f);
 		StartCoroutine("StartInitCoroutine");
 	}
@@ -129,7 +129,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 
 	public override void SceneRelease()
 	{
-		GoeInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
 		StopCoroutine("UpdateResultSendCoroutine");
 		
 		slotPlayer.Release();
@@ -139,7 +139,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 
 		CNetwork = null;
 
-		GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
+		BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
 		GoeSceneManager.Instance.FinSceneRelease();
 
 		if (GoeSpecialItemBGMManager.Instance != null)
@@ -184,7 +184,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	void inputBackButtonEvent()
 	{
 		// 送信中は処理しない
-		if (SceneMove || CNetwork.IsSendCasinoSlotResult() || CInfo.casinoSlotData.slotState != GoeCasinoSlotData.SLOT_STATE.SS_BET)
+		if (SceneMove || CNetwork.IsSendCasinoSlotResult() || CInfo.casinoSlotData.slotState != BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 		{
 			return;
 		}
@@ -235,7 +235,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 			{
 				if (!string.IsNullOrEmpty(assetPath))
 				{
-					GoePatchManager.Instance.LoadAssetBundleObject(this.gameObject, assetPath, false);
+					BriterenPatchManager.Instance.LoadAssetBundleObject(this.gameObject, assetPath, false);
 				}
 			}
 		}
@@ -274,13 +274,13 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		// リールの停止情報を作成する
 		DevelopReelStopData();
 
-		while (!GoePatchManager.Instance.IsDoneAssetBundleObject(this.gameObject))
+		while (!BriterenPatchManager.Instance.IsDoneAssetBundleObject(this.gameObject))
 		{
 			yield return new WaitForSeconds(0.1f);
 		}
 
 		// スロットカットインのプレハブを取得して、リールのスクリプトに渡す
-		GameObject assetSlotCutIn = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_Prefab_Casino_Slot_Cutin") as GameObject;
+		GameObject assetSlotCutIn = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_Prefab_Casino_Slot_Cutin") as GameObject;
 		slotPlayer.Init(listReelSymbol, assetSlotCutIn);
 
 		SceneMove = false;
@@ -358,11 +358,11 @@ public class GoeCasinoSlotScene : GoeSceneBase
 			switch (CInfo.casinoSlotData.slotState)
 			{
 				// リール回転中、待機中、停止中、フリーゲーム開始演出中
-				case GoeCasinoSlotData.SLOT_STATE.SS_SPIN_REEL:
-				case GoeCasinoSlotData.SLOT_STATE.SS_IDLE:
-				case GoeCasinoSlotData.SLOT_STATE.SS_STOP:
-				case GoeCasinoSlotData.SLOT_STATE.SS_FREE_GAME_LOT:
-				case GoeCasinoSlotData.SLOT_STATE.SS_RESULT:
+				case BriterenCasinoSlotData.SLOT_STATE.SS_SPIN_REEL:
+				case BriterenCasinoSlotData.SLOT_STATE.SS_IDLE:
+				case BriterenCasinoSlotData.SLOT_STATE.SS_STOP:
+				case BriterenCasinoSlotData.SLOT_STATE.SS_FREE_GAME_LOT:
+				case BriterenCasinoSlotData.SLOT_STATE.SS_RESULT:
 					// ラインの表示を消す
 					guiSlot.EnableAllLine(false);
 
@@ -379,7 +379,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 					}
 					
 					// 保存してあるスタミナなどを計算して、一番最後頭に戻して開始する
-					CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_SPIN_REEL;
+					CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_SPIN_REEL;
 					// The resume path goes straight to PerformSlotCoroutine. The stops and payouts
 					// stored by the earlier PreCalcResult are reused as they are.
 					StartCoroutine(PerformSlotCoroutine(true));
@@ -391,7 +391,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 					// 結果をまだ送っていないかもしれないので送る
 					yield return StartCoroutine(SendCasinoSlotResult(true));
 
-					CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_BET;
+					CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_BET;
 					guiCommon.EnableSystemButton(true);
 					RefreshMainButton();
 					break;
@@ -399,7 +399,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		}
 		else
 		{
-			CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_BET;
+			CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_BET;
 			guiCommon.EnableSystemButton(true);
 			RefreshMainButton();
 			RefreshUI();
@@ -431,7 +431,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 				yield return StartCoroutine(SendCasinoSlotResult(true));
 			}
 
-			if (oldStamina != CInfo.stamina && CInfo.casinoSlotData.slotState == GoeCasinoSlotData.SLOT_STATE.SS_BET)
+			if (oldStamina != CInfo.stamina && CInfo.casinoSlotData.slotState == BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 			{
 				RefreshMainButton();
 				oldStamina = CInfo.stamina;
@@ -573,7 +573,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		// server. A non-zero token means saved results remain and the next one is used locally.
 		if (CInfo.token == 0)
 		{
-			CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_PLAN;
+			CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_PLAN;
 
 			// スロット開始の通信を行う
 			yield return StartCoroutine("SendCasinoSlotPlanning");
@@ -590,7 +590,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 				RefreshMainButton();
 				guiCommon.EnableSystemButton(true);
 				CInfo.casinoSlotData.isAutoPlay = false;
-				CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_BET;
+				CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_BET;
 				yield break;
 			}
 		}
@@ -613,7 +613,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		// State is saved as SS_SPIN_REEL before the animation starts. If the app is killed
 		// mid-spin, GameStartCoroutine replays this spin from the saved stop indices without
 		// running PreCalcResult again, so the cost is not charged twice.
-		CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_SPIN_REEL;
+		CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_SPIN_REEL;
 
 		// 保存
 		CInfo.Save(GoeUserStatusManager.Instance.SelectSlot, GoeUserStatusManager.Instance.getLoginID());
@@ -737,7 +737,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 				RefreshMainButton();
 				guiSlot.EnableAllLine(true);
 
-				CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_BET;
+				CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_BET;
 			}
 		}
 		else
@@ -756,7 +756,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 
 		CInfo.casinoSlotData.isAutoPlay = false;
 		guiSlot.EnableAllLine(true);
-		CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_BET;
+		CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_BET;
 	}
 
 
@@ -776,7 +776,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		bool ret = true;
 		
 		// ベット中で結果を送るタイミングだったら、結果を送る
-		return CInfo.casinoSlotData.slotState == GoeCasinoSlotData.SLOT_STATE.SS_BET &&
+		return CInfo.casinoSlotData.slotState == BriterenCasinoSlotData.SLOT_STATE.SS_BET &&
 			CInfo.IsCasinoToken() && !CNetwork.IsSendCasinoSlotResult() && IsResultSendTime() == ret;
 	}
 	
@@ -800,14 +800,14 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		if (!string.IsNullOrEmpty(assetPath))
 		{
 			// AssetBundle呼び出す
-			GoePatchManager.Instance.LoadAssetBundleObject(this.gameObject, assetPath, false);
+			BriterenPatchManager.Instance.LoadAssetBundleObject(this.gameObject, assetPath, false);
 
-			while (!GoePatchManager.Instance.IsDoneAssetBundleObject(this.gameObject))
+			while (!BriterenPatchManager.Instance.IsDoneAssetBundleObject(this.gameObject))
 			{
 				yield return new WaitForSeconds(0.1f);
 			}
 
-			GameObject assetEnemy = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
+			GameObject assetEnemy = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
 			guiDefeat.CreateEnemyModel(assetEnemy);
 		}
 
@@ -1236,7 +1236,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	// サーバーに情報を取得しに行く
 	System.Collections.IEnumerator SendCasinoInfo()
 	{
-        yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
         
 		CNetwork.SendCasinoInfo();
 		
@@ -1253,7 +1253,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	// スロット開始通信
 	System.Collections.IEnumerator SendCasinoSlotPlanning()
 	{
-        yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
         
 		int oldEnemyId = CInfo.casinoSlotData.enemyId;
 
@@ -1281,7 +1281,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	// スロット結果通信
 	System.Collections.IEnumerator SendCasinoSlotResult(bool _isEnemyChange)
 	{
-        yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
         
 		int oldEnemyId = CInfo.casinoSlotData.enemyId;
 		
@@ -1343,7 +1343,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 			CInfo.casinoSlotData.isAutoPlay = false;
 			guiCommon.ModeAutoButton(false);
 
-			if (CInfo.casinoSlotData.slotState == GoeCasinoSlotData.SLOT_STATE.SS_BET)
+			if (CInfo.casinoSlotData.slotState == BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 			{
 				RefreshMainButton();
 			}
@@ -1356,7 +1356,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 		else
 		{
 			// ベット中以外なら、反応しないように
-			if (CInfo.casinoSlotData.slotState != GoeCasinoSlotData.SLOT_STATE.SS_BET)
+			if (CInfo.casinoSlotData.slotState != BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 			{
 				return;
 			}
@@ -1371,7 +1371,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 				{
 					// Starting play always turns auto mode on. Play continues until medals or
 					// stamina run out or the player stops it.
-					CInfo.casinoSlotData.slotState = GoeCasinoSlotData.SLOT_STATE.SS_TAP_MAIN_BUTTON;
+					CInfo.casinoSlotData.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_TAP_MAIN_BUTTON;
 					CInfo.casinoSlotData.isAutoPlay = true;
 					guiCommon.EnableSystemButton(false);
 					guiCommon.ModeAutoButton(true);
@@ -1429,7 +1429,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	void TapHelpButton()
 	{
 		// Only stops auto play while a spin is in progress.
-		if (CInfo.casinoSlotData.slotState == GoeCasinoSlotData.SLOT_STATE.SS_BET)
+		if (CInfo.casinoSlotData.slotState == BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 			return;
 
 		if (!CInfo.casinoSlotData.isAutoPlay)
@@ -1447,7 +1447,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	// オッズボタン
 	void TapOddsButton()
 	{
-		if (dialogOdds.IsOpenClose() || CInfo.casinoSlotData.slotState != GoeCasinoSlotData.SLOT_STATE.SS_BET)
+		if (dialogOdds.IsOpenClose() || CInfo.casinoSlotData.slotState != BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 			return;
 
 		EnableDialogOdds(true);
@@ -1480,7 +1480,7 @@ public class GoeCasinoSlotScene : GoeSceneBase
 	// レートボタン
 	void TapRateButton()
 	{
-		if (windowRate.IsOpenClose() || CInfo.casinoSlotData.slotState != GoeCasinoSlotData.SLOT_STATE.SS_BET)
+		if (windowRate.IsOpenClose() || CInfo.casinoSlotData.slotState != BriterenCasinoSlotData.SLOT_STATE.SS_BET)
 			return;
 
 		EnableWindowRate(true);

@@ -12,7 +12,7 @@ public class GoeCasinoSlotSymbol : MonoBehaviour
 	public UISprite spriteSymbolGray;
 	public GameObject objSpriteRoot;
 	public UISprite spriteFreeGameNumber;
-	public GoeSkillManager2 skillHitSymbolEffect;
+	public BriterenSkillManager2 skillHitSymbolEffect;
 
 	public SLOT_SYMBOL SlotSymbol { get; set; }
 
@@ -198,7 +198,7 @@ public class GoeCasinoSlotSymbol : MonoBehaviour
 		spriteFreeGameNumber.alpha = _value;
 	}
 
-	private void StartSkill(GoeSkillManager2 _skillManager, string _skillName)
+	private void StartSkill(BriterenSkillManager2 _skillManager, string _skillName)
 	{
 		if ((bool)_skillManager && !string.IsNullOrEmpty(_skillName))
 		{

@@ -33,8 +33,8 @@ public class GoeCasinoSlotTest : MonoBehaviour
 		yield return StartCoroutine(GoeDataTableManager.Instance.WaitAllLoading());
 		yield return StartCoroutine(GoeIconManager2.Instance.WaitInit());
 		yield return new WaitForEndOfFrame();
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundle("P_Common"));
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundle("P_Common"));
 		// A random friend code stands in for a logged-in user.
 		GoeUserStatusManager.Instance.SetFriendCode(Random.Range(100, 2100000000));
 		GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.CASINO_SLOT);

@@ -34,12 +34,12 @@ public class GoeCasinoStageList : MonoBehaviour
 
 	void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 
 	/// <summary>

@@ -85,7 +85,7 @@ public class GoeCharaIconPoolManager : MonoBehaviour
 		menu.transform.parent = this.transform ;
 		
 		// ゲームオブジェクトの初期状態を設定 
-		GoeCharaIcon chara = menu.GetComponent<GoeCharaIcon>() ;
+		BriterenCharaIcon chara = menu.GetComponent<BriterenCharaIcon>() ;
 		
 		if(chara != null)
 		{

@@ -255,7 +255,7 @@ public class GoeCharacterCommander
 		int weaponIndex = 0;		// 初期値は武器1
 		if (userBC.myUnitType == NorvaLix.UnitType.Player)
 		{
-			var pBC = userBC as GoePlayerBattleController2;
+			var pBC = userBC as BriterenPlayerBattleController2;
 			if (pBC)
 			{
 				// Skill level 1 maps to index 0. The level must be at least 1 and no more than the

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// Scene that lists the guide characters and hosts at most one skill preview at a time; the list is
 /// built only after the character movie data has been fetched.
 /// </summary>
-public class GoeCharacterHelp : GoeSceneBase
+public class GoeCharacterHelp : BriterenSceneBase
 {
     public GameObject CharacterHelpItemPrefab;
     public UIDraggablePanel DraggablePanel;
@@ -165,7 +165,7 @@ public class GoeCharacterHelp : GoeSceneBase
         
         GoeSceneManager.Instance.UICamera2.active = true;
         // 「戻るキー入力」
-        GoeInputManager.inputBackButtonEvent += TapBackKey;
+        BriterenInputManager.inputBackButtonEvent += TapBackKey;
         StartCoroutine( StartDrawScene() );
     }
     
@@ -198,7 +198,7 @@ public class GoeCharacterHelp : GoeSceneBase
         DrawCharacterHelp = false;
         // Items go back to the pool rather than being destroyed, so CreateCharacterList can reuse
         // them.
-        GoeInputManager.inputBackButtonEvent -= TapBackKey;
+        BriterenInputManager.inputBackButtonEvent -= TapBackKey;
         ClearList();
         GoeSceneManager.Instance.UICamera2.active = false;
     }

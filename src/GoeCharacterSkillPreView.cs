@@ -22,7 +22,7 @@ public class GoeCharacterSkillPreView : MonoBehaviour {
     private int JobId = 0;
     public bool IsMoving = false;
 
-    public GoeRssGUI RssGUI;
+    public BriterenRssGUI RssGUI;
 
     // Use this for initialization
     void Awake () {
@@ -121,7 +121,7 @@ public class GoeCharacterSkillPreView : MonoBehaviour {
         NorvaLixManager.Instance.StartSkillPreview( JobId, GoeDynamicStatusManager.Instance.MaxSkillLevel, true, 0, PreViewColider, NorvaLix.SkillPreviewType.CHARACTER, 0 ); // 最大スキルレベル
 
         // 戻るボタン入力待ち
-        GoeInputManager.inputBackButtonEvent += TapPreViewStopButton;
+        BriterenInputManager.inputBackButtonEvent += TapPreViewStopButton;
     }
     
     private void TapPreViewStopButton()
@@ -147,7 +147,7 @@ public class GoeCharacterSkillPreView : MonoBehaviour {
         CharacterHelp.CurrentSkillPreView = null;
         
         // 戻るボタン入力待ち
-        GoeInputManager.inputBackButtonEvent -= TapPreViewStopButton;
+        BriterenInputManager.inputBackButtonEvent -= TapPreViewStopButton;
         
         NorvaLixManager.Instance.DestroyBattle(true);
 
@@ -239,7 +239,7 @@ public class GoeCharacterSkillPreView : MonoBehaviour {
         // shifted twice.
         SetSkill(JobId, CharacterHelp, SlotBtnTextCtrl.TextID);
         
-        GoeInputManager.inputBackButtonEvent -= TapPreViewStopButton;
+        BriterenInputManager.inputBackButtonEvent -= TapPreViewStopButton;
         NorvaLixManager.Instance.DestroyBattle(true);
         StartPreView();
         

@@ -19,7 +19,7 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 	[SerializeField]
 	private string m_IdleMotionNameB = string.Empty;
 	[SerializeField]
-	private GoeSkillTargetSelector m_SkillTargetSelector = new GoeSkillTargetSelector();
+	private BriterenSkillTargetSelector m_SkillTargetSelector = new BriterenSkillTargetSelector();
 	[SerializeField]
 	private float m_TeleportFadeTime = 0f;
 	[SerializeField]
@@ -66,14 +66,14 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 	/// Filled from child GoeSkinChange components in SetStatus; m_ClaraDollIndex indexes this list
 	/// and stays -1 until a skin is applied.
 	/// </summary>
-	private List<GoeSkinChange> m_ClaraDollsSkinChanger = new List<GoeSkinChange>();
+	private List<BriterenSkinChange> m_ClaraDollsSkinChanger = new List<BriterenSkinChange>();
 	private int m_ClaraDollIndex = -1;
 	private GoeClaraDollsEnemyBattleController.States m_State = GoeClaraDollsEnemyBattleController.States.None;
 	private float m_DropRotationDirection = 0f;
 	private float m_DropRotationSpeed = 0f;
 	private bool m_AutoRotationFlag = false;
 	private GoeITweenSystem m_ITweenSystem = new GoeITweenSystem();
-	private GoeMagicaStage m_MagicaStage = null;
+	private BriterenMagicaStage m_MagicaStage = null;
 	private bool m_IsShowHpGauge = false;
 	private int m_IdleMotionIndex = 0;
 	private Vector3 m_InitializeLocalPosition = Vector3.zero;
@@ -94,10 +94,10 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 	public override void SetStatus(int setLevel, float setHp, float setAtk, float setDef, int partsHp1, int partsHp2, int partsHp3, int reflectValue) {
 		base.SetStatus(setLevel, setHp, setAtk, setDef, partsHp1, partsHp2, partsHp3, reflectValue);
 		this.m_ClaraDollsSkinChanger.Clear();
-		this.GetComponentsInChildren<GoeSkinChange>(this.m_ClaraDollsSkinChanger);
+		this.GetComponentsInChildren<BriterenSkinChange>(this.m_ClaraDollsSkinChanger);
 		GoeStage2 stage_scr = NorvaLixManager.Instance.GetStageScr();
 		if(stage_scr != null) {
-			this.m_MagicaStage = stage_scr as GoeMagicaStage;
+			this.m_MagicaStage = stage_scr as BriterenMagicaStage;
 			if(this.m_MagicaStage != null) {
 				int clara_doll_index = this.m_MagicaStage.GetUnusedClaraDollIndex();
 				this.SetUpClaraDoll(clara_doll_index);

@@ -6,10 +6,10 @@ using UnityEngine;
 /// Adds block rates taken from the avatar body's magica data to the base rates, capped at 0 to
 /// 10000.
 /// </summary>
-public class GoeCleanerLeviAckermanPlayerBattleController : GoePlayerBattleController2
+public class GoeCleanerLeviAckermanPlayerBattleController : BriterenPlayerBattleController2
 {
 
-    GoeMagicaPlayerBodyData m_MagicaPlayerBodyData = null;
+    BriterenMagicaPlayerBodyData m_MagicaPlayerBodyData = null;
 
     private enum MagicaPlayerBodyDataIndex
     {
@@ -99,14 +99,14 @@ public class GoeCleanerLeviAckermanPlayerBattleController : GoePlayerBattleContr
     // private メソッド
     // ====================================================================
 
-    GoeMagicaPlayerBodyData GetMagicaPlayerBodyData()
+    BriterenMagicaPlayerBodyData GetMagicaPlayerBodyData()
     {
         if (myAvatar != null)
         {
             var avatarBody = myAvatar.GetAvatarBody();
             if (avatarBody != null)
             {
-                return avatarBody.GetComponent<GoeMagicaPlayerBodyData>();
+                return avatarBody.GetComponent<BriterenMagicaPlayerBodyData>();
             }
         }
 

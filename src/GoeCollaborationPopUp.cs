@@ -103,8 +103,8 @@ public class GoeCollaborationPopUp : MonoBehaviour {
 		string assetPath = "P_EventAtlas";
 		// The atlas must be loaded from the asset bundle before the sprite can be set; the tween
 		// starts only after the image is ready.
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
-		GameObject AtlasPrefab = GoePatchManager.Instance.GetAssetBundleObject(gameObject, assetPath) as GameObject;
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+		GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, assetPath) as GameObject;
 		UIAtlas Atlas = AtlasPrefab.GetComponent<UIAtlas>();
 		
 		Image.atlas = Atlas;

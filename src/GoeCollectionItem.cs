@@ -48,15 +48,15 @@ public class GoeCollectionItem : GoeOtherBase
     /// </summary>
     void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += TapBackButton;
+        BriterenInputManager.inputBackButtonEvent += TapBackButton;
     }
 
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= TapBackButton;
+        BriterenInputManager.inputBackButtonEvent -= TapBackButton;
     }
 
-    public override void Init(GoeOtherMainScene mainScene)
+    public override void Init(BriterenOtherMainScene mainScene)
     {
         OtherMainScene = mainScene;
         NowProgress = COLLECTION_ITEM_PROGRESS.CIP_LIST;

@@ -77,7 +77,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 
 	private float rotAnglePlayer;
 
-	private GoeAvatar Ava
+	private BriterenAvatar Ava
 	{
 		get;
 		set;
@@ -126,14 +126,14 @@ public class GoeCollectionItemPreview : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputBackButtonEvent += new Action(this.TapBackButton);
+		BriterenInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputBackButtonEvent += new Action(this.TapBackButton);
 	}
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputBackButtonEvent -= new Action(this.TapBackButton);
+		BriterenInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputBackButtonEvent -= new Action(this.TapBackButton);
 		// Disabling tears down the avatar and returns the pooled icon, so the next preview always
 		// starts by creating fresh ones.
 		this.DeleteAvatar();
@@ -555,7 +555,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 	/// Places the avatar under the attach point, scaled and offset by the job's view data when
 	/// present, else scale 1 and no offset.
 	/// </summary>
-	private void AvatarSetting(GoeAvatar ava, Vector3 position)
+	private void AvatarSetting(BriterenAvatar ava, Vector3 position)
 	{
 		float num = 1f;
 		Vector3 b = Vector3.zero;

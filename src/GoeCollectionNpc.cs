@@ -32,15 +32,15 @@ public class GoeCollectionNpc : GoeOtherBase
 	
 	private void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 	}
 	
 	private void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 	
-	public override void Init(GoeOtherMainScene mainScene)
+	public override void Init(BriterenOtherMainScene mainScene)
 	{
 		InitMove = false;
 		NowProgress = COLLECTION_NPC_PROGRESS.CNP_LIST;

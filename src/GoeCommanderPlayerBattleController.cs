@@ -135,7 +135,7 @@ public class GoeCommanderPlayerBattleController : GoeEvolvedPlayerBattleControll
 		{
 			// Scaled by the deck WeakDamage rate. Without a manager the rate passes through
 			// unchanged.
-			weakDamageRate *= NorvaLixManager.Instance.GetDeckEffectRate(GoeDeckEffectData.EffectTypes.WeakDamage, this);
+			weakDamageRate *= NorvaLixManager.Instance.GetDeckEffectRate(BriterenDeckEffectData.EffectTypes.WeakDamage, this);
 		}
 		return weakDamageRate;
 	}

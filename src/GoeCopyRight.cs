@@ -8,11 +8,11 @@ public class GoeCopyRight : GoeOtherBase
 	}
 
 	void OnEnable() {
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 	}
 	
 	void OnDisable() {
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 	
 	/**************/

@@ -72,7 +72,7 @@ public class GoeCriticalSystem
     {
 		if (owner != null)
 		{
-			GoePlayerBattleController2 controller2 = owner as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 controller2 = owner as BriterenPlayerBattleController2;
 			if (controller2 != null)
 			{
 				m_IsPlayer = true;

@@ -4,7 +4,7 @@ using System;
 
 public class GoeDeckNameChange : MonoBehaviour
 {
-	public GoeProfileScene Profile;						//	プロフィールレーベル用
+	public BriterenProfileScene Profile;						//	プロフィールレーベル用
 	public GoePartyDeck PartyDeck;
 	public UILabel labelName;
 	public UIInput InputName;
@@ -17,12 +17,12 @@ public class GoeDeckNameChange : MonoBehaviour
 	void OnEnable()
 	{
 		// Unsubscribed in OnDisable so a destroyed dialog never receives back-button events.
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 	
 	// Use this for initialization

@@ -4,10 +4,10 @@ using UnityEngine;
 public class GoeDianePlayerBattleController : Goe7SinPlayerBattleController
 {
     [NonSerialized]
-    GoeEnemySearchBox[] tmpEnemySearchBox;
+    BriterenEnemySearchBox[] tmpEnemySearchBox;
 
     [SerializeField]
-    GoeEnemySearchBox[] exEnemySearchBox = new GoeEnemySearchBox[5];
+    BriterenEnemySearchBox[] exEnemySearchBox = new BriterenEnemySearchBox[5];
 
     private enum SkinnedMeshRendererIndex
     {
@@ -43,7 +43,7 @@ public class GoeDianePlayerBattleController : Goe7SinPlayerBattleController
 
         // Empty ex slots keep the normal box and leave a null in tmp. Reverting assigns the tmp
         // array directly.
-        tmpEnemySearchBox = new GoeEnemySearchBox[exEnemySearchBox.Length];
+        tmpEnemySearchBox = new BriterenEnemySearchBox[exEnemySearchBox.Length];
         for (int i = 0; i < exEnemySearchBox.Length; ++i )
         {
             if (exEnemySearchBox[i] == null)  // 空だったらスキップ

@@ -4,12 +4,12 @@ using UnityEngine;
 //
 // エルザ(緋色)装備時の敵コントローラ
 //
-public class GoeElzaScarletEnemyBattleController : GoeFairyTailEnemyBattleController
+public class GoeElzaScarletEnemyBattleController : BriterenFairyTailEnemyBattleController
 {
 	#region Costume
 
 	[Header( "エルザ設定" )]
-	public GoeElzaSystem	elzaSystem		= null;			// エルザシステム
+	public BriterenElzaSystem	elzaSystem		= null;			// エルザシステム
 
 
 	#endregion

@@ -4,12 +4,12 @@ using UnityEngine;
 //
 // エルザ(緋色)装備時の味方コントローラ
 //
-public class GoeElzaScarletPlayerBattleController : GoeFairyTailPlayerBattleController
+public class GoeElzaScarletPlayerBattleController : BriterenFairyTailPlayerBattleController
 {
 	#region Costume
 
 	[Header( "エルザ設定" )]
-	public GoeElzaSystem	elzaSystem		= null;			// エルザシステム
+	public BriterenElzaSystem	elzaSystem		= null;			// エルザシステム
 
 
 	#endregion
@@ -203,7 +203,7 @@ public class GoeElzaScarletPlayerBattleController : GoeFairyTailPlayerBattleCont
 		if( enemySeartchBoxs != null && test < enemySeartchBoxs.Length && test >= 0 )
 		{
 			// 攻撃対象の距離がバックステップを行う距離（０はキャンセル）いない場合
-			GoeEnemySearchBox seartchBox = enemySeartchBoxs[ test ];
+			BriterenEnemySearchBox seartchBox = enemySeartchBoxs[ test ];
 			
 			if( seartchBox )
 			{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 
 [ExecuteInEditMode]
-public class GoeEmployeeSearch : GoeSceneBase
+public class GoeEmployeeSearch : BriterenSceneBase
 {
 	public GameObject SearchingRoot;
 	public GameObject ListRoot;
@@ -76,20 +76,20 @@ public class GoeEmployeeSearch : GoeSceneBase
 	// Use this for initialization
 	void OnEnable () 
 	{
-		GoeInputManager.inputTouchDownEvent   += inputTouchDownEvent;
-		GoeInputManager.inputTouchUpEvent     += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputBackButtonEvent  += inputBackButtonEvent;
+		BriterenInputManager.inputTouchDownEvent   += inputTouchDownEvent;
+		BriterenInputManager.inputTouchUpEvent     += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputBackButtonEvent  += inputBackButtonEvent;
 	}
 	
 	void OnDisable ()
 	{
 		// Unsubscribing in OnDisable pairs with the subscriptions in OnEnable, so a disabled
 		// screen never receives touch or back events and re-enabling never doubles a handler.
-		GoeInputManager.inputTouchDownEvent   -= inputTouchDownEvent;
-		GoeInputManager.inputTouchUpEvent     -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputBackButtonEvent  -= inputBackButtonEvent;
+		BriterenInputManager.inputTouchDownEvent   -= inputTouchDownEvent;
+		BriterenInputManager.inputTouchUpEvent     -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputBackButtonEvent  -= inputBackButtonEvent;
 	}
 
 	//*********************************************************
@@ -1100,11 +1100,11 @@ public class GoeEmployeeSearch : GoeSceneBase
     {
         // This covers the same children as the BroadcastMessage in ChangeScreenRotation, but calls
         // each one directly with an explicit aspect.
-        GoeScreenRotationStretch[] comps = gameObject.GetComponentsInChildren<GoeScreenRotationStretch>();
+        BriterenScreenRotationStretch[] comps = gameObject.GetComponentsInChildren<BriterenScreenRotationStretch>();
 
         if (comps != null)
         {
-            foreach (GoeScreenRotationStretch comp in comps)
+            foreach (BriterenScreenRotationStretch comp in comps)
             {
                 if (isH)
                 {

@@ -378,13 +378,13 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		// changed the current index.
 		this.calcNextHpPercent();
 		float hpPercentIncludedRevivalEnemy = this.GetHpPercentIncludedRevivalEnemy();
-		List<GoeDropItem> list = new List<GoeDropItem>();
+		List<BriterenDropItem> list = new List<BriterenDropItem>();
 		int num = this.GetNowDropCount();
 		// One HP drop is emitted per threshold crossed, so a single big hit can yield several
 		// drops. The count is capped at hpDropCount so an old or restored count cannot overshoot.
 		while (hpPercentIncludedRevivalEnemy < this.nextHpPercent && num < this.hpDropCount)
 		{
-			list.Add(new GoeDropItem(false, num, hitpos, isThief));
+			list.Add(new BriterenDropItem(false, num, hitpos, isThief));
 			if (num >= this.hpDropCount)
 			{
 				break;
@@ -399,7 +399,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			{
 				// Death drops are indexed after all HP drop indices so that the two ranges never
 				// collide.
-				list.Add(new GoeDropItem(true, this.hpDropCount + i, hitpos, isThief));
+				list.Add(new BriterenDropItem(true, this.hpDropCount + i, hitpos, isThief));
 			}
 			GoeBuff2 buff = base.GetBuff(NorvaLix.BuffType.Steal);
 			if (buff != null)
@@ -408,11 +408,11 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 				{
 					// One thief-box drop per Steal repeat. The INDEX_THIEF_BOX table must have at
 					// least repeatCount entries.
-					list.Add(new GoeDropItem(true, NorvaLixData2.INDEX_THIEF_BOX[j], hitpos, isThief));
+					list.Add(new BriterenDropItem(true, NorvaLixData2.INDEX_THIEF_BOX[j], hitpos, isThief));
 				}
 			}
-			list.Add(new GoeDropItem(true, 53, hitpos, isThief));
-			list.Add(new GoeDropItem(true, 54, hitpos, isThief));
+			list.Add(new BriterenDropItem(true, 53, hitpos, isThief));
+			list.Add(new BriterenDropItem(true, 54, hitpos, isThief));
 			this.dropItem(list, (float)this.dropDelayTime, assailant, isPopUp);
 		}
 		else
@@ -421,12 +421,12 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		}
 	}
 
-	private void dropItem(List<GoeDropItem> dropItems, NorvaLixController2 assailant, bool isPopUp)
+	private void dropItem(List<BriterenDropItem> dropItems, NorvaLixController2 assailant, bool isPopUp)
 	{
 		NorvaLixManager.Instance.NotifyDropItem(this.popID, this.dropCoinValue, dropItems, assailant, isPopUp);
 	}
 
-	private void dropItem(List<GoeDropItem> dropItems, float delay, NorvaLixController2 assailant, bool isPopUp)
+	private void dropItem(List<BriterenDropItem> dropItems, float delay, NorvaLixController2 assailant, bool isPopUp)
 	{
 		if (delay <= 0f)
 		{
@@ -438,7 +438,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		}
 	}
 
-	private IEnumerator delayAndDrop(List<GoeDropItem> dropItems, float delay, NorvaLixController2 assailant, bool isPopUp)
+	private IEnumerator delayAndDrop(List<BriterenDropItem> dropItems, float delay, NorvaLixController2 assailant, bool isPopUp)
 	{
 		yield return new WaitForSeconds(delay);
 		NorvaLixManager.Instance.NotifyDropItem(this.popID, this.dropCoinValue, dropItems, assailant, isPopUp);

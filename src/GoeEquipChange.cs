@@ -200,18 +200,18 @@ public class GoeEquipChange : MonoBehaviour
 	/// </summary>
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += new System.Action<Vector2>(inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent += new System.Action<Vector2>(inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent += new System.Action<Vector2>(inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent += new System.Action<Vector2>(inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent += new System.Action<Vector2>(inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent += new System.Action<Vector2>(inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent += new System.Action<Vector2>(inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent += new System.Action<Vector2>(inputTouchFlickEvent);
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= new System.Action<Vector2>(inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent -= new System.Action<Vector2>(inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent -= new System.Action<Vector2>(inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent -= new System.Action<Vector2>(inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent -= new System.Action<Vector2>(inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent -= new System.Action<Vector2>(inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent -= new System.Action<Vector2>(inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent -= new System.Action<Vector2>(inputTouchFlickEvent);
 	}
 	
 	/// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class GoeEva0thPlayerBattleController : GoeEvaPlayerBattleController
+public class GoeEva0thPlayerBattleController : BriterenEvaPlayerBattleController
 {
 	public string N2ShotSkillName;
 	public string[] N2AttackSkillName = new string[5];

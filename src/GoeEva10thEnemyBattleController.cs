@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GoeEva10thEnemyBattleController : GoeEvaEnemyBattleController
+public class GoeEva10thEnemyBattleController : BriterenEvaEnemyBattleController
 {
 	/// <summary>
 	/// Skill indices after which the shield is set up again; the default is 2 and 4.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class GoeEva13thPlayerBattleController : GoeEvaPlayerBattleController
+public class GoeEva13thPlayerBattleController : BriterenEvaPlayerBattleController
 {
 	[SerializeField]
 	private GoeEvaRSHopperManager RSHopperManager = new GoeEvaRSHopperManager();

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// <summary>
 /// 初代エヴァンゲリオンプレイヤーバトルコントローラ
 /// </summary>
-public class GoeEva1stPlayerBattleController : GoeEvaPlayerBattleController
+public class GoeEva1stPlayerBattleController : BriterenEvaPlayerBattleController
 {
 	//-------------------------------
 	// 定義
@@ -1070,9 +1070,9 @@ public class GoeEva1stPlayerBattleController : GoeEvaPlayerBattleController
 	[SerializeField] private GoeReviveController reviveController     = new GoeReviveController();
 
 	//暴走時のステップ判定に使う索敵範囲
-	[SerializeField] private GoeEnemySearchBox rampageEnemySearchbox;
+	[SerializeField] private BriterenEnemySearchBox rampageEnemySearchbox;
 
 	private GoeITweenSystem tweenSys                   = new GoeITweenSystem();
 
-	public GoePlayerBattleController2.ItemCheckData itemCheckData = new GoePlayerBattleController2.ItemCheckData();
+	public BriterenPlayerBattleController2.ItemCheckData itemCheckData = new BriterenPlayerBattleController2.ItemCheckData();
 }

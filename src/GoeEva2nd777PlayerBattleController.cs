@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// エヴァンゲリオン777タイプ キャラコントローラ
 /// </summary>
-public class GoeEva2nd777PlayerBattleController : GoeEvaPlayerBattleController
+public class GoeEva2nd777PlayerBattleController : BriterenEvaPlayerBattleController
 {
 	//===============================
 	// 処理

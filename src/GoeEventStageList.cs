@@ -207,9 +207,9 @@ public class GoeEventStageList : MonoBehaviour
 		//Loading
 		string assetPath = "P_EventStageIconAtlas";
 		// Init is only cleared once the atlas has finished loading.
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(gameObject, assetPath, false));
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, assetPath, false));
 
-		GameObject AtlasPrefab = GoePatchManager.Instance.GetAssetBundleObject(gameObject, assetPath) as GameObject;
+		GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, assetPath) as GameObject;
 		IconAtlas = AtlasPrefab.GetComponent<UIAtlas>();
 
 		Init = false;		

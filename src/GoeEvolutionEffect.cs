@@ -33,7 +33,7 @@ public class GoeEvolutionEffect : MonoBehaviour
 
 	public GoeMixedMoviePolygon submixFlashPolygon;
 
-	public GoeSkillManager2 mainSkillManager;
+	public BriterenSkillManager2 mainSkillManager;
 
 	public GoeMaskAnimation ma;
 
@@ -122,12 +122,12 @@ public class GoeEvolutionEffect : MonoBehaviour
 	/// </summary>
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
 	}
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
 	}
 
 	/// <summary>

@@ -80,14 +80,14 @@ public class GoeEvolutionEffectTest : MonoBehaviour
         }
 
         // Patch
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
 
         // must load..
         // P_GUI_Skill
-        GoePatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
+        BriterenPatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
 
         // P_Common
-        GoePatchManager.Instance.LoadAssetBundle("P_Common");
+        BriterenPatchManager.Instance.LoadAssetBundle("P_Common");
 
 
         // The two bundle loads are started without waiting, so ready can turn true before they

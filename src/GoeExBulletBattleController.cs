@@ -85,7 +85,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 
 	public bool isPierce;
 
-	public GoeSkillLayerTarget collisionTarget;
+	public BriterenSkillLayerTarget collisionTarget;
 
 	public CollisionCastType collisionCastType;
 
@@ -458,7 +458,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 		NorvaLixController2 topBattleController = GetTopBattleController();
 		if ((bool)topBattleController)
 		{
-			GoePlayerBattleController2 goePlayerBattleController = topBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 goePlayerBattleController = topBattleController as BriterenPlayerBattleController2;
 			if (goePlayerBattleController != null)
 			{
 				level = goePlayerBattleController.skillLevel;
@@ -1402,7 +1402,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 		{
 			return maxMoveTime;
 		}
-		GoePlayerBattleController2 goePlayerBattleController = GetTopBattleController() as GoePlayerBattleController2;
+		BriterenPlayerBattleController2 goePlayerBattleController = GetTopBattleController() as BriterenPlayerBattleController2;
 		if (goePlayerBattleController == null)
 		{
 			return maxMoveTime;
@@ -1418,7 +1418,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 		{
 			return maxMoveLength;
 		}
-		GoePlayerBattleController2 goePlayerBattleController = GetTopBattleController() as GoePlayerBattleController2;
+		BriterenPlayerBattleController2 goePlayerBattleController = GetTopBattleController() as BriterenPlayerBattleController2;
 		if (goePlayerBattleController == null)
 		{
 			return maxMoveLength;
@@ -1573,7 +1573,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 			{
 				return;
 			}
-			GoeSkillManager2 skillManager = topBattleController.GetSkillManager();
+			BriterenSkillManager2 skillManager = topBattleController.GetSkillManager();
 			if (skillManager == null)
 			{
 				return;
@@ -1586,7 +1586,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 		}
 		else if (targetId != 0)
 		{
-			GoeSkillManager2 goeSkillManager = null;
+			BriterenSkillManager2 goeSkillManager = null;
 			if (!forceExecMyself)
 			{
 				NorvaLixController2 battleController = GoeSkillPoolManager.Instance.GetBattleController(targetId);

@@ -55,7 +55,7 @@ public class GoeExDonutsSystem
 	 * @param	bc					バトルコントローラー
 	 * @param	instant				演出を即終了するか
 	 */
-	public void StartBodyScalingIn(GoePlayerBattleController2 bc, NorvaLix.PowerUpType powtype, bool instant)
+	public void StartBodyScalingIn(BriterenPlayerBattleController2 bc, NorvaLix.PowerUpType powtype, bool instant)
 	{
 		// 動作中でなければ演出しない
 		if (!bc.IsRunning() && ! instant)
@@ -119,7 +119,7 @@ public class GoeExDonutsSystem
 	 * @param	bc					オプションバトルコントローラー.
 	 * @param	instant				演出を即終了するか
 	 */
-	public void StartBodyScalingOut(GoePlayerBattleController2 bc, bool instant)
+	public void StartBodyScalingOut(BriterenPlayerBattleController2 bc, bool instant)
 	{
 		bc.SetPowerUp(1.0f, 1.0f, 1.0f);
 
@@ -152,7 +152,7 @@ public class GoeExDonutsSystem
 	/*!
 	 * @brief	ドーナツの段階を最大にする(複数ドーナツの一回目).
 	 */
-	public void StartMaxBodyScaling(GoePlayerBattleController2 bc, NorvaLix.PowerUpType powtype, bool instant)
+	public void StartMaxBodyScaling(BriterenPlayerBattleController2 bc, NorvaLix.PowerUpType powtype, bool instant)
 	{
 		// The count is set to the maximum first, so a Normal power-up stays capped at the last
 		// stage.
@@ -163,7 +163,7 @@ public class GoeExDonutsSystem
 	/*!
 	 * @brief	ドーナツの段階を初期化
 	 */
-	public void ClearBodyScaling(GoePlayerBattleController2 bc)
+	public void ClearBodyScaling(BriterenPlayerBattleController2 bc)
 	{
 		// With the count already zero, StartBodyScalingOut takes its reset branch.
 		powerUpCount = 0;
@@ -191,7 +191,7 @@ public class GoeExDonutsSystem
 	/*!
 	 * @brief	レジューム情報を保存.
 	 */
-	public void Resume(GoePlayerBattleController2 bc, string key)
+	public void Resume(BriterenPlayerBattleController2 bc, string key)
 	{
 		NorvaLixResume resume = NorvaLixResume.Instance;
 
@@ -203,7 +203,7 @@ public class GoeExDonutsSystem
 	/*!
 	 * @brief	レジューム情報を読み込んでセットアップする.
 	 */
-	public void Recovery(GoePlayerBattleController2 bc, string key)
+	public void Recovery(BriterenPlayerBattleController2 bc, string key)
 	{
 		NorvaLixResume resume = NorvaLixResume.Instance;
 

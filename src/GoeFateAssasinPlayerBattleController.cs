@@ -19,7 +19,7 @@ public class GoeFateAssasinPlayerBattleController : GoeFatePlayerBattleControlle
 
 	[HeaderAttribute("GoeFateAssasinPlayerBattleController")]
 	[SerializeField]
-	private GoePlayerBattleController2.ItemCheckData	m_ItemCheckData = new GoePlayerBattleController2.ItemCheckData();
+	private BriterenPlayerBattleController2.ItemCheckData	m_ItemCheckData = new BriterenPlayerBattleController2.ItemCheckData();
 	[SerializeField]
 	private string		m_TapDashSkillName = string.Empty;
 	[SerializeField]
@@ -328,7 +328,7 @@ public class GoeFateAssasinPlayerBattleController : GoeFatePlayerBattleControlle
 	private bool TargetLock()
 	{
 		Transform hookTransform = null;
-		GoeMagicaPlayerBodyData d = null;
+		BriterenMagicaPlayerBodyData d = null;
 		if (setHookTarget(false, 0, myTransform.position, d, out m_TargetId, out hookTransform, out m_TargetPosition) == true)
 		{
 			return true;

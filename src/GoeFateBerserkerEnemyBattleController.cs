@@ -129,7 +129,7 @@ public class GoeFateBerserkerEnemyBattleController : GoeRevivalEnemyBattleContro
 			// もしターゲットが自機だったら自機が空中にいた場合はそれを配慮すべき
 			NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(localTargetId);
 			if (bc != null && bc.myUnitType == NorvaLix.UnitType.Player) {
-				GoePlayerBattleController2 pbc = bc as GoePlayerBattleController2;
+				BriterenPlayerBattleController2 pbc = bc as BriterenPlayerBattleController2;
 				if (pbc != null) {
 					// For a player target the aim point is lowered by its collider height.
 					offsetPosition.y -= pbc.GetColliderHeight();

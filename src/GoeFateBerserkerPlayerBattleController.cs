@@ -38,7 +38,7 @@ public class GoeFateBerserkerPlayerBattleController : GoeFatePlayerBattleControl
 	[SerializeField]
 	private float		m_AfterEffectAnimationLength = 0.35f;	// 攻撃アニメーションが終わった後の秒スキルのアニメーションの長さ
 	[SerializeField]
-	private GoePlayerBattleController2.ItemCheckData	m_ItemCheckData = new GoePlayerBattleController2.ItemCheckData();
+	private BriterenPlayerBattleController2.ItemCheckData	m_ItemCheckData = new BriterenPlayerBattleController2.ItemCheckData();
 	[SerializeField]
 	private GoeCriticalSystem	m_CriticalSystem = new GoeCriticalSystem();
 
@@ -46,7 +46,7 @@ public class GoeFateBerserkerPlayerBattleController : GoeFatePlayerBattleControl
 	private bool		m_IsUseMainSkill;
 	private int			m_TargetId;
 	private int			m_UseSkillIndex = -1;
-	private GoeMagicaPlayerBodyData	m_MagicaPlayerBodyData;
+	private BriterenMagicaPlayerBodyData	m_MagicaPlayerBodyData;
 
 	private GoeITweenSystem	m_ITweenSystem = new GoeITweenSystem();	// ジャンプ移動用。
 	private Vector3		m_TargetPosition = Vector3.zero;				// ダッシュ向かう敵のターゲットの位置
@@ -173,7 +173,7 @@ public class GoeFateBerserkerPlayerBattleController : GoeFatePlayerBattleControl
 		if (m_MagicaPlayerBodyData == null
 		    && myAvatar != null 
 		    && myAvatar.GetAvatarBody() != null) {
-			m_MagicaPlayerBodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+			m_MagicaPlayerBodyData = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
 		}
 
 		Transform hookTransform = null;

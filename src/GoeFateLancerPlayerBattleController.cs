@@ -68,7 +68,7 @@ public class GoeFateLancerPlayerBattleController : GoeFatePlayerBattleController
 	// アイテム検出処理設定
 	[Header( "GoeFateLancerPlayerBattleController" )]
 	[SerializeField]
-	private GoePlayerBattleController2.ItemCheckData m_ItemCheckData = new GoePlayerBattleController2.ItemCheckData();
+	private BriterenPlayerBattleController2.ItemCheckData m_ItemCheckData = new BriterenPlayerBattleController2.ItemCheckData();
 
 	// ダッシュスキル名
 	[SerializeField]

@@ -28,7 +28,7 @@ public class GoeFateShirouPlayerBattleController : GoeFatePlayerBattleController
 	[SerializeField] float m_RollUpAttackEndTime = 0.6f;
 	[SerializeField] float m_ActionAnimationLength = 0.2f;
 	[SerializeField] Vector3 m_VelocityAfterAttack = new Vector3( 0, -2f, 0 );
-	[SerializeField] GoePlayerBattleController2.ItemCheckData m_ItemCheckData = new GoePlayerBattleController2.ItemCheckData();
+	[SerializeField] BriterenPlayerBattleController2.ItemCheckData m_ItemCheckData = new BriterenPlayerBattleController2.ItemCheckData();
 
 	int m_UseSkillIndex = -1;
 	AttackType m_AttackType;

@@ -191,9 +191,9 @@ public class GoeFirstBillingCampaignInfoPopUp : MonoBehaviour {
 //	Image表示 
 	private IEnumerator LoadImage() { 
 		 
-		yield return this.StartCoroutine( GoePatchManager.Instance.WaitLoadAssetBundleObject( gameObject, "P_FirstBillingCampaignImage", false ) ); 
+		yield return this.StartCoroutine( BriterenPatchManager.Instance.WaitLoadAssetBundleObject( gameObject, "P_FirstBillingCampaignImage", false ) ); 
 		 
-		Texture2D tex = GoePatchManager.Instance.GetAssetBundleObject( gameObject, "P_FirstBillingCampaignImage" ) as Texture2D; 
+		Texture2D tex = BriterenPatchManager.Instance.GetAssetBundleObject( gameObject, "P_FirstBillingCampaignImage" ) as Texture2D; 
 		 
 		this.Image.material.mainTexture = tex; 
 		 
@@ -265,7 +265,7 @@ public class GoeFirstBillingCampaignInfoPopUp : MonoBehaviour {
 		DisabledFirstBillingCampaignInfoPopUp(); 
 		sManager.sPopUpController.RemoveNowEffect(); 
 		 
-		GoeDynamicStatusManager.Instance.SlotType = GoeSlotScene2Paramater.SLOT_TYPE.ENJOY; 
+		GoeDynamicStatusManager.Instance.SlotType = BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY; 
 		sManager.sMenuController.TapSlotButton(); 
 		 
 	} 

@@ -5,7 +5,7 @@ using System.Collections;
 /// 自機キャラ制御
 /// </summary>
 [ExecuteInEditMode]
-public class GoeFlightPlayerBattleController : GoePlayerBattleController2
+public class GoeFlightPlayerBattleController : BriterenPlayerBattleController2
 {
 	[HideInInspector]
 	public string hoveringSkillName = null;

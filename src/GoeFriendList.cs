@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 [ExecuteInEditMode()]
-public class GoeFriendList : GoeSceneBase
+public class GoeFriendList : BriterenSceneBase
 {
 	public Camera UICamera;
 	public GameObject[] FriendList;
@@ -110,12 +110,12 @@ public class GoeFriendList : GoeSceneBase
 
 	private void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 	
 	public override void SceneInit()

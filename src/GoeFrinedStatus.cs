@@ -64,7 +64,7 @@ public class GoeFrinedStatus : MonoBehaviour
 	{
 		// The back key handler is hooked only while this object is enabled; OnDisable unhooks it,
 		// so an inactive screen never reacts.
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 	
 	/// <summary>
@@ -72,7 +72,7 @@ public class GoeFrinedStatus : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 	
 	/// <summary>

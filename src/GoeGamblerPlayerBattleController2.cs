@@ -45,7 +45,7 @@ public class GoeGamblerPlayerBattleController2 : GoeGirlsPlayerBattleController
 	private int[] slotDropNum = { 2, 4, 6, 8, 10 };
 	private int specialRate = 2; // オープン2倍
 	
-	private GoeSlotBattleController2 slotBC;
+	private BriterenSlotBattleController2 slotBC;
 
 	// -- ゲット枠に影響する部分 --
 	/// <summary>
@@ -70,7 +70,7 @@ public class GoeGamblerPlayerBattleController2 : GoeGirlsPlayerBattleController
 	}
 
 
-	public void SetSlotBattleController (GoeSlotBattleController2 sbc)
+	public void SetSlotBattleController (BriterenSlotBattleController2 sbc)
 	{
 		if (sbc == null) {
 			return;
@@ -84,7 +84,7 @@ public class GoeGamblerPlayerBattleController2 : GoeGirlsPlayerBattleController
 		this.slotBC = null;
 	}
 	
-	public GoeSlotBattleController2 GetSlotBattleController ()
+	public BriterenSlotBattleController2 GetSlotBattleController ()
 	{
 		return this.slotBC;
 	}

@@ -41,14 +41,14 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 	public GameObject CharacteristicInfoRoot;
 	GameObject CharacteristicInfo;
 
-	GoeAvatar ava;
+	BriterenAvatar ava;
 	public GoeMaskAnimation ma;
 	public GoeMaskAnimation SkillPreViewma;
 	public UIAnchor BackButtonAnchor;
 	public TweenPosition tweenPreview;
 	public TweenPosition tweenPreviewBackButton;
 
-	GoeCharacteristicInfo CharacteristicInfoScr;
+	BriterenCharacteristicInfo CharacteristicInfoScr;
 
 	int JobID;
 	int ItemID;
@@ -96,18 +96,18 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 	}
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent        			+= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent        					+= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent    					+= inputTouchCancelEvent;
-		GoeInputManager.inputBackButtonEvent    					+= inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent        			+= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent        					+= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent    					+= inputTouchCancelEvent;
+		BriterenInputManager.inputBackButtonEvent    					+= inputBackButtonEvent;
 		NorvaLixManager.Instance.UpdateSkillPreviewLabelCallback 	+= OnUpdateSkillPreviewLabel;
 	}
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent        -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent        		-= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent    		-= inputTouchCancelEvent;
-		GoeInputManager.inputBackButtonEvent    		-= inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent        -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent        		-= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent    		-= inputTouchCancelEvent;
+		BriterenInputManager.inputBackButtonEvent    		-= inputBackButtonEvent;
 		// NorvaLixManager.Instance may already be gone on teardown, so the unsubscribe is
 		// guarded; OnEnable does not check.
 		if( NorvaLixManager.Instance != null )
@@ -290,7 +290,7 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 		}
 
 		//ファンネルの設定
-		var cbc = ava.GetComponent<GoeCyborgBattleController2>();
+		var cbc = ava.GetComponent<BriterenCyborgBattleController2>();
 		if( cbc != null )
 		{
 			cbc.SetFunnel( cbc.getFunnelNumByLevel( skillLV ) );
@@ -350,7 +350,7 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 		{
 			return;
 			}
-		CharacteristicInfoScr = CharacteristicInfo.GetComponent<GoeCharacteristicInfo>();
+		CharacteristicInfoScr = CharacteristicInfo.GetComponent<BriterenCharacteristicInfo>();
 		if( CharacteristicInfoScr == null )
 		{
 			DestroyObject( CharacteristicInfo );

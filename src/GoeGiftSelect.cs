@@ -132,18 +132,18 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent += new Action<Vector2>(this.inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent += new Action<Vector2>(this.inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent += new Action<Vector2>(this.inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent += new Action<Vector2>(this.inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent += new Action<Vector2>(this.inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent += new Action<Vector2>(this.inputTouchFlickEvent);
 	}
 	
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent -= new Action<Vector2>(this.inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent -= new Action<Vector2>(this.inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent -= new Action<Vector2>(this.inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent -= new Action<Vector2>(this.inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent -= new Action<Vector2>(this.inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent -= new Action<Vector2>(this.inputTouchFlickEvent);
 	}
 	
 	private void Start()

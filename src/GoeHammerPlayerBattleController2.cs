@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Coroutine = System.Collections.IEnumerator;
 
 [ExecuteInEditMode]
-public class GoeHammerPlayerBattleController2 : GoePlayerBattleController2
+public class GoeHammerPlayerBattleController2 : BriterenPlayerBattleController2
 {
     public string[] criticalTapSkillName;
     public string[] criticalNormalSkillName;

@@ -24,7 +24,7 @@ public class GoeHatsunePlayerBattleController : GoeMagicaPlayerBattleController 
 
 	// スペシャル武器のSearchBox
 	[SerializeField]
-	private GoeEnemySearchBox[] m_SpecialWeaponEnemySearchBoxs;
+	private BriterenEnemySearchBox[] m_SpecialWeaponEnemySearchBoxs;
 
 	// 死んだら攻撃を止める
 	[SerializeField]

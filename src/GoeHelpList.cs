@@ -131,15 +131,15 @@ public class GoeHelpList : MonoBehaviour
     private IEnumerator CreateHelpList()
     {
         // Without the patch manager or the atlas nothing is built and the list stays empty.
-        if (GoePatchManager.Instance == null)
+        if (BriterenPatchManager.Instance == null)
         {
             yield break;
         }
         
         // アトラスを作成
         string assetPath = "P_HelpListAtlas";
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(gameObject, assetPath, false));
-        GameObject AtlasPrefab = GoePatchManager.Instance.GetAssetBundleObject(gameObject, assetPath) as GameObject;
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, assetPath, false));
+        GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, assetPath) as GameObject;
         if (AtlasPrefab == null)
         {
             yield break;

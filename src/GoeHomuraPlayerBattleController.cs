@@ -572,8 +572,8 @@ public class GoeHomuraPlayerBattleController : GoeMagicaPlayerBattleController
 			float	rotagle = UnityEngine.Random.Range(-180f, 180f);
 			Quaternion	rot = Quaternion.Euler(rotagle, 0, 0);
 			float	scl = mySkillManager.GetSkillScale();
-			GameObject	foresetPrefab = GoePatchManager.Instance.GetAssetBundleObject(myGameObject, bullname) as GameObject;
-			GameObject	obj = GoeObjectPoolManager.Instance.CreatePooled(myGameObject, foresetPrefab, addv, rot);
+			GameObject	foresetPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, bullname) as GameObject;
+			GameObject	obj = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, foresetPrefab, addv, rot);
 			if(obj) {
 				NorvaLixController2		battleUnit = obj.GetComponent<NorvaLixController2>();
 				battleUnit.GetSkillManager().SetTopOwnerID(GetID());
@@ -695,7 +695,7 @@ public class GoeHomuraPlayerBattleController : GoeMagicaPlayerBattleController
 		}
 		//勝利打ち止まり
 		yield return new WaitForSeconds(homuraWinEyeCloseWaitTime);
-		myAvatar.ChangeFace(GoeAvatar.LooksType.Blink);
+		myAvatar.ChangeFace(BriterenAvatar.LooksType.Blink);
 	}
 	//勝利に移行する前のいち
 	public override void SetWinStartPosition(Vector3 tarpos) {

@@ -21,7 +21,7 @@ public class GoeIDSearch : MonoBehaviour
 	
 	public UILabel DrawLabel;
 	
-	public GoeAddFriend AddFriend;
+	public BriterenAddFriend AddFriend;
 	
 	public BoxCollider[] bCollider;
 	

@@ -339,7 +339,7 @@ public class GoeOnmyoujiSystem
         }
     }
 
-    public void SetNowMode(GoePlayerBattleController2 pbc)
+    public void SetNowMode(BriterenPlayerBattleController2 pbc)
     {
         NorvaLix.CharaMode nowMode = pbc.GetNowMode();
         switch (nowMode)
@@ -361,7 +361,7 @@ public class GoeOnmyoujiSystem
         }
     }
 
-    public void RestartSkillPreView(GoePlayerBattleController2 pbc, int skilllv)
+    public void RestartSkillPreView(BriterenPlayerBattleController2 pbc, int skilllv)
     {
         RestoreOfuda(pbc, skilllv);
     }

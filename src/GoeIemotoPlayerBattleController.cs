@@ -192,7 +192,7 @@ public class GoeIemotoPlayerBattleController : GoeEvolvedPlayerBattleController 
 		}
 		
 		// バトルデータゲット
-		GoeMagicaPlayerBodyData bdata = body.GetComponent<GoeMagicaPlayerBodyData>();
+		BriterenMagicaPlayerBodyData bdata = body.GetComponent<BriterenMagicaPlayerBodyData>();
 		if (bdata == null) { 
 			return false;
 		}		

@@ -3,7 +3,7 @@ using UnityEngine;
 
 // アバター：キャラクター（プレイヤーキャラ）
 // INDEXバトルのキャラ用バトルコントローラ機能
-public class GoeIndexBattleController : GoePlayerBattleController2
+public class GoeIndexBattleController : BriterenPlayerBattleController2
 {
     // セッティング
     [SerializeField]

@@ -10,7 +10,7 @@ using PlayerData;
 /// Inbox scene. The list is rebuilt from GoeDynamicStatusManager.InfoList on every tab change, and
 /// read or deleted state is kept per news_id in GoeUserStatusManager.
 /// </summary>
-public class GoeInfoList : GoeSceneBase {
+public class GoeInfoList : BriterenSceneBase {
 	
 	public GameObject MenuPrefab;
 	public GameObject Offset;
@@ -133,10 +133,10 @@ public class GoeInfoList : GoeSceneBase {
 	int OldTitleID;
 	
 	void OnEnable() {
-		GoeInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
 	}
 	void OnDisable() {
-		GoeInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
 	}
 	
 	bool FinNetWork = false;

@@ -58,7 +58,7 @@ public class GoeItemBattleController2 : NorvaLixController2
             return;
         }
 
-        GoeSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager(rb.gameObject.GetInstanceID());
+        BriterenSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager(rb.gameObject.GetInstanceID());
         if (sm == null)
         {
             return;
@@ -98,7 +98,7 @@ public class GoeItemBattleController2 : NorvaLixController2
 
         if (bc != null && bc.IsRunning())
         {
-            GoeSkillManager2 sm = pbc.GetSkillManager();
+            BriterenSkillManager2 sm = pbc.GetSkillManager();
             if (sm)
             {
                 isHit = true;   // 一度だけ発動するフラグ
@@ -176,7 +176,7 @@ public class GoeItemBattleController2 : NorvaLixController2
         abnames.Add(playerHitSkillName);
     }
 
-    private void getItem(GoeSkillManager2 sm)
+    private void getItem(BriterenSkillManager2 sm)
     {
         // 子スキルマネージャの場合は、親のIDで攻撃していることになっているので親を取得する
         NorvaLixController2 bc = sm.GetBattleController();

@@ -718,7 +718,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		GameObject gameObject = Object.Instantiate(TrajectoryEffectPrefab, position, Quaternion.identity) as GameObject;
 		Transform transform = gameObject.transform;
 		transform.localScale = Vector3.one;
-		GoeHomingSkill component = gameObject.GetComponent<GoeHomingSkill>();
+		BriterenHomingSkill component = gameObject.GetComponent<BriterenHomingSkill>();
 		component.SetNotifyFunction(base.gameObject, "EndFffect", 0);
 		component.GoMove(ItemIconBase.transform, 0);
 		// The counters start from the values saved before the grant, not from the updated data.

@@ -36,18 +36,18 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent += new Action<Vector2>(this.inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent += new Action<Vector2>(this.inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent += new Action<Vector2>(this.inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent += new Action<Vector2>(this.inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent += new Action<Vector2>(this.inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent += new Action<Vector2>(this.inputTouchFlickEvent);
 	}
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent -= new Action<Vector2>(this.inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent -= new Action<Vector2>(this.inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent -= new Action<Vector2>(this.inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent -= new Action<Vector2>(this.inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent -= new Action<Vector2>(this.inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent -= new Action<Vector2>(this.inputTouchFlickEvent);
 	}
 
 	public void SceneInit()
@@ -326,7 +326,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.UpdateNowEquipItemStatus();
 		this.UpdateItemUpGradeAchievement(this.SelectCategory);
 		ArrayList itemFilterSettings = GoeUserStatusManager.Instance.GetItemFilterSettings();
-		GoeSortMain.SetSortSettings((GoeSortMain.ITEM_SORT_TYPE)GoeUserStatusManager.Instance.GetItemSortType(), itemFilterSettings);
+		BriterenSortMain.SetSortSettings((BriterenSortMain.ITEM_SORT_TYPE)GoeUserStatusManager.Instance.GetItemSortType(), itemFilterSettings);
 		this.NowIndex = this.CheckCategoryIndex(this.SelectCategory);
 		this.UpdateScrollBar();
 		base.StartCoroutine(this.ReCreateItemList());
@@ -609,7 +609,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			this.RemoveIcon.transform.parent = ((Component)this.Range).transform;
 			this.RemoveIcon.transform.localScale = Vector3.one;
 			this.RemoveIcon.transform.localPosition = this.CreateIconPosition(0, false);
-			GoeNPCRemoveIcon component = this.RemoveIcon.GetComponent<GoeNPCRemoveIcon>();
+			BriterenNPCRemoveIcon component = this.RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
 			component.SetIconDown(base.gameObject, "SceneTap");
 			component.SetIconClick(base.gameObject, "RemoveClick");
 		}
@@ -642,7 +642,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// The last grid slot sets the lower scroll limit. It includes the padding slots only when
 		// some items fail the filter, because only those items get shifted.
 		int lastPoint = iconCount - 1;
-		if (GoeSortMain.NoCcatchFilterItemID)
+		if (BriterenSortMain.NoCcatchFilterItemID)
 		{
 			lastPoint += notCatchFilterPointOffset;
 		}
@@ -720,7 +720,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	private int CalculationNotCatchFilterPointOffset()
 	{
 		int result = 0;
-		int num = GoeSortMain.CcatchFilterItemIDCount;
+		int num = BriterenSortMain.CcatchFilterItemIDCount;
 		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE)
 		{
 			num++;
@@ -779,7 +779,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		int num = index + pointOffset;
 		// This reads from CaughtFilterItemID, so SetFilterState must have run for every item in
 		// SortItemList before icons are built.
-		if (!GoeSortMain.CaughtFilterItemID[goeItemClass.itemId])
+		if (!BriterenSortMain.CaughtFilterItemID[goeItemClass.itemId])
 		{
 			num += NotCatchFilterPointOffset;
 		}
@@ -822,7 +822,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			component.SetIconDown(base.gameObject, "SceneTap");
 			component.SetIconClick(base.gameObject, "IconClick");
 			component.SetDisableUse(true);
-			if (!GoeSortMain.CaughtFilterItemID[goeItemClass.itemId])
+			if (!BriterenSortMain.CaughtFilterItemID[goeItemClass.itemId])
 			{
 				component.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
 			}
@@ -892,11 +892,11 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	private List<GoeItemClass> SortItemList(List<GoeItemClass> _list)
 	{
 		ArrayList itemFilterSettings = GoeUserStatusManager.Instance.GetItemFilterSettings();
-		GoeSortMain.SetSortSettings((GoeSortMain.ITEM_SORT_TYPE)GoeUserStatusManager.Instance.GetItemSortType(), itemFilterSettings);
-		GoeSortMain.SetSortFunction(GoeSortController.SCENE_TYPE.EQUIP_CHANGE, (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS) ? true : false);
+		BriterenSortMain.SetSortSettings((BriterenSortMain.ITEM_SORT_TYPE)GoeUserStatusManager.Instance.GetItemSortType(), itemFilterSettings);
+		BriterenSortMain.SetSortFunction(GoeSortController.SCENE_TYPE.EQUIP_CHANGE, (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS) ? true : false);
 		for (int i = 0; i < _list.Count; i++)
 		{
-			GoeSortMain.SetFilterState(_list[i]);
+			BriterenSortMain.SetFilterState(_list[i]);
 		}
 		_list.Sort(new Comparison<GoeItemClass>(GoeItemClass.Compare));
 		return _list;

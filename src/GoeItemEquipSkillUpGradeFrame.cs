@@ -7,7 +7,7 @@ public class GoeItemEquipSkillUpGradeFrame : MonoBehaviour
     public UIPanel NamePlatePanel = null;
 
     public  GoeItemEquipSkillUpGrade    SkillUpGrade    =null;
-    public  GoeSkillManager2 SkillManager = null;
+    public  BriterenSkillManager2 SkillManager = null;
 
     public  BoxCollider         PreViewColider     =null;
 

@@ -57,7 +57,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 	// ペット矢印Tween
 	public TweenPosition[] SupporterArrowTween;
 	// 性格表示用スクリプト
-	GoeCharacteristicInfo CharacteristicInfoScr;
+	BriterenCharacteristicInfo CharacteristicInfoScr;
 
 	// アバタ背景
 	public Transform AvatarBG;
@@ -223,16 +223,16 @@ public class GoeItemEquipStatus : MonoBehaviour {
     {
         // Handlers are added on enable and removed on disable so a hidden screen does not rotate
         // models or move the pool panel.
-        GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
     }
 
     private void OnDisable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
     }
 	
 #region ステータスシーン描画
@@ -697,7 +697,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 		}
 
 		// ゲームオブジェクトからGoeCharacteristicInfoスクリプトを取得
-		CharacteristicInfoScr = CharacteristicInfo.GetComponent<GoeCharacteristicInfo>();
+		CharacteristicInfoScr = CharacteristicInfo.GetComponent<BriterenCharacteristicInfo>();
 		// スクリプトの取得に失敗したらGameObjectを消して、returnする
 		if(CharacteristicInfoScr == null){
 			// A prefab without the component is destroyed at once so no stray object stays in the

@@ -7,7 +7,7 @@ using UnityEngine;
 /// 装備強化シーン.
 /// </summary>
 [ExecuteInEditMode()]
-public class GoeItemEquipUpgrade : GoeSceneBase
+public class GoeItemEquipUpgrade : BriterenSceneBase
 {
     public UISprite Mask;
 
@@ -27,7 +27,7 @@ public class GoeItemEquipUpgrade : GoeSceneBase
 
     public GoeItemEquipSkillUpGrade SkillUpGrade;
 
-    public GoeRssGUI GoeRssGui;
+    public BriterenRssGUI GoeRssGui;
 
     public GoeItemEquipChange EquipChange;
 
@@ -67,7 +67,7 @@ public class GoeItemEquipUpgrade : GoeSceneBase
 
     public GoeItemEquipUpGradeActhiveController ActhiveController;
 
-    public GoeSkillManager2 SkillManager;
+    public BriterenSkillManager2 SkillManager;
 
     public UISprite TransMaskSprite;
 
@@ -151,11 +151,11 @@ public class GoeItemEquipUpgrade : GoeSceneBase
 
     public int CurrentEquipWeaponID;
 
-    public GoeAvatar Princess;
+    public BriterenAvatar Princess;
 
-    public GoeAvatar Player;
+    public BriterenAvatar Player;
 
-	public GoeAvatar Pet;
+	public BriterenAvatar Pet;
 
     /// <summary>
     /// 現在のデッキ情報
@@ -186,12 +186,12 @@ public class GoeItemEquipUpgrade : GoeSceneBase
     {
         // Subscribing here and unsubscribing in OnDisable keeps the back button routed only while
         // the screen is enabled.
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
     private void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 
 	/// <summary>
@@ -1804,10 +1804,10 @@ public class GoeItemEquipUpgrade : GoeSceneBase
     {
         // GetComponentsInChildren without arguments returns only active stretch components, so
         // inactive panels are not rotated here.
-        GoeScreenRotationStretch[] stetchs = this.gameObject.GetComponentsInChildren<GoeScreenRotationStretch>();
+        BriterenScreenRotationStretch[] stetchs = this.gameObject.GetComponentsInChildren<BriterenScreenRotationStretch>();
         if ( stetchs != null )
         {
-            foreach ( GoeScreenRotationStretch node in stetchs )
+            foreach ( BriterenScreenRotationStretch node in stetchs )
             {
                 if ( isH )
                 {

@@ -46,16 +46,16 @@ public class GoeItemEquipUpgradeSupporterTicker : MonoBehaviour {
 	
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
 	}
 	
 	public void SetupSupporterTicker()

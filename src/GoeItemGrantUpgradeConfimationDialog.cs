@@ -477,7 +477,7 @@ public class GoeItemGrantUpgradeConfimationDialog : MonoBehaviour {
 		tr.localScale = Vector3.one;
 
 		// まずプレファブから必要なコンポーネントを取ってくる(GetComponent()を使用)
-		GoeHomingSkill HomingSkill = moveObject.GetComponent<GoeHomingSkill>();
+		BriterenHomingSkill HomingSkill = moveObject.GetComponent<BriterenHomingSkill>();
 
 		// プレハブに入っている情報初期化
 		// コンポーネント ホーミングスキル

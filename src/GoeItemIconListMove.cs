@@ -59,17 +59,17 @@ public class GoeItemIconListMove : MonoBehaviour
 	
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-        GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+        BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
     }
     void OnDisable()
     {
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-        GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+        BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
     }
 	
 	#region 表示物作成

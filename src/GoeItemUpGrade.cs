@@ -9,17 +9,17 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 	
 	void OnEnable(){
 		// Subscribed on enable and removed on disable, so a hidden panel takes no touch input.
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 	}
 	
 	void OnDisable(){
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
 	}
 	
 	
@@ -130,7 +130,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 		SelectItemID = id;
 		
 		ArrayList SelectData = GoeUserStatusManager.Instance.GetItemUpGrageFilterSettings();	
-		GoeSortMain.SetSortSettings((GoeSortMain.ITEM_SORT_TYPE)(GoeUserStatusManager.Instance.GetItemUpGradeSortType()), SelectData);
+		BriterenSortMain.SetSortSettings((BriterenSortMain.ITEM_SORT_TYPE)(GoeUserStatusManager.Instance.GetItemUpGradeSortType()), SelectData);
 		
 		SelectItemInfo = GoeUserStatusManager.Instance.GetItemInfo(SelectItemID);
 		NextLevelGage = GoeDataTableManager.Instance.GetIntFromLabel("itemmasters", SelectItemID, "gage_lv"+SelectItemInfo.itemLevel);
@@ -464,7 +464,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 			
 		//! 最後尾の情報を決定
 		int max = count - 1;
-		if(GoeSortMain.NoCcatchFilterItemID == true){
+		if(BriterenSortMain.NoCcatchFilterItemID == true){
 			// When not-owned items are shown, the scroll limit is extended by the same padding
 			// that CreateIconFromIndex adds to their positions.
 			max += NotCatchFilterPointOffset;	
@@ -541,7 +541,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 		
 		
 		//! フィルターからからアイテム未収得と判定されたアイテムの数を取得する
-		int itemCnt = GoeSortMain.CcatchFilterItemIDCount;
+		int itemCnt = BriterenSortMain.CcatchFilterItemIDCount;
 		
 		//! 現在のリストの１行の最大アイテム数から計算する
 		int modYIndex = itemCnt % ListXnum;
@@ -604,7 +604,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 		int BeckoningIndex = index;
 		
 		//! 指定のアイテムが未所持アイテムだったら
-		if(GoeSortMain.CaughtFilterItemID[data.itemId] == false){
+		if(BriterenSortMain.CaughtFilterItemID[data.itemId] == false){
 			//! 描画位置のOffsetを足す
 			BeckoningIndex += NotCatchFilterPointOffset;	
 		}
@@ -643,7 +643,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 			dicItemIcon[index] = Scr;
 			
 			// 未所持アイテムフィルターの色変更処理
-			if(GoeSortMain.CaughtFilterItemID[data.itemId] == false){
+			if(BriterenSortMain.CaughtFilterItemID[data.itemId] == false){
 				// Not-owned entries are dimmed and get no collider, so they cannot be tapped as
 				// material.
 				Scr.SetColor(new Color(0.2f, 0.2f, 0.2f, 1));
@@ -693,20 +693,20 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 	//! アイテムリストをソートする
 	private void SortItemList(List<GoeItemClass> _list){
 		
-		GoeSortMain.SetSortFunction(GoeSortController.SCENE_TYPE.ITEM_UPGRADE, MainCategory == 98 ? true : false);
+		BriterenSortMain.SetSortFunction(GoeSortController.SCENE_TYPE.ITEM_UPGRADE, MainCategory == 98 ? true : false);
 		
 		for(int i = 0; i < _list.Count; i++){
-			GoeSortMain.SetFilterState(_list[i]);
+			BriterenSortMain.SetFilterState(_list[i]);
 		}
 		_list.Sort(GoeItemClass.Compare);
 		
 		//! 次に選択したアイテムを所持している場合とそうでない場合で位置を変更して返す
-		if(GoeSortMain.CaughtFilterItemID.ContainsKey (SelectItemID) == true){
+		if(BriterenSortMain.CaughtFilterItemID.ContainsKey (SelectItemID) == true){
 			for(int i = 0; i < ItemDataList.Count; i++){
 				GoeItemClass data = ItemDataList[i];
 				if(data.itemId == SelectItemID){
 					
-					if(GoeSortMain.CaughtFilterItemID[SelectItemID] == true){
+					if(BriterenSortMain.CaughtFilterItemID[SelectItemID] == true){
 						ItemDataList.Insert(0, data);
 						// Insert shifts the original entry from i to i + 1, so RemoveAt(i + 1)
 						// removes the old copy. This holds as long as the insertion index is at or
@@ -714,7 +714,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 						ItemDataList.RemoveAt(i + 1);
 					}else{
 						//! 所持判定に影響を受けていないアイテムの数を取得
-						int CaughtCount = GoeSortMain.CcatchFilterItemIDCount;
+						int CaughtCount = BriterenSortMain.CcatchFilterItemIDCount;
 						// The selected item goes right after the owned block.
 						// CcatchFilterItemIDCount is used as the index where that block ends.
 						ItemDataList.Insert(CaughtCount, data);
@@ -1004,7 +1004,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 		int gage = SelectItemInfo.itemGage;
 
 		//! 次の強化に必要なゲージがオーバーフローしてないか確認
-		if(GoeSortMain.CaughtFilterItemID.ContainsKey(SelectItemID) == true && GoeSortMain.CaughtFilterItemID[SelectItemID] == true){	
+		if(BriterenSortMain.CaughtFilterItemID.ContainsKey(SelectItemID) == true && BriterenSortMain.CaughtFilterItemID[SelectItemID] == true){	
 			GoeItemClass SameIDData = GetMaterialItemData(SelectItemID);
 			if(SameIDData != null){
 				gage = CheckUseMaterialNum(gage, SameIDData, true);
@@ -1019,8 +1019,8 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 		int index = -1 ;
 		for(int i = 0; i < ItemDataList.Count; i++){
 			GoeItemClass data = ItemDataList[i];
-			if(GoeSortMain.CaughtFilterItemID.ContainsKey(data.itemId) == true
-				&& GoeSortMain.CaughtFilterItemID[data.itemId] == true
+			if(BriterenSortMain.CaughtFilterItemID.ContainsKey(data.itemId) == true
+				&& BriterenSortMain.CaughtFilterItemID[data.itemId] == true
 				&& NextLevelGage - gage >= data.Point 
 				&& SelectItemID != data.itemId){
 				
@@ -1065,8 +1065,8 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 			for(int i = (index - 1); i >= 0; i--){
 				GoeItemClass data = ItemDataList[i];
 
-				if(GoeSortMain.CaughtFilterItemID.ContainsKey(data.itemId) == true 
-					&& GoeSortMain.CaughtFilterItemID[data.itemId] == true
+				if(BriterenSortMain.CaughtFilterItemID.ContainsKey(data.itemId) == true 
+					&& BriterenSortMain.CaughtFilterItemID[data.itemId] == true
 					&& NextLevelGage <= data.Point 
 					&& SelectItemID != data.itemId){
 					//! 消費にすでに選択アイテムの所持数を格納している場合は

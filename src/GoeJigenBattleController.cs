@@ -15,7 +15,7 @@ public class GoeJigenBattleController : GoeLT3BattleController {
             // except for enemies whose pop ID is listed.
             NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(outtargetid);
             if (bc && bc.myAvatar) {
-                GoeAvatarWeakPoint nearwp = bc.myAvatar.GetNearWeakPoint(myTransform.position);
+                BriterenAvatarWeakPoint nearwp = bc.myAvatar.GetNearWeakPoint(myTransform.position);
                 if (nearwp) {
                     bool flag2 = true;
                     if (getPlayerBodyData() != null) {

@@ -11,7 +11,7 @@ public class GoeJointAnchorGimmickBattleController2 : GoeGimmickBattleController
     #region キャッシュ参照する参照
 
     [HideInInspector]
-    public GoeDoubleJointGimmickBattleController2 parentGimmick;
+    public BriterenDoubleJointGimmickBattleController2 parentGimmick;
 
     #endregion
 
@@ -29,7 +29,7 @@ public class GoeJointAnchorGimmickBattleController2 : GoeGimmickBattleController
     /// <summary>
     /// A null parent leaves any existing parent in place.
     /// </summary>
-    public void Init(GoeDoubleJointGimmickBattleController2 parent)
+    public void Init(BriterenDoubleJointGimmickBattleController2 parent)
     {
         if ( parent == null)
         {

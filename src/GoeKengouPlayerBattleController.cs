@@ -182,7 +182,7 @@ public class GoeKengouPlayerBattleController : GoeEvolvedPlayerBattleController 
 		}
 		
 		// バトルデータゲット
-		GoeMagicaPlayerBodyData bdata = body.GetComponent<GoeMagicaPlayerBodyData>();
+		BriterenMagicaPlayerBodyData bdata = body.GetComponent<BriterenMagicaPlayerBodyData>();
 		if (bdata == null) { 
 			return false;
 		}

@@ -70,11 +70,11 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 			// controller.
 			if (parent == null || parent.myGameObject == null || parent.myTransform == null) return false;
 			if (string.IsNullOrEmpty(m_PrefabName)) return false;
-			UnityEngine.Object assetBundleObject = GoePatchManager.Instance.GetAssetBundleObject(parent.myGameObject,
+			UnityEngine.Object assetBundleObject = BriterenPatchManager.Instance.GetAssetBundleObject(parent.myGameObject,
 																								 m_PrefabName);
 			GameObject prefab = assetBundleObject as GameObject;
 			if (prefab == null) return false;
-			GameObject go = GoeObjectPoolManager.Instance.CreatePooled(parent.myGameObject,
+			GameObject go = BriterenObjectPoolManager.Instance.CreatePooled(parent.myGameObject,
 																	   prefab,
 																	   parent.myTransform.position, 
 																	   Quaternion.identity);
@@ -345,11 +345,11 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		base.StopSkill(skillName);
 		for (int i = 0; i < m_LittleCharacters.Count; i++) {
 			if (m_LittleCharacters[i] == null || m_LittleCharacters[i].MyBattleController == null) continue;
-			GoePlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as BriterenPlayerBattleController2;
 			if (bc == null) continue;
 			bc.StopSkill(skillName);
 			if (skillName.StartsWith("ShotPose")) {
-				GoeAvatar avatar = bc.GetAvatar();
+				BriterenAvatar avatar = bc.GetAvatar();
 				if (avatar != null) {
 					avatar.StopSkillAnimation("jump", false);
 				}
@@ -400,10 +400,10 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 	public override void StartBodyScalingIn(NorvaLix.PowerUpType powtype, bool instant)
 	{
 		if (!IsRunning()) return;
-		List<GoePlayerBattleController2> targets = new List<GoePlayerBattleController2>();
+		List<BriterenPlayerBattleController2> targets = new List<BriterenPlayerBattleController2>();
 		for (int i = 0; i < m_LittleCharacters.Count; i++) {
 			if (m_LittleCharacters[i].MyBattleController == null) continue;
-			GoePlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as BriterenPlayerBattleController2;
 			if (bc == null) continue;
 			// Companions that already hold a power-up are skipped, so one pickup never stacks on
 			// the same companion.
@@ -429,7 +429,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 	{
 		for (int i = 0; i < m_LittleCharacters.Count; i++) {
 			if (m_LittleCharacters[i].MyBattleController == null) continue;
-			GoePlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as BriterenPlayerBattleController2;
 			if (bc == null) continue;
 			if (!bc.CheckPowerUpSweets()) continue;
 			bc.StartBodyScalingOut(instant);
@@ -646,7 +646,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		for (int i = 0; i < m_LittleCharacters.Count; i++) {
 			if (m_LittleCharacters[i] == null) continue;
 			if (m_LittleCharacters[i].MyBattleController == null) continue;
-			GoePlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as BriterenPlayerBattleController2;
 			if (bc == null) continue;
 			switch (useSkillType) {
 			case LittleCharacterUseSkillType.ForwardStep:
@@ -718,12 +718,12 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		if (bc != null) {
 			string skillAssetName = string.Empty;
 			if (isTapSkill) {
-				GoeAvatar avatar = bc.GetAvatar();
+				BriterenAvatar avatar = bc.GetAvatar();
 				if (avatar != null) {
 					skillAssetName = avatar.GetTapSkillAssetName(useSkillIndex);
 				}
 				if (string.IsNullOrEmpty(skillAssetName)) {
-					GoePlayerBattleController2 bc2 = bc as GoePlayerBattleController2;
+					BriterenPlayerBattleController2 bc2 = bc as BriterenPlayerBattleController2;
 					// The fallback name arrays are used only when the index is within bounds, so
 					// an index of -1 yields no skill and null is returned.
 					if (bc2 != null && bc2.tapSkillNames != null && 0 <= useSkillIndex && useSkillIndex < bc2.tapSkillNames.Length) {
@@ -731,7 +731,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 					}
 				}
 			} else {
-				GoeAvatar avatar = bc.GetAvatar();
+				BriterenAvatar avatar = bc.GetAvatar();
 				if (avatar != null) {
 					skillAssetName = avatar.GetNormalSkillAssetName(useSkillIndex, CheckRightDirection());
 				}
@@ -758,7 +758,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 	{
 		GoeSkill2 skill = null;
 		if (bc != null) {
-			GoeSkillManager2 sm = bc.GetSkillManager();
+			BriterenSkillManager2 sm = bc.GetSkillManager();
 			if (sm != null) {
 				GameObject go = sm.ExecMainAssetPoolSkill(bc.GetTopOwnerID(),
 														  bc.GetID(),
@@ -776,7 +776,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		return skill;
 	}
 	
-	public IEnumerator WaitForSeconds(GoeSkillManager2 skillManager, float seconds) {
+	public IEnumerator WaitForSeconds(BriterenSkillManager2 skillManager, float seconds) {
 		// A zero or negative duration ends at once without yielding. While the skill manager is in
 		// hit stop, or is null, time does not count down.
 		while (seconds > 0f) {
@@ -795,7 +795,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		NorvaLixResume.Instance.SetInt(key + "revival_count", m_ReviveController.CurrentRevivalCount);
 		for (int i = 0; i < m_LittleCharacters.Count; i++) {
 			if (m_LittleCharacters[i] != null && m_LittleCharacters[i].MyBattleController != null) {
-				GoePlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as GoePlayerBattleController2;
+				BriterenPlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as BriterenPlayerBattleController2;
 				if (bc != null) {
 					NorvaLixResume.Instance.SetBool(key + "power_up" + i, bc.CheckPowerUpSweets());
 				}
@@ -810,7 +810,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		m_ReviveController.CurrentRevivalCount = NorvaLixResume.Instance.GetInt(key + "revival_count");
 		for (int i = 0; i < m_LittleCharacters.Count; i++) {
 			if (m_LittleCharacters[i] != null && m_LittleCharacters[i].MyBattleController != null) {
-				GoePlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as GoePlayerBattleController2;
+				BriterenPlayerBattleController2 bc = m_LittleCharacters[i].MyBattleController as BriterenPlayerBattleController2;
 				if (bc != null && NorvaLixResume.Instance.GetBool(key + "power_up" + i)) {
 					// Restored power-ups are applied instantly with the Recovery type, and not
 					// through the random pick.
@@ -839,7 +839,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		if (myAvatar != null) {
 			GoeAvatarBody ab = myAvatar.GetAvatarBody();
 			if (ab != null) {
-				GoeMagicaPlayerBodyData playerBodyData = ab.GetComponent<GoeMagicaPlayerBodyData>();
+				BriterenMagicaPlayerBodyData playerBodyData = ab.GetComponent<BriterenMagicaPlayerBodyData>();
 				if (playerBodyData != null) {
 					if (IsPlayer()) {
 						m_CharacterAtkRate = playerBodyData.GetFloatData((int)PlayerBodyDataIndex.CharacterAtkRateForPlayer);

@@ -71,7 +71,7 @@ public class GoeKingdomHeroesEnemyBattleController : GoeEnemyBattleController2
             GoeAvatarBody avatar = myAvatar.GetAvatarBody();
             if (avatar != null)
             {
-                GoeMagicaPlayerBodyData body = avatar.GetComponent<GoeMagicaPlayerBodyData>();
+                BriterenMagicaPlayerBodyData body = avatar.GetComponent<BriterenMagicaPlayerBodyData>();
                 if (body != null)
                 {
                     m_CharacterAtkRate = body.GetFloatData((int)PlayerBodyDataIndex.CharacterAtkRateForFriend);
@@ -528,7 +528,7 @@ public class GoeKingdomHeroesEnemyBattleController : GoeEnemyBattleController2
         GoeSkill2 skill = null;
         if (bc != null)
         {
-            GoeSkillManager2 skillManager = bc.GetSkillManager();
+            BriterenSkillManager2 skillManager = bc.GetSkillManager();
             if (skillManager != null)
             {
                 // The attack always uses the hero's attack power times the character rate, even
@@ -550,7 +550,7 @@ public class GoeKingdomHeroesEnemyBattleController : GoeEnemyBattleController2
     /// 指定した秒数を待つ
     ///     ヒットストップを考慮する
     /// </summary>
-    public System.Collections.IEnumerator WaitForSeconds(GoeSkillManager2 skillManager, float seconds)
+    public System.Collections.IEnumerator WaitForSeconds(BriterenSkillManager2 skillManager, float seconds)
     {
         // Time does not pass during hit stop. With a null manager, time never passes and the loop
         // never ends.

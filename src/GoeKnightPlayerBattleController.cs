@@ -93,7 +93,7 @@ public class GoeKnightPlayerBattleController : GoeEvolvedPlayerBattleController
 
 		if( enemySeartchBoxs != null && index < enemySeartchBoxs.Length && index >= 0 )
 		{
-			GoeEnemySearchBox es = enemySeartchBoxs[index];
+			BriterenEnemySearchBox es = enemySeartchBoxs[index];
 
 			if( es )
 			{

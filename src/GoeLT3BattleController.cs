@@ -2,17 +2,17 @@ using System.Collections;
 using UnityEngine;
 
 [AddComponentMenu("CalveFen/Battle/Player/LT3BattleController")]
-public class GoeLT3BattleController : GoePlayerBattleController2 {
-    private GoeMagicaPlayerBodyData playrBodyData = null;
+public class GoeLT3BattleController : BriterenPlayerBattleController2 {
+    private BriterenMagicaPlayerBodyData playrBodyData = null;
     private bool playerBodyDataFlag = false;
 
     /// <summary>
     /// Cached after the first call, even when the lookup returns null.
     /// </summary>
-    protected GoeMagicaPlayerBodyData getPlayerBodyData() {
+    protected BriterenMagicaPlayerBodyData getPlayerBodyData() {
         if (!playerBodyDataFlag) {
             playerBodyDataFlag = true;
-            playrBodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+            playrBodyData = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
         }
         return playrBodyData;
     }

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 [AddComponentMenu("CalveFen/Battle/Player/PC5017BattleController")]
-public class GoeLingYaoPlayerBattleController : GoeHagarenBattleController {
+public class GoeLingYaoPlayerBattleController : BriterenHagarenBattleController {
 
     private bool isRunUltShield = false;
 

@@ -34,7 +34,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 		BroadcastMessage ("ChangeScreenRotationStretch", SendMessageOptions.DontRequireReceiver);
 
 		//シーン再生成、再初期化
-		foreach (GoeListItemFrame glif in listFrame) {
+		foreach (BriterenListItemFrame glif in listFrame) {
 			// Icons are recycled before the frames are destroyed, so the pooled icons are not lost
 			// with their parents.
 			glif.RecycleItemIcon();
@@ -429,7 +429,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			go.transform.localRotation = Quaternion.identity;
 			go.transform.localScale = Vector3.one;
 			listObjectFrame.Add (go);
-			GoeListItemFrame frameControl = go.GetComponent<GoeListItemFrame> ();
+			BriterenListItemFrame frameControl = go.GetComponent<BriterenListItemFrame> ();
 
 			frameControl.TopObject = gameObject;
 			frameControl.ListItemCollection = this;
@@ -628,7 +628,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 		if (index >= listFrame.Count || index < 0) {
 			return;
 		}
-		GoeListItemFrame gli = listFrame [index];
+		BriterenListItemFrame gli = listFrame [index];
 		// 今と同じなら処理を飛ばす
 		if (gli.gameObject.active == flag) {
 			return;
@@ -677,7 +677,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 	public void AllRecycleItemIcon ()
 	{
 		for (int i = 0; i < listFrame.Count; i++) {
-			GoeListItemFrame frame = listFrame [i];
+			BriterenListItemFrame frame = listFrame [i];
 			frame.RecycleItemIcon ();
 		}
 	}

@@ -1,27 +1,27 @@
 using System.Collections;
 using UnityEngine;
 
-public class GoeListItemCollectionListControl : GoeListItemCollectionParamater {
+public class GoeListItemCollectionListControl : BriterenListItemCollectionParamater {
 
 	void OnEnable()
 	{
 		// イベント処理用変数初期化
-		GoeInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += this.inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += this.inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += this.inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += this.inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
 		// BackButtonイベント処理追加
-		GoeInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
     }
 
     void OnDisable()
     {
-		GoeInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= this.inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= this.inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= this.inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= this.inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
 		// BackButtonイベント処理解除
-		GoeInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
 	}
 	
 	
@@ -42,7 +42,7 @@ public class GoeListItemCollectionListControl : GoeListItemCollectionParamater {
 		if (index >= listFrame.Count || index < 0) {
 			return;
 		}
-		GoeListItemFrame gli = listFrame [index];
+		BriterenListItemFrame gli = listFrame [index];
 		// 今と同じなら処理を飛ばす
 		if (gli.gameObject.active == flag) {
 			return;
@@ -109,7 +109,7 @@ public class GoeListItemCollectionListControl : GoeListItemCollectionParamater {
 		if (index >= listFrame.Count || index < 0) {
 			return;
 		}
-		GoeListItemFrame gli = listFrame [index];
+		BriterenListItemFrame gli = listFrame [index];
 		gli.CreateItemIconStart();
 	}
 
@@ -265,7 +265,7 @@ public class GoeListItemCollectionListControl : GoeListItemCollectionParamater {
 				MoveType = MOVETYPE.H;
 			} else {
 				MoveType = MOVETYPE.V;
-				foreach (GoeListItemFrame gilf in listFrame) {
+				foreach (BriterenListItemFrame gilf in listFrame) {
 					gilf.UpdateCheckRange (true);
 				}
 				nowListFrame = listFrame [NowIndex];

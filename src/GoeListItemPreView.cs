@@ -51,7 +51,7 @@ public class GoeListItemPreView : MonoBehaviour
 	public	TweenPosition				tweenPreview;
 	public	TweenPosition				tweenPreviewBackButton;
 	private	float						rotAnglePlayer;
-    private	GoeAvatar					Ava{ get; set; }
+    private	BriterenAvatar					Ava{ get; set; }
     private int							Job { get; set; }
 
 	public	GameObject					BG;
@@ -104,9 +104,9 @@ public class GoeListItemPreView : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
 
-        GoeInputManager.inputBackButtonEvent += TapBackButton;
+        BriterenInputManager.inputBackButtonEvent += TapBackButton;
     }
 
     /// <summary>
@@ -114,8 +114,8 @@ public class GoeListItemPreView : MonoBehaviour
     /// </summary>
     void OnDisable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-        GoeInputManager.inputBackButtonEvent -= TapBackButton;
+        BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 
 		// Avatars are removed on disable as well, so a model does not outlive the screen.
 		DeleteAvatar();
@@ -151,7 +151,7 @@ public class GoeListItemPreView : MonoBehaviour
 
 		// A running skill preview is destroyed and rebuilt, so the prefab that matches the new
 		// GUIType is used.
-		if(CollectionItemSrc.NowProgress == GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW
+		if(CollectionItemSrc.NowProgress == BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW
 		&& ObjectSkillPreview != null)
 		{
 			srcSkillPrevie.DestroySkillPreview();
@@ -363,7 +363,7 @@ public class GoeListItemPreView : MonoBehaviour
 
 		// If the screen is reopened while still in skill preview state, the demonstration starts
 		// again.
-		if(CollectionItemSrc.NowProgress == GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW)
+		if(CollectionItemSrc.NowProgress == BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW)
 		{
 			TapSkillPreview();
 		}
@@ -420,7 +420,7 @@ public class GoeListItemPreView : MonoBehaviour
 	void TapScreenMask()
     {
         // In skill preview, a background tap pauses the demo. It does not close the screen.
-        if (CollectionItemSrc.NowProgress != GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW)
+        if (CollectionItemSrc.NowProgress != BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW)
         {
 			if(ObjectSkillPreview != null)
 			{
@@ -447,7 +447,7 @@ public class GoeListItemPreView : MonoBehaviour
 
         // Back only works in item preview state, so the hardware back key does nothing during a
         // skill demo.
-        if (CollectionItemSrc.NowProgress != GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW)
+        if (CollectionItemSrc.NowProgress != BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW)
         {
             return;
         }
@@ -542,7 +542,7 @@ public class GoeListItemPreView : MonoBehaviour
 
 		this.ObjectSkillPreview = go;
 
-        CollectionItemSrc.NowProgress = GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW;
+        CollectionItemSrc.NowProgress = BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW;
 	}
 
 
@@ -555,7 +555,7 @@ public class GoeListItemPreView : MonoBehaviour
 
 		this.ObjectSkillPreview = null;
 
-		CollectionItemSrc.NowProgress = GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW;
+		CollectionItemSrc.NowProgress = BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW;
 	}
 
 
@@ -1171,7 +1171,7 @@ public class GoeListItemPreView : MonoBehaviour
 	/// </summary>
 	/// <param name="ava">装備</param>
 	/// <param name="position">位置</param>
-	private void AvatarSetting(GoeAvatar ava, Vector3 position, bool isWeapon)
+	private void AvatarSetting(BriterenAvatar ava, Vector3 position, bool isWeapon)
 	{
 		float	scale = 1;
 		Vector3	strengthViewOffsetPos = Vector3.zero;

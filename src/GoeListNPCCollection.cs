@@ -507,13 +507,13 @@ public class GoeListNPCCollection : MonoBehaviour {
 	/// flick events.
 	/// </summary>
 	void OnEnable () {
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent 		+= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent 		+= inputTouchFlickEvent;
 	}
 	
 	void OnDisable () {
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent 		-= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent 		-= inputTouchFlickEvent;
 	}
 
 	void OnDestroy ()

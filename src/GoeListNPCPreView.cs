@@ -19,8 +19,8 @@ public class GoeListNPCPreView : MonoBehaviour {
 	void OnEnable() {
 		// Registered on enable and removed on disable so a hidden view never rotates a model or
 		// reacts to back input.
-		GoeInputManager.inputTouchMoveDeltaEvent	+= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputBackButtonEvent		+= TapBackButton;
+		BriterenInputManager.inputTouchMoveDeltaEvent	+= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputBackButtonEvent		+= TapBackButton;
 	}
 
 	//----------------------------------
@@ -30,8 +30,8 @@ public class GoeListNPCPreView : MonoBehaviour {
 	/// </summary>
 	//----------------------------------
 	void OnDisable() {
-		GoeInputManager.inputTouchMoveDeltaEvent	-= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputBackButtonEvent		-= TapBackButton;
+		BriterenInputManager.inputTouchMoveDeltaEvent	-= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputBackButtonEvent		-= TapBackButton;
 
 		// The avatar is destroyed whenever the view is disabled, so every open must rebuild it
 		// through SettingNpcPreview.
@@ -542,7 +542,7 @@ public class GoeListNPCPreView : MonoBehaviour {
 
 	//引き継ぎ情報などを残す場合はメンバ変数として、情報を保持する
 	float		rotAnglePlayer;					//(ローカル)モデルの回転角度.
-	GoeAvatar		Ava { get; set; }					//!< アバター情報.
+	BriterenAvatar		Ava { get; set; }					//!< アバター情報.
 	int			Job { get; set; }					//!< ジョブ情報.
 	bool		ModelRotationFlag { get; set; }		//!< スワイプきた時にモデルをぐるぐる回すために用意.
 	public GameObject maskObject;

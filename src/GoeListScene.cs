@@ -56,15 +56,15 @@ public class GoeListScene : GoeOtherBase {
 	// メソッド定義
 	//============
 	void OnEnable() {
-		GoeInputManager.inputTouchUpEvent		+= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent	+= inputTouchCancelEvent;
-		GoeInputManager.inputBackButtonEvent	+= inputBackButtonEvent;
+		BriterenInputManager.inputTouchUpEvent		+= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent	+= inputTouchCancelEvent;
+		BriterenInputManager.inputBackButtonEvent	+= inputBackButtonEvent;
 	}
 	
 	void OnDisable() {
-		GoeInputManager.inputTouchUpEvent		-= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent	-= inputTouchCancelEvent;
-		GoeInputManager.inputBackButtonEvent	-= inputBackButtonEvent;
+		BriterenInputManager.inputTouchUpEvent		-= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent	-= inputTouchCancelEvent;
+		BriterenInputManager.inputBackButtonEvent	-= inputBackButtonEvent;
 	}
 
 	void Awake() {
@@ -459,7 +459,7 @@ public class GoeListScene : GoeOtherBase {
 		
 		// A paused item list passes back to its item preview instead of leaving the list.
 		if( ( int )ListScene == ( int )LISTSCENE.ITEM && ItemScr.IsStop == true ) {
-			if( ItemScr.NowProgress == GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW &&
+			if( ItemScr.NowProgress == BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW &&
 			    ItemScr.GetItemPreViewScr() != null ){
 				ItemScr.GetItemPreViewScr().TapBackButton();
 			}
@@ -517,9 +517,9 @@ public class GoeListScene : GoeOtherBase {
 	public void UpdateRotation(bool isH) {
 		// Applies the given orientation to every stretch component under this object, active or
 		// not as GetComponentsInChildren allows.
-		GoeScreenRotationStretch[] nowRotations = gameObject.GetComponentsInChildren<GoeScreenRotationStretch>();
+		BriterenScreenRotationStretch[] nowRotations = gameObject.GetComponentsInChildren<BriterenScreenRotationStretch>();
 		if( nowRotations != null ){
-			foreach( GoeScreenRotationStretch nowRotation in nowRotations ){
+			foreach( BriterenScreenRotationStretch nowRotation in nowRotations ){
 				if( isH == true ){
 					nowRotation.ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT.HORIZONTAL);
 				} else {

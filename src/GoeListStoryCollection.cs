@@ -70,14 +70,14 @@ public class GoeListStoryCollection : MonoBehaviour
     /// </summary>
     void OnEnable()
     {		//イベント登録
-        GoeInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
     }
 
     void OnDisable()
     {		//イベント削除
-        GoeInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
     }
 
     /// <summary>

@@ -817,9 +817,9 @@ public class GoeLoginBonus : MonoBehaviour {
 
 	public void UpdateRotation(bool isH)
 	{
-		GoeScreenRotationStretch[] stretch = this.gameObject.GetComponentsInChildren<GoeScreenRotationStretch>();
+		BriterenScreenRotationStretch[] stretch = this.gameObject.GetComponentsInChildren<BriterenScreenRotationStretch>();
 		if (stretch != null) {
-			foreach (GoeScreenRotationStretch aStretch in stretch) {
+			foreach (BriterenScreenRotationStretch aStretch in stretch) {
 				if (isH == true) {
 					aStretch.ChangeScreenRotationStretch( GoeSceneManager.SCREEN_ACPECT.HORIZONTAL );
 				}

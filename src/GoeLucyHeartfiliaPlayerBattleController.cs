@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Summons one star spirit per attack: Aquarius when its weapon is equipped, otherwise Sagittarius
 /// or Taurus at even odds, and shows the matching key renderer.
 /// </summary>
-public class GoeLucyHeartfiliaPlayerBattleController : GoeFairyTailPlayerBattleController
+public class GoeLucyHeartfiliaPlayerBattleController : BriterenFairyTailPlayerBattleController
 {
     [Header("GoeLucyHeartfiliaPlayerBattleController")]
     [SerializeField] private int m_AquariusWeaponItemId;
@@ -127,7 +127,7 @@ public class GoeLucyHeartfiliaPlayerBattleController : GoeFairyTailPlayerBattleC
     {
         if (null != myAvatar)
         {
-            GoeAvatarRequest avatarRequest = myAvatar.GetNowEquip();
+            BriterenAvatarRequest avatarRequest = myAvatar.GetNowEquip();
             if ((null != avatarRequest) && (null != avatarRequest.equipSkinRenderers) && (0 < avatarRequest.equipSkinRenderers.Count))
             {
                 // Each key renderer is read only if the list is long enough; for example, with 3
@@ -252,7 +252,7 @@ public class GoeLucyHeartfiliaPlayerBattleController : GoeFairyTailPlayerBattleC
     {
         if (null != this.myGameObject)
         {
-            GameObject gobj = GoePatchManager.Instance.GetAssetBundleObject(this.myGameObject, GetStarSpiritAssetName(starSpiritIndex)) as GameObject;
+            GameObject gobj = BriterenPatchManager.Instance.GetAssetBundleObject(this.myGameObject, GetStarSpiritAssetName(starSpiritIndex)) as GameObject;
             if (null != gobj)
             {
                 Quaternion rotation = Quaternion.identity;
@@ -276,13 +276,13 @@ public class GoeLucyHeartfiliaPlayerBattleController : GoeFairyTailPlayerBattleC
 
                 // The offset follows the model scale; for example, an offset z of 2 at model scale
                 // 1.5 places the spirit 3 units out.
-                gobj = GoeObjectPoolManager.Instance.CreatePooled(this.myGameObject, gobj, position + (offsetPosition * modelScale), rotation);
+                gobj = BriterenObjectPoolManager.Instance.CreatePooled(this.myGameObject, gobj, position + (offsetPosition * modelScale), rotation);
                 if (null != gobj)
                 {
                     GoeExBulletBattleController starBattleController = gobj.GetComponent<GoeExBulletBattleController>();
                     if (null != starBattleController)
                     {
-                        GoeSkillManager2 starSkillManager = starBattleController.GetSkillManager();
+                        BriterenSkillManager2 starSkillManager = starBattleController.GetSkillManager();
                         if (null != starSkillManager)
                         {
                             // Hits made by the spirit are credited to this summoner.

@@ -13,10 +13,10 @@ public class GoeMVPStageInfoBase : MonoBehaviour {
     // ==============================
 
     public GoeMVPStageInfo	StageInfo;
-    public GoeWindowBase	InfoWindowBase;
+    public BriterenWindowBase	InfoWindowBase;
     public TweenPosition	tPostiosion;
 
-    public GoeStageSelect StageSelect;
+    public BriterenStageSelect StageSelect;
     public UITable RankingTable;
     public GoeRangeSpecification RankingRange;
     public UIScrollBar RankingBar;

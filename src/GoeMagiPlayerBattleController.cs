@@ -1,6 +1,6 @@
 using System.Collections;
 
-public class GoeMagiPlayerBattleController : GoePlayerBattleController2
+public class GoeMagiPlayerBattleController : BriterenPlayerBattleController2
 {
     protected GoeSpecialWeaponData SpecialWeaponData { get; private set; }
 
@@ -80,16 +80,16 @@ public class GoeMagiPlayerBattleController : GoePlayerBattleController2
         }
     }
 
-    public override GoeNpcBuff GetSpecialBuffAbility()
+    public override BriterenNpcBuff GetSpecialBuffAbility()
     {
         // On a MagiYorishiro stage the special buff is always the suicide attack buff, with value
         // 0, for this job.
         if (NorvaLixManager.Instance != null)
         {
-            GoeWaveStage waveStageScr = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage waveStageScr = NorvaLixManager.Instance.GetWaveStageScr();
             if (waveStageScr != null && waveStageScr.battleStageType == NorvaLix.BattleStageType.MagiYorishiro)
             {
-                return new GoeNpcBuff(GoeNpcBuff.Types.SuicideAttackMagiToYorishiro, 0, GetJob(), true);
+                return new BriterenNpcBuff(BriterenNpcBuff.Types.SuicideAttackMagiToYorishiro, 0, GetJob(), true);
             }
         }
         return base.GetSpecialBuffAbility();

@@ -136,7 +136,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 	
 	// 魔女ステージ能力テロップタイプ
 	[HeaderAttribute("魔女ステージ能力テロップタイプ")]
-	public GoeNpcBuff.Types majoStageTelopType;
+	public BriterenNpcBuff.Types majoStageTelopType;
 	
 	// 特殊武器フラグ
 	[HeaderAttribute("特殊武器フラグ")]	
@@ -144,7 +144,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 	public bool enableSpecialWeapon = false;
 	
 	// リーチ判別モード（ゲームパッド操作）
-	public GoePlayerBattleController2.ItemCheckMode itemCheckMode = GoePlayerBattleController2.ItemCheckMode.Line;
+	public BriterenPlayerBattleController2.ItemCheckMode itemCheckMode = BriterenPlayerBattleController2.ItemCheckMode.Line;
 	public float itemHitRadius = 2.0f;
 	
 	// メッシュ読み込みフラグ
@@ -207,7 +207,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 
 	// まじ技の設定リスト
 	[SerializeField]
-	private List<GoeMagicaSkillPreviewData> magicaSkillPreviewDatas = new List<GoeMagicaSkillPreviewData>();
+	private List<BriterenMagicaSkillPreviewData> magicaSkillPreviewDatas = new List<BriterenMagicaSkillPreviewData>();
 
 	protected override void getAssetBundleNames( ArrayList abnames )
 	{
@@ -286,7 +286,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 		myAvatar.modelOffsetX = Mathf.Min(nowOffsetX / Mathf.Max(myTransform.localScale.z, 0.01f), 30.0f);
 		
 		// 一撃法以外ならアイテムヒットチェック
-		if (this.Is2ndAttackMode() && itemCheckMode != GoePlayerBattleController2.ItemCheckMode.None) {
+		if (this.Is2ndAttackMode() && itemCheckMode != BriterenPlayerBattleController2.ItemCheckMode.None) {
 			updateItemHit(itemCheckMode, itemHitRadius, ref oldPos);
 		}
 		
@@ -431,7 +431,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 		// absent.
 		if (magicaPlayrBodyData == null && magicaPlayerBodyDataFlag == false) {
 			magicaPlayerBodyDataFlag = true;
-			magicaPlayrBodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+			magicaPlayrBodyData = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
 		}
 
 		yield break;
@@ -444,7 +444,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 		
 		if (magicaPlayrBodyData == null && magicaPlayerBodyDataFlag == false) {
 			magicaPlayerBodyDataFlag = true;
-			magicaPlayrBodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+			magicaPlayrBodyData = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
 		}
 	}
 	
@@ -1533,8 +1533,8 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 			scale = mySkillManager.GetSkillScale();
 		}
 		
-		GameObject myObject = GoePatchManager.Instance.GetAssetBundleObject (myGameObject, assetName) as GameObject;
-		GameObject bullet = GoeObjectPoolManager.Instance.CreatePooled (myGameObject, myObject, pos, rot);
+		GameObject myObject = BriterenPatchManager.Instance.GetAssetBundleObject (myGameObject, assetName) as GameObject;
+		GameObject bullet = BriterenObjectPoolManager.Instance.CreatePooled (myGameObject, myObject, pos, rot);
 		
 		if (bullet) {
 			NorvaLixController2 bcon = bullet.GetComponent<NorvaLixController2> ();
@@ -1581,14 +1581,14 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 				return null;
 			}
 			
-			GoeAvatar av = bc.GetAvatar ();
+			BriterenAvatar av = bc.GetAvatar ();
 			if (av) {
-				List<GoeAvatarWeakPoint> weakList = av.GetWeakPointList ();
+				List<BriterenAvatarWeakPoint> weakList = av.GetWeakPointList ();
 				if (weakList != null && weakList.Count > 0) {
 					// A random weak point is chosen each call; a null entry falls back to the
 					// avatar's target.
 					int r = UnityEngine.Random.Range(0, weakList.Count);
-					GoeAvatarWeakPoint wp = (GoeAvatarWeakPoint)weakList [r];
+					BriterenAvatarWeakPoint wp = (BriterenAvatarWeakPoint)weakList [r];
 					
 					if (wp != null) {
 						bombTarget = wp.myTransform;
@@ -1630,9 +1630,9 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 	}
 	
 	// 敵に状態変更ステータスを付与
-	public override GoeNpcBuff GetSpecialBuffAbility(){
-		if( majoStageTelopType != default(GoeNpcBuff.Types) && CheckMajoStageSpecialBuffTelop() ) {
-			return new GoeNpcBuff(majoStageTelopType, 0) { JobID = GetJob(), charaNpcFlag = true };
+	public override BriterenNpcBuff GetSpecialBuffAbility(){
+		if( majoStageTelopType != default(BriterenNpcBuff.Types) && CheckMajoStageSpecialBuffTelop() ) {
+			return new BriterenNpcBuff(majoStageTelopType, 0) { JobID = GetJob(), charaNpcFlag = true };
 		}
 		return null;
 	}
@@ -1671,7 +1671,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 		I_BlockDamage = 10,
 		I_BlockBadStatus = 11,
 	}
-	protected GoeMagicaPlayerBodyData magicaPlayrBodyData = null;
+	protected BriterenMagicaPlayerBodyData magicaPlayrBodyData = null;
 	private bool magicaPlayerBodyDataFlag = false;
 	
 	// 指定の特殊装備をしているか

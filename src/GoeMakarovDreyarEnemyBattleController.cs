@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class GoeMakarovDreyarEnemyBattleController : GoeFairyTailEnemyBattleController
+public class GoeMakarovDreyarEnemyBattleController : BriterenFairyTailEnemyBattleController
 {
     public override void LateRecovery(string key)
     {

@@ -19,7 +19,7 @@ public class GoeMaxLevelUpConfirmationDialog : MonoBehaviour {
 		PLAYER_LV,
 		NEED_COIN,
 	}
-	public GoeNPCUpgradeFrame NPCUpgradeFrame;
+	public BriterenNPCUpgradeFrame NPCUpgradeFrame;
 	
 	//コスト軽減表示用
 	public GoeCostOffPopUp CostOffPopUp;

@@ -53,7 +53,7 @@ public class GoeMechanicEVPlayerBattleController: GoeEvolvedPlayerBattleControll
 			return;
 		}
 
-		GoeMagicaPlayerBodyData		magicaBodyData	= body.GetComponent<GoeMagicaPlayerBodyData>();
+		BriterenMagicaPlayerBodyData		magicaBodyData	= body.GetComponent<BriterenMagicaPlayerBodyData>();
 
 		if( magicaBodyData == null )
 		{
@@ -191,7 +191,7 @@ public class GoeMechanicEVPlayerBattleController: GoeEvolvedPlayerBattleControll
 
 		// Forwards the scaling to the player that owns this transform, as instant, skipping itself
 		// to avoid recursion.
-		GoePlayerBattleController2	playerBC	= GetTransformOwnerPlayerBattleController();
+		BriterenPlayerBattleController2	playerBC	= GetTransformOwnerPlayerBattleController();
 		if(playerBC != null && playerBC != this )
 		{
 			playerBC.StartBodyScalingIn(powtype, true);
@@ -261,7 +261,7 @@ public class GoeMechanicEVPlayerBattleController: GoeEvolvedPlayerBattleControll
 
 	#endregion
 
-	#region implemented abstract members of GoePlayerBattleController2
+	#region implemented abstract members of BriterenPlayerBattleController2
 
 	/// <returns>The revive controller.</returns>
 	public override GoeReviveController GetReviveController()

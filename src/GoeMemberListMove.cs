@@ -32,12 +32,12 @@ public class GoeMemberListMove : MonoBehaviour
 	private int ListMoveStartCount		= 3;
 
 	private List<GameObject>						NPCMenuObjectList	= new List<GameObject>();
-	private List<GoeNPCUpgradeEquipMenu>			NPCMenuScriptList	= new List<GoeNPCUpgradeEquipMenu>();
+	private List<BriterenNPCUpgradeEquipMenu>			NPCMenuScriptList	= new List<BriterenNPCUpgradeEquipMenu>();
 	/// <summary>
 	/// Maps list index to its live menu; an index present here already has an object, so it is
 	/// never built twice.
 	/// </summary>
-	private Dictionary<int, GoeNPCUpgradeEquipMenu>	dicNPCMenu			= new Dictionary<int, GoeNPCUpgradeEquipMenu>();
+	private Dictionary<int, BriterenNPCUpgradeEquipMenu>	dicNPCMenu			= new Dictionary<int, BriterenNPCUpgradeEquipMenu>();
 
 	public void	InitList()
 	{
@@ -225,7 +225,7 @@ public class GoeMemberListMove : MonoBehaviour
 			NPCMenuObj.transform.localScale		= Vector3.one;
 			NPCMenuObj.transform.localPosition	= CreateMenuPosition(_index);
 
-			GoeNPCUpgradeEquipMenu	NPCMenuScript = NPCMenuObj.GetComponent<GoeNPCUpgradeEquipMenu>();
+			BriterenNPCUpgradeEquipMenu	NPCMenuScript = NPCMenuObj.GetComponent<BriterenNPCUpgradeEquipMenu>();
 			NPCMenuScript.SettingIconList(this, sortP, false);
 			NPCMenuScript.PanelContents.draggablePanel = MemberPlusOne.DraggablePanel;
 			
@@ -283,7 +283,7 @@ public class GoeMemberListMove : MonoBehaviour
 			return;
 		}
 
-		GoeNPCUpgradeEquipMenu	script		= dicNPCMenu[_index];
+		BriterenNPCUpgradeEquipMenu	script		= dicNPCMenu[_index];
 
 		NPCMenuScriptList.Remove(script);
 		NPCMenuObjectList.Remove(script.gameObject);

@@ -45,14 +45,14 @@ public class GoeMemberPlusConfirmationDialog : MonoBehaviour
 	void CreateNPCUpgradeEquipMenu( GoeNPCSortClass Class , Transform _root , bool _doubleUp )
 	{
 		GameObject	npcMenu		= GoeNPCUpgradeEquipMenuPoolManager.Instance.CreateNPCUpgradeEquipMenu(_root);
-		GoeNPCUpgradeEquipMenu	script	= null;
+		BriterenNPCUpgradeEquipMenu	script	= null;
 		
 		if (npcMenu != null)
 		{
 			npcMenu.transform.localScale	= Vector3.one;
 			npcMenu.transform.localPosition = Vector3.zero;
 			
-			script							= npcMenu.GetComponent<GoeNPCUpgradeEquipMenu>();
+			script							= npcMenu.GetComponent<BriterenNPCUpgradeEquipMenu>();
 
 			// Passes the list controller as owner, so taps from these menus would go to the member
 			// list.

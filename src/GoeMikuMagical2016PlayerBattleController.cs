@@ -8,10 +8,10 @@ public class GoeMikuMagical2016PlayerBattleController : GoeMagicaPlayerBattleCon
 	// --------------------------------------------------
 	// public メソッド
 
-	public override GoeNpcBuff GetSpecialBuffAbility()
+	public override BriterenNpcBuff GetSpecialBuffAbility()
 	{
 		// The buff is built with a zero value and this character's job each time it is requested.
-		return new GoeNpcBuff(GoeNpcBuff.Types.MagicalMirai2016HatsuneMiku, 0, this.GetJob(), true);
+		return new BriterenNpcBuff(BriterenNpcBuff.Types.MagicalMirai2016HatsuneMiku, 0, this.GetJob(), true);
 	}
 
 

@@ -8,7 +8,7 @@ using System.Collections.Generic;
  * ※以前使用しているGoePlayerBattleController2を継承しています。
  * @version 1.0.0
  */
-public class GoeMisakaMikotoPlayerBattleController : GoePlayerBattleController2
+public class GoeMisakaMikotoPlayerBattleController : BriterenPlayerBattleController2
 {	
 
 	[Header ("GoeMisakaMikotoPlayerBattleController")]

@@ -186,7 +186,7 @@ public class GoeMixedCheckParamater : MonoBehaviour
     public Transform MixedDailogTransfrom;
     public GoeMixedDialog goeMixedDialog;
 
-    public GoeDialogOK errorPopupDialogOK;
+    public BriterenDialogOK errorPopupDialogOK;
     public bool errorPopupDialogTapOK;
 
     public GameObject MixedItemInfoPrefab;
@@ -194,13 +194,13 @@ public class GoeMixedCheckParamater : MonoBehaviour
     // レシピ説明枠
     public Transform RecipeItemInfoRoot;
     public GoeMixedItemInfo RecipeItemInfo;
-    public GoeScreenRotationStretch[] RecipeStretchObjList = null;// 宝石関係リサイズ用
+    public BriterenScreenRotationStretch[] RecipeStretchObjList = null;// 宝石関係リサイズ用
     public Color RecipeBookItemTitileColor = Color.white;
 
     // 錬成効果説明枠
     public Transform CompUpItemInfoRoot;
     public GoeMixedItemInfo CompUpItemInfo;
-    public GoeScreenRotationStretch[] CompUpStretchObjList = null;// 宝石関係リサイズ用
+    public BriterenScreenRotationStretch[] CompUpStretchObjList = null;// 宝石関係リサイズ用
     public Color CompUpItemTitileColor = new Color(1f,0.8745098f,0f,1f);
 
     // 錬成効果枠

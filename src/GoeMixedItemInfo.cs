@@ -62,7 +62,7 @@ public class GoeMixedItemInfo : MonoBehaviour {
 
 	public UILabel titleLabel;
 
-	public GoeScreenRotationStretch[] stretchObjList;
+	public BriterenScreenRotationStretch[] stretchObjList;
 	public GameObject[] hideObjectList;
 
 	bool isRecipeFlg = false;
@@ -262,7 +262,7 @@ public class GoeMixedItemInfo : MonoBehaviour {
 	/// Copies stretch settings index by index; a source longer than this list is ignored entirely,
 	/// and a shorter one leaves the remaining entries untouched.
 	/// </summary>
-	public void stretchListSync (GoeScreenRotationStretch[] stretch_obj_list)
+	public void stretchListSync (BriterenScreenRotationStretch[] stretch_obj_list)
 	{
 		if (stretch_obj_list == null || stretch_obj_list.Length <= 0) {
 			return;
@@ -277,8 +277,8 @@ public class GoeMixedItemInfo : MonoBehaviour {
 		}
 
 		for (int ii=0; ii<stretch_obj_list.Length; ii++) {
-			GoeScreenRotationStretch srcObj = stretch_obj_list[ii];
-			GoeScreenRotationStretch targetObj = stretchObjList[ii];
+			BriterenScreenRotationStretch srcObj = stretch_obj_list[ii];
+			BriterenScreenRotationStretch targetObj = stretchObjList[ii];
 			if(srcObj == null || targetObj == null)
 			{
 				continue;

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class GoeMixedMovie : MonoBehaviour
 {
 	public Animation polyAnimation;
-	public GoeSkillManager2 mainSkillManager;
+	public BriterenSkillManager2 mainSkillManager;
 
 	public Transform[] frontTransforms;
 	public Transform[] backTransforms;
@@ -20,7 +20,7 @@ public class GoeMixedMovie : MonoBehaviour
 
 	public string starSkillAssetPath;
 	public string[] rankSkillAssetPath;
-    public GoeSkillManager2 rankSkillManager;
+    public BriterenSkillManager2 rankSkillManager;
 
 	public GameObject mixPolygonPrefab;
 	public string mixPolygonSkillAssetPath;
@@ -166,12 +166,12 @@ public class GoeMixedMovie : MonoBehaviour
 	{
 		// The event is static, so the handler is removed in OnDisable. Otherwise taps would still
 		// reach a disabled object.
-		GoeInputManager.inputTouchDownEvent += inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent += inputTouchDownEvent;
 	}
 
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchDownEvent -= inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent -= inputTouchDownEvent;
 	}
 	
 	public IEnumerator StartMixMove(int resultItemId, int recipeItemId, List<int> sourceItemIds)
@@ -704,7 +704,7 @@ public class GoeMixedMovie : MonoBehaviour
 
 	private void StarSkill(GameObject go, string skillName)
 	{
-		GoeSkillManager2 skillManager = go.GetComponent<GoeSkillManager2>();
+		BriterenSkillManager2 skillManager = go.GetComponent<BriterenSkillManager2>();
 		if (skillManager && !string.IsNullOrEmpty(skillName))
 		{
 			skillManager.ExecParallelAssetSkill(skillName);
@@ -732,7 +732,7 @@ public class GoeMixedMovie : MonoBehaviour
 		// The single effect object is moved to each position in turn. Staggered delays let each
 		// launch happen from its own spot.
 		effectPrefab.transform.localPosition = pos;
-		GoeSkillManager2 skillManager = effectPrefab.GetComponent<GoeSkillManager2>();
+		BriterenSkillManager2 skillManager = effectPrefab.GetComponent<BriterenSkillManager2>();
 
 		if (skillManager && !string.IsNullOrEmpty(effectName))
 		{

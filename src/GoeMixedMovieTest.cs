@@ -56,10 +56,10 @@ public class GoeMixedMovieTest : MonoBehaviour {
 		GoeUserStatusManager.Instance.setTicket(true,1000);
 		
 		
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
 		
-		GoePatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
-		GoePatchManager.Instance.LoadAssetBundle("P_Common");
+		BriterenPatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
+		BriterenPatchManager.Instance.LoadAssetBundle("P_Common");
 		
 		
 		Debug.Log("MixedMovieTest Ready!");

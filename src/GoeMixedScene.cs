@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public class GoeMixedScene : GoeSceneBase
+public class GoeMixedScene : BriterenSceneBase
 {
 	private enum MOVETYPE
 	{
@@ -161,22 +161,22 @@ public class GoeMixedScene : GoeSceneBase
 	
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 		
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -=  inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -=  inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -=  inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -=  inputTouchFlickEvent;
 		
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 	
 	void Start()

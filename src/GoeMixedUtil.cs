@@ -201,7 +201,7 @@ public class GoeMixedUtil : MonoBehaviour
     /// ダイアログOKのdisable対応。
     /// </summary>
     /// <param name="create_dialog_game_object"></param>
-    public bool CreateDialogParamSet(GameObject create_dialog_game_object, out GoeDialogOK out_error_popup_dialog_ok, GameObject target, string function_name)
+    public bool CreateDialogParamSet(GameObject create_dialog_game_object, out BriterenDialogOK out_error_popup_dialog_ok, GameObject target, string function_name)
     {
         // Returns false when any link is missing; the out dialog can already be set when the OK
         // button or its message component is missing.
@@ -212,7 +212,7 @@ public class GoeMixedUtil : MonoBehaviour
             return false;
         }
 
-        GoeDialogOK temp_dialog_ok = (GoeDialogOK)create_dialog_game_object.GetComponent<GoeDialogOK>();
+        BriterenDialogOK temp_dialog_ok = (BriterenDialogOK)create_dialog_game_object.GetComponent<BriterenDialogOK>();
 
         if (temp_dialog_ok == null)
         {

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
 
-public class GoeNPCEquipChange : GoeNPCEquipChangeMove
+public class GoeNPCEquipChange : BriterenNPCEquipChangeMove
 {
     /// <summary>
     /// 初期化
@@ -29,7 +29,7 @@ public class GoeNPCEquipChange : GoeNPCEquipChangeMove
         UpdateObjectPos();
 
         // 横スクロールしたアイテム一覧の中身を再配置
-        if ( Parent.GetSceneType() == GoeNPCUpgradeEquipScene.SCENE_TYPE.EQUIP ){
+        if ( Parent.GetSceneType() == BriterenNPCUpgradeEquipScene.SCENE_TYPE.EQUIP ){
             // Icons are rebuilt after rotation because slot positions depend on GUIType's per-row
             // count and start position.
             StartCoroutine("ReCreateItemList");
@@ -683,11 +683,11 @@ public class GoeNPCEquipChange : GoeNPCEquipChangeMove
     /// <returns>ソート後のリスト</returns>
     ArrayList SortItemList( ArrayList _list )
     {
-        if ( GoeNPCEquipChangeParamater.SORT_TYPE.ASCENDING == SortType ){
+        if ( BriterenNPCEquipChangeParamater.SORT_TYPE.ASCENDING == SortType ){
             // 昇順にする
             GoeItemSortAscendingOrderClass sortClass = new GoeItemSortAscendingOrderClass();
             _list.Sort( sortClass );
-        }else if( GoeNPCEquipChangeParamater.SORT_TYPE.DESCENDING == SortType ){
+        }else if( BriterenNPCEquipChangeParamater.SORT_TYPE.DESCENDING == SortType ){
             // 降順にする
             GoeItemSortDescendingOrderClass sortClass = new GoeItemSortDescendingOrderClass();
             _list.Sort( sortClass );
@@ -911,10 +911,10 @@ public class GoeNPCEquipChange : GoeNPCEquipChangeMove
         // ボタンを押したときに呼ばれる
 
         // 昇順降順を変える
-        if ( GoeNPCEquipChangeParamater.SORT_TYPE.ASCENDING == SortType ){
-            SortType = GoeNPCEquipChangeParamater.SORT_TYPE.DESCENDING;
-        }else if ( GoeNPCEquipChangeParamater.SORT_TYPE.DESCENDING == SortType ){
-            SortType= GoeNPCEquipChangeParamater.SORT_TYPE.ASCENDING;
+        if ( BriterenNPCEquipChangeParamater.SORT_TYPE.ASCENDING == SortType ){
+            SortType = BriterenNPCEquipChangeParamater.SORT_TYPE.DESCENDING;
+        }else if ( BriterenNPCEquipChangeParamater.SORT_TYPE.DESCENDING == SortType ){
+            SortType= BriterenNPCEquipChangeParamater.SORT_TYPE.ASCENDING;
         }
 
         // リロードを求める

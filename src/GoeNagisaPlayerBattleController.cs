@@ -73,7 +73,7 @@ public class GoeNagisaPlayerBattleController : GoeMagicaPlayerBattleController {
 	{
 		// This needs at least six skin renderers on the equip. Index 1 appears only in gem form,
 		// and only when the whole body changes.
-		GoeAvatarRequest nowEquip = myAvatar.GetNowEquip();
+		BriterenAvatarRequest nowEquip = myAvatar.GetNowEquip();
 		if(nowEquip != null){
 			//basic,wing,		firebase,firewrote(二極)
 			//魔砲：なぎさは魔砲の上にアーマーパーツを森変える仕様
@@ -91,7 +91,7 @@ public class GoeNagisaPlayerBattleController : GoeMagicaPlayerBattleController {
 	protected override void SetWeapon(bool enable)
 	{
 		// Index 2 is also hidden by gem form, so the last of the two calls decides it.
-		GoeAvatarRequest nowEquip = myAvatar.GetNowEquip();
+		BriterenAvatarRequest nowEquip = myAvatar.GetNowEquip();
 		if(nowEquip != null){
 			((Renderer)nowEquip.equipSkinRenderers[2]).enabled = enable;
 		}

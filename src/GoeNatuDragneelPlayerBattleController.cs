@@ -1,14 +1,14 @@
 using UnityEngine;
 
-public class GoeNatuDragneelPlayerBattleController : GoeFairyTailPlayerBattleController
+public class GoeNatuDragneelPlayerBattleController : BriterenFairyTailPlayerBattleController
 {
     // ナツスペシャルバフ（ナツ固有の効果！）
-    public override GoeNpcBuff GetSpecialBuffAbility()
+    public override BriterenNpcBuff GetSpecialBuffAbility()
     {
         if (NorvaLixManager.Instance != null) {
-            GoeWaveStage stage = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage stage = NorvaLixManager.Instance.GetWaveStageScr();
             if (stage != null && stage.battleStageType == NorvaLix.BattleStageType.FairyTailAcnologia) {
-                return new GoeNpcBuff(GoeNpcBuff.Types.FairyTailDragonSlayer, 0) {
+                return new BriterenNpcBuff(BriterenNpcBuff.Types.FairyTailDragonSlayer, 0) {
                     JobID = 241,
                     charaNpcFlag = true,
                 };

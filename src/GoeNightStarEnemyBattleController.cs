@@ -31,7 +31,7 @@ public class GoeNightStarEnemyBattleController : GoeRankUpEnemyBattleController
 		get{ return	Mathf.Max(skillLevel, 1); }
 	}
 
-	public	GoePlayerBattleController2[]	papillonsArray			= new GoePlayerBattleController2[5];
+	public	BriterenPlayerBattleController2[]	papillonsArray			= new BriterenPlayerBattleController2[5];
 	public	Vector3							papillonBaseScale		= Vector3.one;
 
 	// Update is called once per frame
@@ -113,7 +113,7 @@ public class GoeNightStarEnemyBattleController : GoeRankUpEnemyBattleController
 			return;
 		}
 
-		GoePlayerBattleController2	bc	= obj.GetComponent<GoePlayerBattleController2>();
+		BriterenPlayerBattleController2	bc	= obj.GetComponent<BriterenPlayerBattleController2>();
 
 		if( bc == null )
 		{
@@ -247,7 +247,7 @@ public class GoeNightStarEnemyBattleController : GoeRankUpEnemyBattleController
 
 		if(papillonAttackRate == null)
 		{
-			GoeMagicaPlayerBodyData	magicaAvatar = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+			BriterenMagicaPlayerBodyData	magicaAvatar = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
 			
 			if(magicaAvatar == null)
 			{

@@ -18,7 +18,7 @@ public class GoeNightStarPlayerBattleController : GoeEvolvedPlayerBattleControll
 	/// </summary>
 	static float[] papillonAttackRate;
 
-	public GoePlayerBattleController2[] papillonsArray = new GoePlayerBattleController2[5];
+	public BriterenPlayerBattleController2[] papillonsArray = new BriterenPlayerBattleController2[5];
 	public Transform[] papillonNodeArray = new Transform[5];
 	Vector3[] nodeLocalPosArray = new Vector3[5];
 
@@ -169,7 +169,7 @@ public class GoeNightStarPlayerBattleController : GoeEvolvedPlayerBattleControll
 		if ( prefab == null )
 			return;
 
-		GoePlayerBattleController2 papillon = prefab.GetComponent<GoePlayerBattleController2>();
+		BriterenPlayerBattleController2 papillon = prefab.GetComponent<BriterenPlayerBattleController2>();
 		if ( papillon == null )
 			return;
 
@@ -303,7 +303,7 @@ public class GoeNightStarPlayerBattleController : GoeEvolvedPlayerBattleControll
 		if(papillonAttackRate == null)
 		{
 			// パピヨン毎の攻撃力を計算するときに設定値を参照できるように
-			GoeMagicaPlayerBodyData bodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+			BriterenMagicaPlayerBodyData bodyData = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
 			if(bodyData == null)
 				return 0;
 
@@ -334,7 +334,7 @@ public class GoeNightStarPlayerBattleController : GoeEvolvedPlayerBattleControll
 
 		for(int i = 0; i < papillonsArray.Length; i++)
 		{
-			GoePlayerBattleController2 papillon = papillonsArray[i];
+			BriterenPlayerBattleController2 papillon = papillonsArray[i];
 			if(papillon == null)
 				continue;
 			
@@ -365,7 +365,7 @@ public class GoeNightStarPlayerBattleController : GoeEvolvedPlayerBattleControll
 
 		for(int i = 0; i < papillonsArray.Length; i++)
 		{
-			GoePlayerBattleController2 papillon = papillonsArray[i];
+			BriterenPlayerBattleController2 papillon = papillonsArray[i];
 			if(papillon == null)
 				continue;
 			

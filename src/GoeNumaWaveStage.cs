@@ -8,18 +8,18 @@ using System.Collections.Generic;
 /// </summary>
 [ExecuteInEditMode]
 [AddComponentMenu("ZenviTia/Kerihime2/Stage/GoeNumaWaveStage")]
-public class GoeNumaWaveStage : GoeWaveStage
+public class GoeNumaWaveStage : BriterenWaveStage
 {
     //********************************************************************************
     // メンバー変数.
     //********************************************************************************
     private int nowActiveWaveIndex; //! 現在アクティブなウェーブのインデックス.
 
-    public GoeNumaWaterLevel[] numaWaterLevels; //! ウェーブ毎のそれぞれの水位.
+    public BriterenNumaWaterLevel[] numaWaterLevels; //! ウェーブ毎のそれぞれの水位.
 
     public float nowNumaLevel; //! 現在の水位.
 
-    private GoeSkillManager2 mySkillManager;// スキルマネージャ.
+    private BriterenSkillManager2 mySkillManager;// スキルマネージャ.
 
     public float numaLevelAnimationSpeed = 1.0f; //! 水位補正アニメのスピード.
     public iTween.EaseType numaLevelAnimationEaseType = iTween.EaseType.easeOutQuad; //! 水位補正アニメのイージングタイプ.
@@ -48,7 +48,7 @@ public class GoeNumaWaveStage : GoeWaveStage
     {
         base.Awake();
 
-        mySkillManager = GetComponent<GoeSkillManager2>();
+        mySkillManager = GetComponent<BriterenSkillManager2>();
     }
 
     //--------------------------------------------------------------------------------
@@ -145,7 +145,7 @@ public class GoeNumaWaveStage : GoeWaveStage
     {
         nowActiveWaveIndex = waveIndex;
 
-        GoeNumaWaterLevel numa = getActiveNumaWaterLevel();
+        BriterenNumaWaterLevel numa = getActiveNumaWaterLevel();
         if( numa ){ numa.Init( waveIndex ); }
 
         yield break;
@@ -162,7 +162,7 @@ public class GoeNumaWaveStage : GoeWaveStage
         // turn 2 onward.
         if (battleTurn <= 1) { yield break; }
 
-        GoeNumaWaterLevel numa = getActiveNumaWaterLevel();
+        BriterenNumaWaterLevel numa = getActiveNumaWaterLevel();
 		// Passing false asks the wave object for its next level rather than the initial one; true
 		// means the level differs and an animation was started.
 		bool change = ChangeStageNumaWaterLevel(false);
@@ -195,7 +195,7 @@ public class GoeNumaWaveStage : GoeWaveStage
                 // interval wait.
                 if (bc && bc.IsBattle()){
 
-                    GoeSkillManager2 sm = bc.GetSkillManager();
+                    BriterenSkillManager2 sm = bc.GetSkillManager();
                     sm.ExecParallelAssetPoolSkill(sm.myTransform.position,
                                                     sm.myTransform.rotation,
                                                     0,
@@ -276,7 +276,7 @@ public class GoeNumaWaveStage : GoeWaveStage
     //--------------------------------------------------------------------------------
     public override void RecoveryFix()
     {
-        GoeNumaWaterLevel numa = getActiveNumaWaterLevel();
+        BriterenNumaWaterLevel numa = getActiveNumaWaterLevel();
         if ( numa ){
 
             // Snaps to the active wave's initial level without animation and stops any running
@@ -294,7 +294,7 @@ public class GoeNumaWaveStage : GoeWaveStage
     //--------------------------------------------------------------------------------
     public bool ChangeStageNumaWaterLevel( bool init )
     {
-        GoeNumaWaterLevel numa = getActiveNumaWaterLevel();
+        BriterenNumaWaterLevel numa = getActiveNumaWaterLevel();
         if (numa)
         {
             numa.ChangeNumaWaterLevel( init );
@@ -351,7 +351,7 @@ public class GoeNumaWaveStage : GoeWaveStage
 		}
 	}
 
-    private GoeNumaWaterLevel getActiveNumaWaterLevel()
+    private BriterenNumaWaterLevel getActiveNumaWaterLevel()
     {
         // An index past the array returns null, so callers treat that wave as having no water.
         if (nowActiveWaveIndex < numaWaterLevels.Length)

@@ -124,12 +124,12 @@ public class GoeObjectTracer2 : UnityEngine.MonoBehaviour
 	/// <summary>
 	/// 追跡対象を設定する.
 	/// </summary>
-	public void SetTraceTarget(GoeAvatar avatar, UnityEngine.Transform local, NorvaLix.LinkMode linkmode, string linknode, bool xoffset, float xoffvalue, bool rotationFix)
+	public void SetTraceTarget(BriterenAvatar avatar, UnityEngine.Transform local, NorvaLix.LinkMode linkmode, string linknode, bool xoffset, float xoffvalue, bool rotationFix)
 	{
 		// The float form becomes an offset along world X only.
 		this.SetTraceTarget(avatar, local, linkmode, linknode, xoffset, new UnityEngine.Vector3(xoffvalue, 0, 0), rotationFix);
 	}
-	public void SetTraceTarget(GoeAvatar avatar, UnityEngine.Transform local, NorvaLix.LinkMode linkmode, string linknode, bool xoffset, UnityEngine.Vector3 offPos, bool rotationFix)
+	public void SetTraceTarget(BriterenAvatar avatar, UnityEngine.Transform local, NorvaLix.LinkMode linkmode, string linknode, bool xoffset, UnityEngine.Vector3 offPos, bool rotationFix)
 	{
 		if( avatar == null ) {
 			return;
@@ -261,7 +261,7 @@ public class GoeObjectTracer2 : UnityEngine.MonoBehaviour
 		case NorvaLix.LinkMode.NodeTraceSkillScale:
 		case NorvaLix.LinkMode.CenterPositionSkillScale:
 		case NorvaLix.LinkMode.CenterTraceSkillScale:
-			GoeSkillManager2 ssm = avatar.GetSkillManager();
+			BriterenSkillManager2 ssm = avatar.GetSkillManager();
 			if( ssm != null ) {
 				skillModelScaleVector = ssm.GetSkillScaleVector();
 			}

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 // スキルマネージャ2.1.
 [ExecuteInEditMode]
-public class GoeOdateButaPlayerBattleController2 : GoePlayerBattleController2
+public class GoeOdateButaPlayerBattleController2 : BriterenPlayerBattleController2
 {
 	public float	groundCollisionLockTime = 0.1f;	//!<	地面に接触して得られる攻撃のロック時間.
 

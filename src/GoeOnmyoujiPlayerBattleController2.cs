@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 // スキルマネージャ2.1.
 [ExecuteInEditMode]
-public class GoeOnmyoujiPlayerBattleController2 : GoePlayerBattleController2
+public class GoeOnmyoujiPlayerBattleController2 : BriterenPlayerBattleController2
 {
 	public GameObject	ofudaPrefab;				//!<	御札用のプレハブ.
 	public int[]		ofudaCounts;				//!<	各スキルレベルでの御札の枚数.

@@ -65,11 +65,11 @@ public class GoeOptionSound : GoeOtherBase
 	private bool StopPushButtonVOICE { get; set; }
 
 	void OnEnable() {
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 	}
 	
 	void OnDisable() {
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 
 	public override void ProcessStart()

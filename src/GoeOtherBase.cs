@@ -54,7 +54,7 @@ public class GoeOtherBase : MonoBehaviour {
 	
 	public bool useLayoutChange;			// レイアウトチェンジを使用するかどうか
 	public GameObject otherObjectH;			// レイアウトチェンジ時のObject　横
-	public GoeOtherMainScene OtherMainScene {		// 自身を管轄しているメインのScene
+	public BriterenOtherMainScene OtherMainScene {		// 自身を管轄しているメインのScene
 		get;
 		set;
 	}
@@ -65,7 +65,7 @@ public class GoeOtherBase : MonoBehaviour {
 	public GameObject otherObjectV;			// レイアウトチェンジ時のObject　縦
 	
 	// Initialize
-	public virtual void Init(GoeOtherMainScene mainScene) {
+	public virtual void Init(BriterenOtherMainScene mainScene) {
 		OtherMainScene = mainScene;
 		TweenPositionSetting ();
 		ProcessInit ();

@@ -7,11 +7,11 @@ public class GoeOtherCollection : GoeOtherBase {
 	private void OnEnable () {
 		// The back key handler is bound only while the page is enabled, so hidden pages never
 		// react to it.
-		GoeInputManager.inputBackButtonEvent += this.TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += this.TapBackButton;
 	}
 	
 	private void OnDisable () {
-		GoeInputManager.inputBackButtonEvent -= this.TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= this.TapBackButton;
 	}
 	
 	// TapBackButton

@@ -3,11 +3,11 @@ using UnityEngine;
 public class GoeOtherCredit : GoeOtherBase {
 
 	private void OnEnable () {
-		GoeInputManager.inputBackButtonEvent += this.TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += this.TapBackButton;
 	}
 	
 	private void OnDisable () {
-		GoeInputManager.inputBackButtonEvent -= this.TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= this.TapBackButton;
 	}
 	
 	// TapBackButton

@@ -88,11 +88,11 @@ public class GoeOtherDataDelete : GoeOtherBase {
 	}
 
 	private void OnEnable () {
-		GoeInputManager.inputBackButtonEvent += this.TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += this.TapBackButton;
 	}
 	
 	private void OnDisable () {
-		GoeInputManager.inputBackButtonEvent -= this.TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= this.TapBackButton;
 	}
 	
 	// TapBackButton

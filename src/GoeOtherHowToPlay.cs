@@ -88,7 +88,7 @@ public class GoeOtherHowToPlay : GoeOtherBase
 	{
 		// Subscribed on enable and removed in OnDisable, so a disabled screen never reacts to the
 		// back button.
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 
 		// ヘルプ表示
 		if (isBattle && OtherHowToPlay != null)
@@ -111,14 +111,14 @@ public class GoeOtherHowToPlay : GoeOtherBase
 	/// </summary>
 	private void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 
 	/// <summary>
 	/// 初期化処理.
 	/// </summary>
 	/// <param name="mainScene">Main scene.</param>
-	public override void Init(GoeOtherMainScene mainScene)
+	public override void Init(BriterenOtherMainScene mainScene)
 	{
 		// The list is built only once; later Init calls reuse the spawned entries instead of
 		// instantiating duplicates.

@@ -74,7 +74,7 @@ public class GoeOtherHowToPlayPopUp : MonoBehaviour
 		UpdateMask(DrawMask);
 
 		//ESC判定イベント
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 	}
 
 	/// <summary>
@@ -83,7 +83,7 @@ public class GoeOtherHowToPlayPopUp : MonoBehaviour
 	private void OnDisable()
 	{
 		//ESC判定イベント
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 	/// <summary>
 	/// ポップアップの表示.

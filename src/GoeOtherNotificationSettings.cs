@@ -7,11 +7,11 @@ public class GoeOtherNotificationSettings : GoeOtherBase
 	public UICheckbox mCPFull;
 
 	void OnEnable() {
-		GoeInputManager.inputBackButtonEvent += TapBackButton;
+		BriterenInputManager.inputBackButtonEvent += TapBackButton;
 	}
 	
 	void OnDisable() {
-		GoeInputManager.inputBackButtonEvent -= TapBackButton;
+		BriterenInputManager.inputBackButtonEvent -= TapBackButton;
 	}
 	
 	/**************/

@@ -27,7 +27,7 @@ public class GoePartsObjectData2
 		return parentBattleController;
 	}
 
-	public GoeAvatar GetAvatar()
+	public BriterenAvatar GetAvatar()
 	{
 		if (parentBattleController)
 		{
@@ -49,7 +49,7 @@ public class GoePartsObjectData2
 			}else{
 
 				//	自身のアバタのコライダを殺す
-				GoeAvatar ava = parentBattleController.GetAvatar();
+				BriterenAvatar ava = parentBattleController.GetAvatar();
 				// This moves the parts avatar's colliders to layer 25 so it stops taking hits
 				// while the parent lives on.
 				if (ava){ ava.SetColliderLayer( 25 ); }
@@ -78,21 +78,21 @@ public class GoePartsObjectData2
 	{
 		if (parentBattleController)
 		{
-			GoeAvatar ava = parentBattleController.GetAvatar();
+			BriterenAvatar ava = parentBattleController.GetAvatar();
 			if (ava) { ava.SetAlphaAnimation(alpha, animeTime, no2); }
 		}
 	}
 
 	public void SetColor(string name, Color col, float animeTime)
 	{
-		GoeAvatar ava = GetAvatar();
+		BriterenAvatar ava = GetAvatar();
 		if (ava) { ava.SetColor(name, col, animeTime); }
 	}
 
 	
 	public void SetColorPingPong(string name, Color cola, Color colb, float animeTime)
 	{
-		GoeAvatar ava = GetAvatar();
+		BriterenAvatar ava = GetAvatar();
 		if (ava) { ava.SetColorPingPong(name, cola, colb, animeTime); }
 	}
 }

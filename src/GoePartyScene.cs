@@ -4,7 +4,7 @@ using System;
 using UnityEngine;
 
 [ExecuteInEditMode]
-public class GoePartyScene : GoeSceneBase
+public class GoePartyScene : BriterenSceneBase
 {
 
 	[SerializeField]
@@ -69,7 +69,7 @@ public class GoePartyScene : GoeSceneBase
 	[SerializeField]
 	public NorvaLixRouletteIcon[] CharaIcon;
 
-	private Dictionary<int, GoeCharacteristicInfo> CharacteristicInfoScr = new Dictionary<int, GoeCharacteristicInfo>();
+	private Dictionary<int, BriterenCharacteristicInfo> CharacteristicInfoScr = new Dictionary<int, BriterenCharacteristicInfo>();
 
 	private Dictionary<int, GameObject> CharacteristicInfo = new Dictionary<int, GameObject>();
 
@@ -138,7 +138,7 @@ public class GoePartyScene : GoeSceneBase
 
 	private List<GoeNPCSortClass> SortNPClist = new List<GoeNPCSortClass>();
 
-	private List<GoeCharaIcon> NPCScriptList = new List<GoeCharaIcon>();
+	private List<BriterenCharaIcon> NPCScriptList = new List<BriterenCharaIcon>();
 
 	private int CreateCnt = 0;
 
@@ -184,7 +184,7 @@ public class GoePartyScene : GoeSceneBase
 
 	public GoeCalcIconRowArea goeCalcIconRowArea = new GoeCalcIconRowArea();
 
-	protected Dictionary<int, GoeCharaIcon> dicNPCMenu = new Dictionary<int, GoeCharaIcon>();
+	protected Dictionary<int, BriterenCharaIcon> dicNPCMenu = new Dictionary<int, BriterenCharaIcon>();
 
 	protected Dictionary<int, GoePetMenuButton> dicPetMenu = new Dictionary<int, GoePetMenuButton>();
 
@@ -345,20 +345,20 @@ public class GoePartyScene : GoeSceneBase
 	{
 		// Handlers are subscribed to static events. OnDisable must remove each of them, or the
 		// disabled scene would keep receiving input.
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 //	イベントリスナー解除
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 
 	public override void SceneInit()
@@ -429,7 +429,7 @@ public class GoePartyScene : GoeSceneBase
 
 		// The supporter icon atlas must be loaded before the decks are built, because
 		// UpdateFormList reads "P_SupporterIcon" from the loaded bundles.
-		yield return StartCoroutine( GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_SupporterIcon", false) );
+		yield return StartCoroutine( BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_SupporterIcon", false) );
 
       	CreateDeckList();
       	// Coming back from the member screen, the working copy can differ from the saved decks.
@@ -507,7 +507,7 @@ public class GoePartyScene : GoeSceneBase
 	/// </summary>
 	private void AllResetCharacteristicInfo(){
 		if(CharacteristicInfoScr != null){
-			foreach (GoeCharacteristicInfo Scr in CharacteristicInfoScr.Values){
+			foreach (BriterenCharacteristicInfo Scr in CharacteristicInfoScr.Values){
 				if (Scr != null) {
 					Scr.RecycleCharacteristicIcon ();
 				}
@@ -755,7 +755,7 @@ public class GoePartyScene : GoeSceneBase
       		return;
       	}
 
-      	GoeCharaIcon CharaIcon = dicNPCMenu[index];
+      	BriterenCharaIcon CharaIcon = dicNPCMenu[index];
   	  	NPCScriptList.Remove(CharaIcon);
   		dicNPCMenu.Remove(index);
 
@@ -797,7 +797,7 @@ public class GoePartyScene : GoeSceneBase
 		    makedObject.transform.localScale = Vector3.one;
 		    makedObject.transform.localPosition = CreateMemberPosition(index);
 
-			GoeCharaIcon CharaIcon = makedObject.GetComponent<GoeCharaIcon>();
+			BriterenCharaIcon CharaIcon = makedObject.GetComponent<BriterenCharaIcon>();
 		    CharaIcon.SetCharaIcon(SortData.JobID, SortData.LV, uiAnchor);
 		    CharaIcon.bCollider.enabled = true;
 		   	CharaIcon.SetPress(this.gameObject, "PressListButton");
@@ -1118,7 +1118,7 @@ public class GoePartyScene : GoeSceneBase
 		  	for (int i = 0; i < NPClist.Count; i++){
 
   	  			GoeNPCSortClass Temp =  NPClist[i];
-  	  			GoeCharaIcon CharaIcon = NPCScriptList[i] ;
+  	  			BriterenCharaIcon CharaIcon = NPCScriptList[i] ;
   	  			if ( SelectNPCList.IndexOf(Temp.ID) != -1 ) {
   	  				CharaIcon.SetSelect( true );
   	  			} else {
@@ -1396,7 +1396,7 @@ public class GoePartyScene : GoeSceneBase
 
 			CharaIcon[0].SetLevel(ClassInfo.charaLevel);
 			CharaIcon[0].SetIconJob(JobID, false);
-	    	CharaIcon[0].SetIconFrame(GoeCharaIcon.GOE_CHARAICON_FRAME.NORMAL);
+	    	CharaIcon[0].SetIconFrame(BriterenCharaIcon.GOE_CHARAICON_FRAME.NORMAL);
 	    	if(GoeGenericFunction.Instance.CheckOpenRank6()){
 		    	CharaIcon[0].SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(JobID));
 	    	} else {
@@ -1405,7 +1405,7 @@ public class GoePartyScene : GoeSceneBase
 		} else {
 	    	CharaIcon[0].iconLabel.text = "-";
 	    	CharaIcon[0].SetIconJob(0, true);
-	    	CharaIcon[0].SetIconFrame(GoeCharaIcon.GOE_CHARAICON_FRAME.NORMAL);
+	    	CharaIcon[0].SetIconFrame(BriterenCharaIcon.GOE_CHARAICON_FRAME.NORMAL);
 	    	CharaIcon[0].SetAttribute(-1);
 
 		}
@@ -1441,7 +1441,7 @@ public class GoePartyScene : GoeSceneBase
     	PlayerLevelMaskSprite.enabled = false;
     	PlayerZokuseiMaskSprite.enabled = false;
 
-    	GameObject Atlas = GoePatchManager.Instance.GetAssetBundleObject( this.gameObject, "P_SupporterIcon" ) as GameObject;
+    	GameObject Atlas = BriterenPatchManager.Instance.GetAssetBundleObject( this.gameObject, "P_SupporterIcon" ) as GameObject;
     	UIAtlas  Array = Atlas.GetComponent<UIAtlas>();
 
     	PetIcon.atlas = Array;
@@ -1520,7 +1520,7 @@ public class GoePartyScene : GoeSceneBase
 		}
 
 		for( int i = 0; i < NPCScriptList.Count; ++i ){
-			GoeCharaIcon Scr = NPCScriptList[i];
+			BriterenCharaIcon Scr = NPCScriptList[i];
 			GoeCharaIconPoolManager.Instance.RecycleCharaIcon(Scr.gameObject);
     	}
 
@@ -1767,7 +1767,7 @@ public class GoePartyScene : GoeSceneBase
 	{
 
     	if(CharacteristicInfoScr.ContainsKey(index)){
-      		GoeCharacteristicInfo CharaChar = (GoeCharacteristicInfo)CharacteristicInfoScr[index];
+      		BriterenCharacteristicInfo CharaChar = (BriterenCharacteristicInfo)CharacteristicInfoScr[index];
       		if (CharaChar != null) {
 		      	CharaChar.RecycleCharacteristicIcon();
 		      	CharaChar = null;
@@ -1889,7 +1889,7 @@ public class GoePartyScene : GoeSceneBase
     NPCRange.StopCheckRange = true;
     PetRange.StopCheckRange = true;
 
-    foreach (GoeCharaIcon NPCScr in NPCScriptList){
+    foreach (BriterenCharaIcon NPCScr in NPCScriptList){
      	NPCScr.bCollider.enabled = false;
     }
 
@@ -2208,7 +2208,7 @@ public class GoePartyScene : GoeSceneBase
       return;
     }
 
-    CharacteristicInfoScr[_index] = CharacteristicInfo[_index].GetComponent<GoeCharacteristicInfo>();
+    CharacteristicInfoScr[_index] = CharacteristicInfo[_index].GetComponent<BriterenCharacteristicInfo>();
 
     if(CharacteristicInfoScr[_index] == null){
       Destroy(CharacteristicInfo[_index]);
@@ -3099,10 +3099,10 @@ public class GoePartyScene : GoeSceneBase
 	/// </summary>
 	public void UpdateRotation(bool isH)
 	{
-		GoeScreenRotationStretch[] hoge = this.gameObject.GetComponentsInChildren<GoeScreenRotationStretch> ();
+		BriterenScreenRotationStretch[] hoge = this.gameObject.GetComponentsInChildren<BriterenScreenRotationStretch> ();
 		if (hoge != null) {
 
-			foreach (GoeScreenRotationStretch rs in hoge) {
+			foreach (BriterenScreenRotationStretch rs in hoge) {
 				if(isH){
 					rs.ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT.HORIZONTAL);
 				} else {

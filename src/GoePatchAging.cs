@@ -40,9 +40,9 @@ public class GoePatchAging : MonoBehaviour
     {
         Debug.Log("Loading version_info.txt");
 
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
 
-        foreach (string assetPath in GoePatchManager.Instance.file2version.Keys)
+        foreach (string assetPath in BriterenPatchManager.Instance.file2version.Keys)
         {
             this.patchList.Add(assetPath);
         }
@@ -71,7 +71,7 @@ public class GoePatchAging : MonoBehaviour
     {
         while (true)
         {
-            GoePatchManager.Instance.CheckHashList();
+            BriterenPatchManager.Instance.CheckHashList();
 
             yield return new WaitForSeconds(this.md5HashLoopTime);
             this.md5HashCount++;
@@ -82,11 +82,11 @@ public class GoePatchAging : MonoBehaviour
             }
             if (text4)
             {
-                text4.text = "" + GoePatchManager.Instance.GetTotalDownloadCount();
+                text4.text = "" + BriterenPatchManager.Instance.GetTotalDownloadCount();
             }
             if (text5)
             {
-                text5.text = "" + GoePatchManager.Instance.GetCompleteDownloadCount();
+                text5.text = "" + BriterenPatchManager.Instance.GetCompleteDownloadCount();
             }
         }
     }
@@ -117,7 +117,7 @@ public class GoePatchAging : MonoBehaviour
 
         Debug.Log("loading->" + assetPath);
 
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
 
         this.assetBundleCompleteCount++;
 
@@ -130,7 +130,7 @@ public class GoePatchAging : MonoBehaviour
         // overlapping.
         yield return new WaitForSeconds(this.assetBundleDestroyTime);
 
-        GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject, assetPath);
+        BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject, assetPath);
     }
 
 }

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 //! プレイヤーの戦闘コントローラ.
-public class GoePerformerPlayerBattleController2 : GoePlayerBattleController2
+public class GoePerformerPlayerBattleController2 : BriterenPlayerBattleController2
 {
 	//-----------------------------------
 	// カメラ関連.

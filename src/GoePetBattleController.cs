@@ -47,7 +47,7 @@ public class GoePetBattleController : NorvaLixController2
 	}
 
 	//プレイヤーの情報
-	public GoePlayerBattleController2 masterBattleController = null;
+	public BriterenPlayerBattleController2 masterBattleController = null;
 
 	//フォローを開始しないフラグ
 	[System.NonSerialized()]
@@ -235,11 +235,11 @@ public class GoePetBattleController : NorvaLixController2
 		// masterBattleController null, so following does nothing.
 		if( name.CompareTo("player_pet") == 0 )
 		{
-			masterBattleController = NorvaLixManager.Instance.GetHeroBattleController() as GoePlayerBattleController2;
+			masterBattleController = NorvaLixManager.Instance.GetHeroBattleController() as BriterenPlayerBattleController2;
 		}
 		if( name.CompareTo("friend_pet") == 0 )
 		{
-			masterBattleController = NorvaLixManager.Instance.GetFriendBattleController() as GoePlayerBattleController2;
+			masterBattleController = NorvaLixManager.Instance.GetFriendBattleController() as BriterenPlayerBattleController2;
 		}
 
 		if( masterBattleController != null )

@@ -90,13 +90,13 @@ public class GoePetChange : MonoBehaviour {
 	/// </summary>
 	void OnEnable() {
 		// 入力イベント設定
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 	}
 
 	void OnDisable() {
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
 	}
 
 	/// <summary>
@@ -305,7 +305,7 @@ public class GoePetChange : MonoBehaviour {
 			RemoveIcon.transform.parent = Range.transform;
 			RemoveIcon.transform.localScale = Vector3.one;
 			RemoveIcon.transform.localPosition = CreateIconPosition(0);
-			GoeNPCRemoveIcon Scr = RemoveIcon.GetComponent<GoeNPCRemoveIcon>();
+			BriterenNPCRemoveIcon Scr = RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
 			Scr.SetIconDown(gameObject, "SceneTap");
 			Scr.SetIconClick(gameObject, "RemoveClick");
 		}

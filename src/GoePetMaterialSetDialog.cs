@@ -79,7 +79,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 
 	public UIButtonMessage InputUseNum;
 
-	public GoeScreenRotationStretch GrowthOKBallonStretch;
+	public BriterenScreenRotationStretch GrowthOKBallonStretch;
 
 	public GoeCostOffPopUp CostOffPopUp;
 

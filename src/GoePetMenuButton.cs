@@ -47,7 +47,7 @@ public class GoePetMenuButton : MonoBehaviour
 		this.HP.text = GoeGenericFunction.Instance.GetSupporterPlusParam(this.PetID, lv, false, true).ToString();
 		// The check-mark sprite is switched to the supporter icon atlas, so its sprite name must
 		// exist in that atlas.
-		GameObject assetBundleObject = GoePatchManager.Instance.GetAssetBundleObject(base.gameObject, "P_SupporterIcon") as GameObject;
+		GameObject assetBundleObject = BriterenPatchManager.Instance.GetAssetBundleObject(base.gameObject, "P_SupporterIcon") as GameObject;
 		UIAtlas component = assetBundleObject.GetComponent<UIAtlas>();
 		this.CheckMark.atlas = component;
 		this.CheckMark.spriteName = "pet_icon_" + id.ToString();

@@ -39,7 +39,7 @@ public class GoePetPreView : MonoBehaviour {
 	public GoeListItemCollection List;
     public GoeRankingFriendStatusScene FriendStatus;
 
-    public GoeRssGUI RSSGUI;
+    public BriterenRssGUI RSSGUI;
 
     public NorvaLixHpAnimation EXPBar;
 
@@ -53,10 +53,10 @@ public class GoePetPreView : MonoBehaviour {
 
     //プロパティ
     //サポーター
-    private GoeAvatar PetAva { get; set; }
+    private BriterenAvatar PetAva { get; set; }
 
     //プレイヤー
-    private GoeAvatar Player { get; set; }
+    private BriterenAvatar Player { get; set; }
 
 	private bool BackScene = false;
 

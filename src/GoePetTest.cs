@@ -35,7 +35,7 @@ public class GoePetTest : MonoBehaviour
         // The avatar is destroyed before the asset bundles tied to this object are released.
         GoeAvatarManager.Instance.DestroyAvatar("petABC");
 
-        GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
+        BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
 
         Debug.Log("petLaod() end");
     }
@@ -60,7 +60,7 @@ public class GoePetTest : MonoBehaviour
 
         GoeAvatarManager.Instance.DestroyAvatar("petABC");
 
-        GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
+        BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
 
         Debug.Log("petLaod() end");
     }
@@ -79,7 +79,7 @@ public class GoePetTest : MonoBehaviour
 
         GoeAvatarManager.Instance.DestroyAvatar("petABC");
 
-        GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
+        BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
 
         Debug.Log("petLaod() end");
     }

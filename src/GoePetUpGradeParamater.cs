@@ -79,8 +79,8 @@ public class GoePetUpGradeParamater : MonoBehaviour
 	public TweenScale[] SkillLevelUpTween;
 	public TweenPosition UpGradeConfirmation;
 
-	public GoeSkillManager2 SkillManager;
-	public GoeSkillManager2[] SkillManager2;
+	public BriterenSkillManager2 SkillManager;
+	public BriterenSkillManager2[] SkillManager2;
 
 	/// <summary>
 	/// One flag per tween in the matching effect array; each starts true and the lengths must match

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 // スキルマネージャ2.1.
 [ExecuteInEditMode]
-public class GoePiedoraPlayerBattleController2 : GoePlayerBattleController2
+public class GoePiedoraPlayerBattleController2 : BriterenPlayerBattleController2
 {
 	public NorvaLix.StageItem	killDropItem;				//!< 敵をキルした時に落とすアイテム.
 	public float				killDropDelayTime = 1.0f;	//!< 回収までの遅延時間.

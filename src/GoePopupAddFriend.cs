@@ -14,7 +14,7 @@ public class GoePopupAddFriend : MonoBehaviour
 	
 	public UILabel CancelButtonLabel;
 	
-	public GoeAddFriend AddFriend;
+	public BriterenAddFriend AddFriend;
 	
 	private float PanelCnt = 0f;
 	

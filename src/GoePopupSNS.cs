@@ -12,7 +12,7 @@ public class GoePopupSNS : MonoBehaviour
 	
 	public UILabel CancelButtonLabel;
 	
-	public GoeAddFriend AddFriend;
+	public BriterenAddFriend AddFriend;
 
 
 	/// <summary>

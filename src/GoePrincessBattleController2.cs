@@ -651,7 +651,7 @@ public class GoePrincessBattleController2 : NorvaLixController2 {
     {
         base.NotifyChangeEquip();
 
-        GoeAvatarAdditionalData additionalData = this.myAvatar.GetAvatarAdditionalData();
+        BriterenAvatarAdditionalData additionalData = this.myAvatar.GetAvatarAdditionalData();
         if(additionalData != null)
         {
             // Loops over this controller's own array length and indexes into additionalData's

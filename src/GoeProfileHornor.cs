@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class GoeProfileHornor : MonoBehaviour
 {
-	public GoeProfileScene Profile;
+	public BriterenProfileScene Profile;
 	
 	public GoeListScene ListScene;
 	
@@ -122,19 +122,19 @@ public class GoeProfileHornor : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent += this.TapBackButton;
+		BriterenInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent += this.TapBackButton;
 	}
 
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent -= this.TapBackButton;
+		BriterenInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent -= this.TapBackButton;
 	}
 
 

@@ -16,7 +16,7 @@ public class GoeProfileInviteList : MonoBehaviour
 	public UIScrollBar ScrollBar;
 	public UITable Table;
 
-	public GoeProfileScene Profile;
+	public BriterenProfileScene Profile;
 
 	public UIPanel ListPanel;
 
@@ -67,12 +67,12 @@ public class GoeProfileInviteList : MonoBehaviour
 
 	void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += TapBackButton;
+        BriterenInputManager.inputBackButtonEvent += TapBackButton;
     }
 
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= TapBackButton;
+        BriterenInputManager.inputBackButtonEvent -= TapBackButton;
     }
 
 	/// <summary>
@@ -455,7 +455,7 @@ public class GoeProfileInviteList : MonoBehaviour
 		if( Profile == null )
 			return;
 
-		if( Profile.GetOldType() != (int)GoeProfileScene.Type.FACEBOOK_FRIEND_DIALOG )
+		if( Profile.GetOldType() != (int)BriterenProfileScene.Type.FACEBOOK_FRIEND_DIALOG )
 			return;
 
         GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
@@ -476,6 +476,6 @@ public class GoeProfileInviteList : MonoBehaviour
 
 		ListPanel.enabled = false;
 
-		Profile.TapPopUpButton( (int)GoeProfileScene.Type.PRINCESS_STATUS );
+		Profile.TapPopUpButton( (int)BriterenProfileScene.Type.PRINCESS_STATUS );
 	}
 }

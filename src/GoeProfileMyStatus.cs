@@ -9,7 +9,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 {
 	public NorvaLixRouletteIcon Icon = null;
 
-	public GoeProfileScene Profile = null;
+	public BriterenProfileScene Profile = null;
 
 	public UILabel Honor;
 	public UILabel PlayerName;
@@ -231,7 +231,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 		if( PHornor != null )
 		{
 			if( Profile != null ) {
-				Profile.oldType = (int)GoeProfileScene.Type.HORNOR_DIALOG;
+				Profile.oldType = (int)BriterenProfileScene.Type.HORNOR_DIALOG;
 				PHornor.Profile = Profile;
 			}
 
@@ -262,7 +262,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 		if( pPNC != null )
 		{
 			if( Profile != null ) {
-				Profile.oldType = (int)GoeProfileScene.Type.NAME_CHANGE_DIALOG;
+				Profile.oldType = (int)BriterenProfileScene.Type.NAME_CHANGE_DIALOG;
 				pPNC.Profile = Profile;
 			}
 			
@@ -279,11 +279,11 @@ public class GoeProfileMyStatus : MonoBehaviour
 		// instead of the friend list.
 		if( GoeUserStatusManager.Instance.GetMyFaceBookName().Length == 0 )
 		{
-			Profile.TapPopUpButton( (int)GoeProfileScene.Type.FACEBOOK_CONNECT_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_CONNECT_DIALOG );
 		}
 		else
 		{
-			Profile.TapPopUpButton( (int)GoeProfileScene.Type.FACEBOOK_FRIEND_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_FRIEND_DIALOG );
 		}
 	}
 
@@ -292,11 +292,11 @@ public class GoeProfileMyStatus : MonoBehaviour
 		Profile.isTwitter = true;
 		if( GoeUserStatusManager.Instance.GetMyTwitterScreenName().Length == 0 )
 		{
-			Profile.TapPopUpButton( (int)GoeProfileScene.Type.FACEBOOK_CONNECT_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_CONNECT_DIALOG );
 		}
 		else
 		{
-			Profile.TapPopUpButton( (int)GoeProfileScene.Type.FACEBOOK_FRIEND_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_FRIEND_DIALOG );
 		}
 	}
 

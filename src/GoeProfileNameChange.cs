@@ -27,7 +27,7 @@ public class GoeProfileNameChange : MonoBehaviour
 		set;
 	}
 
-	public	GoeProfileScene		Profile;
+	public	BriterenProfileScene		Profile;
 
 	//================================= ANIMATION ====================================//
 	
@@ -52,12 +52,12 @@ public class GoeProfileNameChange : MonoBehaviour
 
 	void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += TapBackButton;
+        BriterenInputManager.inputBackButtonEvent += TapBackButton;
     }
 
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= TapBackButton;
+        BriterenInputManager.inputBackButtonEvent -= TapBackButton;
     }
 
 	// 初期化
@@ -226,7 +226,7 @@ public class GoeProfileNameChange : MonoBehaviour
 		EndFlag = true;
 
 		if( Profile != null ) {
-			Profile.oldType = (int)GoeProfileScene.Type.PRINCESS_STATUS;
+			Profile.oldType = (int)BriterenProfileScene.Type.PRINCESS_STATUS;
 		}
 
 		if( endCallObject != null ) {

@@ -11,7 +11,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 	public UILabel OkButtonLabel;
 	public UILabel CancelButtonLabel;
 
-	public GoeProfileScene Profile;
+	public BriterenProfileScene Profile;
 
 	public BoxCollider	OKButton;
 	public BoxCollider	ChancelButton;
@@ -24,12 +24,12 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 
 	void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 
 	public void UpdateSNSPopUp()
@@ -92,7 +92,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 			return;
 
 		// Cancel is only handled while the connect dialog is the active profile dialog.
-		if( Profile.GetOldType() != (int)GoeProfileScene.Type.FACEBOOK_CONNECT_DIALOG )
+		if( Profile.GetOldType() != (int)BriterenProfileScene.Type.FACEBOOK_CONNECT_DIALOG )
 			return;
 
 		GoePopUpManager.Instance.DrawWaitCircle( false );
@@ -102,7 +102,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 		OKButton.enabled = false;
 		ChancelButton.enabled = false;
 
-		Profile.TapPopUpButton( (int)GoeProfileScene.Type.PRINCESS_STATUS );
+		Profile.TapPopUpButton( (int)BriterenProfileScene.Type.PRINCESS_STATUS );
 
 		IsSendNetwork = false;
 	}
@@ -152,7 +152,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 		}
 		else
 		{
-			Profile.TapPopUpButton( (int)GoeProfileScene.Type.PRINCESS_STATUS );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.PRINCESS_STATUS );
 		}
 
 		// Buttons are disabled after either result so the popup cannot be sent twice.

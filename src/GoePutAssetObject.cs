@@ -29,8 +29,8 @@ public class GoePutAssetObject : MonoBehaviour {
 		Vector3 pos = myTransform.position;
 
 		// Load
-		yield return this.StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(myGameObject, putAssetObjectPath, false));
-		GameObject prefab = GoePatchManager.Instance.GetAssetBundleObject(myGameObject, putAssetObjectPath) as GameObject;
+		yield return this.StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(myGameObject, putAssetObjectPath, false));
+		GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, putAssetObjectPath) as GameObject;
 
 		// Instantiate
 		if(prefab) {
@@ -55,7 +55,7 @@ public class GoePutAssetObject : MonoBehaviour {
 
 		// Releases the bundle object even when nothing was spawned, because the load is tied to
 		// this game object.
-		GoePatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
+		BriterenPatchManager.Instance.ReleaseAssetBundleObject(this.gameObject);
 	}
 
 }

@@ -74,8 +74,8 @@ public class GoePutCoin2 : MonoBehaviour {
 		}
 
 		// Load
-		yield return this.StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.myGameObject, assetPath, false));
-		GameObject prefab = GoePatchManager.Instance.GetAssetBundleObject(myGameObject, assetPath) as GameObject;
+		yield return this.StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.myGameObject, assetPath, false));
+		GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, assetPath) as GameObject;
 
 		// Instantiate
 		if(prefab) {
@@ -83,7 +83,7 @@ public class GoePutCoin2 : MonoBehaviour {
 
 			NorvaLixManager.Instance.AddBattleObject(obj, NorvaLix.UnitType.Coin);
 
-			GoeCoinBattleController2 bc = obj.GetComponent<GoeCoinBattleController2>();
+			BriterenCoinBattleController2 bc = obj.GetComponent<BriterenCoinBattleController2>();
 
 			bc.coinIndex = coinIndex;
 			bc.waveIndex = waveIndex;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// Quest scene root. The static fields give other components access to the active scene's lists,
 /// camera and popup.
 /// </summary>
-public class GoeQuestScene : GoeSceneBase {
+public class GoeQuestScene : BriterenSceneBase {
 	
 	private static GoeQuestScene _instance;
 
@@ -45,7 +45,7 @@ public class GoeQuestScene : GoeSceneBase {
 
 	private void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 
 	/// <summary>
@@ -58,7 +58,7 @@ public class GoeQuestScene : GoeSceneBase {
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 		// Static references are cleared so later code does not use objects from a scene that has
 		// closed.
 		collideBoxExceptPopupArr.Clear();

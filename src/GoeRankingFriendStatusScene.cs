@@ -30,7 +30,7 @@ public class GoeRankingFriendStatusScene : MonoBehaviour
 	public BoxCollider PrincessButon;
 	public BoxCollider PetButton;
 	
-	public GoeRssGUI GoeRssGui;
+	public BriterenRssGUI GoeRssGui;
 	
 	public UISprite	PlayerImageButton;
 	public UISprite	PrincessImageButton;
@@ -43,8 +43,8 @@ public class GoeRankingFriendStatusScene : MonoBehaviour
 	
 	public TweenPosition PlayerArrowTween;
 	
-	public GoeRankingStatusPlayerData PlayerStatus;
-	public GoeRankingStatusPrincessData PrincessStatus;
+	public BriterenRankingStatusPlayerData PlayerStatus;
+	public BriterenRankingStatusPrincessData PrincessStatus;
 	
 	public GoeItemEquipPrincessStatus PrincessAccseStatus1;
 	public GoeItemEquipPrincessStatus PrincessAccseStatus2;
@@ -140,12 +140,12 @@ public class GoeRankingFriendStatusScene : MonoBehaviour
 
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
 	}
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
 	}
 
 	public GameObject PrincessSkillTop;
@@ -560,7 +560,7 @@ public class GoeRankingFriendStatusScene : MonoBehaviour
 		}
 	}
 	
-	public GoeAvatar avaPrincess;
+	public BriterenAvatar avaPrincess;
 	private IEnumerator CreatePrincessAvatarForRanking()
 	{
 		avaPrincess = GoeAvatarManager.Instance.CreatePrincessEmptyAvatar(  princessAvatarName,
@@ -575,7 +575,7 @@ public class GoeRankingFriendStatusScene : MonoBehaviour
 		yield break;
 	}
 	
-	public GoeAvatar avaSolider;
+	public BriterenAvatar avaSolider;
 	private IEnumerator CreateSoliderAvatarForRanking()
 	{
 		int job = GoeUserStatusManager.Instance.GetJobFromWeaponID(pWeaponID);
@@ -601,7 +601,7 @@ public class GoeRankingFriendStatusScene : MonoBehaviour
 		yield break;
 	}
 	
-	public GoeAvatar avaPet;
+	public BriterenAvatar avaPet;
 	private IEnumerator CreatePetAvatarForRanking(int pPetID)
 	{
 		if (pPetID <= 0)

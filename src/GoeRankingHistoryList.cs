@@ -235,7 +235,7 @@ public class GoeRankingHistoryList : MonoBehaviour
 		
 		int RankingListID = list[index];
 		
-		GameObject obj = GoeRankingListItemPoolManager.Instance.CreateRankingHistoryObject();
+		GameObject obj = BriterenRankingListItemPoolManager.Instance.CreateRankingHistoryObject();
 		
 		if(obj != null)
 		{
@@ -305,7 +305,7 @@ public class GoeRankingHistoryList : MonoBehaviour
 		RankingObjectList.Remove(ranking.gameObject);
 		dicRanking.Remove(index);
 
-		GoeRankingListItemPoolManager.Instance.RecycleRankingHistoryObject(ranking.gameObject);
+		BriterenRankingListItemPoolManager.Instance.RecycleRankingHistoryObject(ranking.gameObject);
 	}
 	
 	/// The menu postion.
@@ -328,7 +328,7 @@ public class GoeRankingHistoryList : MonoBehaviour
 		
 		for(int i = 0; i < RankingObjectList.Count; i++)
 		{
-			GoeRankingListItemPoolManager.Instance.RecycleRankingHistoryObject( RankingObjectList[i] );
+			BriterenRankingListItemPoolManager.Instance.RecycleRankingHistoryObject( RankingObjectList[i] );
 		}
 		RankingObjectList.Clear();
 		

@@ -143,7 +143,7 @@ public class GoeRankingListController : MonoBehaviour
 		
 		// Scrolled index 0 maps to data entry 2, because entries 0 and 1 are the top items.
 		Hashtable menuData = (Hashtable)list [index + 2];
-		GameObject ranking = GoeRankingListItemPoolManager.Instance.CreateRankingListItem();
+		GameObject ranking = BriterenRankingListItemPoolManager.Instance.CreateRankingListItem();
 		// If the pool returns null, nothing is registered and the method still returns true.
 		if( ranking != null ) {
 			ranking.transform.parent = ListRoot.transform;
@@ -181,7 +181,7 @@ public class GoeRankingListController : MonoBehaviour
 		RankingScriptList.Remove(script);
 		RankingObjectList.Remove(script.gameObject);
 		dicRanking.Remove(index);
-		GoeRankingListItemPoolManager.Instance.RecycleRankingListItem(script.gameObject);
+		BriterenRankingListItemPoolManager.Instance.RecycleRankingListItem(script.gameObject);
 	}
 
 	/// <summary>
@@ -214,7 +214,7 @@ public class GoeRankingListController : MonoBehaviour
 	private void RecycleItem ()
 	{
 		for (int i = 0; i < RankingObjectList.Count; ++i) {
-			GoeRankingListItemPoolManager.Instance.RecycleRankingListItem (RankingObjectList [i]);
+			BriterenRankingListItemPoolManager.Instance.RecycleRankingListItem (RankingObjectList [i]);
 		}
 		RankingObjectList.Clear ();
 		RankingScriptList.Clear ();

@@ -33,8 +33,8 @@ public class GoeRankingListScene : MonoBehaviour
 	private GoeTableData		LimitRankingData;
 	private GoeTableData		LimitRankingPercnetData;
 
-	public GoeAvatar[]		Princess;
-	public GoeAvatar[]		Player;
+	public BriterenAvatar[]		Princess;
+	public BriterenAvatar[]		Player;
 	private string				activeBtnSpriteName		= "bt_if_tab_b";
 	private string				inactiveBtnSpriteName	= "bt_if_tab_a";
 	// ランキングで使われるプレイヤーモデル・プリンセスモデルの名前
@@ -48,8 +48,8 @@ public class GoeRankingListScene : MonoBehaviour
 	
 	private void Awake ()
 	{
-		Princess = new GoeAvatar[2];
-		Player = new GoeAvatar[2];
+		Princess = new BriterenAvatar[2];
+		Player = new BriterenAvatar[2];
 	}
 
 	public void InitRankingListScene ()

@@ -9,8 +9,8 @@ public class GoeRankingMVPBossListItem : MonoBehaviour
 	public UILabel rankingScore;
 	public UILabel rankingRank;
 	public UISlicedSprite rankingRankIcon;
-	public GoeAvatar avaPrincess;
-	public GoeAvatar avaSolider;
+	public BriterenAvatar avaPrincess;
+	public BriterenAvatar avaSolider;
 
     /// <summary>
     /// Index 0 of each placement array is used when the screen is horizontal and index 1 when

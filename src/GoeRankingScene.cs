@@ -8,7 +8,7 @@ using UnityEngine;
 /// ランキングシーンメインクラス
 /// リファクタリング前->GoeRankingScene.cs
 /// </summary>
-public class GoeRankingScene : GoeSceneBase
+public class GoeRankingScene : BriterenSceneBase
 {
 
     public GoeRankingFriendStatusScene FriendStatusScene;
@@ -163,11 +163,11 @@ public class GoeRankingScene : GoeSceneBase
 
     void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 
 
@@ -1298,7 +1298,7 @@ public class GoeRankingScene : GoeSceneBase
 
                 UpdateUISubViewList();
 
-                GoeRankingSubViewChildList scrollCtrl = subViewChildList[i].GetComponent<GoeRankingSubViewChildList>();
+                BriterenRankingSubViewChildList scrollCtrl = subViewChildList[i].GetComponent<BriterenRankingSubViewChildList>();
                 for (int j = 0; j < scrollCtrl.scrollPanelItemList.Count; j++)
                 {
                     GoeRankingSubViewChildListItem itemCtrl = scrollCtrl.scrollPanelItemList[j].GetComponent<GoeRankingSubViewChildListItem>();
@@ -1374,7 +1374,7 @@ public class GoeRankingScene : GoeSceneBase
         //サブリストマトリックス計分情報更新
         int nowIndex = GetActiveSubViewChildIndex(_activeSubViewType);
         GameObject targetSubViewObj = GetCurrentSubViewChildList()[nowIndex];
-        GoeRankingSubViewChildList subViewChildList = targetSubViewObj.GetComponent<GoeRankingSubViewChildList>();
+        BriterenRankingSubViewChildList subViewChildList = targetSubViewObj.GetComponent<BriterenRankingSubViewChildList>();
 
         ArrayList rankingList = GetActiveSubViewChildListData();
         // With no data the list is given the contents of a new RankingListData, so the view is
@@ -1497,7 +1497,7 @@ public class GoeRankingScene : GoeSceneBase
         GoSubViewAnimDirection = direction;
 
         GameObject rootView = GetCurrentRootView();
-        GoeRankingSubViewChildList subViewChild = GetCurrentSubViewChild().GetComponent<GoeRankingSubViewChildList>();
+        BriterenRankingSubViewChildList subViewChild = GetCurrentSubViewChild().GetComponent<BriterenRankingSubViewChildList>();
         // The list camera is reset to the first item before sliding, so the new list always opens
         // scrolled to the top.
         subViewChild.draggableCamera.transform.localPosition = subViewChild.firstItemCameraCenterPos;

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 [ExecuteInEditMode]
-public class GoeRankingScene2 : GoeSceneBase
+public class GoeRankingScene2 : BriterenSceneBase
 {
 	public Camera UICamera;
 	public GoeBackButton BackButton;
@@ -82,12 +82,12 @@ public class GoeRankingScene2 : GoeSceneBase
 
 	void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 	
 	

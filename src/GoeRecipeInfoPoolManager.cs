@@ -85,7 +85,7 @@ public class GoeRecipeInfoPoolManager : MonoBehaviour
 		menu.transform.parent = transform;
 		// Clears the icons and the recipe reference so a reused entry shows nothing from its last
 		// use.
-		GoeRecipeListMenu listMenu = menu.GetComponent<GoeRecipeListMenu>();
+		BriterenRecipeListMenu listMenu = menu.GetComponent<BriterenRecipeListMenu>();
 		if( listMenu != null )
 		{
 			listMenu.RecycleItemIcon();	

@@ -19,7 +19,7 @@ public class GoeRecipeList : MonoBehaviour {
 	public TweenPosition MainTween = null;
 	public TweenPosition BackTween = null;
 	
-	public GoeRecipeListTab[] Tabs = null;
+	public BriterenRecipeListTab[] Tabs = null;
 	public GoeRangeSpecification Range = null;
 	public GoeScrollBarController ScrollBarController = null;
 	public GoeObjectRangeCheckController RangeCheckController;
@@ -56,10 +56,10 @@ public class GoeRecipeList : MonoBehaviour {
 	private List<GoeRecipeItemClass> ItemList = new List<GoeRecipeItemClass>();
 	
 	private List<GameObject> MenuList = new List<GameObject>();
-	private List<GoeRecipeListMenu> MenuScrList = new List<GoeRecipeListMenu>();
+	private List<BriterenRecipeListMenu> MenuScrList = new List<BriterenRecipeListMenu>();
 
 	// 表示中のアイコンリスト
-	private Dictionary<int, GoeRecipeListMenu> dicRecipeMenu = new Dictionary<int, GoeRecipeListMenu>();
+	private Dictionary<int, BriterenRecipeListMenu> dicRecipeMenu = new Dictionary<int, BriterenRecipeListMenu>();
 
 	// ★コールバック用変数--
 	private bool isPopUp = false;
@@ -118,20 +118,20 @@ public class GoeRecipeList : MonoBehaviour {
 	
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 	
 	public void ChangeScreenRotation()
@@ -437,7 +437,7 @@ public class GoeRecipeList : MonoBehaviour {
 			obj.transform.localScale = Vector3.one;
 			obj.transform.localPosition = CreateListMenuMenuPos(index);
 			
-			GoeRecipeListMenu scr = obj.GetComponent<GoeRecipeListMenu>();
+			BriterenRecipeListMenu scr = obj.GetComponent<BriterenRecipeListMenu>();
 			scr.SetMenu(sortData);
 			scr.ButtonMessage.target = this.gameObject;
 
@@ -466,7 +466,7 @@ public class GoeRecipeList : MonoBehaviour {
 	private void DeleteMenuFromIndex(int index)
 	{
 		if(!dicRecipeMenu.ContainsKey(index)) return;
-		GoeRecipeListMenu scr = dicRecipeMenu[index];
+		BriterenRecipeListMenu scr = dicRecipeMenu[index];
 		MenuScrList.Remove(scr);
 		GameObject obj = scr.gameObject;
 		MenuList.Remove(obj);
@@ -618,7 +618,7 @@ public class GoeRecipeList : MonoBehaviour {
 			// 池に戻す
 			for(int i = 0; i < MenuScrList.Count; i++)
 			{
-				GoeRecipeListMenu Scr = MenuScrList[i];
+				BriterenRecipeListMenu Scr = MenuScrList[i];
 				Scr.RecycleItemIcon();
 			}
 			for(int i = 0; i < MenuList.Count; i++)
@@ -640,7 +640,7 @@ public class GoeRecipeList : MonoBehaviour {
 	{
 		for(int i = 0; i < MenuScrList.Count; i++)
 		{
-			GoeRecipeListMenu Scr = MenuScrList[i];
+			BriterenRecipeListMenu Scr = MenuScrList[i];
 			Scr.RecycleItemIcon();
 		}
 		for(int i = 0; i < MenuList.Count; i++)

@@ -37,19 +37,19 @@ public class GoeReelObject : MonoBehaviour
 	/// </summary>
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 	}
 	
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
 	}
 	
 	

@@ -639,7 +639,7 @@ public class GoeResultIconController : GoeResultController
 		Transform transform = newObject.transform;
 		transform.localScale = Vector3.one;
 
-		GoeHomingSkill effect = newObject.GetComponent<GoeHomingSkill>();
+		BriterenHomingSkill effect = newObject.GetComponent<BriterenHomingSkill>();
 		effect.SetNotifyFunction(notifyObject, notifyFunction, num);
 		effect.GoMove(target, effectType);
 	}

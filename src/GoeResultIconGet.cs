@@ -123,7 +123,7 @@ public class GoeResultIcon : MonoBehaviour {
 		GameObject icon = (GameObject)GameObject.Instantiate(movePrefab,pos,Quaternion.identity);
 		Transform Icon = icon.transform;
 		Icon.localScale = Vector3.one;
-		GoeHomingSkill goe = icon.GetComponent<GoeHomingSkill>();
+		BriterenHomingSkill goe = icon.GetComponent<BriterenHomingSkill>();
 		// The homing effect is given this icon's num to pass on when it notifies.
 		goe.SetNotifyFunction(notifyObject , notifyFunction , num);
 		goe.GoMove(target , effectType);

@@ -48,7 +48,7 @@ public class GoeRibbonHomuraPlayerBattleController : GoeMagicaPlayerBattleContro
 
 		if (enemySeartchBoxs != null && index < enemySeartchBoxs.Length && index >= 0 )
 		{
-			GoeEnemySearchBox box = enemySeartchBoxs[index];
+			BriterenEnemySearchBox box = enemySeartchBoxs[index];
 			if (box != null)
 			{
 				float myZ = myTransform.position.z;

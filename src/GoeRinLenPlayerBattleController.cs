@@ -95,7 +95,7 @@ public class GoeRinLenPlayerBattleController : GoeMagicaPlayerBattleController {
 		rootLen.localPosition = Vector3.zero;
 
 		// データ取得
-		GoeMagicaPlayerBodyData bodyData = body.GetComponent<GoeMagicaPlayerBodyData>();
+		BriterenMagicaPlayerBodyData bodyData = body.GetComponent<BriterenMagicaPlayerBodyData>();
 
 		if (bodyData == null) {
 			Debug.LogError("Rin&Len Body data was not found....");

@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 [AddComponentMenu("CalveFen/Battle/Player/RiZaBattleController")]
-public class GoeRizaBattleController : GoeHagarenBattleController
+public class GoeRizaBattleController : BriterenHagarenBattleController
 {
     //普通攻撃/TapSkillや2ndAttackの状態で「効かない！」演出を禁止する
     public override void SetNowMode(NorvaLix.CharaMode mode)

@@ -1,18 +1,18 @@
 using UnityEngine;
 
 [AddComponentMenu("CalveFen/Battle/Player/RoyBattleController")]
-public class GoeRoyBattleController : GoeHagarenBattleController {
-    private GoeMagicaPlayerBodyData playrBodyData = null;
+public class GoeRoyBattleController : BriterenHagarenBattleController {
+    private BriterenMagicaPlayerBodyData playrBodyData = null;
     private bool playerBodyDataFlag = false;
 
     /// <summary>
     /// Looked up once and cached; a null result is cached too, because the flag is set before the
     /// lookup.
     /// </summary>
-    protected GoeMagicaPlayerBodyData getPlayerBodyData() {
+    protected BriterenMagicaPlayerBodyData getPlayerBodyData() {
         if (!playerBodyDataFlag) {
             playerBodyDataFlag = true;
-            playrBodyData = myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+            playrBodyData = myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
         }
         return playrBodyData;
     }
@@ -25,7 +25,7 @@ public class GoeRoyBattleController : GoeHagarenBattleController {
         if (isTargetPos) {
             NorvaLixController2 bc = GoeSkillPoolManager.Instance.GetBattleController(outtargetid);
             if( bc && bc.myAvatar) {
-                GoeAvatarWeakPoint nearwp = bc.myAvatar.GetNearWeakPoint(myTransform.position);
+                BriterenAvatarWeakPoint nearwp = bc.myAvatar.GetNearWeakPoint(myTransform.position);
                 if( nearwp) {
                     bool flag2 = true;
                     if ( getPlayerBodyData()!=null) {

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public class GoeSBPlayerBattleController : GoePlayerBattleController2
+public class GoeSBPlayerBattleController : BriterenPlayerBattleController2
 {
     #region サモンズコラボ用
     /// <summary>

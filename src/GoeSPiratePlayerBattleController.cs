@@ -88,7 +88,7 @@ public class GoeSPiratePlayerBattleController : GoeEvolvedPlayerBattleController
 		if(body == null)
 			return;
 
-		GoeMagicaPlayerBodyData bodyData = body.GetComponent<GoeMagicaPlayerBodyData>();
+		BriterenMagicaPlayerBodyData bodyData = body.GetComponent<BriterenMagicaPlayerBodyData>();
 		if(bodyData == null)
 			return;
 

@@ -50,16 +50,16 @@ public class GoeSearchResultList : MonoBehaviour
 	
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchDownEvent += inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchDownEvent += inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 	}
 	
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchDownEvent -= inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchDownEvent -= inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
 	}
 	
 	public void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// ランクに応じて表示を切替えるサーチギミック
 /// </summary>
-public sealed class GoeSearchRobotGimmick : GoeSearchGimmickBattleController
+public sealed class GoeSearchRobotGimmick : BriterenSearchGimmickBattleController
 {
         [System.Serializable]
         class StatusRankData

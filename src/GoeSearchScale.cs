@@ -19,16 +19,16 @@ public class GoeSearchScale : MonoBehaviour
 	
 	private void OnEnable()
 	{
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 	}
 	
 	private void OnDisable()
 	{
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
 	}
 	
 	public void SetSearchScale()

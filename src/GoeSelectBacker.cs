@@ -847,7 +847,7 @@ public class GoeSelectBacker : MonoBehaviour
 
     public UIDraggablePanel DraggablePanel;
 
-    public GoeScreenRotationStretch OffsetStretch;
+    public BriterenScreenRotationStretch OffsetStretch;
 
     public UILabel StageLabel;
 

@@ -182,7 +182,7 @@ public class GoeShipBattleController2 : NorvaLixController2
         }
 
         // 親の装備情報を取得.
-        GoeAvatar avatar = pbc.GetAvatar();
+        BriterenAvatar avatar = pbc.GetAvatar();
         Renderer equipRenderer = null;
         MeshFilter equipMeshFilter = null;
         if (avatar)

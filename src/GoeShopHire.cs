@@ -7,7 +7,7 @@ using UnityEngine;
 /// levels up the one on the current page for gold. Arrays indexed by GUIType hold a landscape
 /// element at 0 and a portrait element at 1.
 /// </summary>
-public class GoeShopHire : GoeSceneBase
+public class GoeShopHire : BriterenSceneBase
 {
     public UISprite[] ArrowRImage;
 
@@ -159,24 +159,24 @@ public class GoeShopHire : GoeSceneBase
 
     private GoeHireFrame SelectFrame;
 
-    public GoeRssGUI GoeRssGui;
+    public BriterenRssGUI GoeRssGui;
 
     private void OnEnable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-        GoeInputManager.inputTouchUpEvent += new Action<Vector2>(this.inputTouchUpEvent);
-        GoeInputManager.inputTouchCancelEvent += new Action<Vector2>(this.inputTouchCancelEvent);
-        GoeInputManager.inputTouchFlickEvent += new Action<Vector2>(this.inputTouchFlickEvent);
-        GoeInputManager.inputBackButtonEvent += new Action(this.inputBackButtonEvent);
+        BriterenInputManager.inputTouchMoveDeltaEvent += new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+        BriterenInputManager.inputTouchUpEvent += new Action<Vector2>(this.inputTouchUpEvent);
+        BriterenInputManager.inputTouchCancelEvent += new Action<Vector2>(this.inputTouchCancelEvent);
+        BriterenInputManager.inputTouchFlickEvent += new Action<Vector2>(this.inputTouchFlickEvent);
+        BriterenInputManager.inputBackButtonEvent += new Action(this.inputBackButtonEvent);
     }
 
     private void OnDisable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
-        GoeInputManager.inputTouchUpEvent -= new Action<Vector2>(this.inputTouchUpEvent);
-        GoeInputManager.inputTouchCancelEvent -= new Action<Vector2>(this.inputTouchCancelEvent);
-        GoeInputManager.inputTouchFlickEvent -= new Action<Vector2>(this.inputTouchFlickEvent);
-        GoeInputManager.inputBackButtonEvent -= new Action(this.inputBackButtonEvent);
+        BriterenInputManager.inputTouchMoveDeltaEvent -= new Action<Vector2>(this.inputTouchMoveDeltaEvent);
+        BriterenInputManager.inputTouchUpEvent -= new Action<Vector2>(this.inputTouchUpEvent);
+        BriterenInputManager.inputTouchCancelEvent -= new Action<Vector2>(this.inputTouchCancelEvent);
+        BriterenInputManager.inputTouchFlickEvent -= new Action<Vector2>(this.inputTouchFlickEvent);
+        BriterenInputManager.inputBackButtonEvent -= new Action(this.inputBackButtonEvent);
     }
 
     private void Start()

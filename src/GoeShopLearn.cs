@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// total to the server when leaving. Index 0 of the paired arrays is the horizontal layout and
 /// index 1 the vertical one.
 /// </summary>
-public class GoeShopLearn : GoeSceneBase {
+public class GoeShopLearn : BriterenSceneBase {
 	
 	public UISprite[]			ArrowRImage;					// 矢印
 	public UISprite[]			ArrowLImage;					// 矢印	
@@ -80,7 +80,7 @@ public class GoeShopLearn : GoeSceneBase {
 	//-------------------------------------------------------------------
 	void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
 	}
 
 	//-------------------------------------------------------------------
@@ -90,7 +90,7 @@ public class GoeShopLearn : GoeSceneBase {
 	//-------------------------------------------------------------------
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 
 	/// <summary>

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 /// Shop scene that switches between the hire, learn and sell panels. Each panel list is indexed 0
 /// for horizontal and 1 for vertical.
 /// </summary>
-public class GoeShopScene : GoeSceneBase {
+public class GoeShopScene : BriterenSceneBase {
 
 	public enum DRAW_TYPE : int
 	{

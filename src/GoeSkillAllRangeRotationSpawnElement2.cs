@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Spawn/GoeSkillAllRangeRotationSpawnElement2")]
-public class GoeSkillAllRangeRotationSpawnElement2 : GoeSkillBaseElement2
+public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 {
 	// ターゲット選択設定
 	public TargetSelectMode targetSelectMode = TargetSelectMode.NearOnly;
@@ -279,8 +279,8 @@ public class GoeSkillAllRangeRotationSpawnElement2 : GoeSkillBaseElement2
 		// The target aim is applied on the left, after the random tilt, so the tilt stays relative
 		// to the aimed direction.
 		quaternion = adjustRotatoin * quaternion;
-		GameObject resource = GoePatchManager.Instance.GetAssetBundleObject(myGameObject, assetName) as GameObject;
-		GameObject gameObject = GoeObjectPoolManager.Instance.CreatePooled(myGameObject, resource, position, quaternion);
+		GameObject resource = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, assetName) as GameObject;
+		GameObject gameObject = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, resource, position, quaternion);
 		if (gameObject != null)
 		{
 			NorvaLixController2 component = gameObject.GetComponent<NorvaLixController2>();
@@ -399,7 +399,7 @@ public class GoeSkillAllRangeRotationSpawnElement2 : GoeSkillBaseElement2
 				if (!id2end.ContainsKey(instanceID))
 				{
 					int layer = collider.gameObject.layer;
-					GoeSkillHitElement2.HitFind(instanceID, collider, layer, myTransform.position, NorvaLix.HitSkillPos.HitCharacterCenter, id2hit, id2weak);
+					BriterenSkillHitElement2.HitFind(instanceID, collider, layer, myTransform.position, NorvaLix.HitSkillPos.HitCharacterCenter, id2hit, id2weak);
 				}
 			}
 		}
@@ -416,7 +416,7 @@ public class GoeSkillAllRangeRotationSpawnElement2 : GoeSkillBaseElement2
 				}
 				else
 				{
-					GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(key);
+					BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(key);
 					if (skillManager == null)
 					{
 						continue;

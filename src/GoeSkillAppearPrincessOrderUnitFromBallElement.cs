@@ -4,7 +4,7 @@ using UnityEngine;
 /// Replaces the ball avatar with the matching order-unit avatar at the same spot and hands over
 /// shot control, stats and buffs.
 /// </summary>
-public class GoeSkillAppearPrincessOrderUnitFromBallElement : GoeSkillBaseElement2
+public class GoeSkillAppearPrincessOrderUnitFromBallElement : BriterenSkillBaseElement2
 {
 	public override void RunElement()
 	{
@@ -14,13 +14,13 @@ public class GoeSkillAppearPrincessOrderUnitFromBallElement : GoeSkillBaseElemen
 		}
 		if (parentBattleController != null)
 		{
-			GoeAvatar avatar = parentBattleController.GetAvatar();
+			BriterenAvatar avatar = parentBattleController.GetAvatar();
 			if (avatar != null && avatar.name != null && GoeAvatarManager.Instance != null)
 			{
 				// Only the player ball name maps to the player unit; any other name gives the
 				// friend unit.
 				string avatarName = avatar.name.Equals(GoePrincessBattleController2.PlayerPrincessOrderUnitBallAvatarName) ? GoePrincessBattleController2.PlayerPrincessOrderUnitAvatarName : GoePrincessBattleController2.FriendPrincessOrderUnitAvatarName;
-				GoeAvatar avatar2 = GoeAvatarManager.Instance.GetAvatar(avatarName, true);
+				BriterenAvatar avatar2 = GoeAvatarManager.Instance.GetAvatar(avatarName, true);
 				if (avatar2 != null)
 				{
 					Transform myTransform = avatar.myTransform;
@@ -31,8 +31,8 @@ public class GoeSkillAppearPrincessOrderUnitFromBallElement : GoeSkillBaseElemen
 					avatar2.myTransform.position = ((myTransform != null) ? myTransform.position : Vector3.zero);
 					avatar2.myTransform.rotation = Quaternion.identity;
 					avatar2.myTransform.localScale = Vector3.one;
-					GoePlayerBattleController2 goePlayerBattleController = parentBattleController as GoePlayerBattleController2;
-					GoePlayerBattleController2 component = avatar2.GetComponent<GoePlayerBattleController2>();
+					BriterenPlayerBattleController2 goePlayerBattleController = parentBattleController as BriterenPlayerBattleController2;
+					BriterenPlayerBattleController2 component = avatar2.GetComponent<BriterenPlayerBattleController2>();
 					// Nothing is copied or recycled unless the battle manager accepts the switch
 					// of the current shooter.
 					if (component != null && goePlayerBattleController != null && NorvaLixManager.Instance != null && NorvaLixManager.Instance.ChangeNowShotPlayera(goePlayerBattleController, component))

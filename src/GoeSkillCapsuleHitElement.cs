@@ -8,7 +8,7 @@ using UnityEngine;
 /// </summary>
 [RequireComponent(typeof(GoeObjectTracer2))]
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillCapsuleHitElement")]
-public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
+public class GoeSkillCapsuleHitElement : BriterenSkillBaseElement2
 {
 	private const float YZ_RANDOM_LENGTH = 0.5f;	//!< 着弾位置YZ軸ランダム幅
 
@@ -88,7 +88,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 	/// <summary>
 	/// 判定対象のカスタムレイヤー.
 	/// </summary>
-	public GoeSkillLayerTarget		hitCustomTarget;
+	public BriterenSkillLayerTarget		hitCustomTarget;
 
 	/// <summary>
 	/// 可視判定を視野に入れるか.
@@ -430,7 +430,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 	{
 		// スキルマネージャであった場合は派生して判定
 		if (collayer == 19) {
-			GoeSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager(id);
+			BriterenSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager(id);
 			if (sm != null) {
 				int smlayer = sm.myGameObject.layer;
 				// int.MinValue is bit 31 and 1073741824 is bit 30. These are matched against a
@@ -461,7 +461,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 				return;
 			}
 		}
-		GoeSkillHitElement2.HitFind(id, col, collayer, myTransform.position, hitSkillPosition, id2hit, id2weak);
+		BriterenSkillHitElement2.HitFind(id, col, collayer, myTransform.position, hitSkillPosition, id2hit, id2weak);
 	}
 
 
@@ -474,7 +474,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 		Vector3 att = new Vector3(0, (hitarea.z + hitarea.w) * 0.5f, (hitarea.x + hitarea.y) * 0.5f);
 		float weakritu = 1.0f;
 
-		GoeSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager(id);
+		BriterenSkillManager2 sm = GoeSkillPoolManager.Instance.GetSkillManager(id);
 		if (sm == null) {
 			return;
 		}
@@ -541,7 +541,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 			NorvaLix.PartsType pt = NorvaLix.PartsType.Body;
 			bool weakpoint = false;
 			if (weakcol != null) {
-				GoeAvatarWeakPoint wpscr = sm.GetWeakPoint(weakcol);
+				BriterenAvatarWeakPoint wpscr = sm.GetWeakPoint(weakcol);
 
 				if (wpscr) {
 					weakritu = wpscr.atkPowerRate;
@@ -605,7 +605,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 	/// <summary>
 	/// ヒットスキルを実行.
 	/// </summary>
-	protected virtual void ExecHitSkill(int id, GoeSkillManager2 sm, Vector3 pos, Quaternion rot, int topid, int ownerid,
+	protected virtual void ExecHitSkill(int id, BriterenSkillManager2 sm, Vector3 pos, Quaternion rot, int topid, int ownerid,
 		string skillpath, float atk, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, bool weakDamage, float weakRitu, int critical, int hitRitu, int targetID, bool recovery)
 	{
 		if (delayMode == DelayMode.None) {
@@ -634,7 +634,7 @@ public class GoeSkillCapsuleHitElement : GoeSkillBaseElement2
 	/// <summary>
 	/// ディレイ後にヒットスキルを実行.
 	/// </summary>
-	IEnumerator delayHit(float delayTime, int id, GoeSkillManager2 sm,
+	IEnumerator delayHit(float delayTime, int id, BriterenSkillManager2 sm,
 		Vector3 pos, Quaternion rot, int topid, int ownerid,
 		string skillpath, float atk, NorvaLix.AttributeType atkAttribute, NorvaLix.PartsType damageTarget, bool weakDamage, float weakRitu, int critical, int hitRitu, int targetID, bool recovery)
 	{

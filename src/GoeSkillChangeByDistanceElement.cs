@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// 敵との距離により次に繋げる技を変更するエレメント.
 /// </summary>
-public class GoeSkillChangeByDistanceElement : GoeSkillBaseElement2 {
+public class GoeSkillChangeByDistanceElement : BriterenSkillBaseElement2 {
 
 	private enum CheckDistanceMode {
 		HorizontalAndVertical,

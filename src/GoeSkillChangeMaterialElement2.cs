@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillChangeMaterialElement2")]
-public class GoeSkillChangeMaterialElement2 : GoeSkillBaseElement2
+public class GoeSkillChangeMaterialElement2 : BriterenSkillBaseElement2
 {
 	public Material changeMaterial;
 	public bool changeAll;

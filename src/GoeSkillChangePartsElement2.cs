@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillChangePartsElement2")]
-public class GoeSkillChangePartsElement2 : GoeSkillBaseElement2
+public class GoeSkillChangePartsElement2 : BriterenSkillBaseElement2
 {
 	public enum ChangeMode
 	{

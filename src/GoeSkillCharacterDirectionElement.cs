@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillCharacterDirectionElement")]
-public class GoeSkillCharacterDirectionElement : GoeSkillBaseElement2
+public class GoeSkillCharacterDirectionElement : BriterenSkillBaseElement2
 {
 	/// <summary>
 	/// スキルの起動方向.
@@ -106,7 +106,7 @@ public class GoeSkillCharacterDirectionElement : GoeSkillBaseElement2
 				if (targetBC != null && IsAimWeakPoint(targetBC)) {
 					// Aims at the weak point nearest the owner. If none is found, the enemy's
 					// target point is kept.
-					GoeAvatarWeakPoint targerWeakPoint = targetBC.myAvatar.GetNearWeakPoint(ownerPoint);
+					BriterenAvatarWeakPoint targerWeakPoint = targetBC.myAvatar.GetNearWeakPoint(ownerPoint);
 					if (targerWeakPoint != null) {
 						targetPoint = targerWeakPoint.GetPosition();
 					}

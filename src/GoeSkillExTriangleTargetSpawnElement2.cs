@@ -5,7 +5,7 @@ using UnityEngine;
 /// 基本的には三角発動スキルを準備
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Spawn/GoeSkillExTriangleTargetSpawnElement2")]
-public class GoeSkillExTriangleTargetSpawnElement2 : GoeSkillTriangleTargetSpawnElement2
+public class GoeSkillExTriangleTargetSpawnElement2 : BriterenSkillTriangleTargetSpawnElement2
 {
 	public enum AdjustMode
 	{
@@ -42,7 +42,7 @@ public class GoeSkillExTriangleTargetSpawnElement2 : GoeSkillTriangleTargetSpawn
 		{
 		case AdjustMode.TargetFoot:
 		{
-			GoePlayerBattleController2 powerupController = tbc.GetComponent<GoePlayerBattleController2>();
+			BriterenPlayerBattleController2 powerupController = tbc.GetComponent<BriterenPlayerBattleController2>();
 			if (powerupController != null && powerupController.CheckPowerUpSweets() == true)
 			{
 				// Lowers the spawn point by one unit only when the target has a player controller
@@ -74,7 +74,7 @@ public class GoeSkillExTriangleTargetSpawnElement2 : GoeSkillTriangleTargetSpawn
 
 				Vector3 landingPosition = Vector3.zero;
 				float colliderHeight = 0.7f;
-				GoePlayerBattleController2 playerController = parentBattleController as GoePlayerBattleController2;
+				BriterenPlayerBattleController2 playerController = parentBattleController as BriterenPlayerBattleController2;
 				if (playerController)
 				{
 					colliderHeight = playerController.colliderHeight;

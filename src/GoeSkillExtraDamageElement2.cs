@@ -6,7 +6,7 @@ using System.Collections;
 /// 追加ダメージ用エレメント
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillExtraDamageElement2")]
-public class GoeSkillExtraDamageElement2 : GoeSkillBaseElement2
+public class GoeSkillExtraDamageElement2 : BriterenSkillBaseElement2
 {
 	// 属性の指定(SkillManager＞対象キャラクター)
 	public enum AttributeMode

@@ -5,12 +5,12 @@ using System.Collections;
 /// スキル実行：顔差分処理
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Avatar/GoeSkillFaceElement2")]
-public class GoeSkillFaceElement2 : GoeSkillBaseElement2
+public class GoeSkillFaceElement2 : BriterenSkillBaseElement2
 {
-	public GoeAvatar.LooksType		toFace;		// 差分を張る顔指定
+	public BriterenAvatar.LooksType		toFace;		// 差分を張る顔指定
 	public float					duration;	// 持続時間(0以下で永続)
 
-	private GoeAvatar				parentAvatar;
+	private BriterenAvatar				parentAvatar;
 
 
 	/// <summary>
@@ -28,7 +28,7 @@ public class GoeSkillFaceElement2 : GoeSkillBaseElement2
 		{
 			// The avatar is looked up once at setup. If the owner has none, RunElement does
 			// nothing.
-			parentAvatar = parentBattleController.gameObject.GetComponent<GoeAvatar>();
+			parentAvatar = parentBattleController.gameObject.GetComponent<BriterenAvatar>();
 		}
 	}
 

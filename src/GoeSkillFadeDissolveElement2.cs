@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// スキル実行：ディゾルブ実行エレメント
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillFadeDissolveElement2")]
-public class GoeSkillFadeDissolveElement2 : GoeSkillBaseElement2
+public class GoeSkillFadeDissolveElement2 : BriterenSkillBaseElement2
 {
 	[NonSerialized]
 	private const string		KEY_DISSOLVE_TEXTURE		= "_DissolveTex";

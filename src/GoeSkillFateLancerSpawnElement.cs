@@ -4,7 +4,7 @@ using UnityEngine;
 /// フェイトランサー用スポーン処理
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Spawn/GoeSkillFateLancerSpawnElement")]
-public class GoeSkillFateLancerSpawnElement : GoeSkillSpawnElement2
+public class GoeSkillFateLancerSpawnElement : BriterenSkillSpawnElement2
 {
 	#region Serialize Field (Skill FateLancer Spawn Element)
 	// Header: - Skill FateLancer Spawn Element
@@ -45,7 +45,7 @@ public class GoeSkillFateLancerSpawnElement : GoeSkillSpawnElement2
 		{
 			return ;
 		}
-		GoeAvatar				avatar				= battleController.GetAvatar();
+		BriterenAvatar				avatar				= battleController.GetAvatar();
 		if (avatar == null)
 		{
 			return ;
@@ -70,7 +70,7 @@ public class GoeSkillFateLancerSpawnElement : GoeSkillSpawnElement2
 			// keeps following it in Update. Otherwise it is placed once at the owner's position.
 			if (string.IsNullOrEmpty(m_PlayerTraceNodeName) == false)
 			{
-				GoeAvatar			parentAvatar	= parentBattleController.GetAvatar();
+				BriterenAvatar			parentAvatar	= parentBattleController.GetAvatar();
 				if (parentAvatar != null)
 				{
 					Transform			playerTraceNode	= parentAvatar.GetNode(m_PlayerTraceNodeName);

@@ -6,7 +6,7 @@ using System.Collections;
 /// 特性によってダメージを処理するかどうかを決めるエレメント
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillFeatureDamageElement")]
-public class GoeSkillFeatureDamageElement : GoeSkillBaseElement2
+public class GoeSkillFeatureDamageElement : BriterenSkillBaseElement2
 {
 	// 属性の指定(SkillManager＞対象キャラクター)
 	public enum AttributeMode
@@ -323,7 +323,7 @@ public class GoeSkillFeatureDamageElement : GoeSkillBaseElement2
 		// 今のエレメント以外のFeatureDamageをキャンセル
 		for( int loopCount = 0; loopCount < parentSkill.skillElements.Length; ++loopCount )
 		{
-			GoeSkillBaseElement2	currentElement	= parentSkill.skillElements[ loopCount ];
+			BriterenSkillBaseElement2	currentElement	= parentSkill.skillElements[ loopCount ];
 			// Resets runCount on the other feature-damage elements of the same skill; this element
 			// is excluded.
 			if( currentElement!=null && currentElement is GoeSkillFeatureDamageElement && currentElement != this )

@@ -7,7 +7,7 @@ using System.Collections;
 /// running.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillFlyingMoveElement2")]
-public class GoeSkillFlyingMoveElement2 : GoeSkillBaseElement2
+public class GoeSkillFlyingMoveElement2 : BriterenSkillBaseElement2
 {
 	public enum MoveState
 	{

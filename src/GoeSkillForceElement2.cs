@@ -5,7 +5,7 @@ using UnityEngine;
 /// tilt and a fixed spin.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Physics/GoeSkillForceElement2")]
-public class GoeSkillForceElement2 : GoeSkillBaseElement2
+public class GoeSkillForceElement2 : BriterenSkillBaseElement2
 {
 	public float forcePower = 1f;
 	public float oldForceMultiply;			// 既存slip速度に乗算する率

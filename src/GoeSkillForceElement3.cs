@@ -6,7 +6,7 @@ using System;
 /// switched to dynamic, and subclasses can set a speed limit.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Physics/GoeSkillForceElement3")]
-public class GoeSkillForceElement3 : GoeSkillBaseElement2
+public class GoeSkillForceElement3 : BriterenSkillBaseElement2
 {
 	public float forcePower = 1f;
 	public float oldForceMultiply;			// 既存slip速度に乗算する率

@@ -5,7 +5,7 @@ using UnityEngine;
 /// their min and max values.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Physics/GoeSkillForceRandomElement")]
-public class GoeSkillForceRandomElement : GoeSkillBaseElement2
+public class GoeSkillForceRandomElement : BriterenSkillBaseElement2
 {
 	public float minforcePower = 1f;
 	public float maxforcePower = 1f;

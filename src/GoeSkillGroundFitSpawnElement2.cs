@@ -6,7 +6,7 @@ using System.Collections;
 /// lands, until no ground or wall is left ahead.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/Spawn/GoeSkillGroundFitSpawnElement2")]
-public class GoeSkillGroundFitSpawnElement2 : GoeSkillBaseElement2
+public class GoeSkillGroundFitSpawnElement2 : BriterenSkillBaseElement2
 {
 	public enum SpawnMode
 	{
@@ -186,7 +186,7 @@ public class GoeSkillGroundFitSpawnElement2 : GoeSkillBaseElement2
 			parentScale = parentSkillManagerScr.GetSkillScale();
 		}
 		
-		GoeSkillManager2 topSkillManager = GetTopSkillManager();
+		BriterenSkillManager2 topSkillManager = GetTopSkillManager();
 		if(topSkillManager)
 		{
 			NorvaLixController2 controller = topSkillManager.GetBattleController();

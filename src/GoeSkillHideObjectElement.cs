@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// again in EndElement.
 /// </summary>
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillHideObjectElement")]
-public class GoeSkillHideObjectElement : GoeSkillBaseElement2
+public class GoeSkillHideObjectElement : BriterenSkillBaseElement2
 {
 	// 自分を含めるかどうか
 	[SerializeField]
@@ -83,7 +83,7 @@ public class GoeSkillHideObjectElement : GoeSkillBaseElement2
     		
     		if(m_FadeAnimation == true)
     		{
-    			GoeAvatar iAvatar = m_HideObjects[iLoop].GetAvatar();
+    			BriterenAvatar iAvatar = m_HideObjects[iLoop].GetAvatar();
     			if(iAvatar != null)
     			{
     				// Fades the avatar back to full alpha instead of switching display, matching
@@ -120,7 +120,7 @@ public class GoeSkillHideObjectElement : GoeSkillBaseElement2
     	
     	if(m_FadeAnimation == true)
     	{
-			GoeAvatar iAvatar = bc.GetAvatar();
+			BriterenAvatar iAvatar = bc.GetAvatar();
 			if(iAvatar != null)
 			{
 				// The list is only used in EndElement to show the units again, so each unit hidden

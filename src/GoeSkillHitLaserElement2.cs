@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillHitLaserElement2")]
 [RequireComponent(typeof(GoeObjectTracer2))]
-public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
+public class GoeSkillHitLaserElement2 : BriterenSkillBaseElement2
 {
 	const float YZ_RANDOM_LENGTH = 0.5f;
 
@@ -433,7 +433,7 @@ public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
 			if (lastHitDistance == 0.0f || hit.distance <= lastHitDistance)
 			{
 				// コイン チャクラムとの当たり判定 レーザーのみ
-				GoeCoinBattleController2 coin = hit.collider.gameObject.GetComponent<GoeCoinBattleController2>();
+				BriterenCoinBattleController2 coin = hit.collider.gameObject.GetComponent<BriterenCoinBattleController2>();
 				if (coin != null)
 				{
 					coin.HitBullet(GetTopOwnerBattleController());
@@ -472,11 +472,11 @@ public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
 	{
 		if (string.IsNullOrEmpty(landingEffectName)) { return; }
 
-		GameObject pcobj = GoePatchManager.Instance.GetAssetBundleObject(
+		GameObject pcobj = BriterenPatchManager.Instance.GetAssetBundleObject(
 			parentSkill.myGameObject, landingEffectName) as GameObject;
 		if (pcobj)
 		{
-			GameObject inst = GoeObjectPoolManager.Instance.CreatePooled(parentSkill.myGameObject, pcobj);
+			GameObject inst = BriterenObjectPoolManager.Instance.CreatePooled(parentSkill.myGameObject, pcobj);
 			if (inst)
 			{
 				inst.transform.localPosition = pos + new Vector3(offsetX, 0, 0);
@@ -513,7 +513,7 @@ public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
 		Vector3 origin = myTransform.position;
 		origin.x = 0.0f;
 
-		GoeSkillHitElement2.HitFind(id, col, layer, origin, hitSkillPosition, id2hit, id2weak);
+		BriterenSkillHitElement2.HitFind(id, col, layer, origin, hitSkillPosition, id2hit, id2weak);
 	}
 
 	void CheckHitInterval()
@@ -543,7 +543,7 @@ public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
 
 		if (this.myTracerScr && parentSkill && parentSkillManagerScr)
 		{
-			GoeAvatar avatar = parentSkillManagerScr.GetAvatar();
+			BriterenAvatar avatar = parentSkillManagerScr.GetAvatar();
 			this.myTracerScr.SetTraceTarget(avatar, myTransform, linkMode, linkNodeName, false, 0f, false);
 		}
 	}
@@ -661,7 +661,7 @@ public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
 		float atkRate = 1.0f;
 
 		//攻撃側がすでに無効になっているなら弾く
-		GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
+		BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
 		if (skillManager == null)
 		{
 			return;
@@ -724,7 +724,7 @@ public class GoeSkillHitLaserElement2 : GoeSkillBaseElement2
 			bool weakDamage = false;
 			if (weakcol != null)
 			{
-				GoeAvatarWeakPoint wp = skillManager.GetWeakPoint(weakcol);
+				BriterenAvatarWeakPoint wp = skillManager.GetWeakPoint(weakcol);
 				if (wp)
 				{
 					atkRate = wp.atkPowerRate;

@@ -3,7 +3,7 @@ using UnityEngine;
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillHitNotify")]
 public class GoeSkillHitNotify : MonoBehaviour
 {
-	public GoeSkillHitElement2 sendSkillHitElement;
+	public BriterenSkillHitElement2 sendSkillHitElement;
 
 	private Transform myTransform;
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillHitStopElement2")]
-public class GoeSkillHitStopElement2 : GoeSkillBaseElement2 {
+public class GoeSkillHitStopElement2 : BriterenSkillBaseElement2 {
 	// ----------- Public 変数 ------------
 	public float pauseTime = 0.3f; // ポーズさせる時間
 	public bool self = true; // スキル群を時間停止させる
@@ -31,7 +31,7 @@ public class GoeSkillHitStopElement2 : GoeSkillBaseElement2 {
 		if (owner) {
 			// ownerのskillManager
 			int id = parentSkill.GetOwnerID();
-			GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
+			BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
 
 			if (skillManager) {
 				skillManager.StartHitStop(pauseTime);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillHitStopElement3")]
-public class GoeSkillHitStopElement3 : GoeSkillBaseElement2 {
+public class GoeSkillHitStopElement3 : BriterenSkillBaseElement2 {
 	// ----------- Public 変数 ------------
 	public float pauseTime = 0.3f; // ポーズさせる時間
 	public bool self = true; // スキル群を時間停止させる
@@ -36,7 +36,7 @@ public class GoeSkillHitStopElement3 : GoeSkillBaseElement2 {
 		{
 			// ownerのskillManager
 			int id = parentSkill.GetOwnerID();
-			GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
+			BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
 
 			if (skillManager)
 			{
@@ -53,7 +53,7 @@ public class GoeSkillHitStopElement3 : GoeSkillBaseElement2 {
 
 					if (topBattleCon != null)
 					{
-						GoeSkillManager2 topSkillManager = topBattleCon.GetSkillManager();
+						BriterenSkillManager2 topSkillManager = topBattleCon.GetSkillManager();
 						if (topSkillManager != null)
 						{
 							if ((owner && skillManager != topSkillManager) || !owner)

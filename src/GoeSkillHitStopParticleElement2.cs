@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillHitStopParticleElement2")]
-public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
+public class GoeSkillHitStopParticleElement2 : BriterenSkillBaseElement2 {
 	public String particleName;
 
 	public NorvaLix.LinkMode linkMode = default;
@@ -29,7 +29,7 @@ public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
 			for (int i = 0; i < effIds.Count; ++i)
 			{
 				int id = effIds[i];
-				GoeParticleManager ptcScr = GoeSkillPoolManager.Instance.GetParticleManager(id);
+				BriterenParticleManager ptcScr = GoeSkillPoolManager.Instance.GetParticleManager(id);
 
 				if (ptcScr)
 				{
@@ -59,7 +59,7 @@ public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
 	}
 
 	void playParticle() {
-		GameObject pcobj = GoePatchManager.Instance.GetAssetBundleObject(
+		GameObject pcobj = BriterenPatchManager.Instance.GetAssetBundleObject(
 			parentSkill.myGameObject, particleName) as GameObject;
 		if (pcobj) {
 			Vector3 pos = myTransform.position + new Vector3(offsetX, 0, 0);
@@ -71,7 +71,7 @@ public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
 				rot = myTransform.rotation;
 			}
 
-			GameObject inst = GoeObjectPoolManager.Instance.CreatePooled(parentSkill.myGameObject, pcobj, pos, rot);
+			GameObject inst = BriterenObjectPoolManager.Instance.CreatePooled(parentSkill.myGameObject, pcobj, pos, rot);
 			if (inst) {
 				// Particles follow the avatar when one exists, otherwise the skill manager's
 				// transform, keeping the X offset.
@@ -82,7 +82,7 @@ public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
 						GoeObjectTracer2 tracer = inst.GetComponent<GoeObjectTracer2>();
 						if (tracer)
 						{
-							GoeAvatar avatar = parentSkillManagerScr.GetAvatar();
+							BriterenAvatar avatar = parentSkillManagerScr.GetAvatar();
 							if (avatar)
 							{
 								tracer.SetTraceTarget(parentSkillManagerScr.GetAvatar(), myTransform, linkMode, linkNodeName, true, offsetX, rotationFix);
@@ -118,7 +118,7 @@ public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
 		for (int i = 0; i < effIds.Count; ++i)
 		{
 			int id = effIds[i];
-			GoeParticleManager ptcScr = GoeSkillPoolManager.Instance.GetParticleManager(id);
+			BriterenParticleManager ptcScr = GoeSkillPoolManager.Instance.GetParticleManager(id);
 
 			if (ptcScr)
 			{
@@ -135,7 +135,7 @@ public class GoeSkillHitStopParticleElement2 : GoeSkillBaseElement2 {
 		for (int i = 0; i < effIds.Count; ++i)
 		{
 			int id = effIds[i];
-			GoeParticleManager ptcScr = GoeSkillPoolManager.Instance.GetParticleManager(id);
+			BriterenParticleManager ptcScr = GoeSkillPoolManager.Instance.GetParticleManager(id);
 
 			if (ptcScr)
 			{

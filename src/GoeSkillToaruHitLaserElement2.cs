@@ -5,7 +5,7 @@ using System.Collections.Generic;
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillToaruHitLaserElement2")]
 [RequireComponent(typeof(GoeObjectTracer2))]
 [RequireComponent (typeof(Rigidbody))]
-public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
+public class GoeSkillToaruHitLaserElement2 : BriterenSkillBaseElement2 {
 	private const float YZ_RANDOM_LENGTH = 0.5f;
 
 	public float atkPowerRate = 1.0f;
@@ -129,7 +129,7 @@ public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
 		// On layer 31, a player under the sweets power-up draws the laser at three quarters of its
 		// length, so a length of 10 becomes -7.5.
 		if( getOwnerLayer() == 31) {
-			GoePlayerBattleController2 player = (GoePlayerBattleController2)GetTopOwnerBattleController();
+			BriterenPlayerBattleController2 player = (BriterenPlayerBattleController2)GetTopOwnerBattleController();
 			if(( player != null)&& (player.CheckPowerUpSweets())) {
 				pos.x = (-1.0f)*(length*0.75f) ;
 			}
@@ -300,7 +300,7 @@ public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
 				RaycastHit hit = hitCoinList[hitnum];
 				if(length == 0.0f || hit.distance <= length) {
 					// コインにレーザーを当てると減速する
-					GoeCoinBattleController2 coinBC = hit.collider.gameObject.GetComponent<GoeCoinBattleController2>();
+					BriterenCoinBattleController2 coinBC = hit.collider.gameObject.GetComponent<BriterenCoinBattleController2>();
 					if(coinBC != null) {
 						coinBC.HitBullet(GetTopOwnerBattleController());
 					}
@@ -332,10 +332,10 @@ public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
 		if( string.IsNullOrEmpty( landingEffectName))
 			return;
 
-		Object obj = GoePatchManager.Instance.GetAssetBundleObject( parentSkill.myGameObject, landingEffectName);
+		Object obj = BriterenPatchManager.Instance.GetAssetBundleObject( parentSkill.myGameObject, landingEffectName);
 		GameObject prefab = obj as GameObject;
 		if( prefab) {
-			GameObject ground = GoeObjectPoolManager.Instance.CreatePooled( parentSkill.myGameObject, prefab);
+			GameObject ground = BriterenObjectPoolManager.Instance.CreatePooled( parentSkill.myGameObject, prefab);
 			if( ground) {
 				// localPosition is given a world hit point. The two match only while the pooled
 				// effect sits under an untransformed parent.
@@ -358,7 +358,7 @@ public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
 		if(id2end.ContainsKey(id)) {
 			return;
 		}
-		GoeSkillHitElement2.HitFind(id, col, toppid, myTransform.position, hitSkillPosition, id2hit, id2weak);
+		BriterenSkillHitElement2.HitFind(id, col, toppid, myTransform.position, hitSkillPosition, id2hit, id2weak);
 	}
 	
 	public override void SetupElement() {
@@ -437,7 +437,7 @@ public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
 		// middle of x and y. x is always 0.
 		Vector3 point = new Vector3(0.0f, (float)(hitarea.z + hitarea.w) * 0.5f, (float)(hitarea.x + hitarea.y) * 0.5f);
 		float atkpowerrate = 1.0f;
-		GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
+		BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
 		if(skillManager == null) {
 			return;
 		}
@@ -484,7 +484,7 @@ public class GoeSkillToaruHitLaserElement2 : GoeSkillBaseElement2 {
 			NorvaLix.PartsType partstype = NorvaLix.PartsType.Body;
 			bool weakdmg = false;
 			if (weakcol != null) {
-				GoeAvatarWeakPoint scr = skillManager.GetWeakPoint(weakcol);
+				BriterenAvatarWeakPoint scr = skillManager.GetWeakPoint(weakcol);
 				if (scr) {
 					atkpowerrate = scr.atkPowerRate;
 					partstype = scr.damagePartsTarget;

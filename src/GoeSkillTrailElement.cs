@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Skill/GoeSkillTrailElement")]
-public class GoeSkillTrailElement : GoeSkillBaseElement2 {
+public class GoeSkillTrailElement : BriterenSkillBaseElement2 {
 	[Header ("トレイルオブジェクト")]
 	public GameObject trailEffectPrefab;
 	Transform trailObject;
@@ -95,7 +95,7 @@ public class GoeSkillTrailElement : GoeSkillBaseElement2 {
 					linkNode = parentBattleController.GetTransform();
 				}
 			}else if(linkMode==LinkMode.NodeTrace && parentSkillManagerScr){
-				GoeAvatar avatar = parentSkillManagerScr.GetAvatar();
+				BriterenAvatar avatar = parentSkillManagerScr.GetAvatar();
 				if(avatar){
 					linkNode = avatar.GetNode(linkNodeName);
 				}

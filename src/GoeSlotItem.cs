@@ -48,8 +48,8 @@ public class GoeSlotItem : MonoBehaviour
     private int ItemNumNumber = 0;
 
     public Transform myTransform;
-    public GoeSkillManager2 mySkillManager;
-    public GoeScreenRotationStretch myScreenStretch;
+    public BriterenSkillManager2 mySkillManager;
+    public BriterenScreenRotationStretch myScreenStretch;
 
     GoeSlotTypes slotType = GoeSlotTypes.NormalSlot;
 
@@ -117,7 +117,7 @@ public class GoeSlotItem : MonoBehaviour
     bool IsLongAnimation()
     {
         if (slotType == GoeSlotTypes.PremiumSlot || slotType == GoeSlotTypes.PremiumSlotPlus || slotType == GoeSlotTypes.EventSlot || slotType == GoeSlotTypes.EventSlotPlus ||
-            GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY)
+            GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
         {
             return true;
         }

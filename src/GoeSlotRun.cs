@@ -191,7 +191,7 @@ public class GoeSlotRun : MonoBehaviour {
 		    || SlotScene.FrameManager.info.slotType == (int)GoeSlotScene.SlotType.COLABO_WEAPON
 		    || SlotScene.FrameManager.info.slotType == (int)GoeSlotScene.SlotType.KAI
 		    || SlotScene.FrameManager.info.slotType == (int)GoeSlotScene.SlotType.KAIWEAPON
-		    || GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY ) {
+		    || GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY ) {
 			// Collab, kai and enjoy draws get 2.5 s of extra animation time, the others 1.5 s.
 			// Then 2 s (single) or 3 s (multi) is added on top.
 			addTime = 1.0f * 0.5f + 2.0f;
@@ -307,10 +307,10 @@ public class GoeSlotRun : MonoBehaviour {
 		}
 
 		yield return new WaitForSeconds(0.21f);
-		SlotScene.ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.SlotMenu);
+		SlotScene.ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.SlotMenu);
 
 		// The tutorial is not running, so an enjoy slot leaves at once.
-		if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY && !DrawTransmigrationTutorial)
+		if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY && !DrawTransmigrationTutorial)
 		{
 			gotoBackWorldMapsoEnjoySlot();
 		}
@@ -319,7 +319,7 @@ public class GoeSlotRun : MonoBehaviour {
 	private void gotoBackWorldMapsoEnjoySlot()
 	{
 		GoeUserStatusManager.Instance.SetClearAchievementList (GoeGenericFunction.Instance.GetEnjoySlotAchienvementID ());
-		GoeDynamicStatusManager.Instance.SlotType = GoeSlotScene2Paramater.SLOT_TYPE.NORMAL;
+		GoeDynamicStatusManager.Instance.SlotType = BriterenSlotScene2Paramater.SLOT_TYPE.NORMAL;
 		this.SlotScene.TapBackButton ();
 	}
 
@@ -336,7 +336,7 @@ public class GoeSlotRun : MonoBehaviour {
 		// If the save fails, an enjoy slot stays here and the slot type is not reset.
 		if(eCode == GalreBex.ErrorCode.e_success)
 		{
-			if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY)
+			if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
 			{
 				gotoBackWorldMapsoEnjoySlot();
 			}
@@ -367,12 +367,12 @@ public class GoeSlotRun : MonoBehaviour {
 		yield return StartCoroutine( SendSlotRun( slot_type, slot_id, repeat, slot_btn ) );
 
 		//	エラーチェック
-		if(SlotScene.slotRunState != GoeSlotScene2Paramater.NetWorkState.Success) {
+		if(SlotScene.slotRunState != BriterenSlotScene2Paramater.NetWorkState.Success) {
 			serverError = true;
 
 			// OneTimeStop does the whole screen restore here. StartSlot then only hides the wait
 			// circle and exits.
-			if(SlotScene.slotRunState == GoeSlotScene2Paramater.NetWorkState.OneTimeStop) {
+			if(SlotScene.slotRunState == BriterenSlotScene2Paramater.NetWorkState.OneTimeStop) {
 				GoeMaskManager.Instance.CloseMask(ma, 0.2f);
 
 				if(SlotScene.TutorialManager.TutorialStep == -1){
@@ -383,7 +383,7 @@ public class GoeSlotRun : MonoBehaviour {
 				GoeSceneManager.Instance.UnlockScreenRotation();
 
 				yield return new WaitForSeconds(0.21f);
-				SlotScene.ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.SlotMenu);
+				SlotScene.ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.SlotMenu);
 			}
 		} else {
 			serverError = false;
@@ -406,13 +406,13 @@ public class GoeSlotRun : MonoBehaviour {
 	public IEnumerator SendSlotRun(int slot_type, int slot_id, int repeat, int slot_btn) {
 
 		// 通信
-		SlotScene.slotRunState = GoeSlotScene2Paramater.NetWorkState.Download;
+		SlotScene.slotRunState = BriterenSlotScene2Paramater.NetWorkState.Download;
 
 		// Waits for the hash check before the request goes out.
-		yield return StartCoroutine( GoePatchManager.Instance.WaitCheckHashList( ));
+		yield return StartCoroutine( BriterenPatchManager.Instance.WaitCheckHashList( ));
 
 		bool isEnjoy = false;
-		if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY)
+		if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
 		{
 			isEnjoy = true;
 		}
@@ -422,7 +422,7 @@ public class GoeSlotRun : MonoBehaviour {
 		GalreBexVariable.Instance.SlotRun( slot_type, slot_id, repeat, slot_btn, _cb, isEnjoy );
 		// Stays in the loop until FinSlotRun sets a final state. If the callback never comes, the
 		// loop never ends.
-		while(SlotScene.slotRunState == GoeSlotScene2Paramater.NetWorkState.Download) {
+		while(SlotScene.slotRunState == BriterenSlotScene2Paramater.NetWorkState.Download) {
 			yield return new WaitForEndOfFrame();
 		}
 	}
@@ -433,17 +433,17 @@ public class GoeSlotRun : MonoBehaviour {
 
 			if( eCode == GalreBex.ErrorCode.e_SlotStopError ) {
 				// 回してる途中での通信エラー
-				SlotScene.slotRunState = GoeSlotScene2Paramater.NetWorkState.OneTimeStop;
+				SlotScene.slotRunState = BriterenSlotScene2Paramater.NetWorkState.OneTimeStop;
 			}
 			else {
 				// その他通信エラー
-				SlotScene.slotRunState = GoeSlotScene2Paramater.NetWorkState.ErrorNetWork;
+				SlotScene.slotRunState = BriterenSlotScene2Paramater.NetWorkState.ErrorNetWork;
 			}
 			
 			//マスターデータ取得中だった場合はエンジョイスロットを終了させる
-			if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY)
+			if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
 			{
-				GoePatchManager.Instance.restartGame();
+				BriterenPatchManager.Instance.restartGame();
 			}
 
 			return;
@@ -520,7 +520,7 @@ public class GoeSlotRun : MonoBehaviour {
 		UpdateSlotRunCount();
 
 		// 回し終わり
-		SlotScene.slotRunState = GoeSlotScene2Paramater.NetWorkState.Success;
+		SlotScene.slotRunState = BriterenSlotScene2Paramater.NetWorkState.Success;
 	}
 
 	private void UpdateSlotRunCount() {
@@ -643,7 +643,7 @@ public class GoeSlotRun : MonoBehaviour {
 					continue;
 				}
 
-				GoeScreenRotationStretch itemStretch = itemPositions[i].GetComponent<GoeScreenRotationStretch>();
+				BriterenScreenRotationStretch itemStretch = itemPositions[i].GetComponent<BriterenScreenRotationStretch>();
 				if(itemStretch == null){
 					continue;
 				}
@@ -826,7 +826,7 @@ public class GoeSlotRun : MonoBehaviour {
 	}
 
 	private void SetItemPosition(int index, int h_x, int h_y, int v_x, int v_y) {
-		GoeScreenRotationStretch broSrs = itemPositions[index].GetComponent<GoeScreenRotationStretch>();
+		BriterenScreenRotationStretch broSrs = itemPositions[index].GetComponent<BriterenScreenRotationStretch>();
 		if(broSrs == null) return;
 		
 		broSrs.positionH = new Vector3(h_x, h_y, 0);

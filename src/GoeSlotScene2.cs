@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 
-public class GoeSlotScene2 : GoeSlotScene2Paramater
+public class GoeSlotScene2 : BriterenSlotScene2Paramater
 {
 	#region Unity Call Back
 	void Awake()
@@ -35,8 +35,8 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	/// </summary>
 	void OnEnable() 
 	{
-		GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
 	}
 	
 	/// <summary>
@@ -44,8 +44,8 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	/// </summary>
 	void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
 	}
 
 	/// <summary>
@@ -113,7 +113,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	#endregion
 	
 	#region SlotMode
-	public void ChangeSlotMode(GoeSlotScene2Paramater.SlotMode nextMode)
+	public void ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode nextMode)
 	{
 		string coroutineName = null;
 		switch(nextMode)
@@ -160,7 +160,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		if (preloadAssetBundles != null) {
 			foreach (string assetPath in preloadAssetBundles) {
 				if (!string.IsNullOrEmpty (assetPath)) {
-					GoePatchManager.Instance.LoadAssetBundleObject (gameObject, assetPath, false);
+					BriterenPatchManager.Instance.LoadAssetBundleObject (gameObject, assetPath, false);
 				}
 			}
 		}
@@ -186,7 +186,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 			TapManager.MaxIndex = 0;
 		}
 		
-		if (GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY) {
+		if (GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY) {
 			TapManager.NowIndex = 0;
 			isEnjoySlot = true;
 		} else {
@@ -208,7 +208,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		
 		// Waits for the asset bundles queued above before applying layout, so the rotation pass
 		// reaches the loaded objects.
-		while (!GoePatchManager.Instance.IsDoneAssetBundleObject (gameObject)) {
+		while (!BriterenPatchManager.Instance.IsDoneAssetBundleObject (gameObject)) {
 			yield return new WaitForSeconds (0.01f);
 		}
 		
@@ -228,9 +228,9 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		
 		ChangeTitle(false);
 		
-		ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.SlotMenu);
+		ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.SlotMenu);
 
-		if (GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY) {
+		if (GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY) {
 			HelpButton.gameObject.SetActive(false);
 			BackButtonRoot.SetActive(false);
 			TicketInfoRoot.SetActive(false);
@@ -273,7 +273,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 
 		FrameManager = null;
 
-		mainFrameManagers = new GoeSlotFrameManager[slotdata.SlotInfos.Length];
+		mainFrameManagers = new BriterenSlotFrameManager[slotdata.SlotInfos.Length];
 		
 		for(int i=0;i<slotdata.SlotInfos.Length;i++)
 		{
@@ -289,7 +289,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 			mainFrameTr.localRotation = Quaternion.identity;
 			mainFrameTr.localScale = Vector3.one;
 			
-			GoeSlotFrameManager mainFrame = mainFrameObj.GetComponent<GoeSlotFrameManager>();
+			BriterenSlotFrameManager mainFrame = mainFrameObj.GetComponent<BriterenSlotFrameManager>();
 			
 			mainFrameManagers[i] = mainFrame;
 			
@@ -326,7 +326,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
         
 		for(int i = 0; i < mainFrameManagers.Length; i++)
 		{
-			GoeSlotFrameManager frame = mainFrameManagers[i];
+			BriterenSlotFrameManager frame = mainFrameManagers[i];
 			Transform frameTr = frame.transform;
 			// Frames are laid out side by side one width apart. The group is then shifted by
 			// -width * index to show a page, so with width 1280 page 2 sits at x 2560 and the
@@ -420,7 +420,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 
 	private IEnumerator downloadWWWImage(int index)
 	{
-		GoeSlotFrameManager mainFrame = mainFrameManagers[index];
+		BriterenSlotFrameManager mainFrame = mainFrameManagers[index];
 		
 		GoeSlotData slotdata = GoeDynamicStatusManager.Instance.SlotData;
 		GoeSlotInfo info = slotdata.SlotInfos[index];
@@ -522,7 +522,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		{
 			for(int i = 0; i < mainFrameManagers.Length; i++)
 			{
-				GoeSlotFrameManager mainFrame = mainFrameManagers[i];
+				BriterenSlotFrameManager mainFrame = mainFrameManagers[i];
 				
 				if(mainFrame == null) continue;
 				
@@ -596,7 +596,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 
 		if (mainFrameManagers != null) {
 			for (int i = 0; i < mainFrameManagers.Length; i++) {
-				GoeSlotFrameManager mainFrame = mainFrameManagers [i];
+				BriterenSlotFrameManager mainFrame = mainFrameManagers [i];
 				
 				yield return StartCoroutine (mainFrame.UpdateSlotMenu ());
 				
@@ -639,7 +639,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		{
 			for(int i = 0; i < mainFrameManagers.Length; i++)
 			{
-				GoeSlotFrameManager mainFrame = mainFrameManagers[i];
+				BriterenSlotFrameManager mainFrame = mainFrameManagers[i];
 				if(mainFrame != null)
 				{
 					mainFrame.MessagePanel.transform.localPosition = Vector3.zero;
@@ -666,7 +666,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 			{
 				for(int i = 0; i < mainFrameManagers.Length; i++)
 				{
-					GoeSlotFrameManager mainFrame = mainFrameManagers[i];
+					BriterenSlotFrameManager mainFrame = mainFrameManagers[i];
 					
 					mainFrame.NewTicketSprite.enabled = flag;
 				}
@@ -784,7 +784,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		if(mainFrameManagers == null) return;
 		for(int i = 0; i < mainFrameManagers.Length; i++)
 		{
-			GoeSlotFrameManager mainFrame = mainFrameManagers[i];
+			BriterenSlotFrameManager mainFrame = mainFrameManagers[i];
 			bool flag = sw;
 			// When enabling, only the visible frame receives input. Disabling turns all of them
 			// off.
@@ -823,7 +823,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		StartCoroutine(UpdateHelpButton(1));
 
 		TicketBuyButton.SetActive(false);
-		ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.TicketShop);
+		ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.TicketShop);
 		
 		if (GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.BuyTicket) == 0) {
 			CallBack.TutorialCallBack cb = new CallBack.TutorialCallBack(CloseTutorial);
@@ -931,11 +931,11 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	public void PushSlot1Button()
 	{
 		// In ENJOY mode draws run without checking ticket stock.
-		if(FrameManager.HaveNum >= FrameManager.useTicketCount || GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY)
+		if(FrameManager.HaveNum >= FrameManager.useTicketCount || GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
 		{
 			CloseSlotRunCheckDialog();
 
-			ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.SlotRunning);
+			ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.SlotRunning);
 			StartCoroutine(SlotRun.StartSlot(1));
 		}
 		else
@@ -957,11 +957,11 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	
 	public void PushSlot10Button()
 	{
-		if(FrameManager.HaveNum >= FrameManager.MaxUse || GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY)
+		if(FrameManager.HaveNum >= FrameManager.MaxUse || GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
 		{
 			CloseSlotRunCheckDialog();
 			
-			ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.SlotRunning);
+			ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.SlotRunning);
 			
 			StartCoroutine(SlotRun.StartSlot(FrameManager.MaxRun));
 		}
@@ -1047,7 +1047,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	
 	public void TapBackButton()
 	{
-		if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY) return;
+		if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY) return;
 
 		if(ticketShopScr == null || ticketShopScr.BuyRequestFlag || ticketShopScr.WaitGetPurchaseHistory) return;
 		
@@ -1073,7 +1073,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 			RootTween.Play(false);
 			Root2Tween.Play(false);
 			
-			ChangeSlotMode(GoeSlotScene2Paramater.SlotMode.SlotMenu);
+			ChangeSlotMode(BriterenSlotScene2Paramater.SlotMode.SlotMenu);
 
 		}
 	}
@@ -1187,7 +1187,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		}
 		
 		// ENJOY mode is reset on exit, so the next entry defaults to the normal machines.
-		GoeDynamicStatusManager.Instance.SlotType = GoeSlotScene2Paramater.SLOT_TYPE.NORMAL;
+		GoeDynamicStatusManager.Instance.SlotType = BriterenSlotScene2Paramater.SLOT_TYPE.NORMAL;
 
 		GoeSceneManager.Instance.RemoveScene();
 	}
@@ -1201,7 +1201,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 		
 		if(TutorialManager.NowTutorials) return;
 		
-		if(slotMode == GoeSlotScene2Paramater.SlotMode.SlotRunning || slotMode == GoeSlotScene2Paramater.SlotMode.Init) return;
+		if(slotMode == BriterenSlotScene2Paramater.SlotMode.SlotRunning || slotMode == BriterenSlotScene2Paramater.SlotMode.Init) return;
 		
 		// Debounces back and mask input for 0.51 seconds, so one press cannot close several layers
 		// or close and then exit.
@@ -1301,7 +1301,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	/// <param name="screenAspect">Screen aspect.</param>
 	public void DebugSendScreenChange(GoeSceneManager.SCREEN_ACPECT screenAspect)
 	{
-		var list = GetComponentsInChildren<GoeScreenRotationStretch>();
+		var list = GetComponentsInChildren<BriterenScreenRotationStretch>();
 		if(list != null)
 		{
 			foreach(var screenRotationStretch in list)
@@ -1348,12 +1348,12 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 			break;
 		}
 		
-		if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY || TutorialManager.NowTutorials || isEnjoySlot)
+		if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY || TutorialManager.NowTutorials || isEnjoySlot)
 		{
 			TicketBuyButton.SetActive (false);
 		}
-		else if ((slotMode != GoeSlotScene2Paramater.SlotMode.SlotMenu) && 
-				 (slotMode != GoeSlotScene2Paramater.SlotMode.SlotRunning))
+		else if ((slotMode != BriterenSlotScene2Paramater.SlotMode.SlotMenu) && 
+				 (slotMode != BriterenSlotScene2Paramater.SlotMode.SlotRunning))
 		{
 			TicketBuyButton.SetActive(false);
 		}
@@ -1404,7 +1404,7 @@ public class GoeSlotScene2 : GoeSlotScene2Paramater
 	{
 		if(GoePopUpManager.Instance.CheckDrawPopUp()) return;
 		
-		if(GoeDynamicStatusManager.Instance.SlotType == GoeSlotScene2Paramater.SLOT_TYPE.ENJOY) return;
+		if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY) return;
 		
 		if(SceneMove) return;
 		

@@ -99,7 +99,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 	public GoeCasinoPrizeExChange CasinoPrizeExChange;
 	public GoeListItemCollection ListItemCollection;
 	public GoeDropItemWithStageList DropItemWithStageList;
-	public GoePackageFrameManager PackageFrameManager;
+	public BriterenPackageFrameManager PackageFrameManager;
 
 	public TweenPosition tweenPreview;
 	public TweenPosition tweenPreviewBackButton;
@@ -109,7 +109,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 	public UIAnchor BackButtonAnchor;
 
 	//特性ホップアップ用
-	GoeCharacteristicInfo CharacteristicInfoScr;
+	BriterenCharacteristicInfo CharacteristicInfoScr;
 
 //////////////////////////////////////////////////////////
 	//enum / flag
@@ -139,7 +139,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 	{
 		get;set;
 	}
-	GoeAvatar Ava
+	BriterenAvatar Ava
 	{
 		get;set;
 	}
@@ -206,10 +206,10 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent   += new System.Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent          += new System.Action<Vector2>(this.inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent      += new System.Action<Vector2>(this.inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent       += new System.Action<Vector2>(this.inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent   += new System.Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent          += new System.Action<Vector2>(this.inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent      += new System.Action<Vector2>(this.inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent       += new System.Action<Vector2>(this.inputTouchFlickEvent);
 
 		NorvaLixManager.Instance.UpdateSkillPreviewLabelCallback += OnUpdateSkillPreviewLabel;
 	}
@@ -221,10 +221,10 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 	/// </summary>
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent   -= new System.Action<Vector2>(this.inputTouchMoveDeltaEvent);
-		GoeInputManager.inputTouchUpEvent          -= new System.Action<Vector2>(this.inputTouchUpEvent);
-		GoeInputManager.inputTouchCancelEvent      -= new System.Action<Vector2>(this.inputTouchCancelEvent);
-		GoeInputManager.inputTouchFlickEvent       -= new System.Action<Vector2>(this.inputTouchFlickEvent);
+		BriterenInputManager.inputTouchMoveDeltaEvent   -= new System.Action<Vector2>(this.inputTouchMoveDeltaEvent);
+		BriterenInputManager.inputTouchUpEvent          -= new System.Action<Vector2>(this.inputTouchUpEvent);
+		BriterenInputManager.inputTouchCancelEvent      -= new System.Action<Vector2>(this.inputTouchCancelEvent);
+		BriterenInputManager.inputTouchFlickEvent       -= new System.Action<Vector2>(this.inputTouchFlickEvent);
 
 		if(NorvaLixManager.Instance != null){
 			NorvaLixManager.Instance.UpdateSkillPreviewLabelCallback -= OnUpdateSkillPreviewLabel;
@@ -580,7 +580,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 		CharacteristicInfo = Instantiate(CharacteristicInfoPrafab) as GameObject;
 		if (CharacteristicInfo == null)
 			return;
-		CharacteristicInfoScr = CharacteristicInfo.GetComponent<GoeCharacteristicInfo>();
+		CharacteristicInfoScr = CharacteristicInfo.GetComponent<BriterenCharacteristicInfo>();
 		if (CharacteristicInfoScr == null) {
 			DestroyObject (CharacteristicInfo);
 			return;
@@ -1130,7 +1130,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 	/// continues from where the model faces. Layer 8 is set so the model renders on the camera that
 	/// draws it.
 	/// </summary>
-	void AvatarSetting(GoeAvatar ava,Vector3 position, bool isWeapon)
+	void AvatarSetting(BriterenAvatar ava,Vector3 position, bool isWeapon)
 	{
 		float scale = 1.0f;
 		Vector3 pos = Vector3.zero;
@@ -1640,7 +1640,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 		}
 		else if(SceneType == SCENE_TYPE.COLLECTION)
 		{
-			if( ListItemCollection.NowProgress != GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW )
+			if( ListItemCollection.NowProgress != BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW )
 			{
 				return false;
 			}
@@ -1713,7 +1713,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 		}
 		else if(SceneType == SCENE_TYPE.COLLECTION)
 		{
-			if( ListItemCollection.NowProgress != GoeListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW )
+			if( ListItemCollection.NowProgress != BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW )
 			{
 				return false;
 			}			

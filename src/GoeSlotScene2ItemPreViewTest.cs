@@ -44,9 +44,9 @@ public class GoeSlotScene2ItemPreViewTest : MonoBehaviour {
 		GoeUserStatusManager.Instance.setTicket(true,1000);
 		
 		// アセットバンドル読込
-		yield return StartCoroutine( GoePatchManager.Instance.WaitLoadPatchList() ) ;
-		GoePatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
-		GoePatchManager.Instance.LoadAssetBundle("P_Common");
+		yield return StartCoroutine( BriterenPatchManager.Instance.WaitLoadPatchList() ) ;
+		BriterenPatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
+		BriterenPatchManager.Instance.LoadAssetBundle("P_Common");
 		
 		//GoeDynamicTable更新 
 		GoeDynamicStatusManager.Instance.SetWeaponNGCategory();

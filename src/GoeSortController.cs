@@ -54,7 +54,7 @@ public class GoeSortController : MonoBehaviour
 	/// </summary>
 	public GameObject[] RootObject;
 	
-	public GoeSortMain SortMain;
+	public BriterenSortMain SortMain;
 	
 	public TweenPosition[] pTween;
 	
@@ -550,13 +550,13 @@ public class GoeSortController : MonoBehaviour
 		
 		if(issort == true)
 		{
-			GoeSortMain.SortType = (GoeSortMain.ITEM_SORT_TYPE)SortType;
+			BriterenSortMain.SortType = (BriterenSortMain.ITEM_SORT_TYPE)SortType;
 			
-			GoeSortMain.ItemFilterState.Clear();
+			BriterenSortMain.ItemFilterState.Clear();
 			
 			for(int i = 0; i< FilterSettings.Count; i++)
 			{
-				GoeSortMain.ItemFilterState.Add((int)FilterSettings[i]);
+				BriterenSortMain.ItemFilterState.Add((int)FilterSettings[i]);
 			}
 		}
 		

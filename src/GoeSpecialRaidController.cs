@@ -95,7 +95,7 @@ public class GoeSpecialRaidController : MonoBehaviour {
 		}
 		
 		yield return StartCoroutine(GoeAvatarManager.Instance.CreateAssetBundleAvatar(gameObject ,AssetPath, AssetPath, transform.position, transform.rotation, true));
-		GoeAvatar ava = GoeAvatarManager.Instance.GetAvatar(AssetPath, true);
+		BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar(AssetPath, true);
 		ava.myTransform.parent = sManager.StageIconBase.transform;
 		GoeStageIcon Icon = (GoeStageIcon)sManager.StageIconBaseScript.StageIconTable[999.ToString()];
 		ava.myTransform.localPosition = CreateSprcialRaidPos(Icon.transform.localPosition);

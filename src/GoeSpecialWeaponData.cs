@@ -126,7 +126,7 @@ public class GoeSpecialWeaponData : MonoBehaviour
     /// controller's equipped weapon id. A null controller, no battle manager or no data for the job
     /// all give false.
     /// </summary>
-    public bool IsEquippedSpecialWeapon(GoePlayerBattleController2 battleController)
+    public bool IsEquippedSpecialWeapon(BriterenPlayerBattleController2 battleController)
     {
         if (battleController != null)
         {

@@ -3,7 +3,7 @@ using System.Collections;
 
 [AddComponentMenu("ZenviTia/Kerihime2/Stage/GoeStage2")]
 [ExecuteInEditMode]
-public class GoeStage2 : GoeAssetBundleCollection
+public class GoeStage2 : BriterenAssetBundleCollection
 {
 	//フェード制御する際の特徴
 	private const int RendererFadeEnable = 1;	//フェード制御可能
@@ -47,7 +47,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 
 	public StageMode stageMode = StageMode.AllOn;
 	
-	public GoeBGManager.BGMaterialType bgMaterialType = GoeBGManager.BGMaterialType.FogColor;
+	public BriterenBGManager.BGMaterialType bgMaterialType = BriterenBGManager.BGMaterialType.FogColor;
 	public int playCameraParticleID;
 	public int technicalCameraParticleID;
 	public int ultimateCameraParticleID;
@@ -104,17 +104,17 @@ public class GoeStage2 : GoeAssetBundleCollection
 	//配置関係の一覧
 
 	[Header("コンポーネント参照")]
-	public GoePutEnemy2[] myPutEnemys;
+	public BriterenPutEnemy2[] myPutEnemys;
 	public GoePutCoin2[] myPutCoins;
-	public GoePutTiara[] myPutTiaras;
-	public GoePutItem2[] myPutItems;
-	public GoePutShip[] myPutShips;
-	public GoePutSupporter2[] myPutSupporters;
-	public GoeWavePrivateObject[] myWavePrivateObjects;
+	public BriterenPutTiara[] myPutTiaras;
+	public BriterenPutItem2[] myPutItems;
+	public BriterenPutShip[] myPutShips;
+	public BriterenPutSupporter2[] myPutSupporters;
+	public BriterenWavePrivateObject[] myWavePrivateObjects;
 	public GoePutAssetObject[] myPutAssetObjects;
 
-	public GoeSkillPreViewPlayerPut myPutSkillPreViewPlayer;
-	public GoeSkillPreViewPrincessPut myPutSkillPreViewPrincess;
+	public BriterenSkillPreViewPlayerPut myPutSkillPreViewPlayer;
+	public BriterenSkillPreViewPrincessPut myPutSkillPreViewPrincess;
 
 	// ギミック管理コンポーネント
 	public GoeGimmickBattleController2[] myGimmicks;
@@ -193,17 +193,17 @@ public class GoeStage2 : GoeAssetBundleCollection
 	protected override void editorSetup()
 	{
 		//子のオブジェクトを集めて登録
-		myPutEnemys = GetComponentsInChildren<GoePutEnemy2>();
+		myPutEnemys = GetComponentsInChildren<BriterenPutEnemy2>();
 		myPutCoins = GetComponentsInChildren<GoePutCoin2>();
-		myPutTiaras = GetComponentsInChildren<GoePutTiara>();
-		myPutItems = GetComponentsInChildren<GoePutItem2>();
-		myPutShips = GetComponentsInChildren<GoePutShip>();
-		myPutSupporters = GetComponentsInChildren<GoePutSupporter2>();
-		myWavePrivateObjects = GetComponentsInChildren<GoeWavePrivateObject>();
+		myPutTiaras = GetComponentsInChildren<BriterenPutTiara>();
+		myPutItems = GetComponentsInChildren<BriterenPutItem2>();
+		myPutShips = GetComponentsInChildren<BriterenPutShip>();
+		myPutSupporters = GetComponentsInChildren<BriterenPutSupporter2>();
+		myWavePrivateObjects = GetComponentsInChildren<BriterenWavePrivateObject>();
 		myPutAssetObjects = GetComponentsInChildren<GoePutAssetObject>();
 		
-		myPutSkillPreViewPlayer = GetComponentInChildren<GoeSkillPreViewPlayerPut>();
-		myPutSkillPreViewPrincess = GetComponentInChildren<GoeSkillPreViewPrincessPut>();
+		myPutSkillPreViewPlayer = GetComponentInChildren<BriterenSkillPreViewPlayerPut>();
+		myPutSkillPreViewPrincess = GetComponentInChildren<BriterenSkillPreViewPrincessPut>();
 
 		myGimmicks = GetComponentsInChildren<GoeGimmickBattleController2>();
 		
@@ -355,7 +355,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 		{
 			for ( int i = 0; i < myPutEnemys.Length; i++ )
 			{
-				GoePutEnemy2 pe = myPutEnemys[ i ];
+				BriterenPutEnemy2 pe = myPutEnemys[ i ];
 				int popid = pe.popID;
 				int enemyid = GoeDynamicStatusManager.Instance.BattleData.GetEnemyID( waveIndex, popid );
 				
@@ -378,7 +378,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 		{
 			for ( int i = 0; i < myPutSupporters.Length; i++ )
 			{
-				GoePutSupporter2 ps = myPutSupporters[ i ];
+				BriterenPutSupporter2 ps = myPutSupporters[ i ];
 				int enemyid = ps.popEnemyID;
 				
 				if ( !GoeDataTableManager.Instance.ContainsId( "enemys", enemyid ) )
@@ -411,7 +411,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 			System.Collections.Generic.Dictionary<int,bool> popid2set = new System.Collections.Generic.Dictionary<int, bool>();
 			for ( int i = 0; i < myPutEnemys.Length; i++ )
 			{
-				GoePutEnemy2 pe = myPutEnemys[ i ];
+				BriterenPutEnemy2 pe = myPutEnemys[ i ];
 				int popid = pe.popID;
 				
 				if ( popid2set.ContainsKey( popid ) ) continue;	//重複分
@@ -430,7 +430,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 		{
 			for ( int i = 0; i < myPutSupporters.Length; i++ )
 			{
-				GoePutSupporter2 ps = myPutSupporters[ i ];
+				BriterenPutSupporter2 ps = myPutSupporters[ i ];
 				int enemyid = ps.popEnemyID;
 				
 				if ( enemyid == 0 ) continue;	//配置無し
@@ -483,7 +483,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 					continue;
 				}
 				
-				GoePutTiara pt = myPutTiaras[ i ];
+				BriterenPutTiara pt = myPutTiaras[ i ];
 				yield return StartCoroutine( pt.CreateTiara( waveIndex, i ) );
 			}
 		}
@@ -496,7 +496,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 			{
 				for ( int i = 0; i < myPutItems.Length; i++ )
 				{
-					GoePutItem2 pc = myPutItems[ i ];
+					BriterenPutItem2 pc = myPutItems[ i ];
 					yield return StartCoroutine( pc.CreateItem( i ) );
 				}
 			}
@@ -610,7 +610,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 			// スキルプレビューではモンスターを見せる必要はないが、デカ画面演出で参照しているので作成しておく
 			for ( int i = 0; i < myPutEnemys.Length; i++ )
 			{
-				GoePutEnemy2 pe = myPutEnemys[ i ];
+				BriterenPutEnemy2 pe = myPutEnemys[ i ];
 				int enemyid = pe.directEnemyId;
 				
 				if ( enemyid == 0 ) continue;	//配置無し
@@ -655,7 +655,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 		{
 			for ( int i = 0; i < myPutEnemys.Length; i++ )
 			{
-				GoePatchManager.Instance.ReleaseAssetBundleObject( myPutEnemys[ i ].gameObject );
+				BriterenPatchManager.Instance.ReleaseAssetBundleObject( myPutEnemys[ i ].gameObject );
 			}
 		}
 	}
@@ -1035,7 +1035,7 @@ public class GoeStage2 : GoeAssetBundleCollection
 			{
 				//リストに無い物は検索
 				bool NotFound = true;
-				foreach ( GoePutEnemy2 pe in myPutEnemys )
+				foreach ( BriterenPutEnemy2 pe in myPutEnemys )
 				{
 					if (pe.popID == i1) {
 						NotFound = false;

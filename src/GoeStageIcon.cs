@@ -36,7 +36,7 @@ public class GoeStageIcon:MonoBehaviour
 
 	public int StageID;
 
-	public GoeSkillManager2 SkillManager;
+	public BriterenSkillManager2 SkillManager;
 
 	public string[] SpriteName;
 	public UISprite[] Sprite;

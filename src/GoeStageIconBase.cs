@@ -16,7 +16,7 @@ public class GoeStageIconBase : MonoBehaviour
 	private GoeStageSelectManager sManager;
 
 
-	public GoeSkillManager2[] SkillManager;
+	public BriterenSkillManager2[] SkillManager;
 	public  ArrayList EventAreaIconController = new ArrayList();
 
 	public  Hashtable StageIconTable;

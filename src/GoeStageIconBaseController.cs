@@ -130,8 +130,8 @@ public class GoeStageIconBaseController : MonoBehaviour {
     /// </summary>
     public IEnumerator StartStageIconBaseLoad() {
         string assetPath = "P_StageIconBase";
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
-        GameObject prefab = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+        GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
         sManager.StageIconBase = Instantiate(prefab);
         sManager.StageIconBase.transform.parent = sManager.StageScale.transform;
         sManager.StageIconBase.transform.localScale = Vector3.one;
@@ -905,8 +905,8 @@ public class GoeStageIconBaseController : MonoBehaviour {
         assetPath = "P_EventStage:EventStage_" + ID;
 
         //アセットバンドル読込み
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
-        GameObject Prefab = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+        GameObject Prefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
         EventIcon = Instantiate(Prefab) as GameObject;
         EventIcon.transform.parent = sManager.StageIconBaseScript.EventBase.transform;
         EventIcon.transform.localScale = Vector3.one;
@@ -939,8 +939,8 @@ public class GoeStageIconBaseController : MonoBehaviour {
 
         if (!string.IsNullOrEmpty(assetPath) && assetPath != "none" && Icon.EventModelBase != null) {
             //アセットバンドル読込み
-            yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
-            GameObject Prefab = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
+            yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+            GameObject Prefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
             // The icon is moved to the origin while the model is instantiated and attached, and is
             // parked off-screen again afterwards.
             EventIcon.transform.localPosition = Vector3.zero;
@@ -974,8 +974,8 @@ public class GoeStageIconBaseController : MonoBehaviour {
         assetPath = Icon.AtlasName;
 			
         //アセットバンドル読込み
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
-        GameObject AtlasPrefab = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
+        GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
         UIAtlas Atlas = AtlasPrefab.GetComponent<UIAtlas>();
         Icon.SetUIAtlas(Atlas);
 			

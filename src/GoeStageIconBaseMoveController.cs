@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public class GoeStageIconBaseMoveController : MonoBehaviour {
 	float MaxPressScreenTime = 0.00001f;
-	[SerializeField]public GoeStageSelect StageSelect;
+	[SerializeField]public BriterenStageSelect StageSelect;
 	[SerializeField]public GoeStageSelectUI StageSelectUI;
 	[SerializeField]public TweenPosition IconBaseTween;
 	[SerializeField]public GoeStageIconBase StageIconBase;
@@ -77,18 +77,18 @@ public class GoeStageIconBaseMoveController : MonoBehaviour {
 	void OnEnable() {
 		// Handlers are added here and removed in OnDisable so that a disabled controller never
 		// reacts to input.
-		GoeInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchCancelEvent += this.inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
+		BriterenInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchCancelEvent += this.inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
 		UpdateCursorUI();
 	}
 	
 	void OnDisable() {
-		GoeInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchCancelEvent -= this.inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
+		BriterenInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchCancelEvent -= this.inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
 	}
 	
 	public void ChangeScreenRotation()

@@ -53,24 +53,24 @@ public class GoeStageIconBaseMoveManager : MonoBehaviour {
 
 	void OnEnable () {
 		// タッチした時に呼ばれる
-		GoeInputManager.inputTouchDownEvent += inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent += inputTouchDownEvent;
 		// タッチしながら移動したときに呼ばれる
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
 		// タッチしながら移動中にキャンセルされたときに呼ばれる
-		GoeInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
+		BriterenInputManager.inputTouchCancelEvent += inputTouchCancelEvent;
 		// フリックしたときに呼ばれる
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 		// タッチを離したときに呼ばれる
-		GoeInputManager.inputTouchUpEvent += inputTouchUpEvent;
+		BriterenInputManager.inputTouchUpEvent += inputTouchUpEvent;
 
 	}
 	
 	void OnDisable () {
-		GoeInputManager.inputTouchDownEvent -= inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
-		GoeInputManager.inputTouchUpEvent -= inputTouchUpEvent;
+		BriterenInputManager.inputTouchDownEvent -= inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchCancelEvent -= inputTouchCancelEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchUpEvent -= inputTouchUpEvent;
 	}
 
 	/// <summary>

@@ -13,11 +13,11 @@ public class GoeStageInfoBase : MonoBehaviour {
     // ==============================
 
     public GoeStageInfo[]	StageInfo;
-    public GoeWindowBase	InfoWindowBase;
-    public GoeWindowBase	LevelWindowBase;
+    public BriterenWindowBase	InfoWindowBase;
+    public BriterenWindowBase	LevelWindowBase;
     public TweenPosition	tPostiosion;
 
-    public GoeStageSelect StageSelect;
+    public BriterenStageSelect StageSelect;
 
     public GoeRangeSpecification ListRange;
 
@@ -81,18 +81,18 @@ public class GoeStageInfoBase : MonoBehaviour {
     /// Touch handlers are bound only while enabled, so a hidden selector ignores swipes.
     /// </summary>
     void OnEnable() {
-        GoeInputManager.inputTouchDownEvent+=inputTouchDownEvent;
-        GoeInputManager.inputTouchMoveDeltaEvent+=inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent+=inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent+=inputTouchCancelEvent;
-        GoeInputManager.inputTouchFlickDeltaEvent+=inputTouchFlickDeltaEvent;
+        BriterenInputManager.inputTouchDownEvent+=inputTouchDownEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent+=inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent+=inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent+=inputTouchCancelEvent;
+        BriterenInputManager.inputTouchFlickDeltaEvent+=inputTouchFlickDeltaEvent;
     }
     void OnDisable() {
-        GoeInputManager.inputTouchDownEvent-=inputTouchDownEvent;
-        GoeInputManager.inputTouchMoveDeltaEvent-=inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent-=inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent-=inputTouchCancelEvent;
-        GoeInputManager.inputTouchFlickDeltaEvent-=inputTouchFlickDeltaEvent;
+        BriterenInputManager.inputTouchDownEvent-=inputTouchDownEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent-=inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent-=inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent-=inputTouchCancelEvent;
+        BriterenInputManager.inputTouchFlickDeltaEvent-=inputTouchFlickDeltaEvent;
     }
 
     public void Init(bool _isMVPBossStage) {

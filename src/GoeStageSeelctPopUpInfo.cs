@@ -13,7 +13,7 @@ public class GoeStageSeelctPopUpInfo : MonoBehaviour
 		
 	public UILabel Title;
 	public UILabel Text;
-	public GoeStageSelect StageSelect;
+	public BriterenStageSelect StageSelect;
 	
 	public TweenPosition tPosition;
 	

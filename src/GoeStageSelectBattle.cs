@@ -1055,7 +1055,7 @@ public class GoeStageSelectBattle : MonoBehaviour
 		StopCoroutine( "MoveTreasureShipFunction" );
 		if( this.sManager.TreasureShipList.Count != 0 )
 		{
-			foreach( GoeAvatar tAvatar in this.sManager.TreasureShipList.Values )
+			foreach( BriterenAvatar tAvatar in this.sManager.TreasureShipList.Values )
 			{
 				GoeAvatarManager.Instance.RecycleAvatar( tAvatar );
 			}

@@ -373,8 +373,8 @@ public class GoeStageSelectController : MonoBehaviour
             // The atlas is cached on the shared status manager, so the asset bundle is loaded only
             // the first time it is needed.
             if (GoeDynamicStatusManager.Instance.WorldMapCampainButtonAtlas == null) {
-                yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_WorldMapCampainButton"));
-                GameObject AtlasPrefab = GoePatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_WorldMapCampainButton") as GameObject;
+                yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_WorldMapCampainButton"));
+                GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_WorldMapCampainButton") as GameObject;
                 // The loaded object is assumed to be a GameObject with a UIAtlas; if not,
                 // AtlasPrefab is null and GetComponent throws.
                 GoeDynamicStatusManager.Instance.WorldMapCampainButtonAtlas = AtlasPrefab.GetComponent<UIAtlas>();
@@ -1242,7 +1242,7 @@ public class GoeStageSelectController : MonoBehaviour
         sManager.sMiscellaneous.DrawWebView(GoeDataTableManager.Instance.GetText(800002055));
 
         //この画面に入ってくるときにはパッチ情報は確認済みなのでそれを保存して、表示状態をクリアする。
-        GoePatchManager.Instance.SaveAndClearLocalMD5();
+        BriterenPatchManager.Instance.SaveAndClearLocalMD5();
 
         //画面表示をしたので新着情報が来たときのフラグを日付で書き換えて、表示しないようにする。
         System.DateTime TimeData = default(System.DateTime);
@@ -1471,7 +1471,7 @@ public class GoeStageSelectController : MonoBehaviour
         }
 
 		// パッチチェックが走っていたら待つ。
-        yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
 
 		// The capture information mark is cleared before the world-map call starts.
 		GoeDynamicStatusManager.Instance.DrawCaptureInformationMark = false;

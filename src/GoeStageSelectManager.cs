@@ -5,19 +5,19 @@ using System.Collections;
 using System.Collections.Generic;
 
 [ExecuteInEditMode]
-public class GoeStageSelectManager : GoeSceneBase
+public class GoeStageSelectManager : BriterenSceneBase
 {
 	public Camera UICamera = null;
 	public Camera HelpCamera = null;
 	public Camera ViewCamera = null;
 	
-	public GoeStageSelectNetwork sNetwork = null;
+	public BriterenStageSelectNetwork sNetwork = null;
 	
 	public GoeStageSelectController sController = null;
 	
 	public GoeStageSelectMiscellaneous sMiscellaneous = null;
 	
-	public GoeStageSelectDecision sDecision = null;
+	public BriterenStageSelectDecision sDecision = null;
 
 	public GoeStageIconBaseController StageIconBaseController = null;
 
@@ -172,19 +172,19 @@ public class GoeStageSelectManager : GoeSceneBase
 
 	public GameObject LimitRankingRankRoot = null;
 	
-	private GoeAvatar princess;
+	private BriterenAvatar princess;
 	
-	private GoeAvatar player;
+	private BriterenAvatar player;
 	
-	private GoeAvatar pet;
+	private BriterenAvatar pet;
 
-	private GoeAvatar searchpet;
+	private BriterenAvatar searchpet;
 
 	private NorvaLixController2 princessSkill;
 	
 	private NorvaLixController2 playerSkill;
 
-	private GoeAvatar specialRaid;
+	private BriterenAvatar specialRaid;
 	
 	public GameObject cursorRight;
 	
@@ -603,7 +603,7 @@ public class GoeStageSelectManager : GoeSceneBase
 			
 			// URL-scheme launches are checked on every real resume, whatever the timing branch
 			// did.
-			GoeCollaborationManager.Instance.CheckAllUrlSchemeLaunch ();
+			BriterenCollaborationManager.Instance.CheckAllUrlSchemeLaunch ();
 		}
 	}
 	
@@ -633,7 +633,7 @@ public class GoeStageSelectManager : GoeSceneBase
 			{
 				if(null != GoeSceneManager.Instance.AddScene)
 				{
-					GoeShopMainScene shop = GoeSceneManager.Instance.AddScene as GoeShopMainScene;
+					BriterenShopMainScene shop = GoeSceneManager.Instance.AddScene as BriterenShopMainScene;
 					
 					if(null != shop)
 					{
@@ -1443,24 +1443,24 @@ public class GoeStageSelectManager : GoeSceneBase
 		}
 	}
 
-	public GoeAvatar Princess{
+	public BriterenAvatar Princess{
 		get{return princess;}
 		set{princess = value;}
 	}
 	
-	public GoeAvatar Player{
+	public BriterenAvatar Player{
 		get{return player;}
 		set{player = value;}
 	}
 	
-	public GoeAvatar Pet{
+	public BriterenAvatar Pet{
 		get{return pet;}
 		set{
 			pet = value;
 		}
 	}
 
-	public GoeAvatar SearchPet{
+	public BriterenAvatar SearchPet{
 		get{return searchpet;}
 		set{
 			searchpet = value;
@@ -1477,7 +1477,7 @@ public class GoeStageSelectManager : GoeSceneBase
 		set{playerSkill = value;}
 	}
 
-	public GoeAvatar SpecialRaid{
+	public BriterenAvatar SpecialRaid{
 		get{return specialRaid;}
 		set{specialRaid = value;}
 	}
@@ -1564,11 +1564,11 @@ public class GoeStageSelectManager : GoeSceneBase
 	{
 		// Every rotation stretch component under this object is switched to the horizontal layout
 		// when isH is true, and to the vertical layout otherwise.
-		GoeScreenRotationStretch[] rotationStretchs = this.gameObject.GetComponentsInChildren<GoeScreenRotationStretch>();
+		BriterenScreenRotationStretch[] rotationStretchs = this.gameObject.GetComponentsInChildren<BriterenScreenRotationStretch>();
 		
 		if (rotationStretchs != null)
 		{
-			foreach (GoeScreenRotationStretch rotationStretch in rotationStretchs)
+			foreach (BriterenScreenRotationStretch rotationStretch in rotationStretchs)
 			{
 				if (isH)
 				{

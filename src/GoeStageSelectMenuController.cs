@@ -15,14 +15,14 @@ public class GoeStageSelectMenuController : MonoBehaviour
     //コールバック前準備
     void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
     //////////////////////////////////////////////////////////////
     //コールバック前準備
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 
     // 押されて不味いボタンを一時的に使えなくする

@@ -47,7 +47,7 @@ public class GoeStageSelectUI : MonoBehaviour
     
     private bool         DrawWebViewState = false;      // WebView
     
-    public GoeStageSelect StageSelect;                   // ステージ選択
+    public BriterenStageSelect StageSelect;                   // ステージ選択
     
     public UIPanel[]     LevelPanel;                     // ステージ詳細
 
@@ -71,7 +71,7 @@ public class GoeStageSelectUI : MonoBehaviour
     public UILabel       EventButtonLabel;               // イベントボタンのラベル
     public GoeUIButtonSound MenuButtonSound;             // メニューボタンに着かわに音を付ける
 
-    public GoeScreenRotationStretch MenuStretch;         // スクリーン回転用
+    public BriterenScreenRotationStretch MenuStretch;         // スクリーン回転用
 
     public UIAnchor      TLAnchor;                       // 左上のアンカー
     public UIAnchor      BLAnchor;                       // 左下のアンカー
@@ -204,18 +204,18 @@ public class GoeStageSelectUI : MonoBehaviour
     
     void OnEnable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent    += inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent           += inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent       += inputTouchCancelEvent;
-        GoeInputManager.inputBackButtonEvent        += inputBackButtonEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent    += inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent           += inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent       += inputTouchCancelEvent;
+        BriterenInputManager.inputBackButtonEvent        += inputBackButtonEvent;
     }
     
     void OnDisable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent    -= inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchUpEvent           -= inputTouchUpEvent;
-        GoeInputManager.inputTouchCancelEvent       -= inputTouchCancelEvent;
-        GoeInputManager.inputBackButtonEvent        -= inputBackButtonEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent    -= inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchUpEvent           -= inputTouchUpEvent;
+        BriterenInputManager.inputTouchCancelEvent       -= inputTouchCancelEvent;
+        BriterenInputManager.inputBackButtonEvent        -= inputBackButtonEvent;
     }
     /// SetGUIPos
     /// <summary>
@@ -1295,7 +1295,7 @@ public class GoeStageSelectUI : MonoBehaviour
             for (int i = 0; i < GoeDynamicStatusManager.Instance.TickerData.Count; i++)
             {
                 Hashtable hash = (Hashtable)GoeDynamicStatusManager.Instance.TickerData[i];
-                GoeRSSClass tickerData = new GoeRSSClass((string)hash["ticker_text"], (string)hash["ticker_url"]);
+                BriterenRSSClass tickerData = new BriterenRSSClass((string)hash["ticker_text"], (string)hash["ticker_url"]);
                 RSSList.Add(tickerData);
             }
         }
@@ -1332,7 +1332,7 @@ public class GoeStageSelectUI : MonoBehaviour
                 NowRssIndex = 0;
             }
             
-            GoeRSSClass data = (GoeRSSClass)RSSList[NowRssIndex];
+            BriterenRSSClass data = (BriterenRSSClass)RSSList[NowRssIndex];
             RSSLabel.text = data.text;
 
             float w = 0.0f;
@@ -1439,7 +1439,7 @@ public class GoeStageSelectUI : MonoBehaviour
         }
 
         // NowRssIndex indexes RSSList. Items whose url is the literal "NON" have no page to open.
-        GoeRSSClass data = (GoeRSSClass)RSSList[NowRssIndex];
+        BriterenRSSClass data = (BriterenRSSClass)RSSList[NowRssIndex];
         if (data.url != "NON")
         {
             DrawWebView(data.url);
@@ -1696,7 +1696,7 @@ public class GoeStageSelectUI : MonoBehaviour
 
     public void UpdateRotation(bool isH)
     {
-        GoeScreenRotationStretch[] objScrRot = gameObject.GetComponentsInChildren<GoeScreenRotationStretch>();
+        BriterenScreenRotationStretch[] objScrRot = gameObject.GetComponentsInChildren<BriterenScreenRotationStretch>();
 
         if(objScrRot != null)
         {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// Holds the stage-select scene's state and inspector references; SceneInit and SceneRelease do
 /// nothing here, so setup and teardown happen elsewhere.
 /// </summary>
-public class GoeStageSelectVariable : GoeSceneBase
+public class GoeStageSelectVariable : BriterenSceneBase
 {
 	public enum MENU_STATE
 	{
@@ -127,7 +127,7 @@ public class GoeStageSelectVariable : GoeSceneBase
 	public TweenPosition FirstBillingCampaignInfoPopUpTween;
 	public GoeNeedCoinPopUp		NeedCoinPopUp;
 	public TweenPosition		NeedCoinPopUpTween;
-	public GoeNeedNPCPopUp 		NeedNPCPopUp;
+	public BriterenNeedNPCPopUp 		NeedNPCPopUp;
 	public TweenPosition		NeedNPCPopUpTween;
 	
 	public UILabel PopUpText;
@@ -137,7 +137,7 @@ public class GoeStageSelectVariable : GoeSceneBase
 	public TweenPosition LoginBonusTween;
 	
 	public TweenPosition       			SNSTween;
-	public GoeSNSPopUp					SNSPopUp;
+	public BriterenSNSPopUp					SNSPopUp;
 	
 	public GoeStageIconBaseMoveController StageIconBaseMoveController;
 	
@@ -263,8 +263,8 @@ public class GoeStageSelectVariable : GoeSceneBase
 	protected int			NowEffectIconCnt;
 	protected int			MaxEffectIconCnt;
 	
-	protected GoeAvatar 			Princess;
-	protected GoeAvatar 			Player;
+	protected BriterenAvatar 			Princess;
+	protected BriterenAvatar 			Player;
 	protected NorvaLixController2 PrincessSkill;
 	protected NorvaLixController2 PlayerSkill;
 	protected bool			ResultEffect;
@@ -309,7 +309,7 @@ public class GoeStageSelectVariable : GoeSceneBase
 	protected float			H_Scale2 = 0.7f;
 	protected float			V_Scale2 = 0.7f;
 	protected bool		isSceneInit = true;
-	public GoeSkillManager2 SkillManager;
+	public BriterenSkillManager2 SkillManager;
 	public GoeMVPBossInfo MVPBossInfo;
 	
 	public bool			DebugStageIcon;

@@ -109,7 +109,7 @@ public class GoeStatusScene : MonoBehaviour {
 	/// </summary>
 	private void OnEnable() 
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;	// コールバック追加
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;	// コールバック追加
 	}
 
 	/// <summary>
@@ -117,7 +117,7 @@ public class GoeStatusScene : MonoBehaviour {
 	/// </summary>
 	private void OnDisable() 
 	{
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;	// コールバック解除
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;	// コールバック解除
 	}
 
 	public void ChangeScreenRotation()

@@ -7,7 +7,7 @@ using UnityEngine;
 // --------------------------------------------------
 // ステイル＝マグヌス
 // --------------------------------------------------
-public class GoeStiylMagnusPlayerBattleController : GoePlayerBattleController2 {
+public class GoeStiylMagnusPlayerBattleController : BriterenPlayerBattleController2 {
 	// --------------------------------------------------
 	// enum
 
@@ -212,10 +212,10 @@ public class GoeStiylMagnusPlayerBattleController : GoePlayerBattleController2 {
 
 
 		// リボーントリガーを用意
-		var prefab = GoePatchManager.Instance.GetAssetBundleObject(myGameObject, m_InnocentiusAssetName) as GameObject;
+		var prefab = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, m_InnocentiusAssetName) as GameObject;
 
 		// リボーントリガー作成
-		GameObject bulletGameObject = GoeObjectPoolManager.Instance.CreatePooled(myGameObject, prefab, pos, rot);
+		GameObject bulletGameObject = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, prefab, pos, rot);
 
 		// Pool creation can return null; the caller still gets that null and only waits out the
 		// remaining time.

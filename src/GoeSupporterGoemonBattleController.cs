@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 
-public class GoeSupporterGoemonBattleController:GoeSupporterBattleController2
+public class GoeSupporterGoemonBattleController:BriterenSupporterBattleController2
 {
 	[HideInInspector]
 	public string killedSkillName;

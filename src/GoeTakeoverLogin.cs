@@ -17,7 +17,7 @@ public class GoeTakeoverLogin : MonoBehaviour
 	public BoxCollider buttonBoxRun;
 	public UILabel labelRun;
 	
-	public GoeLoginScene mLoginScene;
+	public BriterenLoginScene mLoginScene;
 	
 	public int mSelectSlotIndex;
 	

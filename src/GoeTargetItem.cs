@@ -24,7 +24,7 @@ public class GoeTargetItem : MonoBehaviour
 	[SerializeField]
 	private UISprite TargetIconBg;
 	[SerializeField]
-	private GoeCasinoButtonHoldPress ButtonHoldPress;
+	private BriterenCasinoButtonHoldPress ButtonHoldPress;
 
 	
 	private float beforeTime;

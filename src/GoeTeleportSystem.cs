@@ -243,7 +243,7 @@ public class GoeTeleportSystem {
                         }
                     }
 
-                    GoeAvatarWeakPoint wp = this.targetBC.myAvatar.GetNearWeakPoint( this.ownerBC.myTransform.position );
+                    BriterenAvatarWeakPoint wp = this.targetBC.myAvatar.GetNearWeakPoint( this.ownerBC.myTransform.position );
                     if (bCheck &&  wp != null)
                     {
                         tpos = wp.myTransform.position;

@@ -109,7 +109,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 	/// <summary>
 	/// ガチャチケットキャンペーン作成用
 	/// </summary>
-	private List<GoeTicketCampainInfo> TicketCampainInfo = new List<GoeTicketCampainInfo>();
+	private List<BriterenTicketCampainInfo> TicketCampainInfo = new List<BriterenTicketCampainInfo>();
 
 	/// <summary>
 	/// 作成したオブジェクトを入れておく
@@ -164,14 +164,14 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 	/// </summary>
 	void OnEnable(){
 		//移動操作のイベント登録
-		GoeInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent += inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent += inputTouchFlickEvent;
 	}
 
 	void OnDisable(){
 		//移動操作のイベント解除
-		GoeInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
-		GoeInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
+		BriterenInputManager.inputTouchMoveDeltaEvent -= inputTouchMoveDeltaEvent;
+		BriterenInputManager.inputTouchFlickEvent -= inputTouchFlickEvent;
 	}
 
 
@@ -310,7 +310,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 			// 130-310=-180.
 			popUp.transform.localPosition		= CreateInfoPos(index, nonItemBefore, beforePos);
 
-			GoeTicketCampainInfo clScript		= popUp.GetComponent<GoeTicketCampainInfo>();
+			BriterenTicketCampainInfo clScript		= popUp.GetComponent<BriterenTicketCampainInfo>();
 			if(clScript == null){
 				DestroyObject(popUp);
 				continue;
@@ -347,7 +347,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 		noteOfCaution.transform.localScale			= Vector3.one;
 		noteOfCaution.transform.localPosition		= CreateInfoPos(index, nonItemBefore, beforePos);
 
-		GoeTicketCampainNoteOfCaution clScriptt			= noteOfCaution.GetComponent<GoeTicketCampainNoteOfCaution>();
+		BriterenTicketCampainNoteOfCaution clScriptt			= noteOfCaution.GetComponent<BriterenTicketCampainNoteOfCaution>();
 		if(clScriptt == null){
 			DestroyObject(noteOfCaution);
 			return;

@@ -145,51 +145,51 @@ public class GoeTicketShop : MonoBehaviour
 	/// <summary>
 	/// Window回転 WindowBG
 	/// </summary>
-	public GoeScreenRotationStretch windowBGStretch = null;
+	public BriterenScreenRotationStretch windowBGStretch = null;
 	/// <summary>
 	/// Window回転 ScrollBar
 	/// </summary>
-	public GoeScreenRotationStretch ScrollBarStretch;
+	public BriterenScreenRotationStretch ScrollBarStretch;
 	/// <summary>
 	/// Window回転 ScrollBarBG
 	/// </summary>
-	public GoeScreenRotationStretch ScrollBarBGStretch;	
+	public BriterenScreenRotationStretch ScrollBarBGStretch;	
 	/// <summary>
 	/// Window回転 box の上の方
 	/// </summary>
-	public GoeScreenRotationStretch boxUpperStretch;
+	public BriterenScreenRotationStretch boxUpperStretch;
 	/// <summary>
 	/// Window回転 box の下の方
 	/// </summary>
-	public GoeScreenRotationStretch boxLowerStretch;
+	public BriterenScreenRotationStretch boxLowerStretch;
 	/// <summary>
 	/// Window回転 スロットボタン小
 	/// </summary>
-	public GoeScreenRotationStretch SlotButtonStretch;
+	public BriterenScreenRotationStretch SlotButtonStretch;
 	/// <summary>
 	/// Window回転 購入ボタン
 	/// </summary>
-	public GoeScreenRotationStretch PurchaseButtonStretch;
+	public BriterenScreenRotationStretch PurchaseButtonStretch;
 	/// <summary>
 	/// Window回転 CampainBtn20160622
 	/// </summary>
-	public GoeScreenRotationStretch CampainButtonStretch;
+	public BriterenScreenRotationStretch CampainButtonStretch;
 	/// <summary>
 	/// Window回転 Ticket数ボタン
 	/// </summary>
-	public GoeScreenRotationStretch BuyTicketNumButtonStretch;
+	public BriterenScreenRotationStretch BuyTicketNumButtonStretch;
 	/// <summary>
 	/// Window回転 年齢確認BG
 	/// </summary>
-	public GoeScreenRotationStretch AgeCheckBGStretch;
+	public BriterenScreenRotationStretch AgeCheckBGStretch;
 	/// <summary>
 	/// Window回転 年齢確認BGNA
 	/// </summary>
-	public GoeScreenRotationStretch AgeCheckBGNAStretch;
+	public BriterenScreenRotationStretch AgeCheckBGNAStretch;
 	/// <summary>
 	/// Window回転 Window呼び出し
 	/// </summary>
-	public GoeScreenRotationStretch listGridStretch;
+	public BriterenScreenRotationStretch listGridStretch;
 	/// <summary>
 	/// Window回転 ListPanul
 	/// </summary>
@@ -317,7 +317,7 @@ public class GoeTicketShop : MonoBehaviour
 			    || ResumeTime - OverResumeTime > NowTime)
 			{
 				//Hash値の判定を行う
-				StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+				StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
 			}
 		}
 	}
@@ -330,9 +330,9 @@ public class GoeTicketShop : MonoBehaviour
 	private void ResumeUpdateDialogCallBack(NorvaLix.CallBackType type)
 	{
 		GoePopUpManager.Instance.RemoveDialog();
-		if (GoePatchManager.Instance != null)
+		if (BriterenPatchManager.Instance != null)
 		{
-			GoePatchManager.Instance.restartGame();
+			BriterenPatchManager.Instance.restartGame();
 		}
 	}
 
@@ -899,7 +899,7 @@ public class GoeTicketShop : MonoBehaviour
 						PackageFrameManagerObject.transform.localPosition = new Vector3(1500.0f, 50.0f, 0.0f);
 					}
 
-					PackageFrameManager = PackageFrameManagerObject.GetComponent<GoePackageFrameManager>();
+					PackageFrameManager = PackageFrameManagerObject.GetComponent<BriterenPackageFrameManager>();
 					if (PackageFrameManager != null)
 					{
 						DrawPackageFrame = true;
@@ -1347,7 +1347,7 @@ public class GoeTicketShop : MonoBehaviour
 	/// <returns>coroutine</returns>
 	private IEnumerator WaitCheckHashList()
 	{
-		yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
 
 		AfterFinGetTicketDataFunction();
 	}
@@ -1683,7 +1683,7 @@ public class GoeTicketShop : MonoBehaviour
 
 	public GameObject PackageFrameManagerPrefab = null;
 	private GameObject PackageFrameManagerObject = null;
-	public GoePackageFrameManager PackageFrameManager = null;
+	public BriterenPackageFrameManager PackageFrameManager = null;
 	public bool DrawPackageFrame = false;
 
 	private bool TicketCampainDataAcquisitionCompletion = false;

@@ -6,7 +6,7 @@ using jp.co.dorbevan.GNKCA;
 /// <summary>
 /// タイトルシーン
 /// </summary>
-public class GoeTitleScene : GoeSceneBase
+public class GoeTitleScene : BriterenSceneBase
 {
     //バナー情報保持レンダラー(横画面時)
     public Renderer mBannerRenderer_H;
@@ -239,14 +239,14 @@ public class GoeTitleScene : GoeSceneBase
     void OnEnable()
     {
         //バックキー(ESCキー)の取得開始
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
     //シーン非活性化時に呼ばれます。
     void OnDisable()
     {
         //バックキー(ESCキー)の取得終了
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 
     #region シーンステートから引用した初期化処理
@@ -304,7 +304,7 @@ public class GoeTitleScene : GoeSceneBase
 
     System.Collections.IEnumerator WaitLoadFont()
     {
-        if (GoePatchManager.Instance.GetLoadingAssetBundleCount() == 0)
+        if (BriterenPatchManager.Instance.GetLoadingAssetBundleCount() == 0)
         {// ロードすべき物がなければ終了
             yield break;
         }
@@ -949,8 +949,8 @@ public class GoeTitleScene : GoeSceneBase
 
             // The hash list must be checked before loading tables and bundles, because those loads
             // depend on the patch query mode it sets up.
-            yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
-            GoePatchManager.Instance.SetupQueryStringMode();
+            yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
+            BriterenPatchManager.Instance.SetupQueryStringMode();
 
             //ExcelTableセット＆ロード
             GoeDataTableManager.Instance.LoadAllTable();
@@ -973,7 +973,7 @@ public class GoeTitleScene : GoeSceneBase
                 {
                     if (!string.IsNullOrEmpty(assetPath))
                     {
-                        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundle(assetPath));
+                        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundle(assetPath));
                     }
                 }
             }
@@ -1072,7 +1072,7 @@ public class GoeTitleScene : GoeSceneBase
 
                 GalreBexVariable.Instance.networkErrorDummyWaitTime = dummyWaitTime;
 
-                GoePatchManager.Instance.networkErrorDummyWaitTime = dummyWaitTime;
+                BriterenPatchManager.Instance.networkErrorDummyWaitTime = dummyWaitTime;
             }
         }
         catch (System.Exception ex) { GoeLogManager.Instance.Log("ネットワークダミーウエイトタイム設定例外発生 ->" + ex); }
@@ -1342,7 +1342,7 @@ public class GoeTitleScene : GoeSceneBase
             SubVersion.text = "SubVersion : " + GalreBexVariable.Instance.GetSubVersion();
             BuildVersion.text = "Build Version : " + view_build_version.ToString();
             GameServer.text = "GameServer : " + GalreBexVariable.Instance.ServerURL;
-            PatchServer.text = "PatchServer : " + GoePatchManager.Instance.GetPlatformPath(string.Empty);
+            PatchServer.text = "PatchServer : " + BriterenPatchManager.Instance.GetPlatformPath(string.Empty);
             LoginID[0].text = "LoginID-1 : " + GoeUserStatusManager.Instance.getLoginID(0);
             LoginID[1].text = "LoginID-2 : " + GoeUserStatusManager.Instance.getLoginID(1);
             LoginID[2].text = "LoginID-3 : " + GoeUserStatusManager.Instance.getLoginID(2);

@@ -85,8 +85,8 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
         
         // The atlas must be set on GoeDynamicStatusManager before SetTreasureChallengeButton runs,
         // since the buttons draw from it.
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_TreasureChallengeIcon", false));
-        GameObject AtlasPrefab = GoePatchManager.Instance.GetAssetBundleObject(gameObject, "P_TreasureChallengeIcon") as GameObject;
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_TreasureChallengeIcon", false));
+        GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, "P_TreasureChallengeIcon") as GameObject;
         GoeDynamicStatusManager.Instance.TreasureChallengeButtonAtlas = AtlasPrefab.GetComponent<UIAtlas>();
         
         if(NewUserEventID != -1)

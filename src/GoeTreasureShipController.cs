@@ -9,7 +9,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GoeTreasureShipController : MonoBehaviour {
     public GoeStageSelectManager sManager;
-    private GoeAvatar ava;
+    private BriterenAvatar ava;
     private int cnt;
     private int ID;
     private int AreaID;
@@ -352,7 +352,7 @@ public class GoeTreasureShipController : MonoBehaviour {
             for(int i = 0; i < sManager.MoveTreasureShip.Count; i++)
             {
                 int eID = (int)sManager.MoveTreasureShip[i];
-                GoeAvatar ava = (GoeAvatar)sManager.TreasureShipList[eID];
+                BriterenAvatar ava = (BriterenAvatar)sManager.TreasureShipList[eID];
                 ArrayList arr = (ArrayList)sManager.MoveShipStageIDList[eID];
                 
                 if(ava.gameObject.active)
@@ -404,7 +404,7 @@ public class GoeTreasureShipController : MonoBehaviour {
             for(int i = 0; i < sManager.MoveTreasureShip.Count; i++)
             {
                 int eID = (int)sManager.MoveTreasureShip[i];
-                GoeAvatar ava = (GoeAvatar)sManager.TreasureShipList[eID];
+                BriterenAvatar ava = (BriterenAvatar)sManager.TreasureShipList[eID];
                 ArrayList arr = (ArrayList)sManager.MoveShipStageIDList[eID];
                 TweenPosition tPos = (TweenPosition)sManager.TreasureShipTween[eID];
                 tPos.enabled = false;
@@ -431,7 +431,7 @@ public class GoeTreasureShipController : MonoBehaviour {
         if(sManager.TreasureShipTween == null || !sManager.TreasureShipTween.ContainsKey(eID))
             return;
             
-        GoeAvatar ava = (GoeAvatar)sManager.TreasureShipList[eID];
+        BriterenAvatar ava = (BriterenAvatar)sManager.TreasureShipList[eID];
         ArrayList arr = (ArrayList)sManager.MoveShipStageIDList[eID];
         TweenPosition tPos = (TweenPosition)sManager.TreasureShipTween[eID];
         tPos.enabled = false;

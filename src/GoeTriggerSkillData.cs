@@ -82,7 +82,7 @@ public class GoeTriggerSkillData {
     // Returns null when there is no pool manager instance or no skill manager with that name.
     if( GoeSkillPoolManager.Instance != null ) {
 
-      GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(name);
+      BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(name);
 
       if( skillManager != null ) {
         return skillManager.myBattleController;

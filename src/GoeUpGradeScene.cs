@@ -9,7 +9,7 @@ using System.Linq;
 /// animation, then show the level-up result and the quick-equip dialog. Most views exist twice,
 /// index 0 for horizontal screens and index 1 for vertical ones.
 /// </summary>
-public class GoeUpGradeScene : GoeSceneBase {
+public class GoeUpGradeScene : BriterenSceneBase {
 	/// <summary>
 	/// Screen steps. updateProgressing treats every value other than SelectMasterItem and
 	/// SelectSozai the same way: mask on, touch panels hidden, step 3 highlighted.
@@ -265,10 +265,10 @@ public class GoeUpGradeScene : GoeSceneBase {
     }
 	
 	void OnEnable(){
-		GoeInputManager.inputBackButtonEvent += this.inputBackButtonEvent; 
+		BriterenInputManager.inputBackButtonEvent += this.inputBackButtonEvent; 
 	}
 	void OnDisable(){
-		GoeInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
 	}
 	/// <summary>
 	/// The back button is ignored while a popup is open, a scene move is running, a tween or

@@ -183,7 +183,7 @@ public class GoeUpgradePerform : MonoBehaviour
     public string[] rankSkillAssetPath;
 
     [SerializeField]
-    public GoeSkillManager2 rankSkillManager;
+    public BriterenSkillManager2 rankSkillManager;
 
     [SerializeField]
     public string soundEndAssetPath;
@@ -250,12 +250,12 @@ public class GoeUpgradePerform : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        GoeInputManager.inputTouchDownEvent += inputTouchDownEvent;
+        BriterenInputManager.inputTouchDownEvent += inputTouchDownEvent;
     }
 
     private void OnDisable()
     {
-        GoeInputManager.inputTouchDownEvent -= inputTouchDownEvent;
+        BriterenInputManager.inputTouchDownEvent -= inputTouchDownEvent;
     }
 
     private void Awake()
@@ -1019,7 +1019,7 @@ public class GoeUpgradePerform : MonoBehaviour
 
     private void StarSkill(GameObject go, string skillName)
     {
-        GoeSkillManager2 skill = go.GetComponent<GoeSkillManager2>();
+        BriterenSkillManager2 skill = go.GetComponent<BriterenSkillManager2>();
         if (skill && !string.IsNullOrEmpty(skillName))
         {
             skill.ExecParallelAssetSkill(skillName);

@@ -17,7 +17,7 @@ public class GoeWeaponDealerEnemyBattleController : GoeRankUpEnemyBattleControll
 	[SerializeField] string[] bossBulletSkillNames	= new string[5];
 	[SerializeField] string[] MVPBulletSkillNames	= new string[5];
 	[SerializeField] string[] treasureBulletSkillNames = new string[5];
-	List<GoePlayerBattleController2> myTargetList = new List<GoePlayerBattleController2>();
+	List<BriterenPlayerBattleController2> myTargetList = new List<BriterenPlayerBattleController2>();
 	
 	private float skillRunLimit = 5.0f;
 	
@@ -183,10 +183,10 @@ public class GoeWeaponDealerEnemyBattleController : GoeRankUpEnemyBattleControll
 	{
 		// The player list is rebuilt and sorted on every skill fire, so the pick reflects the
 		// current frame rather than the last search.
-		myTargetList = new List<GoePlayerBattleController2>((GoePlayerBattleController2[]) NorvaLixManager.Instance.playerUnits.ToArray(typeof(GoePlayerBattleController2)));
+		myTargetList = new List<BriterenPlayerBattleController2>((BriterenPlayerBattleController2[]) NorvaLixManager.Instance.playerUnits.ToArray(typeof(BriterenPlayerBattleController2)));
 		myTargetList.Sort(TargetComparer);
 		
-		GoePlayerBattleController2 targetBC = null;
+		BriterenPlayerBattleController2 targetBC = null;
 		if( myTargetList.Count > 0 )
 			targetBC = myTargetList[0];
 		
@@ -218,7 +218,7 @@ public class GoeWeaponDealerEnemyBattleController : GoeRankUpEnemyBattleControll
 	/// Sort order: units not on the field or not running go last, evolved jobs before others, then
 	/// nearer first; distance differences under one unit floor to 0 and count as ties.
 	/// </summary>
-	int TargetComparer( GoePlayerBattleController2 bcX, GoePlayerBattleController2 bcY)
+	int TargetComparer( BriterenPlayerBattleController2 bcX, BriterenPlayerBattleController2 bcY)
 	{
 		if( bcX == null && bcY == null)
 			return 0;

@@ -14,7 +14,7 @@ public class GoeWireExBulletBattleController : GoeExBulletBattleController
 	public	float		hitAddDrag = 10 ;
 	
 	[Header("ここからExワイヤー設定")]
-	public	GoeSingekiWire	myWireScr;
+	public	BriterenSingekiWire	myWireScr;
 	
 	public	string		wireRemoveSkillName;
 	

@@ -6,7 +6,7 @@ using UnityEngine;
 public class GoeWireSystem
 {
 	public NorvaLixController2	parent;			// このワイヤーのオーナー.
-	public GoeSingekiWire		myWireScr;		// ワイヤーのスクリプト参照
+	public BriterenSingekiWire		myWireScr;		// ワイヤーのスクリプト参照
 	public int					targetId;		// ターゲットID
 	public float				arrivalTime;	// 到着時間
     public int                  hitCount;       // ヒットカウント
@@ -31,7 +31,7 @@ public class GoeWireSystem
 		GameObject obj = GameObject.Instantiate( wirePrefab );
 		if ( obj )
 		{
-			this.myWireScr = obj.GetComponent<GoeSingekiWire>();
+			this.myWireScr = obj.GetComponent<BriterenSingekiWire>();
 			if ( this.myWireScr )
 			{
 				// 大きさをオーナーの大きさにする.
@@ -52,7 +52,7 @@ public class GoeWireSystem
 	/// Setup does not fill the saved animation times; a timed StartWireShot or EndWireShot after
 	/// only Setup divides by zero.
 	/// </summary>
-	public void Setup( GoeSingekiWire wireScr )
+	public void Setup( BriterenSingekiWire wireScr )
 	{
 		this.myWireScr = wireScr;
 		this.isItemHit = false;
@@ -194,7 +194,7 @@ public class GoeWireSystem
     private void updateItemHit()
     {
         hookNowPos  = myWireScr.hookNode.position;
-        GoePlayerBattleController2 _player = parent as GoePlayerBattleController2;
+        BriterenPlayerBattleController2 _player = parent as BriterenPlayerBattleController2;
         if (_player != null)
         {
             // ワイヤー先端のアイテム当たり判定

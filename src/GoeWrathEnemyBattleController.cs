@@ -9,7 +9,7 @@ public class GoeWrathEnemyBattleController : GoeAvoidableEnemyBattleController {
     }
 
     [Header("プレイヤー索敵設定")]
-    public GoeEnemySearchBox enemySeartchBox;
+    public BriterenEnemySearchBox enemySeartchBox;
     public SearchType enemySearchType;
 
     /// <summary>
@@ -28,7 +28,7 @@ public class GoeWrathEnemyBattleController : GoeAvoidableEnemyBattleController {
         // Farthest mode asks the search box for the farthest player instead of the nearest.
         bool searchTypeFar = (enemySearchType == SearchType.Farthest);
 
-            GoeEnemySearchBox esearch = enemySeartchBox;
+            BriterenEnemySearchBox esearch = enemySeartchBox;
             if (esearch) {
                 fargetFlg = esearch.SearchNearTargetPoint(false, false, mySkillManager.GetSkillScale(),
                                                                searchTypeFar,

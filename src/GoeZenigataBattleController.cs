@@ -5,7 +5,7 @@ using System.Collections.Generic;
 public class GoeZenigataBattleController:GoeLT3BattleController
 {
 	[Header("銭形攻撃設定")]
-	public	GoeSkillTargetSelector		targetSelector;
+	public	BriterenSkillTargetSelector		targetSelector;
 	public	int[]						skillLevelHitCounts;
 
 	[Header("銭形攻撃開始")]
@@ -53,7 +53,7 @@ public class GoeZenigataBattleController:GoeLT3BattleController
 		/// </summary>
 		public	GoeZenigataBattleController		parent;
 
-		public	GoeSingekiWire	myWireScr=null;
+		public	BriterenSingekiWire	myWireScr=null;
 
 		public	int		targetId=0;				// ターゲットID
 		public	float	arrivalTime=0.0f;		// 到着時間
@@ -74,7 +74,7 @@ public class GoeZenigataBattleController:GoeLT3BattleController
 			if(tmp)
 			{
 				// Scriptを取得
-				myWireScr = tmp.GetComponent<GoeSingekiWire>();
+				myWireScr = tmp.GetComponent<BriterenSingekiWire>();
 				if(myWireScr)
 				{
 					// 親を銭形に設定
@@ -630,7 +630,7 @@ public class GoeZenigataBattleController:GoeLT3BattleController
 					{
 						// Uses the weak point nearest this character and keeps the default node if
 						// none is found.
-						GoeAvatarWeakPoint point = tempBC.GetAvatar().GetNearWeakPoint(myTransform.position);
+						BriterenAvatarWeakPoint point = tempBC.GetAvatar().GetNearWeakPoint(myTransform.position);
 						if(point!=null)
 						{
 							targetnode = point.GetTransform();

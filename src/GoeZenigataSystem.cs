@@ -9,7 +9,7 @@ public class GoeZenigataSystem
     private GameObject m_WirePrefab;        // ワイヤープレハブ
 
     private NorvaLixController2 m_Owner;   // オーナー
-    private GoeMagicaPlayerBodyData m_MagicaPlayerBodyData;     // マジカ情報
+    private BriterenMagicaPlayerBodyData m_MagicaPlayerBodyData;     // マジカ情報
 
     [SerializeField]
     private int                     m_MaxWireNum  = 5;          // 最大ワイヤー本数
@@ -19,7 +19,7 @@ public class GoeZenigataSystem
     private float                   m_Speed = 10.0f;            // 速度
 
     [SerializeField]
-    private GoeSkillTargetSelector  m_SkillTargetSelector = new GoeSkillTargetSelector();   // ターゲット選択情報
+    private BriterenSkillTargetSelector  m_SkillTargetSelector = new BriterenSkillTargetSelector();   // ターゲット選択情報
     [SerializeField]
     private List<int>               m_HitCountsBySkillLevel = new List<int>();  // スキルレベルごとのターゲット攻撃数
     [SerializeField]
@@ -80,10 +80,10 @@ public class GoeZenigataSystem
 			this.m_Wires.Add( wireData );
 		}
 
-        GoeAvatar    _avatar = owner.GetAvatar();
+        BriterenAvatar    _avatar = owner.GetAvatar();
         if (_avatar != null)
         {
-            this.m_MagicaPlayerBodyData = _avatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+            this.m_MagicaPlayerBodyData = _avatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
         }
 		// Set last, so a missing prefab leaves m_Owner null, and TargetLock, StartWireShot and
 		// LateUpdate then do nothing.
@@ -243,7 +243,7 @@ public class GoeZenigataSystem
 	{
 		if ( m_Owner != null )
 		{
-			GoeAvatar avatar = m_Owner.GetAvatar();
+			BriterenAvatar avatar = m_Owner.GetAvatar();
 			if ( avatar != null )
 			{
 				Transform node = avatar.GetNode( m_StartNodeName );
@@ -294,7 +294,7 @@ public class GoeZenigataSystem
                     }
                     if (_checkWeakPoint && goe.GetAvatar() != null && m_Owner != null)
                     {
-						GoeAvatarWeakPoint wp = goe.GetAvatar().GetNearWeakPoint( m_Owner.myTransform.position );
+						BriterenAvatarWeakPoint wp = goe.GetAvatar().GetNearWeakPoint( m_Owner.myTransform.position );
 						if ( wp != null )
 						{
 							t = wp.GetTransform();

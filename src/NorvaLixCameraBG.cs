@@ -55,7 +55,7 @@ public class NorvaLixCameraBG : MonoBehaviour
 
     // スキルアニメを参照して、ヒットストップが掛かったら時間を止める
     [HideInInspector]
-    public GoeSkillManager2 linkSkillManager;					/** GoeSkillManager2クラスへの参照 */
+    public BriterenSkillManager2 linkSkillManager;					/** GoeSkillManager2クラスへの参照 */
     [NonSerialized]
     public NorvaLixController2 linkBattleController;			/** BattleControllerクラスへの参照 */
 
@@ -199,7 +199,7 @@ public class NorvaLixCameraBG : MonoBehaviour
     /// <summary>
     /// BGの表示処理
     /// </summary>
-    public virtual void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public virtual void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         // -1 means keep showing with no countdown. Any other value below 0.01, including zero or a
         // negative, turns the timer off.
@@ -241,7 +241,7 @@ public class NorvaLixCameraBG : MonoBehaviour
     /// <summary>
     /// BGの表示時間を継続させる
     /// </summary>
-    public virtual void ContinueTime(float addTime, GoeSkillManager2 sm)
+    public virtual void ContinueTime(float addTime, BriterenSkillManager2 sm)
     {
         // A background that is still showing gets its time replaced, not extended. One that is
         // being removed is brought back, and one in neither state is left as it is.

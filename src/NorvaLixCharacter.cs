@@ -36,7 +36,7 @@ public class NorvaLixCharacter : MonoBehaviour
 	public GameObject petAssetManageObject = null;
 
 	//NPC name & Avatar
-	public Dictionary<string, GoeAvatar> npc2ava = new Dictionary<string, GoeAvatar>();
+	public Dictionary<string, BriterenAvatar> npc2ava = new Dictionary<string, BriterenAvatar>();
 
 	//PresetJodAvatarNameの取得
 	public string[] GetPresetJobAvatarNames()
@@ -127,7 +127,7 @@ public class NorvaLixCharacter : MonoBehaviour
 	}
 
 	//主人公アバターの作成
-	public GoeAvatar CreatePlayerAvatar()
+	public BriterenAvatar CreatePlayerAvatar()
 	{
 		//プレイヤーの作成
 		string playerAvatarName = "player";
@@ -147,10 +147,10 @@ public class NorvaLixCharacter : MonoBehaviour
 			playerEquipAssets[1] = GoeAvatarManager.Instance.GetWeaponEquipAssetName(playerWeaponItemId);
 		}
 
-		GoeAvatar playerAvatar = createAvatar(playerAvatarName, playerPreset, playerBodyAsset, playerEquipAssets);
+		BriterenAvatar playerAvatar = createAvatar(playerAvatarName, playerPreset, playerBodyAsset, playerEquipAssets);
 		if (playerAvatar)
 		{
-			GoePlayerBattleController2 ebc = playerAvatar.GetBattleController() as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 ebc = playerAvatar.GetBattleController() as BriterenPlayerBattleController2;
 			ebc.SetStatus(player.charaLevel, player.charaHp, player.charaAtk, player.charaDef);
 			ebc.SetCharacterName(GoeUserStatusManager.Instance.getUserName());
 			ebc.SetJob(playerJob, false);
@@ -170,10 +170,10 @@ public class NorvaLixCharacter : MonoBehaviour
 		GoeCharacterInfo player = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
 		int playerJob = player.charaJob;
 
-		GoeAvatar playerAvatar = GoeAvatarManager.Instance.GetAvatar(playerAvatarName);
+		BriterenAvatar playerAvatar = GoeAvatarManager.Instance.GetAvatar(playerAvatarName);
 		if (playerAvatar)
 		{
-			GoePlayerBattleController2 ebc = playerAvatar.GetBattleController() as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 ebc = playerAvatar.GetBattleController() as BriterenPlayerBattleController2;
 			ebc.SetStatus(player.charaLevel, player.charaHp, player.charaAtk, player.charaDef);
 			ebc.SetCharacterName(GoeUserStatusManager.Instance.getUserName());
 			ebc.SetJob(playerJob, false);
@@ -188,10 +188,10 @@ public class NorvaLixCharacter : MonoBehaviour
 	public void UpdatePlayerName()
 	{
 		string playerAvatarName = "player";
-		GoeAvatar playerAvatar = GoeAvatarManager.Instance.GetAvatar(playerAvatarName);
+		BriterenAvatar playerAvatar = GoeAvatarManager.Instance.GetAvatar(playerAvatarName);
 		if (playerAvatar)
 		{
-			GoePlayerBattleController2 ebc = playerAvatar.GetBattleController() as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 ebc = playerAvatar.GetBattleController() as BriterenPlayerBattleController2;
 			ebc.SetCharacterName(GoeUserStatusManager.Instance.getUserName());
 		}
 	}
@@ -202,10 +202,10 @@ public class NorvaLixCharacter : MonoBehaviour
 		GoeCharacterInfo player = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
 		GoeUserStatusManager.Instance.SetPlayerDeckCharacterStatus(player);
 
-		GoeAvatar playerAvatar = GoeAvatarManager.Instance.GetAvatar(playerAvatarName);
+		BriterenAvatar playerAvatar = GoeAvatarManager.Instance.GetAvatar(playerAvatarName);
 		if (playerAvatar)
 		{
-			GoePlayerBattleController2 ebc = playerAvatar.GetBattleController() as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 ebc = playerAvatar.GetBattleController() as BriterenPlayerBattleController2;
 			ebc.SetStatus(player.charaLevel, player.charaHp, player.charaAtk, player.charaDef);
 		}
 	}
@@ -236,7 +236,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			for (int i = 0; i < info.partyNpcIds.Length; i++)
 			{
 				int jobId = info.partyNpcIds[i];
-				GoeAvatar ava = createNpcAvatar(jobId, jobId, true);
+				BriterenAvatar ava = createNpcAvatar(jobId, jobId, true);
 				CreateTransformAvatar(ava, jobId, NorvaLix.CharacterType.Npc, null);
 			}
 		}
@@ -256,17 +256,17 @@ public class NorvaLixCharacter : MonoBehaviour
 	}
 
 	//TransformAvatarの生成
-	private void CreateTransformAvatar(GoeAvatar baseAva, int baseJobId, NorvaLix.CharacterType characterType, GoeCharacterInfo charainfo)
+	private void CreateTransformAvatar(BriterenAvatar baseAva, int baseJobId, NorvaLix.CharacterType characterType, GoeCharacterInfo charainfo)
 	{
 		if (baseAva)
 		{
-			GoeTransformAvatar baseTransformAvatar = baseAva as GoeTransformAvatar;
+			BriterenTransformAvatar baseTransformAvatar = baseAva as BriterenTransformAvatar;
 			if (baseTransformAvatar && baseTransformAvatar.transformAvatarType == NorvaLix.TransformAvatarType.TimingChange)
 			{
 				int transJob = baseTransformAvatar.transformAvatarJob;
 				if (transJob > 0)
 				{
-					GoeAvatar linkAva = null;
+					BriterenAvatar linkAva = null;
 
 					switch (characterType)
 					{
@@ -289,7 +289,7 @@ public class NorvaLixCharacter : MonoBehaviour
 						// partner.
 						baseTransformAvatar.SetLinkAvatar(linkAva);
 
-						GoeTransformAvatar linkTransformAvatar = linkAva as GoeTransformAvatar;
+						BriterenTransformAvatar linkTransformAvatar = linkAva as BriterenTransformAvatar;
 						if (linkTransformAvatar)
 						{
 							linkTransformAvatar.SetLinkAvatar(baseAva);
@@ -307,7 +307,7 @@ public class NorvaLixCharacter : MonoBehaviour
 
 
 	//職業アバター
-	private GoeAvatar createNpcAvatar(int job, int jobitemid, bool owner)
+	private BriterenAvatar createNpcAvatar(int job, int jobitemid, bool owner)
 	{
 		if (job <= 0)
 		{
@@ -350,7 +350,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			}
 		}
 
-		GoeAvatar npcAvatar = createAvatar(npcAvatarName, npcPreset, npcBodyAsset, npcEquipAssets);
+		BriterenAvatar npcAvatar = createAvatar(npcAvatarName, npcPreset, npcBodyAsset, npcEquipAssets);
 		if (npcAvatar)
 		{
 			//dictionaryに登録しておく
@@ -365,7 +365,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			bool isTransmigration = GoeGenericFunction.Instance.CheckTransmigrationItem(weaponId);
 			GoeUserStatusManager.Instance.GetCharacterBaseStatus(job, level, out baseAtk, out baseMagic, out baseHp, isTransmigration);
 
-			GoePlayerBattleController2 ebc = npcAvatar.GetBattleController() as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 ebc = npcAvatar.GetBattleController() as BriterenPlayerBattleController2;
 			if (ebc == null)
 			{
 				Debug.Break();
@@ -413,12 +413,12 @@ public class NorvaLixCharacter : MonoBehaviour
 			for (int i = 0; i < info.partyNpcIds.Length; i++)
 			{
 				int jobId = info.partyNpcIds[i];
-				GoeAvatar ava = updateNpcStatus(jobId, jobId, true);
+				BriterenAvatar ava = updateNpcStatus(jobId, jobId, true);
 
 				//TransformAvatarの更新
 				if (ava)
 				{
-					GoeTransformAvatar baseTransformAvatar = ava as GoeTransformAvatar;
+					BriterenTransformAvatar baseTransformAvatar = ava as BriterenTransformAvatar;
 					if (baseTransformAvatar && baseTransformAvatar.transformAvatarType == NorvaLix.TransformAvatarType.TimingChange)
 					{
 						int transJob = baseTransformAvatar.transformAvatarJob;
@@ -436,7 +436,7 @@ public class NorvaLixCharacter : MonoBehaviour
 	}
 
 	//職業アバターのステータス更新
-	private GoeAvatar updateNpcStatus(int job, int jobitemid, bool owner)
+	private BriterenAvatar updateNpcStatus(int job, int jobitemid, bool owner)
 	{
 		if (job <= 0)
 		{
@@ -449,7 +449,7 @@ public class NorvaLixCharacter : MonoBehaviour
 		}
 
 		GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(jobitemid);
-		GoeAvatar npcAvatar = GoeAvatarManager.Instance.GetAvatar(npcAvatarName);
+		BriterenAvatar npcAvatar = GoeAvatarManager.Instance.GetAvatar(npcAvatarName);
 
 		if (npcAvatar)
 		{
@@ -461,7 +461,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			bool isTransmigration = GoeGenericFunction.Instance.CheckTransmigrationItem(weaponId);
 			GoeUserStatusManager.Instance.GetCharacterBaseStatus(job, level, out baseAtk, out baseMagic, out baseHp, isTransmigration);
 
-			GoePlayerBattleController2 ebc = npcAvatar.GetBattleController() as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 ebc = npcAvatar.GetBattleController() as BriterenPlayerBattleController2;
 			ebc.SetStatus(level, baseHp, baseAtk, baseMagic);
 			ebc.SetJob(job, true);
 			//skill
@@ -487,7 +487,7 @@ public class NorvaLixCharacter : MonoBehaviour
 
 	//フレンドアバターの作成
 	//バトル・サムネ・情報について
-	public GoeAvatar CreateFriendAvatar(GoeCharacterInfo charainfo, int transJob)
+	public BriterenAvatar CreateFriendAvatar(GoeCharacterInfo charainfo, int transJob)
 	{
 		//フレンドの作成
 		string friendAvatarName = "friend";
@@ -537,7 +537,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			friendEquipAssets[1] = GoeAvatarManager.Instance.GetWeaponEquipAssetName(friendWeaponItemId);
 		}
 
-		GoeAvatar friendAvatar = createAvatar(friendAvatarName, friendPreset, friendBodyAsset, friendEquipAssets);
+		BriterenAvatar friendAvatar = createAvatar(friendAvatarName, friendPreset, friendBodyAsset, friendEquipAssets);
 		if (!friendAvatar)
 		{
 			return null;
@@ -547,7 +547,7 @@ public class NorvaLixCharacter : MonoBehaviour
 		int friendAtk = charainfo.charaAtk;	//トランスフォーム時のステータスをセット
 		int friendMagic = 0;
 
-		GoePlayerBattleController2 ebc = friendAvatar.GetBattleController() as GoePlayerBattleController2;
+		BriterenPlayerBattleController2 ebc = friendAvatar.GetBattleController() as BriterenPlayerBattleController2;
 		ebc.SetStatus(charainfo.charaLevel, friendHp, friendAtk, friendMagic);
 		ebc.SetCharacterName(charainfo.charaName);
 		ebc.SetJob(jobId, false);
@@ -575,7 +575,7 @@ public class NorvaLixCharacter : MonoBehaviour
 	}
 
 	//姫アバターの作成
-	public GoeAvatar CreatePrincessAvatar()
+	public BriterenAvatar CreatePrincessAvatar()
 	{
 		string princessAvatarName = "princess";
 		GoeCharacterInfo princess = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
@@ -609,7 +609,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			princessEquipAssets[2] = null;
 		}
 
-		GoeAvatar princessAvatar = createAvatar(princessAvatarName, princessPreset, princessBodyAsset, princessEquipAssets);
+		BriterenAvatar princessAvatar = createAvatar(princessAvatarName, princessPreset, princessBodyAsset, princessEquipAssets);
 
 		return princessAvatar;
 	}
@@ -730,7 +730,7 @@ public class NorvaLixCharacter : MonoBehaviour
 		// becomes true, this waits forever.
 		if( GoeAvatarManager.Instance.CheckAvatar( avaname ) )
 		{
-			GoeAvatar ava = GoeAvatarManager.Instance.GetAvatar( avaname );
+			BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar( avaname );
 			if( ava )
 			{
 				NorvaLixController2 bc = ava.GetBattleController() as NorvaLixController2;
@@ -856,7 +856,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			return;
 		}
 
-		GoeAvatar petAva = GoeAvatarManager.Instance.GetAvatar(petName);
+		BriterenAvatar petAva = GoeAvatarManager.Instance.GetAvatar(petName);
 		if (petAva == null)
 		{
 			return;
@@ -877,17 +877,17 @@ public class NorvaLixCharacter : MonoBehaviour
 		GoeAvatarManager.Instance.DestroyAvatar("friend_pet");
 
 		//アセットバンドルの解放
-		GoePatchManager.Instance.ReleaseAssetBundleObject(petAssetManageObject);
+		BriterenPatchManager.Instance.ReleaseAssetBundleObject(petAssetManageObject);
 	}
 
 
 	//アバターの作成
-	private GoeAvatar createAvatar(string avatarName, string presetName, string bodyAssetName, string[] equipAssetNames)
+	private BriterenAvatar createAvatar(string avatarName, string presetName, string bodyAssetName, string[] equipAssetNames)
 	{
 		// An avatar that already has this name is destroyed and built again, so calling this a
 		// second time replaces the model rather than reusing it. The name is the key every other
 		// method uses to find the avatar.
-		GoeAvatar ava = GoeAvatarManager.Instance.GetAvatar(avatarName);
+		BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar(avatarName);
 
 		if (ava)
 		{

@@ -9,9 +9,9 @@ public class NorvaLixClearGUI : NorvaLixGUIBase {
     public UISprite Star01;
     public UISprite Star02;
     public UISprite Star03;
-    public GoeSkillManager2 starSkillManager01;
-    public GoeSkillManager2 starSkillManager02;
-    public GoeSkillManager2 starSkillManager03;
+    public BriterenSkillManager2 starSkillManager01;
+    public BriterenSkillManager2 starSkillManager02;
+    public BriterenSkillManager2 starSkillManager03;
     public string starSkillAssetPath;
     public UILabel NextButtonLabel;
 
@@ -71,7 +71,7 @@ public class NorvaLixClearGUI : NorvaLixGUIBase {
     private bool updateFlg = false;
     private float updateTime = 1000;
     
-    private GoeTicketGetPerform TicketGetPeformSrc { get; set; }
+    private BriterenTicketGetPerform TicketGetPeformSrc { get; set; }
     public bool TicketPeformFlag { get; set; }
     private bool nextButtonPermitFlag { get; set; }
     private int stageExp = 1;//ステージexp倍率
@@ -458,7 +458,7 @@ public class NorvaLixClearGUI : NorvaLixGUIBase {
         yield return new WaitForSeconds(delay);
         
         UISprite sp = null;
-        GoeSkillManager2 sm = null;
+        BriterenSkillManager2 sm = null;
         switch(index)
         {
         case 0:
@@ -655,7 +655,7 @@ public class NorvaLixClearGUI : NorvaLixGUIBase {
         instanceOfTicketGetPerform.transform.localScale = Vector3.one;
 
         // コンポーネント取得
-        TicketGetPeformSrc = instanceOfTicketGetPerform.GetComponent<GoeTicketGetPerform>();
+        TicketGetPeformSrc = instanceOfTicketGetPerform.GetComponent<BriterenTicketGetPerform>();
         if (TicketGetPeformSrc == null){
             return;
         }

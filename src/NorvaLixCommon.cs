@@ -96,7 +96,7 @@ public class NorvaLixCommon
 	private HookRotationMode hookRotationMode;
 
 	//!< Void乳データ.
-	private GoeMagicaPlayerBodyData magicaPlayrBodyData;
+	private BriterenMagicaPlayerBodyData magicaPlayrBodyData;
 	
 	/*!
 	 * @brief	初期設定.
@@ -155,13 +155,13 @@ public class NorvaLixCommon
 		if (itemHitFlag == true)
 		{
 			// アイテム取得を開放している場合 = プレイヤー
-			GoePlayerBattleController2 playerController = this.parentBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 playerController = this.parentBattleController as BriterenPlayerBattleController2;
 
 			// Item pickup runs only when the controller is a player; for other controllers the
 			// flag has no effect.
 			if (playerController)
 			{
-				playerController.updateItemHit(GoePlayerBattleController2.ItemCheckMode.Line, itemHitRadius, ref oldPos);
+				playerController.updateItemHit(BriterenPlayerBattleController2.ItemCheckMode.Line, itemHitRadius, ref oldPos);
 			}
 		}
 	}
@@ -458,7 +458,7 @@ public class NorvaLixCommon
 			)
 	{
 		// プレイヤーキャラをサーチ
-		GoePlayerBattleController2 player = this.parentBattleController as GoePlayerBattleController2;
+		BriterenPlayerBattleController2 player = this.parentBattleController as BriterenPlayerBattleController2;
 		SetupMagicaBodyData();
 
 		bool result = false;
@@ -542,7 +542,7 @@ public class NorvaLixCommon
 	}
 
 	/// Void乳データ取得
-	public GoeMagicaPlayerBodyData GetMagicaPlayerBodyData()
+	public BriterenMagicaPlayerBodyData GetMagicaPlayerBodyData()
 	{
 		SetupMagicaBodyData();
 		return magicaPlayrBodyData;
@@ -666,7 +666,7 @@ public class NorvaLixCommon
 		if (magicaPlayerBodyDataFlag == false && parentBattleController && magicaPlayrBodyData == null)
 		{
 			magicaPlayerBodyDataFlag = true;
-			magicaPlayrBodyData = parentBattleController.myAvatar.GetAvatarBody().GetComponent<GoeMagicaPlayerBodyData>();
+			magicaPlayrBodyData = parentBattleController.myAvatar.GetAvatarBody().GetComponent<BriterenMagicaPlayerBodyData>();
 		}
 	}
 

@@ -31,10 +31,10 @@ public class NorvaLixContinueTicketShopGUI : MonoBehaviour {
     /// events.
     /// </summary>
     void OnEnable(){
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
     void OnDisable(){
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
     public void Init() {
         BackButtonScr.SetTitleLabel(2008010);

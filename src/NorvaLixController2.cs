@@ -98,7 +98,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		private float	overwriteHP = 10f;
 
 		[System.NonSerialized]
-		public List<BriterenBuff2>	buffStatus		= new List<BriterenBuff2>();
+		public List<GoeBuff2>	buffStatus		= new List<GoeBuff2>();
 
 		[System.NonSerialized]
 		public float	hitRituPower	= 1f;
@@ -111,9 +111,9 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		[HideInInspector] public NorvaLix.UnitFeature unitFeature;
 		
 		public NorvaLix.PartsType partsType		= NorvaLix.PartsType.Body;
-		public BriterenPartsStatusData2    partsStatus1;
-		public BriterenPartsStatusData2    partsStatus2;
-		public BriterenPartsStatusData2    partsStatus3;
+		public GoePartsStatusData2    partsStatus1;
+		public GoePartsStatusData2    partsStatus2;
+		public GoePartsStatusData2    partsStatus3;
 
 		protected bool	isSpeedLimit;
 		[System.NonSerialized]
@@ -165,7 +165,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		protected BriterenLeadAttackSkillData LeadAttackSkillData { get; private set; }
 		
 		protected BriterenATFieldData ATFieldData { get; private set; }
-		protected BriterenReduceCriticalData ReduceCriticalData { get; private set; }
+		protected GoeReduceCriticalData ReduceCriticalData { get; private set; }
 
 		protected override void Awake()
 		{
@@ -192,7 +192,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			BehemothShieldData = GetComponent<BriterenBehemothShieldData>();
 			LeadAttackSkillData = GetComponent<BriterenLeadAttackSkillData>();
 			ATFieldData = GetComponent<BriterenATFieldData>();
-			ReduceCriticalData = GetComponent<BriterenReduceCriticalData>();
+			ReduceCriticalData = GetComponent<GoeReduceCriticalData>();
 		}
 		
 		protected virtual void OnceDisp()
@@ -857,7 +857,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					eventSkillNames[0], 0f, NorvaLix.AttributeType.None,
 					NorvaLix.PartsType.Body, false, 0f, 0, 0, 0, false);
 				if (skillObj != null) {
-					var skill = skillObj.GetComponent<BriterenSkill2>();
+					var skill = skillObj.GetComponent<GoeSkill2>();
 					if (skill != null) {
 						StopCoroutine("WaitAndResetFace");
 						StartCoroutine("WaitAndResetFace", skill.endTime);
@@ -906,7 +906,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				// The rate is out of 10000. For example, 2500 gives a 25% critical chance.
 				if (Random.Range(0,10000) < criticalRitu) {
 					res = true;
-					ciriticalPower = BriterenDynamicStatusManager.Instance.battleCriticalDamageRitu;
+					ciriticalPower = GoeDynamicStatusManager.Instance.battleCriticalDamageRitu;
 				}
 			}
 			return res;
@@ -988,15 +988,15 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return 1.0f;
 		}
 		
-		public virtual BriterenDamageData AddDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, BriterenCriticalData criticalData,int atkHitRitu,bool reflectDamage, bool useBlock, bool invalidReflect,NorvaLix.AttackFeature attackFeature, bool nonStopRevival)
+		public virtual GoeDamageData AddDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData,int atkHitRitu,bool reflectDamage, bool useBlock, bool invalidReflect,NorvaLix.AttackFeature attackFeature, bool nonStopRevival)
 		{
 			if (NorvaLixManager.Instance.IsInvalidatedDamageByAutoNPC(topAssailantBc)) {
 				NotifyInvalidatedDamageByWaitingAutoNPC(topAssailantBc);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.InvalidatedDamageByAutoNPC);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.InvalidatedDamageByAutoNPC);
 			}
 			
 			if (hpPower <= 0) {
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.AlreadyDied);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.AlreadyDied);
 			}
 			
 			var attributeBreakBuff = (GetBuff(NorvaLix.BuffType.AttributeBreak) != null);
@@ -1011,7 +1011,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					if( invalidBadStatusBuff != null ) GoDirectSkill( invalidBadStatusBuff.buffInvalidSkillName, false, false );
 				}
 				NotifyBlock(NorvaLix.NotifyBlockType.UnitFeature,hitpos);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.UnitFeature);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.UnitFeature);
 			}
 			
 			//反射時/Eva時はブロック不可
@@ -1022,14 +1022,14 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			//ブロック判定
 			if (useBlock && CheckBlock(GetDefBlockPower())) {
 				NotifyBlock(NorvaLix.NotifyBlockType.Dodge,hitpos);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Dodge);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Dodge);
 			}
 			
 			// ヒットチェック(atkHitRituはCharaDataの値)
 			if (useBlock && (atkHitRitu < 10000) && (atkHitRitu < Random.Range(0, 10000)))
 			{
 				NotifyBlock(NorvaLix.NotifyBlockType.Hit,hitpos);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Hit);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Hit);
 			}
 			
 			// 属性ポイント
@@ -1042,12 +1042,12 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 			
 			if (criticalData == null) {
-				criticalData = new BriterenCriticalData(0, BriterenCriticalData.Type.NormalAttack, false);
+				criticalData = new GoeCriticalData(0, GoeCriticalData.Type.NormalAttack, false);
 			}
 			
 			// 貫通攻撃
 			if ((!CheckFeature(NorvaLix.UnitFeature.Chromium) && criticalData.IsPenetrationAttack()) ||
-			    (CheckFeature(NorvaLix.UnitFeature.Chromium) && criticalData.type == BriterenCriticalData.Type.OverCritical && criticalData.IsPenetrationAttack())) {
+			    (CheckFeature(NorvaLix.UnitFeature.Chromium) && criticalData.type == GoeCriticalData.Type.OverCritical && criticalData.IsPenetrationAttack())) {
 				// Penetration ignores both defence terms. On a Chromium unit only an over-critical
 				// penetration counts.
 				defencePower = 0.0f;
@@ -1067,7 +1067,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 
 			// クロミウム特殊処理
-			if (CheckFeature(NorvaLix.UnitFeature.Chromium) && criticalData.type != BriterenCriticalData.Type.OverCritical) {
+			if (CheckFeature(NorvaLix.UnitFeature.Chromium) && criticalData.type != GoeCriticalData.Type.OverCritical) {
 				// Chromium units take a flat 1 before multipliers unless the hit is an
 				// over-critical.
 				alldamage = 1;
@@ -1174,21 +1174,21 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			var gdd = execDamage(topAssailantBc,totaldamage,turedamage,damageTarget,hitpos,weak,criticalData,true,NorvaLix.BuffType.None, _invalidReflect,
 			                        animeType, nonStopRevival, 0);
 			if (!isMutekiBuff) {
-				return new BriterenDamageData(false, totaldamage, turedamage, NorvaLix.NotifyBlockType.MutekiBuff);
+				return new GoeDamageData(false, totaldamage, turedamage, NorvaLix.NotifyBlockType.MutekiBuff);
 			} else {
 				return gdd;
 			}
 		}
 
-		public virtual BriterenDamageData AddPercentDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.PercentDamageType percentType, int blockBuffFlag, NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, BriterenCriticalData criticalData,int atkHitRitu,bool useBlock,NorvaLix.AttackFeature attackFeature, bool allowReflect, bool nonStopRevival)
+		public virtual GoeDamageData AddPercentDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.PercentDamageType percentType, int blockBuffFlag, NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData,int atkHitRitu,bool useBlock,NorvaLix.AttackFeature attackFeature, bool allowReflect, bool nonStopRevival)
 		{
 			if (NorvaLixManager.Instance.IsInvalidatedDamageByAutoNPC(topAssailantBc)) {
 				NotifyInvalidatedDamageByWaitingAutoNPC(topAssailantBc);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.InvalidatedDamageByAutoNPC);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.InvalidatedDamageByAutoNPC);
 			}
 			
 			if (hpPower <= 0) {
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.AlreadyDied);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.AlreadyDied);
 			}
 			
 			// 攻撃特性
@@ -1198,7 +1198,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					if( invalidBadStatusBuff != null ) GoDirectSkill( invalidBadStatusBuff.buffInvalidSkillName, false, false );
 				}
 				NotifyBlock(NorvaLix.NotifyBlockType.UnitFeature,hitpos);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.UnitFeature);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.UnitFeature);
 			}
 			
 			//ブロック判定
@@ -1206,18 +1206,18 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			   (useBlock && CheckBlock(GetDefBlockPower())))
 			{
 				NotifyBlock(NorvaLix.NotifyBlockType.Dodge,hitpos);
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Dodge);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Dodge);
 			}
 			// ヒットチェック(atkHitRituはCharaDataの値)
 			if (atkHitRitu < 10000) {
 				if (atkHitRitu < Random.Range(0, 10000)) {
 					NotifyBlock(NorvaLix.NotifyBlockType.Hit,hitpos);
-					return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Hit);
+					return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Hit);
 				}
 			}
 			
 			if (criticalData == null) {
-				criticalData = new BriterenCriticalData(0, BriterenCriticalData.Type.NormalAttack, false);
+				criticalData = new GoeCriticalData(0, GoeCriticalData.Type.NormalAttack, false);
 			}
 			
 			var totaldamage = 1.0f;
@@ -1310,7 +1310,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				return false;
 			}
 			
-			var battleController = BriterenSkillPoolManager.Instance.GetBattleController(instanceID);
+			var battleController = GoeSkillPoolManager.Instance.GetBattleController(instanceID);
 			if (battleController == null) {
 				return false;
 			}
@@ -1381,7 +1381,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				if(assailantUnitType == NorvaLix.UnitType.Enemy) {
 					isEnemyReflect = true;	
 				}
-				var gimmickBc = assailantBC as BriterenGimmickBattleController3;
+				var gimmickBc = assailantBC as GoeGimmickBattleController3;
 				if (gimmickBc != null && gimmickBc.IsSpawnedGimmick) {
 					isEnemyReflect = true;
 				}
@@ -1401,7 +1401,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			case NorvaLix.UnitType.Summon:
 				// 召喚被ダメ
 				var topOwnerId = GetTopOwnerID();
-				var topOwnerBc = BriterenSkillPoolManager.Instance.GetBattleController(topOwnerId);
+				var topOwnerBc = GoeSkillPoolManager.Instance.GetBattleController(topOwnerId);
 				if (topOwnerBc == null) {
 					return false;
 				}
@@ -1410,7 +1410,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					if(assailantUnitType == NorvaLix.UnitType.Enemy) {
 						isEnemyReflect = true;
 					}
-					var assailantGimmickBc = assailantBC as BriterenGimmickBattleController3;
+					var assailantGimmickBc = assailantBC as GoeGimmickBattleController3;
 					if (assailantGimmickBc != null && assailantGimmickBc.IsSpawnedGimmick) {
 						isEnemyReflect = true;
 					}
@@ -1436,13 +1436,13 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		{
 		}
 
-		protected virtual BriterenDamageData execDamage(NorvaLixController2 topAssailantBc,float alldamage,float attributeDamage,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, BriterenCriticalData criticalData,bool damageBuffBreak,NorvaLix.BuffType blockBuffType,bool allowReflect,NorvaLixDamageGUI.AnimeType animeTypeDamageGUI, bool nonStopRevival, int modifiedHpPower)
+		protected virtual GoeDamageData execDamage(NorvaLixController2 topAssailantBc,float alldamage,float attributeDamage,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, GoeCriticalData criticalData,bool damageBuffBreak,NorvaLix.BuffType blockBuffType,bool allowReflect,NorvaLixDamageGUI.AnimeType animeTypeDamageGUI, bool nonStopRevival, int modifiedHpPower)
 		{
 			NorvaLix.NotifyBlockType notifyBlockType = NorvaLix.NotifyBlockType.None;
 
 			// 即勝利
 			if (NorvaLixManager.Instance.battleState == NorvaLixManager.BattleState.Win) {
-				return new BriterenDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.BattleStateWin);
+				return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.BattleStateWin);
 			}
 			
 			if (mutekiFlag) {
@@ -1454,12 +1454,12 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			// シールド
 			if (IsSuccessSweetsShield(alldamage) || IsSuccessATFieldBuff(alldamage, topAssailantBc)) {
 				NotifyChangeBuff(true);
-				return new BriterenDamageData(true, alldamage, attributeDamage, NorvaLix.NotifyBlockType.Shield);
+				return new GoeDamageData(true, alldamage, attributeDamage, NorvaLix.NotifyBlockType.Shield);
 			}
 			
 			// 部位
 			var nextSkillName = string.Empty;
-			BriterenPartsStatusData2 dmgparts = null;
+			GoePartsStatusData2 dmgparts = null;
 			switch (damageTarget) {
 			case NorvaLix.PartsType.Parts1: dmgparts = partsStatus1; break;
 			case NorvaLix.PartsType.Parts2: dmgparts = partsStatus2; break;
@@ -1582,10 +1582,10 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				ResetAllSkillBuff(true);
 			}
 
-			return new BriterenDamageData(true, alldamage, attributeDamage, notifyBlockType);
+			return new GoeDamageData(true, alldamage, attributeDamage, notifyBlockType);
 		}
 		
-		public virtual void HpRecovery(int useid, float recoveryRitu, Vector3 hitpos, BriterenCriticalData criticalData)
+		public virtual void HpRecovery(int useid, float recoveryRitu, Vector3 hitpos, GoeCriticalData criticalData)
 		{
 			if (hpPower <= 0) {
 				return;
@@ -1609,7 +1609,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			NotifyRecoveryHP(useid, recovery);
 		}
 
-		public virtual void HpRecoveryValue(int useid, float recoveryValue, Vector3 hitpos, BriterenCriticalData criticalData)
+		public virtual void HpRecoveryValue(int useid, float recoveryValue, Vector3 hitpos, GoeCriticalData criticalData)
 		{
 			// Value recovery is also allowed during resurrection, even at 0 HP.
 			if (hpPower <= 0 && GetNowMode() != NorvaLix.CharaMode.Resurrection) {
@@ -1893,10 +1893,10 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			int typeno = 0;
 			int maxpriority = 0;
 			for (int i=0;i<buffStatus.Count;i++) {
-				BriterenBuff2 buff	= buffStatus[i];
+				GoeBuff2 buff	= buffStatus[i];
 				int ibtype = (int)buff.buffType;
 				
-				float bufftype	= BriterenBuff2.isBuffColor[ibtype];
+				float bufftype	= GoeBuff2.isBuffColor[ibtype];
 				if (bufftype > 0.0f) {
 					if (buff.priority > maxpriority) {
 						maxpriority		= buff.priority;
@@ -1921,7 +1921,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return NorvaLix.BuffType.None;
 		}
 
-		public BriterenBuff2 GetBuff(NorvaLix.BuffType btype)
+		public GoeBuff2 GetBuff(NorvaLix.BuffType btype)
 		{
 			for (int i=0;i<buffStatus.Count;i++) {
 				var buff = buffStatus[i];
@@ -2011,7 +2011,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		
 		public NorvaLix.NotifyBlockType CheckBlockBuff(NorvaLix.BuffType btype)
 		{
-			if( !BriterenBuff2.IsBadBuff(btype) ) return NorvaLix.NotifyBlockType.None;
+			if( !GoeBuff2.IsBadBuff(btype) ) return NorvaLix.NotifyBlockType.None;
 			
 			if (CheckBadStatusBlock(btype)) return NorvaLix.NotifyBlockType.Dodge;
 			
@@ -2022,7 +2022,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 
 		private bool CheckBadStatusBlock(NorvaLix.BuffType buffType)
 		{
-			if (BriterenBuff2.IsBadBuff(buffType) && Random.Range(0, 10000) < GetBadStatusBlockPower()) {
+			if (GoeBuff2.IsBadBuff(buffType) && Random.Range(0, 10000) < GetBadStatusBlockPower()) {
 				return true;
 			}
 			return false;
@@ -2107,7 +2107,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				}
 			}
 			
-			var newBuff = new BriterenBuff2();
+			var newBuff = new GoeBuff2();
 			newBuff.CreateBuff(buffType,buffCount,buffPower,buffLevel,buffIdleSkillName,buffInvalidSkillName,buffBreakSkillName,buffDamageSkillName,buffAttackSkillName,buffTurnEndSkillName,mySkillManager, sourceID);
 			
 			if (buffStatus.Count == 0) {
@@ -2133,7 +2133,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		
 		public void ResetAllSkillBuff(bool forced)
 		{
-			List<BriterenBuff2>	removelist = new List<BriterenBuff2>();
+			List<GoeBuff2>	removelist = new List<GoeBuff2>();
 			for (int i=0;i<buffStatus.Count;i++) {
 				if (!forced) {
 					if (buffStatus[i].IsContinueWave()) {
@@ -2158,7 +2158,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 
 		public void ResetSkillBuffAtContinue()
 		{
-			List<BriterenBuff2>	removelist = new List<BriterenBuff2>();
+			List<GoeBuff2>	removelist = new List<GoeBuff2>();
 			for (int i=0;i<buffStatus.Count;i++) {
 				if (buffStatus[i] == null) {
 					continue;
@@ -2252,12 +2252,12 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					continue;
 				}
 				var tres	= buff.CheckAttackBreak(mySkillManager);
-				if (tres == BriterenBuff2.BuffChangeState.End) {
+				if (tres == GoeBuff2.BuffChangeState.End) {
 					buffStatus.Remove(buff);
 					buff			= null;
 					isBreak			= true;
 				}else{
-					if (tres == BriterenBuff2.BuffChangeState.Break) {
+					if (tres == GoeBuff2.BuffChangeState.Break) {
 						isBreak		= true;
 					}
 					i++;
@@ -2275,11 +2275,11 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					continue;
 				}
 				var tres = buff.CheckAttackBreak(mySkillManager);
-				if (tres == BriterenBuff2.BuffChangeState.End) {
+				if (tres == GoeBuff2.BuffChangeState.End) {
 					buffStatus.Remove(buff);
 					buff	= null;
 					isBreak	= true;
-				} else if (tres == BriterenBuff2.BuffChangeState.Break) {
+				} else if (tres == GoeBuff2.BuffChangeState.Break) {
 					isBreak	= true;
 				}
 				break;
@@ -2287,7 +2287,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			NotifyChangeBuff(isBreak);
 		}
 		
-		public bool DeleteSkillBuff(BriterenBuff2 buff, bool isShow)
+		public bool DeleteSkillBuff(GoeBuff2 buff, bool isShow)
 		{
 			if (buff != null && buffStatus.Contains(buff)) {
 				buff.ClearIdleSkill();
@@ -2326,7 +2326,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				}
 				NotifyChangeBuff(isShow);
 			} else {
-				BriterenLogManager.Instance.LogError("NorvaLixController2->DeleteSkillBuff buffTypes->" + buffTypes);
+				GoeLogManager.Instance.LogError("NorvaLixController2->DeleteSkillBuff buffTypes->" + buffTypes);
 			}
 			return isDelete;
 		}
@@ -2378,7 +2378,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			ResetAllSkillBuff(true);
 			for(var i=0;i<bc.buffStatus.Count;i++) {
 				var buff = bc.buffStatus[i];
-				var newBuff = new BriterenBuff2();
+				var newBuff = new GoeBuff2();
 				newBuff.CopyBuff(buff, startBuffSkill, mySkillManager);
 				buffStatus.Add(newBuff);
 			}
@@ -2870,7 +2870,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			destroyPartsSub(partsStatus3);
 		}
 
-		private void destroyPartsSub(BriterenPartsStatusData2 parts)
+		private void destroyPartsSub(GoePartsStatusData2 parts)
 		{
 			if (parts.partsObjects != null) {
 				for (var i=0;i<parts.partsObjects.Length;i++) {
@@ -3071,8 +3071,8 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		{
 			var avatar = GetAvatar();
 			if (avatar != null && avatar.name != null) {
-				if (avatar.name.Equals(BriterenPrincessBattleController2.PlayerPrincessOrderUnitAvatarName)
-				    || avatar.name.Equals(BriterenPrincessBattleController2.FriendPrincessOrderUnitAvatarName)) {
+				if (avatar.name.Equals(GoePrincessBattleController2.PlayerPrincessOrderUnitAvatarName)
+				    || avatar.name.Equals(GoePrincessBattleController2.FriendPrincessOrderUnitAvatarName)) {
 					return true;				
 				}
 			}
@@ -3083,8 +3083,8 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		{
 			var avatar = GetAvatar();
 			if (avatar != null && avatar.name != null) {
-				if (avatar.name.Equals(BriterenPrincessBattleController2.PlayerPrincessOrderUnitBallAvatarName)
-				    || avatar.name.Equals(BriterenPrincessBattleController2.FriendPrincessOrderUnitBallAvatarName)) {
+				if (avatar.name.Equals(GoePrincessBattleController2.PlayerPrincessOrderUnitBallAvatarName)
+				    || avatar.name.Equals(GoePrincessBattleController2.FriendPrincessOrderUnitBallAvatarName)) {
 					return true;				
 				}
 			}
@@ -3094,7 +3094,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		// パーツのビジビリティを更新
 		public void ChangePartsVisible(bool sw, int partsNo, int partsIndex)
 		{
-			BriterenPartsStatusData2 psdata = null;
+			GoePartsStatusData2 psdata = null;
 
 			if (partsNo==1) {
 				psdata = partsStatus1;
@@ -3141,7 +3141,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				isTargetPos = false;
 				return;
 			}
-			var tarbc = BriterenSkillPoolManager.Instance.GetBattleController(id);
+			var tarbc = GoeSkillPoolManager.Instance.GetBattleController(id);
 			if (tarbc == null) {
 				targetId = 0;
 				isTargetPos = false;
@@ -3179,7 +3179,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				return null;
 			}
 			
-			var tarbc = BriterenSkillPoolManager.Instance.GetBattleController(targetId);
+			var tarbc = GoeSkillPoolManager.Instance.GetBattleController(targetId);
 			if (tarbc == null) {
 				return null;
 			}
@@ -3324,10 +3324,10 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 				if (typeno > 0) {
 					// 停止中は変えない
 					if (IsRunning()) {
-						var cola = BriterenBuff2.buffColorA[typeno];
-						var colb = BriterenBuff2.buffColorB[typeno];
-						var name = BriterenBuff2.buffColorName[typeno];
-						var power = BriterenBuff2.isBuffColor[typeno];
+						var cola = GoeBuff2.buffColorA[typeno];
+						var colb = GoeBuff2.buffColorB[typeno];
+						var name = GoeBuff2.buffColorName[typeno];
+						var power = GoeBuff2.isBuffColor[typeno];
 						if (!myAvatar.CheckColorAnimation(name)) {
 							myAvatar.SetColorPingPong(name, cola, colb, power);
 							partsStatus1.SetColorPingPong(name, cola, colb, power);
@@ -3452,9 +3452,9 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			var waitTime = 1.5f;
 			var buff = GetBuff(NorvaLix.BuffType.Resurrection);
 			if (buff != null) {
-				var initObj = buff.ExecBuffSkill(mySkillManager, BriterenBuff2.BuffSkillType.InvalidSkill, true);
+				var initObj = buff.ExecBuffSkill(mySkillManager, GoeBuff2.BuffSkillType.InvalidSkill, true);
 				if (initObj != null) {
-					var initSkill = initObj.GetComponent<BriterenSkill2>();
+					var initSkill = initObj.GetComponent<GoeSkill2>();
 					if (initSkill != null) {
 						waitTime = initSkill.GetIntervalTime();
 					}
@@ -4025,7 +4025,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		}
 
 		
-		private void attachPartsPrefab(BriterenPartsStatusData2 pstatus)
+		private void attachPartsPrefab(GoePartsStatusData2 pstatus)
 		{
 			pstatus.InitHp();
 			
@@ -4136,7 +4136,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 					return(true);
 				}
 			}else if (aiType == NorvaLix.EnemyAI.PartsBreake || aiType == NorvaLix.EnemyAI.PartsExist) {
-				BriterenPartsStatusData2 pstatus = null;
+				GoePartsStatusData2 pstatus = null;
 				switch (aiParameter) {
 				case 1:
 					pstatus = partsStatus1;
@@ -4244,7 +4244,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		public virtual void SetOutMode(bool deadHeart = true)
 		{
 			if (myUnitType == NorvaLix.UnitType.Player && NorvaLixManager.Instance && (NorvaLixManager.Instance.IsScoreAttackActivityBattle())) {
-				BriterenDynamicStatusManager.Instance.BattleData.ultimateInfo.AddCharacterDeadCount();
+				GoeDynamicStatusManager.Instance.BattleData.ultimateInfo.AddCharacterDeadCount();
 			}
 			
 			var lastMode = nowMode;
@@ -4363,7 +4363,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 		}
 
-		public void AdjustBattleCamera(NorvaLixCameraFocusInfo.CameraMode cameraMode, float hokanTime = 0.1f, float cameraSize = 0.0f, List<int> focusIds = null, bool freeY = false, bool limitOff = false, Briteren2DCameraController.EndLimitMode endLimitMode = Briteren2DCameraController.EndLimitMode.None, bool enablePreView = false)
+		public void AdjustBattleCamera(NorvaLixCameraFocusInfo.CameraMode cameraMode, float hokanTime = 0.1f, float cameraSize = 0.0f, List<int> focusIds = null, bool freeY = false, bool limitOff = false, Goe2DCameraController.EndLimitMode endLimitMode = Goe2DCameraController.EndLimitMode.None, bool enablePreView = false)
 		{
 			var battleManager = NorvaLixManager.Instance;
 			if (battleManager == null) {
@@ -4469,7 +4469,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		public void AdjustBattleCamera(NorvaLixCameraFocusInfo focusInfo, List<int> focusIds = null)
 		{
 			if (focusInfo != null) {
-				AdjustBattleCamera(focusInfo.cameraMode, focusInfo.cameraHokanTime, focusInfo.cameraSize, focusIds, false, false, Briteren2DCameraController.EndLimitMode.None, false);
+				AdjustBattleCamera(focusInfo.cameraMode, focusInfo.cameraHokanTime, focusInfo.cameraSize, focusIds, false, false, Goe2DCameraController.EndLimitMode.None, false);
 			}
 		}
 		
@@ -4486,7 +4486,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			if (id == 0) {
 				return ;
 			}
-			var bc = BriterenSkillPoolManager.Instance.GetBattleController(id);
+			var bc = GoeSkillPoolManager.Instance.GetBattleController(id);
 			if (bc == null) {
 				return ;
 			}
@@ -4498,7 +4498,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			if (id == 0) {
 				return false;
 			}
-			var bc = BriterenSkillPoolManager.Instance.GetBattleController(id);
+			var bc = GoeSkillPoolManager.Instance.GetBattleController(id);
 			if (bc == null) {
 				return false;
 			}
@@ -4506,7 +4506,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return true;
 		}
 
-		public virtual BriterenReviveController GetReviveController()
+		public virtual GoeReviveController GetReviveController()
 		{
 			return null;
 		}
@@ -4529,7 +4529,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			bounds.Encapsulate(tbc.GetBoundsExtent(addsize));
 		}
 
-		private float GetReduceDamageRate(BriterenCriticalData criticalData) {
+		private float GetReduceDamageRate(GoeCriticalData criticalData) {
 			var rate = 1.0f;
 			if (ReduceCriticalData != null) {
 				rate = ReduceCriticalData.GetReduceRate(criticalData);

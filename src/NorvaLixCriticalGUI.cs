@@ -51,7 +51,7 @@ public class NorvaLixCriticalGUI : MonoBehaviour {
             criticalSprite.color = Color.white;
         }
         
-        GoeObjectPoolManager.Instance.Despawn(myGameObject, destroyTime);
+        BriterenObjectPoolManager.Instance.Despawn(myGameObject, destroyTime);
     }
     
     public void Show(bool sw){

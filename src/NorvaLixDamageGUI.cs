@@ -158,7 +158,7 @@ public class NorvaLixDamageGUI : MonoBehaviour
 
         for (int i = 0; i < numberSprits.Count; i++)
         {
-            GoeObjectPoolManager.Instance.Despawn(numberSprits[i].gameObject);
+            BriterenObjectPoolManager.Instance.Despawn(numberSprits[i].gameObject);
         }
 
         numberSprits.Clear();
@@ -388,7 +388,7 @@ public class NorvaLixDamageGUI : MonoBehaviour
             }
             else
             {
-                GameObject obj = GoeObjectPoolManager.Instance.Spawn(damageNumberPrefab);
+                GameObject obj = BriterenObjectPoolManager.Instance.Spawn(damageNumberPrefab);
                 if (obj)
                 {
                     sp = obj.GetComponent<UISprite>();
@@ -480,7 +480,7 @@ public class NorvaLixDamageGUI : MonoBehaviour
             yield return new WaitForSeconds(0.7f);
         }
 
-        GoeObjectPoolManager.Instance.Despawn(myGameObject);
+        BriterenObjectPoolManager.Instance.Despawn(myGameObject);
     }
 
     /// <summary>
@@ -509,7 +509,7 @@ public class NorvaLixDamageGUI : MonoBehaviour
             yield return new WaitForSeconds(0.7f);
         }
 
-        GoeObjectPoolManager.Instance.Despawn(myGameObject);
+        BriterenObjectPoolManager.Instance.Despawn(myGameObject);
     }
 
     /// <summary>

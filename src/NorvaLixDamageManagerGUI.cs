@@ -132,7 +132,7 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
 
         if (damagePrefab)
         {
-            GameObject obj = GoeObjectPoolManager.Instance.Spawn(damagePrefab);
+            GameObject obj = BriterenObjectPoolManager.Instance.Spawn(damagePrefab);
             if (obj)
             {
                 NorvaLixDamageGUI scr = obj.GetComponent<NorvaLixDamageGUI>();
@@ -165,7 +165,7 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
 
         if (criticalObj)
         {
-            GameObject obj = GoeObjectPoolManager.Instance.Spawn(criticalObj);
+            GameObject obj = BriterenObjectPoolManager.Instance.Spawn(criticalObj);
             if (obj)
             {
                 NorvaLixCriticalGUI scr = obj.GetComponent<NorvaLixCriticalGUI>();
@@ -193,7 +193,7 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
         int depth = numberDepth;
         if (criticalPrefab)
         {
-            GameObject obj = GoeObjectPoolManager.Instance.Spawn(criticalPrefab);
+            GameObject obj = BriterenObjectPoolManager.Instance.Spawn(criticalPrefab);
             if (obj)
             {
                 NorvaLixCriticalGUI scr = obj.GetComponent<NorvaLixCriticalGUI>();
@@ -214,7 +214,7 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
         int depth = numberDepth;
         if (blockPrefab)
         {
-            GameObject obj = GoeObjectPoolManager.Instance.Spawn(blockPrefab);
+            GameObject obj = BriterenObjectPoolManager.Instance.Spawn(blockPrefab);
             if (obj)
             {
                 NorvaLixCriticalGUI scr = obj.GetComponent<NorvaLixCriticalGUI>();
@@ -249,13 +249,13 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
         while(damageScrs.Count > 0)
         {
             NorvaLixDamageGUI scr = damageScrs[0];
-            GoeObjectPoolManager.Instance.Despawn(scr.gameObject);
+            BriterenObjectPoolManager.Instance.Despawn(scr.gameObject);
         }
         damageScrs.Clear();
         while (criticalScrs.Count > 0)
         {
             NorvaLixCriticalGUI scr = criticalScrs[0];
-            GoeObjectPoolManager.Instance.Despawn(scr.gameObject);
+            BriterenObjectPoolManager.Instance.Despawn(scr.gameObject);
         }
         criticalScrs.Clear();
 
@@ -277,19 +277,19 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
     {
         if (damagePrefab)
         {
-            GoeObjectPoolManager.Instance.PrePooled(damagePrefab, 60, true);
+            BriterenObjectPoolManager.Instance.PrePooled(damagePrefab, 60, true);
         }
         if (damageNumberPrefab)
         {
-            GoeObjectPoolManager.Instance.PrePooled(damageNumberPrefab, 300, true);
+            BriterenObjectPoolManager.Instance.PrePooled(damageNumberPrefab, 300, true);
         }
         if (criticalPrefab)
         {
-            GoeObjectPoolManager.Instance.PrePooled(criticalPrefab, 3, true);
+            BriterenObjectPoolManager.Instance.PrePooled(criticalPrefab, 3, true);
         }
         if (blockPrefab)
         {
-            GoeObjectPoolManager.Instance.PrePooled(blockPrefab, 3, true);
+            BriterenObjectPoolManager.Instance.PrePooled(blockPrefab, 3, true);
         }
     }
 }

@@ -86,11 +86,11 @@ public partial class NorvaLixData2
 	/// <summary>
 	/// NPCのバフを突っ込む場所
 	/// </summary>
-	public List<GoeNpcBuff> NpcBuffs = new List<GoeNpcBuff>();
+	public List<BriterenNpcBuff> NpcBuffs = new List<BriterenNpcBuff>();
 	/// <summary>
 	/// NPCバフを一時停止。コインメタルが画面に来たときだけバフを有効にしたい場合などに使う。アクティベート。
 	/// </summary>
-	public List<GoeNpcBuff> PauseNpcBuffs = new List<GoeNpcBuff>();
+	public List<BriterenNpcBuff> PauseNpcBuffs = new List<BriterenNpcBuff>();
 
 	//期間限定衣装が同時に装備したとき
 	public List<GoeSpecialStageDressBuff> SpecialStageDressBuffs = new List<GoeSpecialStageDressBuff>();
@@ -973,7 +973,7 @@ public partial class NorvaLixData2
 	/// NPCのバフを突っ込む
 	/// </summary>
 	/// <param name="npcBuff"></param>
-	public void AddNpcBuff(GoeNpcBuff npcBuff)
+	public void AddNpcBuff(BriterenNpcBuff npcBuff)
 	{
 		if (npcBuff != null)
 		{
@@ -981,7 +981,7 @@ public partial class NorvaLixData2
 			if (!npcBuff.IsOverlap)
 			{
 				//すでにそのタイプのものを保持していたら、何もしない
-				GoeNpcBuff value = NpcBuffs.Find((GoeNpcBuff buff) => buff.Type == npcBuff.Type);
+				BriterenNpcBuff value = NpcBuffs.Find((BriterenNpcBuff buff) => buff.Type == npcBuff.Type);
 				if (value == null)
 				{
 					NpcBuffs.Add(npcBuff);
@@ -1153,7 +1153,7 @@ public partial class NorvaLixData2
 	/// <returns></returns>
 	public int GetBuffValue(GoePrincessEquipItem.MainEffectType mainType)
 	{
-		return GetBuffValue(mainType, GoePrincessEquipItem.SubEffectType.None, GoeNpcBuff.Types.None);
+		return GetBuffValue(mainType, GoePrincessEquipItem.SubEffectType.None, BriterenNpcBuff.Types.None);
 	}
 	/// <summary>
 	/// バフ値を取得
@@ -1162,7 +1162,7 @@ public partial class NorvaLixData2
 	/// <returns></returns>
 	public int GetBuffValue(GoePrincessEquipItem.SubEffectType subType)
 	{
-		return GetBuffValue(GoePrincessEquipItem.MainEffectType.None, subType, GoeNpcBuff.Types.None);
+		return GetBuffValue(GoePrincessEquipItem.MainEffectType.None, subType, BriterenNpcBuff.Types.None);
 	}
 	/// <summary>
 	/// コインアップの合計バフ値を返す。
@@ -1170,7 +1170,7 @@ public partial class NorvaLixData2
 	/// <returns></returns>
 	public int GetBuffValueByCoinUp()
 	{
-		return GetBuffValue(GoePrincessEquipItem.MainEffectType.CoinUp, GoePrincessEquipItem.SubEffectType.CoinUp, GoeNpcBuff.Types.CoinUp);
+		return GetBuffValue(GoePrincessEquipItem.MainEffectType.CoinUp, GoePrincessEquipItem.SubEffectType.CoinUp, BriterenNpcBuff.Types.CoinUp);
 	}
 	/// <summary>
 	/// バフ値の合計を返す。
@@ -1179,7 +1179,7 @@ public partial class NorvaLixData2
 	/// <param name="subType"></param>
 	/// <param name="npcType"></param>
 	/// <returns></returns>
-	private int GetBuffValue(GoePrincessEquipItem.MainEffectType mainType, GoePrincessEquipItem.SubEffectType subType, GoeNpcBuff.Types npcType)
+	private int GetBuffValue(GoePrincessEquipItem.MainEffectType mainType, GoePrincessEquipItem.SubEffectType subType, BriterenNpcBuff.Types npcType)
 	{
 		int buffValue = 0;
 		//プレイヤープリンセスのバフ

@@ -33,7 +33,7 @@ public class NorvaLixDevilHomuraBG : NorvaLixUltimateBG
     public iTween.EaseType flashEaseType = iTween.EaseType.linear;
     public float flashStartAlpha = 1.0f;
     
-    public override void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public override void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         base.DispOn(time, sm, destroy);
         // The coroutine is started by its name so that DispOff can stop it with StopCoroutine,

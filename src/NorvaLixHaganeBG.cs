@@ -82,7 +82,7 @@ public class NorvaLixHaganeBG : NorvaLixCameraBG
     {
         updateBG();
     }
-    public override void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public override void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         base.DispOn(time, sm, destroy);
         setBgColor(true,dispOnInfo);
@@ -168,7 +168,7 @@ public class NorvaLixHaganeBG : NorvaLixCameraBG
 
         if (bgAnime)
         {
-            GoeWaveStage wScr = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage wScr = NorvaLixManager.Instance.GetWaveStageScr();
             if (wScr != null)
             {
                 if (sw)

@@ -4,7 +4,7 @@ using NorvaLix;
 
 public class NorvaLixHpAnimation : MonoBehaviour {
 	
-	public GoeSkillManager2					skillManager;
+	public BriterenSkillManager2					skillManager;
 	
 	public UISlider 						hpSlider;
 	

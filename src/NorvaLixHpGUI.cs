@@ -74,7 +74,7 @@ public class NorvaLixHpGUI : MonoBehaviour
 		// controller that is currently shooting and hides for everyone else.
 		if(isDisp && dispEndTime > 0.1f && Time.time >= dispEndTime)
 		{
-			GoePlayerBattleController2 playerBC = myBattleController as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 playerBC = myBattleController as BriterenPlayerBattleController2;
 			if(playerBC && playerBC.IsShot())
 			{
 				Show(true, 0.0f);
@@ -639,10 +639,10 @@ public class NorvaLixHpGUI : MonoBehaviour
 		// without updating the count.
 		if(bc.myUnitType == NorvaLix.UnitType.Enemy)
 		{
-			GoeEvaEnemyBattleController enemyBattleController = bc as GoeEvaEnemyBattleController;
+			BriterenEvaEnemyBattleController enemyBattleController = bc as BriterenEvaEnemyBattleController;
 			if(enemyBattleController == null) 
 			{
-				GoeEva9thEnemyBattleController thEnemyBattleController = bc as GoeEva9thEnemyBattleController;
+				BriterenEva9thEnemyBattleController thEnemyBattleController = bc as BriterenEva9thEnemyBattleController;
 				if(thEnemyBattleController == null)
 				{
 					return false;
@@ -659,7 +659,7 @@ public class NorvaLixHpGUI : MonoBehaviour
 		}
 		else
 		{
-			GoeEvaPlayerBattleController playerBattleController = bc as GoeEvaPlayerBattleController;
+			BriterenEvaPlayerBattleController playerBattleController = bc as BriterenEvaPlayerBattleController;
 			if(playerBattleController == null || playerBattleController.DisabledATFieldNeutralize) 
 			{
 				return false;

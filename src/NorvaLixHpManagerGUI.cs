@@ -82,7 +82,7 @@ public class NorvaLixHpManagerGUI : NorvaLixGUIBase {
 		foreach(int id in id2scr.Keys)
 		{
 			NorvaLixHpGUI				scr		= id2scr[id];
-			GoeSkillManager2			skrScr	= GoeSkillPoolManager.Instance.GetSkillManager(id);
+			BriterenSkillManager2			skrScr	= GoeSkillPoolManager.Instance.GetSkillManager(id);
 			if(skrScr == null || scr == null)
 			{
                 continue;
@@ -202,7 +202,7 @@ public class NorvaLixHpManagerGUI : NorvaLixGUIBase {
 		foreach(int id in id2scr.Keys)
 		{
 			NorvaLixHpGUI				scr		= id2scr[id];
-			GoeSkillManager2			skrSrc	= GoeSkillPoolManager.Instance.GetSkillManager(id);
+			BriterenSkillManager2			skrSrc	= GoeSkillPoolManager.Instance.GetSkillManager(id);
 			if(scr == null || skrSrc == null)
 			{
                 continue;

@@ -582,7 +582,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 
         // キャラクター死亡のドロップ処理
         if (dead && bc.myUnitType == NorvaLix.UnitType.Player && IsAttributeBattle() && !m_ForcedAttributeBattleData.IsForcedAttributeResurrectionBattle()) {
-            GoePlayerBattleController2 pbc = bc as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 pbc = bc as BriterenPlayerBattleController2;
 
             SetTurnEndMinimumtime(deadDropIntervalTime);
 
@@ -624,7 +624,7 @@ public partial class NorvaLixManager : MonoBehaviour {
     public void NotifyOutOfField(NorvaLixController2 bc, NorvaLix.CharaMode oldmode, bool deadHeart = true)
     {
         if (deadHeart && bc.myUnitType == NorvaLix.UnitType.Player && IsAttributeBattle() && !m_ForcedAttributeBattleData.IsForcedAttributeResurrectionBattle() && !bc.IsPrincessOrderUnit() && !bc.IsPrincessOrderUnitBall()) {
-            GoePlayerBattleController2 pbc = bc as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 pbc = bc as BriterenPlayerBattleController2;
             switch (oldmode) {
             case NorvaLix.CharaMode.Dead:
             case NorvaLix.CharaMode.Out:
@@ -671,10 +671,10 @@ public partial class NorvaLixManager : MonoBehaviour {
     /// Each drop's type is decided by the battle data for this wave, pop and drop index. Coin drops
     /// receive coinValue. The items are then spawned together in a coroutine.
     /// </summary>
-    public void NotifyDropItem(int popid, int coinValue, List<GoeDropItem> dropItems, NorvaLixController2 assailant, bool isPopUp) {
+    public void NotifyDropItem(int popid, int coinValue, List<BriterenDropItem> dropItems, NorvaLixController2 assailant, bool isPopUp) {
         int count = dropItems.Count;
         for (int i = 0; i < count; ++i) {
-            GoeDropItem dropItem = dropItems[i];
+            BriterenDropItem dropItem = dropItems[i];
             NorvaLix.DropItemType underItemType = GoeDynamicStatusManager.Instance.BattleData.GetDropItemType(nowWaveIndex, popid, dropItem.Index, coinValue, dropItem.IsStolen);
 
             if (underItemType == NorvaLix.DropItemType.Coin) {
@@ -731,13 +731,13 @@ public partial class NorvaLixManager : MonoBehaviour {
                 return;
         }
 
-        List<GoeDropItem> dropItems = new List<GoeDropItem>();
+        List<BriterenDropItem> dropItems = new List<BriterenDropItem>();
         for (int i = 0; i < num; ++i) {
             // Only the coin results (7 and 507) carry a coin value and the true flag.
             if (result == 7 || result == 507) {
-                dropItems.Add(new GoeDropItem(dropItemType, pos, coinValue, true));
+                dropItems.Add(new BriterenDropItem(dropItemType, pos, coinValue, true));
             } else {
-                dropItems.Add(new GoeDropItem(dropItemType, pos, 0, false));
+                dropItems.Add(new BriterenDropItem(dropItemType, pos, 0, false));
             }
         }
 

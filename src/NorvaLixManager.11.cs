@@ -406,7 +406,7 @@ public partial class NorvaLixManager : MonoBehaviour
             for( int i = 0; i < playerUnits.Count; i++ ) 
             { 
                 if ( playerUnits[i] == null ) continue; 
-                var battleController = playerUnits[i] as GoePlayerBattleController2; 
+                var battleController = playerUnits[i] as BriterenPlayerBattleController2; 
                 if( battleController == null ) continue; 
                 battleController.NortifySetupNextWaveState(); 
             } 

@@ -242,11 +242,11 @@ public partial class NorvaLixManager : MonoBehaviour {
 
 			// プレイヤーの保存
 			for(int i = 0; i < playerUnits.Count; i++){
-				GoePlayerBattleController2 pbc = (playerUnits[i] as GoePlayerBattleController2);
+				BriterenPlayerBattleController2 pbc = (playerUnits[i] as BriterenPlayerBattleController2);
 				NorvaLixResume.Instance.AddPlayerData(pbc.GetGameObject().name, pbc);
 				
 				//メイン側（着せ替え状態）のバトルコントローラ
-				GoePlayerBattleController2 transformPbc = pbc.GetTransformPlayerBattleController();
+				BriterenPlayerBattleController2 transformPbc = pbc.GetTransformPlayerBattleController();
 				// A transformed player has a second controller, and both are saved under their
 				// GameObject names.
 				if(transformPbc){
@@ -268,7 +268,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 
 			// サポーター
 			for(int i = 0; i < supporterUnits.Count; i++){
-				GoeSupporterBattleController2 ebc = (supporterUnits[i] as GoeSupporterBattleController2);
+				BriterenSupporterBattleController2 ebc = (supporterUnits[i] as BriterenSupporterBattleController2);
 				NorvaLixResume.Instance.AddSupporterData(ebc.GetGameObject().name, ebc);
 			}
 			
@@ -297,7 +297,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 				// non-empty.
 				int sumCount = 0;
 				for(int i = 0; i < summonUnits.Count; i++){
-					GoeSummonBattleController2 bc = summonUnits[i] as GoeSummonBattleController2;
+					BriterenSummonBattleController2 bc = summonUnits[i] as BriterenSummonBattleController2;
 					// Only running summons with an asset path are saved.
 					if (bc && bc.IsRunning() && string.IsNullOrEmpty(bc.myAssetPath) == false) {
 						NorvaLixResume.Instance.AddSummonData(sumCount, bc);
@@ -325,7 +325,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			int deadDropItemCount = 0;
 			// Dead-drop items are found through the skill pool rather than itemUnits, because
 			// spawnDeadHeartItem never adds them to itemUnits.
-			foreach (GoeSkillManager2 sm in GoeSkillPoolManager.Instance.id2sm.Values) {
+			foreach (BriterenSkillManager2 sm in GoeSkillPoolManager.Instance.id2sm.Values) {
 				if (!sm)
 				{
 					continue;
@@ -480,7 +480,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 		float maxY = -10000;
 
 		bool notFound = true;
-		foreach (GoePlayerBattleController2 bc in playerUnits) {
+		foreach (BriterenPlayerBattleController2 bc in playerUnits) {
 			if (!bc) {
 				continue;
 			}
@@ -541,7 +541,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 
 		bool notFound = true;
 		if (supporterUnits != null) {
-			foreach (GoeSupporterBattleController2 bc in supporterUnits) {
+			foreach (BriterenSupporterBattleController2 bc in supporterUnits) {
 				if (!bc) {
 					continue;
 				}
@@ -702,7 +702,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 		return nowStageScr;
 	}
 	
-	public GoeWaveStage GetWaveStageScr()
+	public BriterenWaveStage GetWaveStageScr()
 	{
 		return nowWaveScr;
 	}
@@ -735,7 +735,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			if (bc) {
 				bc.SetUnitType(unittype);
 				// 強制リセット＆レイヤーを戻す
-				GoeAvatar avatar = bc.GetAvatar();
+				BriterenAvatar avatar = bc.GetAvatar();
 				// リザルトアニメで汚れる可能性があるので
 				if (avatar) {
 					// The avatar is reset because the result animation may have left it altered.
@@ -785,7 +785,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 							// Weak points are added to the shot line only in Story mode.
 							GoeAvatarBody aab = avatar.GetAvatarBody();
 							if (aab && aab.myWeakPoints != null) {
-								foreach (GoeAvatarWeakPoint p in aab.myWeakPoints) {
+								foreach (BriterenAvatarWeakPoint p in aab.myWeakPoints) {
 									if (p.pointType == NorvaLix.PointType.WeakDamagePoint) {
 										battleShotLineManagerGUI.AddWeakPoint(bc.GetID(), p.myTransform);
 									}
@@ -821,7 +821,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 					break;
 				case UnitType.Summon:
 					// The as-cast adds null if the component is not a summon controller.
-					summonUnits.Add(bc as GoeSummonBattleController2);
+					summonUnits.Add(bc as BriterenSummonBattleController2);
 					break;
 				case UnitType.VictoryGuest:
 					victoryGuestUnits.Add(bc);
@@ -847,7 +847,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	}
 
 	// キャラで切り替えを行う
-	public void SetupTransformPlayer(GoePlayerBattleController2 beforeBc, GoePlayerBattleController2 afterBc, bool invisibleStart, string afterSkillName, float offsetY){
+	public void SetupTransformPlayer(BriterenPlayerBattleController2 beforeBc, BriterenPlayerBattleController2 afterBc, bool invisibleStart, string afterSkillName, float offsetY){
 		// 古いやつ探す
 		int index = SearchPlayerUnitIndex(beforeBc);
 		
@@ -940,11 +940,11 @@ public partial class NorvaLixManager : MonoBehaviour {
 			// If this body is alive, the linked controller's mode is checked instead, so a
 			// transformed unit that died still drops its item.
 			if ((nowMode != CharaMode.Dead) && (nowMode != CharaMode.Out)) {
-                GoeAvatar avatar = bc.GetAvatar();
+                BriterenAvatar avatar = bc.GetAvatar();
 				if (avatar) {
-                    var transformAvatar = avatar as GoeTransformAvatar;
+                    var transformAvatar = avatar as BriterenTransformAvatar;
 					if (transformAvatar) {
-                        GoeAvatar linkAvatar = transformAvatar.GetLinkAvatar();
+                        BriterenAvatar linkAvatar = transformAvatar.GetLinkAvatar();
 						if (linkAvatar) {
                             NorvaLixController2 bc2 = linkAvatar.GetBattleController();
 							if (bc2) {
@@ -966,12 +966,12 @@ public partial class NorvaLixManager : MonoBehaviour {
 		// X is zeroed because battle positions lie in the Y-Z plane.
 		pos.x = 0f;
 		string itemAssetName = deadDropItemAssetName;
-		GameObject go = GoePatchManager.Instance.GetAssetBundleObject(this.myGameObject, itemAssetName) as GameObject;
+		GameObject go = BriterenPatchManager.Instance.GetAssetBundleObject(this.myGameObject, itemAssetName) as GameObject;
 		if (go == null) {
 			// アイテム情報がなかった...
 			return;
 		}
-		GameObject obj = GoeObjectPoolManager.Instance.CreatePooled(this.myGameObject, go, pos, Quaternion.identity);
+		GameObject obj = BriterenObjectPoolManager.Instance.CreatePooled(this.myGameObject, go, pos, Quaternion.identity);
 		if (obj) {
 			NorvaLixController2 bc = obj.GetComponent<NorvaLixController2>();
 			if (bc) {
@@ -998,12 +998,12 @@ public partial class NorvaLixManager : MonoBehaviour {
 		if (string.IsNullOrEmpty(itemAssetName)) {
 			return null;
 		}
-		GameObject go = GoePatchManager.Instance.GetAssetBundleObject(this.myGameObject, itemAssetName) as GameObject;
+		GameObject go = BriterenPatchManager.Instance.GetAssetBundleObject(this.myGameObject, itemAssetName) as GameObject;
 		if (go == null) {
 			// アイテム情報がなかった...
 			return null;
 		}
-		GameObject obj = GoeObjectPoolManager.Instance.CreatePooled(this.myGameObject, go, pos, Quaternion.identity);
+		GameObject obj = BriterenObjectPoolManager.Instance.CreatePooled(this.myGameObject, go, pos, Quaternion.identity);
 		if (obj) {
 			Instance.AddBattleObject(obj, NorvaLix.UnitType.Item);
 			var itemBc = obj.GetComponent<GoeItemBattleController2>();
@@ -1016,17 +1016,17 @@ public partial class NorvaLixManager : MonoBehaviour {
 	}
 	
 	// ステージサモン生成
-	public GoeSummonBattleController2 SpawnStageSummon(Vector3 pos, string summonAssetPath)
+	public BriterenSummonBattleController2 SpawnStageSummon(Vector3 pos, string summonAssetPath)
 	{
-		GameObject go = GoePatchManager.Instance.GetAssetBundleObject(this.myGameObject, summonAssetPath) as GameObject;
+		GameObject go = BriterenPatchManager.Instance.GetAssetBundleObject(this.myGameObject, summonAssetPath) as GameObject;
 		if (go == null) {
 			// アイテム情報がなかった...
 			return null;
 		}
 		pos.x = 0f;
-		GameObject obj = GoeObjectPoolManager.Instance.CreatePooled(this.myGameObject, go, pos, Quaternion.identity);
+		GameObject obj = BriterenObjectPoolManager.Instance.CreatePooled(this.myGameObject, go, pos, Quaternion.identity);
 		if (obj) {
-			var summonBc = obj.GetComponent<GoeSummonBattleController2>();
+			var summonBc = obj.GetComponent<BriterenSummonBattleController2>();
 			if (summonBc) {
 				// Standby and the recovery flag are set here. The summon is not registered through
 				// AddBattleObject.

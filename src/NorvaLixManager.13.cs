@@ -160,8 +160,8 @@ public partial class NorvaLixManager : MonoBehaviour
 			// is replaced, so passing the same camera again simply re-applies enableFlag.
 			mainBattleCamera = cam;
 			mainBattleCamera.enabled = enableFlag;
-			if(BriterenSceneManager.Instance) {
-				var vertical = BriterenSceneManager.Instance.ScreenAcpect == BriterenSceneManager.SCREEN_ACPECT.VERTICAL;
+			if(GoeSceneManager.Instance) {
+				var vertical = GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL;
 				// DontRequireReceiver lets cameras without a SetVirtical handler pass without an
 				// error.
 				mainBattleCamera.SendMessage("SetVirtical", vertical, SendMessageOptions.DontRequireReceiver);
@@ -226,7 +226,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	}
 	private void loadingWarningDialogMessage(NorvaLix.CallBackType Type)
 	{
-		BriterenPopUpManager.Instance.RemoveDialog();
+		GoePopUpManager.Instance.RemoveDialog();
 		switch(Type) {
 		default:
 		case CallBackType.Ok:
@@ -295,9 +295,9 @@ public partial class NorvaLixManager : MonoBehaviour
 		obj.layer = layer;
 	}
 
-	private void dispAllStageUnits(BriterenEnemyBattleController2 boss, bool resumeRecovery)
+	private void dispAllStageUnits(GoeEnemyBattleController2 boss, bool resumeRecovery)
 	{
-		foreach (BriterenEnemyBattleController2 ec in enemyUnits) {
+		foreach (GoeEnemyBattleController2 ec in enemyUnits) {
 			if(ec && ec.IsRunning()) {
 				ec.SetNowModeWithParts(CharaMode.Standby);
 				if(!resumeRecovery) {
@@ -381,7 +381,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		if(enemy) {
 			for (int i = 0; i < enemyUnits.Count; i++){
 				if(enemyUnits[i] == null) continue;
-				BriterenEnemyBattleController2 scr = enemyUnits[i] as BriterenEnemyBattleController2;
+				GoeEnemyBattleController2 scr = enemyUnits[i] as GoeEnemyBattleController2;
 				if(scr && scr.IsRunning()) {
 					if(!turnEnd) {
 						scr.GroupTurnEndAllSkillBuff();
@@ -456,8 +456,8 @@ public partial class NorvaLixManager : MonoBehaviour
 		// ShotCount slot and coinPercent from the last GetCoin slot; they stay 0 if no such slot
 		// exists.
 		for(int miselem=0; miselem<3; miselem++) {
-			Mission miskind = (Mission)BriterenDynamicStatusManager.Instance.BattleData.missions[miselem];
-			int misval = BriterenDynamicStatusManager.Instance.BattleData.missionValues[miselem];
+			Mission miskind = (Mission)GoeDynamicStatusManager.Instance.BattleData.missions[miselem];
+			int misval = GoeDynamicStatusManager.Instance.BattleData.missionValues[miselem];
 			bool missionclear = false;
 			int totalcount = 0;
 			switch(miskind) {
@@ -468,7 +468,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				if(misval <= 0) {
 					missionclear = true;
 				}
-				totalcount = BriterenDynamicStatusManager.Instance.BattleData.GetTotalShotCount(false);
+				totalcount = GoeDynamicStatusManager.Instance.BattleData.GetTotalShotCount(false);
 				// The shot mission passes when the shot count is at most the limit; a limit of 0
 				// or less always passes.
 				if(totalcount <= misval) {
@@ -481,7 +481,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				if(misval <= 0) {
 					missionclear = true;
 				}
-				totalcount = BriterenDynamicStatusManager.Instance.BattleData.GetTotalCrownCount();
+				totalcount = GoeDynamicStatusManager.Instance.BattleData.GetTotalCrownCount();
 				if(totalcount >= misval) {
 					missionclear = true;
 				}
@@ -496,7 +496,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			}
 			
 			if(missionclear) {
-				BriterenDynamicStatusManager.Instance.BattleData.completeMissions[miselem] = 1;
+				GoeDynamicStatusManager.Instance.BattleData.completeMissions[miselem] = 1;
 			}
 		}
 	}
@@ -507,7 +507,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		// On the final wave of a Lupin battle, the victory pose depends on the special rule;
 		// between waves the win action always plays.
 		if(!nextwave && IsBattleWaveType(NorvaLix.BattleWaveType.Lupin)) {
-			winAction = BriterenDynamicStatusManager.Instance.BattleData.CheckSpecialRuleVictory();
+			winAction = GoeDynamicStatusManager.Instance.BattleData.CheckSpecialRuleVictory();
 		}
 		
 		if(princessUnit) {
@@ -737,10 +737,10 @@ public partial class NorvaLixManager : MonoBehaviour
 
 	public bool CheckCoinSearch()
 	{
-		switch(BriterenDynamicStatusManager.Instance.SelectBattleType) {
-		case BriterenDynamicStatusManager.BattleType.TreasureShip:
-		case BriterenDynamicStatusManager.BattleType.ExTreasureShip:
-		case BriterenDynamicStatusManager.BattleType.ChaseTreasureShip:
+		switch(GoeDynamicStatusManager.Instance.SelectBattleType) {
+		case GoeDynamicStatusManager.BattleType.TreasureShip:
+		case GoeDynamicStatusManager.BattleType.ExTreasureShip:
+		case GoeDynamicStatusManager.BattleType.ChaseTreasureShip:
 			return true;
 		}
 		return false;
@@ -748,8 +748,8 @@ public partial class NorvaLixManager : MonoBehaviour
 
 	public bool CheckTiaraMode()
 	{
-		var type = BriterenDynamicStatusManager.Instance.SelectBattleType;
-		if(type == BriterenDynamicStatusManager.BattleType.ExTreasureShip) {
+		var type = GoeDynamicStatusManager.Instance.SelectBattleType;
+		if(type == GoeDynamicStatusManager.BattleType.ExTreasureShip) {
 			return true;
 		}
 		return false;
@@ -757,7 +757,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	
 	public bool CheckTiaraMode(int waveIndex)
 	{
-		return BriterenDynamicStatusManager.Instance.BattleData.GetStageTiaraCount(waveIndex) > 0;
+		return GoeDynamicStatusManager.Instance.BattleData.GetStageTiaraCount(waveIndex) > 0;
 	}
 	
 	private bool checkWinOfTreasureShip()
@@ -765,15 +765,15 @@ public partial class NorvaLixManager : MonoBehaviour
 		if (CheckWin()==false) {
 			return false;
 		}
-		var holdCoin = BriterenDynamicStatusManager.Instance.BattleData.GetTotalCrownCount(nowWaveIndex);
-		var necessarilyCoin = BriterenDynamicStatusManager.Instance.BattleData.GetStageCoinCount(nowWaveIndex);
+		var holdCoin = GoeDynamicStatusManager.Instance.BattleData.GetTotalCrownCount(nowWaveIndex);
+		var necessarilyCoin = GoeDynamicStatusManager.Instance.BattleData.GetStageCoinCount(nowWaveIndex);
 		// Treasure-ship waves also need the wave's required crowns and tiaras, counted for
 		// nowWaveIndex, on top of clearing every enemy.
 		if (holdCoin < necessarilyCoin) {
 			return false;
 		}
-		var holdTiara = BriterenDynamicStatusManager.Instance.BattleData.GetTotalTiaraCount(nowWaveIndex);
-		var necessarilyTiara = BriterenDynamicStatusManager.Instance.BattleData.GetStageTiaraCount(nowWaveIndex);
+		var holdTiara = GoeDynamicStatusManager.Instance.BattleData.GetTotalTiaraCount(nowWaveIndex);
+		var necessarilyTiara = GoeDynamicStatusManager.Instance.BattleData.GetStageTiaraCount(nowWaveIndex);
 		if (holdTiara < necessarilyTiara) {
 			return false;
 		}
@@ -782,9 +782,9 @@ public partial class NorvaLixManager : MonoBehaviour
 	
 	public bool CheckWinGeneral()
 	{
-		switch(BriterenDynamicStatusManager.Instance.SelectBattleType) {
-		case BriterenDynamicStatusManager.BattleType.TreasureShip:
-		case BriterenDynamicStatusManager.BattleType.ExTreasureShip:
+		switch(GoeDynamicStatusManager.Instance.SelectBattleType) {
+		case GoeDynamicStatusManager.BattleType.TreasureShip:
+		case GoeDynamicStatusManager.BattleType.ExTreasureShip:
 			return checkWinOfTreasureShip();
 		default:
 			return CheckWin();
@@ -800,7 +800,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			}
 			princessUnit.SetNowMode(NorvaLix.CharaMode.None);
 		}
-		BriterenAvatarManager.Instance.RecycleAvatar("princess");
+		GoeAvatarManager.Instance.RecycleAvatar("princess");
 	}
 
 	private void inactiveAllPlayer()
@@ -824,17 +824,17 @@ public partial class NorvaLixManager : MonoBehaviour
 				}
 			}
 		}
-		BriterenAvatarManager.Instance.RecycleAvatar("player");
-		BriterenAvatarManager.Instance.RecycleAvatar("playerT");
+		GoeAvatarManager.Instance.RecycleAvatar("player");
+		GoeAvatarManager.Instance.RecycleAvatar("playerT");
 		foreach (string key in bchara.npc2ava.Keys) {
-			BriterenAvatarManager.Instance.RecycleAvatar(key);
+			GoeAvatarManager.Instance.RecycleAvatar(key);
 		}
 	}
 
 	private void inactiveFriend()
 	{
-		BriterenAvatarManager.Instance.RecycleAvatar("friend");
-		BriterenAvatarManager.Instance.RecycleAvatar("friendT");
+		GoeAvatarManager.Instance.RecycleAvatar("friend");
+		GoeAvatarManager.Instance.RecycleAvatar("friendT");
 	}
 
 	private void snedBattleRetryToAllPlayer()
@@ -872,7 +872,7 @@ public partial class NorvaLixManager : MonoBehaviour
 
 	private BriterenAvatar setAvatar(string avaName, Vector3 pos, UnitType unittype, bool addColliderHeight = false, int petId = 0, string petAvaName = null)
 	{
-		BriterenAvatar avatar = BriterenAvatarManager.Instance.GetAvatar(avaName, true);
+		BriterenAvatar avatar = GoeAvatarManager.Instance.GetAvatar(avaName, true);
 		if(avatar == null) {
 			return null;
 		}
@@ -906,11 +906,11 @@ public partial class NorvaLixManager : MonoBehaviour
 			sca.GetSkillManager().SetSkillScale(1.0f);
 
 			sca.SetBuff(
-			   BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(BriterenPrincessEquipItem.MainEffectType.HpUp),
-			   BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(BriterenPrincessEquipItem.MainEffectType.AttackUp),
+			   GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(GoePrincessEquipItem.MainEffectType.HpUp),
+			   GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(GoePrincessEquipItem.MainEffectType.AttackUp),
 			   0,
-			   BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(BriterenPrincessEquipItem.MainEffectType.ReflectDamageReduction)+
-			   BriterenDynamicStatusManager.Instance.BattleData.GetBuffValue(BriterenPrincessEquipItem.SubEffectType.ReflectDamageReduction));
+			   GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(GoePrincessEquipItem.MainEffectType.ReflectDamageReduction)+
+			   GoeDynamicStatusManager.Instance.BattleData.GetBuffValue(GoePrincessEquipItem.SubEffectType.ReflectDamageReduction));
 
 			// The alpha animation is started for both variants of the flag, from 1 to 0.
 			sca.SetAlphaAnimation(1.0f, 0.0f, false);
@@ -954,14 +954,14 @@ public partial class NorvaLixManager : MonoBehaviour
 	private void playBattleBgm(int waveIndex)
 	{
 		if(nowWaveScr) {
-			BriterenStage2 stageScr = nowWaveScr.GetStageScr(waveIndex);
+			GoeStage2 stageScr = nowWaveScr.GetStageScr(waveIndex);
 			if(stageScr && !string.IsNullOrEmpty(stageScr.bgmAssetName)) {
 				// When the next stage's track name matches the one already playing, the track
 				// keeps playing instead of restarting.
 				if(nowBattleBgmName != null && stageScr.bgmAssetName.CompareTo(nowBattleBgmName) == 0) {
 					return;
 				}
-				BriterenSoundManager2.Instance.PlayAssetBgm(stageScr.bgmAssetName, stageScr.bgmVolume);
+				GoeSoundManager2.Instance.PlayAssetBgm(stageScr.bgmAssetName, stageScr.bgmVolume);
 				nowBattleBgmName = stageScr.bgmAssetName;
 			}
 		}

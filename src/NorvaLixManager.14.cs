@@ -331,11 +331,11 @@ public partial class NorvaLixManager : MonoBehaviour
 	}
 	private void resumeRecoveryCharacter()
 	{
-		GoePlayerBattleController2  pbc = null;
+		BriterenPlayerBattleController2  pbc = null;
 		GoeEnemyBattleController2 ebc = null;
 		for(int index=0; index<playerUnits.Count; index++)
 		{
-			pbc = playerUnits[index] as GoePlayerBattleController2;
+			pbc = playerUnits[index] as BriterenPlayerBattleController2;
 			// Each player slot is restored twice: the unit itself as owner, then its transform
 			// form.
 			resumeRecoveryOnePlayerCharacter(pbc, true, index);
@@ -374,10 +374,10 @@ public partial class NorvaLixManager : MonoBehaviour
 				break;
 			}
 		}
-		GoeSupporterBattleController2 sbc = null;
+		BriterenSupporterBattleController2 sbc = null;
 		for(int index=0; index<supporterUnits.Count; index++)
 		{
-			sbc = supporterUnits[index] as GoeSupporterBattleController2;
+			sbc = supporterUnits[index] as BriterenSupporterBattleController2;
 			NorvaLixResume.Instance.GetSupporterData(sbc.GetGameObject().name, sbc);
 		}
 
@@ -468,7 +468,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			// Slots with no asset path are skipped, so summon indices may have gaps.
 			if(string.IsNullOrEmpty(summonPath))	continue;
 			Vector3 pos = NorvaLixResume.Instance.GetSummonPosition(index);
-			GoeSummonBattleController2 sbc2 = SpawnStageSummon(pos, summonPath);
+			BriterenSummonBattleController2 sbc2 = SpawnStageSummon(pos, summonPath);
 			if(sbc2)
 			{
 				NorvaLixResume.Instance.GetSummonData(index, sbc2);
@@ -483,7 +483,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	}
 
 	#region プレイヤーキャラ復旧
-	private void resumeRecoveryOnePlayerCharacter(GoePlayerBattleController2 pbc, bool owner, int playerUnitIndex)
+	private void resumeRecoveryOnePlayerCharacter(BriterenPlayerBattleController2 pbc, bool owner, int playerUnitIndex)
 	{
 		if(pbc == null)		return;
 
@@ -502,7 +502,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			pbc.myGameObject.SetActiveRecursively(true);
 
 			// 前衛と変身モードプレイヤーが同じなら後衛にする
-			GoePlayerBattleController2 bossControl = pbc.GetTransformPlayerBattleController();
+			BriterenPlayerBattleController2 bossControl = pbc.GetTransformPlayerBattleController();
 			// If the boss form was the shooter, the restored form becomes the shooter.
 			if(nowShotPlayer == bossControl)	nowShotPlayer = pbc;
 			if(battleHpManagerGUI)
@@ -678,7 +678,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		// ルーレットアイコンの復旧
 		if(battleRouletteGUI)
 		{
-			foreach(GoePlayerBattleController2 control in playerUnits)
+			foreach(BriterenPlayerBattleController2 control in playerUnits)
 			{
 				if(control == null)								continue;
 				NorvaLix.CharaMode mode = control.GetNowMode();
@@ -824,15 +824,15 @@ public partial class NorvaLixManager : MonoBehaviour
 		}
 
 		//名前を取ったバトルステージを用意する
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(myGameObject, nowStageAssetName, false));
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(myGameObject, nowStageAssetName, false));
 
-		GameObject stagePrefab	= GoePatchManager.Instance.GetAssetBundleObject(myGameObject, nowStageAssetName) as GameObject;
+		GameObject stagePrefab	= BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, nowStageAssetName) as GameObject;
 		if( stagePrefab )
 		{
 			GameObject stage = GameObject.Instantiate(stagePrefab) as GameObject;
 			stage.transform.parent = this.transform;
 			nowStageObject = stage;
-			nowWaveScr = stage.GetComponent<GoeWaveStage>();
+			nowWaveScr = stage.GetComponent<BriterenWaveStage>();
 			
 			
 			// The collision matrix is set per stage type before any units are placed.
@@ -914,9 +914,9 @@ public partial class NorvaLixManager : MonoBehaviour
 		}
 		
 		//名前を取ったバトルステージを用意する
-		yield return StartCoroutine(GoePatchManager.Instance.WaitLoadAssetBundleObject(myGameObject, nowStageAssetName, false));
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(myGameObject, nowStageAssetName, false));
 		
-		GameObject stagePrefab	= GoePatchManager.Instance.GetAssetBundleObject(myGameObject, nowStageAssetName) as GameObject;
+		GameObject stagePrefab	= BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, nowStageAssetName) as GameObject;
 		if( stagePrefab )
 		{
 			// The old battle is torn down only after the prefab loads, so a failed load leaves it
@@ -931,7 +931,7 @@ public partial class NorvaLixManager : MonoBehaviour
 
 			GameObject stage = GameObject.Instantiate(stagePrefab) as GameObject;
 			stage.transform.parent = this.transform;
-			nowWaveScr = stage.GetComponent<GoeWaveStage>();
+			nowWaveScr = stage.GetComponent<BriterenWaveStage>();
 			// A preview stage may be a single stage without a wave stage, in which case nowWaveScr
 			// stays null.
 			if(nowWaveScr == null)

@@ -229,9 +229,9 @@ public partial class NorvaLixManager : MonoBehaviour
 		}
 	}
 
-	private List<GoeSummonBattleController2> createSummonAttackList(int order, NorvaLix.UnitType ptype, int battleTurn = -1)
+	private List<BriterenSummonBattleController2> createSummonAttackList(int order, NorvaLix.UnitType ptype, int battleTurn = -1)
 	{
-		List<GoeSummonBattleController2> list = new List<GoeSummonBattleController2>();
+		List<BriterenSummonBattleController2> list = new List<BriterenSummonBattleController2>();
 		// Builds the summons for one attack order (and one battle turn when battleTurn is zero or
 		// more) whose parent has the given unit type, sorted by sub order from high to low. Equal
 		// sub orders keep their arrival order, because insertion happens only before a strictly
@@ -250,7 +250,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			{
 				continue;
 			}
-			GoeSummonBattleController2 sbc = bc as GoeSummonBattleController2;
+			BriterenSummonBattleController2 sbc = bc as BriterenSummonBattleController2;
 			if (sbc == null)
 			{
 				continue;
@@ -263,7 +263,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			bool insert = false;
 			for (int i = 0; i < list.Count; i++)
 			{
-				GoeSummonBattleController2 sbc2 = list[i];
+				BriterenSummonBattleController2 sbc2 = list[i];
 				if (subOrder > sbc2.GetSubAttackOrder())
 				{
 					list.Insert(i, sbc);
@@ -285,7 +285,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		// Starts at -1 so that an order with no summons yields 0; with sub orders 0 and 2 present
 		// it yields 3.
 		int subOrder = -1;
-		foreach (GoeSummonBattleController2 bc in summonUnits)
+		foreach (BriterenSummonBattleController2 bc in summonUnits)
 		{
 			if (bc && bc.GetAttackOrder() == order)
 			{
@@ -337,7 +337,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		// Every unit shares one 15 second deadline in total, so once it passes the remaining flags
 		// are cleared without waiting.
 		ArrayList plist = new ArrayList(playerUnits);
-		foreach (GoePlayerBattleController2 pbc in plist)
+		foreach (BriterenPlayerBattleController2 pbc in plist)
 		{
 			while (pbc != null && pbc.waitForSkillFinish && Time.time < limit)
 			{
@@ -617,7 +617,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	/// スキルの緯度を算出 2012.8.29
 	/// </summary>
 	/// <returns>値が取れた場合true</returns>
-	public bool CalcLandingPosition(GoeSkillManager2 charaSkillManager, float colliderHeight, Vector3 startPosBase, float firstZLengthBase, float secondZLengthBase, bool hitOther, float heightBase, out Vector3 langingPos, bool retry = true, bool clamp = false, float hitLimitNormalYcos = 0.866f, bool checkScreenArea = true)
+	public bool CalcLandingPosition(BriterenSkillManager2 charaSkillManager, float colliderHeight, Vector3 startPosBase, float firstZLengthBase, float secondZLengthBase, bool hitOther, float heightBase, out Vector3 langingPos, bool retry = true, bool clamp = false, float hitLimitNormalYcos = 0.866f, bool checkScreenArea = true)
 	{
 		langingPos = Vector3.zero;
 		if (charaSkillManager == null)
@@ -860,7 +860,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	}
 
 	//攻撃順に従って次に攻撃予定のPBCを返却する 2012.9.21
-	public GoePlayerBattleController2 GetNextAttackCharacter(GoePlayerBattleController2 pbc, bool checkSupporter = false)
+	public BriterenPlayerBattleController2 GetNextAttackCharacter(BriterenPlayerBattleController2 pbc, bool checkSupporter = false)
 	{
 		if (pbc == null)
 		{
@@ -875,11 +875,11 @@ public partial class NorvaLixManager : MonoBehaviour
 			return null;
 		}
 
-		GoePlayerBattleController2 result = null;
+		BriterenPlayerBattleController2 result = null;
 		// Chooses the eligible player with the lowest attack order; before this unit shoots, only
 		// orders above its own are eligible.
 		int nextOrder = 10000;
-		foreach (GoePlayerBattleController2 p in playerUnits)
+		foreach (BriterenPlayerBattleController2 p in playerUnits)
 		{
 			if (p == null)
 			{
@@ -1066,7 +1066,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	{
 		for (int i = 0; i < playerUnits.Count; ++i)
 		{
-			GoePlayerBattleController2 player = playerUnits[i] as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 player = playerUnits[i] as BriterenPlayerBattleController2;
 			player.AddFeature(NorvaLix.UnitFeature.InvalidInstantDeath);
 		}
 	}
@@ -1076,7 +1076,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	{
 		for (int i = 0; i < playerUnits.Count; ++i)
 		{
-			GoePlayerBattleController2 player = playerUnits[i] as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 player = playerUnits[i] as BriterenPlayerBattleController2;
 			player.AddFeature(NorvaLix.UnitFeature.InvalidReflectDamage);
 		}
 	}
@@ -1129,12 +1129,12 @@ public partial class NorvaLixManager : MonoBehaviour
 	/// <returns>回避出来たらtrue 出来なかったときfalse</returns>
 	public bool EscaleColisionCharacter(NorvaLixController2 bc)
 	{
-		GoePlayerBattleController2 pbc = bc as GoePlayerBattleController2;
+		BriterenPlayerBattleController2 pbc = bc as BriterenPlayerBattleController2;
 		if (pbc == null)
 		{
 			return false;
 		}
-		GoePlayerBattleController2.EscapeCollisionInfo info = pbc.escapeCollisionInfo;
+		BriterenPlayerBattleController2.EscapeCollisionInfo info = pbc.escapeCollisionInfo;
 
 		Vector3 foundPosition;
 		float checkDistance = info.checkRadius;

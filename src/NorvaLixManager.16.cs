@@ -239,7 +239,7 @@ public partial class NorvaLixManager : MonoBehaviour
         if (GoeGenericFunction.Instance.CheckItemRankIsOver8(_id))
         {
             //  アバター生成
-            GoeAvatar ava = GoeAvatarManager.Instance.CreatePrincessSkillAvatar(_avaname, _id, true, _isPlayer);
+            BriterenAvatar ava = GoeAvatarManager.Instance.CreatePrincessSkillAvatar(_avaname, _id, true, _isPlayer);
             if (ava != null)
             {
                 ava.gameObject.transform.parent = this.transform;
@@ -273,7 +273,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// Hands the shot to a unit called up by a princess order. Roulette and princess-skill state
     /// are cleared first. The current shooter drops back to RouletteWait before the new one is set.
     /// </summary>
-    public void SetPrincessOrderUnit(GoePlayerBattleController2 princessOrderUnit)
+    public void SetPrincessOrderUnit(BriterenPlayerBattleController2 princessOrderUnit)
     {
         if (princessOrderUnit == null)
         {
@@ -303,7 +303,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// Swaps the shooter only if beforePlayerBattleController is still current. Returns false and
     /// changes nothing otherwise.
     /// </summary>
-    public bool ChangeNowShotPlayera(GoePlayerBattleController2 beforePlayerBattleController, GoePlayerBattleController2 afterPlayerBattleController)
+    public bool ChangeNowShotPlayera(BriterenPlayerBattleController2 beforePlayerBattleController, BriterenPlayerBattleController2 afterPlayerBattleController)
     {
         if (nowShotPlayer != beforePlayerBattleController)
         {
@@ -371,7 +371,7 @@ public partial class NorvaLixManager : MonoBehaviour
 
         int instanceId = col.attachedRigidbody.gameObject.GetInstanceID();
 
-        GoeSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(instanceId);
+        BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(instanceId);
         if (skillManager == null)
         {
             return;
@@ -387,7 +387,7 @@ public partial class NorvaLixManager : MonoBehaviour
 
         if (battleController.myUnitType == NorvaLix.UnitType.Coin)
         {
-            GoeCoinBattleController2 coinCon = battleController as GoeCoinBattleController2;
+            BriterenCoinBattleController2 coinCon = battleController as BriterenCoinBattleController2;
             if (coinCon)
             {
                 if (!coinCon.IsHit())

@@ -32,7 +32,7 @@ public partial class NorvaLixManager : MonoBehaviour
       }
     } else {
       for (int i = 0; i < playerUnits.Count; ++i) {
-        GoePlayerBattleController2 bc = playerUnits[i] as GoePlayerBattleController2;
+        BriterenPlayerBattleController2 bc = playerUnits[i] as BriterenPlayerBattleController2;
         playerPowerUps[i] = bc.CheckPowerUpSweets();
       }
     }
@@ -61,7 +61,7 @@ public partial class NorvaLixManager : MonoBehaviour
           }
 
           if (kill) {
-            GoeObjectPoolManager.Instance.Despawn(bc.gameObject);
+            BriterenObjectPoolManager.Instance.Despawn(bc.gameObject);
           }
         }
       }
@@ -104,7 +104,7 @@ public partial class NorvaLixManager : MonoBehaviour
     SetInstallationEquipParam();
 
     for (int i = 0; i < playerUnits.Count; ++i) {
-      var bc = playerUnits[i] as GoePlayerBattleController2;
+      var bc = playerUnits[i] as BriterenPlayerBattleController2;
       if (playerPowerUps[i]) {
         // When a power-up was bought, every unit gets the Poison type. Otherwise only units whose
         // sweets check passed get SweetsBonus.
@@ -119,9 +119,9 @@ public partial class NorvaLixManager : MonoBehaviour
       }
     }
 
-    foreach (GoePlayerBattleController2 pbc in playerUnits) {
+    foreach (BriterenPlayerBattleController2 pbc in playerUnits) {
       if (pbc.IsRunning()) {
-        pbc.GetAvatar().ChangeFace(GoeAvatar.LooksType.Default);
+        pbc.GetAvatar().ChangeFace(BriterenAvatar.LooksType.Default);
         pbc.GetAvatar().StartBlink();
         pbc.GetAvatar().ResetCostume();
       }

@@ -163,9 +163,9 @@ public partial class NorvaLixManager : MonoBehaviour
 
 		battleCameraScr.SetAllLimmit( true );
 		battleCameraScr.SetScreenRotation( GoeSceneManager.Instance.ScreenAcpect, false );
-		if (GoeCameraQuakeManager.Instance)
+		if (BriterenCameraQuakeManager.Instance)
 		{
-			GoeCameraQuakeManager.Instance.StopCameraQuake();
+			BriterenCameraQuakeManager.Instance.StopCameraQuake();
 		}
 
 		SwitchElsaMariaShader();
@@ -252,7 +252,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		//バトル始める前に自身を初期化させるメソッドを呼ぶのはここ
 		for ( int i = 0; i < playerUnits.Count; ++i )
 		{
-			GoePlayerBattleController2 pbc = playerUnits[i] as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 pbc = playerUnits[i] as BriterenPlayerBattleController2;
 			if ( pbc == null ) continue;
 			// Each player unit's battle initialisation runs to the end before the next one starts,
 			// so they finish in list order.
@@ -604,18 +604,18 @@ public partial class NorvaLixManager : MonoBehaviour
 			}
 		}
 		//出現演出をするサポーターキャラ
-		GoeSupporterBattleController2 supporter = null;
+		BriterenSupporterBattleController2 supporter = null;
 		if ( supporterUnits != null && supporterUnits.Count > 0 )
 		{
-			supporter = supporterUnits[0] as GoeSupporterBattleController2;
+			supporter = supporterUnits[0] as BriterenSupporterBattleController2;
 		}
 
 
-		foreach ( GoePlayerBattleController2 pbc in playerUnits )
+		foreach ( BriterenPlayerBattleController2 pbc in playerUnits )
 		{
 			if ( pbc.IsRunning() )
 			{
-				pbc.GetAvatar().ChangeFace(GoeAvatar.LooksType.Default);
+				pbc.GetAvatar().ChangeFace(BriterenAvatar.LooksType.Default);
 				pbc.GetAvatar().StartBlink();
 				pbc.GetAvatar().ResetCostume ();
 			}

@@ -48,7 +48,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 				
 				StartCoroutine(startAllPlayerHealing(1.0f));
 				
-				if( IsExistDeckEffect(GoeDeckEffectData.EffectTypes.HP ) == true )
+				if( IsExistDeckEffect(BriterenDeckEffectData.EffectTypes.HP ) == true )
 				{
 					// The HP deck effect is applied at the end of startAllPlayerHealing (1.0s
 					// delay, 0.1s per unit, 0.3s tail), so the first shot waits 2.2s for it to
@@ -61,7 +61,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			{
 				StartCoroutine(startAllPlayerHealing(1.0f));
 				
-				if( IsExistDeckEffect(GoeDeckEffectData.EffectTypes.HP ) == true )
+				if( IsExistDeckEffect(BriterenDeckEffectData.EffectTypes.HP ) == true )
 				{
 					waitTimeForAllPlayerHealing = 2.2f;
 				}
@@ -69,7 +69,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			continueFlag = false;
 		}
 		
-		foreach(GoePlayerBattleController2 pbc in playerUnits)
+		foreach(BriterenPlayerBattleController2 pbc in playerUnits)
 		{
 			pbc.waitForSkillFinish = false;
 			pbc.DeleteFeature(NorvaLix.UnitFeature.OneMoreAttack);
@@ -458,7 +458,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	{
 		for( int i = 0; i < playerUnits.Count; i++)
 		{
-			GoePlayerBattleController2 pbc = playerUnits[i] as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 pbc = playerUnits[i] as BriterenPlayerBattleController2;
 			
 			pbc.NotifyTurnEnd();
 			yield return StartCoroutine( pbc.WaitForTurnEndProcess() );

@@ -122,9 +122,9 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
     princessUnit.myTransform.position = pos;
     bpos.z = pos.z;
     princessUnit.SetNowMode(NorvaLix.CharaMode.Win);
-    GoePlayerBattleController2 player = null;
+    BriterenPlayerBattleController2 player = null;
     for (int k = 0; k < playerUnits.Count; k++) {
-      GoePlayerBattleController2 bc = playerUnits[k] as GoePlayerBattleController2;
+      BriterenPlayerBattleController2 bc = playerUnits[k] as BriterenPlayerBattleController2;
       if (bc == null) {
         continue;
       }
@@ -133,12 +133,12 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
       if (!IsResurrectedPlayerNextWave() && !bc.IsRunning()) {
         continue;
       }
-      GoeAvatar ava = bc.GetAvatar();
+      BriterenAvatar ava = bc.GetAvatar();
       // An inactive unit is reactivated. If it is a transformed form, that form is ended and the
       // rest of the loop works on the owning controller.
       if (!bc.myGameObject.active) {
         bc.GetGameObject().SetActive(true);
-        GoePlayerBattleController2 obc = bc.GetTransformOwnerPlayerBattleController();
+        BriterenPlayerBattleController2 obc = bc.GetTransformOwnerPlayerBattleController();
         if (obc != bc) {
           bc.StartTransform(false, null, 0f);
           bc = obc;
@@ -225,7 +225,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
     princessUnit.SetDirMode(NorvaLix.DirMode.Front);
     yield return new UnityEngine.WaitForSeconds(0.56f);
     UnityEngine.GameObject obj = createPrincessEffectModel(true, 3.6f);
-    foreach (GoePlayerBattleController2 bc in playerUnits) {
+    foreach (BriterenPlayerBattleController2 bc in playerUnits) {
       if (bc == null) {
         continue;
       }
@@ -250,7 +250,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
       player.GoStageWinSkill();
       yield return new UnityEngine.WaitForSeconds(0.5f);
     }
-    foreach (GoePlayerBattleController2 bc in playerUnits) {
+    foreach (BriterenPlayerBattleController2 bc in playerUnits) {
       if (bc == null) {
         continue;
       }
@@ -286,7 +286,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
   /// </summary>
   private System.Collections.IEnumerator startVictoryGuestSupporters(int index) {
     UnityEngine.Vector3 ppos = princessUnit.myTransform.position;
-    GoeWaveStage.VictoryGuestSupporter vs = nowWaveScr.victoryGuestSupporters[index];
+    BriterenWaveStage.VictoryGuestSupporter vs = nowWaveScr.victoryGuestSupporters[index];
     if (!string.IsNullOrEmpty(vs.guestAssetName)) {
       UnityEngine.Vector3 pos = ppos + vs.position;
       UnityEngine.Quaternion rot = UnityEngine.Quaternion.Euler(0, 90f, 0);
@@ -297,13 +297,13 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
         yield return new UnityEngine.WaitForSeconds(vs.popDelayTime);
       }
       yield return StartCoroutine(GoeAvatarManager.Instance.CreateAssetBundleAvatar(nowWaveScr.gameObject, avaName, vs.guestAssetName, pos, rot, true));
-      GoeAvatar ava = GoeAvatarManager.Instance.GetAvatar(avaName, true);
+      BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar(avaName, true);
       if ((bool)ava) {
         ava.SetScale(vs.scale);
-        GoeSupporterBattleController2 bc = ava.GetBattleController() as GoeSupporterBattleController2;
+        BriterenSupporterBattleController2 bc = ava.GetBattleController() as BriterenSupporterBattleController2;
         bc.GetSkillManager().SetSkillScale(vs.scale);
         Instance.AddBattleObject(ava.myGameObject, NorvaLix.UnitType.VictoryGuest);
-        if (vs.popMode == GoeWaveStage.VictoryGuestPopMode.FadeIn) {
+        if (vs.popMode == BriterenWaveStage.VictoryGuestPopMode.FadeIn) {
           // For fade-in pop mode, alpha is first set to 0 and then animated to 1.
           bc.SetAlphaAnimation(0, 0);
           bc.SetAlphaAnimation(1, 1);
@@ -447,15 +447,15 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
   private System.Collections.IEnumerator startPreViewState() {
     InitSkillPreView = false;
     ((UnityEngine.Behaviour)battleCameraScr.GetCamera()).enabled = false;
-    if (GoeCameraQuakeManager.Instance) {
-      GoeCameraQuakeManager.Instance.StopCameraQuake();
+    if (BriterenCameraQuakeManager.Instance) {
+      BriterenCameraQuakeManager.Instance.StopCameraQuake();
     }
     // The stage ID, level and suffix are kept, because each reload puts them back before the stage
     // is set up again.
     int stageid = nowStageID;
     int stagelv = nowStageLv;
     string suffix = preViewSuffix;
-    GoePlayerBattleController2 pbc = null;
+    BriterenPlayerBattleController2 pbc = null;
     GoePrincessBattleController2 princessBc = null;
     bool shotMode = false;
     float shotAngle = 0;
@@ -519,7 +519,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
           playersRot[i] = bc.myTransform.rotation;
           playersDirMode[i] = bc.GetDirMode();
           bc.AddBattleTurn();
-          GoePlayerBattleController2 playerBc = bc as GoePlayerBattleController2;
+          BriterenPlayerBattleController2 playerBc = bc as BriterenPlayerBattleController2;
           if ((bool)playerBc) {
             // Only the selected preview player gets the Player feature, and only when npcPreView
             // is off. All other units are tagged Npc.
@@ -551,7 +551,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
         int index = 0;
         foreach (NorvaLixController2 bc in playerUnits) {
           UnityEngine.Vector3 offset = UnityEngine.Vector3.zero;
-          GoePlayerBattleController2 playerBc = bc as GoePlayerBattleController2;
+          BriterenPlayerBattleController2 playerBc = bc as BriterenPlayerBattleController2;
           // Units powered up by sweets are raised by however much their collider height grew since
           // the pose was recorded.
           if ((bool)playerBc && playerBc.CheckPowerUpSweets()) {
@@ -589,21 +589,21 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
       pbc.SetAlphaAnimation(1, 0);
       if (nowStageScr.myPutEnemys != null) {
         foreach (NorvaLixController2 bc in playerUnits) {
-          GoePlayerBattleController2 playerBc = bc as GoePlayerBattleController2;
+          BriterenPlayerBattleController2 playerBc = bc as BriterenPlayerBattleController2;
           if ((playerBc != null) && (playerBc != pbc)) {
             // cameraZoomSize is cast to an index into myPutEnemys. Out-of-range values are
             // ignored.
             int index = (int)playerBc.cameraZoomSize;
             if ((index >= 0) && (index < nowStageScr.myPutEnemys.Length)) {
-              GoePutEnemy2 pene = nowStageScr.myPutEnemys[index];
+              BriterenPutEnemy2 pene = nowStageScr.myPutEnemys[index];
               switch (pene.directPutStatus) {
-              case GoePutEnemy2.DirectPutStatus.PlayerDead:
+              case BriterenPutEnemy2.DirectPutStatus.PlayerDead:
                 if (playerBc.GetNowMode() != NorvaLix.CharaMode.Dead) {
                   playerBc.SetDeadMode();
                   playerBc.GoDeadSkill();
                 }
                 break;
-              case GoePutEnemy2.DirectPutStatus.StandbySkill:
+              case BriterenPutEnemy2.DirectPutStatus.StandbySkill:
                 playerBc.GoDirectSkill(pene.StandbySkillName);
                 break;
               default:
@@ -661,7 +661,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
         while (pbc.Is2ndAttackMode()) {
           yield return new UnityEngine.WaitForEndOfFrame();
         }
-        System.Collections.Generic.List<GoeSummonBattleController2> summons = createSummonAttackList(shotCount, NorvaLix.UnitType.Player);
+        System.Collections.Generic.List<BriterenSummonBattleController2> summons = createSummonAttackList(shotCount, NorvaLix.UnitType.Player);
         if (summons.Count > 0) {
           yield return StartCoroutine("startSummon2ndSkill", summons);
         }

@@ -388,7 +388,7 @@ public partial class NorvaLixManager : MonoBehaviour
                     // the first counted turn produces no attack.
                     if (bc.GetBattleTurn() >= 2)
                     {
-                        GoePlayerBattleController2 pbc = bc as GoePlayerBattleController2;
+                        BriterenPlayerBattleController2 pbc = bc as BriterenPlayerBattleController2;
                         // 弱点避けられシーンのストップ回数をリセットする
                         if (!oneMoreAttack)
                         {
@@ -467,7 +467,7 @@ public partial class NorvaLixManager : MonoBehaviour
                 if (order != latestPlayerOrder)
                 {
                     // The third argument is 0 on the one-more pass and -1 on the normal pass.
-                    System.Collections.Generic.List<GoeSummonBattleController2> summons = createSummonAttackList(order, NorvaLix.UnitType.Player, oneMoreAttack ? 0 : -1);
+                    System.Collections.Generic.List<BriterenSummonBattleController2> summons = createSummonAttackList(order, NorvaLix.UnitType.Player, oneMoreAttack ? 0 : -1);
                     if (summons.Count > 0)
                     {
                         yield return StartCoroutine("startSummon2ndSkill", summons);
@@ -659,7 +659,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// </summary>
     IEnumerator startSummonSkillByNowShotPlayer(int attackOrder)
     {
-        System.Collections.Generic.List<GoeSummonBattleController2> summons = createSummonAttackList(attackOrder, NorvaLix.UnitType.Player, -1);
+        System.Collections.Generic.List<BriterenSummonBattleController2> summons = createSummonAttackList(attackOrder, NorvaLix.UnitType.Player, -1);
         if (summons.Count > 0)
         {
             // このあとで召喚攻撃が発生すると、プレイヤーの最後のグレネード攻撃のカメラセッティングを壊してしまう感じなので、たんに前の攻撃が終わった後の、ウェイトを入れる
@@ -675,9 +675,9 @@ public partial class NorvaLixManager : MonoBehaviour
     /// <summary>
     /// 召喚獣の攻撃処理
     /// </summary>
-    IEnumerator startSummon2ndSkill(System.Collections.Generic.List<GoeSummonBattleController2> summons)
+    IEnumerator startSummon2ndSkill(System.Collections.Generic.List<BriterenSummonBattleController2> summons)
     {
-        foreach (GoeSummonBattleController2 sbc in summons)
+        foreach (BriterenSummonBattleController2 sbc in summons)
         {
             if (sbc == null)
             {
@@ -984,7 +984,7 @@ public partial class NorvaLixManager : MonoBehaviour
                 }
             }
             // 召喚攻撃の発動
-            System.Collections.Generic.List<GoeSummonBattleController2> summons = createSummonAttackList(order, NorvaLix.UnitType.Enemy, -1);
+            System.Collections.Generic.List<BriterenSummonBattleController2> summons = createSummonAttackList(order, NorvaLix.UnitType.Enemy, -1);
             // Enemy summons for this order attack after every enemy of the order has finished.
             if (summons.Count > 0)
             {

@@ -14,13 +14,13 @@ public partial class NorvaLixManager : MonoBehaviour
     /// <param name="assailant">攻撃者</param>
     /// <param name="isPopUp">表出フラグ</param>
     /// <returns></returns>
-    private IEnumerator waitDropItem(List<GoeDropItem> dropItems, NorvaLixController2 assailant, bool isPopUp) {
+    private IEnumerator waitDropItem(List<BriterenDropItem> dropItems, NorvaLixController2 assailant, bool isPopUp) {
         // Priority順にソート
         dropItems.Sort( (a, b) => (int)a.Priority - (int)b.Priority);
 
         // リストを先頭から順にドロップアイテムを設定していく
         for (int ii = 0; ii < dropItems.Count; ii++) {
-            GoeDropItem dropItem = dropItems[ii];
+            BriterenDropItem dropItem = dropItems[ii];
             // Items of type None are skipped completely: no buff, no pop-up and no credit.
             if (dropItem.Type == NorvaLix.DropItemType.None) {
                 continue;
@@ -52,7 +52,7 @@ public partial class NorvaLixManager : MonoBehaviour
                 Vector3 pos = new Vector3(0, 0, drop_z_random*DROP_YZ_RANDOM_LENGTH);
                 GameObject itemPrefab = getDropItemPrefab(dropItem.Type);
                 if(itemPrefab!=null){
-                	GameObject go = GoeObjectPoolManager.Instance.Spawn(itemPrefab);
+                	GameObject go = BriterenObjectPoolManager.Instance.Spawn(itemPrefab);
                     if (go) {
 						Transform t = go.transform;
 						if (battleObjectsNode) {
@@ -60,7 +60,7 @@ public partial class NorvaLixManager : MonoBehaviour
 						}
 
                         t.localPosition = dropItem.Position + pos;
-                        GoeDropController2 dc = go.GetComponent<GoeDropController2>();
+                        BriterenDropController2 dc = go.GetComponent<BriterenDropController2>();
 
                         if (dc != null) {
                             // The spawned object stays hidden for one frame after it is placed. It
@@ -196,7 +196,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	{
 		if (battleController != null)
 		{
-			GoeSupporterBattleController2 supporter = battleController as GoeSupporterBattleController2;
+			BriterenSupporterBattleController2 supporter = battleController as BriterenSupporterBattleController2;
 			// Only supporter controllers with StealDropItem set count as thieves. Null and other
 			// controller types return false.
 			if (supporter != null &&
@@ -350,7 +350,7 @@ public partial class NorvaLixManager : MonoBehaviour
                 if(kvp.Key.IsRunning() == false) {
                     continue;
                 }
-                GoeAutoNPCController autoNPCController = nowWaveScr.CreateAutoNPC(kvp, positionZ);
+                BriterenAutoNPCController autoNPCController = nowWaveScr.CreateAutoNPC(kvp, positionZ);
                 if(autoNPCController != null) {
                     m_GameObjectAutoNPC = autoNPCController.gameObject;
                     // The NPCs run one at a time. Each one is destroyed before the next starts,
@@ -370,7 +370,7 @@ public partial class NorvaLixManager : MonoBehaviour
         }
     }
 
-    private void RemoveMarkSkills(GoeSkillManager2 skillManager) {
+    private void RemoveMarkSkills(BriterenSkillManager2 skillManager) {
         if(skillManager == null) {
             return;
         }
@@ -401,7 +401,7 @@ public partial class NorvaLixManager : MonoBehaviour
         }
         for(int index = 0; index < playerUnits.Count; index++) {
             if(playerUnits[index] != null) {
-                GoePlayerBattleController2 bc = playerUnits[index] as GoePlayerBattleController2;
+                BriterenPlayerBattleController2 bc = playerUnits[index] as BriterenPlayerBattleController2;
                 if(bc != null) {
                     RemoveMarkSkills(bc.mySkillManager);
                 }
@@ -590,10 +590,10 @@ public partial class NorvaLixManager : MonoBehaviour
     /// </summary>
     public void ReCreateNPCBuffList() {
         if (GoeDynamicStatusManager.Instance.BattleData.NpcBuffs == null) {
-            GoeDynamicStatusManager.Instance.BattleData.NpcBuffs = new List<GoeNpcBuff>();
+            GoeDynamicStatusManager.Instance.BattleData.NpcBuffs = new List<BriterenNpcBuff>();
         }
         if (GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs == null) {
-            GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs = new List<GoeNpcBuff>();
+            GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs = new List<BriterenNpcBuff>();
         }
         GoeDynamicStatusManager.Instance.BattleData.NpcBuffs.Clear();
         GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.Clear();
@@ -608,10 +608,10 @@ public partial class NorvaLixManager : MonoBehaviour
     /// </summary>
     public void ApplyNpcBuff() {
         if (GoeDynamicStatusManager.Instance.BattleData.NpcBuffs == null) {//バフリストはstaticであるが定期的にゲームクリアされるので、このnull判定は消去しない 
-            GoeDynamicStatusManager.Instance.BattleData.NpcBuffs = new List<GoeNpcBuff>();
+            GoeDynamicStatusManager.Instance.BattleData.NpcBuffs = new List<BriterenNpcBuff>();
         }
         if (GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs == null) {
-            GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs = new List<GoeNpcBuff>();
+            GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs = new List<BriterenNpcBuff>();
         }
         // Both lists are rebuilt from scratch on every call, so calling this repeatedly does not
         // pile up buffs.
@@ -619,17 +619,17 @@ public partial class NorvaLixManager : MonoBehaviour
         GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.Clear();
 
         for (int index = 0; index < playerUnits.Count; index++) {
-            GoePlayerBattleController2 bc = playerUnits[index] as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 bc = playerUnits[index] as BriterenPlayerBattleController2;
             if(bc == null) { continue; }
-            GoeNpcBuff npcBuff = GoeNpcBuffBuilder.Create(bc);
-            if(npcBuff != null && npcBuff.Type != GoeNpcBuff.Types.None) {
+            BriterenNpcBuff npcBuff = BriterenNpcBuffBuilder.Create(bc);
+            if(npcBuff != null && npcBuff.Type != BriterenNpcBuff.Types.None) {
                 // Unit buffs go into both lists. The special-stage buff and the deck buffs go only
                 // into PauseNpcBuffs, so they are shown but not added through AddNpcBuff.
                 GoeDynamicStatusManager.Instance.BattleData.AddNpcBuff(npcBuff);
                 GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.Add(npcBuff);
             }
-            GoeNpcBuff specialBuffAbility = bc.GetSpecialBuffAbility();
-            if(specialBuffAbility != null && specialBuffAbility.Type != GoeNpcBuff.Types.None) {
+            BriterenNpcBuff specialBuffAbility = bc.GetSpecialBuffAbility();
+            if(specialBuffAbility != null && specialBuffAbility.Type != BriterenNpcBuff.Types.None) {
                 GoeDynamicStatusManager.Instance.BattleData.AddNpcBuff(specialBuffAbility);
                 GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.Add(specialBuffAbility);
             }
@@ -637,7 +637,7 @@ public partial class NorvaLixManager : MonoBehaviour
 
         ApplySpecialStageAndSpecialNPCBuff();
 
-        List<GoeNpcBuff> deckBuffList = ConvertDeckEffectDataToNpcBuff();
+        List<BriterenNpcBuff> deckBuffList = ConvertDeckEffectDataToNpcBuff();
         if(deckBuffList.Count > 0) {
             GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs.AddRange(deckBuffList);
         }
@@ -725,7 +725,7 @@ public partial class NorvaLixManager : MonoBehaviour
             if(index != null && index.IsRunning() == true) {
                 // The special buff has type None and carries only a job and a text for display in
                 // the pause list.
-                GoeNpcBuff specialBuff = new GoeNpcBuff(GoeNpcBuff.Types.None, 0);
+                BriterenNpcBuff specialBuff = new BriterenNpcBuff(BriterenNpcBuff.Types.None, 0);
                 specialBuff.JobID = 59; 
                 specialBuff.GuiText = GoeDataTableManager.Instance.GetText(800001601);
                 specialBuff.charaNpcFlag = true;
@@ -740,7 +740,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// <param name="jobId">キャラジョブID</param>
     public bool IsExistInParty(int jobId) {
         for (int index = 0; index < playerUnits.Count; index++) {
-            GoePlayerBattleController2 bc = playerUnits[index] as GoePlayerBattleController2;
+            BriterenPlayerBattleController2 bc = playerUnits[index] as BriterenPlayerBattleController2;
             if(bc == null) { continue; }
             if(bc.GetJob() == jobId) {
                 return true;
@@ -892,7 +892,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// <param name="effectType">デッキ効果タイプ</param>
     /// <param name="topAssailant">攻撃者</param>
     /// <returns>デッキ効果値</returns>
-    public float GetDeckEffectRate(GoeDeckEffectData.EffectTypes effectType, NorvaLixController2 topAssailant) {
+    public float GetDeckEffectRate(BriterenDeckEffectData.EffectTypes effectType, NorvaLixController2 topAssailant) {
         return GetDeckEffectRate(effectType, topAssailant != null ? topAssailant.myUnitType : NorvaLix.UnitType.None);
     }
 
@@ -902,7 +902,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// <param name="effectType">デッキ効果タイプ</param>
     /// <param name="unitType">ユニットタイプ</param>
     /// <returns>デッキ効果値</returns>
-    private float GetDeckEffectRate(GoeDeckEffectData.EffectTypes effectType, NorvaLix.UnitType unitType) {
+    private float GetDeckEffectRate(BriterenDeckEffectData.EffectTypes effectType, NorvaLix.UnitType unitType) {
         float deckEffectRate = 1.0f;
         // プレイヤー
         if(m_DeckEffectDatas != null && m_DeckEffectDatas.Count > 0 && unitType == NorvaLix.UnitType.Player) {
@@ -919,7 +919,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// デッキ効果リストを取得する
     /// </summary>
     /// <returns>デッキ効果リスト</returns>
-    public List<GoeDeckEffectData> GetDeckEffectDatas() {
+    public List<BriterenDeckEffectData> GetDeckEffectDatas() {
         return m_DeckEffectDatas;
     }
 
@@ -927,7 +927,7 @@ public partial class NorvaLixManager : MonoBehaviour
     ///  デッキ効果のHPを加算する
     /// </summary>
     private void UpdateDeckEffectHp() {
-        float deckEffectHpRate = GetDeckEffectRate(GoeDeckEffectData.EffectTypes.HP, NorvaLix.UnitType.Player);
+        float deckEffectHpRate = GetDeckEffectRate(BriterenDeckEffectData.EffectTypes.HP, NorvaLix.UnitType.Player);
         if(playerUnits != null && playerUnits.Count > 0) {
             for(int unitIndex = 0; unitIndex < playerUnits.Count; unitIndex++) {
                 NorvaLixController2 battleController = playerUnits[unitIndex] as NorvaLixController2;
@@ -950,8 +950,8 @@ public partial class NorvaLixManager : MonoBehaviour
     /// デッキ効果データをNPCバフのリストに変換する
     /// </summary>
     /// <returns>NPCバフのリスト</returns>
-    private List<GoeNpcBuff> ConvertDeckEffectDataToNpcBuff() {
-        List<GoeNpcBuff> deckEffectBuffList = new List<GoeNpcBuff>();
+    private List<BriterenNpcBuff> ConvertDeckEffectDataToNpcBuff() {
+        List<BriterenNpcBuff> deckEffectBuffList = new List<BriterenNpcBuff>();
         if(m_DeckEffectDatas != null && m_DeckEffectDatas.Count > 0) {
             List<int> boundaryCounts = new List<int>();
             for(int index = 0; index < m_DeckEffectDatas.Count; index++) {
@@ -960,7 +960,7 @@ public partial class NorvaLixManager : MonoBehaviour
                 if(boundaryCounts.Contains(m_DeckEffectDatas[index].BoundaryCount) == true) {
                     continue;
                 }
-                deckEffectBuffList.Add(new GoeNpcBuff(
+                deckEffectBuffList.Add(new BriterenNpcBuff(
                     m_DeckEffectDatas[index].TitleTextId,
                     m_DeckEffectDatas[index].JobId,
                     m_DeckEffectDatas[index].IsNpc,
@@ -976,7 +976,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// </summary>
     /// <param name="deckEffectType">デッキ効果タイプ</param>
     /// <returns>存在しているか</returns>
-    private bool IsExistDeckEffect(GoeDeckEffectData.EffectTypes deckEffectType) {
+    private bool IsExistDeckEffect(BriterenDeckEffectData.EffectTypes deckEffectType) {
         if(m_DeckEffectDatas != null && m_DeckEffectDatas.Count > 0) {
             for(int dataIndex = 0; dataIndex < m_DeckEffectDatas.Count; dataIndex++) {
                 if(m_DeckEffectDatas[dataIndex].EffectType == deckEffectType) {

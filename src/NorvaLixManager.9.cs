@@ -7,7 +7,7 @@ using System.Collections;
 /// </summary>
 public partial class NorvaLixManager : MonoBehaviour {
 
-	public GoePlayerBattleController2 NowShotPlayer { get { return nowShotPlayer; } }
+	public BriterenPlayerBattleController2 NowShotPlayer { get { return nowShotPlayer; } }
 
 	public NorvaLixShotRouletteGUI shotRoulette {
 		get;
@@ -366,7 +366,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			GoeDynamicStatusManager.Instance.BattleData.state = NorvaLixData2.DataState.Download;
 
 			// The hash list check must finish before the stage plan is requested.
-			yield return StartCoroutine(GoePatchManager.Instance.WaitCheckHashList());
+			yield return StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
 
 			GoeDynamicStatusManager.Instance.BattleData.friendInfo.SetFriendData(GoeDynamicStatusManager.Instance.SelectFriendData);
 

@@ -152,7 +152,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	private List<GoeSpecialSkillData> m_SpecialSkillDatas = new List<GoeSpecialSkillData>();
 	
 	//陣形リスト
-	private List<GoeDeckEffectData> m_DeckEffectDatas = new List<GoeDeckEffectData>();
+	private List<BriterenDeckEffectData> m_DeckEffectDatas = new List<BriterenDeckEffectData>();
 	
 	//バトル中の属性有利不利状態の継続パラメタ
 	private GoeForcedAttributeBattleData m_ForcedAttributeBattleData = new GoeForcedAttributeBattleData();
@@ -207,7 +207,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	
 	public string nowStageAssetName = null;
 	public int nowWaveIndex = 0;
-	private GoeWaveStage nowWaveScr = null;
+	private BriterenWaveStage nowWaveScr = null;
 	
 	//ステージ
 	public GameObject nowStageObject = null;
@@ -293,7 +293,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	private Bounds allSupporterBounds = new Bounds();
 	private Bounds allCharacterBounds = new Bounds();
 	
-	private GoePlayerBattleController2 nowShotPlayer = null;
+	private BriterenPlayerBattleController2 nowShotPlayer = null;
 	
 	public GameObject arrowObject = null;
 	
@@ -652,11 +652,11 @@ public partial class NorvaLixManager : MonoBehaviour
 	/// receives no static input events.
 	/// </summary>
 	void OnEnable() {
-		GoeInputManager.inputTouchDownEvent	+= this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent	+= this.inputTouchDownEvent;
 	}
 	
 	void OnDisable() {
-		GoeInputManager.inputTouchDownEvent	-= this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent	-= this.inputTouchDownEvent;
 	}
 	
 	#region バトル開始関数
@@ -882,7 +882,7 @@ public partial class NorvaLixManager : MonoBehaviour
             }
         }
 		
-		foreach (GoeSummonBattleController2 bctrl in this.summonUnits) {
+		foreach (BriterenSummonBattleController2 bctrl in this.summonUnits) {
             if(bctrl) {
                 Destroy(bctrl.gameObject);
             }
@@ -958,7 +958,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			
 			for (int i = 0; i < rltrans.Count; ++i)
 			{
-				GoeObjectPoolManager.Instance.Despawn(rltrans[i].gameObject);
+				BriterenObjectPoolManager.Instance.Despawn(rltrans[i].gameObject);
 			}
 			rltrans.Clear();
 		}
@@ -1013,7 +1013,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		this.EventStageisSecond = false;
 		
 		//プレビューを開いた時の明示的なアンロードの抑止解除
-		GoePatchManager.Instance.ReleaseAssetBundleObject( this.myGameObject );
+		BriterenPatchManager.Instance.ReleaseAssetBundleObject( this.myGameObject );
 		
 		GoeSceneManager.Instance.SetSkillPreViewUICamera(false);
 		

@@ -12,7 +12,7 @@ public class NorvaLixMenuMissionGUI : NorvaLixGUIBase
 	public	UISprite	MissionSprite1;
 	public	UISprite	MissionSprite2;
 	public	UISprite	MissionSprite3;
-	public	GoeScreenRotationStretch			battlePauseMenuRoot;				// フォントスケール変更する用
+	public	BriterenScreenRotationStretch			battlePauseMenuRoot;				// フォントスケール変更する用
 	
 	private Vector3 savepositionH = new Vector3();	// 戻す位置保存
 	private Vector3 savepositionV = new Vector3();	// 戻す位置保存

@@ -171,7 +171,7 @@ public class NorvaLixMikuBG : NorvaLixUltimateBG
     /// <param name="time"></param>
     /// <param name="sm"></param>
     /// <returns></returns>
-    private float CalcAdditionalTime(float time, GoeSkillManager2 sm)
+    private float CalcAdditionalTime(float time, BriterenSkillManager2 sm)
     {
         if (sm)
         {
@@ -179,7 +179,7 @@ public class NorvaLixMikuBG : NorvaLixUltimateBG
             if (battleController)
             {
                 // 次に行動するキャラクター(待機中のキャラクター)
-                NorvaLixController2 nextController = NorvaLixManager.Instance.GetNextAttackCharacter(battleController as GoePlayerBattleController2, true);
+                NorvaLixController2 nextController = NorvaLixManager.Instance.GetNextAttackCharacter(battleController as BriterenPlayerBattleController2, true);
                 if (nextController)
                 {
                     // The extra time is added only when the next character to act has one of the
@@ -196,7 +196,7 @@ public class NorvaLixMikuBG : NorvaLixUltimateBG
         return time;
     }
 
-    public override void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public override void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         // 延長時間を使用して、設定時間を作る
         time = CalcAdditionalTime(time, sm);
@@ -204,7 +204,7 @@ public class NorvaLixMikuBG : NorvaLixUltimateBG
         base.DispOn(time, sm, destroy);
     }
 
-    public override void ContinueTime(float addTime, GoeSkillManager2 sm)
+    public override void ContinueTime(float addTime, BriterenSkillManager2 sm)
     {
         // 延長時間を使用して、再設定時間を作る
         addTime = CalcAdditionalTime(addTime, sm);

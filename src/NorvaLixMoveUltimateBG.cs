@@ -19,7 +19,7 @@ public class NorvaLixMoveUltimateBG : NorvaLixUltimateBG
 
     private Vector3 m_ToPosition = Vector3.zero;
 
-    public override void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public override void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         // 親クラス処理呼び出し
         base.DispOn(time, sm, destroy);

@@ -6,7 +6,7 @@ public class NorvaLixMvpBounusGUI : NorvaLixGUIBase
 {
 	public GoeNumberAnimationGUI	scoreScr;		// 得点
 	public GoeItemIconGUI[]			iconScrs;		// ボーナスアイテム表示
-	public GoeBounusScoreGUI[]		scoreScrs;		// 得点表示
+	public BriterenBounusScoreGUI[]		scoreScrs;		// 得点表示
 	public GoeBounusStarGUI[]		starScrs;		// 星表示
 
 	public GoeItemIconGUI			getIconScr;		// ボーナス獲得動作に使うアイコン
@@ -105,7 +105,7 @@ public class NorvaLixMvpBounusGUI : NorvaLixGUIBase
 		for( int tt = 0; tt < 10; tt++ )
 		{
 			GoeItemIconGUI iconscr  = iconScrs[tt];		// 隣り合った配列だからtt一個で管理
-			GoeBounusScoreGUI scrscr = scoreScrs[tt];
+			BriterenBounusScoreGUI scrscr = scoreScrs[tt];
 			GoeBounusStarGUI starscr = starScrs[tt];
 			int itemid    = bounusItemIds[tt];
 			int itemnum   = bounusItemNums[tt];

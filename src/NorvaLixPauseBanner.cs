@@ -69,15 +69,15 @@ public class NorvaLixPauseBanner : MonoBehaviour
 
     private void OnEnable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent += this.inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchFlickEvent += this.inputTouchFlickEvent;
 
     }
 
     private void OnDisable()
     {
-        GoeInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
-        GoeInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
+        BriterenInputManager.inputTouchMoveDeltaEvent -= this.inputTouchMoveDeltaEvent;
+        BriterenInputManager.inputTouchFlickEvent -= this.inputTouchFlickEvent;
     }
 
     /// <summary>
@@ -228,7 +228,7 @@ public class NorvaLixPauseBanner : MonoBehaviour
         /*
        * NPC
        * */
-        List<GoeNpcBuff> NpcBuffData = GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs;
+        List<BriterenNpcBuff> NpcBuffData = GoeDynamicStatusManager.Instance.BattleData.PauseNpcBuffs;
         if( NpcBuffData != null && NpcBuffData.Count > 0 ) {
             for( int idx = 0; idx < NpcBuffData.Count; idx++ ) {
                 NorvaLixBuffInfo buffItem = new NorvaLixBuffInfo( NorvaLixBuffInfoMenu.BUFFTYPE.NPC, NpcBuffData[idx].JobID, NpcBuffData[idx].GuiText, NpcBuffData[idx].charaNpcFlag , NpcBuffData[idx].charaName );

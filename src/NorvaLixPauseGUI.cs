@@ -19,12 +19,12 @@ public class NorvaLixPauseGUI : NorvaLixGUIBase
 	
     void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
 	}
 
 	private void OnDestroy()

@@ -44,12 +44,12 @@ public class NorvaLixResultController : NorvaLixResultBase
 	{
 		// Subscribed only while enabled, so a disabled result screen never sees taps; OnDisable
 		// must keep the matching unsubscribe or the static event keeps this object alive.
-		GoeInputManager.inputTouchDownEvent += inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent += inputTouchDownEvent;
 	}
 	
 	private void OnDisable ()
 	{
-		GoeInputManager.inputTouchDownEvent -= inputTouchDownEvent;
+		BriterenInputManager.inputTouchDownEvent -= inputTouchDownEvent;
 	}
 
 	void Start ()

@@ -519,12 +519,12 @@ public class NorvaLixResume : MonoBehaviour
 		GoeDynamicStatusManager.Instance.Recovery(resumeHt);
 	}
 	
-	public void AddStageData (GoeWaveStage stagescr)
+	public void AddStageData (BriterenWaveStage stagescr)
 	{
 		stagescr.Resume(resumeHt);
 	}
 	
-	public void GetStageData (GoeWaveStage stagescr)
+	public void GetStageData (BriterenWaveStage stagescr)
 	{
 		stagescr.Recovery(resumeHt);
 	}
@@ -837,7 +837,7 @@ public class NorvaLixResume : MonoBehaviour
 	}
 
 
-	public void AddPlayerData(string key, GoePlayerBattleController2 bc)
+	public void AddPlayerData(string key, BriterenPlayerBattleController2 bc)
 	{
 		key = key + "_";
 		
@@ -850,7 +850,7 @@ public class NorvaLixResume : MonoBehaviour
 		// Job is checked on restore; a mismatch sets CharacterJobError, but restoring continues.
 		SetInt( key + "job", bc.charaJob );
 	}
-	public void GetPlayerData(string key, GoePlayerBattleController2 bc)
+	public void GetPlayerData(string key, BriterenPlayerBattleController2 bc)
 	{
 		key = key + "_";
 		
@@ -920,7 +920,7 @@ public class NorvaLixResume : MonoBehaviour
         bc.LateRecovery(key);
     }
 	
-	public void AddSupporterData(string key, GoeSupporterBattleController2 bc)
+	public void AddSupporterData(string key, BriterenSupporterBattleController2 bc)
 	{
 		key = key + "_";
 		
@@ -928,7 +928,7 @@ public class NorvaLixResume : MonoBehaviour
 		
 		AddCharaData(key, bc, true);
 	}
-	public void GetSupporterData(string key, GoeSupporterBattleController2 bc)
+	public void GetSupporterData(string key, BriterenSupporterBattleController2 bc)
 	{
 		key = key + "_";
 		
@@ -959,7 +959,7 @@ public class NorvaLixResume : MonoBehaviour
         bc.LateRecovery(key);
 	}
 	
-	public void AddSummonData(int index, GoeSummonBattleController2 bc)
+	public void AddSummonData(int index, BriterenSummonBattleController2 bc)
 	{
 		string key = "summon" + index + "_";
 
@@ -967,7 +967,7 @@ public class NorvaLixResume : MonoBehaviour
 		
 		AddCharaData(key, bc, false);
 	}
-	public void GetSummonData(int index, GoeSummonBattleController2 bc)
+	public void GetSummonData(int index, BriterenSummonBattleController2 bc)
 	{
 		string key = "summon" + index + "_";
         

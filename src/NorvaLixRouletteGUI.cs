@@ -63,7 +63,7 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 	public GameObject CharacteristicInfoPrafab = null;	// 特性表示
 	public GameObject CharacteristicInfoRoot = null;
 	private GameObject CharacteristicInfo = null;
-	private GoeCharacteristicInfo CharacteristicInfoScr = null;
+	private BriterenCharacteristicInfo CharacteristicInfoScr = null;
 	public NorvaLixRouletteIcon CharacteristicIcon;	// 特性表示アイコン
 
 	#endregion
@@ -220,20 +220,20 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 	
 	void OnEnable()
 	{
-		GoeInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveEvent += this.inputTouchMoveEvent;
-		GoeInputManager.inputTouchUpEvent += this.inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent += this.inputTouchCancelEvent;
-		GoeInputManager.inputTouchTapEvent += this.inputTouchTapEvent;
+		BriterenInputManager.inputTouchDownEvent += this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveEvent += this.inputTouchMoveEvent;
+		BriterenInputManager.inputTouchUpEvent += this.inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent += this.inputTouchCancelEvent;
+		BriterenInputManager.inputTouchTapEvent += this.inputTouchTapEvent;
 	}
 	
 	void OnDisable()
 	{
-		GoeInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
-		GoeInputManager.inputTouchMoveEvent -= this.inputTouchMoveEvent;
-		GoeInputManager.inputTouchUpEvent -= this.inputTouchUpEvent;
-		GoeInputManager.inputTouchCancelEvent -= this.inputTouchCancelEvent;
-		GoeInputManager.inputTouchTapEvent -= this.inputTouchTapEvent;
+		BriterenInputManager.inputTouchDownEvent -= this.inputTouchDownEvent;
+		BriterenInputManager.inputTouchMoveEvent -= this.inputTouchMoveEvent;
+		BriterenInputManager.inputTouchUpEvent -= this.inputTouchUpEvent;
+		BriterenInputManager.inputTouchCancelEvent -= this.inputTouchCancelEvent;
+		BriterenInputManager.inputTouchTapEvent -= this.inputTouchTapEvent;
 		
 	}
 	
@@ -350,7 +350,7 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 			return;
 		}
 		
-		CharacteristicInfoScr = CharacteristicInfo.GetComponent<GoeCharacteristicInfo>();
+		CharacteristicInfoScr = CharacteristicInfo.GetComponent<BriterenCharacteristicInfo>();
 		if (CharacteristicInfoScr == null)
 		{
 			// A prefab without the component is dropped, and CharacteristicInfoScr stays null.

@@ -7,7 +7,7 @@ using NorvaLix;
 /// Battle scene: starts the battle for the selected stage, hosts one in-game web view at a time,
 /// and saves resume data when the app is paused.
 /// </summary>
-public class NorvaLixScene : GoeSceneBase
+public class NorvaLixScene : BriterenSceneBase
 {
     public int             nowStageID;
     public int             nowRank;
@@ -87,11 +87,11 @@ public class NorvaLixScene : GoeSceneBase
 
     void OnEnable()
     {
-        GoeInputManager.inputBackButtonEvent += inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent += inputBackButtonEvent;
     }
     void OnDisable()
     {
-        GoeInputManager.inputBackButtonEvent -= inputBackButtonEvent;
+        BriterenInputManager.inputBackButtonEvent -= inputBackButtonEvent;
     }
 
     void OnApplicationPause(bool pause)

@@ -36,7 +36,7 @@ public class NorvaLixScoreGUI : NorvaLixGUIBase
 	UltimateInfo ultimateInfo;
 
     public string rankSkillAssetPath;
-	public GoeSkillManager2 rankSkillManager;
+	public BriterenSkillManager2 rankSkillManager;
 
     public GameObject debugPanel;
     public UILabel debugLabel;

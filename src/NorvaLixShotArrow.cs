@@ -17,7 +17,7 @@ public class NorvaLixShotArrow : MonoBehaviour
             return;
         }
         
-        GoePlayerBattleController2 bcPlayer = NorvaLixManager.Instance.NowShotPlayer;
+        BriterenPlayerBattleController2 bcPlayer = NorvaLixManager.Instance.NowShotPlayer;
         
         if (bcPlayer == null)
         {

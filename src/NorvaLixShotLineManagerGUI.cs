@@ -90,7 +90,7 @@ public class NorvaLixShotLineManagerGUI : NorvaLixGUIBase
 		}
 	}
 
-	public void SetTarget(GoePlayerBattleController2 pbc)
+	public void SetTarget(BriterenPlayerBattleController2 pbc)
 	{
         Transform target = pbc.myTransform;
 

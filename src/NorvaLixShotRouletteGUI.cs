@@ -159,7 +159,7 @@ public class NorvaLixShotRouletteGUI : MonoBehaviour
 	/// </summary>
 	public SRState nowState { get; private set; }
 
-	private GoePlayerBattleController2 userBC;
+	private BriterenPlayerBattleController2 userBC;
 	private NorvaLix.ShotRouletteResult nowResult;
 	private FieldParts nowFieldParts;
 
@@ -206,7 +206,7 @@ public class NorvaLixShotRouletteGUI : MonoBehaviour
 	/// <summary>
 	/// A lap of zero or less keeps the current lapTime, which is also what Spin divides by.
 	/// </summary>
-	public void SetUser( GoePlayerBattleController2 user, float lap = 0 )
+	public void SetUser( BriterenPlayerBattleController2 user, float lap = 0 )
 	{
 		userBC = user;
 		if( lap > 0 ) {

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-[RequireComponent(typeof(GoeSkillManager2))]
+[RequireComponent(typeof(BriterenSkillManager2))]
 public class NorvaLixSkillGUI : MonoBehaviour
 {
 	public string skillname;
@@ -14,7 +14,7 @@ public class NorvaLixSkillGUI : MonoBehaviour
 
 	void startSkill()
 	{
-		GoeSkillManager2 smgr = GetComponent<GoeSkillManager2>();
+		BriterenSkillManager2 smgr = GetComponent<BriterenSkillManager2>();
 		if (smgr)
 		{
 			smgr.ExecMainAssetSkill(skillname);

@@ -75,7 +75,7 @@ public class NorvaLixSpotMaskBG : NorvaLixUltimateBG
     /// <param name="time">時間</param>
     /// <param name="sm">スキルマネージャ</param>
     /// <param name="destroy">背景破棄</param>
-    public override void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public override void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         if (maskDispFlag == true)
         {
@@ -223,7 +223,7 @@ public class NorvaLixSpotMaskBG : NorvaLixUltimateBG
 
         if (linkBattleController != null)
         {
-            GoeAvatar ava = linkBattleController.GetAvatar();
+            BriterenAvatar ava = linkBattleController.GetAvatar();
 
             // When the named node is missing, the avatar's target transform is used so the mask
             // still follows the character.

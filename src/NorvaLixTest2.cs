@@ -122,10 +122,10 @@ public class NorvaLixTest2 : MonoBehaviour
 
         GoeUserStatusManager.Instance.setTicket(true, 1000);
 
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
 
-        GoePatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
-        GoePatchManager.Instance.LoadAssetBundle("P_Common");
+        BriterenPatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
+        BriterenPatchManager.Instance.LoadAssetBundle("P_Common");
 
         // バトルマネージャー関連（プレイヤー・ヒメ）のロード
         NorvaLixManager.Instance.LoadAllPlayerAndPrincess(true);
@@ -339,7 +339,7 @@ public class NorvaLixTest2 : MonoBehaviour
         // one field leaves only that stat alone.
         if (npcAtk == 0 && npcHp == 0) return;
 
-        GoeAvatar avatar = GoeAvatarManager.Instance.GetAvatar(("npc_"+npcId), false);
+        BriterenAvatar avatar = GoeAvatarManager.Instance.GetAvatar(("npc_"+npcId), false);
         if (avatar)
         {
             NorvaLixController2 battle = avatar.GetBattleController();

@@ -200,10 +200,10 @@ public class NorvaLixTest3 : MonoBehaviour
         // Grants the test player 1000 tickets so the battle can start without a real balance.
         GoeUserStatusManager.Instance.setTicket(true, 1000);
 
-        yield return StartCoroutine(GoePatchManager.Instance.WaitLoadPatchList());
+        yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadPatchList());
 
-        GoePatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
-        GoePatchManager.Instance.LoadAssetBundle("P_Common");
+        BriterenPatchManager.Instance.LoadAssetBundle("P_GUI_Skill");
+        BriterenPatchManager.Instance.LoadAssetBundle("P_Common");
 
         // The stage id is area * 100 + stage, e.g. area 3, stage 7 gives 307; testStageID must
         // stay below 100 or it runs into the next area.
@@ -481,7 +481,7 @@ public class NorvaLixTest3 : MonoBehaviour
             return;
 
         // The avatar is looked up by the key "npc_" plus the job id, e.g. job 6 gives "npc_6".
-        GoeAvatar avatar = GoeAvatarManager.Instance.GetAvatar("npc_" + npcId, false);
+        BriterenAvatar avatar = GoeAvatarManager.Instance.GetAvatar("npc_" + npcId, false);
         if (avatar)
         {
             NorvaLixController2 battleController = avatar.GetBattleController();

@@ -98,7 +98,7 @@ public class NorvaLixUltimateBG : NorvaLixCameraBG {
     /// 表示ON
     /// </summary>
     /// <param name="sm">このBGに対応するスキルマネージャ</param>
-    public override void DispOn(float time, GoeSkillManager2 sm, bool destroy)
+    public override void DispOn(float time, BriterenSkillManager2 sm, bool destroy)
     {
         base.DispOn(time, sm, destroy);
 
@@ -141,7 +141,7 @@ public class NorvaLixUltimateBG : NorvaLixCameraBG {
     /// </summary>
     /// <param name="addTime"></param>
     /// <param name="sm"></param>
-    public override void ContinueTime(float addTime, GoeSkillManager2 sm)
+    public override void ContinueTime(float addTime, BriterenSkillManager2 sm)
     {
         base.ContinueTime(addTime, sm);
 
@@ -251,7 +251,7 @@ public class NorvaLixUltimateBG : NorvaLixCameraBG {
         // 背景フェード
         if (bgFade)
         {
-            GoeWaveStage ws = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage ws = NorvaLixManager.Instance.GetWaveStageScr();
             if (ws != null)
             {
                 if (sw)
@@ -273,7 +273,7 @@ public class NorvaLixUltimateBG : NorvaLixCameraBG {
 
         if (disableCameraParticle)
         {
-            GoeWaveStage ws = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage ws = NorvaLixManager.Instance.GetWaveStageScr();
             if (ws != null)
             {
                 ws.SetCameraParticleCameraVisible(!sw);
@@ -323,7 +323,7 @@ public class NorvaLixUltimateBG : NorvaLixCameraBG {
     {
         if (bgColorAnime)
         {
-            GoeWaveStage ws = NorvaLixManager.Instance.GetWaveStageScr();
+            BriterenWaveStage ws = NorvaLixManager.Instance.GetWaveStageScr();
             if (ws != null)
             {
                 if (sw)
@@ -402,7 +402,7 @@ public class NorvaLixUltimateBG : NorvaLixCameraBG {
         base.ChangePause();
 
         // アニメーションスピードを弄る
-        GoeUVScroll[] cps = GetComponentsInChildren<GoeUVScroll>();
+        BriterenUVScroll[] cps = GetComponentsInChildren<BriterenUVScroll>();
         // GetComponentsInChildren returns an empty array rather than null, so the loop just does
         // nothing when there are no scrollers.
         if (cps != null)

@@ -45,7 +45,7 @@ public class SuperRobotReviveSystem
 		return abnames;
 	}
 
-	public void Init( GoePlayerBattleController2 player )
+	public void Init( BriterenPlayerBattleController2 player )
 	{
 		if( player == null )
 		{

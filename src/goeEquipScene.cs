@@ -6,16 +6,16 @@ using UnityEngine;
 /// Equipment screen with two modes: STATUS shows the hero, CHANGE shows the item list. GUIType 0 is
 /// the horizontal layout and 1 the vertical one; it indexes the panel and arrow arrays.
 /// </summary>
-public class GoeEquipScene : GoeSceneBase
+public class GoeEquipScene : BriterenSceneBase
 {
 	private void OnEnable()
 	{
-		GoeInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent += this.inputBackButtonEvent;
 	}
 
 	private void OnDisable()
 	{
-		GoeInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
+		BriterenInputManager.inputBackButtonEvent -= this.inputBackButtonEvent;
 	}
 
 	public override void SceneInit()
@@ -422,9 +422,9 @@ public class GoeEquipScene : GoeSceneBase
 
 	private bool WaitStatusMove;
 
-	public GoeAvatar Princess;
+	public BriterenAvatar Princess;
 
-	public GoeAvatar Player;
+	public BriterenAvatar Player;
 
 	public int EquipWeaponID;
 

@@ -128,7 +128,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		// プレイヤユニットの戦闘復帰判定.
 		if( IsResurrectedPlayerNextWave() == false ) {
 		    for( int i=0; i<playerUnits.Count; i++ ){
-			    GoePlayerBattleController2	bc = playerUnits[i] as GoePlayerBattleController2;
+			    BriterenPlayerBattleController2	bc = playerUnits[i] as BriterenPlayerBattleController2;
 			    // プレイヤキャラが死亡していれば退場房にしてルーレットから見えなくする.
 			    if( bc && bc.GetNowMode()==CharaMode.Dead && !bc.forceRestoreNextWave ){
 				    bc.hpPower = 0.0f;
@@ -200,7 +200,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		bool[]  playerDeads         = new bool[playerUnits.Count];
 
 		for( int i=0; i<playerUnits.Count; i++ ){
-			GoePlayerBattleController2 bc = playerUnits[i] as GoePlayerBattleController2;
+			BriterenPlayerBattleController2 bc = playerUnits[i] as BriterenPlayerBattleController2;
 
 			// フラグがある場合はデッドはなし.
 			if( bc.forceRestoreNextWave ){
@@ -233,7 +233,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				playerPowerUps[i]	= false;
 			}else{
 				// コピーの場合は本体のHPパーセンテージを基に、コピーの属性倍率を掛けて決める.
-				GoePlayerBattleController2	obc	= bc.GetTransformOwnerPlayerBattleController();
+				BriterenPlayerBattleController2	obc	= bc.GetTransformOwnerPlayerBattleController();
 				if( obc == bc ){
 					playerHps[i]	= Mathf.Max( bc.hpPower, 1.0f );
 				}else{
@@ -314,7 +314,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				}
 			}
 
-			foreach( GoeSupporterBattleController2 bc in supporterUnits ){
+			foreach( BriterenSupporterBattleController2 bc in supporterUnits ){
 				if( bc != null ){
 					bc.SetDisplay(true,false);
 				}
@@ -405,7 +405,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		backupItemUnits.Clear();
 		yield return new WaitForEndOfFrame();
 		// クリア済みのサモンを削除.
-		foreach( GoeSummonBattleController2 bc in backupSummonUnits ){
+		foreach( BriterenSummonBattleController2 bc in backupSummonUnits ){
 			if(bc){
 				Destroy( bc.gameObject );
 			}
@@ -448,7 +448,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		setpos.y	+= 0.7f;
 
 		for( int i=0; i<playerUnits.Count; i++ ){
-			GoePlayerBattleController2	bc = playerUnits[i] as GoePlayerBattleController2;
+			BriterenPlayerBattleController2	bc = playerUnits[i] as BriterenPlayerBattleController2;
 			bool						powerUp = playerPowerUps[i];
 
 			// キャラ強化.
@@ -471,7 +471,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				}
 
 			    // 表情を通常に戻しセリフをリセットします.
-			    bc.GetAvatar().ChangeFace(GoeAvatar.LooksType.Default);
+			    bc.GetAvatar().ChangeFace(BriterenAvatar.LooksType.Default);
 			    bc.GetAvatar().StartBlink();
                 // デフォルト衣装戻す
                 bc.GetAvatar().ResetCostume();
@@ -512,7 +512,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			//バフ削除
 			bc.DeleteSkillBuff( deleteBuffs );
 			// トランスフォーム優先フラグ削除
-			GoePlayerBattleController2	tbc = bc.GetTransformPlayerBattleController();
+			BriterenPlayerBattleController2	tbc = bc.GetTransformPlayerBattleController();
 			if( tbc != null ) {
 				tbc.SetNowMode( CharaMode.Transform );
 			}
@@ -598,7 +598,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		UpdateArrowPosition();
 
 		// The wave display is skipped only for an extra wave that has no side drawing.
-		if( exWave == false || nowWaveScr.sideDrawType != GoeWaveStage.SideDrawType.Non )
+		if( exWave == false || nowWaveScr.sideDrawType != BriterenWaveStage.SideDrawType.Non )
 		{
 			// ウェーブ表示.
 			nowWaveScr.ActiveWave( nowWaveIndex, GetBattleRankType() );
@@ -747,7 +747,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			{
 				if (supporterUnits[i] == null) continue;
 
-				GoeSupporterBattleController2 sbc = supporterUnits[i] as GoeSupporterBattleController2;
+				BriterenSupporterBattleController2 sbc = supporterUnits[i] as BriterenSupporterBattleController2;
 				if (sbc == null) continue;
 
 				sbc.SetDisplay(true,true);
@@ -841,7 +841,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		// running player is waited on until its second attack ends, but only until the shared
 		// limit, DROP_YZ_RANDOM_LENGTH seconds from now.
 		ArrayList	plist = new ArrayList( playerUnits );
-		foreach( GoePlayerBattleController2 pbc in plist ) {
+		foreach( BriterenPlayerBattleController2 pbc in plist ) {
 			if( pbc != null && pbc.IsRunning() == true ) {
 				while( pbc != null && (pbc.Is2ndAttackEnd() == false && Time.time < limittime) ) {
 					yield return new WaitForEndOfFrame();
@@ -920,7 +920,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			// past that count.
 			for (int i = 0; i < supporterUnits.Count; i++)
 			{
-				GoeSupporterBattleController2 sbc = supporterUnits[i] as GoeSupporterBattleController2;
+				BriterenSupporterBattleController2 sbc = supporterUnits[i] as BriterenSupporterBattleController2;
 				if (sbc == null)
 				{
 					continue;

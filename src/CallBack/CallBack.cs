@@ -1,6 +1,6 @@
 using NorvaLix;
 using GalreBex;
-using BriterenRangeSpecification;
+using GoeRangeSpecification;
 
 namespace CallBack
 {
