@@ -1,0 +1,83 @@
+// Stand-in for the game's patch server (part of the server stand-in): serves the master tables in src/MasterData
+// the way BriterenPatchManager fetches them, at paths under the patch base URL (<platform dir>/<file>, query ignored):
+//   version_hash.txt   the MD5 of version_info.txt (hex), which the client keeps as versionMD5
+//   version_info.txt   the patch list: one "<table>.csv:<version>:N" per table, N = fetched from the network;
+//                      a table's version is taken from its file's MD5, so a changed file gets a new version
+//   <table>.csv        the table's asset bundle: a zip archive holding the one entry "<table>.csv", which the
+//                      engine stand-in's AssetBundle opens as the TextAsset "<table>"
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace GameServerStandIn
+{
+    public static class PatchFiles
+    {
+        /// <summary>The folder of the tables (one CSV file each). Default: src/MasterData of the repository that
+        /// holds the running program.</summary>
+        public static string Root = FindRoot();
+
+        static string FindRoot()
+        {
+            for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+            {
+                string path = Path.Combine(dir.FullName, "src", "MasterData");
+                if (Directory.Exists(path)) return path;
+            }
+            return null;
+        }
+
+        /// <summary>Answers a request path of the patch server; false when it names no patch file.</summary>
+        public static bool TryServe(string path, out byte[] body, out string contentType)
+        {
+            body = null;
+            contentType = "application/octet-stream";
+            int query = path.IndexOf('?');
+            if (query >= 0) path = path.Substring(0, query);
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (Root == null || !Directory.Exists(Root)) return false;
+            if (name == "version_info.txt" || name == "version_hash.txt")
+            {
+                string list = VersionInfo();
+                body = Encoding.UTF8.GetBytes(name == "version_info.txt" ? list : Md5Hex(Encoding.UTF8.GetBytes(list)));
+                contentType = "text/plain; charset=utf-8";
+                return true;
+            }
+            string file = Path.Combine(Root, name);
+            if (!name.EndsWith(".csv") || !File.Exists(file)) return false;
+            using (var stream = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                using (Stream entry = zip.CreateEntry(name).Open())
+                {
+                    byte[] data = File.ReadAllBytes(file);
+                    entry.Write(data, 0, data.Length);
+                }
+                body = stream.ToArray();
+            }
+            return true;
+        }
+
+        /// <summary>The patch list of the tables now in Root.</summary>
+        public static string VersionInfo()
+        {
+            var list = new StringBuilder();
+            string[] files = Directory.GetFiles(Root, "*.csv");
+            Array.Sort(files, StringComparer.Ordinal);
+            foreach (string file in files)
+            {
+                byte[] hash = MD5.HashData(File.ReadAllBytes(file));
+                int version = BitConverter.ToInt32(hash, 0) & 0x7fffffff;
+                list.Append(Path.GetFileName(file)).Append(':').Append(version).Append(":N\n");
+            }
+            return list.ToString();
+        }
+
+        static string Md5Hex(byte[] data)
+        {
+            return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();
+        }
+    }
+}
