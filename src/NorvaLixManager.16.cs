@@ -141,8 +141,6 @@ public partial class NorvaLixManager : MonoBehaviour
     }
 
 
-    //  元が多重定義でやっかいなので修正したかったが
-    //  救済措置
     public delegate void UpdateSkillPreviewLabelEventHandler(int jobId, int equipItemId, int previewLoopIndex, int skillLv);
 
     /// <summary>

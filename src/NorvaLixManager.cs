@@ -167,8 +167,6 @@ public partial class NorvaLixManager : MonoBehaviour
 	public event UpdateSkillPreviewLabelEventHandler UpdateSkillPreviewLabelCallback =
 		(job, lv, equip, panel) => {};
 
-	public delegate void UpdateSkillPreviewLabelEventHandler(int job, int lv, int equip, int panel);
-
 	#region 外部スクリプトからよく参照するキャッシュ変数
 	//物理演算用のComponntキャッシュ
 	private Collider[] generalHitColliders = new Collider[256];
@@ -471,7 +469,6 @@ public partial class NorvaLixManager : MonoBehaviour
 	
 	// WwwTutorialデータをBinaryToclassに変換したメンバ
 	private int[] tutorialClientSaveData = null;
-	private int tutorialFriendCode = 0;
 	
 	//オート有効NPC用のコルーチン
 	private IEnumerator m_CoroutineForAutoNPC = null;
