@@ -1616,7 +1616,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     {
         ArrayList Arr = GoeDynamicStatusManager.Instance.StageEventData;
         int EventStagePosCnt = 0;
-        List<GoeStageSelectVariable.BriterenEventStagePointInfo> ListInfo = new List<GoeStageSelectVariable.BriterenEventStagePointInfo>();
+        List<GoeStageSelectVariable.GoeEventStagePointInfo> ListInfo = new List<GoeStageSelectVariable.GoeEventStagePointInfo>();
         ListInfo.Clear();
         GoeTableData sdata = GoeDataTableManager.Instance.GetTableData("stagedatas");
         if (Arr != null && Arr.Count > 0)
@@ -1707,7 +1707,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                                 }
                                 EventModel.transform.localPosition = UnityEngine.Vector3.zero;
                                 EventIcon.transform.localPosition = new UnityEngine.Vector3(0f, -5000f, 0f);
-                                GoeStageSelectVariable.BriterenEventStagePointInfo Info = new GoeStageSelectVariable.BriterenEventStagePointInfo();
+                                GoeStageSelectVariable.GoeEventStagePointInfo Info = new GoeStageSelectVariable.GoeEventStagePointInfo();
                                 Info.Id = ID;
                                 Info.sortId = sdata.GetIntFromId(ID, "event_sort");
                                 ListInfo.Add(Info);
@@ -1789,13 +1789,13 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 }
             }
             // Subtraction is fine here because sort IDs are small table values.
-            ListInfo.Sort(delegate(GoeStageSelectVariable.BriterenEventStagePointInfo c1, GoeStageSelectVariable.BriterenEventStagePointInfo c2)
+            ListInfo.Sort(delegate(GoeStageSelectVariable.GoeEventStagePointInfo c1, GoeStageSelectVariable.GoeEventStagePointInfo c2)
             {
                 return c1.sortId - c2.sortId;
             });
             foreach (object obj2 in ListInfo)
             {
-                GoeStageSelectVariable.BriterenEventStagePointInfo listInfo = (GoeStageSelectVariable.BriterenEventStagePointInfo)obj2;
+                GoeStageSelectVariable.GoeEventStagePointInfo listInfo = (GoeStageSelectVariable.GoeEventStagePointInfo)obj2;
                 EventStageIDList.Add(listInfo.Id);
             }
             // The slot count passed to the move controller equals the number of groups.

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using BriterenTemple;
+using NorvaLix;
 using BriterenDefine;
 using MoveData;
 

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using GalreBex;
 using NorvaLix;
+using CallBack;
 
 /// <summary>
 /// 汎用館システム

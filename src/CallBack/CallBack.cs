@@ -1,6 +1,6 @@
 using NorvaLix;
 using GalreBex;
-using GoeRangeSpecification;
+using static GoeRangeSpecification;
 
 namespace CallBack
 {
