@@ -1459,9 +1459,9 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		PostNPCID.Clear();
 		PostNPCLV.Clear();
 		
-		// Party stats, avatars and decks are refreshed and the scene is left only on SUCCESS. On
+		// Party stats, avatars and decks are refreshed and the scene is left only on s_OK. On
 		// any other code the screen stays in BACK state.
-		if(eCode==GalreBex.ErrorCode.SUCCESS)
+		if(eCode==GalreBex.ErrorCode.s_OK)
 		{
 			NorvaLixManager.Instance.UpdateNpcStatus();
 			NorvaLixManager.Instance.UpdateNpcAvatar();

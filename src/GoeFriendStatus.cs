@@ -195,12 +195,12 @@ public class GoeFriendStatus : GoeFriendListPopUpBase
 	}
 	
 	/// <summary>
-	/// Local data and the list are changed only on Ok; the popup goes back to the list whatever the
+	/// Local data and the list are changed only on s_OK; the popup goes back to the list whatever the
 	/// result.
 	/// </summary>
 	private void FinFriendBanCode( GalreBex.ErrorCode eCode )
 	{
-		if( eCode == GalreBex.ErrorCode.Ok )
+		if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			GoeUserStatusManager.Instance.EraseFriendData(FriendCD);
 			FriendList.UpdateFriendList(true); //リストを更新する

@@ -190,9 +190,9 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 	/// </summary>
 	/// <param name="eCode">通信の結果</param>
 	private void FinGetPurchaseCampain(GalreBex.ErrorCode eCode){
-		// Any error code other than NONE goes straight back to the shop without building the list,
+		// Any error code other than s_OK goes straight back to the shop without building the list,
 		// so no campaign rows or mask are ever shown for a failed fetch.
-		if(eCode == GalreBex.ErrorCode.NONE) {
+		if(eCode == GalreBex.ErrorCode.s_OK) {
 			//正常にキャンペーン情報が取得できれば
 			UpdateTicketCampainPopUp();
 		}

@@ -323,11 +323,11 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
     }
     
     /// <summary>
-    /// Non-NORMAL codes are ignored here, so no popup or effect follows a failed claim.
+    /// Codes other than s_OK are ignored here, so no popup or effect follows a failed claim.
     /// </summary>
     void OnResponseOK(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.NORMAL)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeQuestAchievementManagerParamater.Instance.CheckGetCharaAchievement();
             GoeQuestAchievementManagerParamater.Instance.CheckAchivementGroupClear();
@@ -353,7 +353,7 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
     
     private void FinCheckGetItemCategory(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.NORMAL)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeQuestAchievementManagerParamater.Instance.ClearNewQuestSaveDataAll();
             
