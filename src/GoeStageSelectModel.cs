@@ -120,8 +120,8 @@ public class GoeStageSelectModel : MonoBehaviour
         int category1 = 0;
         int category2 = 0;
 
-        int prAcceID1 = GoeUserStatusManager.Instance.GetPrincessAcceItemId( Princess.PRINCESS_ACCE.ACCE_1 );
-        int prAcceID2 = GoeUserStatusManager.Instance.GetPrincessAcceItemId( Princess.PRINCESS_ACCE.ACCE_2 );
+        int prAcceID1 = GoeUserStatusManager.Instance.GetPrincessAcceItemId( (int)PrincessAcceNo.First );
+        int prAcceID2 = GoeUserStatusManager.Instance.GetPrincessAcceItemId( (int)PrincessAcceNo.Second );
 
         if ( prAcceID1 > 0 )
         {

@@ -38,7 +38,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	// チュートリアル表示フェーズコルーチン
 	private IEnumerator startTutorialPhaseTapInfo()
 	{
-		int pictId = nowTutorialData.GetData(tutorialPhase, InGameTutorialFlowTable.Peer.PicId);
+		int pictId = nowTutorialData.GetData(tutorialPhase, 0);
 		
 		NorvaLixController2 bc = (enemyUnits[0] as NorvaLixController2);
 		float enez = bc.myTransform.position.z;
