@@ -10,7 +10,10 @@ namespace UnityEngine
     internal static class Cloner
     {
         const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        static readonly Assembly s_Engine = typeof(Object).Assembly;
+
+        /// <summary>The engine's own types (their state is copied whole); scripts, NGUI included, follow the
+        /// serialization rules.</summary>
+        static bool IsEngine(Type t) { return t.Namespace != null && t.Namespace.StartsWith("UnityEngine", StringComparison.Ordinal); }
 
         internal static Object Instantiate(Object original, Transform parent, bool place, Vector3 position, Quaternion rotation)
         {
@@ -94,7 +97,7 @@ namespace UnityEngine
             if (b != null) ((Behaviour)dst).CopyEnabled(b);
             for (Type t = src.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
             {
-                bool engine = t.Assembly == s_Engine;
+                bool engine = IsEngine(t);
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
                     if (f.IsInitOnly || f.IsLiteral) continue;
@@ -119,8 +122,32 @@ namespace UnityEngine
             if (t.IsArray) return t.GetArrayRank() == 1 && IsSerializableType(t.GetElementType(), depth + 1);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0], depth + 1);
             if (t.IsGenericType || t.IsInterface || t.IsAbstract || typeof(Delegate).IsAssignableFrom(t)) return false;
-            if (t.Assembly == s_Engine) return t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false);
+            if (IsEngine(t)) return t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false);
             return t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System", StringComparison.Ordinal);
+        }
+
+        /// <summary>Gives a new script the values a scene object saved with an empty inspector has: serialized
+        /// strings are "", arrays and lists empty, serializable classes (and AnimationCurves) created.</summary>
+        internal static void FillSerialized(object obj, int depth)
+        {
+            if (depth > 7) return;
+            for (Type t = obj.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(object) && !IsEngine(t); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(Fields))
+                {
+                    if (f.IsInitOnly || f.IsLiteral || !IsSerialized(f)) continue;
+                    Type ft = f.FieldType;
+                    object v = f.GetValue(obj);
+                    if (v == null)
+                    {
+                        if (ft == typeof(string)) v = "";
+                        else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
+                        else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                            v = Activator.CreateInstance(ft, true);
+                        else continue;
+                        f.SetValue(obj, v);
+                    }
+                    if (ft.IsClass && !ft.IsArray && ft != typeof(string) && !IsEngine(ft) && !typeof(IList).IsAssignableFrom(ft)) FillSerialized(v, depth + 1);
+                }
         }
 
         static object CloneValue(object value, Dictionary<Object, Object> map, int depth, bool engine)
@@ -147,7 +174,7 @@ namespace UnityEngine
                 foreach (object item in (IList)value) list.Add(CloneValue(item, map, depth + 1, engine));
                 return list;
             }
-            if (engine || t.Assembly == s_Engine) return value;
+            if (engine || IsEngine(t)) return value;
             if (!t.IsDefined(typeof(SerializableAttribute), false)) return value;
             object obj = t.IsValueType ? value : t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
             for (Type k = t; k != null && k != typeof(object) && k != typeof(ValueType); k = k.BaseType)

@@ -52,6 +52,8 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Application.Reset();
+            Physics.Reset();
+            Shader.Reset();
             PlayerPrefs.Reset();
             Log.Clear();
             QuitRequested = false;
@@ -73,6 +75,7 @@ namespace UnityEngine
                 try
                 {
                     World.SendFrameMessage("FixedUpdate");
+                    Physics.ContactStep();
                     Coroutines.s_FixedSteps++;
                     Coroutines.ResumeFixed();
                 }
@@ -83,6 +86,8 @@ namespace UnityEngine
             World.Phase = FramePhase.Coroutines;
             Coroutines.ResumeAfterUpdate();
             Coroutines.RunInvokes();
+            Animation.AdvanceAll(Time.deltaTime);
+            ParticleSystem.AdvanceAll(Time.deltaTime);
             World.Phase = FramePhase.Late;
             World.SendFrameMessage("LateUpdate");
             World.Phase = FramePhase.EndOfFrame;

@@ -29,6 +29,10 @@ namespace UnityEngine
         internal GameObject(bool bare) { }
 
         public Transform transform { get { return m_Transform; } }
+        public GameObject gameObject { get { return this; } }
+
+        /// <summary>The Unity 4 shortcut for GetComponent&lt;Renderer&gt;().</summary>
+        public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         public int layer
         {
@@ -100,6 +104,7 @@ namespace UnityEngine
             m_Components.Add(c);
             World.Register(c);
             if (c is Transform) return;
+            if (c is MonoBehaviour) Cloner.FillSerialized(c, 0);
             World.ApplyRequired(c);
             if (activeInHierarchy) c.EngineActivate();
         }

@@ -224,6 +224,12 @@ namespace UnityEngine
             return received;
         }
 
+        /// <summary>Sends a trigger or collision message to the scripts of an active object, enabled or not.</summary>
+        internal static void SendPhysicsMessage(GameObject go, string message, object arg)
+        {
+            if (!go.m_Destroyed && go.activeInHierarchy) Deliver(go, message, true, arg);
+        }
+
         /// <summary>Calls the named method on every script of an active object.</summary>
         internal static void SendMessage(GameObject go, string methodName, bool hasValue, object value, SendMessageOptions options)
         {

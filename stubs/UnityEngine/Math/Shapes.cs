@@ -48,6 +48,9 @@ namespace UnityEngine
                       new Vector3(Math.Max(b.x, point.x), Math.Max(b.y, point.y), Math.Max(b.z, point.z)));
         }
 
+        /// <summary>Grows the size by amount on every axis.</summary>
+        public void Expand(float amount) { m_Extents += new Vector3(amount, amount, amount) * 0.5f; }
+
         public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
 
         public bool Contains(Vector3 point)

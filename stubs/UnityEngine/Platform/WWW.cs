@@ -96,6 +96,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>A new texture of the downloaded image's size.</summary>
+        public Texture2D texture { get { return Texture2D.FromImage(bytes); } }
+
+        /// <summary>The downloaded zip archive as an asset bundle (null when it is not one).</summary>
+        public AssetBundle assetBundle { get { return isDone && m_Error == null ? AssetBundle.FromArchive(bytes) : null; } }
+
         /// <summary>Aborts the request if it still runs.</summary>
         public void Dispose()
         {
