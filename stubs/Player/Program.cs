@@ -1,0 +1,38 @@
+// Stand-in for the engine's player: the program's start. It sets up the engine stand-in, loads the first
+// scene (GoeLogo) and runs frames at a fixed time step until the game quits or the frame limit is reached,
+// printing the engine's log.
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int frames = 600;
+        string data = Path.Combine(Directory.GetCurrentDirectory(), "playerdata");
+        for (int i = 0; i < args.Length; i++)
+        {
+            switch (args[i])
+            {
+                case "--frames": frames = int.Parse(args[++i]); break;
+                case "--data": data = args[++i]; break;
+                default:
+                    Console.Error.WriteLine("usage: Player [--frames N] [--data DIR]");
+                    return 2;
+            }
+        }
+        Directory.CreateDirectory(data);
+        EngineHost.Reset();
+        EngineHost.DataPath = data;
+        EngineHost.LogWritten += Console.WriteLine;
+        SceneTable.Install();
+        SceneTable.Load("GoeLogo", false);
+        for (int f = 0; f < frames && !EngineHost.QuitRequested; f++)
+        {
+            EngineHost.Step();
+        }
+        Console.WriteLine("Player stopped after " + Time.frameCount + " frames");
+        return 0;
+    }
+}
