@@ -1,0 +1,566 @@
+// Stand-in for the game server's API actions: one handler per action that the client's GalreBexAPI sends. Each
+// builds its reply from the session's account record and the request, with the keys GalreBexDataSave reads for it.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text.Json;
+
+namespace GameServerStandIn
+{
+    public partial class GameServer
+    {
+        /// <summary>The ticket products on sale: product id, price, tickets, bonus tickets.</summary>
+        public static readonly object[][] Products = {
+            new object[] { "ticket_1", 120, 1, 0 }, new object[] { "ticket_6", 600, 5, 1 }, new object[] { "ticket_15", 1200, 12, 3 } };
+
+        /// <summary>Actions that run before a login, with no session.</summary>
+        static readonly HashSet<string> sessionless = new HashSet<string> {
+            "slotchk", "regist", "login", "admin_popup", "banner", "ticker", "tips", "Takeover_Run" };
+
+        Dictionary<string, Func<Request, Dictionary<string, object>>> actionTable;
+        Dictionary<string, Func<Request, Dictionary<string, object>>> actions { get { return actionTable ?? (actionTable = Table()); } }
+
+        public static string Now() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); }
+
+        static Dictionary<string, object> R(params object[] pairs)
+        {
+            var reply = new Dictionary<string, object>();
+            for (int i = 0; i + 1 < pairs.Length; i += 2) reply[(string)pairs[i]] = pairs[i + 1];
+            return reply;
+        }
+
+        static Dictionary<string, object> Wallet(UserRecord u, Dictionary<string, object> reply)
+        {
+            reply["coin"] = u.Gold; reply["cticket"] = u.ContinueTicket; reply["charged_ticket"] = u.ChargedTicket;
+            reply["gticket"] = u.GoldTicket; reply["nticket"] = u.NaviTicket; reply["friend_point"] = u.FriendPoint;
+            return reply;
+        }
+
+        public static Dictionary<string, object> CharaInfo(UserRecord u)
+        {
+            return R("level", u.Level, "exp", u.Exp, "weapon_id", u.Weapon, "weapon_accessories", u.Accessory,
+                "princess_avatar_id", u.Princess, "p_acc_1", u.PrincessAcc1, "p_acc_2", u.PrincessAcc2, "s_id", u.Supporter,
+                "deck_id", u.SelectDeck);
+        }
+
+        public static Dictionary<string, object> FriendEntry(UserRecord u)
+        {
+            return R("friend_cd", u.FriendCode, "user_name", u.Name, "title_name_id", u.TitleNameId,
+                "last_time", u.LastLogin.ToString("yyyy-MM-dd HH:mm:ss"),
+                "chara_data", R("chara_level", u.Level, "chara_weapon", u.Weapon, "chara_acce", u.Accessory,
+                    "chara_princess", u.Princess, "chara_p_acc1", u.PrincessAcc1, "chara_p_acc2", u.PrincessAcc2, "chara_sup", u.Supporter));
+        }
+
+        static List<object> ItemData(UserRecord u, IEnumerable<int> ids = null)
+        {
+            return (ids ?? u.Items.Keys).Distinct().Select(id => (object)R("item_id", id, "item_num", u.Items.ContainsKey(id) ? u.Items[id] : 0,
+                "item_level", u.ItemLevels.ContainsKey(id) ? u.ItemLevels[id] : 1, "item_exp", 0)).ToList();
+        }
+
+        List<object> Friends(Request q)
+        {
+            return q.User.Friends.Select(c => Users.ByFriendCode(c)).Where(f => f != null).Select(f => (object)FriendEntry(f)).ToList();
+        }
+
+        static List<object> Pairs(Dictionary<int, int> map, string key, string value)
+        {
+            return map.Select(p => (object)R(key, p.Key, value, p.Value)).ToList();
+        }
+
+        static List<object> Formations(UserRecord u)
+        {
+            return u.Decks.Select(d => (object)R("deck_id", d.Key, "npc_formation", JsonSerializer.Deserialize<JsonElement>(d.Value))).ToList();
+        }
+
+        static List<object> TicketData(UserRecord u)
+        {
+            return Products.Select(p => (object)R("product_id", p[0], "price", p[1], "ticket_count", p[2], "ticket_bonus_count", p[3],
+                "item_id", 0, "buy_ok", 1, "pushed_flg", 0, "completed_flg", 0)).ToList();
+        }
+
+        static void Pay(UserRecord u, long gold)
+        {
+            if (gold < 0 || u.Gold < gold) throw new ApiError(ErrorCodes.CostOff);
+            u.Gold -= gold;
+        }
+
+        static void UseItem(UserRecord u, int id, int num)
+        {
+            int have;
+            if (!u.Items.TryGetValue(id, out have) || have < num) throw new ApiError(ErrorCodes.CostOff);
+            u.Items[id] = have - num;
+        }
+
+        static void AddItem(UserRecord u, int id, int num)
+        {
+            int have;
+            u.Items.TryGetValue(id, out have);
+            u.Items[id] = have + num;
+        }
+
+        static void Rename(UserRecord u, string name)
+        {
+            if (string.IsNullOrEmpty(name)) throw new ApiError(ErrorCodes.UserName);
+            u.Name = name;
+        }
+
+        Dictionary<string, Func<Request, Dictionary<string, object>>> Table()
+        {
+            var t = new Dictionary<string, Func<Request, Dictionary<string, object>>>();
+            // --- slots, accounts, login
+            t["slotchk"] = q => R("slotdata", Enumerable.Range(1, 3).Select(i => Users.ByLogin(q.S("loginid" + i)))
+                .Select(u => (object)(u == null ? R("user_name", string.Empty, "fcd", 0) : R("user_name", u.Name, "fcd", u.FriendCode))).ToList());
+            t["regist"] = q =>
+            {
+                if (string.IsNullOrEmpty(q.S("loginid"))) throw new ApiError(ErrorCodes.DbSearch);
+                if (Users.ByLogin(q.S("loginid")) != null) throw new ApiError(20000002);
+                if (string.IsNullOrEmpty(q.S("user_name"))) throw new ApiError(ErrorCodes.UserName);
+                UserRecord u = Users.Add(q.S("loginid"), q.S("user_name"));
+                u.LangType = q.I("lang_type");
+                u.TimeZone = q.I("time_zone");
+                return R();
+            };
+            t["login"] = q =>
+            {
+                UserRecord u = Users.ByLogin(q.S("loginid"));
+                if (u == null) throw new ApiError(ErrorCodes.DbSearch);
+                u.Session = Security.RandomText(16);
+                u.LastLogin = DateTime.Now;
+                return R("skey", u.Session, "friend_cd", u.FriendCode);
+            };
+            t["userdelete"] = q => { Users.Remove(q.User); return R(); };
+            // A reset account keeps its login and friend code; the client shows the name "zenvitia" as an empty slot.
+            t["user_reset"] = q => { Users.Reset(q.User); return R(); };
+            t["change_user_name"] = q => { Rename(q.User, q.S("user_name")); return R("tutorial_data", q.User.Tutorial, "charged_ticket", q.User.ChargedTicket); };
+            t["save_user_tutorial"] = q => { q.User.Tutorial = q.S("tutorials"); return R(); };
+            t["sns_linked_cancel"] = q => { if (q.I("sns_type") == 1) q.User.TwitterName = string.Empty; else q.User.FacebookName = string.Empty; return R(); };
+            t["post_apns_device"] = q => R();
+            t["log_user_billing_err"] = q => R();
+            // --- takeover: a pass code for the account, then a new login id for whoever gives code and pass code
+            t["Takeover_View"] = q =>
+            {
+                if (q.User.PassCode.Length == 0) q.User.PassCode = Security.RandomText(8);
+                string iv = Security.RandomText(8);
+                return R("friend_pass_cd", Security.DesEncode(q.User.PassCode, iv), "iv", iv);
+            };
+            t["Takeover_Run"] = q =>
+            {
+                UserRecord u = Users.ByFriendCode(q.I("friend_cd"));
+                string pass;
+                try { pass = Security.DesDecode(q.S("friend_pass_cd"), q.S("iv")); }
+                catch (Exception) { throw new ApiError(ErrorCodes.NotFriendCode); }
+                if (u == null || u.PassCode.Length == 0 || pass != u.PassCode) throw new ApiError(ErrorCodes.NotFriendCode);
+                u.PassCode = string.Empty;
+                Users.Rekey(u, Guid.NewGuid().ToString());
+                string iv = Security.RandomText(8);
+                return R("loginid", Security.DesEncode(u.LoginId, iv), "iv", iv);
+            };
+            // --- start of play and the world map
+            t["getstartgamedata"] = q =>
+            {
+                UserRecord u = q.User;
+                return Wallet(u, R("title_name_id", u.TitleNameId, "friend_cd", u.FriendCode, "title_name_id_list", u.Titles,
+                    "stage_data", Pairs(u.StageRanks, "stage_id", "rank"), "chara_data", CharaInfo(u), "item_data", ItemData(u),
+                    "npc_data", NpcData(u), "skill_level", Pairs(u.SkillLevels, "skill_id", "level"), "skill_levelt", new List<object>(),
+                    "tutorial_data", u.Tutorial, "ticket_data", TicketData(u), "friend_data", Friends(q), "nst", Now(),
+                    "mp", u.MaterialPoint, "ep", new List<int>(), "clear_quest_ids", u.ClearedQuests,
+                    "twitter_screen_name", u.TwitterName, "facebook_name", u.FacebookName));
+            };
+            t["getstageinfo"] = q => R("stage_event_data", new List<object>(), "total_friend_point", q.User.FriendPoint);
+            t["getstagedetail"] = q => R("bonus_power", new List<object>());
+            t["world_map"] = q =>
+            {
+                UserRecord u = q.User;
+                var news = u.News.Where(n => (int)n["news_id"] > q.I("news_id")).ToList();
+                return R("stage_event_data", new List<object>(), "total_friend_point", u.FriendPoint,
+                    "helperlist", Helpers(q), "popup_data", Wallet(u, R("info_count", news.Count, "friend_point_diff",
+                        u.News.Count(n => (int)n["news_type"] == 0))), "user_type", 0, "onst", "0", "cgbsi", new List<object>());
+            };
+            t["admin_popup"] = q => R("popup_data", R("news_message", string.Empty));
+            t["user_popup"] = q => R("popup_data", Wallet(q.User, R("info_count", q.User.News.Count(n => (int)n["news_id"] > q.I("news_id")))));
+            t["banner"] = q => R("banner", new List<object>());
+            t["ticker"] = q => R("ticker", new List<object>());
+            t["tips"] = q => R("tips", new List<object>());
+            t["character_movie"] = q => R("character_movie", new List<object>());
+            t["get_server_time"] = q =>
+            {
+                DateTime client;
+                bool ok = DateTime.TryParseExact(q.S("nct"), "yyyyMMddHHmmss", null, System.Globalization.DateTimeStyles.None, out client);
+                return R("onst", ok ? ((long)(DateTime.Now - client).TotalSeconds).ToString() : "0");
+            };
+            t["get_event_stage_push"] = q => R("esph", q.S("esph"), "event_stage_push", new List<object>());
+            t["url_scheme_present"] = q => R("present_state", 0, "collab_id", q.I("collab_id"));
+            t["review_wrote"] = q =>
+            {
+                if (q.User.Reviewed) throw new ApiError(10000069);
+                q.User.Reviewed = true; q.User.FriendPoint += 10;
+                return R("charged_ticket", q.User.ChargedTicket, "friend_point", q.User.FriendPoint);
+            };
+            // --- friends and inbox
+            t["getfriendlist"] = q => R("friend_data", Friends(q));
+            t["searchfriendcd"] = q =>
+            {
+                UserRecord f = Users.ByFriendCode(q.I("friend_cd"));
+                return R("friend_data", f == null || f == q.User ? new List<object>() : new List<object> { FriendEntry(f) });
+            };
+            t["friendrequest"] = q =>
+            {
+                UserRecord f = Users.ByFriendCode(q.I("friend_cd"));
+                if (f == null || f == q.User || f.Banned.Contains(q.User.FriendCode)) return R("request_sucsses", 0);
+                if (q.User.Friends.Contains(f.FriendCode)) throw new ApiError(ErrorCodes.AlreadyFriend);
+                Users.Post(f, 0, q.User, string.Empty, 0);
+                return R("request_sucsses", 1, "friend_data", new List<object> { FriendEntry(f) });
+            };
+            t["approvalfriendrequest"] = q =>
+            {
+                var news = q.User.News.FirstOrDefault(n => (int)n["news_id"] == q.I("news_id") && (int)n["news_type"] == 0);
+                UserRecord f = news == null ? null : Users.ByFriendCode((int)((Dictionary<string, object>)news["news_friend"])["friend_cd"]);
+                if (f == null) throw new ApiError(ErrorCodes.NotFriendCode);
+                if (q.User.Friends.Count >= 50) throw new ApiError(ErrorCodes.MyFriendMax);
+                q.User.News.Remove(news);
+                if (!q.User.Friends.Contains(f.FriendCode)) { q.User.Friends.Add(f.FriendCode); f.Friends.Add(q.User.FriendCode); }
+                return R("friend_data", FriendEntry(f));
+            };
+            t["friend_ban"] = q =>
+            {
+                int code = q.I("friend_cd");
+                q.User.Friends.Remove(code); q.User.Banned.Add(code);
+                UserRecord f = Users.ByFriendCode(code);
+                if (f != null) f.Friends.Remove(q.User.FriendCode);
+                return R();
+            };
+            t["postfriendmessage"] = q => Send(q, 3, q.S("message"), 0);
+            t["postfriendgift"] = q =>
+            {
+                UseItem(q.User, q.I("item_id"), 1);
+                Send(q, 1, string.Empty, q.I("item_id"));
+                return R("item_data", ItemData(q.User, new[] { q.I("item_id") })[0]);
+            };
+            t["getnewslist"] = q =>
+            {
+                UserRecord u = q.User;
+                return Wallet(u, R("news_info", u.News.Where(n => (int)n["news_id"] > q.I("news_id")).Cast<object>().ToList(),
+                    "min_friend_req_news_id", u.News.Where(n => (int)n["news_type"] == 0).Select(n => (int)n["news_id"]).DefaultIfEmpty(0).Min(),
+                    "ml", u.Medal));
+            };
+            t["getHelperList"] = q => R("helperlist", Helpers(q));
+            t["postmutualfollower"] = q => { q.User.TwitterName = q.S("twitter_screen_name"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
+            t["postfacebookfriend"] = q => { q.User.FacebookName = q.S("facebook_name"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
+            t["getmutualfollower"] = q => R("keri2notuser_lists", Split(q.S("friend_mutualfollower_ids")));
+            t["getfacebookfriend"] = q => R("keri2notuser_lists", Split(q.S("friend_facebook_ids")));
+            t["getuserstatus"] = q =>
+            {
+                UserRecord f = Users.ByFriendCode(q.I("friend_cd"));
+                if (f == null) throw new ApiError(ErrorCodes.NotFriendCode);
+                var entry = FriendEntry(f);
+                entry["stat"] = 1;
+                return entry;
+            };
+            t["getrankingdata"] = q => Ranking(q, q.I("ranking_type") == 2);
+            t["GetLimitRankingData"] = q =>
+            {
+                var list = Rank(q, q.I("rt") == 2);
+                int mine = list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode);
+                return R("mr", mine + 1, "mc", (int)q.User.Gold, "mp", list.Count == 0 ? 0 : 100 * (mine + 1) / list.Count,
+                    "rd", list.Select(e => { e["value"] = e["coin"]; e["per"] = 0; return (object)e; }).ToList());
+            };
+            // --- equipment, party, growth
+            t["changeuserequip"] = q =>
+            {
+                UserRecord u = q.User;
+                u.Weapon = q.I("weapon_id"); u.Accessory = q.I("weapon_accessories"); u.Princess = q.I("princess_avatar_id");
+                u.PrincessAcc1 = q.I("p_acc_1"); u.PrincessAcc2 = q.I("p_acc_2"); u.Supporter = q.I("s_id");
+                return R("chara_info", CharaInfo(u), "tutorial_data", u.Tutorial);
+            };
+            t["getuserdeck"] = q => R("select_deck", q.User.SelectDeck, "deck_num", q.User.DeckNum, "npc_formation_arr", Formations(q.User));
+            t["changecurrentdeck"] = q => { q.User.SelectDeck = q.I("deck_id"); return R("chara_info", CharaInfo(q.User)); };
+            t["changenpcformation"] = q =>
+            {
+                if (q.I("select_deck") >= q.User.DeckNum) throw new ApiError(ErrorCodes.DbSearch);
+                q.User.SelectDeck = q.I("select_deck");
+                q.User.Decks[q.User.SelectDeck] = q.S("npc_formation");
+                return R("chara_info", CharaInfo(q.User), "npc_formation_arr", Formations(q.User));
+            };
+            t["extensiondeck"] = q =>
+            {
+                if (q.User.ChargedTicket < 1) throw new ApiError(10000105);
+                q.User.ChargedTicket--; q.User.DeckNum++;
+                return R("charged_ticket", q.User.ChargedTicket, "deck_num", q.User.DeckNum);
+            };
+            t["hirenpc"] = q =>
+            {
+                Pay(q.User, q.L("use_gold"));
+                q.User.NpcLevels[q.I("npc_id")] = 1;
+                return R("after_gold", q.User.Gold, "item_data", new List<object>(), "npc_data", NpcData(q.User));
+            };
+            t["levelupnpc"] = q =>
+            {
+                Pay(q.User, q.L("use_gold"));
+                List<int> ids = q.Ints("npc_id"), levels = q.Ints("npc_level"), wnpc = q.Ints("weapon_npc_id"), wids = q.Ints("weapon_item_id");
+                for (int i = 0; i < ids.Count && i < levels.Count; i++) if (ids[i] != 0) q.User.NpcLevels[ids[i]] = levels[i];
+                for (int i = 0; i < wnpc.Count && i < wids.Count; i++) if (wnpc[i] != 0) q.User.NpcWeapons[wnpc[i]] = wids[i];
+                return R("after_gold", q.User.Gold, "item_data", new List<object>(), "npc_data", NpcData(q.User));
+            };
+            t["learnskill"] = q =>
+            {
+                Pay(q.User, q.L("use_gold"));
+                q.User.SkillLevels[q.I("skill_id")] = q.I("after_level");
+                return R("after_gold", q.User.Gold, "skill_level", Pairs(q.User.SkillLevels, "skill_id", "level"));
+            };
+            t["refiningitem"] = q =>
+            {
+                UserRecord u = q.User;
+                Pay(u, q.L("use_gold"));
+                foreach (int id in q.Ints("coist_item_id")) UseItem(u, id, 1);
+                int item = q.I("refining_item_id"), level;
+                u.ItemLevels.TryGetValue(item, out level);
+                u.ItemLevels[item] = Math.Max(level, 1) + 1;
+                return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "refining_item_level", u.ItemLevels[item],
+                    "refining_item_exp", 0, "refining_item_gage", 0, "refining_item_master_flag", 0, "item_data", ItemData(u)));
+            };
+            t["mixed"] = q =>
+            {
+                UserRecord u = q.User;
+                Pay(u, q.L("need_gold"));
+                List<int> ids = q.Ints("mix_item_id"), nums = q.Ints("mix_item_num");
+                for (int i = 0; i < ids.Count && i < nums.Count; i++) UseItem(u, ids[i], nums[i]);
+                AddItem(u, q.I("comp_id"), 1);
+                return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "item_data", ItemData(u, ids.Concat(new[] { q.I("comp_id") })),
+                    "mix_result", 1, "tutorial_data", u.Tutorial));
+            };
+            t["sellitem"] = q =>
+            {
+                UserRecord u = q.User;
+                List<int> ids = q.Ints("sell_item_id"), nums = q.Ints("sell_item_num");
+                for (int i = 0; i < ids.Count && i < nums.Count; i++) UseItem(u, ids[i], nums[i]);
+                u.Gold += Math.Max(0, q.L("sell_gold"));
+                return R("after_gold", u.Gold, "after_point", u.MaterialPoint, "item_data", ItemData(u, ids));
+            };
+            t["evolutionSupporter"] = q =>
+            {
+                Pay(q.User, q.L("use_gold"));
+                UseItem(q.User, q.I("umid"), q.I("un"));
+                AddItem(q.User, q.I("asid"), 1);
+                return R("sid", q.I("sid"), "asid", q.I("asid"), "after_gold", q.User.Gold, "item_data", ItemData(q.User, new[] { q.I("umid"), q.I("asid") }));
+            };
+            t["plus_one"] = q =>
+            {
+                UseItem(q.User, q.I("iid"), 1);
+                return R("ui", ItemData(q.User, new[] { q.I("iid") })[0], "pc", R("item_id", q.I("cid"), "plus", 1));
+            };
+            // --- battle
+            t["battleplanning"] = q =>
+            {
+                UserRecord u = q.User;
+                u.BattleToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
+                u.BattleStage = q.I("stage_id"); u.BattleRank = q.I("stage_rank");
+                return R("battle_planning", R("token", u.BattleToken, "stage_id", u.BattleStage, "stage_rank", u.BattleRank,
+                    "missions", new List<object>(), "mission_values", new List<object>(), "enemy_popinfos", new List<object>(),
+                    "ep", new List<int>(), "s_atk", 0, "s_hp", 0, "stage_exp", 0, "pay_ticket_num", 0));
+            };
+            t["battle_recovery"] = q =>
+            {
+                if (q.I("token") != q.User.BattleToken || q.User.BattleToken == 0) throw new ApiError(10000070);
+                return R("battle_recovery", R("token", q.User.BattleToken, "stage_id", q.User.BattleStage, "stage_rank", q.User.BattleRank));
+            };
+            t["battleresult"] = q =>
+            {
+                UserRecord u = q.User;
+                if (q.I("token") != u.BattleToken || u.BattleToken == 0) throw new ApiError(10000070);
+                u.BattleToken = 0;
+                u.Gold += Math.Max(0, ParseInt(q.Plain("small_coin"))) + Math.Max(0, ParseInt(q.Plain("big_coin")));
+                u.ContinueTicket = Math.Max(0, u.ContinueTicket - Math.Max(0, ParseInt(q.Plain("t_con"))));
+                foreach (int id in q.Ints("gets", true)) if (id > 0) AddItem(u, id, 1);
+                int best;
+                u.StageRanks.TryGetValue(u.BattleStage, out best);
+                u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
+                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", CharaInfo(u), "item_data", ItemData(u),
+                    "stage_data", Pairs(u.StageRanks, "stage_id", "rank"), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
+            };
+            t["battle_abort"] = q =>
+            {
+                q.User.BattleToken = 0;
+                return Wallet(q.User, R());
+            };
+            // --- gacha, tickets, purchases (the store's receipts come from the billing stand-in: unpaid unless a test pays)
+            t["SlotView"] = q => R("slot_data", R("slot_infos", new List<object>(), "slot_message", string.Empty, "news_message", string.Empty, "news_url", string.Empty));
+            t["SlotRun"] = q =>
+            {
+                UserRecord u = q.User;
+                int times = Math.Max(1, q.I("repeat"));
+                if (u.ChargedTicket < times) throw new ApiError(ErrorCodes.CostOff);
+                u.ChargedTicket -= times;
+                return R("slot_data", R("slot_id", q.I("slot_id"), "repeat", times, "charged_ticket", u.ChargedTicket), "tutorial_data", u.Tutorial);
+            };
+            t["getticketdata"] = q => R("ticket_data", TicketData(q.User), "campaign_id", 0, "purchased", q.User.Purchased > 0 ? 1 : 0,
+                "first_campaign_flg", 0, "first_campaign_product_id", string.Empty);
+            t["GetPurchaseCampain"] = q => R("campaign", new List<object>());
+            t["check_ticket_bonus_campaign"] = q => R("pushed_flg", q.I("type") == 1 ? 1 : 0, "completed_flg", 0);
+            t["purchase_history"] = q => R("purchased", q.User.Purchased > 0 ? 1 : 0, "buy_ticket", q.User.ChargedTicket, "gift_ticket", 0);
+            t["buyitemforandroid"] = q => Buy(q, q.S("purchase_data"));
+            t["buyitemforios"] = q => Buy(q, q.S("receipt"));
+            // --- quests and achievements
+            t["quest_view"] = q => R("clear_quest_ids", q.User.ClearedQuests);
+            t["quest_clear"] = q =>
+            {
+                foreach (int id in q.Ints("quest_ids")) if (!q.User.ClearedQuests.Contains(id)) q.User.ClearedQuests.Add(id);
+                return R("clear_quest_ids", q.User.ClearedQuests);
+            };
+            t["changetitlename"] = q => { q.User.TitleNameId = q.I("title_name_id"); return R(); };
+            t["sns_popup"] = q => { q.User.FriendPoint += 5; return R("charged_ticket", q.User.ChargedTicket, "friend_point", q.User.FriendPoint, "cticket", q.User.ContinueTicket); };
+            t["get_clear_achievement"] = q => R("cal", q.User.ClearedAchievements);
+            t["achievement_clear"] = q =>
+            {
+                var added = q.Ints("achievement_ids").Where(id => !q.User.ClearedAchievements.Contains(id)).ToList();
+                q.User.ClearedAchievements.AddRange(added);
+                return Wallet(q.User, R("cal_item", new List<object>(), "ml", q.User.Medal));
+            };
+            t["get_number_of_achievement"] = q => R("val", Users.All.Count(u => u.ClearedAchievements.Contains(q.I("aid"))), "et", DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"));
+            // --- supporter search
+            t["get_search_info"] = q =>
+            {
+                UserRecord u = q.User;
+                return R("nst", Now(), "token", u.SearchToken, "sid", u.SearchSupporter, "sl", u.SearchPlace, "ai", u.SearchItem,
+                    "st", u.SearchTime, "set", u.SearchToken == -1 ? string.Empty : u.SearchEnd.ToString("yyyy-MM-dd HH:mm:ss"));
+            };
+            t["start_search"] = q =>
+            {
+                UserRecord u = q.User;
+                if (u.SearchToken != -1) throw new ApiError(ErrorCodes.DbSearch);
+                if (q.I("ai") > 0) UseItem(u, q.I("ai"), 1);
+                u.SearchToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
+                u.SearchSupporter = q.I("sid"); u.SearchPlace = q.I("sl"); u.SearchItem = q.I("ai"); u.SearchTime = q.I("st");
+                u.SearchEnd = DateTime.Now.AddHours(1 + u.SearchTime);
+                return R("set", u.SearchEnd.ToString("yyyy-MM-dd HH:mm:ss"), "token", u.SearchToken);
+            };
+            t["result_search"] = q =>
+            {
+                UserRecord u = q.User;
+                if (u.SearchToken == -1 || q.I("token") != u.SearchToken) throw new ApiError(10000070);
+                bool done = DateTime.Now >= u.SearchEnd;
+                u.SearchToken = -1;
+                if (done) u.Gold += 100 * (1 + u.SearchTime);
+                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace);
+            };
+            // --- casino
+            t["casino_info"] = q => Casino(q.User, R());
+            t["casino_slot_planning"] = q =>
+            {
+                UserRecord u = q.User;
+                if (u.CasinoStamina <= 0) throw new ApiError(ErrorCodes.CostOff);
+                u.CasinoStamina--;
+                u.CasinoToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
+                var results = Enumerable.Range(0, 10).Select(i => RandomNumberGenerator.GetInt32(10) < 7 ? "999"
+                    : new string((char)('1' + RandomNumberGenerator.GetInt32(6)), 3)).ToArray();
+                q.Encrypt.Add("sr");
+                return Casino(u, R("token", u.CasinoToken, "fgn", new List<int> { 3, 5 }, "sr", string.Join(",", results)));
+            };
+            t["casino_slot_result"] = q =>
+            {
+                UserRecord u = q.User;
+                if (u.CasinoToken == 0 || q.I("token") != u.CasinoToken) throw new ApiError(ErrorCodes.CasinoToken);
+                u.CasinoToken = 0;
+                long medal = q.L("cm", u.Medal);
+                u.Medal = Math.Max(0, medal);
+                u.CasinoEnemyHp = Math.Max(0, ParseInt(q.Plain("seh")));
+                u.CasinoDefeats += Math.Max(0, ParseInt(q.Plain("sdc")));
+                return Casino(u, R());
+            };
+            t["casino_purchase_info"] = q => R("stage_id", q.I("stage_id"), "mem", 0, "bm", 100, "medal_rate", 100, "ticket_rate", 1);
+            t["casino_purchase"] = q =>
+            {
+                UserRecord u = q.User;
+                if (q.Has("uc")) { Pay(u, q.L("uc")); u.Medal += q.L("uc") / 10; }
+                if (q.Has("ut")) { if (u.ChargedTicket < q.I("ut")) throw new ApiError(ErrorCodes.CostOff); u.ChargedTicket -= q.I("ut"); u.CasinoStamina = u.CasinoMaxStamina; }
+                return R("charged_ticket", u.ChargedTicket, "coin", u.Gold, "cm", u.Medal, "cs", u.CasinoStamina, "mem", 0, "bm", 100);
+            };
+            t["casino_prize_exchange_info"] = q => R("prize_list", new List<object>(), "erc", 10, "hash", "1");
+            t["casino_prize_exchange"] = q =>
+            {
+                UserRecord u = q.User;
+                long cost = q.I("um");
+                if (cost < 0 || u.Medal < cost) throw new ApiError(ErrorCodes.CostOff);
+                u.Medal -= cost;
+                AddItem(u, q.I("iid"), Math.Max(1, q.I("in")));
+                return Casino(u, R("item", ItemData(u, new[] { q.I("iid") })[0], "erc", 10, "gticket", u.GoldTicket));
+            };
+            return t;
+        }
+
+        static int ParseInt(string s) { int n; return int.TryParse(s, out n) ? n : 0; }
+
+        static List<string> Split(string ids)
+        {
+            return ids.Split(',').Where(s => s.Length > 0).ToList();
+        }
+
+        static List<object> NpcData(UserRecord u)
+        {
+            return u.NpcLevels.Select(p => (object)R("npc_id", p.Key, "npc_level", p.Value,
+                "weapon_item_id", u.NpcWeapons.ContainsKey(p.Key) ? u.NpcWeapons[p.Key] : 0)).ToList();
+        }
+
+        List<object> Helpers(Request q)
+        {
+            return Users.All.Where(u => u != q.User && !q.User.Banned.Contains(u.FriendCode))
+                .OrderByDescending(u => q.User.Friends.Contains(u.FriendCode)).Take(10).Select(u => (object)FriendEntry(u)).ToList();
+        }
+
+        Dictionary<string, object> Send(Request q, int type, string message, int itemId)
+        {
+            UserRecord f = Users.ByFriendCode(q.I("friend_cd"));
+            if (f == null || !q.User.Friends.Contains(f.FriendCode)) throw new ApiError(ErrorCodes.NotFriendCode);
+            Users.Post(f, type, q.User, message, itemId);
+            return R();
+        }
+
+        List<Dictionary<string, object>> Rank(Request q, bool friendsOnly)
+        {
+            return Users.All.Where(u => !friendsOnly || u == q.User || q.User.Friends.Contains(u.FriendCode)).OrderByDescending(u => u.Gold)
+                .Select((u, i) => { var e = FriendEntry(u); e["rank"] = i + 1; e["coin"] = u.Gold; return e; }).ToList();
+        }
+
+        Dictionary<string, object> Ranking(Request q, bool friendsOnly)
+        {
+            var list = Rank(q, friendsOnly);
+            return R("myrank", list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode) + 1, "mycoin", q.User.Gold,
+                "update_period", q.I("update_period"), "start_period", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"),
+                "end_period", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), "ranking_data", list.Cast<object>().ToList());
+        }
+
+        static Dictionary<string, object> Casino(UserRecord u, Dictionary<string, object> reply)
+        {
+            if (u.CasinoStamina < u.CasinoMaxStamina && DateTime.Now - u.CasinoStaminaTime > TimeSpan.FromMinutes(30))
+            {
+                u.CasinoStamina++;
+                u.CasinoStaminaTime = DateTime.Now;
+            }
+            reply["cm"] = u.Medal; reply["cs"] = u.CasinoStamina; reply["cms"] = u.CasinoMaxStamina; reply["mb"] = 100; reply["scp"] = 0;
+            reply["st"] = u.CasinoStaminaTime.ToString("yyyy-MM-dd HH:mm:ss"); reply["srt"] = 1800;
+            reply["sei"] = 1; reply["seh"] = u.CasinoEnemyHp; reply["sdc"] = u.CasinoDefeats; reply["sevi"] = 0;
+            return reply;
+        }
+
+        /// <summary>Grants the tickets of a store receipt once per order id.</summary>
+        static Dictionary<string, object> Buy(Request q, string receipt)
+        {
+            string product = string.Empty, order = string.Empty;
+            try
+            {
+                using (var doc = JsonDocument.Parse(receipt))
+                {
+                    product = doc.RootElement.GetProperty("productId").GetString();
+                    order = doc.RootElement.GetProperty("orderId").GetString();
+                }
+            }
+            catch (Exception) { throw new ApiError(10000049); }
+            object[] item = Products.FirstOrDefault(p => (string)p[0] == product);
+            if (item == null) throw new ApiError(10000101);
+            if (!q.User.Orders.Add(order)) throw new ApiError(ErrorCodes.DuplicationOrder);
+            q.User.ChargedTicket += (int)item[2] + (int)item[3];
+            q.User.Purchased++;
+            return R("charged_ticket", q.User.ChargedTicket);
+        }
+    }
+}
