@@ -126,7 +126,7 @@ public class BriterenInviteList : MonoBehaviour
 	/// </summary>
 	private void FinGetFriend(GalreBex.ErrorCode eCode)
 	{
-		if (eCode == GalreBex.ErrorCode.NONE)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			if (this.isTwitter)
 			{
@@ -329,7 +329,7 @@ public class BriterenInviteList : MonoBehaviour
 	private void FinSNSConnect(GalreBex.ErrorCode eCode)
 	{
 		CallBack.CallBack callBack = new CallBack.CallBack(this.FinCallBack);
-		if (eCode == GalreBex.ErrorCode.NONE)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			if (this.isTwitter)
 			{

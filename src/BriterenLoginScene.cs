@@ -289,7 +289,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void SlotCheckCallBack(ErrorCode eCode)
 	{
 		// 成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{
 			// データの反映
 			for (int index = 0; index < SLotName.Length; index++)
@@ -329,7 +329,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void AdminMessageCallBack(ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{	
 			// データの反映
 			AdminMessage.text = GoeDynamicStatusManager.Instance.AdminMessage;
@@ -392,7 +392,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void RegistCallBack(ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{	
 			GoeUserStatusManager.Instance.setUserName(NewName, SlotIndex);
 			StartLogin(SlotIndex,false);
@@ -710,7 +710,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void DeleateCasinoInterruptionDataLoginCallBack(GalreBex.ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{	
 			StartCoroutine(DeleateCasinoInterruptionData());
 		}
@@ -729,7 +729,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void LoginCallBack(ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{	
 			// The flag is cleared before the popup so a later login does not show the data-cleared
 			// dialog again.
@@ -771,7 +771,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void NetworkReciver(GalreBex.ErrorCode eCode)
 	{
 		// 成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{
 			// After the server deletes character data the slot is shown as empty and both flags
 			// are set, so confirming a name goes through the rename path.
@@ -817,7 +817,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void DeleateLoginCallBack(GalreBex.ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{
 			CallBack.NetWorkCallBack CallBack = new CallBack.NetWorkCallBack(FinDeleateCallBack);
 			GalreBexVariable.Instance.UserDelete(CallBack);
@@ -837,7 +837,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void FinDeleateCallBack(GalreBex.ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{
 			CallBack.CallBack CallBack = new CallBack.CallBack(DeleateCallBack);
 			GoePopUpManager.Instance.CreateDialog(DialogType.OK, CallBack, 90000000);
@@ -1336,7 +1336,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void ChangeUserNameLoginCallBack(GalreBex.ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{
 			CallBack.NetWorkCallBack CallBack = new CallBack.NetWorkCallBack(NetworkNameChange);
 			GalreBexVariable.Instance.ChangeUserName(NewName , CallBack);
@@ -1356,7 +1356,7 @@ public class BriterenLoginScene : BriterenSceneBase
 	private void NetworkNameChange(ErrorCode eCode)
 	{
 		//成功通知
-		if (eCode == ErrorCode.NONE)
+		if (eCode == ErrorCode.s_OK)
 		{	
 			GoeUserStatusManager.Instance.setUserName(NewName);
 			// Passes true so StartLogin skips the second Login call, because this path has already

@@ -1461,7 +1461,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		
 		// Party stats, avatars and decks are refreshed and the scene is left only on SUCCESS. On
 		// any other code the screen stays in BACK state.
-		if(eCode==GalreBex.ErrorCode.SUCCESS)
+		if(eCode==GalreBex.ErrorCode.s_OK)
 		{
 			NorvaLixManager.Instance.UpdateNpcStatus();
 			NorvaLixManager.Instance.UpdateNpcAvatar();

@@ -558,7 +558,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 	private void FinGetServertime( GalreBex.ErrorCode eCode )
 	{
 		// On a failed server time request nothing happens and the purchase is not started.
-		if( eCode == GalreBex.ErrorCode.ERROR_CODE_NONE )
+		if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			// Refreshes the client-server offset before GetOffsetNowClientTime reads it, so expiry
 			// is judged against server time.

@@ -142,7 +142,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void FinGetQuestID(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeUserStatusManager.Instance.SetGetQuestID();
         }
@@ -367,7 +367,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void FinGetStartGameData(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeDynamicStatusManager.Instance.GameStart = false;
             GoeDynamicStatusManager.Instance.SetLastGetFriendListTime();
@@ -592,7 +592,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinGetStageInfo(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             changeStageSelectState(PHASE.GET_HELPER_LIST);
         }
@@ -607,7 +607,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void FinReGetStageInfo(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0)
             {
@@ -643,7 +643,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinGetHelperList(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             changeStageSelectState(PHASE.GET_POPUP_INFO);
         }
@@ -676,7 +676,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinGetCharacterData(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             changeStageSelectState(PHASE.GET_FIRST_DATA);
         }
@@ -688,7 +688,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void FinGetUserPopup(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0)
             {
@@ -796,7 +796,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void FinPostReView(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeUserStatusManager.Instance.SetPreReviewed();
             CloseDrawReView();
@@ -825,7 +825,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void FinPostApnsDevice(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeLogManager.Instance.Log("FinPostApnsDevice success!!");
             GoeUserStatusManager.Instance.SetFinishCheckPush(1);
@@ -850,7 +850,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinGetUserDeck(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             changeStageSelectState(PHASE.GET_TICKER);
         }
@@ -867,7 +867,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinGetTicker(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             changeStageSelectState(PHASE.UPDATE_PARAM);
         }
@@ -881,7 +881,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void ReFinGetTicker(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             UpdateResumeScene();
         }
@@ -889,7 +889,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinChangeCurrentDeck(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             NorvaLixManager.Instance.LoadAllPlayerAndPrincess(false);
             StartCoroutine(ChangeScene());
@@ -3877,7 +3877,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     private void FinSaveUserTutorial(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.e_Success)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
         }
     }

@@ -192,7 +192,7 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 	/// </summary>
 	private void OnResponseOK(GalreBex.ErrorCode eCode)
 	{
-		if (eCode == GalreBex.ErrorCode.ok)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			// true:キャッシュを叩いてくれる。false：実績の件数(APIからの)を再アサイン。
 

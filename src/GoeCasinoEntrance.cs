@@ -89,7 +89,7 @@ public class GoeCasinoEntrance : BriterenSceneBase {
 	
 	private void RecvCasinoInfo(GalreBex.ErrorCode eCode)
 	{
-		if( eCode == GalreBex.ErrorCode.NONE ){
+		if( eCode == GalreBex.ErrorCode.s_OK ){
 			WaitAPI = false;
 		}
 	}

@@ -88,7 +88,7 @@ public class GoeCasinoNetwork {
 
         isSendCasinoInfo = false;
         // エラー
-        if ( eCode != GalreBex.ErrorCode.e_NoError )
+        if ( eCode != GalreBex.ErrorCode.s_OK )
         {
             return;
         }
@@ -111,7 +111,7 @@ public class GoeCasinoNetwork {
 
         isSendCasinoSlotPlanning = false;
         // エラー
-        if ( eCode != GalreBex.ErrorCode.e_NoError )
+        if ( eCode != GalreBex.ErrorCode.s_OK )
         {
             return;
         }
@@ -143,7 +143,7 @@ public class GoeCasinoNetwork {
     {
 
         isSendSlotResult = false;
-        if ( eCode == GalreBex.ErrorCode.e_NoError )
+        if ( eCode == GalreBex.ErrorCode.s_OK )
         {
 
             CInfo.executionCount = 0;

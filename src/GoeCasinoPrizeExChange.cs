@@ -171,14 +171,14 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 	//=================================================================================================
 	//ws系
 	void RecvCasinoInfo (GalreBex.ErrorCode eCode) {
-		if (eCode == GalreBex.ErrorCode.SUCCESS) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			CallBack.NetWorkCallBack cb = RecvExChangeInfo;
 			GalreBexVariable.Instance.CasinoPrizeExchangeInfo(cb);
 		}
 	}
 
 	void RecvExChangeInfo(GalreBex.ErrorCode eCode) {
-		if (eCode == GalreBex.ErrorCode.SUCCESS) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			WaitAPI = false;
 		}
 	}
@@ -541,7 +541,7 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 	}
 
 	void FinCasinoPrizeExchange(GalreBex.ErrorCode eCode) {
-		if (eCode == GalreBex.ErrorCode.SUCCESS) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			UpdatePrizeInfoList();
 			StartCoroutine(ResetScene());
 		}

@@ -64,7 +64,7 @@ public class GoeCasinoPurchase : MonoBehaviour {
 	}
 	
 	private void RecvPurchaseInfo(GalreBex.ErrorCode eCode) {
-		if(eCode != GalreBex.ErrorCode.NONE) return;
+		if(eCode != GalreBex.ErrorCode.s_OK) return;
 
 		tPositionFirst.Play(true);
 	}

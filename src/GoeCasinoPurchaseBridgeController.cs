@@ -391,7 +391,7 @@ public class GoeCasinoPurchaseBridgeController : MonoBehaviour
 
 	private void RecvPurchase(GalreBex.ErrorCode eCode)
 	{
-		if(eCode != GalreBex.ErrorCode.SUCCESS)
+		if(eCode != GalreBex.ErrorCode.s_OK)
 		{
 			return;
 		}
@@ -522,7 +522,7 @@ public class GoeCasinoPurchaseBridgeController : MonoBehaviour
 	{
 
 		//チュートリアル終了保存が完了されたら呼ばれる
-		if (eCode != GalreBex.ErrorCode.SUCCESS)
+		if (eCode != GalreBex.ErrorCode.s_OK)
 		{
 			return;
 		}

@@ -371,7 +371,7 @@ public class GoeCharacterHelp : BriterenSceneBase
     }
     private void FinCharacterMovie(GalreBex.ErrorCode eCode)
     {
-        if(eCode == GalreBex.ErrorCode.SUCESS)
+        if(eCode == GalreBex.ErrorCode.s_OK)
         {
 
             Show2();

@@ -649,7 +649,7 @@ public class GoeEmployeeSearch : BriterenSceneBase
     private void FinSearchStart ( GalreBex.ErrorCode eCode )    {
         // On a network error nothing changes and StopTap stays true, which keeps the screen
         // locked.
-        if ( eCode != GalreBex.ErrorCode.NONE ) return;
+        if ( eCode != GalreBex.ErrorCode.s_OK ) return;
         
         StopTap = false;
         
@@ -688,7 +688,7 @@ public class GoeEmployeeSearch : BriterenSceneBase
     // 結果表示　成功処理
     private void FinGetSearchResult ( GalreBex.ErrorCode eCode )
     {
-        if ( eCode != GalreBex.ErrorCode.NONE ) return;        
+        if ( eCode != GalreBex.ErrorCode.s_OK ) return;        
         
         SceneType = GoeEmployeeSearch.SCENE_TYPE.RESULT_LIST;
         ResultList.ClearItemIDList();
@@ -709,7 +709,7 @@ public class GoeEmployeeSearch : BriterenSceneBase
 
     private void FinStopSearchPost ( GalreBex.ErrorCode eCode )
     {
-        if ( eCode != GalreBex.ErrorCode.NONE ) return;        
+        if ( eCode != GalreBex.ErrorCode.s_OK ) return;        
         
         StopTap = false;
         WaitBack = false;

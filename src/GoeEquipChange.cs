@@ -1227,7 +1227,7 @@ public class GoeEquipChange : MonoBehaviour
 	}
 	
 	private void FinSaveUserTutorial(GalreBex.ErrorCode eCode) {
-		if(eCode == GalreBex.ErrorCode.SUCCESS) {
+		if(eCode == GalreBex.ErrorCode.s_OK) {
 		}
 	}
 	

@@ -240,7 +240,7 @@ public class GoeFirstBillingCampaignInfoPopUp : MonoBehaviour {
 	} 
 	 
 	void FinSaveUserTutorial(GalreBex.ErrorCode eCode) {  
-		if (eCode == GalreBex.ErrorCode.NONE) { 
+		if (eCode == GalreBex.ErrorCode.s_OK) { 
 		} 
 	} 
 	 

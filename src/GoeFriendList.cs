@@ -220,7 +220,7 @@ public class GoeFriendList : BriterenSceneBase
 
 		// On any error code the list is never built and StartDrawScene never runs, so the fade-in
 		// does not happen.
-		if ( eCode == GalreBex.ErrorCode.ERR_NON )
+		if ( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			StartCoroutine( "CreateFriendList" );
 			StartCoroutine( StartDrawScene() );

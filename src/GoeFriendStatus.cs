@@ -200,7 +200,7 @@ public class GoeFriendStatus : GoeFriendListPopUpBase
 	/// </summary>
 	private void FinFriendBanCode( GalreBex.ErrorCode eCode )
 	{
-		if( eCode == GalreBex.ErrorCode.Ok )
+		if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			GoeUserStatusManager.Instance.EraseFriendData(FriendCD);
 			FriendList.UpdateFriendList(true); //リストを更新する

@@ -636,7 +636,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		this.PopUpType = GoeGiftSelect.POPUPTYPE.NONE;
 		this.CheckTween.Play(false);
 		// On failure the popup still closes but no dialog is shown here.
-		if (eCode == GalreBex.ErrorCode.ERRORCODE_NONE)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			this.ChangeScreenRotation();
 			CallBack.CallBack callBack = new CallBack.CallBack(this.FinPosCallBack);

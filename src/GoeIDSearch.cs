@@ -72,7 +72,7 @@ public class GoeIDSearch : MonoBehaviour
 	private void FinCheckFriendCode(GalreBex.ErrorCode eCode)
 	{
 		// The result popup opens only when the request succeeded and SearchResult is 1.
-		if (eCode == GalreBex.ErrorCode.ERRORCODE_NONE && GoeDynamicStatusManager.Instance.SearchResult == 1)
+		if (eCode == GalreBex.ErrorCode.s_OK && GoeDynamicStatusManager.Instance.SearchResult == 1)
 		{
 			this.AddFriend.DrawIDResultPopUp();
 		}

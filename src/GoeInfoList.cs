@@ -215,7 +215,7 @@ public class GoeInfoList : BriterenSceneBase {
 		// arrives, and then nothing must be touched.
 		if( this == null ) return;
 		
-		if( eCode == GalreBex.ErrorCode.Code_ok ) {
+		if( eCode == GalreBex.ErrorCode.s_OK ) {
 			ArrayList InfoList = GoeDynamicStatusManager.Instance.InfoList;
 			
 			// Sorting happens in place on the shared InfoList, so later tab rebuilds that read
@@ -809,7 +809,7 @@ public class GoeInfoList : BriterenSceneBase {
 	/// closes the detail view and refreshes the tab.
 	/// </summary>
 	void FinApprovalFriendRequest ( GalreBex.ErrorCode eCode ) {
-		if( eCode == GalreBex.ErrorCode.Code_ok ) {
+		if( eCode == GalreBex.ErrorCode.s_OK ) {
 			GoeDynamicStatusManager.Instance.GetHelperList = true;
 			
 			CallBack.CallBack Back = new CallBack.CallBack( OKCallBack );

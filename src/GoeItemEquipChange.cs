@@ -1653,7 +1653,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void FinSaveUserTutorial(GalreBex.ErrorCode eCode)
 	{
-		if (eCode == GalreBex.ErrorCode.NONE)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			GoeDynamicStatusManager.Instance.LockTutorialsType = GoeDynamicStatusManager.LOCK_TUTORIALS_TYPE.NONE;
 		}

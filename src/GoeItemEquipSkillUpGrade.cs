@@ -304,7 +304,7 @@ public class GoeItemEquipSkillUpGrade : MonoBehaviour
     // 左戻るときのコールバック
     private void FinPostLevelUpSkill(GalreBex.ErrorCode eCode)
     {
-        if( eCode == GalreBex.ErrorCode.NONE )
+        if( eCode == GalreBex.ErrorCode.s_OK )
         {
             LevelUPSkill = false;
             TotalNeedGold = 0;

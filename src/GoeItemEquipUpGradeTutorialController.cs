@@ -108,7 +108,7 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     private void FinSaveUserTutorial2(GalreBex.ErrorCode eCode)
     {
         // The save result is not acted on; errors and success are treated the same.
-        if (eCode == GalreBex.ErrorCode.NO_ERROR)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
 
         }

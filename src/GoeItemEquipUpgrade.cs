@@ -805,7 +805,7 @@ public class GoeItemEquipUpgrade : BriterenSceneBase
 
     private void FinPostChangeEquip(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.None)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             StartCoroutine(ChangeScene());
         }
@@ -821,7 +821,7 @@ public class GoeItemEquipUpgrade : BriterenSceneBase
     {
         // After a pet post succeeds, the snapshot is set to the posted deck. The next
         // TapTopBackButton then finds no change and does not post the same loadout again.
-        if(eCode == GalreBex.ErrorCode.None)
+        if(eCode == GalreBex.ErrorCode.s_OK)
         {
             // 装備情報更新
             EquipWeaponID    = SelectDeckInfo.WeaponID;

@@ -82,7 +82,7 @@ public class GoeItemGrantUpgradeCheckDialog : MonoBehaviour {
 
     private void FinItemGrantPost(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.None)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             // Local data is updated only when the server returns a valid result; the effect plays
             // in either case once the call succeeds.

@@ -1314,7 +1314,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 	private void ShowSucessDialog(GalreBex.ErrorCode eCode){
 		UpGradePosting = false;
 		//! 強化成功したら演出とデータの更新をする
-		if( eCode == GalreBex.ErrorCode.Success ){
+		if( eCode == GalreBex.ErrorCode.s_OK ){
 			
 			//! アイテム強化の結果が取得できないときは注意ポップアップを出す
 			if(GoeDynamicStatusManager.Instance.upgradeResultData != null && GoeDynamicStatusManager.Instance.upgradeResultData.IsValid() == true){
@@ -1438,7 +1438,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 	
 	//! サーバーにアイテム装備通知送信
 	private void FinPostChangeEquip(GalreBex.ErrorCode eCode){
-		if( eCode == GalreBex.ErrorCode.Success ){
+		if( eCode == GalreBex.ErrorCode.s_OK ){
 			EquipScene.EquipWeaponID = SelectDeckInfo.WeaponID;
 			EquipScene.EquipAccseID = SelectDeckInfo.AccesID;
 			EquipScene.EquipPrincessID = SelectDeckInfo.DressID;
@@ -1558,7 +1558,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 	}
 	
 	void UpdateClearedQuestListLocal(GalreBex.ErrorCode eCode){
-		if( eCode == GalreBex.ErrorCode.Success ){	
+		if( eCode == GalreBex.ErrorCode.s_OK ){	
 			if(GoeDynamicStatusManager.Instance.questListData != null && GoeDynamicStatusManager.Instance.questListData.IsValid() == true){
 				Debug.Log("Update Cleared Quest List is Sucessful.");
 			}else{

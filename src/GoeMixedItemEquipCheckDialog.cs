@@ -523,7 +523,7 @@ public class GoeMixedItemEquipCheckDialog : MonoBehaviour
 	///========================================
 	private void FinPostChangeEquip(GalreBex.ErrorCode eCode)
 	{
-		if(eCode == GalreBex.ErrorCode.Success)
+		if(eCode == GalreBex.ErrorCode.s_OK)
 		{
 			if(GoeSpecialItemBGMManager.Instance != null)
 			{

@@ -281,7 +281,7 @@ public class GoeOtherDataDelete : GoeOtherBase {
 	// ネットワーク用のListener
 	void NetworkReciver(GalreBex.ErrorCode eCode) {
 		// 削除処理
-		if (eCode == GalreBex.ErrorCode.EC_NONE) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			
 			switch (DataDeleteType) {
 			

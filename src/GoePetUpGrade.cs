@@ -799,7 +799,7 @@ public class GoePetUpGrade : GoePetUpGradeParamater {
 
 	private void ShowSucessDialog(GalreBex.ErrorCode eCode) {
 		UpGradePosting = false;
-		if(eCode == GalreBex.ErrorCode.REQUEST_NONE) {
+		if(eCode == GalreBex.ErrorCode.s_OK) {
 			// A reply without error but with missing or invalid result data shows an error dialog
 			// and changes no inventory.
 			if(GoeDynamicStatusManager.Instance.upgradeResultData != null && GoeDynamicStatusManager.Instance.upgradeResultData.IsValid()) {
@@ -1314,7 +1314,7 @@ public class GoePetUpGrade : GoePetUpGradeParamater {
 	}
 
 	private void UpdateClearedQuestListLocal(GalreBex.ErrorCode eCode) {
-		if(eCode == GalreBex.ErrorCode.REQUEST_NONE) {
+		if(eCode == GalreBex.ErrorCode.s_OK) {
 			if(GoeDynamicStatusManager.Instance.questListData != null &&
 			   GoeDynamicStatusManager.Instance.questListData.IsValid()) {
 				Debug.Log("Update Cleared Quest List is Sucessful.");

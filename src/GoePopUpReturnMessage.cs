@@ -56,7 +56,7 @@ public class GoePopUpReturnMessage : MonoBehaviour
 	private void FinPostMessage(GalreBex.ErrorCode eCode)
 	{
 		// On any other error code nothing is shown here and the form stays open.
-		if (eCode == GalreBex.ErrorCode.OK)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			CallBack.CallBack callBack = new CallBack.CallBack(this.FinPosCallBack);
 			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callBack, 20000020, (ArrayList)null);

@@ -57,7 +57,7 @@ public class GoeReViewPopUp : MonoBehaviour
 	private void FinPostReView(GalreBex.ErrorCode eCode)
 	{
 		// Any other error code leaves the pop-up open with no feedback.
-		if(eCode == GalreBex.ErrorCode.e_NoError)
+		if(eCode == GalreBex.ErrorCode.s_OK)
 		{
 			GoeUserStatusManager.Instance.SetPreReviewed();
 

@@ -368,7 +368,7 @@ public class GoeResultIconController : GoeResultController
 	}
 
 	private void FinSaveUserTutorial( GalreBex.ErrorCode eCode ) {
-		if (eCode == GalreBex.ErrorCode.NONE) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			// 希石タップ可能状態に戻す
 			resultController.SetDrawBankTutorial(false);
 		}

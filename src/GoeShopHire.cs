@@ -732,7 +732,7 @@ public class GoeShopHire : BriterenSceneBase
         this.NowGold = GoeUserStatusManager.Instance.GetGold();
         this.PostNPCID.Clear();
         this.PostNPCLV.Clear();
-        if (eCode == GalreBex.ErrorCode.NONE)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             NorvaLixManager.Instance.UpdateNpcStatus();
             NorvaLixManager.Instance.UpdateNpcAvatar();

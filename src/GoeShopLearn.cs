@@ -598,7 +598,7 @@ public class GoeShopLearn : BriterenSceneBase {
 	{
 		// On failure LevelUPSkill stays set and the scene stays open, so the back button can send
 		// the request again.
-		if (eCode == GalreBex.ErrorCode.Success) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			// レベルアップを停止
 			LevelUPSkill = false;
 

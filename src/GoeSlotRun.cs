@@ -334,7 +334,7 @@ public class GoeSlotRun : MonoBehaviour {
 	private void FinSaveUserTutorial(GalreBex.ErrorCode eCode)
 	{
 		// If the save fails, an enjoy slot stays here and the slot type is not reset.
-		if(eCode == GalreBex.ErrorCode.e_success)
+		if(eCode == GalreBex.ErrorCode.s_OK)
 		{
 			if(GoeDynamicStatusManager.Instance.SlotType == BriterenSlotScene2Paramater.SLOT_TYPE.ENJOY)
 			{
@@ -429,7 +429,7 @@ public class GoeSlotRun : MonoBehaviour {
 
 	private void FinSlotRun(GalreBex.ErrorCode eCode) {
 
-		if( eCode != GalreBex.ErrorCode.e_success ) {
+		if( eCode != GalreBex.ErrorCode.s_OK ) {
 
 			if( eCode == GalreBex.ErrorCode.e_SlotStopError ) {
 				// 回してる途中での通信エラー

@@ -257,7 +257,7 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 
 	private void FinSlotView(GalreBex.ErrorCode eCode)
 	{
-		if(eCode != GalreBex.ErrorCode.SUCCESS){slotViewState = NetWorkState.ErrorNetWork;return;}
+		if(eCode != GalreBex.ErrorCode.s_OK){slotViewState = NetWorkState.ErrorNetWork;return;}
 		slotViewState = NetWorkState.Success;
 	}
 

@@ -169,7 +169,7 @@ public class GoeStageSelectAddFriend : MonoBehaviour
 	
 	private void FinRequestFriendCode(GalreBex.ErrorCode eCode)
 	{
-		if(eCode == GalreBex.ErrorCode.e_NoError)
+		if(eCode == GalreBex.ErrorCode.s_OK)
 		{
 			//メンテ中通信禁止
 			if(GoeDynamicStatusManager.Instance.RequestResult == 1)

@@ -283,7 +283,7 @@ public class GoeStageSelectBattle : MonoBehaviour
 	private void OnResponseOK( GalreBex.ErrorCode eCode )
 	{
 		// サーバ側で正常に処理ができたかどうかを取得
-		if( eCode == GalreBex.ErrorCode.NONE )
+		if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			this.sManager.DrawMedalGetPopUp = true;
 			

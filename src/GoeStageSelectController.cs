@@ -863,9 +863,9 @@ public class GoeStageSelectController : MonoBehaviour
 	private void FinCheckGetItemCategory(GalreBex.ErrorCode eCode)
 	{
         // 通信が正常終了したら、新規クエストの保存データを削除
-        if (eCode == GalreBex.ErrorCode.STATUS)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
-            // Only a STATUS result clears the saved new-quest data and releases WaitResume.
+            // Only a successful result clears the saved new-quest data and releases WaitResume.
             GoeQuestAchievementManagerParamater.Instance.ClearNewQuestSaveDataAll();
             sManager.WaitResume = false;
         }

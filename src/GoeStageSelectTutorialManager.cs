@@ -576,7 +576,7 @@ public class GoeStageSelectTutorialManager : MonoBehaviour
 	{
 	    // On any error the tutorial stays active and the map stays in tutorial state, because
 	    // nothing below runs.
-	    if( eCode == GalreBex.ErrorCode.NON )
+	    if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			//ヘルパーリストを再設定する
 			sManager.ResetHelperList = true;
@@ -773,7 +773,7 @@ public class GoeStageSelectTutorialManager : MonoBehaviour
 	private void FinSaveUserTutorial2( GalreBex.ErrorCode eCode )
 	{
 	    // On a failed save the tutorial stays active and no task is removed.
-	    if( eCode == GalreBex.ErrorCode.NON )
+	    if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			//チュートリアル終了
 			isTutorial = false;

@@ -925,7 +925,7 @@ public class GoeStageSelectUI : MonoBehaviour
 
     private void FinSaveUserTutorial(GalreBex.ErrorCode eCode)
     {
-        if (eCode != GalreBex.ErrorCode.NONE)
+        if (eCode != GalreBex.ErrorCode.s_OK)
         {
             // エラー処理
             return;
@@ -1081,7 +1081,7 @@ public class GoeStageSelectUI : MonoBehaviour
 
     private void FinChangeUserName(GalreBex.ErrorCode eCode)
     {
-        if (eCode != GalreBex.ErrorCode.NONE)
+        if (eCode != GalreBex.ErrorCode.s_OK)
         {
             return;
         }

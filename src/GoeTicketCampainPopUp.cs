@@ -192,7 +192,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 	private void FinGetPurchaseCampain(GalreBex.ErrorCode eCode){
 		// Any error code other than NONE goes straight back to the shop without building the list,
 		// so no campaign rows or mask are ever shown for a failed fetch.
-		if(eCode == GalreBex.ErrorCode.NONE) {
+		if(eCode == GalreBex.ErrorCode.s_OK) {
 			//正常にキャンペーン情報が取得できれば
 			UpdateTicketCampainPopUp();
 		}

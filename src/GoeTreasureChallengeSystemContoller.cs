@@ -327,7 +327,7 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
     /// </summary>
     void OnResponseOK(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.NORMAL)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeQuestAchievementManagerParamater.Instance.CheckGetCharaAchievement();
             GoeQuestAchievementManagerParamater.Instance.CheckAchivementGroupClear();
@@ -353,7 +353,7 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
     
     private void FinCheckGetItemCategory(GalreBex.ErrorCode eCode)
     {
-        if (eCode == GalreBex.ErrorCode.NORMAL)
+        if (eCode == GalreBex.ErrorCode.s_OK)
         {
             GoeQuestAchievementManagerParamater.Instance.ClearNewQuestSaveDataAll();
             

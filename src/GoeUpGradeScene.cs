@@ -359,7 +359,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		GoeDynamicStatusManager.Instance.LockTutorialsType = GoeDynamicStatusManager.LOCK_TUTORIALS_TYPE.NONE;
 	}
 	private void FinSaveUserTutorial(GalreBex.ErrorCode eCode){
-		if( eCode == GalreBex.ErrorCode.SUCCESS ){
+		if( eCode == GalreBex.ErrorCode.s_OK ){
 		}
 		isWaiting = false;
 	}
@@ -1702,7 +1702,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 	//Netから
 	private void ShowSucessDialog(GalreBex.ErrorCode eCode)
 	{
-		if( eCode == GalreBex.ErrorCode.SUCCESS )
+		if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			//call back処理
 			if(GoeDynamicStatusManager.Instance.upgradeResultData != null
@@ -1782,7 +1782,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 	/// It only logs the outcome and always releases isWaiting, whatever the result.
 	/// </summary>
 	private void UpdateClearedQuestListLocal(GalreBex.ErrorCode eCode){
-		if( eCode == GalreBex.ErrorCode.SUCCESS ){
+		if( eCode == GalreBex.ErrorCode.s_OK ){
 			if(GoeDynamicStatusManager.Instance.questListData != null
 				 && GoeDynamicStatusManager.Instance.questListData.IsValid())
 			{
@@ -2215,7 +2215,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		int itemId = selectedItemIcon.GetItemID();
 		
 		int category = GetCategoryID(itemId);
-		if( eCode == GalreBex.ErrorCode.SUCCESS )
+		if( eCode == GalreBex.ErrorCode.s_OK )
 		{
 			if(category == 98)
 			{

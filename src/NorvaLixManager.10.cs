@@ -12,7 +12,7 @@ public partial class NorvaLixManager : MonoBehaviour {
     /// anything waiting on state sees only fully applied data.
     /// </summary>
     void FinBattleResult(GalreBex.ErrorCode eCode) {
-        if (eCode != GalreBex.ErrorCode.Success) {
+        if (eCode != GalreBex.ErrorCode.s_OK) {
             GoeDynamicStatusManager.Instance.BattleData.state = NorvaLixData2.DataState.ErrorServer;
             GoeDynamicStatusManager.Instance.ReGetStartGameData = true;
             return;
@@ -525,7 +525,7 @@ public partial class NorvaLixManager : MonoBehaviour {
     /// data for refetching.
     /// </summary>
     void FinBattleAbort(GalreBex.ErrorCode eCode) {
-        if (eCode != GalreBex.ErrorCode.Success) {
+        if (eCode != GalreBex.ErrorCode.s_OK) {
             GoeDynamicStatusManager.Instance.ReGetStartGameData = true;
         }
 

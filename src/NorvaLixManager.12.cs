@@ -129,7 +129,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	//チュートリアル保存メソッド
 	private void FinSaveUserTutorial2(GalreBex.ErrorCode eCode) {
 		// Non-success codes leave tutorialServer set.
-		if (eCode == GalreBex.ErrorCode.Success) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			tutorialServer = false;
 		}
 	}

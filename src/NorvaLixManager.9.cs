@@ -467,7 +467,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	/// <param name="eCode"></param>
 	private void FinBattlePlanning(GalreBex.ErrorCode eCode)
 	{
-		if (eCode != GalreBex.ErrorCode.SUCCESS) {
+		if (eCode != GalreBex.ErrorCode.s_OK) {
 			GoeDynamicStatusManager.Instance.BattleData.state = NorvaLixData2.DataState.ErrorServer;
 			return;
 		}

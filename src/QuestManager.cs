@@ -388,7 +388,7 @@ public class OldQuestManager : MonoBehaviour
 
     private void OnResponseOK(GalreBex.ErrorCode eCode)
     {
-        if(eCode == GalreBex.ErrorCode.OK) {
+        if(eCode == GalreBex.ErrorCode.s_OK) {
             // After a successful send, only the IDs still waiting for a popup are kept.
             RemoveNewQuestSaveDataNotPopup();
         }
@@ -401,7 +401,7 @@ public class OldQuestManager : MonoBehaviour
     /// <param name="eCode">E code.</param>
     private void UpdateClearedQuestListLocal(GalreBex.ErrorCode eCode)
     {
-        if(eCode == GalreBex.ErrorCode.OK) {
+        if(eCode == GalreBex.ErrorCode.s_OK) {
             //response data get
             if(GoeDynamicStatusManager.Instance.questListData != null && GoeDynamicStatusManager.Instance.questListData.IsValid()) {
                 Debug.Log("Update Cleared Quest List is Sucessful");
