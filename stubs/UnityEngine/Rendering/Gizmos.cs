@@ -26,5 +26,6 @@ namespace UnityEngine
         public static bool Button(Rect position, string text) { return false; }
         public static void Box(Rect position, string text) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
+        public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
     }
 }
