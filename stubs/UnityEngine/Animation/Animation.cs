@@ -127,7 +127,6 @@ namespace UnityEngine
         }
 
         public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
 
         /// <summary>Plays the state now (PlayNow) or once the playing states have ended (CompleteOthers).</summary>
         public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)

@@ -52,12 +52,11 @@ namespace UnityEngine
             }
         }
 
-        public void Stop() { Stop(true); }
-        public void Stop(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) p.m_Playing = p.m_Paused = false; }
-        public void Pause() { Pause(true); }
-        public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p.m_Playing) p.m_Paused = true; }
-        public void Clear() { Clear(true); }
-        public void Clear(bool withChildren) { }
+        public void Stop() { foreach (ParticleSystem p in Systems(true)) p.m_Playing = p.m_Paused = false; }
+        public void Pause() { foreach (ParticleSystem p in Systems(true)) if (p.m_Playing) p.m_Paused = true; }
+
+        /// <summary>There are no particles to remove.</summary>
+        public void Clear() { }
 
         internal static void AdvanceAll(float deltaTime)
         {
@@ -85,13 +84,9 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>No sound is played; the source only keeps its clip and whether it was told to play.</summary>
+    /// <summary>No sound is played.</summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
-        public bool isPlaying { get; private set; }
-
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
+        public void Play() { }
     }
 }

@@ -55,8 +55,6 @@ namespace UnityEngine
             }
         }
 
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
-
         internal virtual void OnEnabledChanged() { }
 
         internal void CopyEnabled(Behaviour source) { m_Enabled = source.m_Enabled; }

@@ -20,11 +20,6 @@ namespace UnityEngine
             m_Transform = (Transform)AddComponent(typeof(Transform));
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
-
         /// <summary>For the cloner: a game object with no components yet, not registered.</summary>
         internal GameObject(bool bare) { }
 
@@ -136,14 +131,6 @@ namespace UnityEngine
             List<T> list = new List<T>();
             foreach (Component c in m_Components)
                 if (!c.m_Destroyed && c is T) list.Add((T)(object)c);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_Components)
-                if (!c.m_Destroyed && type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 

@@ -91,9 +91,6 @@ namespace UnityEngine
 
         /// <summary>Calls the named method after time seconds.</summary>
         public void Invoke(string methodName, float time) { Coroutines.AddInvoke(this, methodName, time); }
-        public void CancelInvoke() { Coroutines.CancelInvokes(this, null); }
         public void CancelInvoke(string methodName) { Coroutines.CancelInvokes(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -64,13 +64,6 @@ namespace UnityEngine
         }
 
         public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
-        public static void DestroyObject(Object obj, float t) { Destroy(obj, t); }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj)) return;
-            World.DestroyNow(obj);
-        }
 
         public static Object Instantiate(Object original)
         {
@@ -80,11 +73,6 @@ namespace UnityEngine
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
             return Cloner.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Instantiate(original, parent, false, Vector3.zero, Quaternion.identity);
         }
 
         public static T Instantiate<T>(T original) where T : Object
@@ -99,18 +87,9 @@ namespace UnityEngine
             return null;
         }
 
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
         public static Object[] FindObjectsOfType(Type type)
         {
             return new List<Object>(World.FindObjects(type)).ToArray();
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            List<T> list = new List<T>();
-            foreach (Object o in World.FindObjects(typeof(T))) list.Add((T)o);
-            return list.ToArray();
         }
 
         /// <summary>The copy made by Instantiate of an object that is not part of a game object (a material, an asset).</summary>

@@ -106,8 +106,7 @@ namespace UnityEngine
         internal static void ApplyRequired(Component c)
         {
             foreach (RequireComponent r in c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (t != null && c.m_GameObject.GetComponent(t) == null) c.m_GameObject.AddComponent(t);
+                if (c.m_GameObject.GetComponent(r.m_Type) == null) c.m_GameObject.AddComponent(r.m_Type);
         }
 
         internal static void QueueStart(MonoBehaviour mb) { s_StartQueue.Add(mb); }

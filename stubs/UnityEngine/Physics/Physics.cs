@@ -21,32 +21,25 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
     }
 
     public struct ContactPoint
     {
         internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
 
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_This; } }
-        public Collider otherCollider { get { return m_Other; } }
     }
 
     public class Collision
     {
         internal Collider m_Collider;
         internal ContactPoint[] m_Contacts;
-        internal Vector3 m_RelativeVelocity;
 
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
         public GameObject gameObject { get { return m_Collider.gameObject; } }
-        public Transform transform { get { return m_Collider.transform; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
     }
 
     public static class Physics
@@ -237,10 +230,8 @@ namespace UnityEngine
             {
                 Bounds sb = self.bounds, ob = other.bounds;
                 Vector3 point = ob.ClosestPoint(sb.center);
-                ContactPoint cp = new ContactPoint { m_Point = point, m_Normal = (sb.center - ob.center).normalized, m_This = self, m_Other = other };
-                Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
-                Vector3 rel = (ro != null ? ro.velocity : Vector3.zero) - (rs != null ? rs.velocity : Vector3.zero);
-                arg = new Collision { m_Collider = other, m_Contacts = new[] { cp }, m_RelativeVelocity = rel };
+                ContactPoint cp = new ContactPoint { m_Point = point, m_Normal = (sb.center - ob.center).normalized };
+                arg = new Collision { m_Collider = other, m_Contacts = new[] { cp } };
             }
             string message = (trigger ? "OnTrigger" : "OnCollision") + stage;
             World.SendPhysicsMessage(self.gameObject, message, arg);

@@ -44,8 +44,6 @@ namespace UnityEngine
         public float maxAngularVelocity { get; set; } = 7f;
         public float maxDepenetrationVelocity { get; set; } = 1E+32f;
 
-        public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
-
         /// <summary>Changes the velocity as the force would over one physics step (not on kinematic bodies).</summary>
         public void AddForce(Vector3 force, ForceMode mode)
         {
@@ -60,7 +58,6 @@ namespace UnityEngine
         }
 
         public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force, ForceMode.Force); }
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
 
         /// <summary>A body is asleep when it does not move.</summary>
         public bool IsSleeping() { return velocity == Vector3.zero && angularVelocity == Vector3.zero; }

@@ -11,9 +11,7 @@ namespace UnityEngine
         public static void Log(object message) { EngineHost.Write("Log: " + message); }
         public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { EngineHost.Write("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { EngineHost.Write("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { EngineHost.Write("Exception: " + exception); }
 
         /// <summary>Pauses the editor; the player goes on.</summary>

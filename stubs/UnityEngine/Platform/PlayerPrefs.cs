@@ -77,8 +77,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Values[key] = value ?? ""; }
 
-        public static string GetString(string key) { return GetString(key, ""); }
-
         public static string GetString(string key, string defaultValue)
         {
             object v;

@@ -15,14 +15,12 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
 
         public void AddField(string fieldName, string value) { m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-        public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
     }
 
     public class WWW : IDisposable
     {
         static readonly HttpClient s_Client = new HttpClient();
 
-        readonly string m_Url;
         readonly Task m_Task;
         readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
         byte[] m_Bytes;
@@ -35,7 +33,6 @@ namespace UnityEngine
         /// <summary>Starts a POST of the form's fields as application/x-www-form-urlencoded (a GET when form is null).</summary>
         public WWW(string url, WWWForm form)
         {
-            m_Url = url;
             CancellationToken token = m_Cancel.Token;
             m_Task = Task.Run(async () =>
             {
@@ -60,8 +57,6 @@ namespace UnityEngine
                 }
             });
         }
-
-        public string url { get { return m_Url; } }
 
         /// <summary>Whether the request has ended. While it runs, the first check in a frame waits up to one
         /// frame's time (EngineHost.FrameTime) for it, as frames take real time on the device.</summary>

@@ -90,22 +90,7 @@ namespace UnityEngine
             return new Vector3((position.x - r.x * Screen.width) / w, (position.y - r.y * Screen.height) / h, position.z);
         }
 
-        public Vector3 ViewportToScreenPoint(Vector3 position)
-        {
-            Rect r = rect;
-            return new Vector3((r.x + position.x * r.width) * Screen.width, (r.y + position.y * r.height) * Screen.height, position.z);
-        }
-
         public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(ScreenToViewportPoint(position)); }
-        public Vector3 WorldToScreenPoint(Vector3 position) { return ViewportToScreenPoint(WorldToViewportPoint(position)); }
-
-        public Ray ScreenPointToRay(Vector3 position)
-        {
-            Vector3 v = ScreenToViewportPoint(position);
-            Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
-            Vector3 far = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1f));
-            return new Ray(near, far - near);
-        }
 
         /// <summary>Drawing is not done; the replacement shader is only kept.</summary>
         public void SetReplacementShader(Shader shader, string replacementTag) { m_Replacement = shader; }

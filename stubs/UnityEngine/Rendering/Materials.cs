@@ -88,7 +88,6 @@ namespace UnityEngine
         public void SetColor(string propertyName, Color color) { m_Props[propertyName] = color; }
         public Color GetColor(string propertyName) { return Get<Color>(propertyName); }
         public void SetFloat(string propertyName, float value) { m_Props[propertyName] = value; }
-        public float GetFloat(string propertyName) { return Get<float>(propertyName); }
         public void SetVector(string propertyName, Vector4 vector) { m_Props[propertyName] = vector; }
         public Vector4 GetVector(string propertyName) { return Get<Vector4>(propertyName); }
         public void SetTexture(string propertyName, Texture texture) { m_Props[propertyName] = texture; }

@@ -120,7 +120,6 @@ namespace UnityEngine
 
     public class LensFlare : Behaviour
     {
-        public float brightness { get; set; } = 1f;
     }
 
     public class GUIText : Behaviour
