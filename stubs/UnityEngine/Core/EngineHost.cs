@@ -115,6 +115,13 @@ namespace UnityEngine
             return done();
         }
 
+        /// <summary>The device sends the app to the background (true) or brings it back (false): every script on an
+        /// active object gets OnApplicationPause(paused).</summary>
+        public static void Pause(bool paused)
+        {
+            World.SendToAll("OnApplicationPause", paused);
+        }
+
         /// <summary>Input.mousePosition, in screen pixels.</summary>
         public static Vector3 MousePosition { get { return Input.s_MousePosition; } set { Input.s_MousePosition = value; } }
 
