@@ -142,7 +142,10 @@ namespace UnityEngine
                         if (ft == typeof(string)) v = "";
                         else if (ft.IsArray) v = Array.CreateInstance(ft.GetElementType(), 0);
                         else if (ft.IsClass && !typeof(Object).IsAssignableFrom(ft) && ft.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                            v = Activator.CreateInstance(ft, true);
+                        {
+                            try { v = Activator.CreateInstance(ft, true); }
+                            catch (TargetInvocationException) { continue; }
+                        }
                         else continue;
                         f.SetValue(obj, v);
                     }

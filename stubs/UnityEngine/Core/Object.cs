@@ -44,9 +44,8 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object o = other as Object;
-            if (o == null && other != null) return false;
-            return this == o;
+            if (other != null && !(other is Object)) return false;
+            return this == (Object)other;
         }
 
         public override int GetHashCode() { return m_InstanceID; }

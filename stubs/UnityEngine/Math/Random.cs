@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Random: one shared seeded generator.
+// Stand-in for the Unity engine's Random: one shared generator.
 using System;
 
 namespace UnityEngine
