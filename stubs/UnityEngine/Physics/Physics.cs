@@ -48,12 +48,23 @@ namespace UnityEngine
         static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
         static readonly Dictionary<long, KeyValuePair<Collider, Collider>> s_Pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 
+        static readonly bool[] s_IgnoreLayers = new bool[32 * 32];
+
         public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
+
+        /// <summary>Colliders of the two layers get no trigger or collision messages for each other.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        {
+            s_IgnoreLayers[layer1 * 32 + layer2] = s_IgnoreLayers[layer2 * 32 + layer1] = ignore;
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_IgnoreLayers[layer1 * 32 + layer2]; }
 
         internal static void Reset()
         {
             s_Gravity = new Vector3(0f, -9.81f, 0f);
             s_Pairs.Clear();
+            Array.Clear(s_IgnoreLayers, 0, s_IgnoreLayers.Length);
         }
 
         static bool Eligible(Collider c, int layerMask, QueryTriggerInteraction q)
@@ -199,7 +210,7 @@ namespace UnityEngine
                 {
                     Collider a = all[i], b = all[j];
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ra == null && rb == null || ra == rb) continue;
+                    if (ra == null && rb == null || ra == rb || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
                     if (!a.bounds.Intersects(b.bounds)) continue;

@@ -63,6 +63,13 @@ namespace UnityEngine
         public bool IsSleeping() { return velocity == Vector3.zero && angularVelocity == Vector3.zero; }
 
         public void WakeUp() { }
+
+        /// <summary>Stops the body: a sleeping body does not move.</summary>
+        public void Sleep()
+        {
+            velocity = Vector3.zero;
+            angularVelocity = Vector3.zero;
+        }
     }
 
     public class Joint : Component

@@ -49,6 +49,9 @@ namespace UnityEngine
         public static void LoadLevel(string name) { Load(name, false, null); }
 
         /// <summary>At the end of the frame: loads the named scene beside the current one.</summary>
+        public static void LoadLevelAdditive(string name) { Load(name, true, null); }
+
+        /// <summary>At the end of the frame: loads the named scene beside the current one.</summary>
         public static AsyncOperation LoadLevelAdditiveAsync(string levelName)
         {
             AsyncOperation op = new AsyncOperation();

@@ -57,6 +57,7 @@ namespace UnityEngine
         static bool Released(string id) { return !s_Down.Contains(id) && s_DownLastFrame.Contains(id); }
 
         public static Vector3 mousePosition { get { return s_MousePosition; } }
+        public static bool GetMouseButton(int button) { return Held("mouse" + button); }
         public static bool GetMouseButtonDown(int button) { return Pressed("mouse" + button); }
         public static bool GetMouseButtonUp(int button) { return Released("mouse" + button); }
         public static bool GetKey(KeyCode key) { return Held("key" + (int)key); }

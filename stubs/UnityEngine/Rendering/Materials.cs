@@ -7,8 +7,17 @@ namespace UnityEngine
     public class Shader : Object
     {
         static readonly Dictionary<string, object> s_Globals = new Dictionary<string, object>();
+        static readonly Dictionary<string, Shader> s_Found = new Dictionary<string, Shader>();
 
         internal Shader(string name) { this.name = name; }
+
+        /// <summary>The shader of that name: a placeholder, the same one for each name.</summary>
+        public static Shader Find(string name)
+        {
+            Shader s;
+            if (!s_Found.TryGetValue(name, out s) || s == null) s_Found[name] = s = new Shader(name);
+            return s;
+        }
 
         public static int globalMaximumLOD { get; set; } = int.MaxValue;
         public static void SetGlobalColor(string propertyName, Color color) { s_Globals[propertyName] = color; }
@@ -16,6 +25,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Globals.Clear();
+            s_Found.Clear();
             globalMaximumLOD = int.MaxValue;
         }
     }
@@ -92,6 +102,7 @@ namespace UnityEngine
         public Vector4 GetVector(string propertyName) { return Get<Vector4>(propertyName); }
         public void SetTexture(string propertyName, Texture texture) { m_Props[propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>(propertyName); }
+        public Vector2 GetTextureOffset(string propertyName) { return GetVector(propertyName + "_Offset"); }
         public void SetTextureOffset(string propertyName, Vector2 offset) { m_Props[propertyName + "_Offset"] = (Vector4)offset; }
         public void SetTextureScale(string propertyName, Vector2 scale) { m_Props[propertyName + "_Scale"] = (Vector4)scale; }
     }

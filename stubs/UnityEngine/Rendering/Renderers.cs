@@ -10,6 +10,7 @@ namespace UnityEngine
         bool m_Instanced;
 
         public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
 
         public Material sharedMaterial
         {
