@@ -40,7 +40,7 @@ namespace UnityEngine
                 {
                     if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase))
                     {
-                        m_Bytes = File.ReadAllBytes(new Uri(url).LocalPath);
+                        m_Bytes = File.ReadAllBytes(Uri.UnescapeDataString(url.Substring("file://".Length)));
                         return;
                     }
                     using (HttpResponseMessage r = form == null
