@@ -10,6 +10,7 @@ namespace UnityEngine
         bool m_Instanced;
 
         public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
 
         public Material sharedMaterial
         {
@@ -120,7 +121,6 @@ namespace UnityEngine
 
     public class LensFlare : Behaviour
     {
-        public float brightness { get; set; } = 1f;
     }
 
     public class GUIText : Behaviour
