@@ -158,7 +158,7 @@ public class BriterenAssetContents : MonoBehaviour
 		// list.
 		if( BriterenPatchManager.Instance.ComparePatchHashFileName( assetName ) ) {
 		} else {
-			if( BriterenPatchManager.Instance.patchHashResult == BriterenPatchManager.PatchHashResult.Nothing ) {
+			if( BriterenPatchManager.Instance.patchHashResult == BriterenPatchManager.PatchHashResult.Wait ) {
 				BriterenPatchManager.Instance.CheckHashList();
 			}
 			while( BriterenPatchManager.Instance.patchHashResult == BriterenPatchManager.PatchHashResult.Loading ) {
@@ -169,7 +169,7 @@ public class BriterenAssetContents : MonoBehaviour
 				// to find its version.
 				queryString = BriterenPatchManager.Instance.versionMD5;
 			} else {
-				if( BriterenPatchManager.Instance.patchListResult == BriterenPatchManager.PatchListResult.Nothing ) {
+				if( BriterenPatchManager.Instance.patchListResult == BriterenPatchManager.PatchListResult.Wait ) {
 					BriterenPatchManager.Instance.LoadPatchList();
 				}
 				while( BriterenPatchManager.Instance.patchListResult == BriterenPatchManager.PatchListResult.Loading ) {

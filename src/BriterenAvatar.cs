@@ -1090,7 +1090,7 @@ public class BriterenAvatar : MonoBehaviour {
     public void InactiveWeakPoint(NorvaLix.PartsType ptype)
     {
         // The body part is never switched off, because it must keep taking bullet hits.
-        if (ptype == NorvaLix.PartsType.PARTS_BODY) {
+        if (ptype == NorvaLix.PartsType.Body) {
             // ボディは常時アクティブ(弾と食らい判定をとるため)
             return;
         }

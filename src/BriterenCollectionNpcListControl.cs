@@ -52,7 +52,7 @@ public class BriterenCollectionNpcListControl : GoeCollectionListControl
             tweenFrame.enabled = false;
         }
         
-        if(CollectionNpcSrc.NowProgress == GoeCollectionNpc.COLLECTION_NPC_PROGRESS.CNP_NPC_LIST)
+        if(CollectionNpcSrc.NowProgress == GoeCollectionNpc.COLLECTION_NPC_PROGRESS.CNP_LIST)
         {
             objectNpcPreview.SetActiveRecursively( false );
         }

@@ -834,7 +834,7 @@ public class BriterenPatchManager : MonoBehaviour {
 	private		void				dialogMessage(CallBackType Type)
 	{
 		GoePopUpManager.Instance.RemoveDialog();
-		if(Type == CallBackType.CB_YES){
+		if(Type == CallBackType.YES){
 			isRetryFlag = true;
 			isRetryDialog = false;
 		}else{

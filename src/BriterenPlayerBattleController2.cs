@@ -1365,9 +1365,9 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	//----------------------------------------
 	public BriterenPlayerBattleController2 GetTransformOwnerPlayerBattleController() {
 		BriterenTransformAvatar	transformAvatar = this.GetAvatar() as BriterenTransformAvatar;
-		// The Original avatar, or a character that is not transformed, owns itself. A transformed
+		// The Owner avatar, or a character that is not transformed, owns itself. A transformed
 		// avatar's owner is its linked controller.
-		if (transformAvatar && transformAvatar.transformAvatarType != BriterenTransformAvatar.TransformAvatarType.Original) {
+		if (transformAvatar && transformAvatar.transformAvatarType != NorvaLix.TransformAvatarType.Owner) {
 			BriterenAvatar linkAvatar = transformAvatar.GetLinkAvatar();
 			if (linkAvatar) {
 				BriterenPlayerBattleController2	bc = linkAvatar.GetBattleController() as BriterenPlayerBattleController2;
@@ -2379,7 +2379,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
             GoeDynamicStatusManager.Instance != null && 
             GoeUserStatusManager.Instance != null)
         {
-            if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Main)
+            if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game)
             {
                 if (this.IsFriend() == true)
                 {

@@ -498,7 +498,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                 if (dataIndex < 2)
                 {
                     //limitランキングみ
-                    if (subviewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_OverAll || subviewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_Over)
+                    if (subviewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.LimitRanking_OverAll || subviewType == GoeRankingScene.RANKING_SUBVIEW_TYPE.OverAll_OverAll)
                     {
                         string princessAvatarName = GoeRankingScene.RankingOverAllOverAllAvataName + GoeRankingScene.RankingAvataPrincessName;
                         string soliderAvatarName = GoeRankingScene.RankingOverAllOverAllAvataName + GoeRankingScene.RankingAvataSoliderName;

@@ -1114,8 +1114,8 @@ public class BriterenSingekiPlayerBattleController2 : BriterenPlayerBattleContro
 			return;
 		}
 		
-		// The camera is reframed only in solo battles.
-		if(mng.battleMode != NorvaLixManager.BattleMode.Solo) {
+		// The camera is reframed only in Game mode battles.
+		if(mng.battleMode != NorvaLixManager.BattleMode.Game) {
 			// マルチの場合はカメラ追尾しない
 			return;
 		}

@@ -77,7 +77,7 @@ public class BriterenSkillBuffElement2 : BriterenSkillBaseElement2
 			return;	// 戻りタイミング？
 		}
 		
-		if (buffType != NorvaLix.BuffType.NONE) {
+		if (buffType != NorvaLix.BuffType.None) {
 			addBuff ();
 		}
 	}

@@ -62,8 +62,8 @@ public class BriterenSkillBuffSearchAndRemoveElement : BriterenSkillBuffRemoveEl
     {
         // 検索を実施
         Vector3 searchSize = areaSize;
-        // In Circle mode the radius is passed in x, with the other axes zeroed.
-        if ( areaMode == NorvaLixManager.SearchUnitAreaMode.Circle )
+        // In Sphere mode the radius is passed in x, with the other axes zeroed.
+        if ( areaMode == NorvaLixManager.SearchUnitAreaMode.Sphere )
         {
             searchSize = Vector3.zero;
             searchSize.x = areaRadius;

@@ -35,8 +35,8 @@ public class BriterenSkillCameraFocusElement : BriterenSkillBaseElement2
 			return;
 			
 		} else {
-			// Outside Main mode this does nothing; this version has no preview override.
-			if (battleManager.battleMode != NorvaLixManager.BattleMode.Main) {
+			// Outside Game mode this does nothing; this version has no preview override.
+			if (battleManager.battleMode != NorvaLixManager.BattleMode.Game) {
 				// Main以外ではカウントを進めないように
 				return;
 			}

@@ -79,9 +79,9 @@ public class BriterenSkillCameraFocusElement2 : BriterenSkillBaseElement2
 			return;
 			
 		} else {
-			// enablePreView lets the focus run outside Main mode and is also passed through to
+			// enablePreView lets the focus run outside Game mode and is also passed through to
 			// AdjustBattleCamera.
-			if (battleManager.battleMode != NorvaLixManager.BattleMode.Main && !enablePreView) {
+			if (battleManager.battleMode != NorvaLixManager.BattleMode.Game && !enablePreView) {
 				// Main以外ではカウントを進めないように
 				return;
 			}

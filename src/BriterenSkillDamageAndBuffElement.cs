@@ -65,7 +65,7 @@ public class BriterenSkillDamageAndBuffElement : BriterenSkillPercentBuffElement
 		// The buff and the follow-up skill happen only when the damage succeeds.
 		if (damageData.IsSuccessDamage) {
 			// バフ状態を加算する
-			if (buffType != NorvaLix.BuffType.NULL) {
+			if (buffType != NorvaLix.BuffType.None) {
 				addBuff(damageData);
 			}
 
@@ -117,7 +117,7 @@ public class BriterenSkillDamageAndBuffElement : BriterenSkillPercentBuffElement
 				bool aeBlock = false;
 				if (abortIfBlockByBuff) {
 					NorvaLix.BuffType blockBuff = bc.IsBuff(blockFlag);
-					if (blockBuff != NorvaLix.BuffType.NULL) {
+					if (blockBuff != NorvaLix.BuffType.None) {
 						aeBlock = true;
 					}
 				}

@@ -21,7 +21,7 @@ public class BriterenSkillDarknessBuffElement2 : BriterenSkillPercentBuffElement
 		}
 
 		// With no buff type set, the element does nothing.
-		if(buffType == NorvaLix.BuffType.NULL) {
+		if(buffType == NorvaLix.BuffType.None) {
 			return;
 		}
 

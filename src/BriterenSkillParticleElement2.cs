@@ -16,7 +16,7 @@ public class BriterenSkillParticleElement2 : BriterenSkillBaseElement2
 	public string particleName;
 	
 	//runtime setting. 
-	public NorvaLix.LinkMode linkMode = NorvaLix.LinkMode.WorldSpace;
+	public NorvaLix.LinkMode linkMode = NorvaLix.LinkMode.None;
 
 	public string linkNodeName;
 	public float offsetX = 0.0f;
@@ -112,9 +112,9 @@ public class BriterenSkillParticleElement2 : BriterenSkillBaseElement2
 			GameObject effect = BriterenObjectPoolManager.Instance.CreatePooled( parentSkill.myGameObject, objParticle, pos, rot );
 			if( effect != null )
 			{
-				// Linking needs both a non-WorldSpace mode and a skill manager; otherwise the
+				// Linking needs both a non-None mode and a skill manager; otherwise the
 				// effect stays where it spawned.
-				if( linkMode != NorvaLix.LinkMode.WorldSpace && parentSkillManagerScr != null )
+				if( linkMode != NorvaLix.LinkMode.None && parentSkillManagerScr != null )
 				{
 					GoeObjectTracer2 tracer = effect.GetComponent<GoeObjectTracer2>();
 					if( tracer != null )

@@ -155,7 +155,7 @@ public class BriterenSkillParticleElement3 : BriterenSkillParticleElement2
 					effect.transform.localScale = parentSkillManagerScr.GetModelScaleVector();
 				}
 
-				if( linkMode != NorvaLix.LinkMode.WorldSpace && parentSkillManagerScr != null )
+				if( linkMode != NorvaLix.LinkMode.None && parentSkillManagerScr != null )
 				{
 					GoeObjectTracer2 tracer = effect.GetComponent<GoeObjectTracer2>();
 					if( tracer != null )

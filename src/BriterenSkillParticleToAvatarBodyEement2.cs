@@ -15,7 +15,7 @@ public class BriterenSkillParticleToAvatarBodyEement2 : BriterenSkillBaseElement
 	public string particleName;
 	
 	//runtime setting. 
-	public NorvaLix.LinkMode linkMode = NorvaLix.LinkMode.WorldSpace;
+	public NorvaLix.LinkMode linkMode = NorvaLix.LinkMode.None;
 
 	public string linkNodeName;
 	public float offsetX = 0.0f;

@@ -398,7 +398,7 @@ public class BriterenSortMain : MonoBehaviour
 	/// </summary>
 	public static int CompareLevelDescending(GoeItemClass x, GoeItemClass y)
 	{
-		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_LEVELUP)
+		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_UPGRADE)
 		{
 			int result = 0;
 			if (x.itemLevel < y.itemLevel)
@@ -438,7 +438,7 @@ public class BriterenSortMain : MonoBehaviour
 
 	public static int CompareLevelAscending(GoeItemClass x, GoeItemClass y)
 	{
-		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_LEVELUP)
+		if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_UPGRADE)
 		{
 			int result = 0;
 			if (x.itemLevel > y.itemLevel)
@@ -622,7 +622,7 @@ public class BriterenSortMain : MonoBehaviour
 			}
 			break;
 		case 2:
-			if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_LEVELUP)
+			if (BriterenSortMain.SceneType == GoeSortController.SCENE_TYPE.ITEM_UPGRADE)
 			{
 				if (Class.Rank <= 1)
 				{

@@ -97,11 +97,11 @@ public class BriterenZenletorPlayerBattleController2 : BriterenPlayerBattleContr
 		if( zenletorIgnoreBuffs != null ) {
 			for( int ii = 0; ii < zenletorIgnoreBuffs.Length; ii++ ) {
 				NorvaLix.BuffType	t = zenletorIgnoreBuffs[ii];
-				if( t == NorvaLix.BuffType.Empty ) {
+				if( t == NorvaLix.BuffType.None ) {
 					continue;
 				}
 
-				// A listed buff is refused and also triggers the defense; Empty entries are
+				// A listed buff is refused and also triggers the defense; None entries are
 				// skipped so unused slots never match.
 				if( t == bufftype ) {
 					checkZenletorDefense();

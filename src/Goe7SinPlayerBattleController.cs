@@ -95,8 +95,8 @@ public class Goe7SinPlayerBattleController : GoeFlightPlayerBattleController
             return false;
 
         int itemId = 0;
-        // Outside Normal battles, the previewed item stands in for the equipped one.
-        if (NorvaLixManager.Instance.battleMode == NorvaLix.BattleMode.Normal)
+        // Outside Game battles, the previewed item stands in for the equipped one.
+        if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game)
         {
             itemId = GetEquipWeaponItemId();
         }

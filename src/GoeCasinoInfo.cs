@@ -129,7 +129,7 @@ public class GoeCasinoInfo
         int textStartID = 0;
         switch ( _casinoGameType )
         {
-            case NorvaLix.CasinoGameType.None:
+            case NorvaLix.CasinoGameType.Other:
             break;
 
             case NorvaLix.CasinoGameType.Slot:
@@ -214,7 +214,7 @@ public class GoeCasinoInfo
             return;
         }
 
-        if( GemeType == NorvaLix.CasinoGameType.None )
+        if( GemeType == NorvaLix.CasinoGameType.Other )
         {
             return;
         }

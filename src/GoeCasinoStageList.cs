@@ -18,7 +18,7 @@ public class GoeCasinoStageList : MonoBehaviour
 	public GoeMaskAnimation ma;
 
 	private List<int>		CasinoStageIDList			= new List<int>();
-	private CasinoGameType	GameType					= CasinoGameType.None;
+	private CasinoGameType	GameType					= CasinoGameType.Other;
 	private bool			DrawCasinoStageList			= false;
 	private GameObject		Target						= null;
 	private string			Function					= null;

@@ -118,7 +118,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	protected override void Start()
 	{
 		base.Start();
-		if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Normal && GoeDynamicStatusManager.Instance != null && GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.ChaseTreasureShip)
+		if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game && GoeDynamicStatusManager.Instance != null && GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.ChaseTreasureShip)
 		{
 			this.UpdatePrivateRaidData();
 		}
@@ -230,7 +230,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 				if (NorvaLixResume.Instance != null)
 				{
 					NorvaLixResume.ResumeState state = NorvaLixResume.Instance.GetState();
-					if (state == NorvaLixResume.ResumeState.NONE && GoeDynamicStatusManager.Instance != null && GoeDynamicStatusManager.Instance.BattleData != null && NorvaLixManager.Instance != null)
+					if (state == NorvaLixResume.ResumeState.Init && GoeDynamicStatusManager.Instance != null && GoeDynamicStatusManager.Instance.BattleData != null && NorvaLixManager.Instance != null)
 					{
 						// In a fresh battle, not a resume, HP already lost before the restore is
 						// taken off the wave total so the total matches this enemy's real HP.
@@ -844,9 +844,9 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	{
 		if (!this.bossEnemy)
 		{
-			return NorvaLixHpGUI.HpType.NORMAL;
+			return NorvaLixHpGUI.HpType.Enemy;
 		}
-		return NorvaLixHpGUI.HpType.BOSS;
+		return NorvaLixHpGUI.HpType.Boss;
 	}
 
 	public int GetNowDropCount()

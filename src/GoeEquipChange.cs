@@ -1623,7 +1623,7 @@ public class GoeEquipChange : MonoBehaviour
 		switch(item_category)
 		{
 		case ITEM_CATEGORY.WEAPON:
-			if(type < NorvaLix.ItemCategory.WEAPON_ONE_HAND_SWORD || type > NorvaLix.ItemCategory.WEAPON_THROW)
+			if(type < NorvaLix.ItemCategory.WEAPON_MIN || type > NorvaLix.ItemCategory.WEAPON_MAX2)
 				return false;
 			break;
 		case ITEM_CATEGORY.ACCSE:

@@ -66,9 +66,9 @@ public class GoeExDonutsSystem
 		int beforePowerCount = powerUpCount;
 
 		// 通常では倍率アップ
-		if (powtype == NorvaLix.PowerUpType.Normal)
+		if (powtype == NorvaLix.PowerUpType.Donuts)
 		{
-			// Only Normal power-ups advance the stage, capped at the array length; other types
+			// Only Donuts power-ups advance the stage, capped at the array length; other types
 			// reapply the current stage.
 			powerUpCount = Mathf.Min(powerUpCount + 1, powerUpState.Length);
 		}

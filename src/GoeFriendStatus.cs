@@ -187,7 +187,7 @@ public class GoeFriendStatus : GoeFriendListPopUpBase
 	{
 		GoePopUpManager.Instance.RemoveDialog();
 		
-		if( Type == NorvaLix.CallBackType.Yes )
+		if( Type == NorvaLix.CallBackType.YES )
 		{
 			CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack( FinFriendBanCode );
 			GalreBexVariable.Instance.FriendBan(FriendCD,cb);

@@ -154,7 +154,7 @@ public class GoeHomuraPlayerBattleController : GoeMagicaPlayerBattleController
 		GoePrincessBattleController2 princess = NorvaLixManager.Instance.princessUnit;
 		// While the princess has an order in use, the moving animation is left running rather than
 		// stopped.
-		if(princess != null && princess.UsingPrincessOrder() != GoePrincessBattleController2.PrincessOrder.None) {
+		if(princess != null && princess.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			instant = false;
 		}
 		if(instant) {
@@ -754,7 +754,7 @@ public class GoeHomuraPlayerBattleController : GoeMagicaPlayerBattleController
 	//特殊勝利演出かどうか判定をチェックする
 	public static bool CheckHomuraSpecialWin() {
 		//ボスでのチェック
-		if(NorvaLixManager.Instance.battleMode != NorvaLixManager.BattleMode.Story) {
+		if(NorvaLixManager.Instance.battleMode != NorvaLixManager.BattleMode.Game) {
 			return false;
 		}
 		//ホムラボス専用のエリアのみ

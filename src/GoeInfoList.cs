@@ -875,7 +875,7 @@ public class GoeInfoList : BriterenSceneBase {
 	void CheckDeleateCallBack( NorvaLix.CallBackType Type ) {
 		GoePopUpManager.Instance.RemoveDialog();
 		
-		if( Type == NorvaLix.CallBackType.BUTTON_YES ) {
+		if( Type == NorvaLix.CallBackType.YES ) {
 			GoeUserStatusManager.Instance.SetDeleateInfoID( NewsID );
 			TapViewBackButton();
 			TapTabButton(SortType);

@@ -423,7 +423,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 	// ヘルプボタンの設定
 	public void UpdateHelpButton(){
 		// 装備シーン
-		if(EquipScene.SceneType == GoeItemEquipUpgrade.SCENE_TYPE.EQUIP){
+		if(EquipScene.SceneType == GoeItemEquipUpgrade.SCENE_TYPE.STATUS){
 			// プレイヤー
 			if(StatusType == STATUS_TYPE.PLAYER){
 				// ヘルプのTIPSを読み込む
@@ -1206,7 +1206,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 		}
 
 		// 装備シーンではない場合
-		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.EQUIP){
+		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.STATUS){
 			return;
 		}
 		// Ticker表示されてる間は動かない
@@ -1272,7 +1272,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 			return;
 		}
 		// 装備シーンではない場合
-		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.EQUIP){
+		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.STATUS){
 			return;
 		}
 		// Ticker表示されてる間は動かない
@@ -1326,7 +1326,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 			return;
 		}
 		// 装備シーンではない場合、Tweenは解除する必要がない。
-		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.EQUIP){
+		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.STATUS){
 			return;
 		}
 		// Ticker表示されてる間は動かない
@@ -1356,7 +1356,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 			return;
 		}		
 		// 装備シーンではない場合、Tweenは解除する必要がない。
-		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.EQUIP){
+		if(EquipScene.SceneType != GoeItemEquipUpgrade.SCENE_TYPE.STATUS){
 			return;
 		}
 		// Ticker表示されてる間は動かない

@@ -303,7 +303,7 @@ public class GoeKnightPlayerBattleController : GoeEvolvedPlayerBattleController
 			return;
 		}
 
-		if(bm.battleMode != NorvaLix.ModeBattle.Normal)
+		if(bm.battleMode != NorvaLixManager.BattleMode.Game)
 		{
 			return;
 		}

@@ -468,7 +468,7 @@ public class GoeKurokoBattleController : GoeMagicaPlayerBattleController
 		// by default, and the next step waits exactly that long.
 		float ttime = GoTeleport(telepos, TeleportWaitTime, false, true, attackRotationAngle, true, true, false, dir);
 
-		if (attackCameraFocus && NorvaLixManager.Instance.battleMode == NorvaLixManager.ModeType.NORMAL_BATTLE) {
+		if (attackCameraFocus && NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game) {
 			NorvaLixManager.Instance.GetCameraScr ().SetAutoCameraToPosition (telepos, attackCameraTime);
 		}
 
@@ -538,7 +538,7 @@ public class GoeKurokoBattleController : GoeMagicaPlayerBattleController
 
 		float ttime = GoTeleport(hitpos, TeleportWaitTime, true, false, 0.0f, false, true, false, 0);
 
-		if (attackCameraFocus && NorvaLixManager.Instance.battleMode == NorvaLixManager.ModeType.NORMAL_BATTLE) {
+		if (attackCameraFocus && NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game) {
 			NorvaLixManager.Instance.GetCameraScr ().SetAutoCameraToPosition (hitpos, attackCameraTime);
 		}
 

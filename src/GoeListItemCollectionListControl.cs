@@ -141,7 +141,7 @@ public class GoeListItemCollectionListControl : BriterenListItemCollectionParama
 	{
 		// Each check blocks input while another scene, tween, flick, move, preview or delayed move
 		// is active.
-		if (ListScene.ListScene != GoeListScene.LIST_SCENE.LS_NOMAL) {
+		if (ListScene.ListScene != GoeListScene.LISTSCENE.ITEM) {
 			return false;
 		}
 		if (ListScene.StopItemListMove == true) {

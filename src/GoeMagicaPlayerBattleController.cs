@@ -1083,7 +1083,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 			return;
 		}
 		
-		if (pm.battleMode != NorvaLixManager.BattleMode.Normal) {
+		if (pm.battleMode != NorvaLixManager.BattleMode.Game) {
 			return;
 		}
 		
@@ -1106,7 +1106,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 			return;
 		}
 		
-		if (pm.battleMode != NorvaLixManager.BattleMode.Normal) {
+		if (pm.battleMode != NorvaLixManager.BattleMode.Game) {
 			return;
 		}
 		
@@ -1620,7 +1620,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 	
 	// 魔女ステージのお知らせ内容
 	protected bool CheckMajoStageSpecialBuffTelop() {
-		if( NorvaLixManager.Instance.battleMode != NorvaLixManager.BattleMode.Normal ) {
+		if( NorvaLixManager.Instance.battleMode != NorvaLixManager.BattleMode.Game ) {
 			return false;
 		}
 		if( NorvaLixManager.Instance.nowAreaNo == 183 || NorvaLixManager.Instance.nowAreaNo == 856 ) {
@@ -1682,7 +1682,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 		
 		// 装備ID
 		int nowWeaponId = 0;
-		if( NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Normal ) {
+		if( NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game ) {
 			nowWeaponId = GetEquipWeaponItemId();
 		}
 		else {
@@ -1741,7 +1741,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 			return;
 		}
 		
-		if (pm.battleMode != NorvaLixManager.BattleMode.Normal && enablePreView == false) {
+		if (pm.battleMode != NorvaLixManager.BattleMode.Game && enablePreView == false) {
 			return;
 		}
 		

@@ -166,7 +166,7 @@ public class GoeMisakaMikotoPlayerBattleController : BriterenPlayerBattleControl
 
 		int equipItemId = -1;
 		// Outside normal battle, the preview equipment ID is used in place of the equipped weapon.
-		if( NorvaLixManager.Instance.battleMode == NorvaLixManager.ModeType.NORMAL_BATTLE )
+		if( NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game )
 		{
 			equipItemId = GetEquipWeaponItemId();
 		}

@@ -1396,7 +1396,7 @@ public class GoePartyScene : BriterenSceneBase
 
 			CharaIcon[0].SetLevel(ClassInfo.charaLevel);
 			CharaIcon[0].SetIconJob(JobID, false);
-	    	CharaIcon[0].SetIconFrame(BriterenCharaIcon.GOE_CHARAICON_FRAME.NORMAL);
+	    	CharaIcon[0].SetIconFrame(PlayerType.MINE);
 	    	if(GoeGenericFunction.Instance.CheckOpenRank6()){
 		    	CharaIcon[0].SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(JobID));
 	    	} else {
@@ -1405,7 +1405,7 @@ public class GoePartyScene : BriterenSceneBase
 		} else {
 	    	CharaIcon[0].iconLabel.text = "-";
 	    	CharaIcon[0].SetIconJob(0, true);
-	    	CharaIcon[0].SetIconFrame(BriterenCharaIcon.GOE_CHARAICON_FRAME.NORMAL);
+	    	CharaIcon[0].SetIconFrame(PlayerType.MINE);
 	    	CharaIcon[0].SetAttribute(-1);
 
 		}

@@ -511,7 +511,7 @@ public class GoePartyVerification : MonoBehaviour
 				// タイマーバフ
 				Cnt = 0.0f;
 				UpdatePanel = true;
-				if (stageIconScript.BuffType == GoeStageIcon.BUFF_TYPE.TimeCount) {
+				if (stageIconScript.BuffType == GoeStageIcon.BUFF_TYPE.COIN) {
 					// 制限時間の取得
 					if (GoeDataTableManager.Instance.ContainsId("mst_buff_time", GoeDynamicStatusManager.Instance.SelectStageID)) {
 						string BuffString = GoeDataTableManager.Instance.GetText(2002076);
@@ -587,7 +587,7 @@ public class GoePartyVerification : MonoBehaviour
 			NonAccseIcon2.enabled = true;
 			CharaIcon[0].iconLabel.text = "-";
 			CharaIcon[0].SetIconJob(0, true);
-			CharaIcon[0].SetIconFrame(NorvaLixRouletteIcon.CharaIconFrame.PLAYER_FRAME);
+			CharaIcon[0].SetIconFrame(PlayerType.MINE);
 			CharaIcon[0].SetAttribute(-1);
 			PlayerSkillIcon.spriteName = "skill_000000";
 			PlayerSkillLevel.text = string.Empty;
@@ -749,7 +749,7 @@ public class GoePartyVerification : MonoBehaviour
 
 			CharaIcon[0].SetLevel(cInfo.charaLevel);
 			CharaIcon[0].SetIconJob(selfJob, false);
-			CharaIcon[0].SetIconFrame(NorvaLixRouletteIcon.CharaIconFrame.PLAYER_FRAME);
+			CharaIcon[0].SetIconFrame(PlayerType.MINE);
 			if (GoeGenericFunction.Instance.CheckOpenRank6()) {
 				CharaIcon[0].SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(selfJob));
 			} else {
@@ -855,7 +855,7 @@ public class GoePartyVerification : MonoBehaviour
 			usePremiumFrame = true;
 		}
 		CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetIconJob(jobID, usePremiumFrame);
-		CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetIconFrame(NorvaLixRouletteIcon.CharaIconFrame.FRIEND_FRAME);
+		CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetIconFrame(PlayerType.ALLY);
 		if (GoeGenericFunction.Instance.CheckOpenRank6()) {
 			CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(jobID));
 		} else {

@@ -15,7 +15,7 @@ public class GoePerformerPlayerBattleController2 : BriterenPlayerBattleControlle
 		if( battleManager == null ){ return; }
 
 		// バトルモードが戦闘でなければ、処理を行わずに戻る.
-		if( battleManager.battleMode != NorvaLix.BattleMode.BattleMode_Battle ){ return; }
+		if( battleManager.battleMode != NorvaLixManager.BattleMode.Game ){ return; }
 
 		// カメラに自身をロックオンさせる.
 		battleManager.GetCameraScr().SetAutoCameraToObjectLock( myGameObject, 100 );

@@ -455,7 +455,7 @@ public class GoeProfileInviteList : MonoBehaviour
 		if( Profile == null )
 			return;
 
-		if( Profile.GetOldType() != (int)BriterenProfileScene.Type.FACEBOOK_FRIEND_DIALOG )
+		if( Profile.GetOldType() != (int)BriterenProfileScene.POPUPTYPE.INVITE )
 			return;
 
         GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1.0f, 1.0f);
@@ -476,6 +476,6 @@ public class GoeProfileInviteList : MonoBehaviour
 
 		ListPanel.enabled = false;
 
-		Profile.TapPopUpButton( (int)BriterenProfileScene.Type.PRINCESS_STATUS );
+		Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.MY_STATUS );
 	}
 }

@@ -231,7 +231,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 		if( PHornor != null )
 		{
 			if( Profile != null ) {
-				Profile.oldType = (int)BriterenProfileScene.Type.HORNOR_DIALOG;
+				Profile.oldType = (int)BriterenProfileScene.POPUPTYPE.HORNOR;
 				PHornor.Profile = Profile;
 			}
 
@@ -262,7 +262,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 		if( pPNC != null )
 		{
 			if( Profile != null ) {
-				Profile.oldType = (int)BriterenProfileScene.Type.NAME_CHANGE_DIALOG;
+				Profile.oldType = (int)BriterenProfileScene.POPUPTYPE.NAMECHANGE;
 				pPNC.Profile = Profile;
 			}
 			
@@ -279,11 +279,11 @@ public class GoeProfileMyStatus : MonoBehaviour
 		// instead of the friend list.
 		if( GoeUserStatusManager.Instance.GetMyFaceBookName().Length == 0 )
 		{
-			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_CONNECT_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.SNS_CONNECT );
 		}
 		else
 		{
-			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_FRIEND_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.INVITE );
 		}
 	}
 
@@ -292,11 +292,11 @@ public class GoeProfileMyStatus : MonoBehaviour
 		Profile.isTwitter = true;
 		if( GoeUserStatusManager.Instance.GetMyTwitterScreenName().Length == 0 )
 		{
-			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_CONNECT_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.SNS_CONNECT );
 		}
 		else
 		{
-			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.FACEBOOK_FRIEND_DIALOG );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.INVITE );
 		}
 	}
 

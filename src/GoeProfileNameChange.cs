@@ -226,7 +226,7 @@ public class GoeProfileNameChange : MonoBehaviour
 		EndFlag = true;
 
 		if( Profile != null ) {
-			Profile.oldType = (int)BriterenProfileScene.Type.PRINCESS_STATUS;
+			Profile.oldType = (int)BriterenProfileScene.POPUPTYPE.MY_STATUS;
 		}
 
 		if( endCallObject != null ) {

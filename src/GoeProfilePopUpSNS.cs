@@ -92,7 +92,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 			return;
 
 		// Cancel is only handled while the connect dialog is the active profile dialog.
-		if( Profile.GetOldType() != (int)BriterenProfileScene.Type.FACEBOOK_CONNECT_DIALOG )
+		if( Profile.GetOldType() != (int)BriterenProfileScene.POPUPTYPE.SNS_CONNECT )
 			return;
 
 		GoePopUpManager.Instance.DrawWaitCircle( false );
@@ -102,7 +102,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 		OKButton.enabled = false;
 		ChancelButton.enabled = false;
 
-		Profile.TapPopUpButton( (int)BriterenProfileScene.Type.PRINCESS_STATUS );
+		Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.MY_STATUS );
 
 		IsSendNetwork = false;
 	}
@@ -152,7 +152,7 @@ public class GoeProfilePopUpSNS : MonoBehaviour
 		}
 		else
 		{
-			Profile.TapPopUpButton( (int)BriterenProfileScene.Type.PRINCESS_STATUS );
+			Profile.TapPopUpButton( (int)BriterenProfileScene.POPUPTYPE.MY_STATUS );
 		}
 
 		// Buttons are disabled after either result so the popup cannot be sent twice.

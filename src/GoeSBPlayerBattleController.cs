@@ -120,7 +120,7 @@ public class GoeSBPlayerBattleController : BriterenPlayerBattleController2
 
         // Local battles read the unit's own equipped weapon; other modes use the preview equipment
         // id.
-        if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleModeType.LOCAL)
+        if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game)
         {
             curWeaponId = GetEquipWeaponItemId();
         }

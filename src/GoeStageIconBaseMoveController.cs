@@ -857,7 +857,7 @@ public class GoeStageIconBaseMoveController : MonoBehaviour {
 		WorldPos.x += pos.x * 1.5f;
 		StageIconBase.transform.localPosition = WorldPos;	
 		
-		if ( StageSelect.LevelState == GoeStageSelectVariable.MENU_STATE.OPEN_STAY ) {
+		if ( StageSelect.LevelState == GoeStageSelectVariable.MENU_STATE.OPEN ) {
 			StageSelect.CloseLevelBaseForDrag();
 		}
 	}

@@ -261,7 +261,7 @@ public class GoeStageIconBaseMoveManager : MonoBehaviour {
 			return false;
 		}
 		// PopUpPhases選択以外
-		if (sManager.PopUpPhase != GoeStageSelectManager.POPUP_PHASES.NORMAL)
+		if (sManager.PopUpPhase != NorvaLix.STAGE_PHASE.NONE)
 		{
 			return false;
 		}

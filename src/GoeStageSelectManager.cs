@@ -7,6 +7,12 @@ using System.Collections.Generic;
 [ExecuteInEditMode]
 public class GoeStageSelectManager : BriterenSceneBase
 {
+	/// <summary>
+	/// GUIType values: 0 is the horizontal layout, PORTRAIT the vertical one.
+	/// </summary>
+	public enum SelectScreen {
+		PORTRAIT = 1,
+	}
 	public Camera UICamera = null;
 	public Camera HelpCamera = null;
 	public Camera ViewCamera = null;

@@ -176,7 +176,7 @@ public class GoeStageSelectMenuController : MonoBehaviour
 
 		// The pending-task check applies only when the menu is closed. Closing an open menu is
 		// always allowed.
-		if( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.NONE )
+		if( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.CLOSE )
 		{
 			if( sManager.GetTask().Count > 0 ) {
 				return;
@@ -188,7 +188,7 @@ public class GoeStageSelectMenuController : MonoBehaviour
 			return;
 		}
 
-		if ( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.NONE ) 
+		if ( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.CLOSE ) 
 		{
 			// The ranking request is sent only while the menu is closed, a limited ranking ID is
 			// set, and at least RequestLimitRankingOverInterval seconds have passed since the last
@@ -986,7 +986,7 @@ public class GoeStageSelectMenuController : MonoBehaviour
 		//シーン遷移中は無効
 		if( sManager.IsResume == true ) return;
 
-		if( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.NONE )
+		if( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.CLOSE )
 		{
 			if( sManager.GetTask().Count > 0 ) {
 				return;
@@ -1016,7 +1016,7 @@ public class GoeStageSelectMenuController : MonoBehaviour
 		//シーン遷移中は無効
 		if( sManager.IsResume == true ) return;
 
-		if( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.NONE )
+		if( sManager.MenuPanelController.GetMenuState() == GoeMenuPanelController.MENU_STATE.CLOSE )
 		{
 			if( sManager.GetTask().Count > 0 ) {
 				return;

@@ -396,9 +396,9 @@ public class GoeStatusScene : MonoBehaviour {
 			return;
 		}
 
-		// Drag rotation only works while the equip scene is in its NONE mode, so drags inside
+		// Drag rotation only works while the equip scene is in its STATUS mode, so drags inside
 		// equip sub-screens don't turn the model.
-		if( (null != EquipScene) && (EquipScene.SceneType != GoeEquipScene.MODE_STATE.NONE) ){
+		if( (null != EquipScene) && (EquipScene.SceneType != GoeEquipScene.SCENE_TYPE.STATUS) ){
 			return;
 		}
 

@@ -220,7 +220,7 @@ public class GoeTakeoverLogin : MonoBehaviour
 	
 	void DataTakeoverCallBack(NorvaLix.CallBackType Type)
 	{
-		if (Type == NorvaLix.CallBackType.CALLBACK_YES) 
+		if (Type == NorvaLix.CallBackType.YES) 
 		{
 			// On yes, every login collider is disabled and NetworkFlag is set until
 			// NetworkTakeoverRun reports back.

@@ -261,7 +261,7 @@ public class NorvaLixCharacter : MonoBehaviour
 		if (baseAva)
 		{
 			BriterenTransformAvatar baseTransformAvatar = baseAva as BriterenTransformAvatar;
-			if (baseTransformAvatar && baseTransformAvatar.transformAvatarType == NorvaLix.TransformAvatarType.TimingChange)
+			if (baseTransformAvatar && baseTransformAvatar.transformAvatarType == NorvaLix.TransformAvatarType.Owner)
 			{
 				int transJob = baseTransformAvatar.transformAvatarJob;
 				if (transJob > 0)
@@ -419,7 +419,7 @@ public class NorvaLixCharacter : MonoBehaviour
 				if (ava)
 				{
 					BriterenTransformAvatar baseTransformAvatar = ava as BriterenTransformAvatar;
-					if (baseTransformAvatar && baseTransformAvatar.transformAvatarType == NorvaLix.TransformAvatarType.TimingChange)
+					if (baseTransformAvatar && baseTransformAvatar.transformAvatarType == NorvaLix.TransformAvatarType.Owner)
 					{
 						int transJob = baseTransformAvatar.transformAvatarJob;
 						if (transJob > 0)

@@ -79,6 +79,12 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			Random		= 2
 		}
 		public NormalSkillMode normalSkillMode;
+		/// <summary>
+		/// Mode IDs of the NorvaLixCommon attack system; None (0) is the idle mode.
+		/// </summary>
+		public enum CommonAttackMode {
+			None		= 0
+		}
 		protected int normalSkillIndex = -1;
 		protected float secondSkillTime = 0;
 
@@ -4371,7 +4377,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 			
 			// Outside normal battles the camera only moves when preview is allowed.
-			if (battleManager.battleMode != NorvaLixManager.BattleMode.Normal) {
+			if (battleManager.battleMode != NorvaLixManager.BattleMode.Game) {
 				if (!enablePreView) {
 					return;
 				}

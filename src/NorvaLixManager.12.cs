@@ -781,8 +781,8 @@ public partial class NorvaLixManager : MonoBehaviour {
 							int levelDif = bc.level - nowLv;
 							battleHpManagerGUI.AddCharacterHp(obj.GetInstanceID(), bc.GetCharacterName(), hpType, false, bc.GetRare(), levelDif, bc.GetDefAttribute());
 						}
-						if (battleShotLineManagerGUI && battleMode == NorvaLix.BattleMode.Story) {
-							// Weak points are added to the shot line only in Story mode.
+						if (battleShotLineManagerGUI && battleMode == NorvaLixManager.BattleMode.Game) {
+							// Weak points are added to the shot line only in Game mode.
 							GoeAvatarBody aab = avatar.GetAvatarBody();
 							if (aab && aab.myWeakPoints != null) {
 								foreach (BriterenAvatarWeakPoint p in aab.myWeakPoints) {

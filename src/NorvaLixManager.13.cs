@@ -229,9 +229,9 @@ public partial class NorvaLixManager : MonoBehaviour
 		GoePopUpManager.Instance.RemoveDialog();
 		switch(Type) {
 		default:
-		case CallBackType.Ok:
+		case CallBackType.OK:
 			break;
-		case CallBackType.Cancel:
+		case CallBackType.CANCEL:
 			break;
 		}
 		// This flag is set whichever button closed the dialog, so a waiter on it resumes on Ok,

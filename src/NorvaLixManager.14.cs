@@ -223,9 +223,9 @@ public partial class NorvaLixManager : MonoBehaviour
 		   	for(int index=0; index<buffs.Length; index++)
 			{
 				NorvaLix.BuffType buff = buffs[index];
-				// Null entries add no bit; any other buff sets bit (int)buff, e.g. a buff with
+				// None entries add no bit; any other buff sets bit (int)buff, e.g. a buff with
 				// value 3 sets 1 << 3 = 8.
-				if(buff == NorvaLix.BuffType.Null)	continue;
+				if(buff == NorvaLix.BuffType.None)	continue;
 
 				// Buff values must stay below 31 to fit in an int mask.
 				bitFlag = bitFlag | (1 << (int)buff);

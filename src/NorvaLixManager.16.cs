@@ -9,7 +9,8 @@ public partial class NorvaLixManager : MonoBehaviour
         Camera,
         PlayerAttack,
         EnemyAttack,
-        Check
+        Check,
+        None
     }
     public enum BattleMode
     {
@@ -37,6 +38,7 @@ public partial class NorvaLixManager : MonoBehaviour
         ResumeRecovery,
         SelectPayWave,
         ScoreGUI,
+        Error,
     }
     public enum SearchUnitAreaMode
 	{

@@ -106,9 +106,9 @@ public partial class NorvaLixManager : MonoBehaviour
     for (int i = 0; i < playerUnits.Count; ++i) {
       var bc = playerUnits[i] as BriterenPlayerBattleController2;
       if (playerPowerUps[i]) {
-        // When a power-up was bought, every unit gets the Poison type. Otherwise only units whose
-        // sweets check passed get SweetsBonus.
-        bc.StartBodyScalingIn(powerUpFlag ? NorvaLix.PowerUpType.Poison : NorvaLix.PowerUpType.SweetsBonus, true);
+        // When a power-up was bought, every unit gets the ContinueMax type. Otherwise only units whose
+        // sweets check passed get Continue.
+        bc.StartBodyScalingIn(powerUpFlag ? NorvaLix.PowerUpType.ContinueMax : NorvaLix.PowerUpType.Continue, true);
         Vector3 v = bc.myTransform.localScale;
         // The unit is raised by how far its scale exceeds 1 times its collider height. For
         // example, a localScale.x of 1.5 with colliderHeight 2 moves it up by 1.0. Mathf.Max keeps

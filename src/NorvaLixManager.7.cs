@@ -82,7 +82,7 @@ public partial class NorvaLixManager : MonoBehaviour
                 if (checkWinOfTreasureShip())
                 {
                     // 終了時にプリンセススキルが発動待ち待機中なら発動待ちをキャンセルする
-                    if (princessUnit != null && princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessOrderType.InvalidOrder)
+                    if (princessUnit != null && princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None)
                     {
                         // Only a princess order still waiting for its shot is cancelled. Any other
                         // active order hits the break below, so the state stays Battle and this
@@ -128,7 +128,7 @@ public partial class NorvaLixManager : MonoBehaviour
                     }
 
                     // 終了時にプリンセススキルが発動待ち待機中なら発動待ちをキャンセルする
-                    if (princessUnit != null && princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessOrderType.InvalidOrder)
+                    if (princessUnit != null && princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None)
                     {
                         if (princessUnit.PrincessOrderState == GoePrincessBattleController2.PrincessOrderStates.WaitForShot)
                         {

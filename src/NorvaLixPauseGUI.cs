@@ -57,8 +57,8 @@ public class NorvaLixPauseGUI : NorvaLixGUIBase
         // The back button does nothing while a popup, either how-to-play screen or a fade is
         // showing, or before the battle has started.
         if( GoePopUpManager.Instance.CheckDrawPopUp() ) return;
-        if( OtherHowToPlay_H != null ) if( OtherHowToPlay_H.InfoType != GoeOtherHowToPlay.TYPE.NONE ) return;
-        if( OtherHowToPlay_V != null ) if( OtherHowToPlay_V.InfoType != GoeOtherHowToPlay.TYPE.NONE ) return;
+        if( OtherHowToPlay_H != null ) if( OtherHowToPlay_H.InfoType != GoeOtherHowToPlayPopUp.INFO_TYPE.NONE ) return;
+        if( OtherHowToPlay_V != null ) if( OtherHowToPlay_V.InfoType != GoeOtherHowToPlayPopUp.INFO_TYPE.NONE ) return;
         if( GoeFadeSingleton.Instance != null && GoeFadeSingleton.Instance.isFade ) return;
 
         // バトル中以外は無効

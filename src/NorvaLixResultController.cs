@@ -379,7 +379,7 @@ public class NorvaLixResultController : NorvaLixResultBase
 	private void dialogMessage (NorvaLix.CallBackType Type)
 	{
 		GoePopUpManager.Instance.RemoveDialog();
-		if (Type == NorvaLix.CallBackType.CALLBACK_OK)
+		if (Type == NorvaLix.CallBackType.OK)
 		{
 			if (tweener)
 			{

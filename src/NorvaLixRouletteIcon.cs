@@ -13,6 +13,13 @@ public class NorvaLixRouletteIcon : MonoBehaviour
     /// </summary>
     private const int iconTextureYokoCount = 8;
 
+    /// <summary>
+    /// Slots of a party's icon row: 0 is the player, 1..4 the deck's NPCs, 5 the friend.
+    /// </summary>
+    public enum ICON_INDEX {
+        FRIEND = 5,
+    }
+
 	//プレハブ
 	public Renderer iconRenderer;
 	public GameObject iconFramePrefab;

@@ -598,7 +598,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		UpdateArrowPosition();
 
 		// The wave display is skipped only for an extra wave that has no side drawing.
-		if( exWave == false || nowWaveScr.sideDrawType != BriterenWaveStage.SideDrawType.Non )
+		if( exWave == false || nowWaveScr.sideDrawType != BriterenWaveStage.SideDrawType.AllOff )
 		{
 			// ウェーブ表示.
 			nowWaveScr.ActiveWave( nowWaveIndex, GetBattleRankType() );

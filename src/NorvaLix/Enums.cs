@@ -860,6 +860,7 @@ namespace NorvaLix {
 
   // ユニット特性
   public enum UnitFeature {
+    None                  = 0,
     /// <summary>
     /// Every member is a distinct power of two, so values combine with | and test with &amp;. For
     /// example, Female | Enemy = 512 + 131072 = 131584. There is no [Flags] attribute, so ToString

@@ -174,7 +174,8 @@ namespace NorvaLix
 		YES,
 		NO,
 		OK,
-		CANCEL
+		CANCEL,
+		EXTRA
 	}
 
 	public enum AttributeType
@@ -301,7 +302,8 @@ namespace NorvaLix
 		MoveLeftRight,
 		SmoothLeftRight,
 		Front,
-		Left
+		Left,
+		None
 	}
 
 	public enum CharaMode
