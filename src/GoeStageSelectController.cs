@@ -865,7 +865,7 @@ public class GoeStageSelectController : MonoBehaviour
         // 通信が正常終了したら、新規クエストの保存データを削除
         if (eCode == GalreBex.ErrorCode.s_OK)
         {
-            // Only an s_OK result clears the saved new-quest data and releases WaitResume.
+            // Only a successful result clears the saved new-quest data and releases WaitResume.
             GoeQuestAchievementManagerParamater.Instance.ClearNewQuestSaveDataAll();
             sManager.WaitResume = false;
         }
