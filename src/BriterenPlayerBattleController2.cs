@@ -1710,7 +1710,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 			Transform t = obj.transform;
 			Vector3 pos = t.position;
 			pos.x = 0f;	// X座標を初期化
-			t.localScale = Vector3.one * uiLen * this.slowdownVelocityRitu;
+			t.localScale = Vector3.one * uiLen * slowdownVelocityRitu;
 			Vector3 av = NorvaLixManager.Instance.battleShotLineManagerGUI.GetNavigateDirection(pos, uiVec, 11f);
 			
 			Quaternion q = Quaternion.FromToRotation(Vector3.forward, av.normalized);
@@ -1830,7 +1830,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		if (tutorialShootFlag == true) {
 			// In the tutorial the player has to drag at least the scripted length. The scripted
 			// vector and length then replace the player's drag.
-			if (shootLen < tutorialShootLen * this.slowdownVelocityRitu) {
+			if (shootLen < tutorialShootLen * slowdownVelocityRitu) {
 				this.SetNowMode(NorvaLix.CharaMode.Set);
 				
 				NorvaLixManager.Instance.SetCameraControl(true);

@@ -471,11 +471,11 @@ public class GoeQuestAchievementManager : GoeQuestAchievementManagerParamater
             {
                 TotalWeaponGetNum++;
             }
-            else if (category == (int)Def.ITEME_CATEGORY_ID.ACCSE)
+            else if (category == (int)NorvaLix.ItemCategory.ACCSE)
             {
                 TotalAccseGetNum++;
             }
-            else if (category == (int)Def.ITEME_CATEGORY_ID.DRESS)
+            else if (category == (int)NorvaLix.ItemCategory.PRINCESS)
             {
                 TotalDressGetNum++;
             }
@@ -487,7 +487,7 @@ public class GoeQuestAchievementManager : GoeQuestAchievementManagerParamater
             {
                 TotalRecipeGetNum++;
             }
-            else if (category == (int)Def.ITEME_CATEGORY_ID.EVOLUTION_SUPPORT)
+            else if (category == (int)NorvaLix.ItemCategory.EVOLUTION_SUPPORTER)
             {
                 TotalEvolutionSupporter++;
             }
