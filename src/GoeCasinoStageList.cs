@@ -84,7 +84,7 @@ public class GoeCasinoStageList : MonoBehaviour
 			int		EventType			= (int)CasinoStage["event_type"];
 			
 			//カジノじゃなかったら抜ける
-			if (EventType != (int)EventManager.EventType.Casino) { continue; }
+			if (EventType != (int)NorvaLix.EventStageType.Casino) { continue; }
 
 			//引いたスロット演出であるイベントはリストに表示しない
 			if (CasinoStageID == (int)GameType) 

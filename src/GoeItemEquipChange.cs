@@ -1289,7 +1289,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			{
 				GoeUserStatusManager.Instance.SetPlayerTransmigrationEffectList(this.SelectCategory);
 				EquipScene.DrawTransEffect = true;
-				if (EquipScene.Status.StatusType != EquipStatus.STATUS_TYPE.WEAPON)
+				if (EquipScene.Status.StatusType != GoeItemEquipStatus.STATUS_TYPE.PLAYER)
 				{
 					EquipScene.Status.TapPlayerButton();
 				}

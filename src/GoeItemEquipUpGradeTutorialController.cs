@@ -82,7 +82,7 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     {
         // The flag is set locally before saving, so the help is not shown again even if the save
         // fails.
-        GoeUserStatusManager.Instance.SetTutorialsList((int)GoeGlobal.USERTUTORIAL.SUPPORTER);
+        GoeUserStatusManager.Instance.SetTutorialsList((int)NorvaLix.TutorialsType2.Supporter);
         CallBack.NetWorkCallBack FinSaveTutorial = new CallBack.NetWorkCallBack(FinSaveUserTutorial2);
         GalreBexVariable.Instance.SaveUserTutorial(FinSaveTutorial);
     }
@@ -99,7 +99,7 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
 
     private void ClosePetUpGradeTutorial()
     {
-        GoeUserStatusManager.Instance.SetTutorialsList((int)GoeGlobal.USERTUTORIAL.SUPPORTER_UPGRADE);
+        GoeUserStatusManager.Instance.SetTutorialsList((int)NorvaLix.TutorialsType2.SupporterUpGrade);
         CallBack.NetWorkCallBack FinSaveTutorial = new CallBack.NetWorkCallBack(FinSaveUserTutorial2);
         GalreBexVariable.Instance.SaveUserTutorial(FinSaveTutorial);
     }

@@ -137,7 +137,7 @@ public class GoeStageSelectModel : MonoBehaviour
 
         // Waiting is needed only when either princess accessory is installation equipment. An
         // accessory id of 0 or below is treated as empty and leaves its category at 0.
-        if ( category1 == ( int )GoeDataDefine.ITEM_CATEGORY.INSTALLATION_EQUIP || category2 == ( int )GoeDataDefine.ITEM_CATEGORY.INSTALLATION_EQUIP )
+        if ( category1 == ( int )NorvaLix.ItemCategory.PRINCESS_ACCSE_INST || category2 == ( int )NorvaLix.ItemCategory.PRINCESS_ACCSE_INST )
         {
             while ( !sManager.Princess.CheckCompleteEquip() )
             {

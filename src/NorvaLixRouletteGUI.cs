@@ -403,7 +403,7 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 	public void OpenMemberCharacteristicGraph (int id)
 	{
 		// 鯉姫の指示中は何もしない
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != KoiPrincessUnit.PrincessOrder.NONE)
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None)
 		{
 			return;
 		}
