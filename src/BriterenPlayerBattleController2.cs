@@ -1630,7 +1630,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		//----------------------------------------
 		
 		// 姫の指示がだせるならUIに表示する
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != BriterenEnumDefine.PRINCESS_ORDER.NONE) {
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			NorvaLixManager.Instance.battleRouletteGUI.OpenAttributeGraph();
 		}
 		
@@ -1738,7 +1738,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		}
 
 		// 姫の指示UIを閉じる
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != BriterenEnumDefine.PRINCESS_ORDER.NONE) {
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			NorvaLixManager.Instance.battleRouletteGUI.CloseAttributeGreaph();
 		}
 		
@@ -1798,7 +1798,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		NorvaLixManager.Instance.GetCameraScr().SetNowCameraSize(this.pullStartCameraSize);
 		NorvaLixManager.Instance.SetCameraControl(true);
 		
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != BriterenEnumDefine.PRINCESS_ORDER.NONE) {
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			
 			if (NorvaLixManager.Instance != null && NorvaLixManager.Instance.battlePauseGUI != null) {
 				NorvaLixManager.Instance.UpdatepauseMenuFlag(true);

@@ -174,7 +174,7 @@ public class BriterenProfileScene : BriterenSceneBase
         MyStatus_H.InitFlag = false;
         MyStatus_V.InitFlag = false;
         //データセット
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             MyStatus_H.SetMyData();
         }
@@ -187,7 +187,7 @@ public class BriterenProfileScene : BriterenSceneBase
 
     public void SetMyStatusEnable()
     {
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             MyGameObject_H.SetActiveRecursively(true);
             MyGameObject_V.SetActiveRecursively(false);
@@ -201,7 +201,7 @@ public class BriterenProfileScene : BriterenSceneBase
 
     public void SetMyResetData()
     {
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             MyStatus_H.ResetData();
         }

@@ -54,7 +54,7 @@ public class BriterenScreenRotationGridStretch : MonoBehaviour {
 			return;
 		}
 		// Any value other than H is treated as portrait.
-		if (sa == GoeSceneManager.SCREEN_ACPECT.H)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			if (cellSizeStretch)
 			{

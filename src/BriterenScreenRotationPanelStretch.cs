@@ -54,7 +54,7 @@ public class BriterenScreenRotationPanelStretch : MonoBehaviour
 		}
 		// Any value other than H gets the portrait clip. The Vector4 is assigned whole as center
 		// x, y and size width, height.
-		if (sa == GoeSceneManager.SCREEN_ACPECT.H)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			if (clipingStretch)
 			{

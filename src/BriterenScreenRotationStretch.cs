@@ -97,7 +97,7 @@ public class BriterenScreenRotationStretch : MonoBehaviour
 				// Scale relative to the design height: 614 in landscape, 1024 in portrait.
 				// manualHeight 768 in landscape gives about 1.25, so only position y is scaled.
 				hscl = GoeSceneManager.Instance.uiRoot.manualHeight;
-				if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.H)
+				if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 				{
 					hscl /= 614.0f;
 				}
@@ -127,7 +127,7 @@ public class BriterenScreenRotationStretch : MonoBehaviour
 	/// <param name="hscl">Hscl.</param>
 	public void ChangeScreenRotationStretch(GoeSceneManager.SCREEN_ACPECT sa, float hscl)
 	{
-		if (sa == GoeSceneManager.SCREEN_ACPECT.H)
+		if (sa == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			if (activeSwitch && activeTarget)
 			{

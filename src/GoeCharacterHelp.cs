@@ -127,7 +127,7 @@ public class GoeCharacterHelp : BriterenSceneBase
             GUIType = 1;
             ReStartSkillPreView();
         }
-        else if( (GUIType == 1) && GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.LANDSCAPE ) {
+        else if( (GUIType == 1) && GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
             GUIType = 0;
             ReStartSkillPreView();
         }

@@ -361,7 +361,7 @@ public class GoeInfoList : BriterenSceneBase {
 	/// orientation's tabs are erased so they cannot be tapped.
 	/// </summary>
 	void ChangePanel() {
-		if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON ) {
+		if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 			ListPanel[0].enabled = true;
 			ListPanel[1].enabled = false;
 			DragArea[0].enabled = true;
@@ -427,7 +427,7 @@ public class GoeInfoList : BriterenSceneBase {
 			// In the horizontal layout, two items share a row. The count is halved and then
 			// rounded up to even. For example, 7 items give 3, which becomes 4, and 5 items give
 			// 2.
-			if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON ) {
+			if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 				
 				if( InfoNum > 1 ) InfoNum = InfoNum / 2;
 				if( InfoNum % 2 == 1 ) InfoNum++;
@@ -461,7 +461,7 @@ public class GoeInfoList : BriterenSceneBase {
 		// it.
 		yield return new WaitForFixedUpdate();
 		
-		if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON ) {
+		if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 			Range.rangePos = new Vector2( 385f, -200f );
 			Range.rangeSize = new Vector2( 850, 440 );
 		} else {

@@ -12,11 +12,11 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     void Awake()
     {
 
-        GUIType = (int)ACPECT_TYPE.HORIZON;
+        GUIType = (int)GoeSceneManager.SCREEN_ACPECT.HORIZONTAL;
         if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
 
-            GUIType = (int)ACPECT_TYPE.VERTICAL;
+            GUIType = (int)GoeSceneManager.SCREEN_ACPECT.VERTICAL;
         }
         MessageMask.SetActive(false);
 
@@ -25,11 +25,11 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     // 縦か横かを変更したときにGUITypeを取得する
     public void ChangeScreenRotation()
     {
-        GUIType = (int)ACPECT_TYPE.HORIZON;
+        GUIType = (int)GoeSceneManager.SCREEN_ACPECT.HORIZONTAL;
         if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
 
-            GUIType = (int)ACPECT_TYPE.VERTICAL;
+            GUIType = (int)GoeSceneManager.SCREEN_ACPECT.VERTICAL;
         }
 
         // On rotation only the arrow is moved again; isChangeRotation stops UpdateTutorials from
@@ -82,7 +82,7 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     {
         // The flag is set locally before saving, so the help is not shown again even if the save
         // fails.
-        GoeUserStatusManager.Instance.SetTutorialsList((int)GoeGlobal.USERTUTORIAL.SUPPORTER);
+        GoeUserStatusManager.Instance.SetTutorialsList((int)NorvaLix.TutorialsType2.Supporter);
         CallBack.NetWorkCallBack FinSaveTutorial = new CallBack.NetWorkCallBack(FinSaveUserTutorial2);
         GalreBexVariable.Instance.SaveUserTutorial(FinSaveTutorial);
     }
@@ -99,7 +99,7 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
 
     private void ClosePetUpGradeTutorial()
     {
-        GoeUserStatusManager.Instance.SetTutorialsList((int)GoeGlobal.USERTUTORIAL.SUPPORTER_UPGRADE);
+        GoeUserStatusManager.Instance.SetTutorialsList((int)NorvaLix.TutorialsType2.SupporterUpGrade);
         CallBack.NetWorkCallBack FinSaveTutorial = new CallBack.NetWorkCallBack(FinSaveUserTutorial2);
         GalreBexVariable.Instance.SaveUserTutorial(FinSaveTutorial);
     }

@@ -12,9 +12,9 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 		StopCoroutine ("CreateFrame");
 
 		// フレームタイプを切り替え
-		GUIType = (int)GoeSceneManager.SCREEN_TYPE.HORIZONTAL;
+		GUIType = (int)GoeSceneManager.SCREEN_ACPECT.HORIZONTAL;
 		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL) {
-			GUIType = (int)GoeSceneManager.SCREEN_TYPE.VERTICAL;
+			GUIType = (int)GoeSceneManager.SCREEN_ACPECT.VERTICAL;
 		}
 
 		//実行中のリスト処理をキャンセル
@@ -90,9 +90,9 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 	public void Init (GoeListScene _listScene)
 	{
 		// 初期化
-		GUIType = (int)GoeSceneManager.SCREEN_TYPE.HORIZONTAL;
+		GUIType = (int)GoeSceneManager.SCREEN_ACPECT.HORIZONTAL;
 		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL) {
-			GUIType = (int)GoeSceneManager.SCREEN_TYPE.VERTICAL;
+			GUIType = (int)GoeSceneManager.SCREEN_ACPECT.VERTICAL;
 		}
 
 		// リストシーン

@@ -457,7 +457,7 @@ public class GoeMixedFrame : MonoBehaviour
         if( this.ZokuseiPlate != null ){
           this.ZokuseiPlate.transform.parent      = this.Range.transform;
           this.ZokuseiPlate.transform.localScale  = Vector3.one;
-          if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON ){
+          if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ){
             this.ZokuseiPlate.transform.localPosition = this.PlatePosH;
           }
           else{
@@ -802,7 +802,7 @@ public class GoeMixedFrame : MonoBehaviour
 
     if( _state == true && this.Panel != null ){
       this.Panel.clipping   = UIDrawCall.Clipping.AlphaClip;
-      if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON ){
+      if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ){
         this.Panel.clipRange    = this.PanelClipeRangeH;
       }
       else{

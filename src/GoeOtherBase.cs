@@ -147,7 +147,7 @@ public class GoeOtherBase : MonoBehaviour {
 		}
 
 		// Every aspect value other than SA_H counts as portrait.
-		if(screenAcpect == GoeSceneManager.SCREEN_ACPECT.SA_H) {
+		if(screenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			ActiveLayout(otherObjectH, true);
 			ActiveLayout(otherObjectV, false);
 		} else {

@@ -294,12 +294,12 @@ public class GoePartyVerification : MonoBehaviour
 			EnabledPartyVerification();
 		}
 
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			StageLabel.pivot = UIWidget.Pivot.Center;
 		} else {
 			StageLabel.pivot = UIWidget.Pivot.Left;
 		}
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			WaveNumTitle.pivot = UIWidget.Pivot.Right;
 		} else {
 			WaveNumTitle.pivot = UIWidget.Pivot.Left;
@@ -450,14 +450,14 @@ public class GoePartyVerification : MonoBehaviour
 			StageLabel.text = GoeDataTableManager.Instance.GetText(tDataStage.GetIntFromId(GoeDynamicStatusManager.Instance.SelectStageID, "stage_name_id"));
 		}
 		
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			StageLabel.pivot = UIWidget.Pivot.Center;
 		} else {
 			StageLabel.pivot = UIWidget.Pivot.Left;
 		}
 		
 		WaveNumLabel.text = tDataStage.GetIntFromId(GoeDynamicStatusManager.Instance.SelectStageID, "max_wave").ToString();
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			WaveNumTitle.pivot = UIWidget.Pivot.Right;
 		} else {
 			WaveNumTitle.pivot = UIWidget.Pivot.Left;
@@ -1289,7 +1289,7 @@ public class GoePartyVerification : MonoBehaviour
 	/// </summary>
 	private void SetPopUpTween()
 	{
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			PopUpTween.from = new Vector3(290.0f, 125.0f, -900.0f);
 			PopUpTween.to = new Vector3(290.0f, 140.0f, -900.0f);
 		} else {

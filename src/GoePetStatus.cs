@@ -182,7 +182,7 @@ public class GoePetStatus : MonoBehaviour {
 				float nowHP = 0.0f;
 				NorvaLixHpAnimation.AnimeType animType = NorvaLixHpAnimation.AnimeType.None;
 				//HPバー初期化inScene
-				if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HALF )
+				if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
 				{
 					EXPBar.SetHpWidth(300f ,false);
 				}
@@ -317,7 +317,7 @@ public class GoePetStatus : MonoBehaviour {
 			float nowHP = 0.0f;
 			NorvaLixHpAnimation.AnimeType animType = NorvaLixHpAnimation.AnimeType.None;
 			//HPバー初期化inScene
-			if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HALF )
+			if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
 			{
 				EXPBar.SetHpWidth(300f ,false);
 			}

@@ -908,7 +908,7 @@ public class GoeRankListController : MonoBehaviour
     public void FinOpenLevelBase()
     {
         // After the effect, dragging is turned back on only for the 4:3 screen type.
-        if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.ScreenType.TYPE_4x3  ) {
+        if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL  ) {
             DraggablePanel.enabled = true;
         }else{
             DraggablePanel.enabled = false;

@@ -64,7 +64,7 @@ public class GoeSearchResultList : MonoBehaviour
 	
 	public void ChangeScreenRotation(GoeSceneManager.SCREEN_ACPECT screenAspect)
 	{
-		if(screenAspect == GoeSceneManager.SCREEN_ACPECT.SCREEN_HORIZONTAL)
+		if(screenAspect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			GUIType = 0;
 		}
@@ -124,7 +124,7 @@ public class GoeSearchResultList : MonoBehaviour
 	
 	public void DrawSearchResultList()
 	{
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.SCREEN_HORIZONTAL)
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
 			GUIType = 0;
 		}

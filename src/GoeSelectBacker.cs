@@ -10,7 +10,7 @@ public class GoeSelectBacker : MonoBehaviour
         this.ScrollBar.alpha = 0f;
         // The camera height differs per aspect so each layout renders in its own region; the
         // offset defaults below use the matching heights.
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_3_2)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             this.ViewCamera.transform.localPosition = new Vector3(0f, 3000f, 0f);
         }
@@ -128,7 +128,7 @@ public class GoeSelectBacker : MonoBehaviour
         // This counts scroll rows. In 3:2 the helpers sit two per row, so 5 helpers give 3 rows,
         // and the computer helper adds one more row, giving 4.
         int cnt = this.FriendList.Count;
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_3_2)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             int num = cnt / 2;
             if (cnt % 2 == 1)
@@ -194,7 +194,7 @@ public class GoeSelectBacker : MonoBehaviour
         this.Range.SetLimitPos();
         // max is the number of rows visible at once: 3 in 3:2 and 5 in the other layout.
         int max = 3;
-        if (GoeSceneManager.Instance.ScreenAcpect != GoeSceneManager.SCREEN_ACPECT.ACPECT_3_2)
+        if (GoeSceneManager.Instance.ScreenAcpect != GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             max = 5;
         }
@@ -372,7 +372,7 @@ public class GoeSelectBacker : MonoBehaviour
         // GUIType must be updated before SetFriend, because every position and range table is
         // indexed by it.
         this.GUIType = 0;
-        if (GoeSceneManager.Instance.ScreenAcpect != GoeSceneManager.SCREEN_ACPECT.ACPECT_3_2)
+        if (GoeSceneManager.Instance.ScreenAcpect != GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             this.GUIType = 1;
         }
@@ -560,7 +560,7 @@ public class GoeSelectBacker : MonoBehaviour
         yield return new WaitForFixedUpdate();
         // The row count is recomputed here in float, and in 3:2 it is halved.
         float total = (float)this.FriendBase.Count;
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_3_2)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             float num = total / 2f;
             if (total % 2f == 1f)
@@ -812,7 +812,7 @@ public class GoeSelectBacker : MonoBehaviour
         this.Viewport.sourceCamera = GoeSceneManager.Instance.UICamera;
         this.DisabledSelectBacker();
         this.GUIType = 0;
-        if (GoeSceneManager.Instance.ScreenAcpect != GoeSceneManager.SCREEN_ACPECT.ACPECT_3_2)
+        if (GoeSceneManager.Instance.ScreenAcpect != GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             this.GUIType = 1;
         }

@@ -414,7 +414,7 @@ public class GoeSlotItem : MonoBehaviour
             return;
         }
 
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.AcpectState.Horizontal)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             if (!string.IsNullOrEmpty(endRotationSkillName_H))
             {

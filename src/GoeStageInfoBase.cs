@@ -97,13 +97,13 @@ public class GoeStageInfoBase : MonoBehaviour {
 
     public void Init(bool _isMVPBossStage) {
 
-        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.ACPECT.HORIZON) {
+        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
             Size=H_Size;
         } else {
             Size=V_Size;
         }
 
-        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.ACPECT.HORIZON) {
+        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
             Move=H_Move;
         } else {
             Move=V_Move;
@@ -126,7 +126,7 @@ public class GoeStageInfoBase : MonoBehaviour {
         Arrow[0].active=false;
         Arrow[1].active=false;
 
-        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.ACPECT.HORIZON) {
+        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
             // Start off screen to the left; the tween slides the list in to the selected page.
             ListBase.transform.localPosition=new Vector3(-1000,0,-600);
         } else {
@@ -434,7 +434,7 @@ public class GoeStageInfoBase : MonoBehaviour {
         Arrow[1].active=false;
 
         tPostiosion.from=ListBase.transform.localPosition;
-        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.ACPECT.HORIZON) {
+        if(GoeSceneManager.Instance.ScreenAcpect==GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
             tPostiosion.to=new Vector3(-1000,0,-600);
         } else {
             tPostiosion.to=new Vector3(-700,0,-600);

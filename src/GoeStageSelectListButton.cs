@@ -341,7 +341,7 @@ public class GoeStageSelectListButton : MonoBehaviour
 				int stage_type = (int)DynamicEventData["event_type"];
 
 
-				if(StageSelectList.GetStageType() == GoeStageSelectList.STAGE_TYPE.CHALLENGE && stage_type != (int)GoeDefinition.WorldMapMenuType.PLAYTIMELIMIT_STAGE)
+				if(StageSelectList.GetStageType() == GoeStageSelectList.STAGE_TYPE.CHALLENGE && stage_type != (int)GoeDynamicStatusManager.BattleType.PlayTimeLimit)
 				{//チャレンジバトルの時、期間限定ステージだけ制限時間表記
 					LimitBG.enabled = false;
 					LimitTime.enabled = false;
@@ -505,14 +505,14 @@ public class GoeStageSelectListButton : MonoBehaviour
 	void SetTimeLimit(int RemainingTime,int type,int maxTime)
 	{
 		//表示中ゲリラだったらフラグtrue
-		if(type == (int)GoeDefinition.WorldMapMenuType.GUERRILA_STAGE)
+		if(type == (int)GoeDynamicStatusManager.BattleType.Guerrilla)
 		{
 			isGuerrilla = true;
 		}else{
 			isGuerrilla = false;
 		}
 
-		if(type == (int)GoeDefinition.WorldMapMenuType.PLAYTIMELIMIT_STAGE)
+		if(type == (int)GoeDynamicStatusManager.BattleType.PlayTimeLimit)
 		{
 			isPlayTimeLimit = true;
 		}else{
@@ -526,7 +526,7 @@ public class GoeStageSelectListButton : MonoBehaviour
 			{
 				int stageType = (int)StageData["event_type"];
 
-				if(stageType == (int)GoeDefinition.WorldMapMenuType.PLAYTIMELIMIT_STAGE)
+				if(stageType == (int)GoeDynamicStatusManager.BattleType.PlayTimeLimit)
 				{
 					SecondTime = 0;
 
@@ -720,7 +720,7 @@ public class GoeStageSelectListButton : MonoBehaviour
 			{
 				int type = (int)eventStageData["event_type"];
 				
-				if(type == (int)GoeDefinition.WorldMapMenuType.GUERRILA_STAGE)
+				if(type == (int)GoeDynamicStatusManager.BattleType.Guerrilla)
 				{
 					int timelimit = (int)eventStageData["time_limit"];
 					
@@ -746,7 +746,7 @@ public class GoeStageSelectListButton : MonoBehaviour
 			{
 				int type = (int)eventStageData["event_type"];
 				
-				if(type == (int)GoeDefinition.WorldMapMenuType.PLAYTIMELIMIT_STAGE)
+				if(type == (int)GoeDynamicStatusManager.BattleType.PlayTimeLimit)
 				{
 					if(NowRemainingTime <= 0)
 					{

@@ -19,7 +19,7 @@ public class GoeStageSelectModel : MonoBehaviour
 
 		if ( GoeGenericFunction.Instance.ScreenAcpect >= 1.5f )
 		{
-            if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_16_9 )
+            if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
             {
                 sManager.StageScale.transform.localScale = new Vector3( sManager.H_Scale,
             	                                                        sManager.H_Scale,
@@ -32,7 +32,7 @@ public class GoeStageSelectModel : MonoBehaviour
             }
 		} else
 		{
-			if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_16_9 )
+			if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
         	{
         		// On screens narrower than 1.5 the map is scaled by the ratio of the NGUI root's
         		// manual height to a base height of 614 for 16:9, so a manual height of 768 gives
@@ -137,7 +137,7 @@ public class GoeStageSelectModel : MonoBehaviour
 
         // Waiting is needed only when either princess accessory is installation equipment. An
         // accessory id of 0 or below is treated as empty and leaves its category at 0.
-        if ( category1 == ( int )GoeDataDefine.ITEM_CATEGORY.INSTALLATION_EQUIP || category2 == ( int )GoeDataDefine.ITEM_CATEGORY.INSTALLATION_EQUIP )
+        if ( category1 == ( int )NorvaLix.ItemCategory.PRINCESS_ACCSE_INST || category2 == ( int )NorvaLix.ItemCategory.PRINCESS_ACCSE_INST )
         {
             while ( !sManager.Princess.CheckCompleteEquip() )
             {

@@ -849,7 +849,7 @@ public class GoeStageSelectUI : MonoBehaviour
             StageSelect.StageIconBaseMoveController.isRotationChange = false;
         }
 
-        if (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BATTLE_TYPE.STHAMINA)
+        if (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.NormalBattle)
         {
             // For this battle type, the stage ID divided by 100 gives the group that must be in
             // OpenSurvivalBattle. Example: stage 1203 needs group 12.

@@ -596,7 +596,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 		// The flag is set only after the preview is fully set up; an early return above leaves it
 		// false so another preview can still be opened.
 		DrawItemPreView											= true;
-		GoeSoundManager2.Instance.PlayAssetSe(GoeSoundData.SE.P_SE01_003.ToString (), 1.0f, 1.0f);
+		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1.0f, 1.0f);
 	}
 
 	/// <summary>

@@ -417,7 +417,7 @@ public class GoeTitleScene : BriterenSceneBase
         BannerIamge[0].active = false;
         BannerIamge[1].active = false;
 
-        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+        if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             StartImage.transform.localPosition = StartImagePos[0];
             MoreButton.transform.localPosition = MoreImagePos[0];
@@ -660,7 +660,7 @@ public class GoeTitleScene : BriterenSceneBase
             if (GoeDynamicStatusManager.Instance.MaintenanceBanner)
             {
                 //メンテナンスバナー表示フラグが立っていたら
-                if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+                if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
                 {
                     mBannerRenderer_H.material.mainTexture = mWidthTex;
                 }
@@ -673,7 +673,7 @@ public class GoeTitleScene : BriterenSceneBase
             else
             {
                 //デフォルトテクスチャを設定する
-                if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+                if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
                 {
                     mBannerRenderer_H.material.mainTexture = WidthTex;
                 }
@@ -697,7 +697,7 @@ public class GoeTitleScene : BriterenSceneBase
 
         try
         {
-            if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+            if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
             {
                 this.nowLoadingWWW = new WWW((string)this.loadingData["img1_url"]);
             }
@@ -758,7 +758,7 @@ public class GoeTitleScene : BriterenSceneBase
             {
                 Texture2D tmp_tex = this.nowLoadingWWW.texture;
 
-                if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+                if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
                 {
                     mBannerRenderer_H.material.mainTexture = tmp_tex;
                 }
@@ -773,7 +773,7 @@ public class GoeTitleScene : BriterenSceneBase
             //取得できなかった場合はデフォルト画像を設定
             GoeLogManager.Instance.LogWarning("LoadBannerImage() error.");
 
-            if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+            if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
             {
                 mBannerRenderer_H.material.mainTexture = WidthTex;
             }

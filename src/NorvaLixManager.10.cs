@@ -169,7 +169,7 @@ public partial class NorvaLixManager : MonoBehaviour {
         }
 
         //ステージクリア情報を獲得するのに必要
-        if ((int)GoeDynamicStatusManager.Instance.SelectBattleType == (int)GoeDynamicStatusManager.SelectedBattleType.StoryMode)
+        if (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.NormalBattle)
         {
             GoeGenericFunction.Instance.CheckStageOpen();
         }

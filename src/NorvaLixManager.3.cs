@@ -915,7 +915,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			yield break;
 		}
 
-		bool		condition1 = (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.Normal);
+		bool		condition1 = (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.NormalBattle);
 		bool		condition2 = (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.EventStage);
 		bool		condition3 = (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.Week);
 		bool		condition4 = (GoeDynamicStatusManager.Instance.SelectBattleType == GoeDynamicStatusManager.BattleType.Collabo);

@@ -349,7 +349,7 @@ public class NorvaLixMenuGUI : NorvaLixGUIBase
 			return false;
 		}
 		// 水平で自分が水平向かったら true
-		if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HIRIZONTAL
+		if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL
 		&& targetScreenRotation == ScreenRotation.H){
 			return true;
 		}

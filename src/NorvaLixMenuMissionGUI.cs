@@ -280,7 +280,7 @@ public class NorvaLixMenuMissionGUI : NorvaLixGUIBase
 		battlePauseMenuRoot.positionV = savepositionV;
 		
 		// Picks the landscape or portrait saved position to match the current screen aspect.
-		if( GoeSceneManager.Instance.ScreenAcpect == GlobalDefine.ScreenAcpect.Ratio16_9 )
+		if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
 			battlePauseMenuRoot.transform.localPosition = battlePauseMenuRoot.positionH;
 		else
 			battlePauseMenuRoot.transform.localPosition = battlePauseMenuRoot.positionV;

@@ -53,7 +53,7 @@ public class NorvaLixScene : BriterenSceneBase
 		NorvaLixManager battleManager = NorvaLixManager.Instance;
 
 		// A win goes to the result scene, otherwise play returns to the map.
-		GoeSceneManager.SCENE nextScene = (battleManager.resultWin ? GoeSceneManager.SCENE.BATTLE_RESULT : GoeSceneManager.SCENE.MAP);
+		GoeSceneManager.SCENE nextScene = (battleManager.resultWin ? GoeSceneManager.SCENE.BATTLE_RESULT : GoeSceneManager.SCENE.STAGE_SELECT);
 		GoeSceneManager.Instance.ChangeScene(nextScene);
 	}
 	

@@ -104,7 +104,7 @@ public class GoeEquipScene : BriterenSceneBase
 		else
 		{
 			this.ListPanel.enabled = true;
-			if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZON)
+			if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 			{
 				this.ObjectPanel[0].enabled = true;
 				this.ObjectPanel[1].enabled = false;
