@@ -7,5 +7,7 @@ namespace UnityEngine
     {
         public static string deviceModel { get { return System.Environment.MachineName; } }
         public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+        /// <summary>The machine's memory in MB.</summary>
+        public static int systemMemorySize { get { return (int)(System.GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
     }
 }
