@@ -312,8 +312,8 @@ public class GoeSceneManager : MonoBehaviour
 	private IEnumerator LoadScene(SCENE scene, bool add)
 	{
 		Object[] before = FindObjectsOfType(typeof(BriterenSceneBase));
-		Application.LoadLevelAdditive(scene.ToString());
-		// The loaded objects are there (and started) a frame later.
+		yield return Application.LoadLevelAdditiveAsync(scene.ToString());
+		// A frame more lets the loaded scripts start.
 		yield return null;
 
 		BriterenSceneBase loaded = null;
