@@ -83,7 +83,7 @@ public class GoeCryptPlayerPrefs : MonoBehaviour
 			}
 			return values;
 		}
-		return SplitInts(PlayerPrefs.GetString(key));
+		return SplitInts(PlayerPrefs.GetString(key, string.Empty));
 	}
 
 	public void SetStringCrypt(string key, string value)
@@ -105,7 +105,7 @@ public class GoeCryptPlayerPrefs : MonoBehaviour
 		{
 			return defaultValue;
 		}
-		string value = Decrypt(PlayerPrefs.GetString(key), cryptKey);
+		string value = Decrypt(PlayerPrefs.GetString(key, string.Empty), cryptKey);
 		return value ?? defaultValue;
 	}
 

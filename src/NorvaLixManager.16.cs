@@ -9,7 +9,8 @@ public partial class NorvaLixManager : MonoBehaviour
         Camera,
         PlayerAttack,
         EnemyAttack,
-        Check
+        Check,
+        None
     }
     public enum BattleMode
     {
@@ -37,6 +38,7 @@ public partial class NorvaLixManager : MonoBehaviour
         ResumeRecovery,
         SelectPayWave,
         ScoreGUI,
+        Error,
     }
     public enum SearchUnitAreaMode
 	{
@@ -141,8 +143,6 @@ public partial class NorvaLixManager : MonoBehaviour
     }
 
 
-    //  元が多重定義でやっかいなので修正したかったが
-    //  救済措置
     public delegate void UpdateSkillPreviewLabelEventHandler(int jobId, int equipItemId, int previewLoopIndex, int skillLv);
 
     /// <summary>
