@@ -47,7 +47,6 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~4;
         static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
         static readonly Dictionary<long, KeyValuePair<Collider, Collider>> s_Pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
-        static readonly bool[,] s_IgnoreLayers = new bool[32, 32];
 
         public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
 
@@ -55,19 +54,6 @@ namespace UnityEngine
         {
             s_Gravity = new Vector3(0f, -9.81f, 0f);
             s_Pairs.Clear();
-            System.Array.Clear(s_IgnoreLayers, 0, s_IgnoreLayers.Length);
-        }
-
-        /// <summary>The layer collision matrix: colliders of two ignored layers get no contact messages.</summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            s_IgnoreLayers[layer1, layer2] = ignore;
-            s_IgnoreLayers[layer2, layer1] = ignore;
-        }
-
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2)
-        {
-            return s_IgnoreLayers[layer1, layer2];
         }
 
         static bool Eligible(Collider c, int layerMask, QueryTriggerInteraction q)
@@ -216,7 +202,6 @@ namespace UnityEngine
                     if (ra == null && rb == null || ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
-                    if (s_IgnoreLayers[a.gameObject.layer, b.gameObject.layer]) continue;
                     if (!a.bounds.Intersects(b.bounds)) continue;
                     now[PairKey(a, b)] = new KeyValuePair<Collider, Collider>(a, b);
                 }
