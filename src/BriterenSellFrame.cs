@@ -464,7 +464,7 @@ public class BriterenSellFrame :MonoBehaviour{
 	public void RangeCallBack( GoeRangeSpecification.TYPE type ) {
 
 		// Only range events other than NORMAL are forwarded to the shop.
-		if( type != GoeRangeSpecification.TYPE.NORMAL ) {
+		if( type != GoeRangeSpecification.TYPE.NONE ) {
 			ShopSell.RangeCallBack();
 		}
 	}

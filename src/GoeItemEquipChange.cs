@@ -919,7 +919,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	public void RangeCallBack(GoeRangeSpecification.TYPE type)
 	{
-		if (type != GoeRangeSpecification.TYPE.UP_DOWN)
+		if (type != GoeRangeSpecification.TYPE.OVER_UP)
 		{
 			this.vMove = false;
 		}

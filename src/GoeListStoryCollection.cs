@@ -337,7 +337,7 @@ public class GoeListStoryCollection : MonoBehaviour
     public void RangeCallBack(GoeRangeSpecification.TYPE type)
     {
         //L_R移動はあり得ないので、最後UP_DOWNだけとる
-        if (type != GoeRangeSpecification.TYPE.LEFT_RIGHT)
+        if (type != GoeRangeSpecification.TYPE.OVER_LEFT)
         {
             vMove = false;
             IsFlick = false;

@@ -1078,7 +1078,7 @@ public void RankSelctItem()
 
   public void RangeCallBack( GoeRangeSpecification.TYPE type )
   {
-    if( type != GoeRangeSpecification.TYPE.STOP ){
+    if( type != GoeRangeSpecification.TYPE.NONE ){
       this.goeMixedScene.RangeCallBack();
     }
   }

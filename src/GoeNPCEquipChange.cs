@@ -1141,7 +1141,7 @@ public class GoeNPCEquipChange : BriterenNPCEquipChangeMove
     public void RangeCallBack( GoeRangeSpecification.TYPE type )
     {
         // 範囲のコールバック処理が来たら
-        if ( GoeRangeSpecification.TYPE.IN == type ){
+        if ( GoeRangeSpecification.TYPE.NONE == type ){
         }else {
             // Leaving the range stops the smooth scroll in Update.
             vMove = false;

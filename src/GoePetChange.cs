@@ -410,7 +410,7 @@ public class GoePetChange : MonoBehaviour {
 	}
 
 	public void RangeCallBack(GoeRangeSpecification.TYPE type) {
-		if(type != GoeRangeSpecification.TYPE.NON) {
+		if(type != GoeRangeSpecification.TYPE.NONE) {
 			// 全部止める
 			vMove = false;
 		}

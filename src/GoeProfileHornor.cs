@@ -467,7 +467,7 @@ public class GoeProfileHornor : MonoBehaviour
 
 	public void RangeCallBack(GoeRangeSpecification.TYPE type)
 	{
-		if (type != GoeRangeSpecification.TYPE.SURPLUS)
+		if (type != GoeRangeSpecification.TYPE.OVER_UP)
 		{
 			this.vMove = false;
 		}

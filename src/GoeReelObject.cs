@@ -122,18 +122,18 @@ public class GoeReelObject : MonoBehaviour
 	
 	
 	/// <summary>
-	/// MINUS means pulled back at the low end, PLUS at the high end; NONE leaves the index as it
+	/// OVER_DOWN means pulled back at the low end, OVER_UP at the high end; NONE leaves the index as it
 	/// is.
 	/// </summary>
 	public void FinRangeReMove(GoeRangeSpecification.TYPE type)
 	{
 		if(type != GoeRangeSpecification.TYPE.NONE)
 		{
-			if(type == GoeRangeSpecification.TYPE.MINUS)
+			if(type == GoeRangeSpecification.TYPE.OVER_DOWN)
 			{
 				NowIndex = 0;
 			}
-			else if(type == GoeRangeSpecification.TYPE.PLUS)
+			else if(type == GoeRangeSpecification.TYPE.OVER_UP)
 			{
 				NowIndex = MaxIndex;
 			}

@@ -354,7 +354,7 @@ public class GoeStageInfoBase : MonoBehaviour {
         // A flick has already set the target page, so a range stop during it is ignored.
         if(ifFlick) { return; }
 
-        if(type==GoeRangeSpecification.TYPE.NOT) {
+        if(type==GoeRangeSpecification.TYPE.NONE) {
             Vector3 now=ListBase.transform.localPosition;
 
             // Snaps to the nearest page: with five 900-wide pages, x=1900 rounds to offset 2, so
@@ -369,7 +369,7 @@ public class GoeStageInfoBase : MonoBehaviour {
 
             tPostiosion.Reset();
             tPostiosion.Play(true);
-        } else if(type==GoeRangeSpecification.TYPE.PLUS) {
+        } else if(type==GoeRangeSpecification.TYPE.OVER_UP) {
             // Past an edge, only the drag base is reset to that edge; no snap tween starts.
             MoveOffset=Move;
         } else {
