@@ -226,7 +226,7 @@ public class BriterenKyokoPlayerBattleController : GoeMagicaPlayerBattleControll
         iTween.Stop(myGameObject);
 
         // 近くの敵を検索。いない場合は動作をキャンセル
-        MagicaPlayrBodyData data = magicaPlayrBodyData;
+        BriterenMagicaPlayerBodyData data = magicaPlayrBodyData;
         bool ret = setHookTarget(true, 0, myTransform.position, data, out hookTargetId, out hookTarget, out hookTargetPosition);
         if (ret == false)
         {

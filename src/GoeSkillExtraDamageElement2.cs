@@ -89,7 +89,7 @@ public class GoeSkillExtraDamageElement2 : BriterenSkillBaseElement2
 		int						hitRitu		= parentSkill.GetSkillHitRitu();
 
 		// 攻撃
-		DamageCheckResult damageCheckResult = battleController.AddDamage( GetTopOwnerBattleController(), damage, attr, parts, myTransform.position, weak, weakRitu, criticalData, hitRitu, false, !certainHit, invalidReflect,
+		GoeDamageData damageCheckResult = battleController.AddDamage( GetTopOwnerBattleController(), damage, attr, parts, myTransform.position, weak, weakRitu, criticalData, hitRitu, false, !certainHit, invalidReflect,
 		                                                                  attackFeature, false);
 		// 必殺チェック
 		if (damageCheckResult.IsSuccessDamage && criticalData.IsCriticalAttack())
