@@ -48,7 +48,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			waitPrincessAvatarNames.Clear();
 
 			GoePrincessDressSkillData playerPrincessDressSkillData = princessUnit.GetPrincessDressSkillData(GoePrincessBattleController2.PrincessType.Player);
-			if (playerPrincessDressSkillData != null && playerPrincessDressSkillData.SkillType != NorvaLix.PrincessSkillType.None)
+			if (playerPrincessDressSkillData != null && playerPrincessDressSkillData.SkillType != GoePrincessDressSkillData.DressSkillType.None)
 			{
 				waitPrincessAvatarNames.Add(GoePrincessBattleController2.PlayerPrincessOrderUnitAvatarName);
 				// Order unit avatars are created only for a princess whose skill type is not None.
@@ -57,7 +57,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			}
 
 			GoePrincessDressSkillData friendPrincessDressSkillData = princessUnit.GetPrincessDressSkillData(GoePrincessBattleController2.PrincessType.Friend);
-			if (friendPrincessDressSkillData != null && friendPrincessDressSkillData.SkillType != NorvaLix.PrincessSkillType.None)
+			if (friendPrincessDressSkillData != null && friendPrincessDressSkillData.SkillType != GoePrincessDressSkillData.DressSkillType.None)
 			{
 				waitPrincessAvatarNames.Add(GoePrincessBattleController2.FriendPrincessOrderUnitAvatarName);
 				yield return StartCoroutine(

@@ -459,29 +459,29 @@ public partial class NorvaLixManager : MonoBehaviour
 			// jumps straight to Win with the result already set.
 			switch (returnMode)
 			{
-			case (int)NorvaLix.ModeID.Enter:
+			case (int)NorvaLixResume.ResumeMode.BattleEnter:
 				changeBattleState( BattleState.Enter );
 				break;
-			case (int)NorvaLix.ModeID.Battle:
+			case (int)NorvaLixResume.ResumeMode.BattleRunning:
 				firstWaveEndFlag = true;
 				playBattleBgm( nowWaveIndex );
 				changeBattleState( BattleState.NextWave );
 				break;
-			case (int)NorvaLix.ModeID.ExBattle:
+			case (int)NorvaLixResume.ResumeMode.BattleExBossWindow:
 				changeBattleState( BattleState.Enter );
 				break;
-			case (int)NorvaLix.ModeID.PayWaveBattle:
+			case (int)NorvaLixResume.ResumeMode.BattlePayWaveWindow:
 				changeBattleState( BattleState.Enter );
 				break;
-			case (int)NorvaLix.ModeID.Lose:
+			case (int)NorvaLixResume.ResumeMode.BattleLoseWindow:
 				playBattleBgm( nowWaveIndex );
 				dispAllStageUnits(null,true);
 				changeBattleState( BattleState.Lose );
 				break;
-			case (int)NorvaLix.ModeID.Win:
+			case (int)NorvaLixResume.ResumeMode.BattleWaveEnter:
 				changeBattleState( BattleState.Enter );
 				break;
-			case (int)NorvaLix.ModeID.Clear:
+			case (int)NorvaLixResume.ResumeMode.BattleWin:
 				//ゲームクリア演出をすぐに終わらせれるようにステートの調整が必要
 				resultWin = true;
 				if ( battleStageGUI)
