@@ -5,6 +5,7 @@ public partial class NorvaLixManager : MonoBehaviour
 {
     public enum BattlePhase
     {
+        None,
         Shot,
         Camera,
         PlayerAttack,

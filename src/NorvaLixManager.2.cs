@@ -517,6 +517,13 @@ public partial class NorvaLixManager : MonoBehaviour
     StopCoroutineForAutoNPC();
   }
 
+  // 勝利待ち: 味方のスキルが終わってから勝利へ
+  IEnumerator startWinWaitState()
+  {
+    yield return StartCoroutine(WaitForPlayersSkillFinish());
+    changeBattleState(NorvaLixManager.BattleState.Win);
+  }
+
   IEnumerator startResumeRecoveryState()
   {
     resumeRecoveryFlag = true;
