@@ -1289,7 +1289,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			{
 				GoeUserStatusManager.Instance.SetPlayerTransmigrationEffectList(this.SelectCategory);
 				EquipScene.DrawTransEffect = true;
-				if (EquipScene.Status.StatusType != EquipStatus.STATUS_TYPE.WEAPON)
+				if (EquipScene.Status.StatusType != GoeItemEquipStatus.STATUS_TYPE.PLAYER)
 				{
 					EquipScene.Status.TapPlayerButton();
 				}
@@ -1653,7 +1653,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void FinSaveUserTutorial(GalreBex.ErrorCode eCode)
 	{
-		if (eCode == GalreBex.ErrorCode.NONE)
+		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			GoeDynamicStatusManager.Instance.LockTutorialsType = GoeDynamicStatusManager.LOCK_TUTORIALS_TYPE.NONE;
 		}
