@@ -12,11 +12,11 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     void Awake()
     {
 
-        GUIType = (int)ACPECT_TYPE.HORIZON;
+        GUIType = (int)GoeSceneManager.SCREEN_ACPECT.HORIZONTAL;
         if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
 
-            GUIType = (int)ACPECT_TYPE.VERTICAL;
+            GUIType = (int)GoeSceneManager.SCREEN_ACPECT.VERTICAL;
         }
         MessageMask.SetActive(false);
 
@@ -25,11 +25,11 @@ public class GoeItemEquipUpGradeTutorialController : GoeItemEquipUpGradeTutorial
     // 縦か横かを変更したときにGUITypeを取得する
     public void ChangeScreenRotation()
     {
-        GUIType = (int)ACPECT_TYPE.HORIZON;
+        GUIType = (int)GoeSceneManager.SCREEN_ACPECT.HORIZONTAL;
         if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
         {
 
-            GUIType = (int)ACPECT_TYPE.VERTICAL;
+            GUIType = (int)GoeSceneManager.SCREEN_ACPECT.VERTICAL;
         }
 
         // On rotation only the arrow is moved again; isChangeRotation stops UpdateTutorials from

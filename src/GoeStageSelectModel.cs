@@ -19,7 +19,7 @@ public class GoeStageSelectModel : MonoBehaviour
 
 		if ( GoeGenericFunction.Instance.ScreenAcpect >= 1.5f )
 		{
-            if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_16_9 )
+            if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
             {
                 sManager.StageScale.transform.localScale = new Vector3( sManager.H_Scale,
             	                                                        sManager.H_Scale,
@@ -32,7 +32,7 @@ public class GoeStageSelectModel : MonoBehaviour
             }
 		} else
 		{
-			if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.ACPECT_16_9 )
+			if ( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL )
         	{
         		// On screens narrower than 1.5 the map is scaled by the ratio of the NGUI root's
         		// manual height to a base height of 614 for 16:9, so a manual height of 768 gives
