@@ -105,7 +105,7 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 		ResetMainFramePosition();
 		TutorialManager.UpdateTutorials();
 		
-		if(GoeRssGui != null) GoeRssGui.ChangeScreenRotationStretch(screenAspect);
+		if(BriterenRssGui != null) BriterenRssGui.ChangeScreenRotationStretch(screenAspect);
 		
 		if(WebViewerScr != null) WebViewerScr.UpdateinlineWebView();
 		if(ticketShopScr.WebViewerScr != null) ticketShopScr.WebViewerScr.UpdateinlineWebView();
