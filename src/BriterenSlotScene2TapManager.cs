@@ -403,7 +403,7 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 		isMoveList = false;
 	}
 
-	public void TapBallMove(int index)
+	public virtual void TapBallMove(int index)
 	{
 		if(isMoveList == true)
 		{
