@@ -1572,7 +1572,7 @@ public class GoeStageSelectUI : MonoBehaviour
             StageSelect.TapCloseLevelBase();
         }
         // 	作戦プラン
-        else if (StageSelect.WindowType != NorvaLix.StageSelectWindowType.NONE)
+        else if (StageSelect.WindowType != GoeStageSelectVariable.WINDOW_TYPE.NONE)
         {
             StageSelect.TapBattlePlanBackButton();
         }

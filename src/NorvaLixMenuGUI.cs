@@ -433,13 +433,13 @@ public class NorvaLixMenuGUI : NorvaLixGUIBase
 			else {//ヘルプ開いてるとき
 				
 				//ヘルプ内容が開いてたら、戻るなし
-				if( howToPlay.InfoType != GoeHowToPlayControler.INFOTYPE.NONE )
+				if( howToPlay.InfoType != GoeOtherHowToPlayPopUp.INFO_TYPE.NONE )
 				{
 					return;
 				}
 				
 				//さらに友情のヘルプが解いてたら戻るなし
-				if( howToPlay.OtherHowToPlay.InfoType != GoeHowToPlayControler.INFOTYPE.NONE ) {
+				if( howToPlay.OtherHowToPlay.InfoType != GoeOtherHowToPlayPopUp.INFO_TYPE.NONE ) {
 					return;
 				}	
 				
