@@ -22,7 +22,7 @@ public class GoeScrollBarController : MonoBehaviour
 	/// <param name="_total">rows (or columns) in the list</param>
 	/// <param name="_horizontal">the list moves sideways</param>
 	/// <param name="_limit">the list's position at the far end</param>
-	public void SetScrollBar(Transform _target, UIScrollBar _bar, float _drawNum, int _total, bool _horizontal, float _limit)
+	public void SetScrollBar(Transform _target, UIScrollBar _bar, float _drawNum, float _total, bool _horizontal, float _limit)
 	{
 		target = _target;
 		scrollBar = _bar;
