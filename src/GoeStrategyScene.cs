@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// The strategy (tips) page that the quest and old equipment screens hold.
+/// </summary>
+public class GoeStrategyScene : MonoBehaviour
+{
+}
