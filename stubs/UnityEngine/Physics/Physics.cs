@@ -21,32 +21,25 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider != null ? m_Collider.attachedRigidbody : null; } }
-        public Transform transform { get { return m_Collider != null ? m_Collider.transform : null; } }
     }
 
     public struct ContactPoint
     {
         internal Vector3 m_Point, m_Normal;
-        internal Collider m_This, m_Other;
 
         public Vector3 point { get { return m_Point; } }
         public Vector3 normal { get { return m_Normal; } }
-        public Collider thisCollider { get { return m_This; } }
-        public Collider otherCollider { get { return m_Other; } }
     }
 
     public class Collision
     {
         internal Collider m_Collider;
         internal ContactPoint[] m_Contacts;
-        internal Vector3 m_RelativeVelocity;
 
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
         public GameObject gameObject { get { return m_Collider.gameObject; } }
-        public Transform transform { get { return m_Collider.transform; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
-        public Vector3 relativeVelocity { get { return m_RelativeVelocity; } }
     }
 
     public static class Physics
@@ -55,12 +48,23 @@ namespace UnityEngine
         static Vector3 s_Gravity = new Vector3(0f, -9.81f, 0f);
         static readonly Dictionary<long, KeyValuePair<Collider, Collider>> s_Pairs = new Dictionary<long, KeyValuePair<Collider, Collider>>();
 
+        static readonly bool[] s_IgnoreLayers = new bool[32 * 32];
+
         public static Vector3 gravity { get { return s_Gravity; } set { s_Gravity = value; } }
+
+        /// <summary>Colliders of the two layers get no trigger or collision messages for each other.</summary>
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        {
+            s_IgnoreLayers[layer1 * 32 + layer2] = s_IgnoreLayers[layer2 * 32 + layer1] = ignore;
+        }
+
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) { return s_IgnoreLayers[layer1 * 32 + layer2]; }
 
         internal static void Reset()
         {
             s_Gravity = new Vector3(0f, -9.81f, 0f);
             s_Pairs.Clear();
+            Array.Clear(s_IgnoreLayers, 0, s_IgnoreLayers.Length);
         }
 
         static bool Eligible(Collider c, int layerMask, QueryTriggerInteraction q)
@@ -206,7 +210,7 @@ namespace UnityEngine
                 {
                     Collider a = all[i], b = all[j];
                     Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if (ra == null && rb == null || ra == rb) continue;
+                    if (ra == null && rb == null || ra == rb || GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer)) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
                     if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
                     if (!a.bounds.Intersects(b.bounds)) continue;
@@ -237,10 +241,8 @@ namespace UnityEngine
             {
                 Bounds sb = self.bounds, ob = other.bounds;
                 Vector3 point = ob.ClosestPoint(sb.center);
-                ContactPoint cp = new ContactPoint { m_Point = point, m_Normal = (sb.center - ob.center).normalized, m_This = self, m_Other = other };
-                Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
-                Vector3 rel = (ro != null ? ro.velocity : Vector3.zero) - (rs != null ? rs.velocity : Vector3.zero);
-                arg = new Collision { m_Collider = other, m_Contacts = new[] { cp }, m_RelativeVelocity = rel };
+                ContactPoint cp = new ContactPoint { m_Point = point, m_Normal = (sb.center - ob.center).normalized };
+                arg = new Collision { m_Collider = other, m_Contacts = new[] { cp } };
             }
             string message = (trigger ? "OnTrigger" : "OnCollision") + stage;
             World.SendPhysicsMessage(self.gameObject, message, arg);
