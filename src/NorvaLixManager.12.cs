@@ -38,7 +38,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	// チュートリアル表示フェーズコルーチン
 	private IEnumerator startTutorialPhaseTapInfo()
 	{
-		int pictId = nowTutorialData.GetData(tutorialPhase, InGameTutorialFlowTable.Peer.PicId);
+		int pictId = nowTutorialData.GetData(tutorialPhase, 0);
 		
 		NorvaLixController2 bc = (enemyUnits[0] as NorvaLixController2);
 		float enez = bc.myTransform.position.z;
@@ -129,7 +129,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	//チュートリアル保存メソッド
 	private void FinSaveUserTutorial2(GalreBex.ErrorCode eCode) {
 		// Non-success codes leave tutorialServer set.
-		if (eCode == GalreBex.ErrorCode.Success) {
+		if (eCode == GalreBex.ErrorCode.s_OK) {
 			tutorialServer = false;
 		}
 	}
