@@ -2,34 +2,30 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// The battle result's level-up cut-in: shows the new level for a while, then tells the caller.
+/// レベルアップのカットイン: shows the new level for showTime seconds, then tells its caller.
 /// </summary>
 public class NorvaLixResultLevelUpController : MonoBehaviour
 {
-	public UILabel LevelLabel;
-	public UITweener Tween;
-	public float ShowTime = 1.5f;
+	public GameObject cutInObject;
+	public UILabel levelLabel;
+	public float showTime = 1.5f;
 
 	private bool isAnimation = false;
 
-	public void startCutIn(int nowLevel, ClosedCutInDelegate closed)
-	{
-		if (LevelLabel != null) LevelLabel.text = nowLevel.ToString();
-		StartCoroutine(CutIn(closed));
-	}
-
-	private IEnumerator CutIn(ClosedCutInDelegate closed)
+	public void startCutIn(int level, ClosedCutInDelegate message)
 	{
 		isAnimation = true;
-		if (Tween != null)
-		{
-			Tween.Reset();
-			Tween.Play(true);
-		}
-		yield return new WaitForSeconds(ShowTime);
-		if (Tween != null) Tween.Play(false);
+		if (levelLabel) levelLabel.text = level.ToString();
+		StartCoroutine(cutIn(message));
+	}
+
+	private IEnumerator cutIn(ClosedCutInDelegate message)
+	{
+		if (cutInObject) cutInObject.SetActive(true);
+		yield return new WaitForSeconds(showTime);
+		if (cutInObject) cutInObject.SetActive(false);
 		isAnimation = false;
-		if (closed != null) closed();
+		if (message != null) message();
 	}
 
 	public bool IsAnimation()

@@ -2,52 +2,40 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// The battle result's mastery cut-in: the mastered equipment (kind, or the item granted) with its
-/// attack and hit bonuses, for a while, then it tells the caller.
+/// マスターのカットイン: an equipment has been mastered; shows its icon and the attack and HP
+/// bonus rates it now gives for showTime seconds, then tells its caller.
 /// </summary>
 public class NorvaLixResultMasterController : MonoBehaviour
 {
-	public UISprite ItemIcon;
-	public UILabel AtkUpLabel;
-	public UILabel HitUpLabel;
-	public UITweener Tween;
-	public float ShowTime = 1.5f;
+	public GameObject cutInObject;
+	public UISprite itemIcon;
+	public UILabel atkLabel;
+	public UILabel hpLabel;
+	public float showTime = 1.5f;
 
 	private bool isAnimation = false;
 
-	public void startCutIn(QuataTec.ResultType type, int atkUpRate, ClosedCutInDelegate closed, int hitUpRate)
+	public void startCutIn(QuataTec.ResultType type, int atkUpRate, ClosedCutInDelegate message, int hitUpRate)
 	{
-		int itemId = 0;
-		switch (type)
-		{
-		case QuataTec.ResultType.weapon:		itemId = GoeUserStatusManager.Instance.GetWeaponItemId();			break;
-		case QuataTec.ResultType.acce:			itemId = GoeUserStatusManager.Instance.GetAcceItemId();				break;
-		case QuataTec.ResultType.prince:		itemId = GoeUserStatusManager.Instance.GetPrincessItemId();			break;
-		case QuataTec.ResultType.princeAcce:	itemId = GoeUserStatusManager.Instance.GetPrincessAcceItemId(0);	break;
-		}
-		startCutInForItemGrant(type, atkUpRate, closed, hitUpRate, itemId);
+		startCutInForItemGrant(type, atkUpRate, message, hitUpRate, NorvaLixResultManager.Instance.getItemId(type));
 	}
 
-	public void startCutInForItemGrant(QuataTec.ResultType type, int atkUpRate, ClosedCutInDelegate closed, int hitUpRate, int itemId)
-	{
-		if (ItemIcon != null) GoeIconManager2.Instance.ApplyIcon(ItemIcon, GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemId, "icon"));
-		if (AtkUpLabel != null) AtkUpLabel.text = atkUpRate.ToString();
-		if (HitUpLabel != null) HitUpLabel.text = hitUpRate.ToString();
-		StartCoroutine(CutIn(closed));
-	}
-
-	private IEnumerator CutIn(ClosedCutInDelegate closed)
+	public void startCutInForItemGrant(QuataTec.ResultType type, int atkUpRate, ClosedCutInDelegate message, int hitUpRate, int itemId)
 	{
 		isAnimation = true;
-		if (Tween != null)
-		{
-			Tween.Reset();
-			Tween.Play(true);
-		}
-		yield return new WaitForSeconds(ShowTime);
-		if (Tween != null) Tween.Play(false);
+		if (itemIcon && GoeIconManager2.Instance) GoeIconManager2.Instance.ApplyIcon(itemIcon, itemId);
+		if (atkLabel) atkLabel.text = atkUpRate + "%";
+		if (hpLabel) hpLabel.text = hitUpRate + "%";
+		StartCoroutine(cutIn(message));
+	}
+
+	private IEnumerator cutIn(ClosedCutInDelegate message)
+	{
+		if (cutInObject) cutInObject.SetActive(true);
+		yield return new WaitForSeconds(showTime);
+		if (cutInObject) cutInObject.SetActive(false);
 		isAnimation = false;
-		if (closed != null) closed();
+		if (message != null) message();
 	}
 
 	public bool IsAnimation()

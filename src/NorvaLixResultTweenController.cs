@@ -1,22 +1,25 @@
 using UnityEngine;
 
 /// <summary>
-/// The mastery cut-in's frame: the max (fully mastered) look or the normal one.
+/// マスターカットインのMAX表示: the "MAX" mark plays its tween when the mastered equipment has
+/// reached its highest level, and is hidden otherwise.
 /// </summary>
 public class NorvaLixResultTweenController : MonoBehaviour
 {
-	public GameObject[] NormalObjects;
-	public GameObject[] MaxObjects;
+	public GameObject maxObject;
+	public UITweener[] maxTweens;
 
 	public void UpdateMaxState(bool isMax)
 	{
-		if (NormalObjects != null)
-		{
-			for (int i = 0; i < NormalObjects.Length; i++) NormalObjects[i].SetActive(!isMax);
-		}
-		if (MaxObjects != null)
-		{
-			for (int i = 0; i < MaxObjects.Length; i++) MaxObjects[i].SetActive(isMax);
+		if (maxObject) maxObject.SetActive(isMax);
+		if (maxTweens == null) return;
+		foreach (UITweener t in maxTweens) {
+			if (t == null) continue;
+			t.enabled = isMax;
+			if (isMax) {
+				t.Reset();
+				t.Play(true);
+			}
 		}
 	}
 }
