@@ -966,7 +966,7 @@ public partial class NorvaLixManager : MonoBehaviour
 					diffVec2.x = 0f;
 
 					bool success = false;
-					if (areaMode == SearchUnitAreaMode.Distance)
+					if (areaMode == SearchUnitAreaMode.Sphere)
 					{
 						float bcLength = Mathf.Max(diffVec.magnitude - iTargetRadius, 0f);
 						if (bcLength <= size.x)

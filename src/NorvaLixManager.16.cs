@@ -10,7 +10,8 @@ public partial class NorvaLixManager : MonoBehaviour
         Camera,
         PlayerAttack,
         EnemyAttack,
-        Check
+        Check,
+        None
     }
     public enum BattleMode
     {
@@ -38,6 +39,7 @@ public partial class NorvaLixManager : MonoBehaviour
         ResumeRecovery,
         SelectPayWave,
         ScoreGUI,
+        Error,
     }
     public enum SearchUnitAreaMode
 	{
