@@ -1,5 +1,10 @@
 /// <summary>
-/// リザルト演出の通知: a flying icon reached its target.
+/// リザルト演出の通知: a cut-in has closed.
+/// </summary>
+public delegate void ClosedCutInDelegate();
+
+/// <summary>
+/// A flying icon reached its target.
 /// </summary>
 public delegate void EffectHitMessage(ST_BATTLE_RESULT_EFFECT_HIT_DATA data);
 
