@@ -5,7 +5,6 @@ public partial class NorvaLixManager : MonoBehaviour
 {
     public enum BattlePhase
     {
-        None,
         Shot,
         Camera,
         PlayerAttack,
