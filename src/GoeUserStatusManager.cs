@@ -137,6 +137,15 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 	}
 
 	/// <summary>
+	/// The player's stage records (stage id as text to StageStatusClass.StageStatusStr), which
+	/// GetAllStageClearData and GetStageClearData read.
+	/// </summary>
+	public void SetAllStageClearData(Hashtable list)
+	{
+		StageDataList = list;
+	}
+
+	/// <summary>
 	/// An empty weapon entry for every NPC job (mst_npc_equip_allow_item_categories), at job - 1
 	/// as GetNPCWeaponInfo reads it.
 	/// </summary>
