@@ -3193,7 +3193,7 @@ public class BriterenUserDataUpdate : GoeUserData
 	public GoeNPCWeaponClass.NPCWeaponStr GetNPCWeaponInfo( int id )
 	{
 		// Evolved jobs share the weapon entry of their base job.
-		if( GoeGenericFunction.Instance.IsEvolvedJob( id ) )	id = GoeGenericFunction.Instance.GetBaseJobID(id);
+		if( GoeGenericFunction.Instance.IsEvolvedJob( id ) )	id = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(id);
 
 		if(id >= 1 )
 		{

@@ -408,7 +408,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		this.RateTitle.enabled = true;
 		string text = GoeDataTableManager.Instance.GetText(2008538);
 		int num = 0;
-		GoeGenericFunction.Instance.GetItemTableDataRateVaule(GoeGenericFunction.DataType.DaiseikouStone, null, tdata, targetId, 0, true, out num, true, -1, 0f, null);
+		GoeGenericFunction.Instance.GetItemTableDataRateVaule(GoeGenericFunction.DataType.DaiseikouStone, null, tdata, targetId, 0, true, out num);
 		this.labelItemExp.text = text.Replace("%d", num.ToString());
 		this.PrincessParamDress.gameObject.SetActive(false);
 		this.PrincessParamPanel.enabled = false;
