@@ -26,6 +26,11 @@ public class UIAtlas : MonoBehaviour
 
     public List<Sprite> spriteList = new List<Sprite>();
 
+    public Material spriteMaterial;
+
+    /// <summary>The texture of spriteMaterial.</summary>
+    public Texture texture { get { return spriteMaterial != null ? spriteMaterial.mainTexture : null; } }
+
     public Sprite GetSprite(string name)
     {
         if (string.IsNullOrEmpty(name)) return null;
