@@ -7,7 +7,7 @@ using UnityEngine;
 [System.Serializable]
 public class BriterenAnimationCurve
 {
-	public AnimationCurve curve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+	public AnimationCurve curve = new AnimationCurve();
 	private float time = 0f;
 
 	public void Reset()

@@ -190,7 +190,7 @@ public class GoeCollectionFrameControl : MonoBehaviour
 			if (Info.possessionFlag)
 			{
 				GoeInventoryInfo goeInventoryInfo = Info.dataObject as GoeInventoryInfo;
-				go = GoeIconPoolManager.Instance.CreateItemIcon(goeInventoryInfo.itemId, bPeakTitle: false, bCounter: false, goeInventoryInfo.itemLevel, -1, -1, bFukakuteiBT: false, iconListTop.transform);
+				go = GoeIconPoolManager.Instance.CreateItemIcon(goeInventoryInfo.itemId, false, false, goeInventoryInfo.itemLevel, -1, -1, false, iconListTop.transform);
 				// Keyed by itemId so IconClick can find the data from the icon's iconId; a
 				// duplicate id keeps the last entry.
 				IconDataList[goeInventoryInfo.itemId] = goeInventoryInfo;
@@ -198,7 +198,7 @@ public class GoeCollectionFrameControl : MonoBehaviour
 			else
 			{
 				// Unowned entries get a placeholder icon with id 0 and no click handler.
-				go = GoeIconPoolManager.Instance.CreateItemIcon(0, bPeakTitle: false, bCounter: false, 0, -1, -1, bFukakuteiBT: false, iconListTop.transform);
+				go = GoeIconPoolManager.Instance.CreateItemIcon(0, false, false, 0, -1, -1, false, iconListTop.transform);
 			}
 			if (go != null)
 			{

@@ -588,7 +588,7 @@ public class GoeSlotRun : MonoBehaviour {
 			m_ResultSlotItemDatas.Add(new ResultSlotItemData(newFlag, itemId, isAdditional));
 
 			// Equipment results are written to the player data here, before the animation plays.
-			GoeUserStatusManager.Instance.SaveItemData(itemId, itemlevel, itemNum, itemExp, itemMasterFlg);
+			GoeUserStatusManager.Instance.SaveItemData(itemId, itemlevel, itemNum, itemExp, itemMasterFlg, -1);
 			
 			//コラボアイテムなら、編成画面のリセットフラグを立てる（編成画面に表示する剣士表示をリセットするため）
 			if(category == 0){
