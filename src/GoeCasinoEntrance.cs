@@ -68,7 +68,7 @@ public class GoeCasinoEntrance : BriterenSceneBase {
 			yield return new WaitForEndOfFrame();
 		}
 		
-		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_CasinoStage_Model"));
+		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_CasinoStage_Model", false));
 		GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, "P_CasinoStage_Model") as GameObject;
 		GameObject StageModel = Instantiate(prefab) as GameObject;
 		StageModel.transform.parent = StageRoot.transform;
@@ -97,7 +97,7 @@ public class GoeCasinoEntrance : BriterenSceneBase {
 	private void RefreshUI()
 	{
 		CasinoCommonGUI.Init();
-		CasinoCommonGUI.SetMedalLabel(GoeUserStatusManager.Instance.GetCasinoMedal(), false );
+		CasinoCommonGUI.SetMedalLabel(GoeUserStatusManager.Instance.GetCasinoMedal(), false, false );
 		CasinoCommonGUI.SetStaminaValue(GoeDynamicStatusManager.Instance.casinoInfo.stamina, GoeDynamicStatusManager.Instance.casinoInfo.maxStamina, true);
 	}
 	

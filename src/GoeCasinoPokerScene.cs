@@ -1039,7 +1039,7 @@ public class GoeCasinoPokerScene : BriterenSceneBase
             }
 
             gui.SetCoinLabel(haveCoin, true);
-            gui.SetAddCoinLabel(betCoin, false);
+            gui.SetAddCoinLabel(betCoin, false, true);
             gui.EnableCoinAddLabel(true);
         }
         else
@@ -1049,7 +1049,7 @@ public class GoeCasinoPokerScene : BriterenSceneBase
             haveCoin += addCoinVal;
 
             gui.SetCoinLabel(haveCoin, true);
-            gui.SetAddCoinLabel(addCoinVal, true);
+            gui.SetAddCoinLabel(addCoinVal, true, true);
             gui.EnableCoinAddLabel(true);
         }
     }
