@@ -168,6 +168,12 @@ public class GoeItemIcon : MonoBehaviour {
     }
 
     /// <summary>
+    /// 初期化 (no counts)
+    /// </summary>
+    public void Init(int id, bool anime, bool newicon, int level) {
+        Init(id, anime, newicon, level, -1, -1, false);
+    }
+    /// <summary>
     /// 初期化
     /// </summary>
     public void Init(int id, bool anime, bool newicon, int level, int have, int use,bool _point) {
