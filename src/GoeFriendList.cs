@@ -966,8 +966,8 @@ private void WaitMoveList()
 		GoeFriendStatusClass.FriendStatusStr		data1	= menu1.FriendData;
 		GoeFriendStatusClass.FriendStatusStr		data2	= menu2.FriendData;
 		
-		int p1 = data1.LastTime;
-		int p2 = data2.LastTime;
+		string p1 = data1.LastTime;
+		string p2 = data2.LastTime;
 		
 		int	tm1 = (int)GoeGenericFunction.Instance.TimeComparison( p1 );
 		int	tm2 = (int)GoeGenericFunction.Instance.TimeComparison( p2 );

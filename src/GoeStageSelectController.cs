@@ -373,7 +373,7 @@ public class GoeStageSelectController : MonoBehaviour
             // The atlas is cached on the shared status manager, so the asset bundle is loaded only
             // the first time it is needed.
             if (GoeDynamicStatusManager.Instance.WorldMapCampainButtonAtlas == null) {
-                yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_WorldMapCampainButton"));
+                yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, "P_WorldMapCampainButton", false));
                 GameObject AtlasPrefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, "P_WorldMapCampainButton") as GameObject;
                 // The loaded object is assumed to be a GameObject with a UIAtlas; if not,
                 // AtlasPrefab is null and GetComponent throws.

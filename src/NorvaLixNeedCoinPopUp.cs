@@ -135,7 +135,7 @@ public class NorvaLixNeedCoinPopUp : MonoBehaviour
 				{
 					int offper = stageTable.GetIntFromId( stageid, "off_stage_admission_value" );
 					// A discount of zero clears the discount display instead of showing 0%.
-					if( offper != 0 ) CostOffPopUp.SetPercent( offper );
+					if( offper != 0 ) CostOffPopUp.SetPercent( offper, false );
 					else              CostOffPopUp.ErasePercent();
 				}
 				else
