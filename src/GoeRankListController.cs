@@ -634,7 +634,7 @@ public class GoeRankListController : MonoBehaviour
             obj.transform.parent             = EventBuffIconRoot[ index ].transform;
             obj.transform.localPosition      = CreatePosition( i );
             obj.transform.localScale         = Vector3.one;
-            script.SetupIcon( list[i], false );
+            script.SetupIcon( list[i], false, null );
             // Event icons here are for display only and take no taps.
             script.bCollider.enabled = false;
             // Tracked so that RecycleEventBuffIcon can return the icons to the pool.
@@ -836,7 +836,7 @@ public class GoeRankListController : MonoBehaviour
             {
                 // Bonus IDs come from the perfectclearbonus table row for the stage, in columns
                 // clearbonus_rank1 to clearbonus_rank15.
-                itemIconScript.Init( worldMapTable.GetIntFromId(sManager.SelectStageID, "clearbonus_rank" + (i+1).ToString()) );
+                itemIconScript.Init( worldMapTable.GetIntFromId(sManager.SelectStageID, "clearbonus_rank" + (i+1).ToString()), false, false, 0 );
                 itemIconScript.changeComit( false );
                 itemIconScript.DisableZIcon();
                 itemIconScript.DisableMaxSprite();
@@ -846,7 +846,7 @@ public class GoeRankListController : MonoBehaviour
             }
             else
             {
-				itemIconScript.Init( worldMapTable.GetIntFromId(sManager.SelectStageID, "clearbonus_rank" + (i+1).ToString()) );
+				itemIconScript.Init( worldMapTable.GetIntFromId(sManager.SelectStageID, "clearbonus_rank" + (i+1).ToString()), false, false, 0 );
                 itemIconScript.changeComit( false );
                 itemIconScript.DisableZIcon();
                 itemIconScript.DisableMaxSprite();
