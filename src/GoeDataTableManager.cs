@@ -66,12 +66,14 @@ public class GoeDataTableManager : MonoBehaviour
 		mst_princess_datas,
 		mst_quests,
 		mst_search_items,
+		mst_special_item_bgms,
 		mst_special_skill_datas,
 		mst_special_stage_dress,
 		mst_stage_guerrilla,
 		mst_supporter_evolution,
 		mst_supporter_master_bonus,
 		mst_treasure_system_datas,
+		mst_weapon_categories,
 	}
 
 	private const string TEXT_TABLE = "textdatas";
