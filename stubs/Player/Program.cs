@@ -27,7 +27,7 @@ public static class Program
         EngineHost.DataPath = data;
         EngineHost.LogWritten += Console.WriteLine;
         SceneTable.Install();
-        SceneTable.Load("GoeLogo", false);
+        Application.LoadLevel("GoeLogo");
         for (int f = 0; f < frames && !EngineHost.QuitRequested; f++)
         {
             EngineHost.Step();

@@ -19,7 +19,7 @@ public static class SceneTable
     /// <summary>Installs the table as the engine's scene loader.</summary>
     public static void Install()
     {
-        EngineHost.SceneLoader = Load;
+        EngineHost.SceneLoader = (name, additive) => Load(name, additive);
     }
 
     /// <summary>Creates the root scripts of a scene; unknown names are logged.</summary>

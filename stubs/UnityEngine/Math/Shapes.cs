@@ -14,7 +14,8 @@ namespace UnityEngine
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
 
         public float xMin { get { return Math.Min(x, x + width); } }
-        public float yMax { get { return Math.Max(y, y + height); } }
+        public float xMax { get { return Math.Max(x, x + width); } set { width = value - x; } }
+        public float yMax { get { return Math.Max(y, y + height); } set { height = value - y; } }
 
         public override string ToString() { return string.Format("(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height); }
     }
