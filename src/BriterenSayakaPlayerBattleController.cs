@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using AssetBundles;
+using NorvaLix;
 
 /// <summary>
 /// さやか専用キャラクター Battle用
