@@ -22,5 +22,7 @@ namespace GoeResultBefore {}
 namespace GoeUnityTypeEx {}
 namespace MainRecvResultStruct {}
 namespace MoveData {}
+namespace nsBriterenUtilityEx {}
 namespace PlayerData {}
 namespace POPUP {}
+namespace ZenviTiaUtil {}
