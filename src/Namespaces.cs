@@ -1,6 +1,6 @@
 /// <summary>
 /// The game's own namespaces that files import. Most hold nothing the files use; BriterenDefine
-/// holds the banner type.
+/// holds the banner type and Goe the job IDs of the NPC weapon achievements.
 /// </summary>
 namespace BriterenDefine {
   /// <summary>
@@ -9,6 +9,24 @@ namespace BriterenDefine {
   public enum TITLE_BANNER_TYPE {
     BANNER_TYPE_1 = 0,
     BANNER_TYPE_2 = 1,
+  }
+}
+
+namespace Goe {
+  /// <summary>
+  /// NPC job IDs; each job's two weapon items are 80{id}5100 and 80{id}5200.
+  /// </summary>
+  public enum Job {
+    Fighter = 1,
+    Knight  = 2,
+    Priest  = 3,
+    Cleric  = 4,
+    Wizard  = 5,
+    Hunter  = 6,
+    WiseMan = 10,
+    Hero    = 11,
+    Ninja   = 20,
+    Siren   = 22,
   }
 }
 
