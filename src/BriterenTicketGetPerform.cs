@@ -419,9 +419,9 @@ public class BriterenTicketGetPerform : MonoBehaviour
         // The count label only shows for these three categories, and only when clearance is above
         // 1. For example, 3 gives "×3".
         int category = tdata.GetIntFromId(itemId, "category");
-        if(category == (int)ItemCategory.Kairo      //カイロ
-        || category == (int)ItemCategory.Gacha      //ガチャチケ
-        || category == (int)ItemCategory.GachaGOHEY)//GGチケ
+        if(category == (int)ItemCategory.ContinueTicket      //カイロ
+        || category == (int)ItemCategory.FriendTicket      //ガチャチケ
+        || category == (int)ItemCategory.PremiumTicket)//GGチケ
         {
             if( tdata.ContainsKey("clearance") )
             {
