@@ -40,5 +40,7 @@ namespace GoeResultBefore {}
 namespace GoeUnityTypeEx {}
 namespace MainRecvResultStruct {}
 namespace MoveData {}
+namespace nsBriterenUtilityEx {}
 namespace PlayerData {}
 namespace POPUP {}
+namespace ZenviTiaUtil {}
