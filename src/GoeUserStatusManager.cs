@@ -9,6 +9,14 @@ using System.Collections.Generic;
 /// </summary>
 public class GoeUserStatusManager : BriterenUserDataUpdate
 {
+	/// <summary>
+	/// Kinds of the other local notifications (the type of Set/Get/ClearOtherNotificationID).
+	/// </summary>
+	public static class OTHER_NOTIFICATION
+	{
+		public const int CP = 2;
+	}
+
 	private static GoeUserStatusManager instance;
 
 	public static GoeUserStatusManager Instance
