@@ -12,43 +12,45 @@ using System.Collections.Generic;
 public partial class GoeDynamicStatusManager : MonoBehaviour
 {
 	/// <summary>
-	/// Kind of battle. The values are the stages' "event_type" of the server's stage event data
-	/// (and the "battle_type" sent back); a normal story stage is NormalBattle.
+	/// Kind of battle: the stage's event type (NorvaLix.EventStageType, the "event_type" of the
+	/// server's stage event data, sent back as "battle_type"); a stage of the normal areas is
+	/// NormalBattle.
 	/// </summary>
 	public enum BattleType
 	{
 		None = -1,
-		NormalBattle = 0,
-		EventStage = 1,
-		Guerrilla = 2,
-		TreasureShip = 3,
-		Week = 4,
-		ExTreasureShip = 5,
-		PlayTimeLimit = 6,
-		Seasonal = 7,
-		OneTime = 8,
-		Collabo = 9,
-		LevelChange_Collabo = 10,
-		BanKakusei = 11,
-		Casino = 12,
-		ChaseTreasureShip = 13,
+		NormalBattle = NorvaLix.EventStageType.AreaNormal,
+		EventStage = NorvaLix.EventStageType.Normal,
+		TreasureShip = NorvaLix.EventStageType.Special,
+		Guerrilla = NorvaLix.EventStageType.Guerrilla,
+		ExTreasureShip = NorvaLix.EventStageType.ExTreasureShip,
+		Week = NorvaLix.EventStageType.Week,
+		Collabo = NorvaLix.EventStageType.Collabo,
+		Seasonal = NorvaLix.EventStageType.Seasonal,
+		OneTime = NorvaLix.EventStageType.OneTime,
+		Casino = NorvaLix.EventStageType.Casino,
+		BanKakusei = NorvaLix.EventStageType.BanKakusei,
+		LevelChange_Collabo = NorvaLix.EventStageType.LevelChange_Collabo,
+		ChaseTreasureShip = NorvaLix.EventStageType.ChaseTreasureShip,
+		PlayTimeLimit = NorvaLix.EventStageType.PlayTimeLimit,
 	}
 
 	/// <summary>
-	/// Event types of the world map's event stages (the same "event_type" as BattleType).
+	/// Event types of the world map's event stages (NorvaLix.EventStageType), with those of the
+	/// island events that follow it.
 	/// </summary>
 	public enum SPECIAL_EVENT_TYPE
 	{
-		LIMIT = BattleType.EventStage,
-		BOSS = BattleType.Guerrilla,
-		WEEK = BattleType.Week,
-		TIMELIMIT = BattleType.PlayTimeLimit,
-		CASINO = BattleType.Casino,
-		SEA_AREA = 14,
-		HOT_SPRING = 15,
-		RESORT = 16,
-		WISH_FIGHT = 17,
-		EV_MA_LDUAL = 18,
+		LIMIT = NorvaLix.EventStageType.Normal,
+		BOSS = NorvaLix.EventStageType.Guerrilla,
+		WEEK = NorvaLix.EventStageType.Week,
+		CASINO = NorvaLix.EventStageType.Casino,
+		TIMELIMIT = NorvaLix.EventStageType.PlayTimeLimit,
+		SEA_AREA,
+		HOT_SPRING,
+		RESORT,
+		WISH_FIGHT,
+		EV_MA_LDUAL,
 	}
 
 	/// <summary>
