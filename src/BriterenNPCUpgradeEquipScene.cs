@@ -1459,7 +1459,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		PostNPCID.Clear();
 		PostNPCLV.Clear();
 		
-		// Party stats, avatars and decks are refreshed and the scene is left only on SUCCESS. On
+		// Party stats, avatars and decks are refreshed and the scene is left only on s_OK. On
 		// any other code the screen stays in BACK state.
 		if(eCode==GalreBex.ErrorCode.s_OK)
 		{

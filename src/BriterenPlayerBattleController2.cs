@@ -1365,9 +1365,9 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	//----------------------------------------
 	public BriterenPlayerBattleController2 GetTransformOwnerPlayerBattleController() {
 		BriterenTransformAvatar	transformAvatar = this.GetAvatar() as BriterenTransformAvatar;
-		// The Original avatar, or a character that is not transformed, owns itself. A transformed
+		// The Owner avatar, or a character that is not transformed, owns itself. A transformed
 		// avatar's owner is its linked controller.
-		if (transformAvatar && transformAvatar.transformAvatarType != BriterenTransformAvatar.TransformAvatarType.Original) {
+		if (transformAvatar && transformAvatar.transformAvatarType != NorvaLix.TransformAvatarType.Owner) {
 			BriterenAvatar linkAvatar = transformAvatar.GetLinkAvatar();
 			if (linkAvatar) {
 				BriterenPlayerBattleController2	bc = linkAvatar.GetBattleController() as BriterenPlayerBattleController2;
@@ -1630,7 +1630,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		//----------------------------------------
 		
 		// 姫の指示がだせるならUIに表示する
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != BriterenEnumDefine.PRINCESS_ORDER.NONE) {
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			NorvaLixManager.Instance.battleRouletteGUI.OpenAttributeGraph();
 		}
 		
@@ -1710,7 +1710,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 			Transform t = obj.transform;
 			Vector3 pos = t.position;
 			pos.x = 0f;	// X座標を初期化
-			t.localScale = Vector3.one * uiLen * this.slowdownVelocityRitu;
+			t.localScale = Vector3.one * uiLen * slowdownVelocityRitu;
 			Vector3 av = NorvaLixManager.Instance.battleShotLineManagerGUI.GetNavigateDirection(pos, uiVec, 11f);
 			
 			Quaternion q = Quaternion.FromToRotation(Vector3.forward, av.normalized);
@@ -1738,7 +1738,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		}
 
 		// 姫の指示UIを閉じる
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != BriterenEnumDefine.PRINCESS_ORDER.NONE) {
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			NorvaLixManager.Instance.battleRouletteGUI.CloseAttributeGreaph();
 		}
 		
@@ -1798,7 +1798,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		NorvaLixManager.Instance.GetCameraScr().SetNowCameraSize(this.pullStartCameraSize);
 		NorvaLixManager.Instance.SetCameraControl(true);
 		
-		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != BriterenEnumDefine.PRINCESS_ORDER.NONE) {
+		if (NorvaLixManager.Instance.princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None) {
 			
 			if (NorvaLixManager.Instance != null && NorvaLixManager.Instance.battlePauseGUI != null) {
 				NorvaLixManager.Instance.UpdatepauseMenuFlag(true);
@@ -1830,7 +1830,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		if (tutorialShootFlag == true) {
 			// In the tutorial the player has to drag at least the scripted length. The scripted
 			// vector and length then replace the player's drag.
-			if (shootLen < tutorialShootLen * this.slowdownVelocityRitu) {
+			if (shootLen < tutorialShootLen * slowdownVelocityRitu) {
 				this.SetNowMode(NorvaLix.CharaMode.Set);
 				
 				NorvaLixManager.Instance.SetCameraControl(true);
@@ -2379,7 +2379,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
             GoeDynamicStatusManager.Instance != null && 
             GoeUserStatusManager.Instance != null)
         {
-            if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Main)
+            if (NorvaLixManager.Instance.battleMode == NorvaLixManager.BattleMode.Game)
             {
                 if (this.IsFriend() == true)
                 {

@@ -187,7 +187,7 @@ public class GoeFriendStatus : GoeFriendListPopUpBase
 	{
 		GoePopUpManager.Instance.RemoveDialog();
 		
-		if( Type == NorvaLix.CallBackType.Yes )
+		if( Type == NorvaLix.CallBackType.YES )
 		{
 			CallBack.NetWorkCallBack cb = new CallBack.NetWorkCallBack( FinFriendBanCode );
 			GalreBexVariable.Instance.FriendBan(FriendCD,cb);
@@ -195,7 +195,7 @@ public class GoeFriendStatus : GoeFriendListPopUpBase
 	}
 	
 	/// <summary>
-	/// Local data and the list are changed only on Ok; the popup goes back to the list whatever the
+	/// Local data and the list are changed only on s_OK; the popup goes back to the list whatever the
 	/// result.
 	/// </summary>
 	private void FinFriendBanCode( GalreBex.ErrorCode eCode )

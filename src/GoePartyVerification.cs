@@ -294,12 +294,12 @@ public class GoePartyVerification : MonoBehaviour
 			EnabledPartyVerification();
 		}
 
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			StageLabel.pivot = UIWidget.Pivot.Center;
 		} else {
 			StageLabel.pivot = UIWidget.Pivot.Left;
 		}
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			WaveNumTitle.pivot = UIWidget.Pivot.Right;
 		} else {
 			WaveNumTitle.pivot = UIWidget.Pivot.Left;
@@ -450,14 +450,14 @@ public class GoePartyVerification : MonoBehaviour
 			StageLabel.text = GoeDataTableManager.Instance.GetText(tDataStage.GetIntFromId(GoeDynamicStatusManager.Instance.SelectStageID, "stage_name_id"));
 		}
 		
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			StageLabel.pivot = UIWidget.Pivot.Center;
 		} else {
 			StageLabel.pivot = UIWidget.Pivot.Left;
 		}
 		
 		WaveNumLabel.text = tDataStage.GetIntFromId(GoeDynamicStatusManager.Instance.SelectStageID, "max_wave").ToString();
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			WaveNumTitle.pivot = UIWidget.Pivot.Right;
 		} else {
 			WaveNumTitle.pivot = UIWidget.Pivot.Left;
@@ -511,7 +511,7 @@ public class GoePartyVerification : MonoBehaviour
 				// タイマーバフ
 				Cnt = 0.0f;
 				UpdatePanel = true;
-				if (stageIconScript.BuffType == GoeStageIcon.BUFF_TYPE.TimeCount) {
+				if (stageIconScript.BuffType == GoeStageIcon.BUFF_TYPE.COIN) {
 					// 制限時間の取得
 					if (GoeDataTableManager.Instance.ContainsId("mst_buff_time", GoeDynamicStatusManager.Instance.SelectStageID)) {
 						string BuffString = GoeDataTableManager.Instance.GetText(2002076);
@@ -587,7 +587,7 @@ public class GoePartyVerification : MonoBehaviour
 			NonAccseIcon2.enabled = true;
 			CharaIcon[0].iconLabel.text = "-";
 			CharaIcon[0].SetIconJob(0, true);
-			CharaIcon[0].SetIconFrame(NorvaLixRouletteIcon.CharaIconFrame.PLAYER_FRAME);
+			CharaIcon[0].SetIconFrame(PlayerType.MINE);
 			CharaIcon[0].SetAttribute(-1);
 			PlayerSkillIcon.spriteName = "skill_000000";
 			PlayerSkillLevel.text = string.Empty;
@@ -749,7 +749,7 @@ public class GoePartyVerification : MonoBehaviour
 
 			CharaIcon[0].SetLevel(cInfo.charaLevel);
 			CharaIcon[0].SetIconJob(selfJob, false);
-			CharaIcon[0].SetIconFrame(NorvaLixRouletteIcon.CharaIconFrame.PLAYER_FRAME);
+			CharaIcon[0].SetIconFrame(PlayerType.MINE);
 			if (GoeGenericFunction.Instance.CheckOpenRank6()) {
 				CharaIcon[0].SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(selfJob));
 			} else {
@@ -855,7 +855,7 @@ public class GoePartyVerification : MonoBehaviour
 			usePremiumFrame = true;
 		}
 		CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetIconJob(jobID, usePremiumFrame);
-		CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetIconFrame(NorvaLixRouletteIcon.CharaIconFrame.FRIEND_FRAME);
+		CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetIconFrame(PlayerType.ALLY);
 		if (GoeGenericFunction.Instance.CheckOpenRank6()) {
 			CharaIcon[(int)NorvaLixRouletteIcon.ICON_INDEX.FRIEND].SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(jobID));
 		} else {
@@ -1289,7 +1289,7 @@ public class GoePartyVerification : MonoBehaviour
 	/// </summary>
 	private void SetPopUpTween()
 	{
-		if (GoeSceneManager.Instance.ScreenAcpect == GoeCommonDefine.SCREEN_ACPECT.LAND_SCAPE) {
+		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL) {
 			PopUpTween.from = new Vector3(290.0f, 125.0f, -900.0f);
 			PopUpTween.to = new Vector3(290.0f, 140.0f, -900.0f);
 		} else {

@@ -190,7 +190,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 	/// </summary>
 	/// <param name="eCode">通信の結果</param>
 	private void FinGetPurchaseCampain(GalreBex.ErrorCode eCode){
-		// Any error code other than NONE goes straight back to the shop without building the list,
+		// Any error code other than s_OK goes straight back to the shop without building the list,
 		// so no campaign rows or mask are ever shown for a failed fetch.
 		if(eCode == GalreBex.ErrorCode.s_OK) {
 			//正常にキャンペーン情報が取得できれば
@@ -596,7 +596,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 		// The flag is set only after the preview is fully set up; an early return above leaves it
 		// false so another preview can still be opened.
 		DrawItemPreView											= true;
-		GoeSoundManager2.Instance.PlayAssetSe(GoeSoundData.SE.P_SE01_003.ToString (), 1.0f, 1.0f);
+		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_003", 1.0f, 1.0f);
 	}
 
 	/// <summary>

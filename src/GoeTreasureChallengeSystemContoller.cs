@@ -323,7 +323,7 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
     }
     
     /// <summary>
-    /// Non-NORMAL codes are ignored here, so no popup or effect follows a failed claim.
+    /// Codes other than s_OK are ignored here, so no popup or effect follows a failed claim.
     /// </summary>
     void OnResponseOK(GalreBex.ErrorCode eCode)
     {

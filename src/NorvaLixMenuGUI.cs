@@ -349,7 +349,7 @@ public class NorvaLixMenuGUI : NorvaLixGUIBase
 			return false;
 		}
 		// 水平で自分が水平向かったら true
-		if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HIRIZONTAL
+		if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL
 		&& targetScreenRotation == ScreenRotation.H){
 			return true;
 		}
@@ -433,13 +433,13 @@ public class NorvaLixMenuGUI : NorvaLixGUIBase
 			else {//ヘルプ開いてるとき
 				
 				//ヘルプ内容が開いてたら、戻るなし
-				if( howToPlay.InfoType != GoeHowToPlayControler.INFOTYPE.NONE )
+				if( howToPlay.InfoType != GoeOtherHowToPlayPopUp.INFO_TYPE.NONE )
 				{
 					return;
 				}
 				
 				//さらに友情のヘルプが解いてたら戻るなし
-				if( howToPlay.OtherHowToPlay.InfoType != GoeHowToPlayControler.INFOTYPE.NONE ) {
+				if( howToPlay.OtherHowToPlay.InfoType != GoeOtherHowToPlayPopUp.INFO_TYPE.NONE ) {
 					return;
 				}	
 				
