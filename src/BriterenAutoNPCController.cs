@@ -58,12 +58,14 @@ public abstract class BriterenAutoNPCController : BriterenAssetBundleCollection
 
 	protected void StartRotateTo(Vector3 position)
 	{
-		iTween.LookTo(m_MyGameObject, iTween.Hash("looktarget", position, "time", m_MoveTimeSeconds, "easetype", m_MoveEaseType));
+		Vector3 dir = position - m_MyTransform.position;
+		if (dir.sqrMagnitude < 0.000001f) return;
+		iTween.RotateTo(m_MyGameObject, iTween.Hash("rotation", Quaternion.LookRotation(dir).eulerAngles, "time", m_MoveTimeSeconds, "easetype", m_MoveEaseType));
 	}
 
 	protected bool IsRunningITweens()
 	{
-		return iTween.Count(m_MyGameObject) > 0 || (m_Target != null && iTween.Count(m_Target.myGameObject) > 0);
+		return m_MyGameObject.GetComponent<iTween>() != null || (m_Target != null && m_Target.myGameObject.GetComponent<iTween>() != null);
 	}
 
 	protected void UseSkill(string skillName)

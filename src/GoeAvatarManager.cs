@@ -118,37 +118,37 @@ public class GoeAvatarManager : MonoBehaviour
 		return ava;
 	}
 
-	public BriterenAvatar CreateAvatar(string avatarName, bool dontDestroy)
+	public BriterenAvatar CreateAvatar(string avatarName, bool active)
 	{
-		return CreateAvatar(avatarName, Vector3.zero, Quaternion.identity, dontDestroy);
+		return CreateAvatar(avatarName, Vector3.zero, Quaternion.identity, active);
 	}
 
-	public BriterenAvatar CreateAvatar(string avatarName, Vector3 pos, Quaternion rot, bool dontDestroy)
+	public BriterenAvatar CreateAvatar(string avatarName, Vector3 pos, Quaternion rot, bool active)
 	{
 		GameObject go = new GameObject(avatarName);
 		go.AddComponent<BriterenSkillManager2>();
 		BriterenAvatar ava = register(avatarName, go, pos, rot);
-		if (dontDestroy) DontDestroyOnLoad(go);
+		go.SetActive(active);
 		return ava;
 	}
 
-	public BriterenAvatar CreatePresetAvatar(string avatarName, string presetName, Vector3 pos, Quaternion rot, bool dontDestroy = false)
+	// activeでなければしまった状態で作る.
+	public BriterenAvatar CreatePresetAvatar(string avatarName, string presetName, Vector3 pos, Quaternion rot, bool active = true)
 	{
 		GameObject preset = getPreset(presetName);
 		if (preset == null) {
 			return null;
 		}
 		GameObject go = Instantiate(preset, pos, rot) as GameObject;
-		go.SetActive(true);
 		BriterenAvatar ava = register(avatarName, go, pos, rot);
-		if (dontDestroy) DontDestroyOnLoad(go);
+		go.SetActive(active);
 		return ava;
 	}
 
 	/// <summary>
 	/// アセットのモデルをそのままアバターにする.
 	/// </summary>
-	public IEnumerator CreateAssetBundleAvatar(GameObject owner, string avatarName, string assetPath, Vector3 pos, Quaternion rot, bool dontDestroy)
+	public IEnumerator CreateAssetBundleAvatar(GameObject owner, string avatarName, string assetPath, Vector3 pos, Quaternion rot, bool active)
 	{
 		GameObject go = null;
 		if (BriterenPatchManager.Instance) {
@@ -159,66 +159,66 @@ public class GoeAvatarManager : MonoBehaviour
 		if (go == null) go = new GameObject(avatarName);
 		if (go.GetComponent<BriterenSkillManager2>() == null) go.AddComponent<BriterenSkillManager2>();
 		register(avatarName, go, pos, rot);
-		if (dontDestroy) DontDestroyOnLoad(go);
+		go.SetActive(active);
 	}
 
-	private BriterenAvatar createEmpty(string avatarName, string presetName, string body, string[] equips, bool dontDestroy)
+	private BriterenAvatar createEmpty(string avatarName, string presetName, string body, string[] equips, bool active)
 	{
-		BriterenAvatar ava = CreatePresetAvatar(avatarName, presetName, Vector3.zero, Quaternion.identity, dontDestroy);
+		BriterenAvatar ava = CreatePresetAvatar(avatarName, presetName, Vector3.zero, Quaternion.identity, active);
 		if (ava == null) {
-			ava = CreateAvatar(avatarName, dontDestroy);
+			ava = CreateAvatar(avatarName, active);
 		}
 		ava.LoadAvatar(body, equips);
 		return ava;
 	}
 
-	public BriterenAvatar CreatePlayerEmptyAvatar(string avatarName, int job, int weaponId, int skillLv, bool dontDestroy = false)
+	public BriterenAvatar CreatePlayerEmptyAvatar(string avatarName, int job, int weaponId, int skillLv, bool active = true)
 	{
 		bool evolved = GoeGenericFunction.Instance.IsEvolvedJob(job);
 		string[] equips = new string[] { GetSkinEquipAssetname(job, false, evolved), weaponId > 0 ? GetWeaponEquipAssetName(weaponId) : null, null };
-		BriterenAvatar ava = createEmpty(avatarName, playerEmptyPreset, GetBodyAssetName(job, evolved), equips, dontDestroy);
+		BriterenAvatar ava = createEmpty(avatarName, playerEmptyPreset, GetBodyAssetName(job, evolved), equips, active);
 		setSkill(ava, job, skillLv);
 		return ava;
 	}
 
-	public BriterenAvatar CreateNpcEmptyAvatar(string avatarName, int job, int weaponId, int skillLv, bool dontDestroy = false)
+	public BriterenAvatar CreateNpcEmptyAvatar(string avatarName, int job, int weaponId, int skillLv, bool active = true)
 	{
-		return CreateNpcEmptyAvatar(avatarName, npcEmptyPreset, job, weaponId, skillLv, dontDestroy);
+		return CreateNpcEmptyAvatar(avatarName, npcEmptyPreset, job, weaponId, skillLv, active);
 	}
 
-	public BriterenAvatar CreateNpcEmptyAvatar(string avatarName, string presetName, int job, int weaponId, int skillLv, bool dontDestroy)
+	public BriterenAvatar CreateNpcEmptyAvatar(string avatarName, string presetName, int job, int weaponId, int skillLv, bool active)
 	{
 		bool evolved = GoeGenericFunction.Instance.IsEvolvedJob(job);
 		string[] equips = new string[] { GetSkinEquipAssetname(job, true, evolved), weaponId > 0 ? GetWeaponEquipAssetName(weaponId) : null, null };
-		BriterenAvatar ava = createEmpty(avatarName, presetName, GetBodyAssetName(job, evolved), equips, dontDestroy);
+		BriterenAvatar ava = createEmpty(avatarName, presetName, GetBodyAssetName(job, evolved), equips, active);
 		setSkill(ava, job, skillLv);
 		return ava;
 	}
 
 	private void setSkill(BriterenAvatar ava, int job, int skillLv)
 	{
-		NorvaLixController2 bc = ava ? ava.GetBattleController() : null;
+		BriterenPlayerBattleController2 bc = ava ? ava.GetBattleController() as BriterenPlayerBattleController2 : null;
 		if (bc) {
 			bc.SetJob(job, false);
 			bc.SetSkillLevel(skillLv);
 		}
 	}
 
-	public BriterenAvatar CreatePrincessEmptyAvatar(string avatarName, int itemId, int acce1, int acce2, bool dontDestroy = false)
+	public BriterenAvatar CreatePrincessEmptyAvatar(string avatarName, int itemId, int acce1, int acce2, bool active = true)
 	{
 		string[] equips = new string[] { GetWeaponEquipAssetName(itemId), acce1 > 0 ? GetWeaponEquipAssetName(acce1) : null, acce2 > 0 ? GetWeaponEquipAssetName(acce2) : null };
-		return createEmpty(avatarName, princessEmptyPreset, GetBodyAssetName(0, false), equips, dontDestroy);
+		return createEmpty(avatarName, princessEmptyPreset, GetBodyAssetName(0, false), equips, active);
 	}
 
-	public BriterenAvatar CreatePrincessCasinoAvatar(string avatarName, int itemId, int acce1, int acce2, bool dontDestroy)
+	public BriterenAvatar CreatePrincessCasinoAvatar(string avatarName, int itemId, int acce1, int acce2, bool active)
 	{
-		return CreatePrincessEmptyAvatar(avatarName, itemId, acce1, acce2, dontDestroy);
+		return CreatePrincessEmptyAvatar(avatarName, itemId, acce1, acce2, active);
 	}
 
 	// お姫様スキル演出用.
-	public BriterenAvatar CreatePrincessSkillAvatar(string avatarName, int itemId, bool dontDestroy, bool isPlayer)
+	public BriterenAvatar CreatePrincessSkillAvatar(string avatarName, int itemId, bool active, bool isPlayer)
 	{
-		BriterenAvatar ava = CreatePrincessEmptyAvatar(avatarName, itemId, 0, 0, dontDestroy);
+		BriterenAvatar ava = CreatePrincessEmptyAvatar(avatarName, itemId, 0, 0, active);
 		if (ava && !isPlayer) {
 			ava.myTransform.rotation = Quaternion.Euler(0f, 180f, 0f);
 		}
@@ -227,7 +227,7 @@ public class GoeAvatarManager : MonoBehaviour
 
 	public IEnumerator CreatePetEmptyAvatar(GameObject owner, string avatarName, int petId, Vector3 pos, Quaternion rot)
 	{
-		BriterenAvatar ava = createEmpty(avatarName, petEmptyPreset, GetWeaponEquipAssetName(petId), null, false);
+		BriterenAvatar ava = createEmpty(avatarName, petEmptyPreset, GetWeaponEquipAssetName(petId), null, true);
 		ava.myTransform.position = pos;
 		ava.myTransform.rotation = rot;
 		while (!ava.CheckLoading()) {

@@ -41,7 +41,7 @@ public class GoeEvaRSHopperConrtoller : MonoBehaviour
 	{
 		if (!isEnable || isPause) return;
 		if (masterBC != null && masterBC.mySkillManager != null && masterBC.mySkillManager.IsHitStop()) return;
-		angle = Mathf.Repeat(angle + rotateSpeed * Time.deltaTime, 360f);
+		angle = (angle + rotateSpeed * Time.deltaTime) % 360f;
 		apply();
 	}
 
