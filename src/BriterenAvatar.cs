@@ -1353,7 +1353,7 @@ public class BriterenAvatar : MonoBehaviour {
         if (bc) {
             // テンプレートの職種から表示オフセット取得.
             int job = bc.GetJob();
-            GoeAvatarStatusViewData avaData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(job);
+            BriterenAvatarStatusViewParam avaData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(job);
             if (avaData != null) {
                 return avaData.statusViewOffsetPos;
             }   

@@ -81,10 +81,10 @@ public class GoeAvatarManager : MonoBehaviour
 
 	public bool CheckPreset(string presetName)
 	{
-		return getPreset(presetName) != null;
+		return GetPreset(presetName) != null;
 	}
 
-	private GameObject getPreset(string presetName)
+	public GameObject GetPreset(string presetName)
 	{
 		if (string.IsNullOrEmpty(presetName) || presetAvatars == null) return null;
 		foreach (GameObject go in presetAvatars) {
@@ -135,7 +135,7 @@ public class GoeAvatarManager : MonoBehaviour
 	// activeでなければしまった状態で作る.
 	public BriterenAvatar CreatePresetAvatar(string avatarName, string presetName, Vector3 pos, Quaternion rot, bool active = true)
 	{
-		GameObject preset = getPreset(presetName);
+		GameObject preset = GetPreset(presetName);
 		if (preset == null) {
 			return null;
 		}

@@ -559,7 +559,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 	{
 		float num = 1f;
 		Vector3 b = Vector3.zero;
-		GoeAvatarStatusViewData avatarStatusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(this.Job);
+		BriterenAvatarStatusViewParam avatarStatusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(this.Job);
 		if (avatarStatusViewData != null)
 		{
 			num = avatarStatusViewData.strengthViewScale;

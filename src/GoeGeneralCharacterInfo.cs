@@ -304,7 +304,7 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 		float model_size = 1.0f;
 		Vector3 model_pos = Vector3.zero;
 
-		GoeAvatarStatusViewData viewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(JobID);
+		BriterenAvatarStatusViewParam viewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(JobID);
 		if(viewData != null)
 		{
 			model_size = viewData.strengthViewScale;

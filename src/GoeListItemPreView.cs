@@ -1178,7 +1178,7 @@ public class GoeListItemPreView : MonoBehaviour
 
 		if(isWeapon == true)
 		{
-			GoeAvatarStatusViewData statusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(Job);
+			BriterenAvatarStatusViewParam statusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(Job);
 			if(statusViewData != null)
 			{
 				scale = statusViewData.strengthViewScale;

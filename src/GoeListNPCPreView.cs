@@ -168,7 +168,7 @@ public class GoeListNPCPreView : MonoBehaviour {
 		
 		float scale = 1.0f;
 		Vector3 offsetPos = Vector3.zero;
-		GoeAvatarStatusViewData statusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData( Job );
+		BriterenAvatarStatusViewParam statusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData( Job );
 		if( statusViewData != null ){
 			scale = statusViewData.statusViewScale;
 			offsetPos = statusViewData.statusViewOffsetPos;
@@ -237,7 +237,7 @@ public class GoeListNPCPreView : MonoBehaviour {
 		}
 		float scale = 1.0f;
 		Vector3 offsetPos = Vector3.zero;
-		GoeAvatarStatusViewData statusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData( Job );
+		BriterenAvatarStatusViewParam statusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData( Job );
 		if( statusViewData != null ){
 			scale = statusViewData.statusViewScale;
 			offsetPos = statusViewData.statusViewOffsetPos;

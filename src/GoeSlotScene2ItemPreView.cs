@@ -1136,7 +1136,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 		Vector3 pos = Vector3.zero;
 
 		if( isWeapon ){
-			GoeAvatarStatusViewData Data = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(Job);
+			BriterenAvatarStatusViewParam Data = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(Job);
 			if( Data != null ){
 				scale = Data.strengthViewScale;
 				pos = Data.strengthViewOffsetPos;
