@@ -113,11 +113,6 @@ public class BriterenEvaPlayerBattleController : BriterenPlayerBattleController2
 		ViewingCutIn = false;
 	}
 
-	protected GameObject goSkill(string skillname, bool isMain = true)
-	{
-		return goSkill(skillname, isMain, false);
-	}
-
 	// 特殊武器を装備しているか.
 	protected bool IsEquippingSpecialWeapon()
 	{

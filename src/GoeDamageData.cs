@@ -14,7 +14,7 @@ public struct GoeDamageData
     private float m_AttributeDamageValue;
     private NorvaLix.NotifyBlockType m_NotifyBlockType;
 
-    public GoeDamageData(bool isSuccessDamage, float damageValue, float attributeDamageValue, NorvaLix.NotifyBlockType notifyBlockType)
+    public GoeDamageData(bool isSuccessDamage, float damageValue = 0f, float attributeDamageValue = 0f, NorvaLix.NotifyBlockType notifyBlockType = NorvaLix.NotifyBlockType.None)
     {
         m_IsSuccessDamage = isSuccessDamage;
         m_DamageValue = damageValue;

@@ -994,7 +994,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return 1.0f;
 		}
 		
-		public virtual GoeDamageData AddDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData,int atkHitRitu,bool reflectDamage, bool useBlock, bool invalidReflect,NorvaLix.AttackFeature attackFeature, bool nonStopRevival)
+		public virtual GoeDamageData AddDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak = false, float weakRitu = 1f, GoeCriticalData criticalData = null,int atkHitRitu = 10000,bool reflectDamage = false, bool useBlock = true, bool invalidReflect = false,NorvaLix.AttackFeature attackFeature = NorvaLix.AttackFeature.None, bool nonStopRevival = false)
 		{
 			if (NorvaLixManager.Instance.IsInvalidatedDamageByAutoNPC(topAssailantBc)) {
 				NotifyInvalidatedDamageByWaitingAutoNPC(topAssailantBc);
@@ -1186,7 +1186,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 		}
 
-		public virtual GoeDamageData AddPercentDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.PercentDamageType percentType, int blockBuffFlag, NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData,int atkHitRitu,bool useBlock,NorvaLix.AttackFeature attackFeature, bool allowReflect, bool nonStopRevival)
+		public virtual GoeDamageData AddPercentDamage(NorvaLixController2 topAssailantBc,float atk,NorvaLix.PercentDamageType percentType, int blockBuffFlag, NorvaLix.AttributeType atkAttribute,NorvaLix.PartsType damageTarget,Vector3 hitpos, bool weak, float weakRitu, GoeCriticalData criticalData,int atkHitRitu,bool useBlock,NorvaLix.AttackFeature attackFeature, bool allowReflect = true, bool nonStopRevival = false)
 		{
 			if (NorvaLixManager.Instance.IsInvalidatedDamageByAutoNPC(topAssailantBc)) {
 				NotifyInvalidatedDamageByWaitingAutoNPC(topAssailantBc);
@@ -2137,7 +2137,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			NotifyChangeBuff(true);
 		}
 		
-		public void ResetAllSkillBuff(bool forced)
+		public void ResetAllSkillBuff(bool forced = false)
 		{
 			List<GoeBuff2>	removelist = new List<GoeBuff2>();
 			for (int i=0;i<buffStatus.Count;i++) {
@@ -2377,7 +2377,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 		}
 		
-		public void CopySkillBuff(NorvaLixController2 bc, bool startBuffSkill)
+		public void CopySkillBuff(NorvaLixController2 bc, bool startBuffSkill = true)
 		{
 			// Existing buffs are cleared first, so the copy replaces this unit's buffs instead of
 			// merging with them.
@@ -2802,7 +2802,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			myUnitType = utype;
 		}
 		
-		public virtual void SetDirMode(NorvaLix.DirMode value, bool instant)
+		public virtual void SetDirMode(NorvaLix.DirMode value, bool instant = false)
 		{
 			dirMode = value;
 			oldPosition = myTransform.position;
@@ -2924,7 +2924,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		}
 
 		/* シーケンス処理 */
-		public virtual void SetDisplay(bool sw, bool linkcollider)
+		public virtual void SetDisplay(bool sw, bool linkcollider = true)
 		{
 			int layer = 0;
 			if (isInvisible) {
@@ -3238,7 +3238,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		}
 
 		/* 演出 */
-		public virtual void SetAlphaAnimation(float alpha,float animeTime,bool no2)
+		public virtual void SetAlphaAnimation(float alpha,float animeTime,bool no2 = false)
 		{
 			if (myAvatar) {
 				myAvatar.SetAlphaAnimation(alpha,animeTime,no2);
@@ -3594,7 +3594,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return isfirst;
 		}
 		
-		protected virtual GameObject goSkill(string skillname,bool isMain, bool isWait)
+		protected virtual GameObject goSkill(string skillname,bool isMain = true, bool isWait = false)
 		{
 			if (mySkillManager) {
 				if (string.IsNullOrEmpty(skillname)) return null;
@@ -3680,7 +3680,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 		}
 		
-		public void StopSkillAnimation(bool immediate)
+		public void StopSkillAnimation(bool immediate = false)
 		{
 			if (myAvatar) {
 				myAvatar.StopSkillAnimation(immediate);
@@ -4278,7 +4278,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			}
 		}
 		
-		public int GetHitLayerMask(bool hitFriend, bool hitEnemy, bool hitGimmick, bool includeWeakPoint = true)
+		public int GetHitLayerMask(bool hitFriend, bool hitEnemy = true, bool hitGimmick = false, bool includeWeakPoint = true)
 		{
 			int res = 0;
 			int layer = myGameObject.layer;

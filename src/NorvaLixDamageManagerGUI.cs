@@ -112,7 +112,7 @@ public class NorvaLixDamageManagerGUI : NorvaLixGUIBase
     }
 
 
-    public void AddDamage(NorvaLixController2 assailant, NorvaLixDamageGUI.DamageType dtype, long damage, long attributeDamage, Vector3 worldPos, GoeCriticalData criticalData, NorvaLixDamageGUI.AnimeType animeTypeDamageGUI)
+    public void AddDamage(NorvaLixController2 assailant, NorvaLixDamageGUI.DamageType dtype, long damage, long attributeDamage, Vector3 worldPos, GoeCriticalData criticalData, NorvaLixDamageGUI.AnimeType animeTypeDamageGUI = NorvaLixDamageGUI.AnimeType.None)
     {
         // Depth climbs by 2 per hit so newer numbers draw over older ones; attribute hits get 100
         // extra to stay above the rest.

@@ -620,7 +620,7 @@ public partial class NorvaLixData2
 	/// </summary>
 	/// <returns>Wave index.</returns>
 	/// <param name="includeEx">EXを含むか.</param>
-	public int GetTotalShotCount(bool includeEx)
+	public int GetTotalShotCount(bool includeEx = true)
 	{
 		if (waveDatas == null) { return 0; }
 		

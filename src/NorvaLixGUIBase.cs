@@ -299,7 +299,7 @@ public class NorvaLixGUIBase : MonoBehaviour
 
 
 	//ボタンが押されたらコールされる
-	protected void pushButton(BattleMenu id, int data) {
+	protected void pushButton(BattleMenu id, int data = 0) {
 
 		//押せる時のみ
 		if(isButton == false) {

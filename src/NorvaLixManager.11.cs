@@ -13,7 +13,7 @@ public partial class NorvaLixManager : MonoBehaviour
     /// <summary> 
     /// ボタンのメッセージ通知 
     /// </summary> 
-    public void NortifyMenuButton( NorvaLix.BattleMenu id, int data ) 
+    public void NortifyMenuButton( NorvaLix.BattleMenu id, int data = 0 ) 
     { 
         switch( id ) 
         { 

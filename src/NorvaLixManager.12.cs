@@ -135,7 +135,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 	}
 	
 	// バトルスナップショットの処理を行う
-	public void ResumeSnapshot(bool battleResult, bool saving)
+	public void ResumeSnapshot(bool battleResult, bool saving = true)
 	{
 		// A snapshot is not rebuilt while a resume is being processed, so the data being restored
 		// is not overwritten.

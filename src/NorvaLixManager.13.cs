@@ -417,7 +417,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		}
 	}
 	
-	private GameObject createPrincessEffectModel(bool win, float dispTime)
+	private GameObject createPrincessEffectModel(bool win, float dispTime = 0f)
 	{
 		GameObject effectprefab = null;
 		float effectposmagn = 7.0f;

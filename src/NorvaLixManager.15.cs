@@ -75,7 +75,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	}
 
 	//マスク画像表示/非表示
-	private void dispMask(bool sw)
+	private void dispMask(bool sw = true)
 	{
 		if (battleMenuMaskGUI)
 		{
@@ -912,7 +912,7 @@ public partial class NorvaLixManager : MonoBehaviour
 	}
 
 	//エリアに続くターゲットを探して配列からのIDを返却する 2012.9.26
-	public List<int> SearchUnit(SearchUnitAreaMode areaMode, Vector3 pos, Vector3 size, Vector3 basePos, SearchUnitSortMode sortMode, bool player, bool enemy, bool coin, bool item)
+	public List<int> SearchUnit(SearchUnitAreaMode areaMode, Vector3 pos, Vector3 size, Vector3 basePos, SearchUnitSortMode sortMode, bool player, bool enemy, bool coin, bool item = false)
 	{
 		List<int> result = new List<int>();
 		List<float> lengthArray = new List<float>();

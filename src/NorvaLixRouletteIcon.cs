@@ -192,7 +192,7 @@ public class NorvaLixRouletteIcon : MonoBehaviour
     /// <summary>
     /// ジョブIDからアイコンテクスチャを指定する
     /// </summary>
-    public void SetIconJob(int jobid, bool isNpc)
+    public void SetIconJob(int jobid, bool isNpc = false)
     {
 		SetTexture(GoeCharaIconList.Instance.GetIconTexture(jobid, !isNpc));
 	}
