@@ -26,7 +26,7 @@ public class BriterenAvatarRequest : MonoBehaviour
 	[HideInInspector] public GoeAvatarBody bodyScr;
 	public string[] equipAssetNames;
 	public Dictionary<string, GameObject> equip2obj = new Dictionary<string, GameObject>();
-	public List<Renderer> equipSkinRenderers = new List<Renderer>();
+	public List<SkinnedMeshRenderer> equipSkinRenderers = new List<SkinnedMeshRenderer>();
 
 	private bool loadStarted = false;
 	private bool loaded = false;
@@ -125,7 +125,7 @@ public class BriterenAvatarRequest : MonoBehaviour
 				GameObject eq = instantiateAsset(n, bodyObject.transform);
 				equip2obj[n] = eq;
 				if (eq.GetComponent<BriterenAvatarSkinEquip>()) {
-					equipSkinRenderers.AddRange(eq.GetComponentsInChildren<Renderer>());
+					equipSkinRenderers.AddRange(eq.GetComponentsInChildren<SkinnedMeshRenderer>());
 				}
 			}
 		}

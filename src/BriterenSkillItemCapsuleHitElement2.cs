@@ -48,7 +48,7 @@ public class BriterenSkillItemCapsuleHitElement2 : BriterenSkillBaseElement2 {
 	// このスキルにかかる前に呼ばれるスキル初期化ハンドル
 	public override void SetupElement() {
 		if (myTracerScr && parentSkill && parentSkillManagerScr) {
-			Transform traceTran = parentSkillManagerScr.GetAvatar ();
+			BriterenAvatar traceTran = parentSkillManagerScr.GetAvatar ();
 			// The hit zone follows the manager's avatar, so its position comes from the tracer and
 			// not from this transform's own parent.
 			myTracerScr.SetTraceTarget(traceTran, myTransform, linkMode, linkNodeName, false, 0f, false);

@@ -48,7 +48,7 @@ public class BriterenSkillItemHitElement2 : BriterenSkillBaseElement2 {
 	// このスキルにかかる前に呼ばれるスキル初期化ハンドル
 	public override void SetupElement() {
 		if (myTracerScr && parentSkill && parentSkillManagerScr) {
-			Transform traceTran = parentSkillManagerScr.GetAvatar ();
+			BriterenAvatar traceTran = parentSkillManagerScr.GetAvatar ();
 			myTracerScr.SetTraceTarget(traceTran, myTransform, linkMode, linkNodeName, false, 0f, false);
 		}
 	}

@@ -148,6 +148,14 @@ public class Goe2DCameraController : MonoBehaviour
 		lockObject = null;
 	}
 
+	// 移動の途中をやめて今の位置から続ける.
+	public void ResetTweenerMethod()
+	{
+		moving = false;
+		limitOff = false;
+		endLimitMode = EndLimitMode.None;
+	}
+
 	public void SetAutoCameraToPosition(Vector3 pos, float hokan)
 	{
 		SetAutoCameraToPosition(pos, hokan, false, false, EndLimitMode.None);

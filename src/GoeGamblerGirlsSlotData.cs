@@ -29,7 +29,7 @@ public class GoeGamblerGirlsSlotData
 	public int[] LotResults;
 	public int LotResultIndex;
 	public int LotResultPlatinumBoxFlag;
-	public long CrownValue;
+	public int CrownValue;
 
 	private Dictionary<GamblerSlotType, int> dropCounts = new Dictionary<GamblerSlotType, int>();
 	private int exPlatinumCount;
@@ -72,7 +72,7 @@ public class GoeGamblerGirlsSlotData
 
 	public void SetCrownValue(string value)
 	{
-		long.TryParse(value, out CrownValue);
+		int.TryParse(value, out CrownValue);
 	}
 
 	public void SetLotResultPlatinumBoxFlag(string value)
@@ -124,7 +124,7 @@ public class GoeGamblerGirlsSlotData
 	// ゴールデンタイムで得た金額.
 	public long GetTotalCrownValue()
 	{
-		return GetDropItemCount(GamblerSlotType.G_GOLDEN_TIME) * CrownValue;
+		return (long)GetDropItemCount(GamblerSlotType.G_GOLDEN_TIME) * CrownValue;
 	}
 
 	// 種類:数 をカンマ区切りで.

@@ -109,6 +109,13 @@ public class GoeRangeSpecification : MonoBehaviour
 		}
 	}
 
+	// 横に動ける長さ(x)と、縦の上端(y)と下端(z).
+	public void SetLimitPos(Vector4 limit)
+	{
+		limitMin = new Vector3(originPos.x - limit.x, limit.z, originPos.z);
+		limitMax = new Vector3(originPos.x, limit.y, originPos.z);
+	}
+
 	public void SetLimitPos(Vector3[] limits, int width, int height)
 	{
 		SetLimitPos(limits, (float)width, (float)height);

@@ -116,6 +116,12 @@ public class GoeSkill2 : BriterenAssetBundleCollection
 
 	public float GetSkillAtkPower() { return atkPower; }
 	public void SetSkillAtkPower(float atk) { atkPower = atk; }
+
+	// 攻撃情報を書き換える.
+	public void SetSkillAtkPower(float atk, NorvaLix.AttributeType attribute, NorvaLix.PartsType target, bool weak, float weakRitu, int critical, int hit)
+	{
+		SetSkillParam(topOwnerID, ownerID, atk, attribute, target, weak, weakRitu, critical, hit, hitTargetID, recovery);
+	}
 	public NorvaLix.AttributeType GetSkillAtkAttribute() { return atkAttribute; }
 	public NorvaLix.PartsType GetSkillDamageTarget() { return damageTarget; }
 	public bool GetSkillDamageWeak() { return damageWeak; }

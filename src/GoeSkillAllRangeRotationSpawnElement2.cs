@@ -439,7 +439,9 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 					// Unity's bool conversion also rejects a destroyed controller.
 					if ((bool)battleController)
 					{
-						battleController.GetTargetPointAndRadius(out Vector3 point, out float _);
+						Vector3 point;
+						float radius;
+						battleController.GetTargetPointAndRadius(out point, out radius);
 						targetList.Add(point);
 						float num3 = Vector3.Distance(myTransform.position, point);
 						targetDistList.Add(num3);

@@ -41,7 +41,7 @@ public class GoeSkillAppearPrincessOrderUnitFromBallElement : BriterenSkillBaseE
 						component.SetUnitType(goePlayerBattleController.myUnitType);
 						goePlayerBattleController.ResetRigidbodyVelocity(false);
 						component.ResetRigidbodyVelocity(false);
-						component.SetAlphaAnimation(1f, 0f, larger: false);
+						component.SetAlphaAnimation(1f, 0f, no2: false);
 						component.SetAttribute(goePlayerBattleController.GetAtkAttribute());
 						component.atkPower = goePlayerBattleController.atkPower;
 						component.SetSkillLevel(goePlayerBattleController.GetSkillLevel());
@@ -51,14 +51,14 @@ public class GoeSkillAppearPrincessOrderUnitFromBallElement : BriterenSkillBaseE
 						}
 						if (goePlayerBattleController.CheckPowerUpSweets())
 						{
-							component.StartBodyScalingIn(NorvaLix.PowerUpType.PrincessOrder, bufEffectNone: true);
+							component.StartBodyScalingIn(NorvaLix.PowerUpType.PrincessOrder, instant: true);
 						}
 						// Buffs are copied before the ball is recycled and its buffs reset, so the
 						// copy reads the ball's live state.
 						component.CopySkillBuff(goePlayerBattleController, false);
 						GoeAvatarManager.Instance.RecycleAvatar(avatar);
 						// Cooldowns are kept while the other skill buffs are cleared.
-						goePlayerBattleController.ResetAllSkillBuff(keepCooldown: true);
+						goePlayerBattleController.ResetAllSkillBuff(forced: false);
 						component.myTransform.parent = NorvaLixManager.Instance.battleObjectsNode;
 						// The mode is set before GoTapSkill so the tap skill starts from the
 						// TapSkill state.

@@ -105,8 +105,9 @@ public class GoeSkillHideObjectElement : BriterenSkillBaseElement2
     	m_HideObjects.Clear();
     }
     
-    private void HideObject(NorvaLixController2 bc)
+    private void HideObject(object obj)
     {
+    	NorvaLixController2 bc = obj as NorvaLixController2;
     	if(bc == null)
     	{
     		return;

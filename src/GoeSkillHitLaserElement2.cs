@@ -18,14 +18,14 @@ public class GoeSkillHitLaserElement2 : BriterenSkillBaseElement2
 		SlideFadeOut,
 	}
 
-	public NorvaLix.LinkMode linkMode = default;
-	public string linkNodeName = default;
-	public float linkTime = default;
-	public String normalHitSkillAssetName = default;
-	public String weakHitSkillAssetName = default;
-	public NorvaLix.HitSkillPos hitSkillPosition = default;
+	public NorvaLix.LinkMode linkMode = default(NorvaLix.LinkMode);
+	public string linkNodeName = default(string);
+	public float linkTime = default(float);
+	public String normalHitSkillAssetName = default(String);
+	public String weakHitSkillAssetName = default(String);
+	public NorvaLix.HitSkillPos hitSkillPosition = default(NorvaLix.HitSkillPos);
 	[SerializeField]
-	private float hitInterval = default;
+	private float hitInterval = default(float);
 	private float lastHitCheckTime;
 
 	[HideInInspector]
@@ -602,7 +602,7 @@ public class GoeSkillHitLaserElement2 : BriterenSkillBaseElement2
 		{
 			// Hits are applied in the order SortZenletor returns; every processed id is marked
 			// ended even when hit() returned early.
-			int[] ids = SortZenletor(id2hit);
+			int[] ids = SortZenletor(id2hit).ToArray();
 
 			foreach (int id in ids)
 			{

@@ -7,10 +7,10 @@ using System;
 public class GoeSkillHitStopParticleElement2 : BriterenSkillBaseElement2 {
 	public String particleName;
 
-	public NorvaLix.LinkMode linkMode = default;
-	public string linkNodeName = default;
+	public NorvaLix.LinkMode linkMode = default(NorvaLix.LinkMode);
+	public string linkNodeName = default(string);
 
-	public float offsetX = default;
+	public float offsetX = default(float);
 
 	public bool rotationFix = false;
 

@@ -1720,7 +1720,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		}
 		
 		/* ステータス関連 */
-		public void		SetStatus(int setLevel,float setHp,float setAtk,float setDef, int partsHp1,int partsHp2,int partsHp3)
+		public void		SetStatus(int setLevel,float setHp,float setAtk,float setDef, int partsHp1 = 0,int partsHp2 = 0,int partsHp3 = 0)
 		{
 			SetStatus(setLevel, setHp, setAtk, setDef, partsHp1, partsHp2, partsHp3, 0);
 		}
@@ -2293,7 +2293,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			NotifyChangeBuff(isBreak);
 		}
 		
-		public bool DeleteSkillBuff(GoeBuff2 buff, bool isShow)
+		public bool DeleteSkillBuff(GoeBuff2 buff, bool isShow = true)
 		{
 			if (buff != null && buffStatus.Contains(buff)) {
 				buff.ClearIdleSkill();
@@ -2304,7 +2304,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return false;
 		}
 
-		public bool DeleteSkillBuff(NorvaLix.BuffType buffType, bool isShow)
+		public bool DeleteSkillBuff(NorvaLix.BuffType buffType, bool isShow = true)
 		{
 			var isDelete = false;
 
@@ -2318,7 +2318,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			return isDelete;
 		}
 		
-		public virtual bool DeleteSkillBuff(NorvaLix.BuffType[] buffTypes, bool isShow)
+		public virtual bool DeleteSkillBuff(NorvaLix.BuffType[] buffTypes, bool isShow = true)
 		{
 			var isDelete = false;
 			if (buffTypes != null) {

@@ -774,10 +774,10 @@ public partial class NorvaLixManager : MonoBehaviour
 	{
 		// Stage IDs pack area and stage as area * 100 + stage, e.g. 1234 is area 12, stage 34.
 		int area = stageID / 100;
-		int stage = stageID % 100;
+		int stageNo = stageID % 100;
 		if(GoeDataTableManager.Instance.ContainsId("stagedatas", stageID) == false)
 		{
-			Debug.LogWarning("ステージプレハブ名がテーブルから見つかりません！ area:"+area+" stage:"+stage);
+			Debug.LogWarning("ステージプレハブ名がテーブルから見つかりません！ area:"+area+" stage:"+stageNo);
 			yield break;
 		}
 

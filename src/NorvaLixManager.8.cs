@@ -239,7 +239,7 @@ public partial class NorvaLixManager : MonoBehaviour
         switch (battleState) {
             case BattleState.Enter: {
                 // タッチポイントにオブジェクトがあれば突入しない
-                GameObject obj = Hit2DGUI(pos);
+                Collider obj = Hit2DGUI(pos);
                 // Only a tap that hits no 2D GUI object cancels entry. Taps on GUI elements leave
                 // entry going ahead.
                 if (obj == null) {
