@@ -235,7 +235,7 @@ public class GoeOptionSettings : MonoBehaviour {
     /// Any stored value above 0 means 60 fps, otherwise 30. For example, Battle60FPS = 1 with
     /// isBattle true gives 60.
     /// </summary>
-    public void ReflectionOptionFrameRate(bool isBattle)
+    public void ReflectionOptionFrameRate(bool isBattle = true)
     {
         int targetFrameRate = 60;
         
