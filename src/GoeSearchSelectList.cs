@@ -50,7 +50,7 @@ public class GoeSearchSelectList : MonoBehaviour
 		{
 			for (int i = 0; i < items.GetDataCount(); i++)
 			{
-				int id = items.GetIntFromIndex(i, "id");
+				int id = items.GetIntFromIndex(i, "item_id");
 				if (GoeGenericFunction.Instance.SupporterCategoryCheck(items.GetIntFromIndex(i, "category"))) list.Add(id);
 			}
 			return list;
