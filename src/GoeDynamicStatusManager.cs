@@ -197,7 +197,7 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int NextArea;
 	public int OpenStageID;
 	public OPEN_STAGE_TYPE OpenStageType = OPEN_STAGE_TYPE.NONE;
-	public int eventStagePrice;
+	public long eventStagePrice;
 	public int NeedEventStageTicketNum;
 	public int needContinueTicketNum = 1;
 	public bool UseNavigationTicket;
@@ -527,7 +527,10 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 		SelectFrinedSupporterLV = GetResumeInt(ht, "dsm_friend_supporter_lv", SelectFrinedSupporterLV);
 		SelectFrinedSupporterAtk = GetResumeInt(ht, "dsm_friend_supporter_atk", SelectFrinedSupporterAtk);
 		SelectFrinedSupporterHP = GetResumeInt(ht, "dsm_friend_supporter_hp", SelectFrinedSupporterHP);
-		eventStagePrice = GetResumeInt(ht, "dsm_event_stage_price", eventStagePrice);
+		if (ht.ContainsKey("dsm_event_stage_price"))
+		{
+			eventStagePrice = System.Convert.ToInt64(ht["dsm_event_stage_price"]);
+		}
 		UseNavigationTicket = GetResumeInt(ht, "dsm_navigation_ticket", 0) == 1;
 		isChallengeStage = GetResumeInt(ht, "dsm_challenge_stage", 0) == 1;
 		if (ht.ContainsKey("dsm_story"))
