@@ -143,7 +143,7 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int DrawSkillUpGradeLevel = 5;
 	public int DrawNPCUpGradeLevel = 4;
 	public int ItemMixedLevel = 6;
-	public int NPCEquipChangeLevel = 8;
+	public int NPCEquipChangeLevel = 20;
 	public int StartSearchLevel = 10;
 	public int ItemMasterControlOKLevel = 15;
 	/// <summary>Text ids: a job's name is JobTextID + job.</summary>
