@@ -53,7 +53,8 @@ namespace UnityEngine
         }
 
         public void Stop() { foreach (ParticleSystem p in Systems(true)) p.m_Playing = p.m_Paused = false; }
-        public void Pause() { foreach (ParticleSystem p in Systems(true)) if (p.m_Playing) p.m_Paused = true; }
+        public void Pause() { Pause(true); }
+        public void Pause(bool withChildren) { foreach (ParticleSystem p in Systems(withChildren)) if (p.m_Playing) p.m_Paused = true; }
 
         /// <summary>There are no particles to remove.</summary>
         public void Clear() { }
