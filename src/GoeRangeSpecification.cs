@@ -116,6 +116,15 @@ public class GoeRangeSpecification : MonoBehaviour
 		limitMax = new Vector3(originPos.x, limit.y, originPos.z);
 	}
 
+	// 項目ごとの幅と高さ(大きい方で数える).
+	public void SetLimitPos(Vector3[] limits, float[] widths, float[] heights, bool horizontal)
+	{
+		float w = 0f, h = 0f;
+		if (widths != null) foreach (float x in widths) w = Mathf.Max(w, x);
+		if (heights != null) foreach (float y in heights) h = Mathf.Max(h, y);
+		SetLimitPos(limits, w, h, horizontal);
+	}
+
 	public void SetLimitPos(Vector3[] limits, int width, int height)
 	{
 		SetLimitPos(limits, (float)width, (float)height);
