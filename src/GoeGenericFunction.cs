@@ -53,8 +53,6 @@ public partial class GoeGenericFunction : MonoBehaviour
 	/// type, the effect (with "%d") at the second.</summary>
 	public const int SearchParamTypeTextID = 2060100;
 	public const int SearchParamTextID = 2060200;
-	/// <summary>Supporter types by the supporter's "skill" (supporter_data).</summary>
-	public const int SupporterTypeTextID = 2060300;
 	/// <summary>Names of the item categories: CategoryTextID + category (a weapon's by its job).</summary>
 	public const int CategoryTextID = 2200000;
 	/// <summary>A princess skill opens at rank index 7 (eight stars).</summary>
@@ -968,16 +966,12 @@ public partial class GoeGenericFunction : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shrinks a job's title to fit: long names (over eight characters) take a smaller font.
+	/// Fits a job's title into its plate: the names of transmigrated jobs, which carry their
+	/// form's mark, have less room.
 	/// </summary>
 	public void UpdateJobTitleFontSize(UILabel label, int job)
 	{
-		if (label == null)
-		{
-			return;
-		}
-		float size = (label.text != null && label.text.Length > 8) ? 20f : 24f;
-		label.transform.localScale = new Vector3(size, size, 1f);
+		AdjustmentTextFontSize(label, 24f, CheckTransJobCategory(job) ? 200f : 240f, 16f);
 	}
 	#endregion
 
@@ -1127,11 +1121,11 @@ public partial class GoeGenericFunction : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The name of a supporter's type, which its skill decides.
+	/// The name of a supporter's type (supporter_data "type_text").
 	/// </summary>
 	public string GetSupporterType(int supporterId)
 	{
-		return Text(SupporterTypeTextID + SupporterInt(supporterId, 1, "skill"));
+		return Text(SupporterInt(supporterId, 1, "type_text"));
 	}
 
 	public string GetSupporterSkillName(int supporterId, int level)
