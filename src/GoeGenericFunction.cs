@@ -39,6 +39,8 @@ public partial class GoeGenericFunction : MonoBehaviour
 	public const int NGWordTextID = 800004001;
 	/// <summary>The achievement of the newest enjoy slot.</summary>
 	public const int EnjoySlotAchievementTextID = 800004002;
+	/// <summary>A supporter's highest level by its rank, "$" separated.</summary>
+	public const int SupporterMaxLevelTextID = 800004004;
 	/// <summary>Names of the casino prize exchange and of the way back to the map (those of the
 	/// slot and poker are GoeCasinoInfo.GetCasinoGameName's), and the "closed" line of the casino
 	/// entry dialog.</summary>
@@ -61,8 +63,6 @@ public partial class GoeGenericFunction : MonoBehaviour
 	public const int StageLevelNum = 15;
 	/// <summary>The NPC level from which a transmigrated weapon may be held.</summary>
 	public const int TransWeaponLevel = 60;
-	/// <summary>A supporter's highest level by its rank, "$" separated.</summary>
-	public const int SupporterMaxLevelTextID = 800004004;
 
 	private static GoeGenericFunction instance;
 
@@ -415,6 +415,7 @@ public partial class GoeGenericFunction : MonoBehaviour
 		return Math.Floor(value * scale + 1e-4) / scale;
 	}
 	#endregion
+
 	#region アイテムカテゴリ
 	private static bool InRange(int value, NorvaLix.ItemCategory min, NorvaLix.ItemCategory max)
 	{
