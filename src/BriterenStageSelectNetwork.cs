@@ -89,7 +89,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		{
 			return;
 		}
-		List<int> isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
+		ArrayList isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
 		int count = isBuyCampaignProductID.Count;
 		// Order of priority: ticket bonus campaign, then battle resume, then battle abort. Only
 		// when none applies does the world map chain start here; the other paths must start it
