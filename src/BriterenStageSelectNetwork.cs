@@ -322,7 +322,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		// The model must exist before the pet avatar is built, and the start position is set only
 		// after the avatar coroutine ends.
-		sManager.sModel.CreateModel(is_slot: false);
+		sManager.sModel.CreateModel(false);
 		yield return StartCoroutine(sManager.sModel.CreatePetAvatar());
 		sManager.sModel.SetStartStagePotition();
 		sManager.MenuPanelController.UpdateParamater();
