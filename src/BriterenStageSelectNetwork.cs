@@ -89,7 +89,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 		{
 			return;
 		}
-		List<int> isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
+		ArrayList isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
 		int count = isBuyCampaignProductID.Count;
 		// Order of priority: ticket bonus campaign, then battle resume, then battle abort. Only
 		// when none applies does the world map chain start here; the other paths must start it
@@ -322,7 +322,7 @@ public class BriterenStageSelectNetwork : MonoBehaviour
 	{
 		// The model must exist before the pet avatar is built, and the start position is set only
 		// after the avatar coroutine ends.
-		sManager.sModel.CreateModel(is_slot: false);
+		sManager.sModel.CreateModel(false);
 		yield return StartCoroutine(sManager.sModel.CreatePetAvatar());
 		sManager.sModel.SetStartStagePotition();
 		sManager.MenuPanelController.UpdateParamater();
