@@ -11,6 +11,16 @@ public static class SceneTable
     {
         { "GoeLogo", new[] { typeof(GoeLogo) } },
         { "Caution", new[] { typeof(Caution) } },
+        // The managers' scene, loaded additively by Caution and kept for the whole game.
+        { "login", new[] { typeof(GoeSceneManager), typeof(GoeDynamicStatusManager), typeof(GoeUserStatusManager),
+            typeof(GoePopUpManager), typeof(GoeSoundManager2), typeof(GoeFadeSingleton), typeof(GoeMaskManager),
+            typeof(GoeLogManager), typeof(BriterenObjectPoolManager), typeof(GoeCryptPlayerPrefs),
+            typeof(GoeSpecialItemBGMManager), typeof(GoePrincessVoiceManager), typeof(GoeQualityManager),
+            typeof(GoeLayerCollisionMatrixManager), typeof(GalreBexManager), typeof(GoeDataTableManager),
+            typeof(GoeGenericFunction), typeof(BriterenPatchManager) } },
+        // GoeSceneManager loads each screen under its SCENE value's name.
+        { "TITLE", new[] { typeof(GoeTitleScene) } },
+        { "LOGIN", new[] { typeof(BriterenLoginScene) } },
     };
 
     /// <summary>Called after a scene's root scripts were created (the Player points the server address here).</summary>
