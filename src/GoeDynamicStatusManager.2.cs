@@ -116,7 +116,8 @@ public partial class GoeDynamicStatusManager
 
 	public void SetVampireDrainAtkPowerRate()
 	{
-		string[] levels = GoeDataTableManager.Instance.GetText(VampireDrainAtkPowerRateTextID).Split(';');
+		string text = GoeDataTableManager.Instance.GetText(VampireDrainAtkPowerRateTextID);
+		string[] levels = string.IsNullOrEmpty(text) ? new string[0] : text.Split(';');
 		VampireAtkPowerRate = new float[levels.Length][];
 		for (int i = 0; i < levels.Length; i++)
 		{
@@ -140,7 +141,7 @@ public partial class GoeDynamicStatusManager
 		{
 			if (table.GetIntFromIndex(i, "category") == (int)NorvaLix.ItemCategory.CHARA)
 			{
-				CharacterIDList.Add(table.GetIntFromIndex(i, "id"));
+				CharacterIDList.Add(table.GetIntFromIndex(i, "item_id"));
 			}
 		}
 	}

@@ -163,7 +163,7 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 		GoeTableData table = GoeDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
 		for (int i = 0; i < table.GetDataCount(); i++)
 		{
-			int job = table.GetIntFromIndex(i, "id");
+			int job = table.GetIntFromIndex(i, "job_id");
 			if (job < 1)
 			{
 				continue;
@@ -176,14 +176,14 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 	}
 
 	/// <summary>
-	/// The icon an item is drawn with (itemdatas "icon_id"); the item's own id when it names none.
+	/// The icon an item is drawn with (itemdatas "icon"); the item's own id when it names none.
 	/// </summary>
 	public int GetIconID(int itemId)
 	{
 		GoeTableData table = GoeDataTableManager.Instance.GetTableData("itemdatas");
-		if (table != null && table.ContainsKey("icon_id") && table.ContainsId(itemId))
+		if (table != null && table.ContainsKey("icon") && table.ContainsId(itemId))
 		{
-			int iconId = table.GetIntFromId(itemId, "icon_id");
+			int iconId = table.GetIntFromId(itemId, "icon");
 			if (iconId > 0)
 			{
 				return iconId;
