@@ -25,14 +25,38 @@ public static class Program
         Directory.CreateDirectory(data);
         EngineHost.Reset();
         EngineHost.DataPath = data;
-        EngineHost.LogWritten += Console.WriteLine;
+        EngineHost.LogWritten += Print;
         SceneTable.Install();
         Application.LoadLevel("GoeLogo");
         for (int f = 0; f < frames && !EngineHost.QuitRequested; f++)
         {
             EngineHost.Step();
         }
+        Print(null);
         Console.WriteLine("Player stopped after " + Time.frameCount + " frames");
         return 0;
+    }
+
+    static string last;
+    static int repeats;
+
+    /// <summary>Prints a log line; a line the same as the one before is counted instead.</summary>
+    static void Print(string line)
+    {
+        if (line != null && line == last)
+        {
+            repeats++;
+            return;
+        }
+        if (repeats > 0)
+        {
+            Console.WriteLine("  (the line above " + repeats + " more times)");
+        }
+        repeats = 0;
+        last = line;
+        if (line != null)
+        {
+            Console.WriteLine(line);
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -11,6 +12,24 @@ public class StartTests
         EngineHost.Reset();
         EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "StartTests-" + Guid.NewGuid());
         SceneTable.Install();
+    }
+
+    // The splash: GoeLogo holds the logo 1.5 s + 3 s, fades in 0.5 s, then asks for the "Caution" scene.
+    [Fact]
+    public void LogoWaitsFadesAndAsksForCaution()
+    {
+        Setup();
+        var asked = new List<string>();
+        EngineHost.SceneLoader = (name, additive) => asked.Add(name);
+        var logo = (GoeLogo)SceneTable.Load("GoeLogo", false)[0];
+        logo.ImageRenderer = new GameObject("image").AddComponent<MeshRenderer>();
+        logo.MaskImage = new GameObject("mask");
+
+        EngineHost.Run(120);
+        Assert.Empty(asked);
+        Assert.True(EngineHost.RunUntil(() => asked.Count > 0, 60));
+        Assert.Equal(new[] { "Caution" }, asked);
+        Assert.Equal(1f, logo.ImageRenderer.material.GetColor("_Color").a);
     }
 
     // Caution's ChangeScene(SCENE.TITLE): the caution screen goes and GoeTitleScene's SceneInit runs
