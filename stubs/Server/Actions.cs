@@ -39,9 +39,9 @@ namespace GameServerStandIn
 
         public static Dictionary<string, object> CharaInfo(UserRecord u)
         {
-            return R("level", u.Level, "exp", u.Exp, "weapon_id", u.Weapon, "weapon_accessories", u.Accessory,
-                "princess_avatar_id", u.Princess, "p_acc_1", u.PrincessAcc1, "p_acc_2", u.PrincessAcc2, "s_id", u.Supporter,
-                "deck_id", u.SelectDeck);
+            return R("chara_name", u.Name, "chara_level", u.Level, "chara_exp", u.Exp, "chara_job", 0, "chara_weapon", u.Weapon,
+                "chara_acce", u.Accessory, "chara_princess", u.Princess, "chara_p_acc1", u.PrincessAcc1, "chara_p_acc2", u.PrincessAcc2,
+                "chara_sup", u.Supporter, "title_name_id", u.TitleNameId);
         }
 
         public static Dictionary<string, object> FriendEntry(UserRecord u)
@@ -63,14 +63,9 @@ namespace GameServerStandIn
             return q.User.Friends.Select(c => Users.ByFriendCode(c)).Where(f => f != null).Select(f => (object)FriendEntry(f)).ToList();
         }
 
-        static List<object> Pairs(Dictionary<int, int> map, string key, string value)
+        static JsonElement Formations(UserRecord u)
         {
-            return map.Select(p => (object)R(key, p.Key, value, p.Value)).ToList();
-        }
-
-        static List<object> Formations(UserRecord u)
-        {
-            return u.Decks.Select(d => (object)R("deck_id", d.Key, "npc_formation", JsonSerializer.Deserialize<JsonElement>(d.Value))).ToList();
+            return JsonSerializer.Deserialize<JsonElement>(u.Decks);
         }
 
         static List<object> TicketData(UserRecord u)
@@ -161,8 +156,8 @@ namespace GameServerStandIn
             {
                 UserRecord u = q.User;
                 return Wallet(u, R("title_name_id", u.TitleNameId, "friend_cd", u.FriendCode, "title_name_id_list", u.Titles,
-                    "stage_data", Pairs(u.StageRanks, "stage_id", "rank"), "chara_data", CharaInfo(u), "item_data", ItemData(u),
-                    "npc_data", NpcData(u), "skill_level", Pairs(u.SkillLevels, "skill_id", "level"), "skill_levelt", new List<object>(),
+                    "stage_data", Stages(u), "chara_data", CharaInfo(u), "item_data", ItemData(u),
+                    "npc_data", NpcData(u), "skill_level", u.SkillLevels, "skill_levelt", new List<int>(),
                     "tutorial_data", u.Tutorial, "ticket_data", TicketData(u), "friend_data", Friends(q), "nst", Now(),
                     "mp", u.MaterialPoint, "ep", new List<int>(), "clear_quest_ids", u.ClearedQuests,
                     "twitter_screen_name", u.TwitterName, "facebook_name", u.FacebookName));
@@ -277,9 +272,9 @@ namespace GameServerStandIn
             t["changecurrentdeck"] = q => { q.User.SelectDeck = q.I("deck_id"); return R("chara_info", CharaInfo(q.User)); };
             t["changenpcformation"] = q =>
             {
-                if (q.I("select_deck") >= q.User.DeckNum) throw new ApiError(ErrorCodes.DbSearch);
+                if (q.I("select_deck") >= q.User.DeckNum || !q.S("npc_formation").StartsWith("[")) throw new ApiError(ErrorCodes.DbSearch);
                 q.User.SelectDeck = q.I("select_deck");
-                q.User.Decks[q.User.SelectDeck] = q.S("npc_formation");
+                q.User.Decks = q.S("npc_formation");
                 return R("chara_info", CharaInfo(q.User), "npc_formation_arr", Formations(q.User));
             };
             t["extensiondeck"] = q =>
@@ -305,8 +300,11 @@ namespace GameServerStandIn
             t["learnskill"] = q =>
             {
                 Pay(q.User, q.L("use_gold"));
-                q.User.SkillLevels[q.I("skill_id")] = q.I("after_level");
-                return R("after_gold", q.User.Gold, "skill_level", Pairs(q.User.SkillLevels, "skill_id", "level"));
+                int skill = q.I("skill_id");
+                if (skill < 0 || skill > 1000) throw new ApiError(ErrorCodes.DbSearch);
+                while (q.User.SkillLevels.Count <= skill) q.User.SkillLevels.Add(1);
+                q.User.SkillLevels[skill] = q.I("after_level");
+                return R("after_gold", q.User.Gold, "skill_level", q.User.SkillLevels);
             };
             t["refiningitem"] = q =>
             {
@@ -342,6 +340,7 @@ namespace GameServerStandIn
                 Pay(q.User, q.L("use_gold"));
                 UseItem(q.User, q.I("umid"), q.I("un"));
                 AddItem(q.User, q.I("asid"), 1);
+                if (q.S("npc_formation").StartsWith("[")) q.User.Decks = q.S("npc_formation");
                 return R("sid", q.I("sid"), "asid", q.I("asid"), "after_gold", q.User.Gold, "item_data", ItemData(q.User, new[] { q.I("umid"), q.I("asid") }));
             };
             t["plus_one"] = q =>
@@ -376,7 +375,7 @@ namespace GameServerStandIn
                 u.StageRanks.TryGetValue(u.BattleStage, out best);
                 u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
                 return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", CharaInfo(u), "item_data", ItemData(u),
-                    "stage_data", Pairs(u.StageRanks, "stage_id", "rank"), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
+                    "stage_data", Stages(u), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
             };
             t["battle_abort"] = q =>
             {
@@ -488,6 +487,11 @@ namespace GameServerStandIn
             return t;
         }
 
+        static List<object> Stages(UserRecord u)
+        {
+            return u.StageRanks.Select(p => (object)R("stage_id", p.Key, "rank", p.Value, "clear", 1)).ToList();
+        }
+
         static int ParseInt(string s) { int n; return int.TryParse(s, out n) ? n : 0; }
 
         static List<string> Split(string ids)
@@ -498,7 +502,7 @@ namespace GameServerStandIn
         static List<object> NpcData(UserRecord u)
         {
             return u.NpcLevels.Select(p => (object)R("npc_id", p.Key, "npc_level", p.Value,
-                "weapon_item_id", u.NpcWeapons.ContainsKey(p.Key) ? u.NpcWeapons[p.Key] : 0)).ToList();
+                "npc_weapon", u.NpcWeapons.ContainsKey(p.Key) ? u.NpcWeapons[p.Key] : 0)).ToList();
         }
 
         List<object> Helpers(Request q)

@@ -20,11 +20,12 @@ namespace GameServerStandIn
         public int Weapon = -1, Accessory = -1, Princess = -1, PrincessAcc1 = -1, PrincessAcc2 = -1, Supporter = -1;
         public Dictionary<int, int> Items = new Dictionary<int, int>();
         public Dictionary<int, int> ItemLevels = new Dictionary<int, int>();
-        public Dictionary<int, int> SkillLevels = new Dictionary<int, int>();
+        /// <summary>The skills' levels, by skill index.</summary>
+        public List<int> SkillLevels = new List<int>();
         public Dictionary<int, int> NpcLevels = new Dictionary<int, int>();
         public Dictionary<int, int> NpcWeapons = new Dictionary<int, int>();
-        /// <summary>Deck number to the formation the client sent (JSON text).</summary>
-        public Dictionary<int, string> Decks = new Dictionary<int, string>();
+        /// <summary>The decks as the client last sent them (JSON array text).</summary>
+        public string Decks = "[]";
         public int SelectDeck, DeckNum = 1;
         /// <summary>Stage id to the best rank cleared.</summary>
         public Dictionary<int, int> StageRanks = new Dictionary<int, int>();
