@@ -1,0 +1,309 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+
+// The save slots (jobs 4-7): the slot screen's check, register and login, the account takeover and the
+// deletion of a slot or of its data, through GalreBexManager and the game server stand-in.
+public class LoginTests : IDisposable
+{
+    readonly GameServer server = new GameServer(GameServer.FreePort());
+    ErrorCode? reply;
+
+    public LoginTests() { server.Start(); }
+    public void Dispose() { server.Stop(); }
+
+    // One device: the "login" scene's managers, the tables from the patch server, the API pointed at the server.
+    void Setup(string device)
+    {
+        // The engine's reset keeps the dialog managers' event handlers; the old device's go as its scene would.
+        foreach (BriterenDialogManager old in UnityEngine.Object.FindObjectsOfType(typeof(BriterenDialogManager))) old.enabled = false;
+        EngineHost.Reset();
+        EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "LoginTests-" + device + "-" + Guid.NewGuid());
+        SceneTable.Install();
+        SceneTable.Load("login", true);
+        Make<NorvaLixResume>();
+        Make<GoeOptionSettings>();
+        Make<GoeQuestAchievementManager>();
+        Make<GoeIconManager2>();
+        Make<NorvaLixManager>();
+        GoePopUpManager.Instance.DialogManager = Make<BriterenDialogManager>();
+        BriterenPatchManager.Instance.SaleUrl = server.BaseUrl;
+        BriterenPatchManager.Instance.loadingResourcePatchList = false;
+        GalreBexVariable.Instance.ServerURL = server.ApiUrl;
+        GalreBexVariable.Instance.networkErrorDummyWaitTime = 0f;
+        bool loaded = false;
+        GoeDataTableManager.Instance.StartCoroutine(LoadTables(() => loaded = true));
+        Assert.True(EngineHost.RunUntil(() => loaded, 3000));
+        AIDManager.Start();
+        GalreBexVariable.Instance.Init();
+    }
+
+    // The master tables, as the title's start loads them.
+    static IEnumerator LoadTables(Action done)
+    {
+        yield return BriterenPatchManager.Instance.StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
+        BriterenPatchManager.Instance.SetupQueryStringMode();
+        GoeDataTableManager.Instance.LoadAllTable();
+        yield return GoeDataTableManager.Instance.StartCoroutine(GoeDataTableManager.Instance.WaitAllLoading());
+        done();
+    }
+
+    static T Make<T>(params Type[] with) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        foreach (Type t in with) go.AddComponent(t);
+        return go.AddComponent<T>();
+    }
+
+    // The slot screen with the objects its code looks up; Awake runs once they are set.
+    static BriterenLoginScene LoginScene()
+    {
+        var go = new GameObject("LOGIN");
+        go.SetActive(false);
+        var scene = go.AddComponent<BriterenLoginScene>();
+        scene.SLotName = new[] { Make<UILabel>(), Make<UILabel>(), Make<UILabel>() };
+        scene.AdminMessage = Make<UILabel>();
+        scene.BackButton = Make<GoeBackButton>();
+        scene.TakeoverBackButton = Make<GoeBackButton>();
+        scene.Button = new[] { Make<BoxCollider>() };
+        scene.mTakeoverCollider = new BoxCollider[0];
+        scene.GooglePlayGameObj = new GameObject("play");
+        scene.mTakeoverTop = new GameObject("takeover");
+        scene.mTapTakeoverButtonObject = new GameObject("takeover button");
+        scene.MaskPanel = Make<UIPanel>();
+        scene.ma = Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor));
+        scene.NameChangeLabel = Make<UILabel>();
+        scene.NameInputTop = new GameObject("name input");
+        scene.NameTween = Make<TweenPosition>();
+        scene.BackNameTween = Make<TweenPosition>();
+        scene.mSlotSelectTween = Make<TweenPosition>();
+        scene.mTakeoverTweenIn = Make<TweenPosition>();
+        scene.TakeoverBackButtonTween = Make<TweenPosition>();
+        go.SetActive(true);
+        return scene;
+    }
+
+    // The slot screen after its slot check.
+    BriterenLoginScene SlotScreen()
+    {
+        BriterenLoginScene scene = LoginScene();
+        scene.SceneInit();
+        Assert.True(EngineHost.RunUntil(() => scene.Button[0].enabled, 300));
+        return scene;
+    }
+
+    // A device with an account in slot 0, registered, logged in and with its start data, through the API.
+    UserRecord Account(string name)
+    {
+        SlotScreen();
+        GoeUserStatusManager.Instance.SelectSlot = 0;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Regist(cb, 0, name)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 0)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        return server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
+    }
+
+    // Sends one API call as the screens do and waits for its callback.
+    ErrorCode Call(Action<CallBack.NetWorkCallBack> send)
+    {
+        reply = null;
+        send(code => reply = code);
+        Assert.True(EngineHost.RunUntil(() => reply != null, 600));
+        return reply.Value;
+    }
+
+    // The device's answer to the native dialog on show; whether a dialog is on show.
+    static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
+    static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
+    static bool DialogUp { get { return GoePopUpManager.Instance.DialogManager.isDialog; } }
+
+    [Fact]
+    public void TheSlotScreenRegistersANewPlayerAndLogsIn()
+    {
+        Setup("A");
+        BriterenLoginScene scene = SlotScreen();
+        Assert.Equal(string.Empty, scene.SLotName[0].text);
+
+        scene.TapSlotButton(new GameObject("Button1"));
+        EngineHost.Run(15);
+        scene.NameChangeLabel.text = "Alice";
+        scene.NameChangeOK();
+        Assert.True(EngineHost.RunUntil(() => server.Users.All.Any(u => u.Session.Length > 0), 600));
+        UserRecord user = server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
+        Assert.Equal("Alice", user.Name);
+        Assert.Equal(0, GoeUserStatusManager.Instance.SelectSlot);
+
+        // The next slot check shows the account in its slot.
+        scene = SlotScreen();
+        Assert.Equal("Alice", scene.SLotName[0].text);
+        Assert.Equal(user.FriendCode, GoeDynamicStatusManager.Instance.FriendCodeList[0]);
+    }
+
+    [Fact]
+    public void AnEmptyNameIsRefusedBeforeAnythingIsSent()
+    {
+        Setup("A");
+        BriterenLoginScene scene = SlotScreen();
+        scene.TapSlotButton(new GameObject("Button1"));
+        EngineHost.Run(15);
+        scene.NameChangeLabel.text = string.Empty;
+        scene.NameChangeOK();
+        EngineHost.Run(30);
+
+        Assert.True(DialogUp);
+        Assert.Empty(server.Users.All);
+        Assert.False(scene.StopAllTap);
+    }
+
+    // Device A's profile shows a takeover code; device B enters A's shown friend code and that code.
+    GoeTakeoverLogin Takeover(UserRecord account, string passCode, out string shownCode)
+    {
+        var status = Make<GoeProfileMyStatus>();
+        status.labelFriendCode = Make<UILabel>();
+        status.labelFriendPassCode = Make<UILabel>();
+        status.textFriendPassCode = new GameObject("pass text");
+        status.buttonFriendPassCode = new GameObject("pass button");
+        status.ParamPanel = new[] { Make<UIPanel>() };
+        status.InitTakeover();
+        status.SendMessage("TapTakeoverView");
+        Assert.True(EngineHost.RunUntil(() => status.labelFriendPassCode.text.Length > 0, 600));
+        Assert.Equal(account.PassCode, status.labelFriendPassCode.text);
+        shownCode = status.labelFriendCode.text;
+        string code = passCode ?? status.labelFriendPassCode.text;
+
+        Setup("B");
+        var takeover = Make<GoeTakeoverLogin>();
+        takeover.mLoginScene = SlotScreen();
+        takeover.inputLabelFriendCode = Make<UILabel>();
+        takeover.inputLabelFriendPassCode = Make<UILabel>();
+        takeover.buttonBoxRun = Make<BoxCollider>();
+        takeover.labelRun = Make<UILabel>();
+        takeover.inputLabelFriendCode.text = shownCode;
+        takeover.inputLabelFriendPassCode.text = code;
+        takeover.SendMessage("TapTakeover2");
+        Press(Yes);
+        return takeover;
+    }
+
+    [Fact]
+    public void TheProfileIssuesATakeoverCodeThatMovesTheAccountToAnotherDevice()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        string oldLogin = account.LoginId, shown;
+        Takeover(account, null, out shown);
+
+        Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.getLoginID(0) == account.LoginId, 600));
+        Assert.NotEqual(oldLogin, account.LoginId);
+        Assert.Null(server.Users.ByLogin(oldLogin));
+        Assert.Equal(string.Empty, account.PassCode);
+        Assert.NotEqual(account.FriendCode.ToString(), shown.Replace(",", string.Empty));
+        // The game restarts at the title, where this device's slot 0 now logs in to the account.
+        Assert.True(EngineHost.RunUntil(() => GoeSceneManager.Instance.GetNowScene() == GoeSceneManager.SCENE.TITLE, 120));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 0)));
+    }
+
+    [Fact]
+    public void AWrongTakeoverCodeLeavesBothDevicesAsTheyWere()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        string oldLogin = account.LoginId, shown;
+        GoeTakeoverLogin takeover = Takeover(account, "WRONG123", out shown);
+        string deviceLogin = GoeUserStatusManager.Instance.getLoginID(0);
+
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        EngineHost.Run(5);
+        Assert.False(takeover.mLoginScene.StopAllTap);
+        Assert.Equal(deviceLogin, GoeUserStatusManager.Instance.getLoginID(0));
+        Assert.Equal(oldLogin, account.LoginId);
+        Assert.NotEqual(string.Empty, account.PassCode);
+    }
+
+    [Fact]
+    public void TheSlotScreenDeletesAnAccount()
+    {
+        Setup("A");
+        Account("Alice");
+        BriterenLoginScene scene = SlotScreen();
+        Assert.Equal("Alice", scene.SLotName[0].text);
+
+        scene.TapDeleateButton(0);
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        Assert.Empty(server.Users.All);
+        Press("OK");
+        Assert.True(EngineHost.QuitRequested);
+    }
+
+    [Fact]
+    public void DeletingASlotWhoseAccountIsGoneKeepsTheSlot()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        BriterenLoginScene scene = SlotScreen();
+        server.Users.Remove(account);
+
+        scene.TapDeleateButton(0);
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        Assert.False(EngineHost.QuitRequested);
+        Assert.False(scene.StopAllTap);
+        Assert.True(scene.Button[0].enabled);
+        Assert.Equal("Alice", scene.SLotName[0].text);
+    }
+
+    // The option page's data delete starts the account over; the slot screen then shows the slot as
+    // empty and naming it renames the same account.
+    [Fact]
+    public void DataDeleteStartsTheAccountOverUnderANewName()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        account.Gold = 99;
+        var page = Make<GoeOtherDataDelete>();
+        page.WarningTween = Make<TweenPosition>();
+        page.ma = Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor));
+        page.SendMessage("TapOkButton");
+        Press(Yes);
+        Assert.True(EngineHost.RunUntil(() => server.Users.ByLogin(account.LoginId).Name == "zenvitia", 600));
+        Assert.Equal(3000, server.Users.ByLogin(account.LoginId).Gold);
+
+        BriterenLoginScene scene = SlotScreen();
+        Assert.Equal(string.Empty, scene.SLotName[0].text);
+        scene.TapSlotButton(new GameObject("Button1"));
+        EngineHost.Run(15);
+        scene.NameChangeLabel.text = "Bob";
+        scene.NameChangeOK();
+        Assert.True(EngineHost.RunUntil(() => server.Users.ByLogin(account.LoginId).Name == "Bob", 600));
+        Assert.Single(server.Users.All);
+    }
+
+    [Fact]
+    public void AReplyWhoseChecksumFailsIsRefused()
+    {
+        Setup("A");
+        Account("Alice");
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
+        server.AlterReply = text => text.Replace("Alice", "Mallory");
+        Assert.Equal(ErrorCode.e_CheckSumError, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
+        Assert.Equal("Alice", GoeUserStatusManager.Instance.getUserName(0));
+        Assert.True(DialogUp);
+
+    }
+
+    // A session the server no longer knows: the request logs in again first, then goes through.
+    [Fact]
+    public void ALostSessionLogsInAgainAndSendsTheRequest()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        account.Session = string.Empty;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.ChangeUserName("Alicia", cb)));
+        Assert.Equal("Alicia", account.Name);
+        Assert.NotEqual(string.Empty, account.Session);
+    }
+}
