@@ -8,7 +8,8 @@ using UnityEngine;
 using Xunit;
 
 // The save slots (jobs 4-7): the slot screen's check, register and login, the account takeover and the
-// deletion of a slot or of its data, through GalreBexManager and the game server stand-in.
+// deletion of a slot or of its data, and the ticket purchase (job 24), through GalreBexManager and the game
+// server stand-in.
 public class LoginTests : IDisposable
 {
     readonly GameServer server = new GameServer(GameServer.FreePort());
@@ -305,5 +306,37 @@ public class LoginTests : IDisposable
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.ChangeUserName("Alicia", cb)));
         Assert.Equal("Alicia", account.Name);
         Assert.NotEqual(string.Empty, account.Session);
+    }
+
+    // The ticket shop's purchase (job 24): the billing stand-in answers unpaid, so nothing is granted; a
+    // purchase the test pays reaches the server, which grants the product's tickets to the account.
+    [Fact]
+    public void ATicketIsGrantedOnlyForAPaidPurchase()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        var go = new GameObject("TICKET");
+        go.SetActive(false);
+        var shop = go.AddComponent<GoeTicketShop>();
+        shop.CampainWebButton = new GameObject("campaign");
+        shop.CampainWebButtonCollider = Make<BoxCollider>();
+        shop.BuyTicketNumButton = new GameObject("ticket num");
+        shop.PackageItemButton = new GameObject("package");
+        shop.ticketGrid = new GameObject("grid").transform;
+        shop.ticketGridScr = Make<UIGrid>();
+        shop.scrollPanel = Make<UIDraggablePanel>();
+        shop.AgeVerificationTween = Make<TweenPosition>();
+        go.SetActive(true);
+
+        shop.PushBuyButton(1);
+        EngineHost.Run(60);
+        Assert.Equal(GoePurchaseManager.ResultCode.e_Cancel, GoePurchaseManager.Instance.ResultCodeVal);
+        Assert.Equal(0, account.ChargedTicket);
+
+        GoePurchaseManager.Instance.SetPaidForTest("ticket_6");
+        shop.PushBuyButton(1);
+        Assert.True(EngineHost.RunUntil(() => GoePurchaseManager.Instance.ResultCodeVal == GoePurchaseManager.ResultCode.s_Ok, 600));
+        Assert.Equal(6, account.ChargedTicket);
+        Assert.Equal(6, GoeUserStatusManager.Instance.getTicket(true));
     }
 }
