@@ -308,6 +308,46 @@ public class LoginTests : IDisposable
         Assert.NotEqual(string.Empty, account.Session);
     }
 
+    // An unfinished battle kept for slot 0 under a login id; the slot screen asks whether to resume it.
+    BriterenLoginScene TapSlotWithABattleToResume(string loginId)
+    {
+        NorvaLixResume.Instance.Init();
+        NorvaLixResume.Instance.AddUserInfo(loginId, GoeUserStatusManager.Instance.AppVersion);
+        NorvaLixResume.Instance.SettingFinish();
+        NorvaLixResume.Instance.Save(0);
+        BriterenLoginScene scene = SlotScreen();
+        scene.TapSlotButton(new GameObject("Button1"));
+        Assert.True(DialogUp);
+        Press(Yes);
+        return scene;
+    }
+
+    [Fact]
+    public void AnUnfinishedBattleIsResumedAfterTheLogin()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        account.Session = string.Empty;
+        TapSlotWithABattleToResume(account.LoginId);
+        Assert.True(EngineHost.RunUntil(() => account.Session.Length > 0, 600));
+        Assert.True(GoeDynamicStatusManager.Instance.isBattleResume);
+    }
+
+    // A kept battle of another account can't be resumed: it is dropped, and the login goes on without it.
+    [Fact]
+    public void ABattleKeptForAnotherAccountIsDropped()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        account.Session = string.Empty;
+        TapSlotWithABattleToResume("someone-else");
+        Assert.True(DialogUp);
+        Press("OK");
+        Assert.True(EngineHost.RunUntil(() => account.Session.Length > 0, 600));
+        Assert.False(GoeDynamicStatusManager.Instance.isBattleResume);
+        Assert.False(NorvaLixResume.Instance.CheckData(0));
+    }
+
     // The ticket shop's purchase (job 24): the billing stand-in answers unpaid, so nothing is granted; a
     // purchase the test pays reaches the server, which grants the product's tickets to the account.
     [Fact]
