@@ -1,6 +1,6 @@
 // Stand-in for the engine's player: the program's start. It sets up the engine stand-in, loads the first
 // scene (GoeLogo) and runs frames at a fixed time step until the game quits or the frame limit is reached,
-// printing the engine's log.
+// printing the engine's log. Without --server it starts the game server stand-in (stubs/Server) on 127.0.0.1.
 using System;
 using System.IO;
 using UnityEngine;
@@ -11,18 +11,29 @@ public static class Program
     {
         int frames = 600;
         string data = Path.Combine(Directory.GetCurrentDirectory(), "playerdata");
+        string server = null;
         for (int i = 0; i < args.Length; i++)
         {
             switch (args[i])
             {
                 case "--frames": frames = int.Parse(args[++i]); break;
                 case "--data": data = args[++i]; break;
+                case "--server": server = args[++i]; break;
                 default:
-                    Console.Error.WriteLine("usage: Player [--frames N] [--data DIR]");
+                    Console.Error.WriteLine("usage: Player [--frames N] [--data DIR] [--server http://127.0.0.1:PORT/]");
                     return 2;
             }
         }
         Directory.CreateDirectory(data);
+        GameServerStandIn.GameServer local = null;
+        if (server == null)
+        {
+            local = new GameServerStandIn.GameServer(GameServerStandIn.GameServer.FreePort());
+            local.Start();
+            server = local.BaseUrl;
+        }
+        Console.WriteLine("Game server: " + server);
+        SceneTable.ServerUrl = server.EndsWith("/") ? server : server + "/";
         EngineHost.Reset();
         EngineHost.DataPath = data;
         EngineHost.LogWritten += Print;
@@ -33,6 +44,7 @@ public static class Program
             EngineHost.Step();
         }
         Print(null);
+        if (local != null) local.Stop();
         Console.WriteLine("Player stopped after " + Time.frameCount + " frames");
         return 0;
     }
