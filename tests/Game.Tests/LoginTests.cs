@@ -30,7 +30,6 @@ public class LoginTests : IDisposable
         Make<NorvaLixResume>();
         Make<GoeOptionSettings>();
         Make<GoeQuestAchievementManager>();
-        Make<GoeIconManager2>();
         Make<NorvaLixManager>();
         GoePopUpManager.Instance.DialogManager = Make<BriterenDialogManager>();
         BriterenPatchManager.Instance.SaleUrl = server.BaseUrl;
