@@ -20,7 +20,8 @@ public static class SceneTable
             typeof(GoeGenericFunction), typeof(BriterenPatchManager), typeof(GoeSecurityManager),
             typeof(GoePurchaseManager), typeof(GoeGooglePlayGameServiceManager), typeof(BriterenCollaborationManager),
             typeof(BriterenInputManager), typeof(GoeIconManager2), typeof(GoeEventStageIconManager),
-            typeof(GoeIconPoolManager) } },
+            typeof(GoeIconPoolManager), typeof(NorvaLixResume), typeof(GoeOptionSettings),
+            typeof(GoeQuestAchievementManager) } },
         // GoeSceneManager loads each screen under its SCENE value's name (JUMP_EQUIP opens EQUIP).
         { "TITLE", new[] { typeof(GoeTitleScene) } },
         { "LOGIN", new[] { typeof(BriterenLoginScene) } },

@@ -23,6 +23,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            // As when play ends: every live script gets OnDisable and OnDestroy before the world is emptied.
+            Phase = FramePhase.Idle;
+            DestroyScene();
             foreach (Component c in s_Components) c.m_Destroyed = true;
             foreach (GameObject go in s_Objects) go.m_Destroyed = true;
             s_Objects.Clear();
