@@ -6,59 +6,14 @@ using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
 using Xunit;
+using static GameWorld;
 
 // The save slots (jobs 4-7): the slot screen's check, register and login, the account takeover and the
 // deletion of a slot or of its data, and the ticket purchase (job 24), through GalreBexManager and the game
 // server stand-in.
-public class LoginTests : IDisposable
+public class LoginTests
 {
-    readonly GameServer server = new GameServer(GameServer.FreePort());
-    ErrorCode? reply;
-
-    public LoginTests() { server.Start(); }
-    public void Dispose() { server.Stop(); }
-
-    // One device: the "login" scene's managers, the tables from the patch server, the API pointed at the server.
-    void Setup(string device)
-    {
-        // The engine's reset keeps the dialog managers' event handlers; the old device's go as its scene would.
-        foreach (BriterenDialogManager old in UnityEngine.Object.FindObjectsOfType(typeof(BriterenDialogManager))) old.enabled = false;
-        EngineHost.Reset();
-        EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "LoginTests-" + device + "-" + Guid.NewGuid());
-        SceneTable.Install();
-        SceneTable.Load("login", true);
-        Make<NorvaLixResume>();
-        Make<GoeOptionSettings>();
-        Make<GoeQuestAchievementManager>();
-        Make<NorvaLixManager>();
-        GoePopUpManager.Instance.DialogManager = Make<BriterenDialogManager>();
-        BriterenPatchManager.Instance.SaleUrl = server.BaseUrl;
-        BriterenPatchManager.Instance.loadingResourcePatchList = false;
-        GalreBexVariable.Instance.ServerURL = server.ApiUrl;
-        GalreBexVariable.Instance.networkErrorDummyWaitTime = 0f;
-        bool loaded = false;
-        GoeDataTableManager.Instance.StartCoroutine(LoadTables(() => loaded = true));
-        Assert.True(EngineHost.RunUntil(() => loaded, 3000));
-        AIDManager.Start();
-        GalreBexVariable.Instance.Init();
-    }
-
-    // The master tables, as the title's start loads them.
-    static IEnumerator LoadTables(Action done)
-    {
-        yield return BriterenPatchManager.Instance.StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
-        BriterenPatchManager.Instance.SetupQueryStringMode();
-        GoeDataTableManager.Instance.LoadAllTable();
-        yield return GoeDataTableManager.Instance.StartCoroutine(GoeDataTableManager.Instance.WaitAllLoading());
-        done();
-    }
-
-    static T Make<T>(params Type[] with) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        foreach (Type t in with) go.AddComponent(t);
-        return go.AddComponent<T>();
-    }
+    static GameServer server { get { return GameWorld.Server; } }
 
     // The slot screen with the objects its code looks up; Awake runs once they are set.
     static BriterenLoginScene LoginScene()
@@ -108,19 +63,9 @@ public class LoginTests : IDisposable
         return server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
     }
 
-    // Sends one API call as the screens do and waits for its callback.
-    ErrorCode Call(Action<CallBack.NetWorkCallBack> send)
-    {
-        reply = null;
-        send(code => reply = code);
-        Assert.True(EngineHost.RunUntil(() => reply != null, 600));
-        return reply.Value;
-    }
-
     // The device's answer to the native dialog on show; whether a dialog is on show.
     static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
     static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
-    static bool DialogUp { get { return GoePopUpManager.Instance.DialogManager.isDialog; } }
 
     [Fact]
     public void TheSlotScreenRegistersANewPlayerAndLogsIn()
@@ -176,7 +121,7 @@ public class LoginTests : IDisposable
         shownCode = status.labelFriendCode.text;
         string code = passCode ?? status.labelFriendPassCode.text;
 
-        Setup("B");
+        Setup("B", false);
         var takeover = Make<GoeTakeoverLogin>();
         takeover.mLoginScene = SlotScreen();
         takeover.inputLabelFriendCode = Make<UILabel>();

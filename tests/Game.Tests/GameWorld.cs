@@ -1,0 +1,81 @@
+using System;
+using System.Collections;
+using System.IO;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+
+// The world most jobs start from: one device with the "login" scene's managers (from the Player's scene
+// table), the master tables loaded from the patch server as the title loads them, and the API pointed at a
+// fresh game server stand-in.
+public static class GameWorld
+{
+    /// <summary>The server of the last Setup.</summary>
+    public static GameServer Server { get; private set; }
+
+    /// <summary>A fresh device named <paramref name="device"/>; <paramref name="newServer"/>: a fresh server too.</summary>
+    public static void Setup(string device, bool newServer = true)
+    {
+        if (newServer || Server == null)
+        {
+            if (Server != null) Server.Stop();
+            Server = new GameServer(GameServer.FreePort());
+            Server.Start();
+        }
+        EngineHost.Reset();
+        EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + device + "-" + Guid.NewGuid());
+        SceneTable.Install();
+        SceneTable.ServerUrl = Server.BaseUrl;
+        SceneTable.Load("login", true);
+        Make<NorvaLixManager>();
+        GoePopUpManager.Instance.DialogManager = Make<BriterenDialogManager>();
+        GalreBexVariable.Instance.networkErrorDummyWaitTime = 0f;
+        bool loaded = false;
+        GoeDataTableManager.Instance.StartCoroutine(LoadTables(() => loaded = true));
+        Assert.True(EngineHost.RunUntil(() => loaded, 3000));
+        AIDManager.Start();
+        GalreBexVariable.Instance.Init();
+    }
+
+    // The master tables, as the title's start loads them.
+    static IEnumerator LoadTables(Action done)
+    {
+        yield return BriterenPatchManager.Instance.StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
+        BriterenPatchManager.Instance.SetupQueryStringMode();
+        GoeDataTableManager.Instance.LoadAllTable();
+        yield return GoeDataTableManager.Instance.StartCoroutine(GoeDataTableManager.Instance.WaitAllLoading());
+        done();
+    }
+
+    /// <summary>An object holding T (and the components T looks up on its own object).</summary>
+    public static T Make<T>(params Type[] with) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        foreach (Type t in with) go.AddComponent(t);
+        return go.AddComponent<T>();
+    }
+
+    /// <summary>Sends one API call as the screens do and waits for its callback.</summary>
+    public static ErrorCode Call(Action<CallBack.NetWorkCallBack> send)
+    {
+        ErrorCode? reply = null;
+        send(code => reply = code);
+        Assert.True(EngineHost.RunUntil(() => reply != null, 600));
+        return reply.Value;
+    }
+
+    /// <summary>An account in slot 0, registered, logged in and holding its start data, through the API.</summary>
+    public static UserRecord Account(string name)
+    {
+        GoeUserStatusManager.Instance.SelectSlot = 0;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Regist(cb, 0, name)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 0)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        return Server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
+    }
+
+    /// <summary>Whether a dialog is on show.</summary>
+    public static bool DialogUp { get { return GoePopUpManager.Instance.DialogManager.isDialog; } }
+}
