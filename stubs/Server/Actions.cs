@@ -63,9 +63,12 @@ namespace GameServerStandIn
             return q.User.Friends.Select(c => Users.ByFriendCode(c)).Where(f => f != null).Select(f => (object)FriendEntry(f)).ToList();
         }
 
-        static JsonElement Formations(UserRecord u)
+        /// <summary>The decks as the client last sent them; each open deck not sent yet is an empty one.</summary>
+        static List<object> Formations(UserRecord u)
         {
-            return JsonSerializer.Deserialize<JsonElement>(u.Decks);
+            var decks = JsonSerializer.Deserialize<List<JsonElement>>(u.Decks).Cast<object>().ToList();
+            for (int i = decks.Count + 1; i <= u.DeckNum; i++) decks.Add(R("deck_id", i));
+            return decks;
         }
 
         static List<object> TicketData(UserRecord u)
@@ -272,7 +275,7 @@ namespace GameServerStandIn
             t["changecurrentdeck"] = q => { q.User.SelectDeck = q.I("deck_id"); return R("chara_info", CharaInfo(q.User)); };
             t["changenpcformation"] = q =>
             {
-                if (q.I("select_deck") >= q.User.DeckNum || !q.S("npc_formation").StartsWith("[")) throw new ApiError(ErrorCodes.DbSearch);
+                if (q.I("select_deck") < 1 || q.I("select_deck") > q.User.DeckNum || !q.S("npc_formation").StartsWith("[")) throw new ApiError(ErrorCodes.DbSearch);
                 q.User.SelectDeck = q.I("select_deck");
                 q.User.Decks = q.S("npc_formation");
                 return R("chara_info", CharaInfo(q.User), "npc_formation_arr", Formations(q.User));
@@ -300,7 +303,8 @@ namespace GameServerStandIn
             t["learnskill"] = q =>
             {
                 Pay(q.User, q.L("use_gold"));
-                int skill = q.I("skill_id");
+                // skill_id is the job id (from 1); the levels are kept by job id - 1.
+                int skill = q.I("skill_id") - 1;
                 if (skill < 0 || skill > 1000) throw new ApiError(ErrorCodes.DbSearch);
                 while (q.User.SkillLevels.Count <= skill) q.User.SkillLevels.Add(1);
                 q.User.SkillLevels[skill] = q.I("after_level");

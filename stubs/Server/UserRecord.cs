@@ -26,7 +26,7 @@ namespace GameServerStandIn
         public Dictionary<int, int> NpcWeapons = new Dictionary<int, int>();
         /// <summary>The decks as the client last sent them (JSON array text).</summary>
         public string Decks = "[]";
-        public int SelectDeck, DeckNum = 1;
+        public int SelectDeck = 1, DeckNum = 1;
         /// <summary>Stage id to the best rank cleared.</summary>
         public Dictionary<int, int> StageRanks = new Dictionary<int, int>();
         public List<int> Titles = new List<int>(), Friends = new List<int>(), Banned = new List<int>();

@@ -11,30 +11,65 @@ using static GameWorld;
 // game server stand-in.
 public class ItemTests
 {
-    /// <summary>A T on an inactive object; its Awake runs once wire has set what it looks up.</summary>
+    /// <summary>A screen's root T: its parts are wired by wire, and every Awake runs once all are set.</summary>
     internal static T Build<T>(Action<T> wire) where T : Component
     {
         var go = new GameObject(typeof(T).Name);
         go.SetActive(false);
-        T t = go.AddComponent<T>();
+        T t = Art(go.AddComponent<T>());
         wire(t);
         go.SetActive(true);
         return t;
     }
 
-    /// <summary>The icon pool's item icon prefab: an icon with each of its widgets (art only).</summary>
+    /// <summary>A part T of a screen, under the screen's root; its Awake waits for the root.</summary>
+    internal static T Part<T>(Component root, Action<T> wire = null) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.transform.parent = root.transform;
+        T t = Art(go.AddComponent<T>());
+        if (wire != null) wire(t);
+        return t;
+    }
+
+    /// <summary>A screen's dimming mask: the mask script on its sprite, collider and colour tween.</summary>
+    internal static GoeMaskAnimation Mask(Component root)
+    {
+        var go = new GameObject("Mask");
+        go.transform.parent = root.transform;
+        go.AddComponent<UISprite>();
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<TweenColor>();
+        return go.AddComponent<GoeMaskAnimation>();
+    }
+
+    /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list.</summary>
+    internal static T Art<T>(T script) where T : Component
+    {
+        foreach (FieldInfo f in script.GetType().GetFields().Where(f => f.GetValue(script) == null || (f.GetValue(script) as Array)?.Length == 0))
+        {
+            Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+            if (type == typeof(UITweener)) type = typeof(TweenScale);
+            if (type.Assembly == typeof(GoeItemIcon).Assembly || type.IsAbstract
+                || type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) continue;
+            Array parts = Array.CreateInstance(f.FieldType.IsArray ? f.FieldType.GetElementType() : type, f.FieldType.IsArray ? 4 : 1);
+            for (int i = 0; i < parts.Length; i++)
+            {
+                var part = new GameObject(f.Name);
+                part.transform.parent = script.transform;
+                parts.SetValue(type == typeof(GameObject) ? part : type == typeof(Transform) ? part.transform : (object)part.AddComponent(type), i);
+            }
+            f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
+        }
+        return script;
+    }
+
+    /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
     internal static void ItemIcons()
     {
         var go = new GameObject("ItemIcon");
         go.SetActive(false);
-        var icon = go.AddComponent<GoeItemIcon>();
-        foreach (FieldInfo f in typeof(GoeItemIcon).GetFields().Where(f => typeof(Component).IsAssignableFrom(f.FieldType)))
-        {
-            var part = new GameObject(f.Name);
-            part.transform.parent = go.transform;
-            f.SetValue(icon, part.AddComponent(f.FieldType == typeof(UITweener) ? typeof(TweenScale) : f.FieldType));
-        }
-        icon.boxIcons = new UISprite[0];
+        Art(go.AddComponent<GoeItemIcon>()).boxIcons = new UISprite[0];
         GoeIconPoolManager.Instance.ItemIconPrefab = go;
     }
 
@@ -63,15 +98,12 @@ public class ItemTests
         return Build<GoeShopSell>(s =>
         {
             s.Category = category;
-            s.SellGoldLabel = Make<UILabel>();
-            s.HaveGoldLabel = Make<UILabel>();
-            s.SellFrame = Build<BriterenSellFrame>(f =>
+            s.SellFrame = Part<BriterenSellFrame>(s, f =>
             {
                 f.ShopSell = s;
-                f.Range = Make<GoeRangeSpecification>();
+                f.Range = Part<GoeRangeSpecification>(f);
                 f.ListBase = f.Range.gameObject;
-                f.ScrollBar = Make<UIScrollBar>();
-                f.ScrollBarController = Make<GoeScrollBarController>();
+                f.ScrollBarController = Part<GoeScrollBarController>(f);
             });
         });
     }

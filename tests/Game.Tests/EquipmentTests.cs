@@ -1,0 +1,189 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+using static GameWorld;
+using static ItemTests;
+
+// The equipment screen (SCENE.EQUIP): change equipment (job 23), item upgrade (24), supporter upgrade and
+// evolution (25) and skill level-up (26), through the screen's own code, GalreBexManager and the server stand-in.
+public class EquipmentTests
+{
+    // The equipment screen with the parts its code looks up.
+    static GoeItemEquipUpgrade EquipScreen()
+    {
+        ItemIcons();
+        Avatars();
+        Art(GoeSceneManager.Instance);
+        // The battle manager that plays the skill previews, with its cameras.
+        UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
+        Build<NorvaLixManager>(n => { n.battleCameraScr = Part<Goe2DCameraController>(n); n.battle2DCamera = Part<Camera>(n); });
+        return Build<GoeItemEquipUpgrade>(e =>
+        {
+            e.ActhiveController = Part<GoeItemEquipUpGradeActhiveController>(e, a =>
+                a.AllObject = Enum.GetNames(typeof(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX)).Skip(1).Select(n => new GameObject(n)).ToArray());
+            e.Status = Part<GoeItemEquipStatus>(e, s =>
+            {
+                s.EquipScene = e;
+                s.PlayerStatus = Part<GoeItemEquipPlayerStatus>(s, p =>
+                {
+                    p.Parent = s;
+                    p.Icon = Part<NorvaLixRouletteIcon>(p);
+                    p.EXPBar = Part<NorvaLixHpAnimation>(p);
+                    p.ItemStatus = new[] { Part<GoeItemEquipItemStatus>(p), Part<GoeItemEquipItemStatus>(p) };
+                });
+                s.PrincessStatus = Part<GoeItemEquipPrincessStatus>(s, p => p.Parent = s);
+                s.PrincessAccse_1 = Part<GoeItemEquipPrincessStatus>(s, p => p.Parent = s);
+                s.PrincessAccse_2 = Part<GoeItemEquipPrincessStatus>(s, p => p.Parent = s);
+                s.PetStatus = Part<GoePetStatus>(s);
+                s.poolEXPGUI = Enumerable.Range(0, 4).Select(i => Part<GoeNumberAnimationGUI>(s)).ToArray();
+                s.StatusPopupScr = Part<GoeStatusPopup>(s);
+                s.SupporterEicker = Part<GoeItemEquipUpgradeSupporterTicker>(s);
+                s.CharacteristicInfoStateButton.target = Part<UISprite>(s);
+            });
+            e.SkillUpGrade = Part<GoeItemEquipSkillUpGrade>(e, s =>
+            {
+                s.EquipScene = e;
+                s.SkillFrame = Part<GoeItemEquipSkillUpGradeFrame>(s, f => f.SkillUpGrade = s);
+                s.CostOffPopUp = Part<GoeCostOffPopUp>(s);
+            });
+            e.EquipChange = Part<GoeItemEquipChange>(e, c =>
+            {
+                c.EquipScene = e;
+                c.SortFilter = null;
+                c.Range = Part<GoeRangeSpecification>(c);
+                c.RangeCheckController = Part<GoeObjectRangeCheckController>(c);
+                c.poolEXPGUI = Enumerable.Range(0, 4).Select(i => Part<GoeNumberAnimationGUI>(c)).ToArray();
+                c.ItemConfirmationDialog = e.ItemConfirmationDialog = Part<GoeItemConfirmationDialog>(e, d => d.EquipChange = c);
+            });
+            e.ItemUpGrade = Part<GoeItemUpGrade>(e, u =>
+            {
+                u.EquipScene = e;
+                u.EquipChange = e.EquipChange;
+                u.RangeCheckController = Part<GoeObjectRangeCheckController>(u);
+                u.ListRange = Part<GoeRangeSpecification>(u);
+                u.MaterialRange = Part<GoeRangeSpecification>(u);
+                u.ListScrollBarController = Part<GoeScrollBarController>(u);
+                u.MaterialScrollBarController = Part<GoeScrollBarController>(u);
+                u.CostOffPopUp = Part<GoeCostOffPopUp>(u);
+            });
+            e.PetChange = Part<GoePetChange>(e, p =>
+            {
+                p.EquipScene = e;
+                p.EquipChange = e.EquipChange;
+                p.Range = Part<GoeRangeSpecification>(p);
+                p.RangeCheckController = Part<GoeObjectRangeCheckController>(p);
+                p.ConfirmationDialog = Part<GoePetConfirmationDialog>(e, d => d.PetChange = p);
+            });
+            e.PetUpGrade = Part<GoePetUpGrade>(e, p =>
+            {
+                p.EquipScene = e;
+                p.EquipChange = e.EquipChange;
+                p.PetChange = e.PetChange;
+                p.RangeCheckController = Part<GoeObjectRangeCheckController>(p);
+                p.ListRange = Part<GoeRangeSpecification>(p);
+                p.MaterialRange = Part<GoeRangeSpecification>(p);
+                p.ListScrollBarController = Part<GoeScrollBarController>(p);
+                p.MaterialScrollBarController = Part<GoeScrollBarController>(p);
+            });
+            e.PetEvelution = Part<GoePetEvelution>(e, p => p.EquipScene = e);
+            e.TutorialController = Part<GoeItemEquipUpGradeTutorialController>(e, t => { t.EquipScene = e; t.TutorialsArrow = Part<GoeTutorialsArrow>(t); });
+            e.BackButtonScr = Part<GoeBackButton>(e);
+            e.SecondBackButtonScr = Part<GoeBackButton>(e);
+            e.HelpButton = Part<GoeHelpButton>(e);
+            e.ma = Mask(e);
+            e.WindowBase = Part<BriterenWindowBase>(e);
+        });
+    }
+
+    /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
+    internal static void Avatars()
+    {
+        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) =>
+        {
+            var go = new GameObject(n);
+            go.SetActive(false);
+            go.AddComponent(i < 2 ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2));
+            go.AddComponent<BriterenSkillManager2>();
+            go.AddComponent<BriterenAvatar>();
+            // The prefab as the editor sets it up.
+            foreach (Component c in go.GetComponents<Component>())
+                c.GetType().GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(c, null);
+            return go;
+        }).ToArray();
+        // The resident character icon list (a prefab): the princess and question icons.
+        var icons = new GameObject("CharacterIconList").AddComponent<GoeCharaIconList>();
+        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
+            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
+        var avatars = new GameObject("GoeAvatarManager");
+        avatars.SetActive(false);
+        avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;
+        avatars.SetActive(true);
+    }
+
+    // An account with a weapon, its decks on the client, and the equipment screen after its start.
+    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000)
+    {
+        Setup("A");
+        u = Player("Alice");
+        u.Level = level; u.Gold = gold;
+        u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF";
+        Give(u, 10101, 1, 970001, 1, 980001, 1);
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
+        GoeItemEquipUpgrade e = EquipScreen();
+        e.SceneInit();
+        EngineHost.Run(30);
+        return e;
+    }
+
+    // --- job 26: skill level-up
+
+    // The skill preview is a battle on a stage whose asset bundle (art) the patch server does not hold:
+    // the battle manager is told its preview is set up, as it is once the stage has loaded.
+    static void PreviewShown() { NorvaLixManager.Instance.InitSkillPreView = true; }
+
+    [Fact]
+    public void TheSkillScreenLevelsUpTheSkillAndSendsItOnLeaving()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, 5);
+        e.TapSkillUpGradeButton();
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.SKILL, e.SceneType);
+        Assert.Equal("100", e.SkillUpGrade.ButtonPrice.text);
+
+        // Levels 1 -> 3 for 100 + 200 gold; nothing is sent until the screen is left.
+        e.SkillUpGrade.ButtonTap();
+        e.SkillUpGrade.ButtonTap();
+        Assert.Equal("2700", e.SkillUpGrade.Gold.text);
+        Assert.Equal(3000, u.Gold);
+        PreviewShown();
+        e.TapSecondBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.Gold == 2700, 600));
+        EngineHost.Run(5);
+        Assert.Equal(new[] { 3 }, u.SkillLevels);
+        Assert.Equal(3, GoeUserStatusManager.Instance.GetSkillLevel(0));
+        Assert.Equal(2700, GoeUserStatusManager.Instance.GetGold());
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.STATUS, e.SceneType);
+    }
+
+    [Fact]
+    public void ALevelUpBeyondTheGoldHeldIsRefusedAndOnlyThePaidOnesAreSent()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, 5, 250);
+        e.TapSkillUpGradeButton();
+        e.SkillUpGrade.ButtonTap();
+        e.SkillUpGrade.ButtonTap();
+        Assert.True(DialogUp);
+        Assert.Equal("150", e.SkillUpGrade.Gold.text);
+
+        Press("OK");
+        PreviewShown();
+        e.TapSecondBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.Gold == 150, 600));
+        Assert.Equal(new[] { 2 }, u.SkillLevels);
+    }
+}
