@@ -266,9 +266,11 @@ namespace GameServerStandIn
             // --- equipment, party, growth
             t["changeuserequip"] = q =>
             {
+                // -1: the slot did not change.
                 UserRecord u = q.User;
-                u.Weapon = q.I("weapon_id"); u.Accessory = q.I("weapon_accessories"); u.Princess = q.I("princess_avatar_id");
-                u.PrincessAcc1 = q.I("p_acc_1"); u.PrincessAcc2 = q.I("p_acc_2"); u.Supporter = q.I("s_id");
+                Func<string, int, int> slot = (key, now) => q.I(key, -1) == -1 ? now : q.I(key);
+                u.Weapon = slot("weapon_id", u.Weapon); u.Accessory = slot("weapon_accessories", u.Accessory); u.Princess = slot("princess_avatar_id", u.Princess);
+                u.PrincessAcc1 = slot("p_acc_1", u.PrincessAcc1); u.PrincessAcc2 = slot("p_acc_2", u.PrincessAcc2); u.Supporter = slot("s_id", u.Supporter);
                 return R("chara_info", CharaInfo(u), "tutorial_data", u.Tutorial);
             };
             t["getuserdeck"] = q => R("select_deck", q.User.SelectDeck, "deck_num", q.User.DeckNum, "npc_formation_arr", Formations(q.User));

@@ -20,7 +20,12 @@ public class EquipmentTests
         Art(GoeSceneManager.Instance);
         // The battle manager that plays the skill previews, with its cameras.
         UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
-        Build<NorvaLixManager>(n => { n.battleCameraScr = Part<Goe2DCameraController>(n); n.battle2DCamera = Part<Camera>(n); });
+        Build<NorvaLixManager>(n =>
+        {
+            n.battleCameraScr = Part<Goe2DCameraController>(n);
+            n.battle2DCamera = Part<Camera>(n);
+            n.bchara = Part<NorvaLixCharacter>(n, c => c.manager = n);
+        });
         return Build<GoeItemEquipUpgrade>(e =>
         {
             e.ActhiveController = Part<GoeItemEquipUpGradeActhiveController>(e, a =>
@@ -56,8 +61,21 @@ public class EquipmentTests
                 c.SortFilter = null;
                 c.Range = Part<GoeRangeSpecification>(c);
                 c.RangeCheckController = Part<GoeObjectRangeCheckController>(c);
+                c.cIcon = Part<NorvaLixRouletteIcon>(c);
+                c.BackButtonScr = Part<GoeBackButton>(c);
+                c.ma = Mask(c);
                 c.poolEXPGUI = Enumerable.Range(0, 4).Select(i => Part<GoeNumberAnimationGUI>(c)).ToArray();
-                c.ItemConfirmationDialog = e.ItemConfirmationDialog = Part<GoeItemConfirmationDialog>(e, d => d.EquipChange = c);
+                c.ItemConfirmationDialog = e.ItemConfirmationDialog = Part<GoeItemConfirmationDialog>(e, d =>
+                {
+                    d.EquipChange = c;
+                    d.PrincessParamDress = Part<GoePrincessParam>(d);
+                    d.CostOffPopUp = Part<GoeCostOffPopUp>(d);
+                    d.Icon = Part<NorvaLixRouletteIcon>(d);
+                    d.ItemEXPBar = Part<NorvaLixHpAnimation>(d);
+                    d.CharaEXPBar = Part<NorvaLixHpAnimation>(d);
+                    d.poolEXPGUI = Enumerable.Range(0, 4).Select(i => Part<GoeNumberAnimationGUI>(d)).ToArray();
+                    d.ItemGrantUpgradeCheckDialog = Part<GoeItemGrantUpgradeCheckDialog>(d, g => { g.EquipChange = c; g.ConfimationDialog = d; });
+                });
             });
             e.ItemUpGrade = Part<GoeItemUpGrade>(e, u =>
             {
@@ -125,18 +143,70 @@ public class EquipmentTests
     }
 
     // An account with a weapon, its decks on the client, and the equipment screen after its start.
-    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000)
+    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null)
     {
         Setup("A");
         u = Player("Alice");
         u.Level = level; u.Gold = gold;
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF";
-        Give(u, 10101, 1, 970001, 1, 980001, 1);
+        Give(u, new[] { 1, 1, 10101, 1, 970001, 1, 980001, 1 }.Concat(items ?? new int[0]).ToArray());
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
         GoeItemEquipUpgrade e = EquipScreen();
         e.SceneInit();
         EngineHost.Run(30);
         return e;
+    }
+
+    // --- job 23: change equipment
+
+    // The change list's icons on show.
+    static GoeItemIcon[] Icons(Component list)
+    {
+        return list.GetComponentsInChildren<GoeItemIcon>().Where(i => i.gameObject.activeInHierarchy).ToArray();
+    }
+
+    // The player taps an equipment slot's button, then an item on the list, then the dialog's equip button.
+    static void Equip(GoeItemEquipUpgrade e, string button, int item)
+    {
+        e.TapChangeEquipButton(new GameObject(button));
+        EngineHost.Run(30);
+        GoeItemIcon icon = Icons(e.EquipChange.Range).First(i => i.iconId == item);
+        icon.SceneDown();
+        icon.TapIcon();
+        EngineHost.Run(30);
+        e.ItemConfirmationDialog.TapEquipButton();
+        EngineHost.Run(30);
+    }
+
+    [Fact]
+    public void AWeaponPickedOnTheChangeListIsEquippedAndSentOnLeaving()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, items: new[] { 10102, 1 });
+        Equip(e, "WeaponButton", 10102);
+        Assert.Equal(10102, e.SelectDeckInfo.WeaponID);
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.STATUS, e.SceneType);
+        Assert.Equal(10101, u.Weapon);
+
+        e.TapTopBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.Weapon == 10102, 600));
+        Assert.Equal(970001, u.Accessory);
+        Assert.Equal(980001, u.Princess);
+        EngineHost.Run(30);
+        Assert.Equal(10102, GoeUserStatusManager.Instance.GetWeaponItemId());
+        Assert.Equal(10102, GoeUserStatusManager.Instance.GetDeckInfo(0).WeaponID);
+    }
+
+    [Fact]
+    public void TheWeaponAlreadyWornIsNotEquippedAgain()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, items: new[] { 10102, 1 });
+        Equip(e, "WeaponButton", 10101);
+        Assert.True(DialogUp);
+        Assert.True(e.ItemConfirmationDialog.DrawItemConfirmationDialog);
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.CHANGE, e.SceneType);
+        Assert.Equal(10101, GoeUserStatusManager.Instance.GetWeaponItemId());
     }
 
     // --- job 26: skill level-up

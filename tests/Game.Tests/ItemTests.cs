@@ -73,10 +73,15 @@ public class ItemTests
         GoeIconPoolManager.Instance.ItemIconPrefab = go;
     }
 
-    /// <summary>GameWorld.Account on a device whose slot 0 has its login id, as the slot screen makes it.</summary>
+    /// <summary>GameWorld.Account on a device whose slot 0 has its login id, as the slot screen makes it, with the
+    /// item categories the slot screen's login registers.</summary>
     internal static UserRecord Player(string name)
     {
         GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
+        GoeDynamicStatusManager d = GoeDynamicStatusManager.Instance;
+        d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
+        d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
+        d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
         return Account(name);
     }
 
