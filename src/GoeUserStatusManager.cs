@@ -97,9 +97,9 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 		CheckNewAchievementList = LoadIntList("CheckNewAchievementList" + slot);
 		PlayerTransmigrationEffectList = LoadIntList("PlayerTransmigrationEffectList" + slot);
 		MemberTransmigrationEffectList = LoadIntList("MemberTransmigrationEffectList" + slot);
-		ItemFilterSettings = LoadIntList("ItemFilterSettings" + slot);
-		ItemUpGrageFilterSettings = LoadIntList("ItemUpGrageFilterSettings" + slot);
-		ItemSellFilterSettings = LoadIntList("ItemSellFilterSettings" + slot);
+		ItemFilterSettings = LoadFilterList("ItemFilterSettings" + slot);
+		ItemUpGrageFilterSettings = LoadFilterList("ItemUpGrageFilterSettings" + slot);
+		ItemSellFilterSettings = LoadFilterList("ItemSellFilterSettings" + slot);
 		FilterSortAutoHelpFlg = LoadIntList("FilterSortAutoHelpFlg" + slot);
 		TapTitleBannerNum_H = LoadIntList("TapTitleBannerNum_H");
 		TapTitleBannerNum_V = LoadIntList("TapTitleBannerNum_V");
@@ -110,6 +110,14 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 	private ArrayList LoadIntList(string key)
 	{
 		return PlayerPrefs.HasKey(key) ? new ArrayList(PlayerPrefsX.GetIntArray(key)) : new ArrayList();
+	}
+
+	/// <summary>
+	/// A sort filter of the slot; a slot that kept none has every option on, as DeleteFilterSortSettings leaves it.
+	/// </summary>
+	private ArrayList LoadFilterList(string key)
+	{
+		return PlayerPrefs.HasKey(key) ? LoadIntList(key) : new ArrayList(new[] { 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1, 1 });
 	}
 
 	/// <summary>

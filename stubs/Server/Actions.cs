@@ -55,7 +55,8 @@ namespace GameServerStandIn
         static List<object> ItemData(UserRecord u, IEnumerable<int> ids = null)
         {
             return (ids ?? u.Items.Keys).Distinct().Select(id => (object)R("item_id", id, "item_num", u.Items.ContainsKey(id) ? u.Items[id] : 0,
-                "item_level", u.ItemLevels.ContainsKey(id) ? u.ItemLevels[id] : 1, "item_exp", 0)).ToList();
+                "item_level", u.ItemLevels.ContainsKey(id) ? u.ItemLevels[id] : 1, "item_exp", 0,
+                "item_gage", u.ItemGages.ContainsKey(id) ? u.ItemGages[id] : 0, "master_flg", u.ItemMasters.ContainsKey(id) ? u.ItemMasters[id] : 0)).ToList();
         }
 
         List<object> Friends(Request q)
@@ -314,14 +315,24 @@ namespace GameServerStandIn
             };
             t["refiningitem"] = q =>
             {
+                // Each copy used fills the item's gauge by its refining value (twice for a copy of the item itself);
+                // a full gauge (itemmasters gage_lv<level>) raises the level and empties.
                 UserRecord u = q.User;
+                int item = q.I("refining_item_id"), level, gage, master;
+                if (!u.Items.ContainsKey(item) || !u.ItemMasters.TryGetValue(item, out master) || master != 1) throw new ApiError(ErrorCodes.DbSearch);
                 Pay(u, q.L("use_gold"));
-                foreach (int id in q.Ints("coist_item_id")) UseItem(u, id, 1);
-                int item = q.I("refining_item_id"), level;
-                u.ItemLevels.TryGetValue(item, out level);
-                u.ItemLevels[item] = Math.Max(level, 1) + 1;
-                return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "refining_item_level", u.ItemLevels[item],
-                    "refining_item_exp", 0, "refining_item_gage", 0, "refining_item_master_flag", 0, "item_data", ItemData(u)));
+                level = u.ItemLevels.TryGetValue(item, out level) ? level : 1;
+                u.ItemGages.TryGetValue(item, out gage);
+                foreach (int id in q.Ints("coist_item_id"))
+                {
+                    UseItem(u, id, 1);
+                    gage += PatchFiles.Int("itemdatas", id, "refining_value") * (id == item ? 2 : 1);
+                }
+                if (gage >= PatchFiles.Int("itemmasters", item, "gage_lv" + level)) { level++; gage = 0; }
+                u.ItemLevels[item] = level;
+                u.ItemGages[item] = gage;
+                return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "refining_item_level", level,
+                    "refining_item_exp", 0, "refining_item_gage", gage, "refining_item_master_flag", master, "item_data", ItemData(u)));
             };
             t["mixed"] = q =>
             {

@@ -75,6 +75,19 @@ namespace GameServerStandIn
             return list.ToString();
         }
 
+        /// <summary>A number in a table's row (first column the row id); 0 when there is none.</summary>
+        public static int Int(string table, int id, string column)
+        {
+            string[] lines = File.ReadAllLines(Path.Combine(Root, table + ".csv"));
+            int col = Array.IndexOf(lines[0].Split(','), column), n;
+            foreach (string line in lines)
+            {
+                string[] cells = line.Split(',');
+                if (col > 0 && cells[0] == id.ToString() && col < cells.Length && int.TryParse(cells[col], out n)) return n;
+            }
+            return 0;
+        }
+
         static string Md5Hex(byte[] data)
         {
             return Convert.ToHexString(MD5.HashData(data)).ToLowerInvariant();

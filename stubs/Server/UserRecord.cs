@@ -20,6 +20,8 @@ namespace GameServerStandIn
         public int Weapon = -1, Accessory = -1, Princess = -1, PrincessAcc1, PrincessAcc2, Supporter;
         public Dictionary<int, int> Items = new Dictionary<int, int>();
         public Dictionary<int, int> ItemLevels = new Dictionary<int, int>();
+        /// <summary>Each item's upgrade gauge, and its master flag (1: mastered, may be upgraded).</summary>
+        public Dictionary<int, int> ItemGages = new Dictionary<int, int>(), ItemMasters = new Dictionary<int, int>();
         /// <summary>The skills' levels, by skill index.</summary>
         public List<int> SkillLevels = new List<int>();
         public Dictionary<int, int> NpcLevels = new Dictionary<int, int>();

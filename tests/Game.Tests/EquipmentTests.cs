@@ -87,6 +87,23 @@ public class EquipmentTests
                 u.ListScrollBarController = Part<GoeScrollBarController>(u);
                 u.MaterialScrollBarController = Part<GoeScrollBarController>(u);
                 u.CostOffPopUp = Part<GoeCostOffPopUp>(u);
+                u.PrincessParamDress = Part<GoePrincessParam>(u);
+                u.ma = Mask(u);
+                u.MaterialSetDialog = Part<GoeMaterialSetDialog>(e, d =>
+                {
+                    d.ItemUpGrade = u;
+                    d.ma2 = Mask(d);
+                    d.ma3 = Mask(d);
+                    d.CostOffPopUp = Part<GoeCostOffPopUp>(d);
+                });
+                u.UpGradeConfirmationDialog = Part<GoeUpGradeConfirmationDialog>(e, d => { d.ItemUpgrade = u; d.CostOffPopUp = Part<GoeCostOffPopUp>(d); });
+                u.EquipDialog = Part<GoeItemEquipCheckDialog>(e, d =>
+                {
+                    d.ItemUpGrade = u;
+                    d.EquipChange = e.EquipChange;
+                    d.TopScene = e;
+                    d.PrincessParamDress = Part<GoePrincessParam>(d);
+                });
             });
             e.PetChange = Part<GoePetChange>(e, p =>
             {
@@ -143,11 +160,12 @@ public class EquipmentTests
     }
 
     // An account with a weapon, its decks on the client, and the equipment screen after its start.
-    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null)
+    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null, int mastered = 0)
     {
         Setup("A");
         u = Player("Alice");
         u.Level = level; u.Gold = gold;
+        u.ItemMasters[mastered] = 1;
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF";
         Give(u, new[] { 1, 1, 10101, 1, 970001, 1, 980001, 1 }.Concat(items ?? new int[0]).ToArray());
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
@@ -207,6 +225,98 @@ public class EquipmentTests
         Assert.True(e.ItemConfirmationDialog.DrawItemConfirmationDialog);
         Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.CHANGE, e.SceneType);
         Assert.Equal(10101, GoeUserStatusManager.Instance.GetWeaponItemId());
+    }
+
+    // --- job 24: item upgrade
+
+    // The weapon's confirmation dialog from the change list, then its upgrade screen.
+    static GoeItemUpGrade OpenUpgrade(GoeItemEquipUpgrade e, int item)
+    {
+        e.TapChangeEquipButton(new GameObject("WeaponButton"));
+        EngineHost.Run(30);
+        Tap(Icons(e.EquipChange.Range).First(i => i.iconId == item));
+        e.ItemConfirmationDialog.TapUpGradeButton();
+        EngineHost.Run(30);
+        return e.ItemUpGrade;
+    }
+
+    static void Tap(GoeItemIcon icon)
+    {
+        icon.SceneDown();
+        icon.TapIcon();
+        EngineHost.Run(30);
+    }
+
+    // A material's count set on its dialog by the arrow buttons (from 1), then OK.
+    static void UseMaterial(GoeItemUpGrade up, int item, int count)
+    {
+        Tap(Icons(up.ListRange).First(i => i.iconId == item));
+        for (int i = 1; i < count; i++) up.MaterialSetDialog.TapArrowButton(new GameObject("ArrowButtonR"));
+        EngineHost.Run(20);
+        up.MaterialSetDialog.TapOKButton();
+        EngineHost.Run(20);
+    }
+
+    [Fact]
+    public void AnUpgradeSpendsThePickedMaterialsOnTheItemsGauge()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, 3, items: new[] { 10102, 3 }, mastered: 10101);
+        GoeItemUpGrade up = OpenUpgrade(e, 10101);
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.UPGRADE, e.SceneType);
+
+        // One 10102 (refining value 10) of the 20 the level needs, for the level's price 200.
+        UseMaterial(up, 10102, 1);
+        up.TapUpGradeButton();
+        EngineHost.Run(20);
+        up.UpGradeConfirmationDialog.TapOkButton();
+        Press(Yes);
+        Assert.True(EngineHost.RunUntil(() => u.Gold == 2800, 600));
+        EngineHost.Run(20);
+        Assert.Equal(2, u.Items[10102]);
+        Assert.Equal(10, u.ItemGages[10101]);
+        GoeInventoryInfo weapon = GoeUserStatusManager.Instance.GetItemInfo(10101);
+        Assert.Equal(new[] { 1, 10 }, new[] { weapon.itemLevel, weapon.itemGage });
+        Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(10102).itemNum);
+        Assert.Equal(2800, GoeUserStatusManager.Instance.GetGold());
+    }
+
+    [Fact]
+    public void ACopyOfTheItemFillsItsGaugeTwiceForNoGoldAndAMaterialStopsAtAFullGauge()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, 3, items: new[] { 10101, 3, 10102, 5 }, mastered: 10101);
+        GoeItemUpGrade up = OpenUpgrade(e, 10101);
+
+        // Four of the four spare 10102s asked: two fill the 20 points; a full gauge asks to upgrade at once.
+        UseMaterial(up, 10102, 4);
+        Assert.Equal(2, up.GetMaterialItemData(10102).UseNum);
+        Assert.Equal(20, up.GetPlusGageValue(0));
+        Assert.Equal(400, up.GetUseCoin(0));
+        Assert.True(up.UpGradeConfirmationDialog.DrawUpGradeConfirmationDialog);
+
+        // The automatic pick takes a copy of the item first: one fills the gauge, for no gold.
+        up.UpGradeConfirmationDialog.TapCancelButton();
+        up.TapRandomSelectionButton();
+        EngineHost.Run(5);
+        Assert.Equal(1, up.GetMaterialItemData(10101).UseNum);
+        Assert.Equal(0, up.GetMaterialItemData(10102).UseNum);
+        Assert.Equal(20, up.GetPlusGageValue(0));
+        Assert.Equal(0, up.GetUseCoin(0));
+    }
+
+    [Fact]
+    public void AnUpgradeBeyondTheGoldHeldIsNotAsked()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, 3, 150, new[] { 10102, 3 }, 10101);
+        GoeItemUpGrade up = OpenUpgrade(e, 10101);
+        UseMaterial(up, 10102, 1);
+        up.TapUpGradeButton();
+        EngineHost.Run(5);
+        Assert.True(DialogUp);
+        Assert.False(up.UpGradeConfirmationDialog.DrawUpGradeConfirmationDialog);
+        Assert.Equal(3, u.Items[10102]);
     }
 
     // --- job 26: skill level-up

@@ -74,7 +74,7 @@ public class ItemTests
     }
 
     /// <summary>GameWorld.Account on a device whose slot 0 has its login id, as the slot screen makes it, with the
-    /// item categories the slot screen's login registers.</summary>
+    /// item categories the slot screen's login registers and the slot's data on the device it loads.</summary>
     internal static UserRecord Player(string name)
     {
         GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
@@ -82,7 +82,9 @@ public class ItemTests
         d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
         d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
         d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
-        return Account(name);
+        UserRecord u = Account(name);
+        GoeUserStatusManager.Instance.LoadUserData();
+        return u;
     }
 
     /// <summary>The account's items on the server, then the start data that brings them to the client.</summary>
@@ -128,9 +130,11 @@ public class ItemTests
         sell.SceneInit();
         EngineHost.Run(5);
 
-        // One copy of each is kept: 10101 (one owned) is not on the list; a tap picks both spare 10102s.
+        // One copy of each is kept: 10101 (one owned) is not on the list; a new slot's filter lets every item be
+        // tapped; a tap picks both spare 10102s.
         GoeItemIcon icon = Assert.Single(Icons(sell.SellFrame));
         Assert.Equal(10102, icon.iconId);
+        Assert.True(icon.bCollider.enabled);
         icon.SceneDown();
         icon.TapIcon();
         Assert.Equal("60", sell.SellGoldLabel.text);
