@@ -315,11 +315,13 @@ namespace GameServerStandIn
             };
             t["refiningitem"] = q =>
             {
-                // Each copy used fills the item's gauge by its refining value (twice for a copy of the item itself);
-                // a full gauge (itemmasters gage_lv<level>) raises the level and empties.
+                // Each copy used fills the item's gauge by its refining value (twice for a copy of the item itself).
+                // An item (at 1, mastered) whose gauge reaches itemmasters gage_lv<level> goes up a level and empties;
+                // a supporter (at 0) spends its gauge on the levels' supporter_data exp, up to its rank's top level.
                 UserRecord u = q.User;
                 int item = q.I("refining_item_id"), level, gage, master;
-                if (!u.Items.ContainsKey(item) || !u.ItemMasters.TryGetValue(item, out master) || master != 1) throw new ApiError(ErrorCodes.DbSearch);
+                u.ItemMasters.TryGetValue(item, out master);
+                if (!u.Items.ContainsKey(item) || q.I("at") != 0 && master != 1) throw new ApiError(ErrorCodes.DbSearch);
                 Pay(u, q.L("use_gold"));
                 level = u.ItemLevels.TryGetValue(item, out level) ? level : 1;
                 u.ItemGages.TryGetValue(item, out gage);
@@ -328,7 +330,13 @@ namespace GameServerStandIn
                     UseItem(u, id, 1);
                     gage += PatchFiles.Int("itemdatas", id, "refining_value") * (id == item ? 2 : 1);
                 }
-                if (gage >= PatchFiles.Int("itemmasters", item, "gage_lv" + level)) { level++; gage = 0; }
+                if (q.I("at") == 0)
+                {
+                    string[] tops = PatchFiles.Cell("textdatas", 800004004, "text").Split('$');
+                    int top = int.Parse(tops[Math.Clamp(PatchFiles.Int("itemdatas", item, "rank"), 0, tops.Length - 1)]), exp;
+                    while (level < top && (exp = PatchFiles.Int("supporter_data", item * 100 + level, "exp")) > 0 && gage >= exp) { level++; gage -= exp; }
+                }
+                else if (gage >= PatchFiles.Int("itemmasters", item, "gage_lv" + level)) { level++; gage = 0; }
                 u.ItemLevels[item] = level;
                 u.ItemGages[item] = gage;
                 return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "refining_item_level", level,

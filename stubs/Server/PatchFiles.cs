@@ -75,17 +75,24 @@ namespace GameServerStandIn
             return list.ToString();
         }
 
-        /// <summary>A number in a table's row (first column the row id); 0 when there is none.</summary>
-        public static int Int(string table, int id, string column)
+        /// <summary>A cell of a table's row (first column the row id; no quoted commas before it); "" when there is none.</summary>
+        public static string Cell(string table, int id, string column)
         {
             string[] lines = File.ReadAllLines(Path.Combine(Root, table + ".csv"));
-            int col = Array.IndexOf(lines[0].Split(','), column), n;
+            int col = Array.IndexOf(lines[0].Split(','), column);
             foreach (string line in lines)
             {
                 string[] cells = line.Split(',');
-                if (col > 0 && cells[0] == id.ToString() && col < cells.Length && int.TryParse(cells[col], out n)) return n;
+                if (col > 0 && cells[0] == id.ToString() && col < cells.Length) return cells[col];
             }
-            return 0;
+            return string.Empty;
+        }
+
+        /// <summary>A number in a table's row; 0 when there is none.</summary>
+        public static int Int(string table, int id, string column)
+        {
+            int n;
+            return int.TryParse(Cell(table, id, column), out n) ? n : 0;
         }
 
         static string Md5Hex(byte[] data)

@@ -111,6 +111,7 @@ public class EquipmentTests
                 p.EquipChange = e.EquipChange;
                 p.Range = Part<GoeRangeSpecification>(p);
                 p.RangeCheckController = Part<GoeObjectRangeCheckController>(p);
+                p.RemoveIconPrefab = Prefab<BriterenNPCRemoveIcon>();
                 p.ConfirmationDialog = Part<GoePetConfirmationDialog>(e, d => d.PetChange = p);
             });
             e.PetUpGrade = Part<GoePetUpGrade>(e, p =>
@@ -123,6 +124,17 @@ public class EquipmentTests
                 p.MaterialRange = Part<GoeRangeSpecification>(p);
                 p.ListScrollBarController = Part<GoeScrollBarController>(p);
                 p.MaterialScrollBarController = Part<GoeScrollBarController>(p);
+                p.ma = Mask(p);
+                p.UpGradeConfirmationDialog = e.ItemUpGrade.UpGradeConfirmationDialog;
+                p.UpGradeConfirmationDialog.PetUpgrade = p;
+                p.EquipDialog = e.ItemUpGrade.EquipDialog;
+                p.MaterialSetDialog = Part<GoePetMaterialSetDialog>(e, d =>
+                {
+                    d.PetUpGrade = p;
+                    d.ma2 = Mask(d);
+                    d.ma3 = Mask(d);
+                    d.CostOffPopUp = Part<GoeCostOffPopUp>(d);
+                });
             });
             e.PetEvelution = Part<GoePetEvelution>(e, p => p.EquipScene = e);
             e.TutorialController = Part<GoeItemEquipUpGradeTutorialController>(e, t => { t.EquipScene = e; t.TutorialsArrow = Part<GoeTutorialsArrow>(t); });
@@ -317,6 +329,65 @@ public class EquipmentTests
         Assert.True(DialogUp);
         Assert.False(up.UpGradeConfirmationDialog.DrawUpGradeConfirmationDialog);
         Assert.Equal(3, u.Items[10102]);
+    }
+
+    // --- job 25: supporter upgrade and evolution
+
+    // The supporter list, then the supporter's confirmation dialog.
+    static GoePetConfirmationDialog PickPet(GoeItemEquipUpgrade e, int pet)
+    {
+        e.TapChangePetButton();
+        EngineHost.Run(30);
+        Tap(Icons(e.PetChange.Range).First(i => i.iconId == pet));
+        return e.PetChange.ConfirmationDialog;
+    }
+
+    [Fact]
+    public void ASupporterUpgradeSpendsTheMaterialsOnItsLevels()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, items: new[] { 2500001, 1, 2510001, 2 });
+        PickPet(e, 2500001).TapUpGradeButton();
+        EngineHost.Run(30);
+        GoePetUpGrade up = e.PetUpGrade;
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.PET_UPGRADE, e.SceneType);
+
+        // One 2510001 (100 points) fills level 1's 100 exp, for level 1's 50 gold.
+        Tap(Icons(up.ListRange).First(i => i.iconId == 2510001));
+        up.MaterialSetDialog.TapOKButton();
+        EngineHost.Run(20);
+        Assert.Equal(100, up.GetPlusGageValue(0));
+        Assert.Equal(50, up.GetUseCoin(0));
+        up.TapUpGradeButton();
+        EngineHost.Run(20);
+        up.UpGradeConfirmationDialog.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => u.Gold == 2950, 600));
+        EngineHost.Run(30);
+        Assert.Equal(new[] { 2, 0, 1 }, new[] { u.ItemLevels[2500001], u.ItemGages[2500001], u.Items[2510001] });
+        Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(2500001).itemLevel);
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(2510001).itemNum);
+        Assert.Equal(2950, GoeUserStatusManager.Instance.GetGold());
+    }
+
+    [Fact]
+    public void ASupportersGaugeCarriesItsSurplusIntoTheNextLevels()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, items: new[] { 2500001, 1, 2510001, 4 });
+        PickPet(e, 2500001).TapUpGradeButton();
+        EngineHost.Run(30);
+        GoePetUpGrade up = e.PetUpGrade;
+
+        // Four 2510001s (all may go: 400 points, 50 gold each): level 1 takes 100 and level 2 200; the 100 left
+        // is short of level 3's 300, and the gauge shown stops at level 1's 100.
+        Tap(Icons(up.ListRange).First(i => i.iconId == 2510001));
+        for (int i = 0; i < 4; i++) up.MaterialSetDialog.TapArrowButton(new GameObject("ArrowButtonR"));
+        up.MaterialSetDialog.TapOKButton();
+        EngineHost.Run(20);
+        Assert.Equal(400, up.GetPlusGageValue(0));
+        Assert.Equal(200, up.GetUseCoin(0));
+        Assert.Equal("3", up.UpLevel.text);
+        Assert.Equal("100", up.NowPoint.text);
     }
 
     // --- job 26: skill level-up

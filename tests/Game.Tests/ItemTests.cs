@@ -64,12 +64,20 @@ public class ItemTests
         return script;
     }
 
+    /// <summary>A prefab: an inactive object holding T and its art.</summary>
+    internal static GameObject Prefab<T>() where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        Art(go.AddComponent<T>());
+        return go;
+    }
+
     /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
     internal static void ItemIcons()
     {
-        var go = new GameObject("ItemIcon");
-        go.SetActive(false);
-        Art(go.AddComponent<GoeItemIcon>()).boxIcons = new UISprite[0];
+        GameObject go = Prefab<GoeItemIcon>();
+        go.GetComponent<GoeItemIcon>().boxIcons = new UISprite[0];
         GoeIconPoolManager.Instance.ItemIconPrefab = go;
     }
 
@@ -82,6 +90,8 @@ public class ItemTests
         d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
         d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
         d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
+        d.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
+        d.SetCharacterIDList(); d.SetEvolutionPossibleSupporterList();
         UserRecord u = Account(name);
         GoeUserStatusManager.Instance.LoadUserData();
         return u;
