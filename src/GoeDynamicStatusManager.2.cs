@@ -147,7 +147,8 @@ public partial class GoeDynamicStatusManager
 	}
 
 	/// <summary>
-	/// The supporters that can evolve (supporter_data with an "evolution_id").
+	/// The supporters (item ids) that can evolve: those with a supporter_data row (id = item id * 100 + level)
+	/// that has an "evolution_id".
 	/// </summary>
 	public void SetEvolutionPossibleSupporterList()
 	{
@@ -159,9 +160,10 @@ public partial class GoeDynamicStatusManager
 		}
 		for (int i = 0; i < table.GetDataCount(); i++)
 		{
-			if (table.GetIntFromIndex(i, "evolution_id") > 0)
+			int supporterId = table.GetIntFromIndex(i, "id") / 100;
+			if (table.GetIntFromIndex(i, "evolution_id") > 0 && !EvolutionPossibleSupporterList.Contains(supporterId))
 			{
-				EvolutionPossibleSupporterList.Add(table.GetIntFromIndex(i, "id"));
+				EvolutionPossibleSupporterList.Add(supporterId);
 			}
 		}
 	}

@@ -362,11 +362,16 @@ namespace GameServerStandIn
             };
             t["evolutionSupporter"] = q =>
             {
-                Pay(q.User, q.L("use_gold"));
-                UseItem(q.User, q.I("umid"), q.I("un"));
-                AddItem(q.User, q.I("asid"), 1);
-                if (q.S("npc_formation").StartsWith("[")) q.User.Decks = q.S("npc_formation");
-                return R("sid", q.I("sid"), "asid", q.I("asid"), "after_gold", q.User.Gold, "item_data", ItemData(q.User, new[] { q.I("umid"), q.I("asid") }));
+                // The supporter (sid) and its materials (umid, un) become the evolved supporter (asid).
+                UserRecord u = q.User;
+                if (!u.Items.ContainsKey(q.I("sid"))) throw new ApiError(ErrorCodes.DbSearch);
+                Pay(u, q.L("use_gold"));
+                UseItem(u, q.I("umid"), q.I("un"));
+                UseItem(u, q.I("sid"), 1);
+                AddItem(u, q.I("asid"), 1);
+                if (q.S("npc_formation").StartsWith("[")) u.Decks = q.S("npc_formation");
+                return R("after_gold", u.Gold, "bsid", ItemData(u, new[] { q.I("sid") })[0], "asid", ItemData(u, new[] { q.I("asid") })[0],
+                    "aumn", u.Items[q.I("umid")], "npc_formation", Formations(u), "chara_info", CharaInfo(u));
             };
             t["plus_one"] = q =>
             {

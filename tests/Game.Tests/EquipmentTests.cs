@@ -136,7 +136,17 @@ public class EquipmentTests
                     d.CostOffPopUp = Part<GoeCostOffPopUp>(d);
                 });
             });
-            e.PetEvelution = Part<GoePetEvelution>(e, p => p.EquipScene = e);
+            e.PetEvelution = Part<GoePetEvelution>(e, p =>
+            {
+                p.EquipScene = e;
+                p.PetEvolutionMenuPrefab = Prefab<GoePetEvolutionMenu>();
+                p.PetEvolutionCheckDialog = Part<GoePetEvolutionCheckDialog>(p, d =>
+                {
+                    d.PetEvelution = p;
+                    d.DialogTweenEnd.eventReceiver = d.gameObject;
+                    d.DialogTweenEnd.callWhenFinished = "FinishEndTween";
+                });
+            });
             e.TutorialController = Part<GoeItemEquipUpGradeTutorialController>(e, t => { t.EquipScene = e; t.TutorialsArrow = Part<GoeTutorialsArrow>(t); });
             e.BackButtonScr = Part<GoeBackButton>(e);
             e.SecondBackButtonScr = Part<GoeBackButton>(e);
@@ -172,12 +182,16 @@ public class EquipmentTests
     }
 
     // An account with a weapon, its decks on the client, and the equipment screen after its start.
-    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null, int mastered = 0)
+    static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null, int mastered = 0,
+        int supporter = 0, int supporterLevel = 1)
     {
         Setup("A");
         u = Player("Alice");
         u.Level = level; u.Gold = gold;
         u.ItemMasters[mastered] = 1;
+        u.Supporter = supporter;
+        u.ItemLevels[supporter] = supporterLevel;
+        u.Decks = "[{\"deck_id\":1,\"suppo\":" + supporter + "}]";
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF";
         Give(u, new[] { 1, 1, 10101, 1, 970001, 1, 980001, 1 }.Concat(items ?? new int[0]).ToArray());
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
@@ -388,6 +402,51 @@ public class EquipmentTests
         Assert.Equal(200, up.GetUseCoin(0));
         Assert.Equal("3", up.UpLevel.text);
         Assert.Equal("100", up.NowPoint.text);
+    }
+
+    [Fact]
+    public void AnEvolvedSupporterTakesTheOldOnesPlaceInTheDeck()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, items: new[] { 2500003, 1, 3000001, 1 }, supporter: 2500003, supporterLevel: 10);
+        PickPet(e, 2500003).TapEvolutionButton();
+        EngineHost.Run(30);
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.PET_EVOLITION, e.SceneType);
+
+        // 2500003 at its rank's top level and one 3000001 become 2500004 for 500 gold.
+        GoePetEvelution evolution = e.PetEvelution;
+        evolution.ListRoot.GetComponentInChildren<GoePetEvolutionMenu>().SendMessage("TapEvolutionButton");
+        EngineHost.Run(60);
+        evolution.PetEvolutionCheckDialog.SendMessage("TapOKButton");
+        Assert.True(EngineHost.RunUntil(() => u.Items.ContainsKey(2500004), 600));
+        Assert.Equal(new long[] { 2500, 0, 0, 1 }, new long[] { u.Gold, u.Items[2500003], u.Items[3000001], u.Items[2500004] });
+        EngineHost.Run(30);
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(2500004).itemNum);
+        Assert.Equal(0, GoeUserStatusManager.Instance.GetItemInfo(3000001).itemNum);
+        Assert.Equal(2500, GoeUserStatusManager.Instance.GetGold());
+
+        Assert.Contains("\"suppo\":2500004", u.Decks);
+
+        // The new-item display (art) ends by name; the player equips the new supporter: the decks are sent, and
+        // once they are stored the screen goes back to the status.
+        evolution.SendMessage("FinEvolutionEffect");
+        EngineHost.Run(60);
+        evolution.PetEvolutionCheckDialog.SendMessage("TapOKButton");
+        Assert.True(EngineHost.RunUntil(() => e.SceneType == GoeItemEquipUpgrade.SCENE_TYPE.STATUS, 600));
+        Assert.Equal(2500004, e.SelectDeckInfo.SupporterID);
+        Assert.Equal(2500004, GoeUserStatusManager.Instance.GetDeckInfo(0).SupporterID);
+    }
+
+    [Fact]
+    public void AnEvolutionWithoutItsMaterialIsRefusedOnTheMenu()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, items: new[] { 2500003, 1 }, supporter: 2500003, supporterLevel: 10);
+        PickPet(e, 2500003).TapEvolutionButton();
+        EngineHost.Run(30);
+        e.PetEvelution.ListRoot.GetComponentInChildren<GoePetEvolutionMenu>().SendMessage("TapEvolutionButton");
+        Assert.True(DialogUp);
+        Assert.False(e.PetEvelution.DrawEvolutionSupporterCheckDialog);
     }
 
     // --- job 26: skill level-up

@@ -64,11 +64,13 @@ public class ItemTests
         return script;
     }
 
-    /// <summary>A prefab: an inactive object holding T and its art.</summary>
+    /// <summary>A prefab: an object holding T and its art, kept asleep under an inactive holder.</summary>
     internal static GameObject Prefab<T>() where T : Component
     {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
         var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
+        go.transform.parent = holder.transform;
         Art(go.AddComponent<T>());
         return go;
     }
