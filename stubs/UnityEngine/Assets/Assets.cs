@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's asset access: TextAsset, Resources (files in the player's Resources folder),
-// AssetBundle (a zip archive of files named by asset name), AssetBundleRequest and Caching.
+// AssetBundle (a zip archive of files named by asset name; a "<name>.prefab" file is a blank prefab), AssetBundleRequest
+// and Caching.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,10 +99,12 @@ namespace UnityEngine
 
         public bool Contains(string name) { return Find(name) != null; }
 
-        /// <summary>The named file as a TextAsset (when the type allows one), or null.</summary>
+        /// <summary>The named file as a TextAsset, or a "*.prefab" file as a blank prefab, when the type allows it; else null.</summary>
         public Object LoadAsset(string name, Type type)
         {
             string key = Find(name);
+            if (key != null && key.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
+                return type.IsAssignableFrom(typeof(GameObject)) ? GameObject.BlankPrefab(Path.GetFileNameWithoutExtension(key)) : null;
             if (key == null || !type.IsAssignableFrom(typeof(TextAsset))) return null;
             return new TextAsset(Path.GetFileNameWithoutExtension(key), m_Files[key]);
         }

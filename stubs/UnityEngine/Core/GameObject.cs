@@ -23,6 +23,16 @@ namespace UnityEngine
         /// <summary>For the cloner: a game object with no components yet, not registered.</summary>
         internal GameObject(bool bare) { }
 
+        /// <summary>A prefab with nothing but its transform, kept out of the scene (Instantiate puts copies in).</summary>
+        internal static GameObject BlankPrefab(string name)
+        {
+            GameObject go = new GameObject(true) { name = name };
+            go.m_Transform = (Transform)Activator.CreateInstance(typeof(Transform), true);
+            go.m_Transform.m_GameObject = go;
+            go.m_Components.Add(go.m_Transform);
+            return go;
+        }
+
         public Transform transform { get { return m_Transform; } }
         public GameObject gameObject { get { return this; } }
 
