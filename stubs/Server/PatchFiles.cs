@@ -5,7 +5,10 @@
 //                      a table's version is taken from its file's MD5, so a changed file gets a new version
 //   <table>.csv        the table's asset bundle: a zip archive holding the one entry "<table>.csv", which the
 //                      engine stand-in's AssetBundle opens as the TextAsset "<table>"
+//   <bundle>.csv       an art bundle named in Placeholders: the art can't be had, so it is a blank placeholder, an
+//                      archive holding only the blank prefab "<bundle>.prefab" (the bundle's main object)
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Security.Cryptography;
@@ -18,6 +21,10 @@ namespace GameServerStandIn
         /// <summary>The folder of the tables (one CSV file each). Default: src/MasterData of the repository that
         /// holds the running program.</summary>
         public static string Root = FindRoot();
+
+        /// <summary>The art bundles the game loads and needs an object from, served as blank placeholders.</summary>
+        public static readonly List<string> Placeholders = new List<string> {
+            "P_ItemIconAtlas", "P_PetSkillIcon", "P_PrincessSKillIcon" };
 
         static string FindRoot()
         {
@@ -46,13 +53,14 @@ namespace GameServerStandIn
                 return true;
             }
             string file = Path.Combine(Root, name);
-            if (!name.EndsWith(".csv") || !File.Exists(file)) return false;
+            bool placeholder = Placeholders.Contains(Path.GetFileNameWithoutExtension(name));
+            if (!name.EndsWith(".csv") || !(placeholder || File.Exists(file))) return false;
             using (var stream = new MemoryStream())
             {
                 using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
-                using (Stream entry = zip.CreateEntry(name).Open())
+                using (Stream entry = zip.CreateEntry(placeholder ? Path.ChangeExtension(name, ".prefab") : name).Open())
                 {
-                    byte[] data = File.ReadAllBytes(file);
+                    byte[] data = placeholder ? new byte[0] : File.ReadAllBytes(file);
                     entry.Write(data, 0, data.Length);
                 }
                 body = stream.ToArray();
@@ -72,6 +80,7 @@ namespace GameServerStandIn
                 int version = BitConverter.ToInt32(hash, 0) & 0x7fffffff;
                 list.Append(Path.GetFileName(file)).Append(':').Append(version).Append(":N\n");
             }
+            foreach (string bundle in Placeholders) list.Append(bundle).Append(".csv:1:N\n");
             return list.ToString();
         }
 
