@@ -44,7 +44,7 @@ public class LoginTests
     }
 
     // The slot screen after its slot check.
-    BriterenLoginScene SlotScreen()
+    internal static BriterenLoginScene SlotScreen()
     {
         BriterenLoginScene scene = LoginScene();
         scene.SceneInit();
@@ -64,8 +64,8 @@ public class LoginTests
     }
 
     // The device's answer to the native dialog on show; whether a dialog is on show.
-    static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
+    internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
+    internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
 
     [Fact]
     public void TheSlotScreenRegistersANewPlayerAndLogsIn()
