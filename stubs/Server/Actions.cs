@@ -169,8 +169,8 @@ namespace GameServerStandIn
                 UserRecord u = q.User;
                 var news = u.News.Where(n => (int)n["news_id"] > q.I("news_id")).ToList();
                 return R("stage_event_data", new List<object>(), "total_friend_point", u.FriendPoint,
-                    "helperlist", Helpers(q), "popup_data", Wallet(u, R("info_count", news.Count, "friend_point_diff",
-                        u.News.Count(n => (int)n["news_type"] == 0))), "user_type", 0, "onst", "0", "cgbsi", new List<object>());
+                    "helperlist", Helpers(q), "popup_data", LoginBonus(u, Wallet(u, R("info_count", news.Count, "friend_point_diff",
+                        u.News.Count(n => (int)n["news_type"] == 0)))), "user_type", 0, "onst", "0", "cgbsi", new List<object>());
             };
             t["admin_popup"] = q => R("popup_data", R("news_message", string.Empty));
             t["user_popup"] = q => R("popup_data", Wallet(q.User, R("info_count", q.User.News.Count(n => (int)n["news_id"] > q.I("news_id")))));
@@ -531,6 +531,29 @@ namespace GameServerStandIn
             return R("myrank", list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode) + 1, "mycoin", q.User.Gold,
                 "update_period", q.I("update_period"), "start_period", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"),
                 "end_period", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), "ranking_data", list.Cast<object>().ToList());
+        }
+
+        /// <summary>The login bonus items of a month's days, in turn from day 1 on.</summary>
+        public int[] LoginBonusItems = { 970001, 980001, 2500001 };
+
+        /// <summary>The month's login bonus card; the first call of a day grants that day's item and stamps the day.</summary>
+        Dictionary<string, object> LoginBonus(UserRecord u, Dictionary<string, object> popup)
+        {
+            DateTime today = DateTime.Today;
+            if (u.BonusMonth != today.Year * 100 + today.Month) { u.BonusMonth = today.Year * 100 + today.Month; u.BonusStamps = 0; }
+            int days = DateTime.DaysInMonth(today.Year, today.Month), bit = 1 << (today.Day - 1);
+            List<int> list = Enumerable.Range(0, days).Select(d => LoginBonusItems[d % LoginBonusItems.Length]).ToList();
+            int item = list[today.Day - 1];
+            popup["login_bonus"] = (u.BonusStamps & bit) == 0 ? 1 : 0;
+            if ((u.BonusStamps & bit) == 0 && item > 0)
+            {
+                AddItem(u, item, 1);
+                popup["item"] = ItemData(u, new[] { item })[0];
+            }
+            u.BonusStamps |= bit;
+            popup["login_bonus_list"] = list; popup["login_max"] = days;
+            popup["login_bonus_today"] = int.Parse(today.ToString("yyyyMMdd")); popup["login_bonus_getdata"] = u.BonusStamps;
+            return popup;
         }
 
         static Dictionary<string, object> Casino(UserRecord u, Dictionary<string, object> reply)
