@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -18,18 +19,63 @@ public class WorldMapTests
         return part;
     }
 
-    static GoeStageSelectManager built;
+    // Gives each empty widget field of a script (labels, sprites, panels, tweens, colliders) an object of its own
+    // under the script's, as the scene does.
+    static T Widgets<T>(T script) where T : Component
+    {
+        foreach (FieldInfo f in typeof(T).GetFields())
+            if (f.GetValue(script) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
+                && f.FieldType.Assembly == typeof(UILabel).Assembly)
+            {
+                var go = new GameObject(f.Name);
+                go.transform.parent = script.transform;
+                f.SetValue(script, go.AddComponent(f.FieldType));
+            }
+        return script;
+    }
+
+    // The login bonus card: a day icon for each day of a month, each with its stamp and turning face.
+    static GoeLoginBonus LoginBonusCard(GoeStageSelectManager m)
+    {
+        var go = new GameObject("LoginBonus");
+        go.SetActive(false);
+        var card = Widgets(go.AddComponent<GoeLoginBonus>());
+        card.sManager = m;
+        card.WeekLabel = Enumerable.Range(0, 7).Select(i => Make<UILabel>()).ToArray();
+        card.GetItemBase = new GameObject("get item");
+        card.NewGetPrefab = Make<GoeNewItemGet>().gameObject;
+        card.tweenPosition.eventReceiver = go;
+        card.tweenPosition.callWhenFinished = "FinTween";
+        card.Icon = Enumerable.Range(0, 31).Select(i =>
+        {
+            var day = new GameObject("Loginicon" + (i + 1));
+            day.SetActive(false);
+            var icon = Widgets(day.AddComponent<GoeLoginItemIcon>());
+            icon.StampTween = new[] { Make<TweenScale>(), Make<TweenScale>() };
+            icon.childPanel = new UIPanel[0];
+            icon.ParentGameObject = day;
+            icon.TweenRot.eventReceiver = day;
+            icon.TweenRot.callWhenFinished = "FinTween";
+            day.transform.parent = go.transform;
+            day.SetActive(true);
+            return icon;
+        }).ToArray();
+        go.SetActive(true);
+        return card;
+    }
+
+    internal static GoeStageSelectManager built;
 
     // The world map screen with the objects its start-up looks up; Awake runs once they are set.
     static GoeStageSelectManager WorldMap()
     {
         var go = new GameObject("STAGE_SELECT");
         go.SetActive(false);
-        var m = go.AddComponent<GoeStageSelectManager>();
+        var m = Widgets(go.AddComponent<GoeStageSelectManager>());
         m.AllAnchor = new UIAnchor[0];
         m.DailyQuest = new GameObject("daily");
-        m.HelpCamera = Make<Camera>();
         m.StageScale = new GameObject("scale");
+        m.LimitRankingRankRoot = new GameObject("rank");
         Make<GoeAvatarManager>();
         m.sController = Part<GoeStageSelectController>(m);
         m.sMenuController = Part<GoeStageSelectMenuController>(m);
@@ -38,10 +84,11 @@ public class WorldMapTests
         m.sMiscellaneous = Part<GoeStageSelectMiscellaneous>(m);
         m.sDecision = Part<BriterenStageSelectDecision>(m);
         m.sTutorialManager = Part<GoeStageSelectTutorialManager>(m);
-        m.ic_LimitrankingRank = Make<UISprite>();
-        m.ic_LimitrankingRankPm = Make<UISprite>();
-        m.fr_LimitrankingRank = Make<UISprite>();
-        m.LimitRankingRankRoot = new GameObject("rank");
+        m.sPopUpController = Part<GoeStageSelectPopUpController>(m);
+        m.LoginBonus = LoginBonusCard(m);
+        m.AdminPopUp = Widgets(Part<GoeAdminPopUp>(m));
+        m.AdminPopUp.Panel = new UIPanel[0];
+        m.AdminPopUp.bCollider = new BoxCollider[0];
         go.SetActive(true);
         built = m;
         return m;
@@ -49,7 +96,7 @@ public class WorldMapTests
 
     // A device whose slot 0 holds the account; the slot screen then logs in to it on a tap, and the world map is
     // built by WorldMap() when the login changes the scene.
-    static UserRecord LoggedOutAccount()
+    internal static UserRecord LoggedOutAccount()
     {
         Setup("A");
         built = null;
@@ -113,5 +160,125 @@ public class WorldMapTests
         Assert.False(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.False(info.CheckData(0));
         Assert.NotEqual(0, account.CasinoToken);
+    }
+
+    // The login's scene change opens the world map, whose start-up fetches the player's data in a chain of calls
+    // and checks the tutorial; a new player starts the first one, and the popups wait until it is done.
+    [Fact]
+    public void TheLoginOpensTheWorldMapWhichFetchesThePlayersDataAndStartsTheTutorial()
+    {
+        UserRecord account = LoggedOutAccount();
+        UserRecord bob = GameWorld.Server.Users.Add("bob", "Bob");
+        GameWorld.Server.Users.Post(account, 0, bob, "hi", 0);
+        LoginTests.SlotScreen().TapSlotButton(new GameObject("Button1"));
+        Assert.True(EngineHost.RunUntil(() => built != null && built.sTutorialManager.IsTutorial, 600));
+
+        GoeDynamicStatusManager status = GoeDynamicStatusManager.Instance;
+        Assert.False(status.GameStart);
+        Assert.Equal(1, status.FriendRequstCount);
+        Assert.Equal(1, status.DrawLoginBonus);
+        Assert.Equal(NorvaLix.TutorialsType2.StartTutorial, built.sTutorialManager.TutorialsType);
+        Assert.Equal(101, GoeUserStatusManager.Instance.GetSelectStageID());
+        Assert.Equal(NorvaLix.STAGE_PHASE.INIT_API, built.StagePhase);
+
+        // The start-up then lays out the stage icons, whose art can't be had; the popups it decides after them:
+        built.sDecision.CheckStageSelectEffect();
+        Assert.Equal(new[] { NorvaLix.STAGE_PHASE.TUTORIAL_DRAW }, built.GetTask());
+        Assert.True(status.AfterLoginBonus);
+        Assert.True(status.AfterInfoNum);
+    }
+
+    // A player done with the first tutorials (and the help on title experience), whose friend Bob has sent
+    // him a friend request.
+    static UserRecord Veteran()
+    {
+        UserRecord account = LoggedOutAccount();
+        account.Tutorial = "2000007E";
+        GameWorld.Server.Users.Post(account, 0, GameWorld.Server.Users.Add("bob", "Bob"), "hi", 0);
+        ItemTests.ItemIcons();
+        return account;
+    }
+
+    // The world map through the login, up to the stage icons (their art can't be had), then the popups it
+    // decides there start one after another.
+    static GoeStageSelectManager WorldMapPopups()
+    {
+        LoginTests.SlotScreen().TapSlotButton(new GameObject("Button1"));
+        Assert.True(EngineHost.RunUntil(() => built != null && !built.WaitInitAPI, 600));
+        EngineHost.Run(5);
+        built.sDecision.CheckStageSelectEffect();
+        built.sController.CheckEffectCount();
+        return built;
+    }
+
+    // The popups the world map queued come one after another; OK on each clears what it told of.
+    [Fact]
+    public void TheWorldMapsPopupsComeOneAfterAnother()
+    {
+        UserRecord account = Veteran();
+        account.BonusMonth = DateTime.Today.Year * 100 + DateTime.Today.Month;
+        account.BonusStamps = 1 << (DateTime.Today.Day - 1);
+        GoeStageSelectManager m = WorldMapPopups();
+        Assert.Equal(new[] { NorvaLix.STAGE_PHASE.REQUEST_COUNT, NorvaLix.STAGE_PHASE.NEW_INFO_NUM }, m.GetTask());
+        Assert.Equal(NorvaLix.STAGE_PHASE.REQUEST_COUNT, m.StagePhase);
+
+        m.sPopUpController.TapAdminOkButton();
+        Assert.True(EngineHost.RunUntil(() => m.StagePhase == NorvaLix.STAGE_PHASE.NEW_INFO_NUM, 60));
+        Assert.Equal(0, GoeDynamicStatusManager.Instance.FriendRequstCount);
+        Assert.Equal("You have 1 new notices", m.AdminPopUp.Text.text);
+        m.sPopUpController.TapAdminOkButton();
+        Assert.True(EngineHost.RunUntil(() => m.StagePhase == NorvaLix.STAGE_PHASE.SELECT_STAGE, 60));
+        Assert.Equal(0, GoeDynamicStatusManager.Instance.NewNewsCount);
+        Assert.Empty(m.GetTask());
+    }
+
+    // The day's first world map shows the month's login bonus card: the days collected before are stamped, the
+    // day's item is granted and shown as new, then today is stamped; OK goes on to the next popup.
+    [Fact]
+    public void TheDaysFirstWorldMapStampsTheLoginBonusCardAndGrantsTheDaysItem()
+    {
+        UserRecord account = Veteran();
+        DateTime today = DateTime.Today;
+        int days = DateTime.DaysInMonth(today.Year, today.Month), day = today.Day - 1;
+        account.BonusMonth = today.Year * 100 + today.Month;
+        account.BonusStamps = ((1 << days) - 1) & ~(1 << day);
+        GoeStageSelectManager m = WorldMapPopups();
+        GoeLoginBonus card = m.LoginBonus;
+        Assert.Equal(NorvaLix.STAGE_PHASE.LOGIN_BONUS, m.StagePhase);
+        Assert.Equal(days, card.Icon.Count(i => i.gameObject.activeSelf));
+        Assert.All(card.Icon.Take(days).Where((icon, i) => i != day), icon => Assert.True(icon.Stamp.enabled));
+        Assert.False(card.Icon[day].Stamp.enabled);
+        int item = GameWorld.Server.LoginBonusItems[day % 3];
+        Assert.Equal(1, account.Items[item]);
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(item).itemNum);
+
+        // The new item shows first; OK is not taken until it is done.
+        Assert.True(EngineHost.RunUntil(() => card.DrawNewGetEffect, 300));
+        m.sPopUpController.TapLoginBonusdButton();
+        Assert.Equal(1, GoeDynamicStatusManager.Instance.DrawLoginBonus);
+        Assert.True(EngineHost.RunUntil(() => !card.DrawNewGetEffect && card.NextButton.enabled, 300));
+        Assert.True(card.Icon[day].Stamp.enabled);
+        Assert.Equal(0, GoeSceneManager.Instance.LockRotationCount);
+
+        m.sPopUpController.TapLoginBonusdButton();
+        Assert.True(EngineHost.RunUntil(() => m.StagePhase == NorvaLix.STAGE_PHASE.REQUEST_COUNT, 60));
+        Assert.Equal(0, GoeDynamicStatusManager.Instance.DrawLoginBonus);
+        Assert.False(card.gameObject.activeSelf);
+    }
+
+    // Days without a reward (item 0) show only their date: not stamped though collected, nothing to grant, and
+    // the card can be closed once it has slid in.
+    [Fact]
+    public void ADayWithoutARewardIsNeitherStampedNorGranted()
+    {
+        UserRecord account = Veteran();
+        GameWorld.Server.LoginBonusItems = new[] { 0 };
+        account.BonusMonth = DateTime.Today.Year * 100 + DateTime.Today.Month;
+        account.BonusStamps = -1 & ~(1 << (DateTime.Today.Day - 1));
+        GoeLoginBonus card = WorldMapPopups().LoginBonus;
+        Assert.True(EngineHost.RunUntil(() => card.NextButton.enabled, 60));
+        Assert.All(card.Icon.Where(i => i.gameObject.activeSelf), icon => Assert.False(icon.Stamp.enabled));
+        Assert.Empty(account.Items);
+        Assert.Equal(0, GoeSceneManager.Instance.LockRotationCount);
     }
 }
