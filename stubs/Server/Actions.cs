@@ -508,7 +508,22 @@ namespace GameServerStandIn
         List<object> Helpers(Request q)
         {
             return Users.All.Where(u => u != q.User && !q.User.Banned.Contains(u.FriendCode))
-                .OrderByDescending(u => q.User.Friends.Contains(u.FriendCode)).Take(10).Select(u => (object)FriendEntry(u)).ToList();
+                .OrderByDescending(u => q.User.Friends.Contains(u.FriendCode)).Take(10).Select(u => (object)HelperEntry(u, q.User)).ToList();
+        }
+
+        /// <summary>A helper as the helper choice reads it: the player and his equipment (0 = none), friend_flg 1 for
+        /// a friend, else 2, and the friend points taking him earns. The stand-in keeps no stats: atk and hp are 0.</summary>
+        static Dictionary<string, object> HelperEntry(UserRecord u, UserRecord me)
+        {
+            bool friend = me.Friends.Contains(u.FriendCode);
+            Func<int, int> id = item => Math.Max(0, item);
+            Func<int, int> lv = item => u.ItemLevels.ContainsKey(item) ? u.ItemLevels[item] : 1;
+            return R("friend_cd", u.FriendCode, "user_name", u.Name, "title_name_id", u.TitleNameId, "level", u.Level, "job_id", 0,
+                "weapon_id", id(u.Weapon), "weapon_level", lv(u.Weapon), "acce_id", id(u.Accessory), "acce_level", lv(u.Accessory),
+                "princess_id", id(u.Princess), "princess_level", lv(u.Princess), "chara_p_acc1", id(u.PrincessAcc1),
+                "chara_p_acc1_lv", lv(u.PrincessAcc1), "chara_p_acc2", id(u.PrincessAcc2), "chara_p_acc2_lv", lv(u.PrincessAcc2),
+                "chara_sup", id(u.Supporter), "chara_sup_lv", lv(u.Supporter), "atk", 0, "hp", 0, "skill_level", 1,
+                "friend_flg", friend ? 1 : 2, "get_point", friend ? 10 : 5);
         }
 
         Dictionary<string, object> Send(Request q, int type, string message, int itemId)
