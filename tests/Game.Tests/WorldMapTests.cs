@@ -10,27 +10,39 @@ using static GameWorld;
 
 public class WorldMapTests
 {
-    // A part of the world map on its own object, pointed at the manager.
-    static T Part<T>(GoeStageSelectManager manager, params Type[] with) where T : Component
+    // A part of the world map on its own object with its widgets, pointed at the manager; Awake runs once wire
+    // has set what else it looks up.
+    static T Part<T>(GoeStageSelectManager manager, Action<T> wire = null) where T : Component
     {
-        T part = Make<T>(with);
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T part = Widgets(go.AddComponent<T>());
         var field = typeof(T).GetField("sManager");
         if (field != null) field.SetValue(part, manager);
+        if (wire != null) wire(part);
+        go.SetActive(true);
         return part;
     }
 
-    // Gives each empty widget field of a script (labels, sprites, panels, tweens, colliders) an object of its own
-    // under the script's, as the scene does.
+    // Gives each empty widget field of a script (labels, sprites, panels, tweens, colliders, bare objects; sixteen
+    // of each in an array) objects of its own under the script's, as the scene does.
     static T Widgets<T>(T script) where T : Component
     {
         foreach (FieldInfo f in typeof(T).GetFields())
-            if (f.GetValue(script) == null && typeof(Component).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract
-                && f.FieldType.Assembly == typeof(UILabel).Assembly)
+        {
+            Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
+            var value = f.GetValue(script) as Array;
+            if ((f.GetValue(script) != null && (value == null || value.Length > 0)) || type.IsAbstract || type.Assembly != typeof(UILabel).Assembly
+                || !(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) continue;
+            var parts = Array.CreateInstance(type, f.FieldType.IsArray ? 16 : 1);
+            for (int i = 0; i < parts.Length; i++)
             {
                 var go = new GameObject(f.Name);
                 go.transform.parent = script.transform;
-                f.SetValue(script, go.AddComponent(f.FieldType));
+                parts.SetValue(type == typeof(GameObject) ? (object)go : go.AddComponent(type), i);
             }
+            f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
+        }
         return script;
     }
 
@@ -67,7 +79,7 @@ public class WorldMapTests
     internal static GoeStageSelectManager built;
 
     // The world map screen with the objects its start-up looks up; Awake runs once they are set.
-    static GoeStageSelectManager WorldMap()
+    internal static GoeStageSelectManager WorldMap()
     {
         var go = new GameObject("STAGE_SELECT");
         go.SetActive(false);
@@ -77,6 +89,7 @@ public class WorldMapTests
         m.StageScale = new GameObject("scale");
         m.LimitRankingRankRoot = new GameObject("rank");
         Make<GoeAvatarManager>();
+        ItemTests.ItemIcons();
         m.sController = Part<GoeStageSelectController>(m);
         m.sMenuController = Part<GoeStageSelectMenuController>(m);
         m.sModel = Part<GoeStageSelectModel>(m);
@@ -85,10 +98,26 @@ public class WorldMapTests
         m.sDecision = Part<BriterenStageSelectDecision>(m);
         m.sTutorialManager = Part<GoeStageSelectTutorialManager>(m);
         m.sPopUpController = Part<GoeStageSelectPopUpController>(m);
+        m.sBattle = Part<GoeStageSelectBattle>(m);
+        m.ArrowScript = Part<GoeTutorialsArrow>(m);
+        m.TreasureChallengeSystemContoller = Part<GoeTreasureChallengeSystemContoller>(m, t =>
+        {
+            t.NewUserButtonScr = Part<GoeTreasureChallengeButton>(m);
+            t.LimitedTimeOfferButtonScr = Part<GoeTreasureChallengeButton>(m);
+        });
+        m.SearchSupporterController = Part<GoeSearchSupporterController>(m);
+        m.WorldMapEventBuffIconController = Part<GoeWorldMapEventBuffIconController>(m);
+        m.PartyVerification = Part<GoePartyVerification>(m);
+        m.RankListController = Part<GoeRankListController>(m);
+        m.LvUpAchievementListButton = Part<GoeLvUpAchievementListButton>(m);
+        m.EventStageList = Part<GoeEventStageList>(m);
+        m.TargetItem = Part<GoeTargetItem>(m);
         m.LoginBonus = LoginBonusCard(m);
-        m.AdminPopUp = Widgets(Part<GoeAdminPopUp>(m));
-        m.AdminPopUp.Panel = new UIPanel[0];
-        m.AdminPopUp.bCollider = new BoxCollider[0];
+        m.AdminPopUp = Part<GoeAdminPopUp>(m, p => { p.Panel = new UIPanel[0]; p.bCollider = new BoxCollider[0]; });
+        m.NeedCoin = Part<GoeNeedCoinPopUp>(m);
+        m.StageIconBaseScript = Part<GoeStageIconBase>(m, b => { b.StageIconTable = new Hashtable(); b.EventStageIconTable = new Hashtable(); });
+        m.SelectBacker = Part<GoeSelectBacker>(m, b => b.FriendBasePrefab = Part<GoeFriendBase>(m, f => f.Icon = Part<NorvaLixRouletteIcon>(m)).gameObject);
+        m.BackButtonScr = Part<GoeBackButton>(m);
         go.SetActive(true);
         built = m;
         return m;
@@ -188,6 +217,20 @@ public class WorldMapTests
         Assert.True(status.AfterInfoNum);
     }
 
+    // A world map reply with an error code: the error is shown and the start-up's chain stops there, with no
+    // tutorial check.
+    [Fact]
+    public void AWorldMapReplyWithAnErrorStopsTheStartUp()
+    {
+        LoggedOutAccount();
+        GameWorld.Server.AlterReply = text => text.Contains("\"helperlist\"") ? "{\"errcode\":20000001}" : text;
+        LoginTests.SlotScreen().TapSlotButton(new GameObject("Button1"));
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        EngineHost.Run(30);
+        Assert.True(built.WaitInitAPI);
+        Assert.False(built.sTutorialManager.IsTutorial);
+    }
+
     // A player done with the first tutorials (and the help on title experience), whose friend Bob has sent
     // him a friend request.
     static UserRecord Veteran()
@@ -195,13 +238,12 @@ public class WorldMapTests
         UserRecord account = LoggedOutAccount();
         account.Tutorial = "2000007E";
         GameWorld.Server.Users.Post(account, 0, GameWorld.Server.Users.Add("bob", "Bob"), "hi", 0);
-        ItemTests.ItemIcons();
         return account;
     }
 
     // The world map through the login, up to the stage icons (their art can't be had), then the popups it
     // decides there start one after another.
-    static GoeStageSelectManager WorldMapPopups()
+    internal static GoeStageSelectManager WorldMapPopups()
     {
         LoginTests.SlotScreen().TapSlotButton(new GameObject("Button1"));
         Assert.True(EngineHost.RunUntil(() => built != null && !built.WaitInitAPI, 600));
@@ -280,5 +322,58 @@ public class WorldMapTests
         Assert.All(card.Icon.Where(i => i.gameObject.activeSelf), icon => Assert.False(icon.Stamp.enabled));
         Assert.Empty(account.Items);
         Assert.Equal(0, GoeSceneManager.Instance.LockRotationCount);
+    }
+
+    // A veteran's world map with no popups (today's login bonus already taken), at the stage choice; the stage
+    // tap's selection of stage 102 (its icon is art that can't be had).
+    static GoeStageSelectManager StageChoice(UserRecord account)
+    {
+        account.Tutorial = "2000007E";
+        account.BonusMonth = DateTime.Today.Year * 100 + DateTime.Today.Month;
+        account.BonusStamps = 1 << (DateTime.Today.Day - 1);
+        GoeStageSelectManager m = WorldMapPopups();
+        Assert.True(EngineHost.RunUntil(() => m.StagePhase == NorvaLix.STAGE_PHASE.SELECT_STAGE, 60));
+        GoeDynamicStatusManager.Instance.SelectStageID = m.SelectStageID = 102;
+        GoeDynamicStatusManager.Instance.SelectBattleType = m.sBattle.GetEventStageType(102);
+        return m;
+    }
+
+    // A rank with an entry cost asks for it, showing the price and the player's coins; OK goes on to the helper
+    // choice.
+    [Fact]
+    public void ARankWithACostAsksForItThenGoesOnToTheHelperChoice()
+    {
+        GoeStageSelectManager m = StageChoice(LoggedOutAccount());
+        m.sBattle.TapStageStartButton("LevelBase2");
+        Assert.Equal(NorvaLix.STAGE_PHASE.NEED_COIN, m.StagePhase);
+        Assert.Equal("100", m.NeedCoin.NeedLabel.text);
+        Assert.Equal("3000", m.NeedCoin.HaveLabel.text);
+
+        Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.tPosition.enabled, 60));
+        m.NeedCoin.TapOKButton();
+        Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_BACKER, m.StagePhase);
+        Assert.Equal(100, GoeDynamicStatusManager.Instance.eventStagePrice);
+        Assert.True(m.SelectBacker.gameObject.activeSelf);
+    }
+
+    // Too few coins for the rank: a dialog says so and the stage choice comes back; a rank without a cost goes
+    // straight to the helper choice.
+    [Fact]
+    public void TooFewCoinsAreRefusedAndAFreeRankAsksNothing()
+    {
+        UserRecord account = LoggedOutAccount();
+        account.Gold = 50;
+        GoeStageSelectManager m = StageChoice(account);
+        m.sBattle.TapStageStartButton("LevelBase2");
+        Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.tPosition.enabled, 60));
+        m.NeedCoin.TapOKButton();
+        Assert.True(DialogUp);
+        Assert.Equal(NorvaLix.STAGE_PHASE.NEED_COIN, m.StagePhase);
+        LoginTests.Press("OK");
+        Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.gameObject.activeSelf, 60));
+        Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_STAGE, m.StagePhase);
+
+        m.sBattle.TapStageStartButton("LevelBase1");
+        Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_BACKER, m.StagePhase);
     }
 }
