@@ -130,7 +130,7 @@ namespace GameServerStandIn
             t["change_user_name"] = q => { Rename(q.User, q.S("user_name")); return R("tutorial_data", q.User.Tutorial, "charged_ticket", q.User.ChargedTicket); };
             t["save_user_tutorial"] = q => { q.User.Tutorial = q.S("tutorials"); return R(); };
             t["sns_linked_cancel"] = q => { if (q.I("sns_type") == 1) q.User.TwitterName = string.Empty; else q.User.FacebookName = string.Empty; return R(); };
-            t["post_apns_device"] = q => R();
+            t["post_apns_device"] = q => { q.User.DeviceToken = q.S("device_token"); return R(); };
             t["log_user_billing_err"] = q => R();
             // --- takeover: a pass code for the account, then a new login id for whoever gives code and pass code
             t["Takeover_View"] = q =>
@@ -175,7 +175,7 @@ namespace GameServerStandIn
             t["admin_popup"] = q => R("popup_data", R("news_message", string.Empty));
             t["user_popup"] = q => R("popup_data", Wallet(q.User, R("info_count", q.User.News.Count(n => (int)n["news_id"] > q.I("news_id")))));
             t["banner"] = q => R("banner", new List<object>());
-            t["ticker"] = q => R("ticker", new List<object>());
+            t["ticker"] = q => R("ticker", Ticker.Select(line => (object)R("ticker_text", line, "ticker_url", string.Empty)).ToList());
             t["tips"] = q => R("tips", new List<object>());
             t["character_movie"] = q => R("character_movie", new List<object>());
             t["get_server_time"] = q =>
@@ -547,6 +547,9 @@ namespace GameServerStandIn
                 "update_period", q.I("update_period"), "start_period", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"),
                 "end_period", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), "ranking_data", list.Cast<object>().ToList());
         }
+
+        /// <summary>The news lines of the world map's ticker.</summary>
+        public List<string> Ticker = new List<string>();
 
         /// <summary>The login bonus items of a month's days, in turn from day 1 on.</summary>
         public int[] LoginBonusItems = { 970001, 980001, 2500001 };

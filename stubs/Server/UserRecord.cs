@@ -41,6 +41,8 @@ namespace GameServerStandIn
         public HashSet<string> Orders = new HashSet<string>();
         public int Purchased;
         public bool Reviewed;
+        /// <summary>The push token of the account's device.</summary>
+        public string DeviceToken = string.Empty;
         /// <summary>The login bonus card's month (yyyyMM) and its stamped days (bit n: day n + 1).</summary>
         public int BonusMonth, BonusStamps;
         public DateTime LastLogin = DateTime.Now;
