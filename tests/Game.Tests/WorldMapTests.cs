@@ -115,6 +115,11 @@ public class WorldMapTests
         m.LoginBonus = LoginBonusCard(m);
         m.AdminPopUp = Part<GoeAdminPopUp>(m, p => { p.Panel = new UIPanel[0]; p.bCollider = new BoxCollider[0]; });
         m.NeedCoin = Part<GoeNeedCoinPopUp>(m);
+        m.ReViewPopUp = Part<GoeReViewPopUp>(m);
+        var oldMap = new GameObject("BriterenStageSelect");
+        oldMap.SetActive(false);
+        m.TickerController = Part<GoeTickerController>(m, t => t.UIScr = Part<GoeStageSelectUI>(m,
+            u => u.StageSelect = oldMap.AddComponent<BriterenStageSelect>()));
         m.StageIconBaseScript = Part<GoeStageIconBase>(m, b => { b.StageIconTable = new Hashtable(); b.EventStageIconTable = new Hashtable(); });
         m.SelectBacker = Part<GoeSelectBacker>(m, b => b.FriendBasePrefab = Part<GoeFriendBase>(m, f => f.Icon = Part<NorvaLixRouletteIcon>(m)).gameObject);
         m.BackButtonScr = Part<GoeBackButton>(m);
@@ -375,5 +380,47 @@ public class WorldMapTests
 
         m.sBattle.TapStageStartButton("LevelBase1");
         Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_BACKER, m.StagePhase);
+    }
+
+    // The world map's start-up registers the device for push: when the device answers with its token, the token
+    // is posted; the ticker, set up after the stage icons, runs the server's news lines.
+    [Fact]
+    public void TheWorldMapPostsThePushTokenAndRunsTheTicker()
+    {
+        UserRecord account = LoggedOutAccount();
+        GameWorld.Server.Ticker.Add("The spring event has begun");
+        GoeStageSelectManager m = StageChoice(account);
+        Assert.Equal(0, GoeUserStatusManager.Instance.GetFinishCheckPush());
+        GoogleCloudMessagingManager.registrationSucceeded("device-token-1");
+        Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.GetFinishCheckPush() == 1, 600));
+        Assert.Equal("device-token-1", account.DeviceToken);
+
+        GoeSceneManager.Instance.uiRoot = Make<UIRoot>();
+        m.TickerController.SetupTicker();
+        Assert.Equal("The spring event has begun", m.TickerController.UIScr.RSSLabel.text);
+    }
+
+    // The review prompt's OK records the review and opens the store; asked again, the server refuses a second
+    // review, and the prompt is only closed, the device marked as having reviewed.
+    [Fact]
+    public void TheReviewPromptRecordsOneReview()
+    {
+        UserRecord account = LoggedOutAccount();
+        GoeStageSelectManager m = StageChoice(account);
+        for (int i = 0; i < 2; i++)
+        {
+            EngineHost.Log.Clear();
+            m.SetTask(NorvaLix.STAGE_PHASE.WRITE_REVIEW);
+            m.sController.CheckEffectCount();
+            Assert.Equal(NorvaLix.STAGE_PHASE.WRITE_REVIEW, m.StagePhase);
+            m.ReViewPopUp.TapOKButton();
+            Assert.True(EngineHost.RunUntil(() => m.StagePhase == NorvaLix.STAGE_PHASE.SELECT_STAGE, 600));
+            Assert.Equal(i == 0, EngineHost.Log.Any(line => line.StartsWith("Log: OpenURL")));
+            Assert.Equal(i == 1, DialogUp);
+            Assert.True(account.Reviewed);
+            Assert.Equal(1, GoeUserStatusManager.Instance.GetPreReviewed());
+            Assert.False(m.ReViewPopUp.gameObject.activeSelf);
+        }
+        Assert.Equal(10, GoeUserStatusManager.Instance.GetFriendPoint());
     }
 }
