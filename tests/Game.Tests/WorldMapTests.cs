@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
@@ -46,40 +45,30 @@ public class WorldMapTests
         return script;
     }
 
-    // The login bonus card: a day icon for each day of a month, each with its stamp and turning face.
+    // The login bonus card: a day icon for each day of a month, each with its stamp and turning face, the tweens
+    // telling the card and icons when they end, as the scene's editor set-up does.
     static GoeLoginBonus LoginBonusCard(GoeStageSelectManager m)
     {
-        var go = new GameObject("LoginBonus");
-        go.SetActive(false);
-        var card = Widgets(go.AddComponent<GoeLoginBonus>());
-        card.sManager = m;
-        card.WeekLabel = Enumerable.Range(0, 7).Select(i => Make<UILabel>()).ToArray();
-        card.GetItemBase = new GameObject("get item");
-        card.NewGetPrefab = Make<GoeNewItemGet>().gameObject;
-        card.tweenPosition.eventReceiver = go;
-        card.tweenPosition.callWhenFinished = "FinTween";
-        card.Icon = Enumerable.Range(0, 31).Select(i =>
+        return Part<GoeLoginBonus>(m, card =>
         {
-            var day = new GameObject("Loginicon" + (i + 1));
-            day.SetActive(false);
-            var icon = Widgets(day.AddComponent<GoeLoginItemIcon>());
-            icon.StampTween = new[] { Make<TweenScale>(), Make<TweenScale>() };
-            icon.childPanel = new UIPanel[0];
-            icon.ParentGameObject = day;
-            icon.TweenRot.eventReceiver = day;
-            icon.TweenRot.callWhenFinished = "FinTween";
-            day.transform.parent = go.transform;
-            day.SetActive(true);
-            return icon;
-        }).ToArray();
-        go.SetActive(true);
-        return card;
+            card.NewGetPrefab = Make<GoeNewItemGet>().gameObject;
+            card.tweenPosition.eventReceiver = card.gameObject;
+            card.tweenPosition.callWhenFinished = "FinTween";
+            card.Icon = Enumerable.Range(0, 31).Select(i => Part<GoeLoginItemIcon>(m, icon =>
+            {
+                icon.StampTween = new[] { Make<TweenScale>(), Make<TweenScale>() };
+                icon.ParentGameObject = icon.gameObject;
+                icon.TweenRot.eventReceiver = icon.gameObject;
+                icon.TweenRot.callWhenFinished = "FinTween";
+                icon.transform.parent = card.transform;
+            })).ToArray();
+        });
     }
 
-    internal static GoeStageSelectManager built;
+    static GoeStageSelectManager built;
 
     // The world map screen with the objects its start-up looks up; Awake runs once they are set.
-    internal static GoeStageSelectManager WorldMap()
+    static GoeStageSelectManager WorldMap()
     {
         var go = new GameObject("STAGE_SELECT");
         go.SetActive(false);
@@ -113,15 +102,14 @@ public class WorldMapTests
         m.EventStageList = Part<GoeEventStageList>(m);
         m.TargetItem = Part<GoeTargetItem>(m);
         m.LoginBonus = LoginBonusCard(m);
-        m.AdminPopUp = Part<GoeAdminPopUp>(m, p => { p.Panel = new UIPanel[0]; p.bCollider = new BoxCollider[0]; });
+        m.AdminPopUp = Part<GoeAdminPopUp>(m);
         m.NeedCoin = Part<GoeNeedCoinPopUp>(m);
         m.ReViewPopUp = Part<GoeReViewPopUp>(m);
         var oldMap = new GameObject("BriterenStageSelect");
         oldMap.SetActive(false);
         m.TickerController = Part<GoeTickerController>(m, t => t.UIScr = Part<GoeStageSelectUI>(m,
             u => u.StageSelect = oldMap.AddComponent<BriterenStageSelect>()));
-        m.StageIconBaseScript = Part<GoeStageIconBase>(m, b => { b.StageIconTable = new Hashtable(); b.EventStageIconTable = new Hashtable(); });
-        m.SelectBacker = Part<GoeSelectBacker>(m, b => b.FriendBasePrefab = Part<GoeFriendBase>(m, f => f.Icon = Part<NorvaLixRouletteIcon>(m)).gameObject);
+        m.SelectBacker = Part<GoeSelectBacker>(m);
         m.BackButtonScr = Part<GoeBackButton>(m);
         go.SetActive(true);
         built = m;
@@ -130,7 +118,7 @@ public class WorldMapTests
 
     // A device whose slot 0 holds the account; the slot screen then logs in to it on a tap, and the world map is
     // built by WorldMap() when the login changes the scene.
-    internal static UserRecord LoggedOutAccount()
+    static UserRecord LoggedOutAccount()
     {
         Setup("A");
         built = null;
@@ -248,7 +236,7 @@ public class WorldMapTests
 
     // The world map through the login, up to the stage icons (their art can't be had), then the popups it
     // decides there start one after another.
-    internal static GoeStageSelectManager WorldMapPopups()
+    static GoeStageSelectManager WorldMapPopups()
     {
         LoginTests.SlotScreen().TapSlotButton(new GameObject("Button1"));
         Assert.True(EngineHost.RunUntil(() => built != null && !built.WaitInitAPI, 600));
