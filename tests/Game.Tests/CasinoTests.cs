@@ -126,17 +126,6 @@ public class CasinoTests
 		return table.objCardPoint.Select(p => p.GetComponentsInChildren<GoeCasinoPokerCard>(true)[0].spriteFront.spriteName).ToArray();
 	}
 
-	/// <summary>Five cards in hand, as the faces name them ("s01" the ace of spades, "j01" a joker).</summary>
-	static void Hand(GoeCasinoPokerScene table, params string[] cards)
-	{
-		var hand = (GoeCasinoPokerCardData[])typeof(GoeCasinoPokerScene).GetField("haveCards", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(table);
-		for (int i = 0; i < 5; i++)
-		{
-			hand[i].CardMark = (POKER_CARD_MARK)(" cdhsj".IndexOf(cards[i][0]));
-			hand[i].Number = int.Parse(cards[i].Substring(1));
-		}
-	}
-
 	[Fact]
 	public void APokerRoundDealsChangesTheChosenCardAndPaysTheHandsRatioOfTheBet()
 	{
@@ -166,6 +155,44 @@ public class CasinoTests
 		int change = result == GoeCasinoPokerScene.POKER_RESULT.PR_NO_PAIR ? -200 : 200 * ratio[(int)result];
 		EngineHost.Run(60);
 		Assert.Equal(1000000 + change, table.gui.labelCoin.nowNumber);
+	}
+
+	// The hands as JudgeHand ranks them: jokers stand in for any card, an ace is low or high but a
+	// straight does not wrap, and a hand scores its best rank.
+	[Fact]
+	public void PokerHandsRankWithJokersAndAcesAsTheRulesSay()
+	{
+		EngineHost.Reset();
+		var table = new GameObject("Poker").AddComponent<GoeCasinoPokerScene>();
+		var hand = (GoeCasinoPokerCardData[])Field(table, "haveCards");
+		for (int i = 0; i < 5; i++) hand[i] = new GoeCasinoPokerCardData();
+		var hands = new Dictionary<string, GoeCasinoPokerScene.POKER_RESULT> {
+			{ "c03 d05 h09 s11 c13", GoeCasinoPokerScene.POKER_RESULT.PR_NO_PAIR },
+			{ "s12 d13 c01 h02 s03", GoeCasinoPokerScene.POKER_RESULT.PR_NO_PAIR },
+			{ "c03 d03 h09 s11 c13", GoeCasinoPokerScene.POKER_RESULT.PR_ONE_PAIR },
+			{ "c03 j02 h09 s11 c13", GoeCasinoPokerScene.POKER_RESULT.PR_ONE_PAIR },
+			{ "c03 d03 h09 s09 c13", GoeCasinoPokerScene.POKER_RESULT.PR_TWO_PAIR },
+			{ "s01 d02 c03 h04 s05", GoeCasinoPokerScene.POKER_RESULT.PR_STRAIGHT },
+			{ "c05 j01 d06 j02 h09", GoeCasinoPokerScene.POKER_RESULT.PR_STRAIGHT },
+			{ "j01 h02 h05 h09 h13", GoeCasinoPokerScene.POKER_RESULT.PR_FLUSH },
+			{ "c07 d07 h02 s02 j01", GoeCasinoPokerScene.POKER_RESULT.PR_FULL_HOUSE },
+			{ "c07 d07 h07 s02 d02", GoeCasinoPokerScene.POKER_RESULT.PR_FULL_HOUSE },
+			{ "c02 d09 j01 j02 j03", GoeCasinoPokerScene.POKER_RESULT.PR_FOUR_OF_A_KIND },
+			{ "h05 j01 h06 j02 h09", GoeCasinoPokerScene.POKER_RESULT.PR_STRAIGHT_FLUSH },
+			{ "h01 h13 h12 h11 h10", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
+			{ "d01 j05 d12 d11 d10", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
+			{ "c07 d07 h07 s07 j01", GoeCasinoPokerScene.POKER_RESULT.PR_FIVE_OF_A_KIND },
+			{ "c07 j01 j02 j03 j04", GoeCasinoPokerScene.POKER_RESULT.PR_FIVE_OF_A_KIND } };
+		foreach (var h in hands)
+		{
+			string[] cards = h.Key.Split(' ');
+			for (int i = 0; i < 5; i++)
+			{
+				hand[i].CardMark = (POKER_CARD_MARK)" cdhsj".IndexOf(cards[i][0]);
+				hand[i].Number = int.Parse(cards[i].Substring(1));
+			}
+			Assert.True(h.Value == table.JudgeHand(), h.Key + ": " + table.JudgeHand());
+		}
 	}
 
 	// ---------------------------------------------------------------- entrance (job 26)
