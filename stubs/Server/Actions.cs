@@ -14,6 +14,17 @@ namespace GameServerStandIn
         public static readonly object[][] Products = {
             new object[] { "ticket_1", 120, 1, 0 }, new object[] { "ticket_6", 600, 5, 1 }, new object[] { "ticket_15", 1200, 12, 3 } };
 
+        /// <summary>The casino's prizes: exchange id, item id, medal cost, stock per account (-1 = no limit), sort.</summary>
+        public static readonly int[][] Prizes = {
+            new[] { 1, 10101, 300, 3, 1 }, new[] { 2, 970001, 500, -1, 2 }, new[] { 3, 980001, 800, -1, 3 } };
+
+        static int PrizesLeft(UserRecord u, int[] prize)
+        {
+            int taken;
+            u.PrizesTaken.TryGetValue(prize[0], out taken);
+            return prize[3] == -1 ? -1 : prize[3] - taken;
+        }
+
         /// <summary>Actions that run before a login, with no session.</summary>
         static readonly HashSet<string> sessionless = new HashSet<string> {
             "slotchk", "regist", "login", "admin_popup", "banner", "ticker", "tips", "Takeover_Run" };
@@ -474,14 +485,21 @@ namespace GameServerStandIn
                 if (q.Has("ut")) { if (u.ChargedTicket < q.I("ut")) throw new ApiError(ErrorCodes.CostOff); u.ChargedTicket -= q.I("ut"); u.CasinoStamina = u.CasinoMaxStamina; }
                 return R("charged_ticket", u.ChargedTicket, "coin", u.Gold, "cm", u.Medal, "cs", u.CasinoStamina, "mem", 0, "bm", 100);
             };
-            t["casino_prize_exchange_info"] = q => R("prize_list", new List<object>(), "erc", 10, "hash", "1");
+            t["casino_prize_exchange_info"] = q => R("pil", Prizes.Select(p => (object)R("eid", p[0], "iid", p[1], "mc", p[2],
+                "rn", PrizesLeft(q.User, p), "st", string.Empty, "et", string.Empty, "sort", p[4])).ToList(), "erc", 10, "hash", "1");
             t["casino_prize_exchange"] = q =>
             {
                 UserRecord u = q.User;
-                long cost = q.I("um");
-                if (cost < 0 || u.Medal < cost) throw new ApiError(ErrorCodes.CostOff);
+                int[] prize = Prizes.FirstOrDefault(p => p[0] == q.I("eid") && p[1] == q.I("iid"));
+                int num = q.I("in");
+                if (prize == null) throw new ApiError(ErrorCodes.DbSearch);
+                long cost = (long)prize[2] * num;
+                if (num <= 0 || u.Medal < cost || (prize[3] != -1 && PrizesLeft(u, prize) < num)) throw new ApiError(ErrorCodes.CostOff);
                 u.Medal -= cost;
-                AddItem(u, q.I("iid"), Math.Max(1, q.I("in")));
+                int taken;
+                u.PrizesTaken.TryGetValue(prize[0], out taken);
+                u.PrizesTaken[prize[0]] = taken + num;
+                AddItem(u, prize[1], num);
                 return Casino(u, R("item", ItemData(u, new[] { q.I("iid") })[0], "erc", 10, "gticket", u.GoldTicket));
             };
             return t;

@@ -85,6 +85,24 @@ public class CasinoTests
 		return gui;
 	}
 
+	/// <summary>Gives each empty widget field of a script (the engine's and NGUI's labels, sprites, panels,
+	/// tweens, colliders) a fresh object under the script's own, as the scene's inspector would.</summary>
+	static T Widgets<T>(T script) where T : Component
+	{
+		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType == typeof(UITweener) ? typeof(TweenPosition) : f.FieldType;
+			if (f.GetValue(script) != null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract
+				|| type.Assembly != typeof(UILabel).Assembly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+			var go = new GameObject(f.Name);
+			go.transform.parent = script.transform;
+			f.SetValue(script, go.AddComponent(type));
+		}
+		return script;
+	}
+
+	static GoeMaskAnimation Mask() { return Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor)); }
+
 	static long ShownMedals(BriterenCasinoCommonGUI gui) { return ((GoeNumberAnimationGUI)Field(gui, "labelMedal")).nowNumber; }
 	static string ShownStamina(BriterenCasinoCommonGUI gui) { return ((UILabel)Field(gui, "labelStamina")).text; }
 
@@ -246,5 +264,111 @@ public class CasinoTests
 		Assert.True(casino.IsLoadResumeData());
 		Assert.Equal(7, casino.token);
 		Assert.Equal(0, entrance.StageRoot.transform.childCount);
+	}
+
+	// ---------------------------------------------------------------- prize exchange (job 29)
+
+	static GoeCasinoPrizeExChange PrizeCounter()
+	{
+		var menu = Widgets(Make<GoeCasinoPrizeInfoMenu>());
+		menu.RemainingTimeTitle = new[] { Make<UILabel>(), Make<UILabel>() };
+		menu.RemainingTimeTitle[0].transform.parent = menu.transform;
+		menu.RemainingTimeTitle[1].transform.parent = menu.transform;
+		Make<GoeCasinoPrizeInfoMenuPoolManager>().PrizeInfoMenuPrefab = menu.gameObject;
+		var stageList = Widgets(Make<GoeCasinoStageList>());
+		return Scene<GoeCasinoPrizeExChange>(s =>
+		{
+			Widgets(s);
+			s.CasinoCommonGUI = CommonGUI();
+			s.CasinoStageListPrefab = stageList.gameObject;
+			s.CenterRoot = new GameObject("CenterRoot");
+			s.ListRoot = new GameObject("ListRoot");
+			s.newItemGetPrefab = new GameObject("NewItemGet");
+			s.CategoryButton = Enumerable.Range(0, 5).Select(i => Widgets(Make<GoeCasinoPrizeCategoryButton>())).ToArray();
+			s.ma = Mask();
+			s.ma2 = Mask();
+			s.Range = Make<GoeRangeSpecification>();
+			s.ScrollBarController = Make<GoeScrollBarController>();
+			s.PrizeExChangeNumSelectDialog = Widgets(Make<GoeCasinoPrizeExChangeNumSelectDialog>());
+			s.PrizeExChangeNumSelectDialog.PrizeExChange = s;
+			s.PrizeExChangeConfirmationDialog = Widgets(Make<GoeCasinoPrizeExChangeConfirmationDialog>());
+			s.PrizeExChangeConfirmationDialog.CasinoPrizeExChange = s;
+		});
+	}
+
+	/// <summary>The counter after its casino and prize lists came, with the weapons' rows on show.</summary>
+	static GoeCasinoPrizeInfoMenu[] OpenCounter(GoeCasinoPrizeExChange counter)
+	{
+		counter.SceneInit();
+		Assert.True(EngineHost.RunUntil(() => counter.ListRoot.transform.childCount > 0, 600));
+		return counter.ListRoot.GetComponentsInChildren<GoeCasinoPrizeInfoMenu>();
+	}
+
+	[Fact]
+	public void ThePrizeCounterExchangesTwoWeaponsForTheirMedalsAndCountsDownTheStock()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		account.Medal = 1000;
+		GoeCasinoPrizeExChange counter = PrizeCounter();
+		GoeCasinoPrizeInfoMenu[] rows = OpenCounter(counter);
+		Assert.Single(rows);
+		Assert.Equal("300", rows[0].MedalCost.text);
+		Assert.StartsWith("3", rows[0].RemainingNum.text);
+		Assert.Equal(3, casino.PrizeInfoList.Count);
+
+		rows[0].SendMessage("TapAreaCollider");
+		rows[0].SendMessage("TapExChangeButton");
+		GoeCasinoPrizeExChangeNumSelectDialog count = counter.PrizeExChangeNumSelectDialog;
+		Assert.True(EngineHost.RunUntil(() => count.DrawDialog && !count.tPosition.enabled, 300));
+		count.TapArrowButton(new GameObject("RArrowButton"));
+		Assert.Equal("600", count.UseMedalLabel.text);
+		count.SendMessage("TapOKButton");
+		GoeCasinoPrizeExChangeConfirmationDialog confirm = counter.PrizeExChangeConfirmationDialog;
+		Assert.True(EngineHost.RunUntil(() => confirm.DrawDialog && !confirm.tPosition.enabled, 300));
+		Assert.Equal("600", confirm.UseMedal.text);
+		confirm.SendMessage("TapOKButton");
+
+		Assert.True(EngineHost.RunUntil(() => (bool)Field(counter, "DrawResultDialogFlg"), 600));
+		Assert.Equal(400, account.Medal);
+		Assert.Equal(2, account.Items[10101]);
+		Assert.Equal(400, GoeUserStatusManager.Instance.GetCasinoMedal());
+		Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(10101).itemNum);
+		Assert.Equal(1, casino.PrizeInfoList.First(p => p.ItemID == 10101).RemainingNumber);
+		Assert.StartsWith("1", rows[0].RemainingNum.text);
+		Assert.Equal(400, ShownMedals(counter.CasinoCommonGUI));
+	}
+
+	// A prize the medals can't pay for is masked, and its count dialog offers none: OK only explains. A
+	// prize out of stock only explains. Nothing reaches the server.
+	[Fact]
+	public void AnExchangeBeyondTheMedalsOrTheStockIsExplainedAndNotSent()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		account.Medal = 250;
+		GoeCasinoPrizeExChange counter = PrizeCounter();
+		GoeCasinoPrizeInfoMenu row = OpenCounter(counter)[0];
+		Assert.True(row.ButtonMask.enabled);
+		Assert.False(row.bCollider.enabled);
+		counter.TapExChangeButton(row.GetPrizeInfo());
+		GoeCasinoPrizeExChangeNumSelectDialog count = counter.PrizeExChangeNumSelectDialog;
+		Assert.True(EngineHost.RunUntil(() => !count.tPosition.enabled, 300));
+		Assert.Equal(0, count.GetExChangeNum());
+		count.SendMessage("TapOKButton");
+		Assert.True(DialogUp);
+		Assert.True(count.DrawDialog);
+		GoePopUpManager.Instance.RemoveDialog();
+		Assert.False(DialogUp);
+
+		account.Medal = 1000;
+		account.PrizesTaken[1] = 3;
+		counter = PrizeCounter();
+		row = OpenCounter(counter)[0];
+		counter.TapExChangeButton(row.GetPrizeInfo());
+		Assert.True(DialogUp);
+		Assert.False(counter.PrizeExChangeNumSelectDialog.DrawDialog);
+		Assert.Equal(1000, account.Medal);
+		Assert.False(account.Items.ContainsKey(10101));
 	}
 }
