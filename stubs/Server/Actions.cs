@@ -18,6 +18,16 @@ namespace GameServerStandIn
         public static readonly int[][] Prizes = {
             new[] { 1, 10101, 300, 3, 1 }, new[] { 2, 970001, 500, -1, 2 }, new[] { 3, 980001, 800, -1, 3 } };
 
+        /// <summary>The casino's terms: coins a medal costs; the medal holding limit's top and step; the bet
+        /// limit's top and step.</summary>
+        const int CasinoMedalCoins = 10, CasinoMedalTop = 5000, CasinoMedalStep = 1000, CasinoBetTop = 1000, CasinoBetStep = 100;
+
+        static void UseTicket(UserRecord u, int num)
+        {
+            if (u.ChargedTicket < num) throw new ApiError(ErrorCodes.CostOff);
+            u.ChargedTicket -= num;
+        }
+
         static int PrizesLeft(UserRecord u, int[] prize)
         {
             int taken;
@@ -477,13 +487,39 @@ namespace GameServerStandIn
                 u.CasinoDefeats += Math.Max(0, ParseInt(q.Plain("sdc")));
                 return Casino(u, R());
             };
-            t["casino_purchase_info"] = q => R("stage_id", q.I("stage_id"), "mem", 0, "bm", 100, "medal_rate", 100, "ticket_rate", 1);
+            // The purchase window's terms: bet limit, its step and price; the medal holding limit, its first
+            // value, top, step and price; the stamina's price; the coins a medal costs.
+            t["casino_purchase_info"] = q => R("stage_id", q.I("stage_id"), "bm", CasinoBetTop, "bu", CasinoBetStep, "bf", 100,
+                "btp", 1, "mef", 1000, "mem", q.User.CasinoMedalLimit, "meem", CasinoMedalTop, "meu", CasinoMedalStep, "metp", 1,
+                "stp", 1, "erc", CasinoMedalCoins);
             t["casino_purchase"] = q =>
             {
                 UserRecord u = q.User;
-                if (q.Has("uc")) { Pay(u, q.L("uc")); u.Medal += q.L("uc") / 10; }
-                if (q.Has("ut")) { if (u.ChargedTicket < q.I("ut")) throw new ApiError(ErrorCodes.CostOff); u.ChargedTicket -= q.I("ut"); u.CasinoStamina = u.CasinoMaxStamina; }
-                return R("charged_ticket", u.ChargedTicket, "coin", u.Gold, "cm", u.Medal, "cs", u.CasinoStamina, "mem", 0, "bm", 100);
+                switch (q.I("type"))
+                {
+                    case 1:     // medals for coins, up to the holding limit
+                        if (q.I("men") <= 0 || u.Medal + q.I("men") > u.CasinoMedalLimit) throw new ApiError(ErrorCodes.CostOff);
+                        Pay(u, (long)q.I("men") * CasinoMedalCoins);
+                        u.Medal += q.I("men");
+                        break;
+                    case 2:     // a higher medal holding limit for a ticket
+                        if (u.CasinoMedalLimit + CasinoMedalStep > CasinoMedalTop) throw new ApiError(ErrorCodes.CostOff);
+                        UseTicket(u, 1);
+                        u.CasinoMedalLimit += CasinoMedalStep;
+                        break;
+                    case -1:    // a higher bet limit for a ticket
+                        if (u.CasinoBetMax + CasinoBetStep > CasinoBetTop) throw new ApiError(ErrorCodes.CostOff);
+                        UseTicket(u, 1);
+                        u.CasinoBetMax += CasinoBetStep;
+                        break;
+                    case 3:     // full stamina for a ticket
+                        UseTicket(u, 1);
+                        u.CasinoStamina = u.CasinoMaxStamina;
+                        break;
+                    default: throw new ApiError(ErrorCodes.DbSearch);
+                }
+                return R("charged_ticket", u.ChargedTicket, "coin", u.Gold, "cm", u.Medal, "cs", u.CasinoStamina,
+                    "mem", u.CasinoMedalLimit, "bm", u.CasinoBetMax);
             };
             t["casino_prize_exchange_info"] = q => R("pil", Prizes.Select(p => (object)R("eid", p[0], "iid", p[1], "mc", p[2],
                 "rn", PrizesLeft(q.User, p), "st", string.Empty, "et", string.Empty, "sort", p[4])).ToList(), "erc", 10, "hash", "1");
@@ -558,7 +594,7 @@ namespace GameServerStandIn
                 u.CasinoStamina++;
                 u.CasinoStaminaTime = DateTime.Now;
             }
-            reply["cm"] = u.Medal; reply["cs"] = u.CasinoStamina; reply["cms"] = u.CasinoMaxStamina; reply["mb"] = 100; reply["scp"] = 0;
+            reply["cm"] = u.Medal; reply["cs"] = u.CasinoStamina; reply["cms"] = u.CasinoMaxStamina; reply["mb"] = u.CasinoBetMax; reply["scp"] = 0;
             reply["st"] = u.CasinoStaminaTime.ToString("yyyy-MM-dd HH:mm:ss"); reply["srt"] = 1800;
             reply["sei"] = 1; reply["seh"] = u.CasinoEnemyHp; reply["sdc"] = u.CasinoDefeats; reply["sevi"] = 0;
             return reply;

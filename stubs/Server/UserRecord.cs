@@ -38,6 +38,7 @@ namespace GameServerStandIn
         public DateTime SearchEnd;
         public int CasinoStamina = 5, CasinoMaxStamina = 5, CasinoToken, CasinoEnemyHp = 100, CasinoDefeats;
         public DateTime CasinoStaminaTime = DateTime.Now;
+        public int CasinoMedalLimit = 1000, CasinoBetMax = 100;
         /// <summary>Casino prizes exchanged, by exchange id.</summary>
         public Dictionary<int, int> PrizesTaken = new Dictionary<int, int>();
         public HashSet<string> Orders = new HashSet<string>();

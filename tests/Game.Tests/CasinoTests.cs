@@ -62,6 +62,9 @@ public class CasinoTests
 		return Account(name);
 	}
 
+	/// <summary>The device's answer to the native dialog on show.</summary>
+	static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
+
 	static GoeNumberAnimationGUI Number() { return Make<GoeNumberAnimationGUI>(typeof(UILabel)); }
 
 	/// <summary>Sets a field the scene's inspector would have set (NGUI screens keep some private).</summary>
@@ -358,7 +361,7 @@ public class CasinoTests
 		count.SendMessage("TapOKButton");
 		Assert.True(DialogUp);
 		Assert.True(count.DrawDialog);
-		GoePopUpManager.Instance.RemoveDialog();
+		Press("OK");
 		Assert.False(DialogUp);
 
 		account.Medal = 1000;
@@ -370,5 +373,127 @@ public class CasinoTests
 		Assert.False(counter.PrizeExChangeNumSelectDialog.DrawDialog);
 		Assert.Equal(1000, account.Medal);
 		Assert.False(account.Items.ContainsKey(10101));
+	}
+
+	// ---------------------------------------------------------------- medals, limits and stamina (job 30)
+
+	static T Part<T>(Transform window) where T : Component
+	{
+		T part = Widgets(Make<T>());
+		part.transform.parent = window;
+		return part;
+	}
+
+	/// <summary>The purchase window's prefab: the window, its bridge and its two dialogs in one tree.</summary>
+	static GameObject PurchaseWindow()
+	{
+		var window = Widgets(Make<GoeCasinoPurchase>());
+		Transform w = window.transform;
+		window.ma = Mask();
+		window.ma2 = Mask();
+		window.Buttons = new GameObject[0];
+		var bridge = window.BridgeController = Part<GoeCasinoPurchaseBridgeController>(w);
+		bridge.CasinoPurchase = window;
+		bridge.BuyMedalSlider = new GameObject[0];
+		bridge.MedalExChangeEXPBar = Part<NorvaLixHpAnimation>(w);
+		bridge.BetEXPBar = Part<NorvaLixHpAnimation>(w);
+		var confirm = bridge.PurchaseConfirmationDialog = Part<GoeCasinoPurchaseConfirmationDialog>(w);
+		confirm.BridgeController = bridge;
+		confirm.BuyMedal = confirm.ExChangeMedalLimitUp = confirm.BetLimitUp = confirm.StaminaRecovery = new GameObject("Panel");
+		confirm.BuyMedal.transform.parent = w;
+		bridge.PurchaseMessageDialog = Part<GoeCasinoPurchaseMessageDialog>(w);
+		bridge.PurchaseMessageDialog.BridgeController = bridge;
+		return window.gameObject;
+	}
+
+	/// <summary>The entrance's medal window, open once its terms came from the server.</summary>
+	static GoeCasinoPurchase OpenPurchase(GoeCasinoEntrance entrance)
+	{
+		entrance.CasinoPurchasePrefab = PurchaseWindow();
+		entrance.SceneInit();
+		Assert.True(EngineHost.RunUntil(() => entrance.StageRoot.transform.childCount == 1, 600));
+		casino.MedalExChangeNow = 0;
+		entrance.SendMessage("TapCasinoPurchaseButton");
+		GoeCasinoPurchase window = entrance.GetComponentInChildren<GoeCasinoPurchase>();
+		Assert.True(EngineHost.RunUntil(() => casino.MedalExChangeNow > 0 && window.CheckPossibleTapFunctoin(), 600));
+		return window;
+	}
+
+	/// <summary>OK on the purchase page, then OK on its confirmation; true when the purchase went through.</summary>
+	static bool Confirm(GoeCasinoPurchase window)
+	{
+		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
+		Assert.True(EngineHost.RunUntil(() => window.CheckPossibleTapFunctoin(), 300));
+		bridge.SendMessage("TapOKButton");
+		if (bridge.DialogType != GoeCasinoPurchaseBridgeController.DIALOG_TYPE.CONFIRMATION) return false;
+		Assert.True(EngineHost.RunUntil(() => window.CheckPossibleTapFunctoin(), 300));
+		bridge.PurchaseConfirmationDialog.SendMessage("TapOKButton");
+		return EngineHost.RunUntil(() => bridge.DialogType == GoeCasinoPurchaseBridgeController.DIALOG_TYPE.MESSAGE, 600);
+	}
+
+	[Fact]
+	public void TheEntrancesMedalWindowBuysMedalsForCoinsAndTheEntranceShowsThem()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		GoeCasinoEntrance entrance = Entrance();
+		GoeCasinoPurchase window = OpenPurchase(entrance);
+		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
+		window.SendMessage("TapBuyMedalButton");
+		Assert.Equal(300, bridge.MaxBuyMedalNum);
+		Assert.True(EngineHost.RunUntil(() => window.CheckPossibleTapFunctoin(), 300));
+		bridge.OnSliderUseNumberChange(0.5f);
+		Assert.Equal("1500", bridge.UseCoin.text);
+		Assert.True(Confirm(window));
+
+		Assert.Equal(150, account.Medal);
+		Assert.Equal(1500, account.Gold);
+		Assert.Equal(1500, GoeUserStatusManager.Instance.GetGold());
+		bridge.PurchaseMessageDialog.TapOKButton();
+		Assert.Equal(150, ShownMedals(entrance.CasinoCommonGUI));
+	}
+
+	// Medals are bought up to the holding limit only; a ticket raises the limit; with no ticket the window
+	// offers the ticket shop instead, and at the limit it only explains.
+	[Fact]
+	public void TheHoldingLimitCapsTheMedalsBoughtAndATicketRaisesIt()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		account.Medal = 900;
+		GoeCasinoPurchase window = OpenPurchase(Entrance());
+		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
+		window.SendMessage("TapBuyMedalButton");
+		Assert.Equal(100, bridge.MaxBuyMedalNum);
+		Assert.True(EngineHost.RunUntil(() => window.CheckPossibleTapFunctoin(), 300));
+		bridge.OnSliderUseNumberChange(1f);
+		bridge.TapArrowButton(new GameObject("RArrowButton"));
+		Assert.Equal(100, bridge.BuyMedalNum);
+		Assert.True(Confirm(window));
+		Assert.Equal(1000, account.Medal);
+		bridge.PurchaseMessageDialog.TapOKButton();
+
+		window.SendMessage("TapBuyMedalButton");
+		Assert.False(Confirm(window));
+		Assert.True(DialogUp);
+		Press("OK");
+		bridge.TapCancelButton();
+
+		window.SendMessage("TapMedalChangeLimitUpButton");
+		Assert.False(Confirm(window));
+		Assert.Equal(GoeCasinoPurchaseBridgeController.DIALOG_TYPE.CHECK_TICKET, bridge.DialogType);
+		bridge.TapCheckNOButton();
+		bridge.TapCancelButton();
+
+		account.ChargedTicket = 1;
+		GoeUserStatusManager.Instance.saveTicket(true, 1);
+		window.SendMessage("TapMedalChangeLimitUpButton");
+		Assert.True(Confirm(window));
+		Assert.Equal(2000, account.CasinoMedalLimit);
+		Assert.Equal(2000, casino.MedalExChangeNow);
+		Assert.Equal(0, GoeUserStatusManager.Instance.getTicket(true));
+		bridge.PurchaseMessageDialog.TapOKButton();
+		window.SendMessage("TapBuyMedalButton");
+		Assert.Equal(200, bridge.MaxBuyMedalNum);	// now the 2000 coins left limit it
 	}
 }
