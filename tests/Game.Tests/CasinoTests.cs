@@ -496,4 +496,57 @@ public class CasinoTests
 		window.SendMessage("TapBuyMedalButton");
 		Assert.Equal(200, bridge.MaxBuyMedalNum);	// now the 2000 coins left limit it
 	}
+
+	// Stamina comes back a point a recovery time up to its top, keeping the part of a period already
+	// waited; the window refills it for a ticket, and refuses when it is full.
+	[Fact]
+	public void StaminaRecoversUpToItsTopAndTheWindowRefillsItOnlyWhenNotFull()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		casino.stamina = 1;
+		casino.maxStamina = 5;
+		casino.staminaRecoveryTime = 30;
+		casino.staminaUpdateTime = DateTime.Now.AddSeconds(-10 * 30 - 5);
+		Assert.True(casino.IsStaminaRecoveryTime());
+		casino.RecoveryStamina();
+		Assert.Equal(5, casino.stamina);
+		Assert.False(casino.IsStaminaRecoveryTime());
+		Assert.InRange(casino.GetStaminaTimeUntilRecovery(), 24, 25);
+
+		account.CasinoStamina = 2;
+		account.ChargedTicket = 1;
+		GoeUserStatusManager.Instance.saveTicket(true, 1);
+		GoeCasinoPurchase window = OpenPurchase(Entrance());
+		Assert.Equal(2, casino.stamina);
+		window.SendMessage("TapStaminaRecoveryButton");
+		Assert.True(Confirm(window));
+		Assert.Equal(5, account.CasinoStamina);
+		Assert.Equal(5, casino.stamina);
+		Assert.Equal(0, account.ChargedTicket);
+		window.BridgeController.PurchaseMessageDialog.TapOKButton();
+
+		window.SendMessage("TapStaminaRecoveryButton");
+		Assert.False(Confirm(window));
+		Assert.True(DialogUp);
+	}
+
+	// A saved casino game whose text was changed on the device does not load.
+	[Fact]
+	public void ASavedCasinoGameThatWasAlteredIsNotLoaded()
+	{
+		Setup("A");
+		casino.GemeType = NorvaLix.CasinoGameType.Slot;
+		casino.token = 7;
+		casino.Save(0, "login-1");
+		string key = casino.GetKeyName(0), saved = GoeCryptPlayerPrefs.Instance.GetStringCrypt(key, null);
+		casino.token = 0;
+		Assert.True(casino.LoadAndConsistency(0, "login-1"));
+		Assert.Equal(7, casino.token);
+
+		casino.token = 0;
+		GoeCryptPlayerPrefs.Instance.SetStringCrypt(key, saved.Replace("\"token\":7", "\"token\":8"));
+		Assert.False(casino.LoadAndConsistency(0, "login-1"));
+		Assert.Equal(0, casino.token);
+	}
 }
