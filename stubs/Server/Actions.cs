@@ -14,6 +14,22 @@ namespace GameServerStandIn
         public static readonly object[][] Products = {
             new object[] { "ticket_1", 120, 1, 0 }, new object[] { "ticket_6", 600, 5, 1 }, new object[] { "ticket_15", 1200, 12, 3 } };
 
+        /// <summary>The gacha machines: slot type, slot id, button id, tickets a draw costs, the items a draw picks from.
+        /// Type 0 (friend) draws cost friend points, 5 gold tickets, 11 and 12 navigation tickets, the others charged tickets.</summary>
+        public static readonly object[][] Machines = {
+            new object[] { 0, 1, 1, 10, new[] { 1, 2, 3, 4 } }, new object[] { 1, 2, 2, 5, new[] { 10101, 970001, 980001 } },
+            new object[] { 5, 3, 3, 1, new[] { 10101, 970001 } } };
+
+        static void PayTickets(UserRecord u, int slotType, int num)
+        {
+            int have = slotType == 0 ? u.FriendPoint : slotType == 5 ? u.GoldTicket : slotType == 11 || slotType == 12 ? u.NaviTicket : u.ChargedTicket;
+            if (have < num) throw new ApiError(ErrorCodes.CostOff);
+            if (slotType == 0) u.FriendPoint -= num;
+            else if (slotType == 5) u.GoldTicket -= num;
+            else if (slotType == 11 || slotType == 12) u.NaviTicket -= num;
+            else u.ChargedTicket -= num;
+        }
+
         /// <summary>The casino's prizes: exchange id, item id, medal cost, stock per account (-1 = no limit), sort.</summary>
         public static readonly int[][] Prizes = {
             new[] { 1, 10101, 300, 3, 1 }, new[] { 2, 970001, 500, -1, 2 }, new[] { 3, 980001, 800, -1, 3 } };
@@ -404,14 +420,28 @@ namespace GameServerStandIn
                 return Wallet(q.User, R());
             };
             // --- gacha, tickets, purchases (the store's receipts come from the billing stand-in: unpaid unless a test pays)
-            t["SlotView"] = q => R("slot_data", R("slot_infos", new List<object>(), "slot_message", string.Empty, "news_message", string.Empty, "news_url", string.Empty));
+            t["SlotView"] = q => R("slot_data", R("slot_message", R("news_message", string.Empty, "news_url", string.Empty),
+                "slot_infos", Machines.Select(m => (object)R("slot_type", m[0], "slot_id", m[1], "btn_id", m[2], "btn_pict_id", 0,
+                    "need_ticket", m[3], "level_interval", 5, "campaign_flg", 0, "pict_url", string.Empty)).ToList()));
             t["SlotRun"] = q =>
             {
                 UserRecord u = q.User;
-                int times = Math.Max(1, q.I("repeat"));
-                if (u.ChargedTicket < times) throw new ApiError(ErrorCodes.CostOff);
-                u.ChargedTicket -= times;
-                return R("slot_data", R("slot_id", q.I("slot_id"), "repeat", times, "charged_ticket", u.ChargedTicket), "tutorial_data", u.Tutorial);
+                int times = q.I("repeat");
+                // The start tutorial's one free draw: a medal machine (type 6) with slot id 0, while its flag is unset.
+                bool tutorial = q.I("slot_type") == 6 && q.I("slot_id") == 0 && (Convert.ToInt32(u.Tutorial, 16) & (1 << 4)) == 0;
+                object[] machine = tutorial ? Machines[1] : Machines.FirstOrDefault(m => (int)m[1] == q.I("slot_id") && (int)m[0] == q.I("slot_type"));
+                if (machine == null || (times != 1 && times != 10) || (tutorial && times != 1)) throw new ApiError(ErrorCodes.SlotId);
+                if (!tutorial) PayTickets(u, (int)machine[0], (int)machine[3] * times);
+                int[] lineup = (int[])machine[4];
+                var items = new List<object>();
+                for (int i = 0; i < times; i++)
+                {
+                    int id = lineup[RandomNumberGenerator.GetInt32(lineup.Length)];
+                    AddItem(u, id, 1);
+                    items.Add(R("item_id", id, "item_level", 1, "item_num", u.Items[id], "item_exp", 0, "master_flg", 0));
+                }
+                return R("slot_data", R("item", items, "friend_point", u.FriendPoint, "charged_ticket", u.ChargedTicket,
+                    "gticket", u.GoldTicket, "nticket", u.NaviTicket, "cticket", u.ContinueTicket), "tutorial_data", u.Tutorial);
             };
             t["getticketdata"] = q => R("ticket_data", TicketData(q.User), "campaign_id", 0, "purchased", q.User.Purchased > 0 ? 1 : 0,
                 "first_campaign_flg", 0, "first_campaign_product_id", string.Empty);

@@ -176,6 +176,7 @@ namespace GameServerStandIn
         public const int NotFriendCode = 10000036;
         public const int CheckSum = 10000058;
         public const int MyFriendMax = 10000073;
+        public const int SlotId = 10000083;
         public const int CostOff = 10000086;
         public const int DuplicationOrder = 10000102;
         public const int CasinoToken = 10000114;

@@ -17,7 +17,7 @@ public class CasinoTests
 
 	/// <summary>An object the patch manager holds as loaded from an asset bundle ("Bundle:Name" or the
 	/// bundle's main object): the casino's art is not shipped, so a test puts what the code looks up.</summary>
-	static void Asset(string path, UnityEngine.Object obj)
+	internal static void Asset(string path, UnityEngine.Object obj)
 	{
 		BriterenPatchManager patch = BriterenPatchManager.Instance;
 		string bundle = path.Split(':')[0], file = path.Contains(":") ? path.Split(':')[1] : path;
@@ -42,7 +42,7 @@ public class CasinoTests
 	}
 
 	/// <summary>What an added scene's DrawAddScene moves: the scene manager's tweens and the window.</summary>
-	static T Scene<T>(Action<T> fields) where T : BriterenSceneBase
+	internal static T Scene<T>(Action<T> fields) where T : BriterenSceneBase
 	{
 		GoeSceneManager.Instance.TPositon = Make<TweenPosition>();
 		GoeSceneManager.Instance.BGMoveTween = Make<TweenPosition>();
@@ -63,17 +63,17 @@ public class CasinoTests
 	}
 
 	/// <summary>The device's answer to the native dialog on show.</summary>
-	static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
+	internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
 
-	static GoeNumberAnimationGUI Number() { return Make<GoeNumberAnimationGUI>(typeof(UILabel)); }
+	internal static GoeNumberAnimationGUI Number() { return Make<GoeNumberAnimationGUI>(typeof(UILabel)); }
 
 	/// <summary>Sets a field the scene's inspector would have set (NGUI screens keep some private).</summary>
-	static void Field(object target, string name, object value)
+	internal static void Field(object target, string name, object value)
 	{
 		target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
 	}
 
-	static object Field(object target, string name)
+	internal static object Field(object target, string name)
 	{
 		return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
 	}
@@ -90,12 +90,13 @@ public class CasinoTests
 
 	/// <summary>Gives each empty widget field of a script (the engine's and NGUI's labels, sprites, panels,
 	/// tweens, colliders) a fresh object under the script's own, as the scene's inspector would.</summary>
-	static T Widgets<T>(T script) where T : Component
+	internal static T Widgets<T>(T script) where T : Component
 	{
 		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
 		{
-			Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType == typeof(UITweener) ? typeof(TweenPosition) : f.FieldType;
-			if (f.GetValue(script) != null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract
+			Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType == typeof(UITweener) ? typeof(TweenPosition)
+				: f.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : f.FieldType;
+			if (f.GetValue(script) != null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)
 				|| type.Assembly != typeof(UILabel).Assembly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
 			var go = new GameObject(f.Name);
 			go.transform.parent = script.transform;
@@ -104,7 +105,7 @@ public class CasinoTests
 		return script;
 	}
 
-	static GoeMaskAnimation Mask() { return Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor)); }
+	internal static GoeMaskAnimation Mask() { return Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor)); }
 
 	static long ShownMedals(BriterenCasinoCommonGUI gui) { return ((GoeNumberAnimationGUI)Field(gui, "labelMedal")).nowNumber; }
 	static string ShownStamina(BriterenCasinoCommonGUI gui) { return ((UILabel)Field(gui, "labelStamina")).text; }
