@@ -108,7 +108,22 @@ namespace GameServerStandIn
         static List<object> TicketData(UserRecord u)
         {
             return Products.Select(p => (object)R("product_id", p[0], "price", p[1], "ticket_count", p[2], "ticket_bonus_count", p[3],
-                "item_id", 0, "buy_ok", 1, "pushed_flg", 0, "completed_flg", 0)).ToList();
+                "item_id", 0, "buy_ok", 1, "pushed_flg", 0, "completed_flg", 0)).Concat(Packages.Select(p => (object)R("product_id", p[0],
+                "price", p[1], "ticket_count", p[2], "ticket_bonus_count", 0, "item_id", ((int[])p[3])[0],
+                "buy_ok", Bought(u, p) < (int)p[4] ? 1 : 0, "pushed_flg", 0, "completed_flg", 0))).ToList();
+        }
+
+        /// <summary>The packages on sale: product id, price, tickets, the items that come with them, purchases allowed an account.</summary>
+        public static readonly object[][] Packages = { new object[] { "package_1", 980, 10, new[] { 980001 }, 1 } };
+
+        /// <summary>When the packages' sale ends.</summary>
+        public DateTime PackageSaleEnd = DateTime.Now.AddDays(7);
+
+        static int Bought(UserRecord u, object[] package)
+        {
+            int n;
+            u.Bought.TryGetValue((string)package[0], out n);
+            return n;
         }
 
         static void Pay(UserRecord u, long gold)
@@ -445,7 +460,8 @@ namespace GameServerStandIn
             };
             t["getticketdata"] = q => R("ticket_data", TicketData(q.User), "campaign_id", 0, "purchased", q.User.Purchased > 0 ? 1 : 0,
                 "first_campaign_flg", 0, "first_campaign_product_id", string.Empty);
-            t["GetPurchaseCampain"] = q => R("campaign", new List<object>());
+            t["GetPurchaseCampain"] = q => R("c_data", Packages.Select(p => (object)R("pid", p[0], "tc", p[2],
+                "cet", PackageSaleEnd.ToString("yyyy-MM-dd HH:mm:ss"), "pc", Bought(q.User, p), "nc", 0, "item", p[3])).ToList());
             t["check_ticket_bonus_campaign"] = q => R("pushed_flg", q.I("type") == 1 ? 1 : 0, "completed_flg", 0);
             t["purchase_history"] = q => R("purchased", q.User.Purchased > 0 ? 1 : 0, "buy_ticket", q.User.ChargedTicket, "gift_ticket", 0);
             t["buyitemforandroid"] = q => Buy(q, q.S("purchase_data"));
@@ -644,8 +660,16 @@ namespace GameServerStandIn
             }
             catch (Exception) { throw new ApiError(10000049); }
             object[] item = Products.FirstOrDefault(p => (string)p[0] == product);
-            if (item == null) throw new ApiError(10000101);
+            object[] package = Packages.FirstOrDefault(p => (string)p[0] == product);
+            if (item == null && package == null) throw new ApiError(10000101);
+            if (package != null && Bought(q.User, package) >= (int)package[4]) throw new ApiError(ErrorCodes.CostOff);
             if (!q.User.Orders.Add(order)) throw new ApiError(ErrorCodes.DuplicationOrder);
+            if (package != null)
+            {
+                q.User.Bought[product] = Bought(q.User, package) + 1;
+                foreach (int id in (int[])package[3]) AddItem(q.User, id, 1);
+                item = new object[] { product, package[1], package[2], 0 };
+            }
             q.User.ChargedTicket += (int)item[2] + (int)item[3];
             q.User.Purchased++;
             return R("charged_ticket", q.User.ChargedTicket);

@@ -42,6 +42,8 @@ namespace GameServerStandIn
         /// <summary>Casino prizes exchanged, by exchange id.</summary>
         public Dictionary<int, int> PrizesTaken = new Dictionary<int, int>();
         public HashSet<string> Orders = new HashSet<string>();
+        /// <summary>Purchases by product id (the packages allow a few).</summary>
+        public Dictionary<string, int> Bought = new Dictionary<string, int>();
         public int Purchased;
         public bool Reviewed;
         public DateTime LastLogin = DateTime.Now;

@@ -89,7 +89,8 @@ public class CasinoTests
 	}
 
 	/// <summary>Gives each empty widget field of a script (the engine's and NGUI's labels, sprites, panels,
-	/// tweens, colliders) a fresh object under the script's own, as the scene's inspector would.</summary>
+	/// tweens, colliders) a fresh object under the script's own, as the scene's inspector would; tweens
+	/// wait to be played.</summary>
 	internal static T Widgets<T>(T script) where T : Component
 	{
 		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
@@ -100,7 +101,9 @@ public class CasinoTests
 				|| type.Assembly != typeof(UILabel).Assembly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
 			var go = new GameObject(f.Name);
 			go.transform.parent = script.transform;
-			f.SetValue(script, go.AddComponent(type));
+			Component widget = go.AddComponent(type);
+			if (widget is UITweener) ((UITweener)widget).enabled = false;	// a tween waits to be played
+			f.SetValue(script, widget);
 		}
 		return script;
 	}

@@ -165,4 +165,126 @@ public class GachaShopTests
 		Assert.Equal(4, account.ChargedTicket);
 		Assert.Empty(account.Items);
 	}
+
+	// ---------------------------------------------------------------- ticket shop and packages (jobs 24, 25)
+
+	static T Child<T>(Component parent) where T : Component
+	{
+		T c = Widgets(Make<T>());
+		c.transform.parent = parent.transform;
+		return c;
+	}
+
+	static GameObject Child(Component parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
+	/// <summary>The shop screen, its product row and its package list (the frame manager, a frame, a page ball).</summary>
+	static BriterenShopMainScene ShopScreen()
+	{
+		var row = Widgets(Make<GoeSlotRedTicketItem>());
+		row.Button.target = Child<UISprite>(row);
+		row.ticket1 = Child(row, "Ticket1");
+		row.ticket2 = Child(row, "Ticket2");
+		row.presentItem = Child(row, "Present");
+		row.objXicon = Child(row, "X");
+		var frame = Widgets(Make<BriterenPackageFrame>());
+		frame.Panel = new UIPanel[0];
+		foreach (string part in new[] { "SlotImage", "BuyButton", "MovieButton", "LineupButton", "InfoButton", "MessageRoot" })
+			Field(frame, part, Child(frame, part));
+		var packages = Widgets(Make<BriterenPackageFrameManager>());
+		packages.PackageFrameObject = frame.gameObject;
+		packages.NoPackageLabel = Child(packages, "NoPackage");
+		packages.FrameListTop = Child(packages, "Frames");
+		packages.TapManager = Child<BriterenPackageFrmaeTapManager>(packages);
+		packages.TapManager.NumBallPrefab = Widgets(Make<BriterenNumBall>()).gameObject;
+		packages.TapManager.SlotNumRoot = Child(packages, "Balls");
+		return Scene<BriterenShopMainScene>(s =>
+		{
+			Widgets(s);
+			s.Ticket = TicketShop();
+			s.Ticket.redTicketPrefab = row.gameObject;
+			s.Ticket.PackageFrameManagerPrefab = packages.gameObject;
+			s.TicketLabel = new[] { Make<UILabel>(), Make<UILabel>() };
+			s.TicketPanel = new[] { Make<UIPanel>(), Make<UIPanel>() };
+			s.redTicketNumberGUI = new[] { Number(), Number() };
+			s.MenuCollider = new BoxCollider[0];
+			s.BackButtonScr = Widgets(Make<GoeBackButton>());
+		});
+	}
+
+	/// <summary>The shop screen with its rows on show, once the player chose an age (class 3: no consent asked).</summary>
+	static GoeSlotRedTicketItem[] OpenShop(BriterenShopMainScene screen)
+	{
+		screen.SceneInit();
+		screen.Ticket.TapThreeButton();
+		Assert.True(EngineHost.RunUntil(() => screen.Ticket.redTicketItems.Count > 0 && !screen.Ticket.refreshTicketDataFlag, 600));
+		return screen.Ticket.redTicketItems.Cast<GoeSlotRedTicketItem>().ToArray();
+	}
+
+	[Fact]
+	public void TheShopScreenListsTheProductsAndARowsPaidPurchaseShowsItsTickets()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		BriterenShopMainScene screen = ShopScreen();
+		GoeSlotRedTicketItem[] rows = OpenShop(screen);
+		Assert.Equal(GameServer.Products.Length + GameServer.Packages.Length, rows.Length);
+		Assert.Equal("6", rows[1].ticket1Label.text);	// 5 and the bonus 1
+		Assert.Equal("600 yen", rows[1].priceLabel.text);
+
+		GoePurchaseManager.Instance.SetPaidForTest("ticket_6");
+		rows[1].PushBuyButton();
+		Assert.True(EngineHost.RunUntil(() => account.ChargedTicket == 6 && !screen.Ticket.BuyRequestFlag, 600));
+		Assert.True(EngineHost.RunUntil(() => screen.redTicketNumberGUI[0].nowNumber == 6, 300));
+	}
+
+	/// <summary>The package list opened from its product's row, with the package's frame on show.</summary>
+	static BriterenPackageFrameManager OpenPackages(BriterenShopMainScene screen)
+	{
+		GoeSlotRedTicketItem row = OpenShop(screen).Last();
+		row.PushBuyButton();
+		Assert.True(EngineHost.RunUntil(() => screen.Ticket.PackageFrameManager != null && screen.Ticket.PackageFrameManager.EndCreateFrame, 600));
+		return screen.Ticket.PackageFrameManager;
+	}
+
+	// A package's row opens the package list; its frame's buy button buys it as paid, which brings its tickets
+	// and its item, once: the list then shows no purchase left.
+	[Fact]
+	public void APackageIsBoughtFromItsFrameOnceAndBringsItsTicketsAndItem()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		BriterenShopMainScene screen = ShopScreen();
+		BriterenPackageFrameManager packages = OpenPackages(screen);
+		BriterenPackageFrame frame = packages.FrameManager;
+		Assert.Equal("10", frame.TicketNumLabel.text);
+		Assert.True(frame.BuyButton.activeSelf);
+
+		GoePurchaseManager.Instance.SetPaidForTest("package_1");
+		packages.PushBuyButton();
+		Assert.True(EngineHost.RunUntil(() => account.ChargedTicket == 10 && !screen.Ticket.BuyRequestFlag, 600));
+		Assert.Equal(1, account.Items[980001]);
+		Assert.Equal(0, GoeDynamicStatusManager.Instance.SlotData.GetTicketPurchaseData(3).BuyOKFlg);
+	}
+
+	// A package whose sale ended by the server's clock is not bought: a notice is shown instead.
+	[Fact]
+	public void APackageWhoseSaleEndedIsNotBought()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		Server.PackageSaleEnd = DateTime.Now.AddMinutes(-2);
+		BriterenShopMainScene screen = ShopScreen();
+		BriterenPackageFrameManager packages = OpenPackages(screen);
+		GoePurchaseManager.Instance.SetPaidForTest("package_1");
+		packages.PushBuyButton();
+		Assert.True(EngineHost.RunUntil(() => DialogUp, 300));
+		EngineHost.Run(60);
+		Assert.Equal(0, account.ChargedTicket);
+		Assert.Empty(account.Items);
+	}
 }
