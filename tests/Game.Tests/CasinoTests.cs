@@ -78,13 +78,15 @@ public class CasinoTests
 		return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
 	}
 
-	/// <summary>The medal count and stamina gauge every casino screen shows.</summary>
+	/// <summary>The medal count, stamina gauge and bet buttons every casino screen shows.</summary>
 	static BriterenCasinoCommonGUI CommonGUI()
 	{
 		var gui = Make<BriterenCasinoCommonGUI>();
 		Field(gui, "labelMedal", Number());
-		Field(gui, "labelStamina", Make<UILabel>());
-		Field(gui, "fillStamina", Make<UIFilledSprite>());
+		Widgets(gui);
+		Field(gui, "imageChangeRateButton", Make<GoeImageChangeButtonSprite>());
+		Field(gui, "animAutoLabelFlush", Parts(Make<GoeCasinoFrameAnimation>()));
+		Field(gui, "boxButtons", new BoxCollider[0]);
 		return gui;
 	}
 
@@ -105,6 +107,28 @@ public class CasinoTests
 			if (widget is UITweener) ((UITweener)widget).enabled = false;	// a tween waits to be played
 			f.SetValue(script, widget);
 		}
+		return script;
+	}
+
+	/// <summary>Widgets, and each empty field holding one of the screen's own parts (a script that is no
+	/// scene, manager or singleton) a fresh part of its own, filled the same way.</summary>
+	static T Parts<T>(T script, int depth = 2) where T : Component
+	{
+		Widgets(script);
+		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+		{
+			Type type = f.FieldType;
+			if (depth == 0 || f.GetValue(script) != null || !typeof(MonoBehaviour).IsAssignableFrom(type) || type.IsAbstract
+				|| type.Assembly != typeof(GoeCasinoInfo).Assembly || typeof(BriterenSceneBase).IsAssignableFrom(type) || type.Name.Contains("Manager")
+				|| type.GetProperty("Instance", BindingFlags.Public | BindingFlags.Static) != null
+				|| (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+			var go = new GameObject(f.Name);
+			go.transform.parent = script.transform;
+			f.SetValue(script, Parts((Component)go.AddComponent(type), depth - 1));
+		}
+		var frames = script as GoeCasinoFrameAnimation;
+		if (frames != null) frames.animList = Enumerable.Range(0, 5).Select(i => new GoeCasinoFrameAnimation.AnimationParameterList {
+			id = i, list = new GoeCasinoFrameAnimation.AnimationParameter[0] }).ToArray();	// frame animations with no frames
 		return script;
 	}
 
@@ -552,5 +576,165 @@ public class CasinoTests
 		GoeCryptPlayerPrefs.Instance.SetStringCrypt(key, saved.Replace("\"token\":7", "\"token\":8"));
 		Assert.False(casino.LoadAndConsistency(0, "login-1"));
 		Assert.Equal(0, casino.token);
+	}
+
+	// ---------------------------------------------------------------- slot (job 27)
+
+	static T Child<T>(Component parent) where T : Component
+	{
+		T c = Widgets(Make<T>());
+		c.transform.parent = parent.transform;
+		return c;
+	}
+
+	static GoeCasinoSlotScene SlotMachine()
+	{
+		// The princess beside the reels comes from the avatar manager's empty princess preset, an avatar
+		// prefab as the editor leaves it.
+		var holder = new GameObject("Presets");
+		holder.SetActive(false);
+		var preset = new GameObject("PresetPrincessEmpty");
+		preset.transform.parent = holder.transform;
+		var avatar = preset.AddComponent<BriterenAvatar>();
+		typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
+		Make<GoeAvatarManager>().presetAvatars = new[] { preset };
+		Asset("P_Casino_Enemy_01", new GameObject("Enemy"));
+		var symbol = Widgets(Make<GoeCasinoSlotSymbol>());
+		symbol.objSpriteRoot = new GameObject("Root");
+		symbol.objSpriteRoot.transform.parent = symbol.transform;
+		symbol.FreeGameNumberPrefab = Make<UISprite>().gameObject;
+		var reel = Widgets(Make<GoeCasinoSlotReel>());
+		reel.slotSymbolPrefab = symbol.gameObject;
+		var stageList = Widgets(Make<GoeCasinoStageList>());
+		return Scene<GoeCasinoSlotScene>(s =>
+		{
+			s.guiCommon = CommonGUI();
+			s.guiSlot = Parts(Make<GoeCasinoSlotGUI>());
+			s.guiSlot.spriteLines = Enumerable.Range(0, 5).Select(i => Make<UISprite>()).ToArray();
+			s.guiDefeat = Parts(Make<GoeCasinoSlotDefeatGUI>());
+			s.guiDefeat.rootAvatar = new GameObject("Avatars").transform;
+			s.guiDefeat.rootPrincess = new GameObject("Princess").transform;
+			s.guiDefeat.rootEnemy = new GameObject("Enemy").transform;
+			var player = s.slotPlayer = Make<GoeCasinoSlotPlayer>();
+			player.slotReelPrefab = reel.gameObject;
+			player.guiCommon = s.guiCommon;
+			player.guiSlot = s.guiSlot;
+			player.guiDefeat = s.guiDefeat;
+			player.objReelPoint = Enumerable.Range(0, 3).Select(i => new GameObject("Reel" + i)).ToArray();
+			Parts(player);
+			s.dialogOdds = Parts(Make<GoeCasinoSlotDialogOdds>());
+			s.windowRate = Parts(Make<GoeCasinoWindowRate>());
+			s.CasinoStageListPrefab = stageList.gameObject;
+			s.CenterRoot = new GameObject("CenterRoot");
+		});
+	}
+
+	/// <summary>The slot screen after its casino info came, ready for a bet.</summary>
+	static GoeCasinoSlotScene OpenSlot()
+	{
+		GoeCasinoSlotScene slot = SlotMachine();
+		slot.SceneInit();
+		Assert.True(EngineHost.RunUntil(() => slot.CenterRoot.transform.childCount == 1, 600));
+		EngineHost.Run(5);
+		return slot;
+	}
+
+	[Fact]
+	public void ASlotSpinPaysTheResultsOddsAndTheServerGetsTheMedals()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		account.Medal = 1000;
+		GoeCasinoSlotScene slot = OpenSlot();
+		for (int i = 0; i < 10; i++) slot.SendMessage("TapPlusButtonAction");
+		Assert.Equal(10, casino.betMedal);
+		Assert.True(slot.guiCommon.GetEnableMainButton());
+
+		slot.SendMessage("TapMainButton");
+		Assert.True(EngineHost.RunUntil(() => casino.token != 0, 300));
+		string result = casino.casinoSlotData.listSlotResult[0];
+		slot.SendMessage("TapMainButton");
+		Assert.True(EngineHost.RunUntil(() => casino.casinoSlotData.slotState == BriterenCasinoSlotData.SLOT_STATE.SS_BET && casino.token == 0, 1500));
+
+		GoeTableData odds = GoeDataTableManager.Instance.GetTableData("mst_casino_slot_odds");
+		int symbol = result[0] - '0', won = 3 * 10 * odds.GetIntFromId(symbol, "odds"), damage = 3 * 10 * odds.GetIntFromId(symbol, "damage");
+		long medals = 1000 - 10 + won + (damage >= 100 ? 10 : 0);
+		Assert.Equal(medals, GoeUserStatusManager.Instance.GetCasinoMedal());
+		Assert.Equal(medals, account.Medal);
+
+		// The reels show the result: its symbol across the middle row, or for a miss no line of three.
+		Func<int, float, SLOT_SYMBOL> shown = (reel, y) => slot.slotPlayer.objReelPoint[reel].GetComponentsInChildren<GoeCasinoSlotSymbol>(true)
+			.First(c => Math.Abs(c.transform.localPosition.y - y) < 1).SlotSymbol;
+		var lines = new[] { new[] { 0f, 0, 0 }, new[] { 110f, 110, 110 }, new[] { -110f, -110, -110 }, new[] { 110f, 0, -110 }, new[] { -110f, 0, 110 } };
+		var lined = lines.Where(l => shown(0, l[0]) == shown(1, l[1]) && shown(1, l[1]) == shown(2, l[2])).ToList();
+		if (result == "999") Assert.Empty(lined);
+		else Assert.Equal(new[] { symbol, symbol, symbol }, Enumerable.Range(0, 3).Select(r => (int)shown(r, 0)));
+	}
+
+	// The bet goes up a rate at a time to the bet limit; past the medals held it stays and the screen
+	// offers the way to more medals.
+	[Fact]
+	public void TheBetStopsAtTheLimitAndAtTheMedalsHeld()
+	{
+		Setup("A");
+		UserRecord account = Player("Alice");
+		account.Medal = 1000;
+		GoeCasinoSlotScene slot = OpenSlot();
+		for (int i = 0; i < 120; i++) slot.SendMessage("TapPlusButtonAction");
+		Assert.Equal(100, casino.betMedal);
+		Assert.False(slot.guiSlot.IsOpenMovePrizeDialog);
+
+		account.Medal = 15;
+		slot = OpenSlot();
+		casino.betMedal = 0;
+		for (int i = 0; i < 20; i++) slot.SendMessage("TapPlusButtonAction");
+		Assert.Equal(15, casino.betMedal);
+		Assert.True(slot.guiSlot.IsOpenMovePrizeDialog);
+	}
+
+	// A free-game run pays its medals each game but hurts the enemy once, at its end; a defeated enemy
+	// pays its reward and the next comes at full strength. A game cut short settles the damage at once.
+	[Fact]
+	public void FreeGamesHurtTheEnemyAtTheirEndAndADefeatPaysItsReward()
+	{
+		Setup("A");
+		BriterenCasinoSlotData slot = casino.casinoSlotData;
+		slot.enemyId = 1;
+		slot.enemyDefeatCount = 0;
+		slot.UpdateDefeatInfo();
+		slot.SetEnemyHp(slot.enemyMaxHp);
+		Assert.Equal(100, slot.enemyHp);
+		casino.SetCasinoMedal(0);
+		slot.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_RESULT;
+		slot.freeGameCount = 3;
+		foreach (int damage in new[] { 40, 80 })
+		{
+			slot.addMedal = 50;
+			slot.enemyAddDamage = damage;
+			slot.PostCalcResult(false);
+			Assert.Equal(100, slot.enemyHp);
+		}
+		Assert.Equal(1, slot.freeGameCount);
+		slot.isEnemyDead = slot.IsEnemyDead(120);
+		slot.PostCalcResult(false);
+		Assert.Equal(50 * 3 + 10, GoeUserStatusManager.Instance.GetCasinoMedal());
+		Assert.Equal(1, slot.enemyDefeatCount);
+		Assert.Equal(100, slot.enemyHp);
+		Assert.Equal(0, slot.freeGameCount);
+
+		// Cut short in the middle of a run of two: the damage so far counts now.
+		slot.freeGameCount = 2;
+		slot.isEnemyDead = false;
+		slot.addMedal = 0;
+		slot.enemyAddDamage = 30;
+		slot.PostCalcResult(true);
+		Assert.Equal(70, slot.enemyHp);
+		Assert.Equal(0, slot.freeGameCount);
+
+		// Nothing to settle while betting.
+		slot.slotState = BriterenCasinoSlotData.SLOT_STATE.SS_BET;
+		slot.enemyAddDamage = 30;
+		slot.PostCalcResult(true);
+		Assert.Equal(70, slot.enemyHp);
 	}
 }
