@@ -517,9 +517,9 @@ namespace GameServerStandIn
                 if (u.CasinoStamina <= 0) throw new ApiError(ErrorCodes.CostOff);
                 u.CasinoStamina--;
                 u.CasinoToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
-                // Ten spins' results: a miss ("999") or three of a paying symbol, among those the client's
-                // mst_casino_slot_reel_stop table can show.
-                var results = Enumerable.Range(0, 10).Select(i => RandomNumberGenerator.GetInt32(10) < 6 ? "999"
+                // The results of the forty spins the client plays before it sends them (its RESULT_SEND_PLAY_COUNT): a
+                // miss ("999") or three of a paying symbol, among those the client's mst_casino_slot_reel_stop table shows.
+                var results = Enumerable.Range(0, 40).Select(i => RandomNumberGenerator.GetInt32(10) < 6 ? "999"
                     : RandomNumberGenerator.GetInt32(2) == 0 ? "222" : "333").ToArray();
                 q.Encrypt.Add("sr");
                 return Casino(u, R("token", u.CasinoToken, "fgn", new List<int> { 3, 5 }, "sr", string.Join(",", results)));
