@@ -14,6 +14,43 @@ namespace GameServerStandIn
         public static readonly object[][] Products = {
             new object[] { "ticket_1", 120, 1, 0 }, new object[] { "ticket_6", 600, 5, 1 }, new object[] { "ticket_15", 1200, 12, 3 } };
 
+        /// <summary>The gacha machines: slot type, slot id, button id, tickets a draw costs, the items a draw picks from.
+        /// Type 0 (friend) draws cost friend points, 5 gold tickets, 11 and 12 navigation tickets, the others charged tickets.</summary>
+        public static readonly object[][] Machines = {
+            new object[] { 0, 1, 1, 10, new[] { 1, 2, 3, 4 } }, new object[] { 1, 2, 2, 5, new[] { 10101, 970001, 980001 } },
+            new object[] { 5, 3, 3, 1, new[] { 10101, 970001 } } };
+
+        static void PayTickets(UserRecord u, int slotType, int num)
+        {
+            int have = slotType == 0 ? u.FriendPoint : slotType == 5 ? u.GoldTicket : slotType == 11 || slotType == 12 ? u.NaviTicket : u.ChargedTicket;
+            if (have < num) throw new ApiError(ErrorCodes.CostOff);
+            if (slotType == 0) u.FriendPoint -= num;
+            else if (slotType == 5) u.GoldTicket -= num;
+            else if (slotType == 11 || slotType == 12) u.NaviTicket -= num;
+            else u.ChargedTicket -= num;
+        }
+
+        /// <summary>The casino's prizes: exchange id, item id, medal cost, stock per account (-1 = no limit), sort.</summary>
+        public static readonly int[][] Prizes = {
+            new[] { 1, 10101, 300, 3, 1 }, new[] { 2, 970001, 500, -1, 2 }, new[] { 3, 980001, 800, -1, 3 } };
+
+        /// <summary>The casino's terms: coins a medal costs; the medal holding limit's top and step; the bet
+        /// limit's top and step.</summary>
+        const int CasinoMedalCoins = 10, CasinoMedalTop = 5000, CasinoMedalStep = 1000, CasinoBetTop = 1000, CasinoBetStep = 100;
+
+        static void UseTicket(UserRecord u, int num)
+        {
+            if (u.ChargedTicket < num) throw new ApiError(ErrorCodes.CostOff);
+            u.ChargedTicket -= num;
+        }
+
+        static int PrizesLeft(UserRecord u, int[] prize)
+        {
+            int taken;
+            u.PrizesTaken.TryGetValue(prize[0], out taken);
+            return prize[3] == -1 ? -1 : prize[3] - taken;
+        }
+
         /// <summary>Actions that run before a login, with no session.</summary>
         static readonly HashSet<string> sessionless = new HashSet<string> {
             "slotchk", "regist", "login", "admin_popup", "banner", "ticker", "tips", "Takeover_Run" };
@@ -71,7 +108,22 @@ namespace GameServerStandIn
         static List<object> TicketData(UserRecord u)
         {
             return Products.Select(p => (object)R("product_id", p[0], "price", p[1], "ticket_count", p[2], "ticket_bonus_count", p[3],
-                "item_id", 0, "buy_ok", 1, "pushed_flg", 0, "completed_flg", 0)).ToList();
+                "item_id", 0, "buy_ok", 1, "pushed_flg", 0, "completed_flg", 0)).Concat(Packages.Select(p => (object)R("product_id", p[0],
+                "price", p[1], "ticket_count", p[2], "ticket_bonus_count", 0, "item_id", ((int[])p[3])[0],
+                "buy_ok", Bought(u, p) < (int)p[4] ? 1 : 0, "pushed_flg", 0, "completed_flg", 0))).ToList();
+        }
+
+        /// <summary>The packages on sale: product id, price, tickets, the items that come with them, purchases allowed an account.</summary>
+        public static readonly object[][] Packages = { new object[] { "package_1", 980, 10, new[] { 980001 }, 1 } };
+
+        /// <summary>When the packages' sale ends.</summary>
+        public DateTime PackageSaleEnd = DateTime.Now.AddDays(7);
+
+        static int Bought(UserRecord u, object[] package)
+        {
+            int n;
+            u.Bought.TryGetValue((string)package[0], out n);
+            return n;
         }
 
         static void Pay(UserRecord u, long gold)
@@ -383,18 +435,33 @@ namespace GameServerStandIn
                 return Wallet(q.User, R());
             };
             // --- gacha, tickets, purchases (the store's receipts come from the billing stand-in: unpaid unless a test pays)
-            t["SlotView"] = q => R("slot_data", R("slot_infos", new List<object>(), "slot_message", string.Empty, "news_message", string.Empty, "news_url", string.Empty));
+            t["SlotView"] = q => R("slot_data", R("slot_message", R("news_message", string.Empty, "news_url", string.Empty),
+                "slot_infos", Machines.Select(m => (object)R("slot_type", m[0], "slot_id", m[1], "btn_id", m[2], "btn_pict_id", 0,
+                    "need_ticket", m[3], "level_interval", 5, "campaign_flg", 0, "pict_url", string.Empty)).ToList()));
             t["SlotRun"] = q =>
             {
                 UserRecord u = q.User;
-                int times = Math.Max(1, q.I("repeat"));
-                if (u.ChargedTicket < times) throw new ApiError(ErrorCodes.CostOff);
-                u.ChargedTicket -= times;
-                return R("slot_data", R("slot_id", q.I("slot_id"), "repeat", times, "charged_ticket", u.ChargedTicket), "tutorial_data", u.Tutorial);
+                int times = q.I("repeat");
+                // The start tutorial's one free draw: a medal machine (type 6) with slot id 0, while its flag is unset.
+                bool tutorial = q.I("slot_type") == 6 && q.I("slot_id") == 0 && (Convert.ToInt32(u.Tutorial, 16) & (1 << 4)) == 0;
+                object[] machine = tutorial ? Machines[1] : Machines.FirstOrDefault(m => (int)m[1] == q.I("slot_id") && (int)m[0] == q.I("slot_type"));
+                if (machine == null || (times != 1 && times != 10) || (tutorial && times != 1)) throw new ApiError(ErrorCodes.SlotId);
+                if (!tutorial) PayTickets(u, (int)machine[0], (int)machine[3] * times);
+                int[] lineup = (int[])machine[4];
+                var items = new List<object>();
+                for (int i = 0; i < times; i++)
+                {
+                    int id = lineup[RandomNumberGenerator.GetInt32(lineup.Length)];
+                    AddItem(u, id, 1);
+                    items.Add(R("item_id", id, "item_level", 1, "item_num", u.Items[id], "item_exp", 0, "master_flg", 0));
+                }
+                return R("slot_data", R("item", items, "friend_point", u.FriendPoint, "charged_ticket", u.ChargedTicket,
+                    "gticket", u.GoldTicket, "nticket", u.NaviTicket, "cticket", u.ContinueTicket), "tutorial_data", u.Tutorial);
             };
             t["getticketdata"] = q => R("ticket_data", TicketData(q.User), "campaign_id", 0, "purchased", q.User.Purchased > 0 ? 1 : 0,
                 "first_campaign_flg", 0, "first_campaign_product_id", string.Empty);
-            t["GetPurchaseCampain"] = q => R("campaign", new List<object>());
+            t["GetPurchaseCampain"] = q => R("c_data", Packages.Select(p => (object)R("pid", p[0], "tc", p[2],
+                "cet", PackageSaleEnd.ToString("yyyy-MM-dd HH:mm:ss"), "pc", Bought(q.User, p), "nc", 0, "item", p[3])).ToList());
             t["check_ticket_bonus_campaign"] = q => R("pushed_flg", q.I("type") == 1 ? 1 : 0, "completed_flg", 0);
             t["purchase_history"] = q => R("purchased", q.User.Purchased > 0 ? 1 : 0, "buy_ticket", q.User.ChargedTicket, "gift_ticket", 0);
             t["buyitemforandroid"] = q => Buy(q, q.S("purchase_data"));
@@ -450,8 +517,10 @@ namespace GameServerStandIn
                 if (u.CasinoStamina <= 0) throw new ApiError(ErrorCodes.CostOff);
                 u.CasinoStamina--;
                 u.CasinoToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
-                var results = Enumerable.Range(0, 10).Select(i => RandomNumberGenerator.GetInt32(10) < 7 ? "999"
-                    : new string((char)('1' + RandomNumberGenerator.GetInt32(6)), 3)).ToArray();
+                // The results of the forty spins the client plays before it sends them (its RESULT_SEND_PLAY_COUNT): a
+                // miss ("999") or three of a paying symbol, among those the client's mst_casino_slot_reel_stop table shows.
+                var results = Enumerable.Range(0, 40).Select(i => RandomNumberGenerator.GetInt32(10) < 6 ? "999"
+                    : RandomNumberGenerator.GetInt32(2) == 0 ? "222" : "333").ToArray();
                 q.Encrypt.Add("sr");
                 return Casino(u, R("token", u.CasinoToken, "fgn", new List<int> { 3, 5 }, "sr", string.Join(",", results)));
             };
@@ -466,22 +535,55 @@ namespace GameServerStandIn
                 u.CasinoDefeats += Math.Max(0, ParseInt(q.Plain("sdc")));
                 return Casino(u, R());
             };
-            t["casino_purchase_info"] = q => R("stage_id", q.I("stage_id"), "mem", 0, "bm", 100, "medal_rate", 100, "ticket_rate", 1);
+            // The purchase window's terms: bet limit, its step and price; the medal holding limit, its first
+            // value, top, step and price; the stamina's price; the coins a medal costs.
+            t["casino_purchase_info"] = q => R("stage_id", q.I("stage_id"), "bm", CasinoBetTop, "bu", CasinoBetStep, "bf", 100,
+                "btp", 1, "mef", 1000, "mem", q.User.CasinoMedalLimit, "meem", CasinoMedalTop, "meu", CasinoMedalStep, "metp", 1,
+                "stp", 1, "erc", CasinoMedalCoins);
             t["casino_purchase"] = q =>
             {
                 UserRecord u = q.User;
-                if (q.Has("uc")) { Pay(u, q.L("uc")); u.Medal += q.L("uc") / 10; }
-                if (q.Has("ut")) { if (u.ChargedTicket < q.I("ut")) throw new ApiError(ErrorCodes.CostOff); u.ChargedTicket -= q.I("ut"); u.CasinoStamina = u.CasinoMaxStamina; }
-                return R("charged_ticket", u.ChargedTicket, "coin", u.Gold, "cm", u.Medal, "cs", u.CasinoStamina, "mem", 0, "bm", 100);
+                switch (q.I("type"))
+                {
+                    case 1:     // medals for coins, up to the holding limit
+                        if (q.I("men") <= 0 || u.Medal + q.I("men") > u.CasinoMedalLimit) throw new ApiError(ErrorCodes.CostOff);
+                        Pay(u, (long)q.I("men") * CasinoMedalCoins);
+                        u.Medal += q.I("men");
+                        break;
+                    case 2:     // a higher medal holding limit for a ticket
+                        if (u.CasinoMedalLimit + CasinoMedalStep > CasinoMedalTop) throw new ApiError(ErrorCodes.CostOff);
+                        UseTicket(u, 1);
+                        u.CasinoMedalLimit += CasinoMedalStep;
+                        break;
+                    case -1:    // a higher bet limit for a ticket
+                        if (u.CasinoBetMax + CasinoBetStep > CasinoBetTop) throw new ApiError(ErrorCodes.CostOff);
+                        UseTicket(u, 1);
+                        u.CasinoBetMax += CasinoBetStep;
+                        break;
+                    case 3:     // full stamina for a ticket
+                        UseTicket(u, 1);
+                        u.CasinoStamina = u.CasinoMaxStamina;
+                        break;
+                    default: throw new ApiError(ErrorCodes.DbSearch);
+                }
+                return R("charged_ticket", u.ChargedTicket, "coin", u.Gold, "cm", u.Medal, "cs", u.CasinoStamina,
+                    "mem", u.CasinoMedalLimit, "bm", u.CasinoBetMax);
             };
-            t["casino_prize_exchange_info"] = q => R("prize_list", new List<object>(), "erc", 10, "hash", "1");
+            t["casino_prize_exchange_info"] = q => R("pil", Prizes.Select(p => (object)R("eid", p[0], "iid", p[1], "mc", p[2],
+                "rn", PrizesLeft(q.User, p), "st", string.Empty, "et", string.Empty, "sort", p[4])).ToList(), "erc", 10, "hash", "1");
             t["casino_prize_exchange"] = q =>
             {
                 UserRecord u = q.User;
-                long cost = q.I("um");
-                if (cost < 0 || u.Medal < cost) throw new ApiError(ErrorCodes.CostOff);
+                int[] prize = Prizes.FirstOrDefault(p => p[0] == q.I("eid") && p[1] == q.I("iid"));
+                int num = q.I("in");
+                if (prize == null) throw new ApiError(ErrorCodes.DbSearch);
+                long cost = (long)prize[2] * num;
+                if (num <= 0 || u.Medal < cost || (prize[3] != -1 && PrizesLeft(u, prize) < num)) throw new ApiError(ErrorCodes.CostOff);
                 u.Medal -= cost;
-                AddItem(u, q.I("iid"), Math.Max(1, q.I("in")));
+                int taken;
+                u.PrizesTaken.TryGetValue(prize[0], out taken);
+                u.PrizesTaken[prize[0]] = taken + num;
+                AddItem(u, prize[1], num);
                 return Casino(u, R("item", ItemData(u, new[] { q.I("iid") })[0], "erc", 10, "gticket", u.GoldTicket));
             };
             return t;
@@ -581,7 +683,7 @@ namespace GameServerStandIn
                 u.CasinoStamina++;
                 u.CasinoStaminaTime = DateTime.Now;
             }
-            reply["cm"] = u.Medal; reply["cs"] = u.CasinoStamina; reply["cms"] = u.CasinoMaxStamina; reply["mb"] = 100; reply["scp"] = 0;
+            reply["cm"] = u.Medal; reply["cs"] = u.CasinoStamina; reply["cms"] = u.CasinoMaxStamina; reply["mb"] = u.CasinoBetMax; reply["scp"] = 0;
             reply["st"] = u.CasinoStaminaTime.ToString("yyyy-MM-dd HH:mm:ss"); reply["srt"] = 1800;
             reply["sei"] = 1; reply["seh"] = u.CasinoEnemyHp; reply["sdc"] = u.CasinoDefeats; reply["sevi"] = 0;
             return reply;
@@ -601,8 +703,16 @@ namespace GameServerStandIn
             }
             catch (Exception) { throw new ApiError(10000049); }
             object[] item = Products.FirstOrDefault(p => (string)p[0] == product);
-            if (item == null) throw new ApiError(10000101);
+            object[] package = Packages.FirstOrDefault(p => (string)p[0] == product);
+            if (item == null && package == null) throw new ApiError(10000101);
+            if (package != null && Bought(q.User, package) >= (int)package[4]) throw new ApiError(ErrorCodes.CostOff);
             if (!q.User.Orders.Add(order)) throw new ApiError(ErrorCodes.DuplicationOrder);
+            if (package != null)
+            {
+                q.User.Bought[product] = Bought(q.User, package) + 1;
+                foreach (int id in (int[])package[3]) AddItem(q.User, id, 1);
+                item = new object[] { product, package[1], package[2], 0 };
+            }
             q.User.ChargedTicket += (int)item[2] + (int)item[3];
             q.User.Purchased++;
             return R("charged_ticket", q.User.ChargedTicket);

@@ -38,7 +38,12 @@ namespace GameServerStandIn
         public DateTime SearchEnd;
         public int CasinoStamina = 5, CasinoMaxStamina = 5, CasinoToken, CasinoEnemyHp = 100, CasinoDefeats;
         public DateTime CasinoStaminaTime = DateTime.Now;
+        public int CasinoMedalLimit = 1000, CasinoBetMax = 100;
+        /// <summary>Casino prizes exchanged, by exchange id.</summary>
+        public Dictionary<int, int> PrizesTaken = new Dictionary<int, int>();
         public HashSet<string> Orders = new HashSet<string>();
+        /// <summary>Purchases by product id (the packages allow a few).</summary>
+        public Dictionary<string, int> Bought = new Dictionary<string, int>();
         public int Purchased;
         public bool Reviewed;
         /// <summary>The push token of the account's device.</summary>
