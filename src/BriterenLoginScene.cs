@@ -507,6 +507,7 @@ public class BriterenLoginScene : BriterenSceneBase
 		GoeDynamicStatusManager.Instance.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
 		
 		GoeDynamicStatusManager.Instance.SetCharacterIDList();
+		GoeUserStatusManager.Instance.CreateNPCWeaponInfo();
 
 		GoeDynamicStatusManager.Instance.SetEvolutionPossibleSupporterList();
 

@@ -101,11 +101,12 @@ namespace GameServerStandIn
             return q.User.Friends.Select(c => Users.ByFriendCode(c)).Where(f => f != null).Select(f => (object)FriendEntry(f)).ToList();
         }
 
-        /// <summary>The decks as the client last sent them; each open deck not sent yet is an empty one.</summary>
+        /// <summary>The ten deck slots the client keeps (GoePartyScene.DeckInfo), as it last sent them; a slot not
+        /// sent yet is an empty deck.</summary>
         static List<object> Formations(UserRecord u)
         {
             var decks = JsonSerializer.Deserialize<List<JsonElement>>(u.Decks).Cast<object>().ToList();
-            for (int i = decks.Count + 1; i <= u.DeckNum; i++) decks.Add(R("deck_id", i));
+            for (int i = decks.Count + 1; i <= 10; i++) decks.Add(R("deck_id", i));
             return decks;
         }
 

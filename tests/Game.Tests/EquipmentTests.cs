@@ -18,14 +18,7 @@ public class EquipmentTests
         ItemIcons();
         Avatars();
         Art(GoeSceneManager.Instance);
-        // The battle manager that plays the skill previews, with its cameras.
-        UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
-        Build<NorvaLixManager>(n =>
-        {
-            n.battleCameraScr = Part<Goe2DCameraController>(n);
-            n.battle2DCamera = Part<Camera>(n);
-            n.bchara = Part<NorvaLixCharacter>(n, c => c.manager = n);
-        });
+        BattleManager();
         return Build<GoeItemEquipUpgrade>(e =>
         {
             e.ActhiveController = Part<GoeItemEquipUpGradeActhiveController>(e, a =>
@@ -171,10 +164,7 @@ public class EquipmentTests
                 c.GetType().GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(c, null);
             return go;
         }).ToArray();
-        // The resident character icon list (a prefab): the princess and question icons.
-        var icons = new GameObject("CharacterIconList").AddComponent<GoeCharaIconList>();
-        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
-            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
+        CharaIcons();
         var avatars = new GameObject("GoeAvatarManager");
         avatars.SetActive(false);
         avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;

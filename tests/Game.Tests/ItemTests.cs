@@ -43,7 +43,8 @@ public class ItemTests
         return go.AddComponent<GoeMaskAnimation>();
     }
 
-    /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list.</summary>
+    /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list;
+    /// its tweens wait for their Play.</summary>
     internal static T Art<T>(T script) where T : Component
     {
         foreach (FieldInfo f in script.GetType().GetFields().Where(f => f.GetValue(script) == null || (f.GetValue(script) as Array)?.Length == 0))
@@ -58,6 +59,8 @@ public class ItemTests
                 var part = new GameObject(f.Name);
                 part.transform.parent = script.transform;
                 parts.SetValue(type == typeof(GameObject) ? part : type == typeof(Transform) ? part.transform : (object)part.AddComponent(type), i);
+                // A tween waits for its Play.
+                if (parts.GetValue(i) is UITweener) ((UITweener)parts.GetValue(i)).enabled = false;
             }
             f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
         }
@@ -65,14 +68,35 @@ public class ItemTests
     }
 
     /// <summary>A prefab: an object holding T and its art, kept asleep under an inactive holder.</summary>
-    internal static GameObject Prefab<T>() where T : Component
+    internal static GameObject Prefab<T>(Action<T> wire = null) where T : Component
     {
         var holder = new GameObject("Prefabs");
         holder.SetActive(false);
         var go = new GameObject(typeof(T).Name);
         go.transform.parent = holder.transform;
-        Art(go.AddComponent<T>());
+        T t = Art(go.AddComponent<T>());
+        if (wire != null) wire(t);
         return go;
+    }
+
+    /// <summary>The resident character icon list (a prefab): the princess and question icons.</summary>
+    internal static void CharaIcons()
+    {
+        var icons = new GameObject("CharacterIconList").AddComponent<GoeCharaIconList>();
+        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
+            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
+    }
+
+    /// <summary>The battle manager (skill previews, the world map's avatars) with its cameras and characters.</summary>
+    internal static void BattleManager()
+    {
+        UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
+        Build<NorvaLixManager>(n =>
+        {
+            n.battleCameraScr = Part<Goe2DCameraController>(n);
+            n.battle2DCamera = Part<Camera>(n);
+            n.bchara = Part<NorvaLixCharacter>(n, c => c.manager = n);
+        });
     }
 
     /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
@@ -93,7 +117,7 @@ public class ItemTests
         d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
         d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
         d.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
-        d.SetCharacterIDList(); d.SetEvolutionPossibleSupporterList();
+        d.SetCharacterIDList(); GoeUserStatusManager.Instance.CreateNPCWeaponInfo(); d.SetEvolutionPossibleSupporterList();
         UserRecord u = Account(name);
         GoeUserStatusManager.Instance.LoadUserData();
         return u;

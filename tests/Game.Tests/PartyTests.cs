@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+using static GameWorld;
+using static ItemTests;
+
+// The party screens: party and deck edit (job 29), companion level-up, weapon and +1 (job 30), through the
+// screens' own code, GalreBexManager and the game server stand-in.
+public class PartyTests
+{
+    // --- job 29: party and deck edit
+
+    // An account with its equipment and the four characters, its decks on the client.
+    static UserRecord Party(int tickets = 0)
+    {
+        Setup("A");
+        UserRecord u = Player("Alice");
+        u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF"; u.ChargedTicket = tickets;
+        Give(u, 1, 1, 2, 1, 3, 1, 4, 1, 10101, 1, 970001, 1, 980001, 1);
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
+        return u;
+    }
+
+    // The party screen with the parts its code looks up, after its start.
+    static GoePartyScene PartyScreen()
+    {
+        Art(GoeSceneManager.Instance);
+        CharaIcons();
+        BattleManager();
+        Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
+        Build<GoePartySupporterListMenuPoolManger>(p => p.PartyListMenuPrefab = Prefab<GoePetMenuButton>());
+        GoePartyScene party = Build<GoePartyScene>(p =>
+        {
+            p.WindowBase = Part<BriterenWindowBase>(p);
+            p.BackButton = Part<GoeBackButton>(p);
+            p.HelpButton = Part<GoeHelpButton>(p);
+            p.DeckRange = Part<GoeRangeSpecification>(p);
+            p.NPCRange = Part<GoeRangeSpecification>(p);
+            p.PetRange = Part<GoeRangeSpecification>(p);
+            p.NPCRangeCheckController = Part<GoeObjectRangeCheckController>(p);
+            p.PetRangeCheckController = Part<GoeObjectRangeCheckController>(p);
+            p.HaveTicketNum = Part<GoeNumberAnimationGUI>(p);
+            p.CharaIcon = Enumerable.Range(0, 5).Select(i => Part<NorvaLixRouletteIcon>(p)).ToArray();
+            p.ma = Mask(p);
+            p.DeckPrefab = Prefab<GoePartyDeck>();
+            p.PetRemovePrefab = Prefab<GoePetRemoveButton>();
+        });
+        party.SceneInit();
+        EngineHost.Run(30);
+        return party;
+    }
+
+    // The player puts the characters in the deck's member slots, one by one, from the member list.
+    static void Fill(GoePartyScene party, int deck, params int[] members)
+    {
+        party.TapDeckChange(deck);
+        EngineHost.Run(30);
+        for (int i = 0; i < members.Length; i++)
+        {
+            party.TapChangeButton(new GameObject("NPCIcon" + (i + 1)));
+            EngineHost.Run(30);
+            party.TapMenu(members[i]);
+            EngineHost.Run(30);
+        }
+        party.TapBackButton();
+        Assert.True(EngineHost.RunUntil(() => !party.BackButton.Tween.enabled, 300));
+    }
+
+    [Fact]
+    public void ADeckFilledOnThePartyScreenIsSentOnLeaving()
+    {
+        UserRecord u = Party();
+        GoePartyScene party = PartyScreen();
+        Fill(party, 0, 2, 3, 4, 1);
+        Assert.Equal(new[] { 2, 3, 4, 1 }, party.DeckInfo[0].NpcIDs);
+
+        party.TapBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.Decks.Contains("\"npc_4\":1"), 600));
+        EngineHost.Run(30);
+        Assert.Contains("\"npc_1\":2", u.Decks);
+        Assert.Contains("\"weapon\":10101", u.Decks);
+        Assert.Equal(new[] { 2, 3, 4, 1 }, GoeUserStatusManager.Instance.GetDeckInfo(0).NpcIDs);
+    }
+
+    [Fact]
+    public void ADeckSlotIsOpenedForATicket()
+    {
+        UserRecord u = Party(tickets: 1);
+        GoePartyScene party = PartyScreen();
+        GoePartyDeck second = party.DeckOffset.GetComponentsInChildren<GoePartyDeck>()[1];
+        Assert.True(second.LockRoot.activeSelf);
+
+        party.TapDeckUpdateButton();
+        EngineHost.Run(20);
+        party.TapOKButton();
+        Assert.True(EngineHost.RunUntil(() => u.DeckNum == 2, 600));
+        EngineHost.Run(10);
+        Assert.Equal(0, u.ChargedTicket);
+        Assert.Equal(2, GoeDynamicStatusManager.Instance.OpenDeckNum);
+        Assert.Equal(0, GoeUserStatusManager.Instance.getTicket(true));
+        Assert.False(second.LockRoot.activeSelf);
+    }
+
+    [Fact]
+    public void ADeckNotFullCannotBeTheOneInUse()
+    {
+        Party();
+        GoePartyScene party = PartyScreen();
+        Fill(party, 1, 2, 3);
+        party.TapSelectDeck(1);
+        Assert.True(DialogUp);
+        Assert.False(party.DeckOffset.GetComponentsInChildren<GoePartyDeck>()[1].SelectMark.enabled);
+    }
+}
