@@ -44,7 +44,7 @@ public class ItemTests
     }
 
     /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list;
-    /// its tweens wait for their Play.</summary>
+    /// its tweens wait for their Play and take 0.3 s.</summary>
     internal static T Art<T>(T script) where T : Component
     {
         foreach (FieldInfo f in script.GetType().GetFields().Where(f => f.GetValue(script) == null || (f.GetValue(script) as Array)?.Length == 0))
@@ -59,8 +59,9 @@ public class ItemTests
                 var part = new GameObject(f.Name);
                 part.transform.parent = script.transform;
                 parts.SetValue(type == typeof(GameObject) ? part : type == typeof(Transform) ? part.transform : (object)part.AddComponent(type), i);
-                // A tween waits for its Play.
-                if (parts.GetValue(i) is UITweener) ((UITweener)parts.GetValue(i)).enabled = false;
+                // A tween waits for its Play, and takes the 0.3 s the screens wait for.
+                UITweener tween = parts.GetValue(i) as UITweener;
+                if (tween != null) { tween.enabled = false; tween.duration = 0.3f; }
             }
             f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
         }
