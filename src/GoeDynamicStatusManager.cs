@@ -476,11 +476,11 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Remembers when the friend list was last asked for (seconds since the game started).
+	/// Remembers when the friend list was last asked for (seconds since 1970, as the friend list reads it).
 	/// </summary>
 	public void SetLastGetFriendListTime()
 	{
-		LastGetFriendListTime = (int)Time.realtimeSinceStartup;
+		LastGetFriendListTime = (int)((System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000000L);
 	}
 
 	/// <summary>
