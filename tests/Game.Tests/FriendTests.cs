@@ -1,0 +1,306 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+using static GameWorld;
+using static ScreenParts;
+
+// The friends (jobs 31, 32 and 43, 35): the friend list and its status, message, gift and removal, the
+// search by friend code and the request, the SNS invite, and the inbox's news, gifts and friend requests.
+public class FriendTests
+{
+    static GameServer server { get { return GameWorld.Server; } }
+
+    /// <summary>Alice's account in slot 0 of this device, with the login id the slot screen gives it.</summary>
+    public static UserRecord Alice()
+    {
+        GoeUserStatusManager.Instance.setLoginID(AndroidOpenUDID.GetOpenUDID() + "-1", 0);
+        return Account("Alice");
+    }
+
+    /// <summary>Alice on this device, Bob elsewhere; friends when <paramref name="friends"/>.</summary>
+    static UserRecord Bob(bool friends, out UserRecord alice)
+    {
+        UserRecord bob = server.Users.Add("bob", "Bob");
+        alice = Alice();
+        if (friends)
+        {
+            alice.Friends.Add(bob.FriendCode);
+            bob.Friends.Add(alice.FriendCode);
+            Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetFriendList(cb)));
+        }
+        return bob;
+    }
+
+    // The friend list with its status, message and gift pages; rows come from the pool's prefab.
+    static GoeFriendList FriendList()
+    {
+        var row = Fill(Make<GoeFriendMenu>(), "Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "Hp", "AvatarParamLabel", "SupporterLabel",
+            "PrincessSkillName", "PanelContents", "ParamPanel", "Panel", "bCollider");
+        Make<GoeFriendMenuPoolManager>().FriendMenuPrefab = row.gameObject;
+
+        GoeFriendList list = Scene<GoeFriendList>("ScrollBar", "Range", "ViewCamera", "ObjectPanel", "ListPanel",
+            "DragArea", "ScrollBarController", "FriendList", "BackButtonScr", "HelpButton", "ma", "SortButtonLabel", "SortButtonImage",
+            "labelFriendCount", "MainPosition", "SortTween", "MessageTween", "DraggablePanel");
+        list.HelpButton.bCollider = Make<BoxCollider>();
+        list.FriendStatus = Screen<GoeFriendStatus>("Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "Hp", "TwitterAccount", "FacebookAccount",
+            "AvatarParamLabel", "SupporterLabel", "PrincessSkillName", "ParamPanel", "Panel", "bCollider");
+        list.PopUpSendMessage = Screen<GoePopupSendMessage>("Name", "Message", "Panel", "bCollider");
+        list.GiftSelect = GiftSelect();
+        list.PopUp = new GoeFriendListPopUpBase[] { list.FriendStatus, list.PopUpSendMessage, list.GiftSelect };
+        list.FriendStatus.FriendList = list.PopUpSendMessage.FriendList = list.GiftSelect.FriendList = list;
+        return list;
+    }
+
+    static GoeGiftSelect GiftSelect()
+    {
+        var icon = Fill(Make<GoeGiftIcon>(), "Icon", "Max", "bCollider");
+        var frame = Fill(Make<GoeGiftFrame>(), "ListBase", "Panel", "Range", "ScrollBar", "ScrollBarController");
+        frame.IconPrefab = icon.gameObject;
+        var gift = Screen<GoeGiftSelect>("Mask", "MaskCollider", "ListPanel", "H_Hit_Collider", "V_Hit_Collider", "Arrow_R", "Arrow_L",
+            "ScrollBar", "Text", "TextBase", "horizontalScrollBar", "ListBase", "Arrow_R_Image", "Arrow_L_Image", "Arrow_R_Collider",
+            "Arrow_L_Collider", "CheckText", "CheckTween", "RareTween", "ScrollbarFront", "ListTween", "Panel", "bCollider");
+        gift.GiftIcon = Fill(Make<GoeGiftIcon>(), "Icon", "Max", "bCollider");
+        gift.GiftSelectPrefab = new[] { frame.gameObject, frame.gameObject };
+        return gift;
+    }
+
+    static GoeFriendMenu Row(string name)
+    {
+        return All<GoeFriendMenu>().FirstOrDefault(r => r.FriendData != null && r.FriendData.UserName == name);
+    }
+
+    // Job 31: the list shows Bob; his row opens his status, from which a message and a gift reach his inbox and
+    // the removal ends the friendship on both sides.
+    [Fact]
+    public void TheFriendListSendsAMessageAndAGiftAndRemovesAFriend()
+    {
+        Setup("A");
+        DialogBox();
+        CharaIcons();
+        UserRecord alice, bob = Bob(true, out alice);
+        alice.Items[10101] = 3;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+
+        GoeFriendList list = FriendList();
+        list.SceneInit();
+        Assert.True(EngineHost.RunUntil(() => Row("Bob") != null, 600));
+        Assert.StartsWith("1/", list.labelFriendCount.text);
+        Row("Bob").TapBase();
+        Assert.Equal("Bob", list.FriendStatus.PlayerName.text);
+        EngineHost.Run(15);
+
+        list.FriendStatus.TapMessageButton();
+        list.PopUpSendMessage.Message.text = "Hello";
+        list.PopUpSendMessage.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => bob.News.Any(n => (string)n["news_message"] == "Hello"), 600));
+        TapOK();
+        EngineHost.Run(15);
+
+        list.FriendStatus.TapPresentButton();
+        EngineHost.Run(30);
+        GoeGiftIcon gift = All<GoeGiftIcon>().First(i => i.GiftSelect != null);
+        Assert.Equal("2", gift.Max.text);
+        gift.TapIcon();
+        list.GiftSelect.GiftOKButtonTap();
+        Assert.True(EngineHost.RunUntil(() => bob.News.Any(n => (int)n["news_item"] == 10101), 600));
+        Assert.Equal(2, alice.Items[10101]);
+        TapOK();
+        Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(10101).itemNum);
+        EngineHost.Run(15);
+
+        list.FriendStatus.TapDeletButton();
+        Press(Yes);
+        Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.GetAllFriendData().Count == 0, 600));
+        Assert.Empty(alice.Friends);
+        Assert.Empty(bob.Friends);
+        Assert.Equal(GoeFriendList.POPUPTYPE.TOP, list.PopUpType);
+        NoExceptions();
+    }
+
+    // The list is asked for again only after ten minutes; until then the list kept on the device is drawn.
+    [Fact]
+    public void TheFriendListIsFetchedAgainOnlyAfterTenMinutes()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice, bob = Bob(true, out alice);
+        FriendList().SceneInit();
+        Assert.True(EngineHost.RunUntil(() => Row("Bob") != null, 600));
+        UserRecord carol = server.Users.Add("carol", "Carol");
+        alice.Friends.Add(carol.FriendCode);
+
+        GoeFriendList list = FriendList();
+        list.SceneInit();
+        EngineHost.Run(30);
+        Assert.StartsWith("1/", list.labelFriendCount.text);
+
+        GoeDynamicStatusManager.Instance.LastGetFriendListTime -= 601;
+        list = FriendList();
+        list.SceneInit();
+        Assert.True(EngineHost.RunUntil(() => Row("Carol") != null, 600));
+        Assert.StartsWith("2/", list.labelFriendCount.text);
+        NoExceptions();
+    }
+
+    // A message counts one unit a letter and two a kana, 1 to 320 units; an empty or longer one is refused
+    // on the device, and one to a player who is no longer a friend is refused by the server.
+    [Fact]
+    public void AMessageMustHoldOneTo320UnitsAndGoToAFriend()
+    {
+        Setup("A");
+        UserRecord alice, bob = Bob(true, out alice);
+        GoePopupSendMessage send = Screen<GoePopupSendMessage>("Name", "Message");
+        send.SetSendMessage(GoeUserStatusManager.Instance.GetAllFriendData()[0] as GoeFriendStatusClass.FriendStatusStr);
+        foreach (string text in new[] { string.Empty, new string('\u3042', 161) })
+        {
+            send.Message.text = text;
+            send.TapOkButton();
+            Assert.True(DialogUp);
+            Press("OK");
+        }
+        EngineHost.Run(30);
+        Assert.Empty(bob.News);
+
+        send.Message.text = new string('\u3042', 160);
+        send.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => bob.News.Count == 1, 600));
+
+        bob.Friends.Clear();
+        alice.Friends.Clear();
+        send = Screen<GoePopupSendMessage>("Name", "Message");
+        send.SetSendMessage(GoeUserStatusManager.Instance.GetAllFriendData()[0] as GoeFriendStatusClass.FriendStatusStr);
+        send.Message.text = "Hello";
+        send.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        Assert.Single(bob.News);
+    }
+
+    // The gift page offers the spare items of the categories (all held but one); a rare one asks once more.
+    [Fact]
+    public void OnlySpareItemsCanBeGivenAndARareOneAsksTwice()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice, bob = Bob(true, out alice);
+        alice.Items[10101] = 1;
+        alice.Items[1] = 5;
+        alice.Items[980001] = 3;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        GoeGiftSelect gift = GiftSelect();
+        gift.FriendList = Make<GoeFriendList>();
+        gift.FriendList.PopUpType = GoeFriendList.POPUPTYPE.GIFT_SELECT;
+        gift.SetGiftSelect(GoeUserStatusManager.Instance.GetAllFriendData()[0] as GoeFriendStatusClass.FriendStatusStr);
+        EngineHost.Run(30);
+
+        GoeGiftIcon icon = All<GoeGiftIcon>().Single(i => i.GiftSelect != null);
+        Assert.Equal("2", icon.Max.text);
+        icon.TapIcon();
+        Assert.Equal(string.Empty, gift.GiftIcon.Max.text);
+        gift.RareOKButtonTap();
+        Assert.Equal("2", gift.GiftIcon.Max.text);
+        gift.GiftOKButtonTap();
+        Assert.True(EngineHost.RunUntil(() => bob.News.Count == 1, 600));
+        Assert.Equal(2, alice.Items[980001]);
+    }
+}
+
+// The parts of the screens that tests build: the objects a screen's code looks up, and its dialogs.
+public static class ScreenParts
+{
+    /// <summary>A screen script on an object of its own, given new objects for the named fields before it wakes:
+    /// a component on a child object for each (two for an array), or a child object.</summary>
+    public static T Screen<T>(params string[] fields) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T c = go.AddComponent<T>();
+        Fill(c, fields);
+        go.SetActive(true);
+        return c;
+    }
+
+    static int mark;
+
+    /// <summary>A screen added over the world map: its window and the scene manager's tweens that show it.</summary>
+    public static T Scene<T>(params string[] fields) where T : BriterenSceneBase
+    {
+        Fill(GoeSceneManager.Instance, "TPositon");
+        GoeSceneManager.Instance.BGMoveTween = Make<TweenPosition>();
+        mark = EngineHost.Log.Count;
+        return Screen<T>(fields.Concat(new[] { "WindowBase" }).ToArray());
+    }
+
+    /// <summary>Nothing the screen's code ran since the screen was made threw.</summary>
+    public static void NoExceptions()
+    {
+        Assert.DoesNotContain(EngineHost.Log.Skip(mark), l => l.StartsWith("Exception"));
+    }
+
+    public static T Fill<T>(T c, params string[] fields) where T : Component
+    {
+        // "A.b": field b of the object made for field A.
+        foreach (string name in fields)
+        {
+            string[] path = name.Split('.');
+            FieldInfo f = c.GetType().GetField(path[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (path.Length > 1) Fill((Component)f.GetValue(c), path[1]);
+            else f.SetValue(c, New(f.FieldType, c.transform, name));
+        }
+        return c;
+    }
+
+    static object New(Type t, Transform parent, string name)
+    {
+        if (t.IsArray)
+        {
+            Array a = Array.CreateInstance(t.GetElementType(), 2);
+            for (int i = 0; i < 2; i++) a.SetValue(New(t.GetElementType(), parent, name + i), i);
+            return a;
+        }
+        var go = new GameObject(name);
+        go.transform.parent = parent;
+        if (t == typeof(GameObject)) return go;
+        if (t == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();
+        return go.AddComponent(t);
+    }
+
+    /// <summary>The resident character icon list, with blank placeholders for the princess and question icons.</summary>
+    public static void CharaIcons()
+    {
+        var icons = Make<GoeCharaIconList>();
+        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
+            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
+    }
+
+    /// <summary>The dialog box of the C_OK dialogs (the YES_NO and OK ones are the device's own).</summary>
+    public static void DialogBox()
+    {
+        var ok = new GameObject("OK");
+        var box = ok.AddComponent<BriterenDialogOK>();
+        box.Text = ok.AddComponent<UILabel>();
+        box.Title = ok.AddComponent<UILabel>();
+        GoePopUpManager.Instance.DialogManager.OK = ok;
+    }
+
+    /// <summary>Taps OK on the newest dialog box.</summary>
+    public static void TapOK()
+    {
+        EngineHost.Run(2);
+        All<BriterenDialogOK>().Last(d => d.name.EndsWith("(Clone)")).TapOK();
+    }
+
+    // The device's answer to the native dialog on show.
+    public static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
+    public static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
+
+    /// <summary>The live objects holding T.</summary>
+    public static T[] All<T>() where T : Component
+    {
+        return UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+    }
+}
