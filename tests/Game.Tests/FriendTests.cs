@@ -207,6 +207,89 @@ public class FriendTests
         Assert.True(EngineHost.RunUntil(() => bob.News.Count == 1, 600));
         Assert.Equal(2, alice.Items[980001]);
     }
+    // A row of a friend's status as the popups show it.
+    static GoeFriendMenu Card()
+    {
+        return Fill(Make<GoeFriendMenu>(), "Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "Hp", "AvatarParamLabel",
+            "SupporterLabel", "PrincessSkillName", "ParamPanel");
+    }
+
+    // The add-friend screen on its ID search page.
+    static BriterenAddFriend AddFriendScreen()
+    {
+        BriterenAddFriend scene = Scene<BriterenAddFriend>("ma", "BackButton", "IDSearchPanel", "InvitePanel", "InviteListPanel",
+            "ListTween", "IDResultTween");
+        scene.IDSearch = Screen<GoeIDSearch>("YourID", "SearchID", "DrawLabel", "bCollider");
+        scene.PopupAddFriend = Screen<GoePopupAddFriend>("TitleLabel");
+        scene.PopupAddFriend.FrienMenu = Card();
+        scene.IDSearch.AddFriend = scene.PopupAddFriend.AddFriend = scene;
+        scene.SceneInit();
+        scene.TapIDButton();
+        return scene;
+    }
+
+    static string Shown(UserRecord u) { return GoeGenericFunction.Instance.ShuffleFriendCode(u.FriendCode.ToString()); }
+
+    // Job 32: the code Bob's profile shows finds him, and the request reaches his inbox; job 43: the friend
+    // request offered after a battle for its helper goes the same way.
+    [Fact]
+    public void TheIDSearchFindsAPlayerAndSendsAFriendRequest()
+    {
+        Setup("A");
+        DialogBox();
+        CharaIcons();
+        UserRecord alice, bob = Bob(false, out alice);
+        BriterenAddFriend scene = AddFriendScreen();
+        Assert.Equal(string.Format("{0:#,0}", int.Parse(Shown(alice))), scene.IDSearch.YourID.text);
+
+        scene.IDSearch.SearchID.text = Shown(bob);
+        scene.IDSearch.TapSearchButton();
+        Assert.True(EngineHost.RunUntil(() => scene.PopupAddFriend.FrienMenu.PlayerName.text.Contains("Bob"), 600));
+        scene.PopupAddFriend.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => bob.News.Count == 1, 600));
+        Assert.Equal(0, (int)bob.News[0]["news_type"]);
+        Assert.Equal("Alice", (string)bob.News[0]["news_name"]);
+        TapOK();
+        EngineHost.Run(30);
+
+        UserRecord carol = server.Users.Add("carol", "Carol");
+        GoeDynamicStatusManager.Instance.SelectFriendCode = carol.FriendCode;
+        Screen<GoeStageSelectAddFriend>("Panel", "bCollider", "CharaIcon").TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => carol.News.Count == 1, 600));
+        NoExceptions();
+    }
+
+    // A code of another length or the player's own is refused on the device; an unknown code finds no one;
+    // a player who removed Alice takes no request from her.
+    [Fact]
+    public void ASearchNeedsAnotherPlayersNineDigitCode()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice, bob = Bob(false, out alice);
+        BriterenAddFriend scene = AddFriendScreen();
+        foreach (string code in new[] { "12345678", Shown(alice) })
+        {
+            scene.IDSearch.SearchID.text = code;
+            scene.IDSearch.TapSearchButton();
+            Assert.True(DialogUp);
+            Press("OK");
+        }
+        scene.IDSearch.SearchID.text = "999999999";
+        scene.IDSearch.TapSearchButton();
+        EngineHost.Run(60);
+        Assert.Equal(string.Empty, scene.PopupAddFriend.FrienMenu.PlayerName.text);
+
+        bob.Banned.Add(alice.FriendCode);
+        scene.IDSearch.SearchID.text = Shown(bob);
+        scene.IDSearch.TapSearchButton();
+        Assert.True(EngineHost.RunUntil(() => scene.PopupAddFriend.FrienMenu.PlayerName.text.Contains("Bob"), 600));
+        scene.PopupAddFriend.TapOkButton();
+        EngineHost.Run(60);
+        Assert.False(DialogUp);
+        Assert.Empty(bob.News);
+        NoExceptions();
+    }
 }
 
 // The parts of the screens that tests build: the objects a screen's code looks up, and its dialogs.
