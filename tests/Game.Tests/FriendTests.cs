@@ -15,11 +15,14 @@ public class FriendTests
 {
     static GameServer server { get { return GameWorld.Server; } }
 
-    /// <summary>Alice's account in slot 0 of this device, with the login id the slot screen gives it.</summary>
+    /// <summary>Alice's account in slot 0 of this device, with the login id the slot screen gives it and the name
+    /// its slot check shows.</summary>
     public static UserRecord Alice()
     {
         GoeUserStatusManager.Instance.setLoginID(AndroidOpenUDID.GetOpenUDID() + "-1", 0);
-        return Account("Alice");
+        UserRecord alice = Account("Alice");
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
+        return alice;
     }
 
     /// <summary>Alice on this device, Bob elsewhere; friends when <paramref name="friends"/>.</summary>
@@ -41,7 +44,7 @@ public class FriendTests
     {
         var row = Fill(Make<GoeFriendMenu>(), "Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "Hp", "AvatarParamLabel", "SupporterLabel",
             "PrincessSkillName", "PanelContents", "ParamPanel", "Panel", "bCollider");
-        Make<GoeFriendMenuPoolManager>().FriendMenuPrefab = row.gameObject;
+        Make<GoeFriendMenuPoolManager>().FriendMenuPrefab = Prefab(row);
 
         GoeFriendList list = Scene<GoeFriendList>("ScrollBar", "Range", "ViewCamera", "ObjectPanel", "ListPanel",
             "DragArea", "ScrollBarController", "FriendList", "BackButtonScr", "HelpButton", "ma", "SortButtonLabel", "SortButtonImage",
@@ -60,12 +63,12 @@ public class FriendTests
     {
         var icon = Fill(Make<GoeGiftIcon>(), "Icon", "Max", "bCollider");
         var frame = Fill(Make<GoeGiftFrame>(), "ListBase", "Panel", "Range", "ScrollBar", "ScrollBarController");
-        frame.IconPrefab = icon.gameObject;
+        frame.IconPrefab = Prefab(icon);
         var gift = Screen<GoeGiftSelect>("Mask", "MaskCollider", "ListPanel", "H_Hit_Collider", "V_Hit_Collider", "Arrow_R", "Arrow_L",
             "ScrollBar", "Text", "TextBase", "horizontalScrollBar", "ListBase", "Arrow_R_Image", "Arrow_L_Image", "Arrow_R_Collider",
             "Arrow_L_Collider", "CheckText", "CheckTween", "RareTween", "ScrollbarFront", "ListTween", "Panel", "bCollider");
         gift.GiftIcon = Fill(Make<GoeGiftIcon>(), "Icon", "Max", "bCollider");
-        gift.GiftSelectPrefab = new[] { frame.gameObject, frame.gameObject };
+        gift.GiftSelectPrefab = new[] { Prefab(frame), frame.gameObject };
         return gift;
     }
 
@@ -312,8 +315,7 @@ public static class ScreenParts
     /// <summary>A screen added over the world map: its window and the scene manager's tweens that show it.</summary>
     public static T Scene<T>(params string[] fields) where T : BriterenSceneBase
     {
-        Fill(GoeSceneManager.Instance, "TPositon");
-        GoeSceneManager.Instance.BGMoveTween = Make<TweenPosition>();
+        Fill(GoeSceneManager.Instance, "TPositon", "BGMoveTween");
         mark = EngineHost.Log.Count;
         return Screen<T>(fields.Concat(new[] { "WindowBase" }).ToArray());
     }
@@ -348,8 +350,19 @@ public static class ScreenParts
         var go = new GameObject(name);
         go.transform.parent = parent;
         if (t == typeof(GameObject)) return go;
+        if (t == typeof(Transform)) return go.transform;
         if (t == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();
+        if (t == typeof(UITweener)) t = typeof(TweenPosition);
         return go.AddComponent(t);
+    }
+
+    /// <summary>A prefab of the object holding c: kept under an inactive root, so it doesn't play itself.</summary>
+    public static GameObject Prefab(Component c)
+    {
+        var root = new GameObject("prefabs");
+        root.SetActive(false);
+        c.transform.parent = root.transform;
+        return c.gameObject;
     }
 
     /// <summary>The resident character icon list, with blank placeholders for the princess and question icons.</summary>
@@ -363,11 +376,10 @@ public static class ScreenParts
     /// <summary>The dialog box of the C_OK dialogs (the YES_NO and OK ones are the device's own).</summary>
     public static void DialogBox()
     {
-        var ok = new GameObject("OK");
-        var box = ok.AddComponent<BriterenDialogOK>();
-        box.Text = ok.AddComponent<UILabel>();
-        box.Title = ok.AddComponent<UILabel>();
-        GoePopUpManager.Instance.DialogManager.OK = ok;
+        var box = Make<BriterenDialogOK>(typeof(UILabel));
+        box.Text = box.GetComponent<UILabel>();
+        box.Title = box.gameObject.AddComponent<UILabel>();
+        GoePopUpManager.Instance.DialogManager.OK = Prefab(box);
     }
 
     /// <summary>Taps OK on the newest dialog box.</summary>

@@ -1,0 +1,142 @@
+using System;
+using System.Collections;
+using System.Linq;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+using static GameWorld;
+using static ScreenParts;
+
+// The profile (job 33: status, name, title; the SNS link and invite list of job 32) and the rankings (job 34).
+public class ProfileRankingTests
+{
+    static GameServer server { get { return GameWorld.Server; } }
+
+    // The profile screen, laid out across; its name and title windows come from prefabs.
+    static BriterenProfileScene Profile()
+    {
+        // The world map under it, whose lobby avatar a new name updates.
+        NorvaLixManager.Instance.bchara = Make<NorvaLixCharacter>();
+        Make<GoeAvatarManager>();
+        BriterenProfileScene scene = Scene<BriterenProfileScene>("SNSTween", "InviteTween", "SNSPanel", "InvitePanel", "ResultFriendTween", "ResultFriendLabel", "ResultTitleLabel", "ResultLabel", "ListTransform", "ListPanel",
+            "maskBoxCollider", "maskSlicedSprits");
+        GoeProfileMyStatus status = Screen<GoeProfileMyStatus>("Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "HP",
+            "AvatarParamLabel", "PlayerSubBonus", "PrincessAccseParamLabel1", "PrincessSkillName", "ParamPanel", "labelFriendCode",
+            "labelFriendPassCode", "textFriendPassCode", "buttonFriendPassCode", "gameObjectTop");
+        status.Profile = scene;
+        status.gameObjectCallNameChange = scene.gameObject;
+        status.prefabNameChange = Prefab(Fill(Make<GoeProfileNameChange>(), "labelName", "ma", "tweenPosition"));
+        var row = Fill(Make<GoeProfileHornorListObject>(), "checkBox", "textNameLabel",
+            "checkBox.gameObjectON", "checkBox.gameObjectOFF", "checkBox.boxObjectON", "checkBox.boxObjectOFF");
+        var titles = Fill(Make<GoeProfileHornor>(), "listRootObject", "Range", "scrollBarController", "scrollBar", "anchorBackButton",
+            "backButton", "tweenBackButton", "BackButton", "MaskObject", "ma", "moveObject", "tweenPosition");
+        titles.hornorListObjectPrefab = Prefab(row);
+        titles.tapApprovalTime = 1f;
+        titles.tapApprovalDistance = 10f;
+        status.prefabHornor = Prefab(titles);
+        scene.MyStatus_H = status;
+        scene.MyStatus_V = Make<GoeProfileMyStatus>();
+        scene.MyGameObject_H = status.gameObject;
+        scene.MyGameObject_V = scene.MyStatus_V.gameObject;
+        scene.SNS = Screen<GoeProfilePopUpSNS>("TitleLabel", "MatterLabel", "OKButton", "ChancelButton");
+        scene.SNS.Profile = scene;
+        scene.Invite = Screen<GoeProfileInviteList>("InviteList", "backButton", "backButtonTween", "ScrollBar", "Table", "ListPanel");
+        scene.Invite.Profile = scene;
+        scene.SceneInit();
+        return scene;
+    }
+
+    // The title list opened from the profile, once it has slid in: its rows from the top.
+    static GoeProfileHornorListObject[] TitleList(GoeProfileMyStatus status)
+    {
+        status.TapHornorButton();
+        GoeProfileHornor list = All<GoeProfileHornor>().Last();
+        Assert.True(EngineHost.RunUntil(() => !list.tweenPosition.enabled, 300));
+        return All<GoeProfileHornorListObject>().Where(r => r.profileHornor == list).OrderByDescending(r => r.transform.localPosition.y).ToArray();
+    }
+
+    // Job 33: the profile shows the player; a new name and a title of a cleared achievement reach the server and
+    // the profile shows them.
+    [Fact]
+    public void TheProfileChangesTheNameAndTheTitle()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice = FriendTests.Alice();
+        alice.ClearedAchievements.Add(1);
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
+        BriterenProfileScene profile = Profile();
+        GoeProfileMyStatus status = profile.MyStatus_H;
+        Assert.Equal("Alice", status.PlayerName.text);
+        Assert.Equal(string.Format("{0:#,0}", int.Parse(GoeGenericFunction.Instance.ShuffleFriendCode(alice.FriendCode.ToString()))),
+            status.labelFriendCode.text);
+
+        status.TapNameChangeButton();
+        GoeProfileNameChange window = All<GoeProfileNameChange>().Last();
+        EngineHost.Run(2);
+        window.labelName.text = "Alicia";
+        window.SendMessage("TapNameChangeOK");
+        Assert.True(EngineHost.RunUntil(() => status.PlayerName.text == "Alicia", 600));
+        Assert.Equal("Alicia", alice.Name);
+        Assert.Equal((int)BriterenProfileScene.POPUPTYPE.MY_STATUS, profile.oldType);
+
+        GoeProfileHornorListObject title = TitleList(status).Single();
+        title.checkBox.SceneTap();
+        title.checkBox.SendMessage("tapOn");
+        title.profileHornor.TapBackButton();
+        Assert.True(EngineHost.RunUntil(() => alice.TitleNameId == 1, 600));
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetTitleNameID());
+        Assert.Equal(GoeGenericFunction.Instance.GetTitleName(1), status.Honor.text);
+        NoExceptions();
+    }
+
+    // A name counts one unit a letter and two a kana: 1 to 12 units, holding no reserved word.
+    [Fact]
+    public void ANameMustHoldOneTo12UnitsAndNoReservedWord()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice = FriendTests.Alice();
+        GoeProfileMyStatus status = Profile().MyStatus_H;
+        status.TapNameChangeButton();
+        GoeProfileNameChange window = All<GoeProfileNameChange>().Last();
+        EngineHost.Run(2);
+        foreach (string name in new[] { string.Empty, new string('\u3042', 7), "SystemKid" })
+        {
+            window.labelName.text = name;
+            window.SendMessage("TapNameChangeOK");
+            Assert.True(DialogUp);
+            Press("OK");
+        }
+        EngineHost.Run(30);
+        Assert.Equal("Alice", alice.Name);
+
+        window.labelName.text = new string('\u3042', 6);
+        window.SendMessage("TapNameChangeOK");
+        Assert.True(EngineHost.RunUntil(() => alice.Name == window.labelName.text, 600));
+    }
+
+    // The title list holds the cleared achievements that name a title, in their sort order, the player's own
+    // ticked; closing it with the same title sends nothing.
+    [Fact]
+    public void TheTitleListHoldsTheNamedClearedAchievementsInSortOrder()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice = FriendTests.Alice();
+        alice.ClearedAchievements.AddRange(new[] { 1, 2, 3 });
+        alice.TitleNameId = 1;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        BriterenProfileScene profile = Profile();
+        GoeProfileHornorListObject[] rows = TitleList(profile.MyStatus_H);
+        Assert.Equal(new[] { GoeGenericFunction.Instance.GetTitleName(3), GoeGenericFunction.Instance.GetTitleName(1) },
+            rows.Select(r => r.textNameLabel.text));
+        Assert.Equal(new[] { false, true }, rows.Select(r => r.checkBox.gameObjectON.activeSelf));
+        rows[0].profileHornor.TapBackButton();
+        Assert.Equal((int)BriterenProfileScene.POPUPTYPE.MY_STATUS, profile.oldType);
+        Assert.Equal(1, alice.TitleNameId);
+        NoExceptions();
+    }
+}
