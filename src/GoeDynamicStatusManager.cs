@@ -342,8 +342,9 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int TotalFriendRequstCount;
 	public List<int> FriendCodeList = new List<int>();
 	public ArrayList FriendResultList = new ArrayList();
-	public ArrayList MutualFollowerID = new ArrayList();
-	public ArrayList FaceBookFriendID = new ArrayList();
+	// The SNS friends who don't play, by id; null until the invite lists have asked for them.
+	public ArrayList MutualFollowerID;
+	public ArrayList FaceBookFriendID;
 	public int SearchFriendCode;
 	public int SearchResult;
 	public int RequestResult;
