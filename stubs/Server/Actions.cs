@@ -240,10 +240,11 @@ namespace GameServerStandIn
                     "ml", u.Medal));
             };
             t["getHelperList"] = q => R("helperlist", Helpers(q));
-            t["postmutualfollower"] = q => { q.User.TwitterName = q.S("twitter_screen_name"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
-            t["postfacebookfriend"] = q => { q.User.FacebookName = q.S("facebook_name"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
-            t["getmutualfollower"] = q => R("keri2notuser_lists", Split(q.S("friend_mutualfollower_ids")));
-            t["getfacebookfriend"] = q => R("keri2notuser_lists", Split(q.S("friend_facebook_ids")));
+            t["postmutualfollower"] = q => { q.User.TwitterName = q.S("twitter_screen_name"); q.User.TwitterId = q.S("twitter_id"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
+            t["postfacebookfriend"] = q => { q.User.FacebookName = q.S("facebook_name"); q.User.FacebookId = q.S("facebook_id"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
+            // The ids of the given SNS friends who don't play.
+            t["getmutualfollower"] = q => R("keri2notuser_lists", Split(q.S("friend_mutualfollower_ids")).Where(id => !Users.All.Any(u => u.TwitterId == id)).ToList());
+            t["getfacebookfriend"] = q => R("keri2notuser_lists", Split(q.S("friend_facebook_ids")).Where(id => !Users.All.Any(u => u.FacebookId == id)).ToList());
             t["getuserstatus"] = q =>
             {
                 UserRecord f = Users.ByFriendCode(q.I("friend_cd"));

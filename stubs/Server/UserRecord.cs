@@ -32,7 +32,7 @@ namespace GameServerStandIn
         public List<int> Titles = new List<int>(), Friends = new List<int>(), Banned = new List<int>();
         public List<int> ClearedAchievements = new List<int>(), ClearedQuests = new List<int>();
         public List<Dictionary<string, object>> News = new List<Dictionary<string, object>>();
-        public string TwitterName = string.Empty, FacebookName = string.Empty;
+        public string TwitterName = string.Empty, FacebookName = string.Empty, TwitterId = string.Empty, FacebookId = string.Empty;
         public int BattleToken, BattleStage, BattleRank;
         public int SearchToken = -1, SearchSupporter, SearchPlace, SearchItem = -1, SearchTime;
         public DateTime SearchEnd;

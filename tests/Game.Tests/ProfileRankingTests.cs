@@ -43,6 +43,8 @@ public class ProfileRankingTests
         scene.SNS.Profile = scene;
         scene.Invite = Screen<GoeProfileInviteList>("InviteList", "backButton", "backButtonTween", "ScrollBar", "Table", "ListPanel");
         scene.Invite.Profile = scene;
+        scene.Invite.InviteMenuPrefab = Prefab(Fill(Make<GoeProfileInviteMenu>(), "AccountName", "InviteButtonLabel", "InviteButtonBG",
+            "DragContents", "DragContents2", "bCollider"));
         scene.SceneInit();
         return scene;
     }
@@ -137,6 +139,39 @@ public class ProfileRankingTests
         rows[0].profileHornor.TapBackButton();
         Assert.Equal((int)BriterenProfileScene.POPUPTYPE.MY_STATUS, profile.oldType);
         Assert.Equal(1, alice.TitleNameId);
+        NoExceptions();
+    }
+
+    // Job 32, SNS: linking Twitter on the profile tells the server the account; the invite list then shows the
+    // mutual followers who don't play, one already invited without its button.
+    [Fact]
+    public void LinkingTwitterListsTheFollowersWhoDontPlay()
+    {
+        Setup("A");
+        DialogBox();
+        CharaIcons();
+        server.Users.Add("bob", "Bob").TwitterId = "21";
+        UserRecord alice = FriendTests.Alice();
+        BriterenProfileScene profile = Profile();
+        profile.MyStatus_H.TapTwitterButton();
+        Assert.Equal((int)BriterenProfileScene.POPUPTYPE.SNS_CONNECT, profile.oldType);
+
+        // The Twitter sign-in gives the device the account and its mutual followers.
+        GoeUserStatusManager.Instance.SetMyTwitterData("11", "Alice", "alice_tw");
+        GoeUserStatusManager.Instance.SetOtherTwitterData(new ArrayList { "21", "22", "23" }, new ArrayList { "Bob", "Dan", "Eve" },
+            new ArrayList { "bob_tw", "dan_tw", "eve_tw" });
+        GoeUserStatusManager.Instance.SetInviteTwitterID("23");
+        profile.SNS.TapOkButton();
+        Press("OK");
+        Assert.True(EngineHost.RunUntil(() => alice.TwitterName == "alice_tw", 600));
+        TapOK();
+        Assert.Equal((int)BriterenProfileScene.POPUPTYPE.MY_STATUS, profile.oldType);
+
+        profile.MyStatus_H.TapTwitterButton();
+        Assert.True(EngineHost.RunUntil(() => All<GoeProfileInviteMenu>().Count(m => m.InviteList != null) == 2, 600));
+        GoeProfileInviteMenu[] rows = All<GoeProfileInviteMenu>().Where(m => m.InviteList != null).OrderBy(m => m.Name).ToArray();
+        Assert.Equal(new[] { "dan_tw", "eve_tw" }, rows.Select(m => m.AccountName.text));
+        Assert.Equal(new[] { true, false }, rows.Select(m => m.bCollider.enabled));
         NoExceptions();
     }
 }
