@@ -381,8 +381,8 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int InSessionLimitRankingID;
 	/// <summary>Rankings in session: index to ranking id.</summary>
 	public Dictionary<int, int> InSessionLimitRankingIDList = new Dictionary<int, int>();
-	/// <summary>Time.time of the last request of each ranking.</summary>
-	public float requestRankingOverAllTime = -1000f;
+	/// <summary>Time.time of the last request of each ranking; at the start, one interval or more ago.</summary>
+	public float requestRankingOverAllTime = -GoeRankingListScene.RequestRankingOverInterval;
 	public float requestRankingFriendTime = -1000f;
 	public float requestLimitRankingOverAllTime = -1000f;
 	public float requestLimitRankingFriendTime = -1000f;
