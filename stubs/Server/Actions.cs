@@ -259,7 +259,7 @@ namespace GameServerStandIn
                 var list = Rank(q, q.I("rt") == 2);
                 int mine = list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode);
                 return R("mr", mine + 1, "mc", (int)q.User.Gold, "mp", list.Count == 0 ? 0 : 100 * (mine + 1) / list.Count,
-                    "rd", list.Select(e => { e["value"] = e["coin"]; e["per"] = 0; return (object)e; }).ToList());
+                    "rd", list.Select(e => { e["per"] = 0; return (object)e; }).ToList());
             };
             // --- equipment, party, growth
             t["changeuserequip"] = q =>
@@ -523,15 +523,27 @@ namespace GameServerStandIn
         List<Dictionary<string, object>> Rank(Request q, bool friendsOnly)
         {
             return Users.All.Where(u => !friendsOnly || u == q.User || q.User.Friends.Contains(u.FriendCode)).OrderByDescending(u => u.Gold)
-                .Select((u, i) => { var e = FriendEntry(u); e["rank"] = i + 1; e["coin"] = u.Gold; return e; }).ToList();
+                .Select((u, i) => { var e = FriendEntry(u); e["rank"] = i + 1; e["coin"] = e["value"] = u.Gold; Party(u, (Dictionary<string, object>)e["chara_data"]); return e; }).ToList();
         }
+
+        /// <summary>The job and the party of the selected deck, as a ranking's entry shows them.</summary>
+        static void Party(UserRecord u, Dictionary<string, object> chara)
+        {
+            JsonElement decks = Formations(u), npc;
+            chara["chara_job"] = 0;
+            for (int n = 1; n <= 4; n++)
+                chara["chara_party_" + n] = decks.ValueKind == JsonValueKind.Array && decks.GetArrayLength() > u.SelectDeck
+                    && decks[u.SelectDeck].TryGetProperty("npc_" + n, out npc) && npc.ValueKind == JsonValueKind.Number ? npc.GetInt32() : 0;
+        }
+
+        static int Unix(DateTime t) { return (int)new DateTimeOffset(t).ToUnixTimeSeconds(); }
 
         Dictionary<string, object> Ranking(Request q, bool friendsOnly)
         {
             var list = Rank(q, friendsOnly);
             return R("myrank", list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode) + 1, "mycoin", q.User.Gold,
-                "update_period", q.I("update_period"), "start_period", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"),
-                "end_period", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), "ranking_data", list.Cast<object>().ToList());
+                "update_period", q.I("update_period"), "start_period", Unix(DateTime.Today),
+                "end_period", Unix(DateTime.Today.AddDays(7)), "ranking_data", list.Cast<object>().ToList());
         }
 
         static Dictionary<string, object> Casino(UserRecord u, Dictionary<string, object> reply)

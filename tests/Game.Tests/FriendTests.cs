@@ -328,23 +328,24 @@ public static class ScreenParts
 
     public static T Fill<T>(T c, params string[] fields) where T : Component
     {
-        // "A.b": field b of the object made for field A.
+        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4.
         foreach (string name in fields)
         {
-            string[] path = name.Split('.');
-            FieldInfo f = c.GetType().GetField(path[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-            if (path.Length > 1) Fill((Component)f.GetValue(c), path[1]);
-            else f.SetValue(c, New(f.FieldType, c.transform, name));
+            string[] path = name.Split('.'), count = path[0].Split(':');
+            FieldInfo f = c.GetType().GetField(count[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            if (path.Length > 1)
+                foreach (object o in f.GetValue(c) as Array ?? new[] { f.GetValue(c) }) Fill((Component)o, name.Substring(name.IndexOf('.') + 1));
+            else f.SetValue(c, New(f.FieldType, c.transform, count[0], count.Length > 1 ? int.Parse(count[1]) : 2));
         }
         return c;
     }
 
-    static object New(Type t, Transform parent, string name)
+    static object New(Type t, Transform parent, string name, int count)
     {
         if (t.IsArray)
         {
-            Array a = Array.CreateInstance(t.GetElementType(), 2);
-            for (int i = 0; i < 2; i++) a.SetValue(New(t.GetElementType(), parent, name + i), i);
+            Array a = Array.CreateInstance(t.GetElementType(), count);
+            for (int i = 0; i < count; i++) a.SetValue(New(t.GetElementType(), parent, name + i, 0), i);
             return a;
         }
         var go = new GameObject(name);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -172,6 +173,136 @@ public class ProfileRankingTests
         GoeProfileInviteMenu[] rows = All<GoeProfileInviteMenu>().Where(m => m.InviteList != null).OrderBy(m => m.Name).ToArray();
         Assert.Equal(new[] { "dan_tw", "eve_tw" }, rows.Select(m => m.AccountName.text));
         Assert.Equal(new[] { true, false }, rows.Select(m => m.bCollider.enabled));
+        NoExceptions();
+    }
+
+    // An avatar preset of the scene, set up as the editor sets up a preset avatar.
+    static GameObject Preset(string name)
+    {
+        var go = new GameObject(name);
+        go.SetActive(false);
+        go.AddComponent<BriterenSkillManager2>();
+        var avatar = go.AddComponent<BriterenAvatar>();
+        typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
+        Prefab(avatar);
+        go.SetActive(true);
+        return go;
+    }
+
+    static readonly string[] RankItem = { "rankingUserName", "rankingUserScore", "rankingRank", "RankNumberIcon", "characterIcon",
+        "characterIcon.iconRenderer", "ic_LimitrankingRank", "fr_LimitrankingRank", "ic_LimitrankingRankPm" };
+
+    // The ranking screen: its top menu, the list page with two top places and a pool of rows for the rest.
+    static GoeRankingScene2 Ranking()
+    {
+        Make<GoeAvatarManager>().presetAvatars = new[] { Preset("PresetPlayerEmpty"), Preset("PresetPrincessEmpty") };
+        var item = Fill(Make<GoeRankingSubViewChildListItem>(), RankItem.Concat(new[] { "GoToStatusUIButtonMessage", "DragPanelContents" }).ToArray());
+        Make<BriterenRankingListItemPoolManager>().RankingListItemPrefab = Prefab(item);
+        GoeRankingScene2 scene = Scene<GoeRankingScene2>("BackButton", "ObjectRoot", "ListButtons:4");
+        scene.RankingListScene = Screen<GoeRankingListScene>("backBtnLimitLabel", "TabButton", "TabButton.target", "TabTween", "ObjectRoot",
+            "TabButtonRoot", "TabButtonCollider");
+        scene.RankingListController = Screen<GoeRankingListController>(new[] { "ScrollBar", "DraggablePanel", "Range", "ScrollBarController",
+            "ListRoot", "ViewCamera", "DragArea", "TopRankingItemScript" }.Concat(RankItem.Select(f => "TopRankingItemScript." + f)).ToArray());
+        scene.RankingListController.TopRankingItemObject = scene.RankingListController.TopRankingItemScript.Select(t => t.gameObject).ToArray();
+        scene.RankingHistoryList = Screen<GoeRankingHistoryList>("ObjectRoot");
+        scene.RankingListScene.RankingScene2 = scene.RankingListController.RankingScene2 = scene;
+        scene.SceneInit();
+        Assert.True(EngineHost.RunUntil(() => scene.FinInit, 300));
+        return scene;
+    }
+
+    // The names on the list page, from the top: the two top places, then the rows.
+    static string[] Names(GoeRankingScene2 scene)
+    {
+        Assert.True(EngineHost.RunUntil(() => !scene.WaitAllTap, 600));
+        EngineHost.Run(2);
+        return scene.RankingListController.TopRankingItemScript.Where(t => t.gameObject.activeSelf).Select(t => t.rankingUserName.text)
+            .Concat(All<GoeRankingSubViewChildListItem>().Where(r => r.transform.parent == scene.RankingListController.ListRoot.transform)
+                .OrderByDescending(r => r.transform.localPosition.y).Select(r => r.rankingUserName.text)).ToArray();
+    }
+
+    // Job 34: the score ranking ranks every player by coins; its friends tab only Alice and her friends.
+    [Fact]
+    public void TheRankingShowsAllPlayersAndTheFriendsTab()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
+        bob.Gold = 5000;
+        carol.Gold = 4000;
+        UserRecord alice = FriendTests.Alice();
+        alice.Friends.Add(bob.FriendCode);
+        GoeRankingScene2 scene = Ranking();
+
+        scene.SendMessage("TapScoreRankingButton");
+        Assert.Equal(new[] { "Bob", "Carol", "Alice" }, Names(scene));
+        Assert.Equal("5000", scene.RankingListController.TopRankingItemScript[0].rankingUserScore.text);
+
+        scene.SendMessage("TapSubViewOverAllFriend");
+        Assert.Equal(new[] { "Bob", "Alice" }, Names(scene));
+        NoExceptions();
+    }
+
+    // Players with the same coins share a place and the next place skips: 1, 2, 2, 4.
+    [Fact]
+    public void TiedPlayersShareAPlaceAndTheNextSkips()
+    {
+        Setup("A");
+        CharaIcons();
+        server.Users.Add("bob", "Bob").Gold = 5000;
+        server.Users.Add("carol", "Carol").Gold = 3000;
+        server.Users.Add("dan", "Dan").Gold = 1000;
+        FriendTests.Alice();
+        GoeRankingScene2 scene = Ranking();
+        scene.SendMessage("TapScoreRankingButton");
+        Assert.Equal(4, Names(scene).Length);
+        Assert.Equal(new[] { 1, 2, 2, 4 }, GoeDynamicStatusManager.Instance.rankingOverAllData.ranking_data.Cast<Hashtable>().Select(e => (int)e["rank"]));
+    }
+
+    // The ranking of all players is asked for at most every 20 minutes, the friends' tab every 10 seconds;
+    // in between the kept list is shown.
+    [Fact]
+    public void TheRankingOfAllIsKeptFor20Minutes()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
+        bob.Gold = 5000;
+        carol.Gold = 4000;
+        UserRecord alice = FriendTests.Alice();
+        alice.Friends.Add(carol.FriendCode);
+        GoeRankingScene2 scene = Ranking();
+        scene.SendMessage("TapScoreRankingButton");
+        Assert.Equal(new[] { "Bob", "Carol", "Alice" }, Names(scene));
+
+        carol.Gold = 9000;
+        scene.SendMessage("TapSubViewOverAllFriend");
+        Assert.Equal(new[] { "Carol", "Alice" }, Names(scene));
+        scene.SendMessage("TapSubViewOverAllOverAll");
+        Assert.Equal(new[] { "Bob", "Carol", "Alice" }, Names(scene));
+
+        GoeDynamicStatusManager.Instance.requestRankingOverAllTime -= GoeRankingListScene.RequestRankingOverInterval;
+        scene.SendMessage("TapSubViewOverAllFriend");
+        Names(scene);
+        scene.SendMessage("TapSubViewOverAllOverAll");
+        Assert.Equal(new[] { "Carol", "Bob", "Alice" }, Names(scene));
+        NoExceptions();
+    }
+
+    // A ranking reply that fails its check is dropped: the page opens empty, with a dialog, and takes taps.
+    [Fact]
+    public void AFailedRankingReplyLeavesThePageEmptyButUsable()
+    {
+        Setup("A");
+        CharaIcons();
+        server.Users.Add("bob", "Bob");
+        FriendTests.Alice();
+        GoeRankingScene2 scene = Ranking();
+        server.AlterReply = text => text.Replace("Bob", "Mallory");
+        scene.SendMessage("TapScoreRankingButton");
+        Assert.Empty(Names(scene));
+        Assert.True(DialogUp);
+        Assert.True(scene.FinInit);
         NoExceptions();
     }
 }
