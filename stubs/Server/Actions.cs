@@ -230,12 +230,15 @@ namespace GameServerStandIn
             {
                 UseItem(q.User, q.I("item_id"), 1);
                 Send(q, 1, string.Empty, q.I("item_id"));
+                AddItem(Users.ByFriendCode(q.I("friend_cd")), q.I("item_id"), 1);
                 return R("item_data", ItemData(q.User, new[] { q.I("item_id") })[0]);
             };
             t["getnewslist"] = q =>
             {
                 UserRecord u = q.User;
-                return Wallet(u, R("news_info", u.News.Where(n => (int)n["news_id"] > q.I("news_id")).Cast<object>().ToList(),
+                var news = u.News.Where(n => (int)n["news_id"] > q.I("news_id")).ToList();
+                return Wallet(u, R("news_info", news.Cast<object>().ToList(),
+                    "item", ItemData(u, news.Where(n => (int)n["news_type"] == 1).Select(n => (int)n["news_item"])),
                     "min_friend_req_news_id", u.News.Where(n => (int)n["news_type"] == 0).Select(n => (int)n["news_id"]).DefaultIfEmpty(0).Min(),
                     "ml", u.Medal));
             };

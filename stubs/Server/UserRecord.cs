@@ -97,13 +97,14 @@ namespace GameServerStandIn
             byLogin[loginId] = user;
         }
 
-        /// <summary>Puts a friend request (type 0), a gift (1) or a message (3) in an account's inbox.</summary>
+        /// <summary>Puts a friend request (type 0), a gift (1) or a message (3) in an account's inbox; its title is
+        /// text 2004100 + type, a request's text 2004110 (2004111 once they are friends).</summary>
         public void Post(UserRecord to, int type, UserRecord from, string message, int itemId)
         {
             to.News.Add(new Dictionary<string, object> {
-                { "news_id", nextNews++ }, { "news_type", type }, { "news_time", GameServer.Now() },
+                { "news_id", nextNews++ }, { "news_type", type }, { "news_time", GameServer.Now() }, { "news_title", 2004100 + type },
                 { "news_friend", GameServer.FriendEntry(from) }, { "news_name", from.Name },
-                { "news_message", message }, { "news_text", message }, { "news_item", itemId } });
+                { "news_message", message }, { "news_text", type == 0 ? 2004110 : 0 }, { "news_item", itemId } });
         }
     }
 }

@@ -112,6 +112,7 @@ public class FriendTests
         list.GiftSelect.GiftOKButtonTap();
         Assert.True(EngineHost.RunUntil(() => bob.News.Any(n => (int)n["news_item"] == 10101), 600));
         Assert.Equal(2, alice.Items[10101]);
+        Assert.Equal(1, bob.Items[10101]);
         TapOK();
         Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(10101).itemNum);
         EngineHost.Run(15);
@@ -292,6 +293,130 @@ public class FriendTests
         Assert.False(DialogUp);
         Assert.Empty(bob.News);
         NoExceptions();
+    }
+    // The inbox, with the detail pages of a message and of a friend request.
+    static GoeInfoList Inbox()
+    {
+        GoeInfoList inbox = Scene<GoeInfoList>("Offset", "PopUpBase", "DragArea", "H_ColliderSave", "V_ColliderSave", "AllReadButton",
+            "InfoListPanel", "ScrollBar", "tPosition", "Range", "ScrollBarController", "BackButton", "ViewBackButton", "BackTween",
+            "MessageTween", "ma", "ma2", "TimeLabel", "NameLabel", "OKLabel", "Icon", "ListPanel", "AllReadButtonPanel", "TabBase",
+            "TabBase.TabList:4", "TabBase.TabList.NewLabel", "TabBase.TabList.NewIcon", "TabBase.TabList.BG", "TabBase.TabList.imageButton",
+            "TabBase.TabList.bCollider");
+        inbox.MenuPrefab = Prefab(Fill(Make<GoeInfoMenu>(), "TimeStamp", "Subject", "Template", "NewIcon", "TypeIcon", "DragPanel"));
+        var request = Fill(Make<GoeInfoPopUpFriend>(), "Text");
+        request.Menu = Card();
+        inbox.ReturnMessageScr = Fill(Make<GoePopUpReturnMessage>(), "Name", "Message");
+        inbox.ReturnMessageScr.InfoList = inbox;
+        inbox.PopUpDetaile = new[] { Prefab(Fill(Make<GoeInfoPopUpMessage>(), "Message")), null, Prefab(request), null, null };
+        inbox.SceneInit();
+        return inbox;
+    }
+
+    // The subjects of the inbox's rows, from the top.
+    static GoeInfoMenu[] Rows(GoeInfoList inbox)
+    {
+        return All<GoeInfoMenu>().Where(m => m.transform.parent == inbox.Offset.transform).OrderByDescending(m => m.transform.localPosition.y)
+            .ThenBy(m => m.transform.localPosition.x).ToArray();
+    }
+
+    // Job 35: the inbox lists Bob's friend request and message as new; opening the request and accepting it
+    // makes them friends on both sides.
+    [Fact]
+    public void TheInboxAcceptsAFriendRequest()
+    {
+        Setup("A");
+        DialogBox();
+        CharaIcons();
+        UserRecord alice, bob = Bob(false, out alice);
+        server.Users.Post(alice, 0, bob, string.Empty, 0);
+        server.Users.Post(alice, 3, bob, "Hello", 0);
+
+        GoeInfoList inbox = Inbox();
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 2, 600));
+        Assert.Equal("2", inbox.TabBase[0].TabList[0].NewLabel.text);
+        Assert.Equal(new[] { "From Bob", "From Bob" }, Rows(inbox).Select(m => m.Subject.text));
+        Rows(inbox).Single(m => m.Template.text == "A friend request").TapBase();
+        Assert.Equal("1", inbox.TabBase[0].TabList[0].NewLabel.text);
+        Assert.Equal("Bob would like to be your friend.", All<GoeInfoPopUpFriend>().Last().Text.text);
+
+        inbox.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => alice.Friends.Contains(bob.FriendCode), 600));
+        Assert.Contains(alice.FriendCode, bob.Friends);
+        TapOK();
+        Assert.NotNull(GoeUserStatusManager.Instance.GetFriendData(bob.FriendCode.ToString()));
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
+        NoExceptions();
+    }
+    // The tabs sort the news by kind with a count of the new ones; "all read" leaves no new news. A gift is in
+    // the inbox's item count.
+    [Fact]
+    public void TheTabsSortTheNewsByKindAndAllReadLeavesNoneNew()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice, bob = Bob(true, out alice), carol = server.Users.Add("carol", "Carol");
+        alice.Items[10101] = 2;
+        server.Users.Post(alice, 0, carol, string.Empty, 0);
+        server.Users.Post(alice, 1, bob, string.Empty, 10101);
+        server.Users.Post(alice, 3, bob, "Hello", 0);
+
+        GoeInfoList inbox = Inbox();
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 3, 600));
+        Assert.Equal(new[] { "3", "1", "1", "1" }, inbox.TabBase[0].TabList.Select(t => t.NewLabel.text));
+        Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(10101).itemNum);
+        inbox.TapTabButton(GoeInfoList.SORT_TYPE.GIFT);
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 60));
+        Assert.Equal("A gift", Rows(inbox)[0].Template.text);
+
+        inbox.TapTabButton(GoeInfoList.SORT_TYPE.NEW);
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 3, 60));
+        inbox.TapAllReadButton();
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 0, 60));
+        Assert.Equal(string.Empty, inbox.TabBase[0].TabList[0].NewLabel.text);
+        inbox.TapTabButton(GoeInfoList.SORT_TYPE.MESSAGE);
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 60));
+        NoExceptions();
+    }
+
+    // A message is answered from its page in the inbox.
+    [Fact]
+    public void AMessageIsAnsweredFromTheInbox()
+    {
+        Setup("A");
+        DialogBox();
+        CharaIcons();
+        UserRecord alice, bob = Bob(true, out alice);
+        server.Users.Post(alice, 3, bob, "Hello", 0);
+        GoeInfoList inbox = Inbox();
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
+        Rows(inbox)[0].TapBase();
+        Assert.Equal("Hello", All<GoeInfoPopUpMessage>().Last().Message.text);
+        EngineHost.Run(15);
+        inbox.TapOkButton();
+        Assert.Equal("Bob", inbox.ReturnMessageScr.Name.text);
+        inbox.ReturnMessageScr.Message.text = "Thanks";
+        inbox.ReturnMessageScr.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => bob.News.Any(n => (string)n["news_message"] == "Thanks"), 600));
+        TapOK();
+        NoExceptions();
+    }
+
+    // A request from a player whose account is gone can't be accepted: the server refuses, and no one is added.
+    [Fact]
+    public void ARequestFromAGoneAccountIsRefused()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice, bob = Bob(false, out alice);
+        server.Users.Post(alice, 0, bob, string.Empty, 0);
+        GoeInfoList inbox = Inbox();
+        Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
+        server.Users.Remove(bob);
+        Rows(inbox)[0].TapBase();
+        inbox.TapOkButton();
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        Assert.Empty(alice.Friends);
+        Assert.Empty(GoeUserStatusManager.Instance.GetAllFriendData());
     }
 }
 
