@@ -479,7 +479,10 @@ public static class ScreenParts
         if (t == typeof(Transform)) return go.transform;
         if (t == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();
         if (t == typeof(UITweener)) t = typeof(TweenPosition);
-        return go.AddComponent(t);
+        Component c = go.AddComponent(t);
+        // A screen's tweens rest until played.
+        if (c is UITweener) ((UITweener)c).enabled = false;
+        return c;
     }
 
     /// <summary>A prefab of the object holding c: kept under an inactive root, so it doesn't play itself.</summary>

@@ -55,6 +55,7 @@ public class ProfileRankingTests
     {
         status.TapHornorButton();
         GoeProfileHornor list = All<GoeProfileHornor>().Last();
+        EngineHost.Step();
         Assert.True(EngineHost.RunUntil(() => !list.tweenPosition.enabled, 300));
         return All<GoeProfileHornorListObject>().Where(r => r.profileHornor == list).OrderByDescending(r => r.transform.localPosition.y).ToArray();
     }

@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using GameServerStandIn;
+using GalreBex;
+using UnityEngine;
+using Xunit;
+using static GameWorld;
+using static ScreenParts;
+
+// The other screens: achievements and quests (job 36), the supporter search (job 37), and the options,
+// collection and help pages (job 38); the input rules of the codes players type.
+public class OtherScreensTests
+{
+    static GameServer server { get { return GameWorld.Server; } }
+
+    static void Set(object o, string field, object value)
+    {
+        o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+    }
+
+    static readonly string[] AchievementRow = { "labelRewardName", "labelRewardNum", "labelCondition", "labelConditionBase", "iconSprite",
+        "iconRoot", "spriteIconClear", "spriteBG", "spriteIconTreasureBox", "spriteIconTreasureBox2", "QuestIcon", "IconBG", "New", "SubIcon" };
+
+    // The achievement screen: its category menu, the list window with its three tabs and rows from the pool,
+    // and the detail window.
+    static GoeAchievementListBase Achievements()
+    {
+        Make<GoeAchievementListContentsPoolManager>().AchievementListContentsPrefab = Prefab(Fill(Make<GoeAchievementListContents>(), AchievementRow));
+        GoeAchievementListBase scene = Scene<GoeAchievementListBase>("MainTween", "SortButton", "SortLabel", "backButtonScr",
+            "backButtonScr.Tween");
+        var menu = Screen<GoeAchievementTopMenu>("MainPanel", "ListRoot");
+        menu.ContentPrefab = Prefab(Fill(Make<GoeAchievementTopObject>(), "Label", "Icon", "New", "DragPanelContents"));
+        menu.ListBase = scene;
+        var window = Screen<GoeAchievementListWindow>("labelType", "labelPoint", "objectPoint", "listRootObject", "ScrollBar", "Range",
+            "ScrollBarController", "anchorBackButton", "tweenBackButton", "tabArray:3", "tabArray.spriteBG", "tabArray.buttonColider",
+            "tabArray.labelButtonText");
+        window.ListBase = scene;
+        window.listMaxNum = 5;
+        window.intervalHeight = 100;
+        var detail = Screen<GoeAchievementDetailWindow>("objMask", "objBackButton", "mainTween", "BackTween", "listRoot", "listGrid",
+            "labelRewardBase", "ma", "ScrollBar", "AchivementNum", "TimeLabel", "EXPBar");
+        detail.objBackButton.AddComponent<GoeBackButton>();
+        detail.myContents = Fill(Make<GoeAchievementListContents>(), AchievementRow);
+        Set(detail, "contentsPrefab", Prefab(Fill(Make<GoeAchievementDetailContents>(), "labelRewardName", "labelRewardNum", "iconRoot",
+            "QuestIcon", "IconBG")));
+        window.detailWindow = detail;
+        var tabs = (GoeAchievementTab[])window.GetType().GetField("tabArray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+        for (int i = 0; i < tabs.Length; i++) { tabs[i].tabID = i; tabs[i].parent = window; }
+        Set(scene, "achievementWindow", window);
+        Set(scene, "TopMenu", menu);
+        scene.SceneInit();
+        return scene;
+    }
+
+    // The rows of the achievement list on show.
+    static GoeAchievementListContents[] AchievementRows()
+    {
+        EngineHost.Run(10);
+        return All<GoeAchievementListContents>().Where(r => r.parentObject != null).OrderByDescending(r => r.transform.localPosition.y).ToArray();
+    }
+
+    // Job 36: a help call reaches the achievement for one; the world map reports it and the server records it;
+    // the achievement list shows it cleared, and the one for five calls open with its progress.
+    [Fact]
+    public void AReachedAchievementIsReportedAndListedAsCleared()
+    {
+        Setup("A");
+        UserRecord alice = FriendTests.Alice();
+        GoeQuestAchievementManager quests = GoeQuestAchievementManager.Instance;
+        quests.SetCheckAchievementList();
+        // As the world map does with the help calls its stage info tells.
+        GoeDynamicStatusManager.Instance.TotalFriendRequstCount = 1;
+        GoeUserStatusManager.Instance.SetTotalFriendRequstCount(1);
+        Assert.True(quests.CheckQuestNewClearedByCondition(GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes, 1,
+            GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual));
+        quests.RequestUpdateQuestListData(null);
+        Assert.True(EngineHost.RunUntil(() => alice.ClearedAchievements.Contains(2), 600));
+        Assert.DoesNotContain(3, alice.ClearedAchievements);
+        EngineHost.Run(2);
+        Assert.Null(quests.LoadNewQuestIDList());
+
+        GoeAchievementListBase scene = Achievements();
+        EngineHost.Run(30);
+        scene.TapTopMenuListContentsButton((int)NorvaLix.AchievementDisplayType.Other);
+        GoeAchievementListContents[] rows = AchievementRows();
+        Assert.Equal(new[] { 3, 2 }, rows.Select(r => r.myData.ID));
+        Assert.Equal(new[] { false, true }, rows.Select(r => r.myData.isCleared));
+        GoeAchievementListWindow window = rows[0].parentObject;
+        window.TapTab(2);
+        Assert.Equal(new[] { 2 }, AchievementRows().Select(r => r.myData.ID));
+        window.TapTab(1);
+        rows = AchievementRows();
+        Assert.Equal(new[] { 3 }, rows.Select(r => r.myData.ID));
+        window.TapListContents(rows[0].myData);
+        Assert.Equal("1" + GoeDataTableManager.Instance.GetText(2015031) + "5", window.detailWindow.AchivementNum.text);
+        NoExceptions();
+    }
+}
