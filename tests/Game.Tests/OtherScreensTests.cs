@@ -97,4 +97,67 @@ public class OtherScreensTests
         Assert.Equal("1" + GoeDataTableManager.Instance.GetText(2015031) + "5", window.detailWindow.AchivementNum.text);
         NoExceptions();
     }
+
+    // Achievements reached wait on the device until the server takes them: a failed reply keeps them for the
+    // next report. A category holding no achievement says so.
+    [Fact]
+    public void ReachedAchievementsWaitUntilTheServerTakesThem()
+    {
+        Setup("A");
+        UserRecord alice = FriendTests.Alice();
+        GoeQuestAchievementManager quests = GoeQuestAchievementManager.Instance;
+        quests.SetCheckAchievementList();
+        GoeDynamicStatusManager.Instance.TotalFriendRequstCount = 5;
+        quests.CheckQuestNewClearedByCondition(GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes, 5,
+            GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+        server.AlterReply = text => text.Replace("\"ml\"", "\"mm\"");
+        quests.RequestUpdateQuestListData(null);
+        Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
+        Assert.Equal(new[] { 2, 3 }, quests.LoadNewQuestIDList());
+
+        server.AlterReply = null;
+        quests.RequestUpdateQuestListData(null);
+        Assert.True(EngineHost.RunUntil(() => quests.LoadNewQuestIDList() == null, 600));
+        Assert.Equal(new[] { 2, 3 }, alice.ClearedAchievements);
+
+        GoeAchievementListBase scene = Achievements();
+        EngineHost.Run(30);
+        scene.TapTopMenuListContentsButton((int)NorvaLix.AchievementDisplayType.Level);
+        Assert.True(DialogUp);
+        Assert.Equal(GoeAchievementListBase.SCENE_TYPE.TOP, scene.SceneType);
+    }
+
+    // Job 36, quests: the quest screen asks for the quests cleared and keeps them.
+    [Fact]
+    public void TheQuestScreenAsksForTheClearedQuests()
+    {
+        Setup("A");
+        FriendTests.Alice().ClearedQuests.Add(1);
+        var go = new GameObject("QUEST");
+        go.SetActive(false);
+        GoeQuestScene scene = Fill(go.AddComponent<GoeQuestScene>(), "mainUIPanels", "scrollViewCamera", "viewH", "viewV", "backBtn",
+            "PopupMenuRef", "PopupMenuBackgroundRef", "collideBtnArr", "WindowBase");
+        scene.scrollViewCamera.gameObject.AddComponent<UIViewport>();
+        Fill(go.AddComponent<GoeQuestList>(), "listParent", "TopLeftHV", "BottomRightHV");
+        Fill(GoeSceneManager.Instance, "TPositon", "BGMoveTween");
+        go.SetActive(true);
+        scene.SceneInit();
+        Assert.True(EngineHost.RunUntil(() => GoeDynamicStatusManager.Instance.questListData != null
+            && GoeDynamicStatusManager.Instance.questListData.IsValid(), 600));
+    }
+
+    // A quest opens at its level once the quest it follows is cleared; the open ones not yet cleared are the
+    // ones in progress.
+    [Fact]
+    public void AQuestOpensAtItsLevelAfterTheQuestItFollows()
+    {
+        Setup("A");
+        FriendTests.Alice();
+        var quests = Make<OldQuestManager>();
+        quests.UpdateQuestList(new ArrayList());
+        Assert.Equal(new[] { 1 }, quests.processingQusetList);
+        quests.UpdateQuestList(new ArrayList { 1 });
+        Assert.Equal(new[] { 1 }, quests.clearedQusetList);
+        Assert.Equal(new[] { 2 }, quests.processingQusetList);
+    }
 }
