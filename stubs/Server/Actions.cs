@@ -434,7 +434,8 @@ namespace GameServerStandIn
                 if (q.I("ai") > 0) UseItem(u, q.I("ai"), 1);
                 u.SearchToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.SearchSupporter = q.I("sid"); u.SearchPlace = q.I("sl"); u.SearchItem = q.I("ai"); u.SearchTime = q.I("st");
-                u.SearchEnd = DateTime.Now.AddHours(1 + u.SearchTime);
+                // The search lasts as long as the client's scale shows: 60, 180 or 540 minutes.
+                u.SearchEnd = DateTime.Now.AddMinutes(new[] { 0, 60, 180, 540 }[Math.Max(0, Math.Min(3, u.SearchTime))]);
                 return R("set", u.SearchEnd.ToString("yyyy-MM-dd HH:mm:ss"), "token", u.SearchToken);
             };
             t["result_search"] = q =>
@@ -443,8 +444,10 @@ namespace GameServerStandIn
                 if (u.SearchToken == -1 || q.I("token") != u.SearchToken) throw new ApiError(10000070);
                 bool done = DateTime.Now >= u.SearchEnd;
                 u.SearchToken = -1;
-                if (done) u.Gold += 100 * (1 + u.SearchTime);
-                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace);
+                // A finished search finds one of the item it looked for.
+                if (done) { u.Gold += 100 * (1 + u.SearchTime); AddItem(u, u.SearchPlace, 1); }
+                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace,
+                    "item", done ? ItemData(u, new[] { u.SearchPlace }) : new List<object>());
             };
             // --- casino
             t["casino_info"] = q => Casino(q.User, R());

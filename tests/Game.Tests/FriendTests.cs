@@ -448,13 +448,17 @@ public static class ScreenParts
     /// <summary>Nothing the screen's code ran since the screen was made threw.</summary>
     public static void NoExceptions()
     {
-        Assert.DoesNotContain(EngineHost.Log.Skip(mark), l => l.StartsWith("Exception"));
+        string[] thrown = EngineHost.Log.Skip(mark).Where(l => l.StartsWith("Exception")).ToArray();
+        Assert.True(thrown.Length == 0, string.Join("\n", thrown));
     }
 
     public static T Fill<T>(T c, params string[] fields) where T : Component
     {
-        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4.
-        foreach (string name in fields)
+        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4; "*": every
+        // empty public field that holds an object, a transform or engine or NGUI parts (not the game's own scripts).
+        foreach (string name in fields.Where(n => n != "*").Concat(fields.Contains("*") ? c.GetType().GetFields()
+            .Where(f => f.GetValue(c) == null && Widget(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)).Select(f => f.Name)
+            : new string[0]))
         {
             string[] path = name.Split('.'), count = path[0].Split(':');
             FieldInfo f = c.GetType().GetField(count[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
@@ -463,6 +467,11 @@ public static class ScreenParts
             else f.SetValue(c, New(f.FieldType, c.transform, count[0], count.Length > 1 ? int.Parse(count[1]) : 2));
         }
         return c;
+    }
+
+    static bool Widget(Type t)
+    {
+        return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(GoeFriendList).Assembly;
     }
 
     static object New(Type t, Transform parent, string name, int count)

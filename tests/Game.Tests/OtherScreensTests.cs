@@ -160,4 +160,104 @@ public class OtherScreensTests
         Assert.Equal(new[] { 1 }, quests.clearedQusetList);
         Assert.Equal(new[] { 2 }, quests.processingQusetList);
     }
+
+    // The supporter search screen with its parts; item icons come from the icon pool's prefab.
+    static GoeEmployeeSearch SupporterSearch()
+    {
+        GoeIconPoolManager.Instance.ItemIconPrefab = Prefab(Screen<GoeItemIcon>("*"));
+        GoeEmployeeSearch scene = Scene<GoeEmployeeSearch>("*", "ma", "BackButton");
+        scene.SupporterInfo = Screen<GoeSearchSupporterInfo>("*");
+        scene.Destination = Screen<GoeSearchDestination>("*");
+        scene.AuxiliaryItems = Screen<GoeSearchAuxiliaryItems>("*");
+        scene.SearchScale = Screen<GoeSearchScale>("*");
+        scene.ResultList = Screen<GoeSearchResultList>("*", "Range", "ScrollBarController", "RangeCheckController");
+        scene.ResultList.ItemIcon = Prefab(Screen<GoeSearchItemIcon>("*"));
+        scene.ListInfo = Screen<GoeSearchListInfo>("*");
+        scene.SelectList = Screen<GoeSearchSelectList>("*");
+        scene.StartCheckDialog = Screen<GoeSearchStartCheckDialog>("*");
+        scene.SupporterInfo.EmployeeSearch = scene.Destination.EmployeeSearch = scene.AuxiliaryItems.EmployeeSearch = scene.SearchScale.EmployeeSearch
+            = scene.ResultList.EmployeeSearch = scene.ListInfo.EmployeeSearch = scene.SelectList.EmployeeSearch = scene.StartCheckDialog.EmployeeSearch = scene;
+        scene.SceneInit();
+        EngineHost.Run(30);
+        return scene;
+    }
+
+    // Job 37: a supporter goes to look for an item; once the time is up the result brings it home.
+    [Fact]
+    public void ASupporterSearchFindsItsItem()
+    {
+        Setup("A");
+        UserRecord alice = FriendTests.Alice();
+        alice.Items[2500001] = 1;
+        alice.Items[5000001] = 1;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        GoeEmployeeSearch scene = SupporterSearch();
+        scene.SetSelectSupporter(2500001);
+        scene.SetSelectMap(5000001);
+        scene.SetSearchTimeType((int)SearchSettingsData.SEARCH_TIME_TYPE.Little);
+        scene.SendMessage("TapSearchStartButton");
+        scene.StartCheckDialog.TapYesButton();
+        Assert.True(EngineHost.RunUntil(() => scene.GetSceneType() == GoeEmployeeSearch.SCENE_TYPE.SEARCHING, 600));
+        Assert.Equal(2500001, alice.SearchSupporter);
+        Assert.InRange((alice.SearchEnd - DateTime.Now).TotalMinutes, 59, 60);
+
+        // An hour later the world map learns the search is over, and the screen shows its result.
+        alice.SearchEnd = DateTime.Now.AddMinutes(-1);
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetSearchInfo(cb)));
+        scene = SupporterSearch();
+        Assert.Equal(GoeEmployeeSearch.SCENE_TYPE.SEARCH_END, scene.GetSceneType());
+        scene.SendMessage("TapResultButton");
+        Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.GetItemInfo(5000001).itemNum == 2, 600));
+        Assert.Equal(2, alice.Items[5000001]);
+        Assert.Equal(-1, GoeDynamicStatusManager.Instance.SearchToken);
+        NoExceptions();
+    }
+
+    // A search needs a supporter and an item to look for; one the player no longer holds isn't chosen.
+    [Fact]
+    public void ASearchNeedsASupporterAndAnItemToLookFor()
+    {
+        Setup("A");
+        UserRecord alice = FriendTests.Alice();
+        GoeDynamicStatusManager.Instance.SSD.SupporterID = 2500001;
+        GoeEmployeeSearch scene = SupporterSearch();
+        Assert.Equal(-1, scene.GetSSD().SupporterID);
+        foreach (int supporter in new[] { -1, 2500001 })
+        {
+            scene.SetSelectSupporter(supporter);
+            scene.SendMessage("TapSearchStartButton");
+            Assert.True(DialogUp);
+            Press("OK");
+            EngineHost.Run(15);
+        }
+        Assert.Equal(GoeEmployeeSearch.SCENE_TYPE.MAIN, scene.GetSceneType());
+        Assert.Equal(-1, alice.SearchToken);
+    }
+
+    // A search stopped before its time finds nothing and leaves the supporter free for the next one.
+    [Fact]
+    public void ASearchStoppedEarlyFindsNothing()
+    {
+        Setup("A");
+        UserRecord alice = FriendTests.Alice();
+        alice.Items[2500001] = 1;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        GoeEmployeeSearch scene = SupporterSearch();
+        scene.SetSelectSupporter(2500001);
+        scene.SetSelectMap(5000001);
+        scene.SetSearchTimeType((int)SearchSettingsData.SEARCH_TIME_TYPE.Carefully);
+        scene.SendMessage("TapSearchStartButton");
+        scene.StartCheckDialog.TapYesButton();
+        Assert.True(EngineHost.RunUntil(() => scene.GetSceneType() == GoeEmployeeSearch.SCENE_TYPE.SEARCHING && scene.TapPossibleCheck(), 600));
+        Assert.InRange((alice.SearchEnd - DateTime.Now).TotalMinutes, 539, 540);
+
+        scene.SendMessage("TapStopButton");
+        Assert.True(EngineHost.RunUntil(() => scene.TapPossibleCheck(), 300));
+        scene.SendMessage("TapStopOKButton");
+        Assert.True(EngineHost.RunUntil(() => scene.GetSceneType() == GoeEmployeeSearch.SCENE_TYPE.MAIN, 600));
+        Assert.Equal(-1, alice.SearchToken);
+        Assert.False(alice.Items.ContainsKey(5000001));
+        Assert.Equal(-1, GoeDynamicStatusManager.Instance.SearchToken);
+        NoExceptions();
+    }
 }
