@@ -260,4 +260,63 @@ public class OtherScreensTests
         Assert.Equal(-1, GoeDynamicStatusManager.Instance.SearchToken);
         NoExceptions();
     }
+
+    // The "other" menu with the given pages (prefabs of their type).
+    static BriterenOtherMainScene OtherMenu(params GoeOtherBase[] pages)
+    {
+        BriterenOtherMainScene scene = Scene<BriterenOtherMainScene>("sceneBase", "backButton", "backButtonCollider");
+        scene.duration = 0.3f;
+        scene.otherEntryArray = pages.Select(p => new BriterenOtherMainScene.OtherEntry { otherType = p.otherType, otherPrefabObject = p }).ToArray();
+        foreach (GoeOtherBase page in pages) Prefab(page);
+        scene.SceneInit();
+        EngineHost.Run(30);
+        return scene;
+    }
+
+    static T Page<T>(GoeOtherBase.OTHER_TYPE type, params string[] fields) where T : GoeOtherBase
+    {
+        T page = Screen<T>(new[] { "*" }.Concat(fields).ToArray());
+        page.otherType = type;
+        page.prevOtherType = GoeOtherBase.OTHER_TYPE.OT_TOP;
+        return page;
+    }
+
+    // Opens a page from the one on show and waits for the slide to end.
+    static T Open<T>(BriterenOtherMainScene menu, GoeOtherBase from, string tap) where T : GoeOtherBase
+    {
+        from.SendMessage(tap);
+        Assert.True(EngineHost.RunUntil(() => !menu.PlayPerform, 300));
+        return All<T>().Single();
+    }
+
+    // Job 38: the option menu's sound page turns the music off and the notice page the search's notice; both
+    // are kept for the next start.
+    [Fact]
+    public void TheOptionsKeepTheMusicAndTheNoticesForTheNextStart()
+    {
+        Setup("A");
+        FriendTests.Alice();
+        GoeOptionSettings.Instance.GameStartReflection();
+        BriterenOtherMainScene menu = OtherMenu(Page<GoeOptionTop>(GoeOtherBase.OTHER_TYPE.OT_TOP),
+            Page<GoeOptionSound>(GoeOtherBase.OTHER_TYPE.OT_OPTION_SOUND), Page<GoeOtherNotificationSettings>(GoeOtherBase.OTHER_TYPE.OT_NOTICE_SETTINGS));
+        GoeOptionTop top = All<GoeOptionTop>().Single();
+
+        GoeOptionSound sound = Open<GoeOptionSound>(menu, top, "TapSound");
+        Assert.True(sound.objectBGMON.activeSelf);
+        sound.SendMessage("TapButtonBGM");
+        Assert.True(sound.objectBGMOFF.activeSelf);
+        sound.TapBackButton();
+        Assert.True(EngineHost.RunUntil(() => !menu.PlayPerform, 300));
+
+        GoeOtherNotificationSettings notices = Open<GoeOtherNotificationSettings>(menu, top, "TapNoticeSettings");
+        Assert.True(notices.mSearchEnd.isChecked);
+        notices.mSearchEnd.isChecked = false;
+        notices.TapBackButton();
+
+        GoeOptionSettings.Instance.GameStartReflection();
+        Assert.False(GoeOptionSettings.Instance.GetOptionBGM());
+        Assert.True(GoeOptionSettings.Instance.GetOptionSE());
+        Assert.False(GoeOptionSettings.Instance.GetNoticeOtherSearchEnd());
+        NoExceptions();
+    }
 }
