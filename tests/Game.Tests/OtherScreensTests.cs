@@ -264,7 +264,8 @@ public class OtherScreensTests
     // The "other" menu with the given pages (prefabs of their type).
     static BriterenOtherMainScene OtherMenu(params GoeOtherBase[] pages)
     {
-        BriterenOtherMainScene scene = Scene<BriterenOtherMainScene>("sceneBase", "backButton", "backButtonCollider");
+        BriterenOtherMainScene scene = Scene<BriterenOtherMainScene>("sceneBase", "backButton", "backButtonCollider", "HelpButton",
+            "HelpButton.bCollider");
         scene.duration = 0.3f;
         scene.otherEntryArray = pages.Select(p => new BriterenOtherMainScene.OtherEntry { otherType = p.otherType, otherPrefabObject = p }).ToArray();
         foreach (GoeOtherBase page in pages) Prefab(page);
@@ -317,6 +318,64 @@ public class OtherScreensTests
         Assert.False(GoeOptionSettings.Instance.GetOptionBGM());
         Assert.True(GoeOptionSettings.Instance.GetOptionSE());
         Assert.False(GoeOptionSettings.Instance.GetNoticeOtherSearchEnd());
+        NoExceptions();
+    }
+
+    // Job 38, collection: the titles of the cleared achievements are listed, and one chosen there becomes the
+    // player's title.
+    [Fact]
+    public void TheCollectionListsTheTitlesAndSetsOne()
+    {
+        Setup("A");
+        UserRecord alice = FriendTests.Alice();
+        alice.ClearedAchievements.AddRange(new[] { 1, 3 });
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
+        GoeListScene collection = Page<GoeListScene>(GoeOtherBase.OTHER_TYPE.OT_LIST);
+        collection.HornorPrefab = ProfileRankingTests.TitleListPrefab();
+        // The page's slide tells it when it has stopped.
+        collection.TopTween.eventReceiver = collection.gameObject;
+        collection.TopTween.callWhenFinished = "PositionTweenEnd";
+        BriterenOtherMainScene menu = OtherMenu(Page<GoeOptionTop>(GoeOtherBase.OTHER_TYPE.OT_TOP), collection);
+        GoeOptionTop top = All<GoeOptionTop>().Single();
+        top.nextOtherType = GoeOtherBase.OTHER_TYPE.OT_LIST;
+        collection = Open<GoeListScene>(menu, top, "Forward");
+
+        collection.SendMessage("TapTitle");
+        Assert.True(EngineHost.RunUntil(() => !collection.WaitTapBackKey, 300));
+        GoeProfileHornorListObject[] rows = All<GoeProfileHornorListObject>().OrderByDescending(r => r.transform.localPosition.y).ToArray();
+        Assert.Equal(new[] { GoeGenericFunction.Instance.GetTitleName(3), GoeGenericFunction.Instance.GetTitleName(1) },
+            rows.Select(r => r.textNameLabel.text));
+        rows[1].checkBox.SceneTap();
+        rows[1].checkBox.SendMessage("tapOn");
+        collection.TapBackButton();
+        Assert.True(EngineHost.RunUntil(() => alice.TitleNameId == 1 && collection.ListScene == GoeListScene.LISTSCENE.TOP, 600));
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetTitleNameID());
+        NoExceptions();
+    }
+
+    // Job 38, how to play: the topics of the help table are listed in their order, and one opens its help page.
+    [Fact]
+    public void HowToPlayListsTheTopicsAndOpensOne()
+    {
+        Setup("A");
+        FriendTests.Alice();
+        GoeOtherHowToPlay howTo = Page<GoeOtherHowToPlay>(GoeOtherBase.OTHER_TYPE.OT_HOWTOPLAY);
+        howTo.howToPlayListObjectPrefab = Prefab(Fill(Make<GoeOtherHowToPlayListObject>(), "textNameLabel"));
+        howTo.rowMaxNum_H = howTo.rowMaxNum_V = 2;
+        howTo.intervalRowPosition = howTo.intervalColumnPosition = 100;
+        BriterenOtherMainScene menu = OtherMenu(Page<GoeOptionTop>(GoeOtherBase.OTHER_TYPE.OT_TOP), howTo);
+        GoeOptionTop top = All<GoeOptionTop>().Single();
+        top.nextOtherType = GoeOtherBase.OTHER_TYPE.OT_HOWTOPLAY;
+        howTo = Open<GoeOtherHowToPlay>(menu, top, "Forward");
+
+        GoeOtherHowToPlayListObject[] topics = All<GoeOtherHowToPlayListObject>().Where(t => t.transform.parent == howTo.listRootObjectH.transform)
+            .OrderBy(t => t.transform.localPosition.x).ToArray();
+        Assert.Equal(new[] { GoeDataTableManager.Instance.GetText(1950001), GoeDataTableManager.Instance.GetText(1950002) },
+            topics.Select(t => t.textNameLabel.text));
+        topics[1].SendMessage("TapHowToPlay");
+        Assert.Equal(2, GoePopUpManager.Instance.HelpID);
+        GoePopUpManager.Instance.CloseTutorials2();
+        Assert.Equal(0, GoePopUpManager.Instance.HelpID);
         NoExceptions();
     }
 }

@@ -14,6 +14,19 @@ public class ProfileRankingTests
 {
     static GameServer server { get { return GameWorld.Server; } }
 
+    /// <summary>The title list (the profile's and the collection's), with its rows' prefab.</summary>
+    public static GameObject TitleListPrefab()
+    {
+        var row = Fill(Make<GoeProfileHornorListObject>(), "checkBox", "textNameLabel",
+            "checkBox.gameObjectON", "checkBox.gameObjectOFF", "checkBox.boxObjectON", "checkBox.boxObjectOFF");
+        var titles = Fill(Make<GoeProfileHornor>(), "listRootObject", "Range", "scrollBarController", "scrollBar", "anchorBackButton",
+            "backButton", "tweenBackButton", "BackButton", "MaskObject", "ma", "moveObject", "tweenPosition");
+        titles.hornorListObjectPrefab = Prefab(row);
+        titles.tapApprovalTime = 1f;
+        titles.tapApprovalDistance = 10f;
+        return Prefab(titles);
+    }
+
     // The profile screen, laid out across; its name and title windows come from prefabs.
     static BriterenProfileScene Profile()
     {
@@ -28,14 +41,7 @@ public class ProfileRankingTests
         status.Profile = scene;
         status.gameObjectCallNameChange = scene.gameObject;
         status.prefabNameChange = Prefab(Fill(Make<GoeProfileNameChange>(), "labelName", "ma", "tweenPosition"));
-        var row = Fill(Make<GoeProfileHornorListObject>(), "checkBox", "textNameLabel",
-            "checkBox.gameObjectON", "checkBox.gameObjectOFF", "checkBox.boxObjectON", "checkBox.boxObjectOFF");
-        var titles = Fill(Make<GoeProfileHornor>(), "listRootObject", "Range", "scrollBarController", "scrollBar", "anchorBackButton",
-            "backButton", "tweenBackButton", "BackButton", "MaskObject", "ma", "moveObject", "tweenPosition");
-        titles.hornorListObjectPrefab = Prefab(row);
-        titles.tapApprovalTime = 1f;
-        titles.tapApprovalDistance = 10f;
-        status.prefabHornor = Prefab(titles);
+        status.prefabHornor = TitleListPrefab();
         scene.MyStatus_H = status;
         scene.MyStatus_V = Make<GoeProfileMyStatus>();
         scene.MyGameObject_H = status.gameObject;
