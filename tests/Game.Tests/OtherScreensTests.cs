@@ -378,4 +378,34 @@ public class OtherScreensTests
         Assert.Equal(0, GoePopUpManager.Instance.HelpID);
         NoExceptions();
     }
+
+    // The codes players type: a friend code keeps its digits only, nine at most, shown in groups of three, and
+    // runs a takeover only with all nine (a leading 0 is lost); a pass code keeps letters and digits and can't
+    // be empty. The ID search shows what is typed the same way.
+    [Fact]
+    public void TypedCodesKeepTheirDigitsAndLetters()
+    {
+        EngineHost.Reset();
+        var form = Screen<GoeTakeoverLogin>("inputLabelFriendCode", "inputLabelFriendPassCode", "buttonBoxRun", "labelRun");
+        form.SetUpdate(true);
+        Func<string, string, bool> run = (code, pass) =>
+        {
+            form.inputLabelFriendCode.text = code;
+            form.inputLabelFriendPassCode.text = pass;
+            EngineHost.Step();
+            return form.buttonBoxRun.enabled;
+        };
+        Assert.True(run("12a3-456 78901", "ab-1 2!"));
+        Assert.Equal("123,456,789", form.inputLabelFriendCode.text);
+        Assert.Equal("ab12", form.inputLabelFriendPassCode.text);
+        Assert.False(run("12345", "ab12"));
+        Assert.False(run("012345678", "ab12"));
+        Assert.Equal("12,345,678", form.inputLabelFriendCode.text);
+        Assert.False(run("123456789", "-!"));
+
+        var search = Screen<GoeIDSearch>("SearchID", "DrawLabel", "bCollider");
+        search.SearchID.text = "12x3456789|";
+        EngineHost.Step();
+        Assert.Equal("123,456,789|", search.DrawLabel.text);
+    }
 }
