@@ -304,9 +304,11 @@ namespace GameServerStandIn
             {
                 UserRecord f = Users.ByFriendCode(q.I("friend_cd"));
                 if (f == null) throw new ApiError(ErrorCodes.NotFriendCode);
-                var entry = FriendEntry(f);
-                entry["stat"] = 1;
-                return entry;
+                // The player's status as the status view reads it: his character and each piece he wears.
+                return R("stat", 1, "friend_cd", f.FriendCode, "user_name", f.Name, "title_name_id", f.TitleNameId, "chara_level", f.Level,
+                    "chara_job", 0, "chara_atk", 0, "chara_hp", 0, "chara_exp", (int)f.Exp, "skill_lv", 1,
+                    "chara_weapon", Worn(f, f.Weapon), "chara_acce", Worn(f, f.Accessory), "chara_princess", Worn(f, f.Princess),
+                    "chara_p_acc1", Worn(f, f.PrincessAcc1), "chara_p_acc2", Worn(f, f.PrincessAcc2), "chara_sup", Worn(f, f.Supporter));
             };
             t["getrankingdata"] = q => Ranking(q, q.I("ranking_type") == 2);
             t["GetLimitRankingData"] = q =>
@@ -657,6 +659,14 @@ namespace GameServerStandIn
             for (int n = 1; n <= 4; n++)
                 chara["chara_party_" + n] = decks.ValueKind == JsonValueKind.Array && decks.GetArrayLength() > u.SelectDeck
                     && decks[u.SelectDeck].TryGetProperty("npc_" + n, out npc) && npc.ValueKind == JsonValueKind.Number ? npc.GetInt32() : 0;
+        }
+
+        /// <summary>A piece a player wears (item 0 when none).</summary>
+        static Dictionary<string, object> Worn(UserRecord u, int id)
+        {
+            int num, level;
+            return R("item_id", Math.Max(0, id), "item_level", u.ItemLevels.TryGetValue(id, out level) ? level : (id > 0 ? 1 : 0),
+                "item_num", u.Items.TryGetValue(id, out num) ? num : 0, "item_exp", 0, "master_flg", 0);
         }
 
         static int Unix(DateTime t) { return (int)new DateTimeOffset(t).ToUnixTimeSeconds(); }

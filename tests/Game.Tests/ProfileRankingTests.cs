@@ -205,7 +205,7 @@ public class ProfileRankingTests
         Make<GoeAvatarManager>().presetAvatars = new[] { Preset("PresetPlayerEmpty"), Preset("PresetPrincessEmpty") };
         var item = Fill(Make<GoeRankingSubViewChildListItem>(), RankItem.Concat(new[] { "GoToStatusUIButtonMessage", "DragPanelContents" }).ToArray());
         Make<BriterenRankingListItemPoolManager>().RankingListItemPrefab = Prefab(item);
-        GoeRankingScene2 scene = Scene<GoeRankingScene2>("BackButton", "ObjectRoot", "ListButtons:4");
+        GoeRankingScene2 scene = Scene<GoeRankingScene2>("BackButton", "BackButton.TitleLabel", "BackButton.TitleBase", "ObjectRoot", "ListButtons:4");
         scene.RankingListScene = Screen<GoeRankingListScene>("backBtnLimitLabel", "TabButton", "TabButton.target", "TabTween", "ObjectRoot",
             "TabButtonRoot", "TabButtonCollider");
         scene.RankingListController = Screen<GoeRankingListController>(new[] { "ScrollBar", "DraggablePanel", "Range", "ScrollBarController",
@@ -311,5 +311,44 @@ public class ProfileRankingTests
         Assert.True(DialogUp);
         Assert.True(scene.FinInit);
         NoExceptions();
+    }
+
+    // The event ranking of the event in session: its players by their count, and the event's dates.
+    [Fact]
+    public void TheEventRankingShowsTheEventInSession()
+    {
+        Setup("A");
+        CharaIcons();
+        server.Users.Add("bob", "Bob").Gold = 5000;
+        FriendTests.Alice();
+        GoeDynamicStatusManager.Instance.InSessionLimitRankingID = 1;
+        GoeRankingScene2 scene = Ranking();
+        scene.SendMessage("TapEventRankingButton");
+        Assert.Equal(new[] { "Bob", "Alice" }, Names(scene));
+        Assert.True(GoeDynamicStatusManager.Instance.LimitRankingDataAll[1].IsValid(false));
+        Assert.Equal(2, GoeDynamicStatusManager.Instance.LimitRankingDataAll[1].my_rank);
+        Assert.StartsWith("2000", scene.RankingListScene.backBtnLimitLabel.text);
+        NoExceptions();
+    }
+
+    // A player's status, as a ranking's row opens it: his level and what he wears; a code of no one is refused.
+    [Fact]
+    public void APlayersStatusReadsHisLevelAndWhatHeWears()
+    {
+        Setup("A");
+        UserRecord bob = server.Users.Add("bob", "Bob");
+        bob.Level = 12;
+        bob.Weapon = 10101;
+        bob.Items[10101] = 1;
+        FriendTests.Alice();
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetRankingUserStatusData(bob.FriendCode, cb)));
+        UserStatusData status = GoeDynamicStatusManager.Instance.tempUserStatusData;
+        Assert.True(status.IsValid());
+        Assert.Equal("Bob", status.user_name);
+        Assert.Equal(12, status.chara_level);
+        Assert.Equal(10101, status.chara_weapon.item_id);
+        Assert.Equal(0, status.chara_acce.item_id);
+
+        Assert.NotEqual(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetRankingUserStatusData(1, cb)));
     }
 }
