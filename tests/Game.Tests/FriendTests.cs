@@ -418,6 +418,36 @@ public class FriendTests
         Assert.Empty(alice.Friends);
         Assert.Empty(GoeUserStatusManager.Instance.GetAllFriendData());
     }
+    // The friends sort by attack or HP, highest first, or by their last play, latest first; the sort button
+    // steps through the three and the choice is kept for the slot.
+    [Fact]
+    public void FriendsSortByAttackHPOrLastPlayAndTheChoiceIsKept()
+    {
+        Setup("A");
+        CharaIcons();
+        UserRecord alice, bob = Bob(true, out alice), carol = server.Users.Add("carol", "Carol");
+        carol.LastLogin = DateTime.Now.AddDays(-2);
+        bob.LastLogin = DateTime.Now.AddHours(-1);
+        alice.Friends.Add(carol.FriendCode);
+        GoeFriendList list = FriendList();
+        list.SceneInit();
+        Assert.True(EngineHost.RunUntil(() => Row("Carol") != null, 600));
+        list.TapSortButton();
+        list.TapSortButton();
+        EngineHost.Run(5);
+        Assert.Equal(2, GoeUserStatusManager.Instance.SortFrendType);
+        Assert.Equal(2, PlayerPrefs.GetInt("SortFrendType0"));
+        Assert.True(Row("Bob").transform.localPosition.x < Row("Carol").transform.localPosition.x);
+
+        var friends = new ArrayList();
+        foreach (int power in new[] { 5, 9, 7 })
+            friends.Add(new GoeFriendStatusClass.FriendStatusStr { Atk = power, HP = 10 - power });
+        friends.Sort(new GoeFriendAtkSortClass());
+        Assert.Equal(new[] { 9, 7, 5 }, friends.Cast<GoeFriendStatusClass.FriendStatusStr>().Select(f => f.Atk));
+        friends.Sort(new GoeFriendHPSortClass());
+        Assert.Equal(new[] { 5, 3, 1 }, friends.Cast<GoeFriendStatusClass.FriendStatusStr>().Select(f => f.HP));
+        NoExceptions();
+    }
 }
 
 // The parts of the screens that tests build: the objects a screen's code looks up, and its dialogs.
