@@ -342,8 +342,9 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int TotalFriendRequstCount;
 	public List<int> FriendCodeList = new List<int>();
 	public ArrayList FriendResultList = new ArrayList();
-	public ArrayList MutualFollowerID = new ArrayList();
-	public ArrayList FaceBookFriendID = new ArrayList();
+	// The SNS friends who don't play, by id; null until the invite lists have asked for them.
+	public ArrayList MutualFollowerID;
+	public ArrayList FaceBookFriendID;
 	public int SearchFriendCode;
 	public int SearchResult;
 	public int RequestResult;
@@ -380,8 +381,8 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int InSessionLimitRankingID;
 	/// <summary>Rankings in session: index to ranking id.</summary>
 	public Dictionary<int, int> InSessionLimitRankingIDList = new Dictionary<int, int>();
-	/// <summary>Time.time of the last request of each ranking.</summary>
-	public float requestRankingOverAllTime = -1000f;
+	/// <summary>Time.time of the last request of each ranking; at the start, one interval or more ago.</summary>
+	public float requestRankingOverAllTime = -GoeRankingListScene.RequestRankingOverInterval;
 	public float requestRankingFriendTime = -1000f;
 	public float requestLimitRankingOverAllTime = -1000f;
 	public float requestLimitRankingFriendTime = -1000f;
@@ -476,11 +477,11 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Remembers when the friend list was last asked for (seconds since the game started).
+	/// Remembers when the friend list was last asked for (seconds since 1970, as the friend list reads it).
 	/// </summary>
 	public void SetLastGetFriendListTime()
 	{
-		LastGetFriendListTime = (int)Time.realtimeSinceStartup;
+		LastGetFriendListTime = (int)((System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000000L);
 	}
 
 	/// <summary>

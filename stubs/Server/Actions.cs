@@ -282,27 +282,33 @@ namespace GameServerStandIn
             {
                 UseItem(q.User, q.I("item_id"), 1);
                 Send(q, 1, string.Empty, q.I("item_id"));
+                AddItem(Users.ByFriendCode(q.I("friend_cd")), q.I("item_id"), 1);
                 return R("item_data", ItemData(q.User, new[] { q.I("item_id") })[0]);
             };
             t["getnewslist"] = q =>
             {
                 UserRecord u = q.User;
-                return Wallet(u, R("news_info", u.News.Where(n => (int)n["news_id"] > q.I("news_id")).Cast<object>().ToList(),
+                var news = u.News.Where(n => (int)n["news_id"] > q.I("news_id")).ToList();
+                return Wallet(u, R("news_info", news.Cast<object>().ToList(),
+                    "item", ItemData(u, news.Where(n => (int)n["news_type"] == 1).Select(n => (int)n["news_item"])),
                     "min_friend_req_news_id", u.News.Where(n => (int)n["news_type"] == 0).Select(n => (int)n["news_id"]).DefaultIfEmpty(0).Min(),
                     "ml", u.Medal));
             };
             t["getHelperList"] = q => R("helperlist", Helpers(q));
-            t["postmutualfollower"] = q => { q.User.TwitterName = q.S("twitter_screen_name"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
-            t["postfacebookfriend"] = q => { q.User.FacebookName = q.S("facebook_name"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
-            t["getmutualfollower"] = q => R("keri2notuser_lists", Split(q.S("friend_mutualfollower_ids")));
-            t["getfacebookfriend"] = q => R("keri2notuser_lists", Split(q.S("friend_facebook_ids")));
+            t["postmutualfollower"] = q => { q.User.TwitterName = q.S("twitter_screen_name"); q.User.TwitterId = q.S("twitter_id"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
+            t["postfacebookfriend"] = q => { q.User.FacebookName = q.S("facebook_name"); q.User.FacebookId = q.S("facebook_id"); return R("friend_data", Friends(q), "result_list", new List<object>()); };
+            // The ids of the given SNS friends who don't play.
+            t["getmutualfollower"] = q => R("keri2notuser_lists", Split(q.S("friend_mutualfollower_ids")).Where(id => !Users.All.Any(u => u.TwitterId == id)).ToList());
+            t["getfacebookfriend"] = q => R("keri2notuser_lists", Split(q.S("friend_facebook_ids")).Where(id => !Users.All.Any(u => u.FacebookId == id)).ToList());
             t["getuserstatus"] = q =>
             {
                 UserRecord f = Users.ByFriendCode(q.I("friend_cd"));
                 if (f == null) throw new ApiError(ErrorCodes.NotFriendCode);
-                var entry = FriendEntry(f);
-                entry["stat"] = 1;
-                return entry;
+                // The player's status as the status view reads it: his character and each piece he wears.
+                return R("stat", 1, "friend_cd", f.FriendCode, "user_name", f.Name, "title_name_id", f.TitleNameId, "chara_level", f.Level,
+                    "chara_job", 0, "chara_atk", 0, "chara_hp", 0, "chara_exp", (int)f.Exp, "skill_lv", 1,
+                    "chara_weapon", Worn(f, f.Weapon), "chara_acce", Worn(f, f.Accessory), "chara_princess", Worn(f, f.Princess),
+                    "chara_p_acc1", Worn(f, f.PrincessAcc1), "chara_p_acc2", Worn(f, f.PrincessAcc2), "chara_sup", Worn(f, f.Supporter));
             };
             t["getrankingdata"] = q => Ranking(q, q.I("ranking_type") == 2);
             t["GetLimitRankingData"] = q =>
@@ -310,7 +316,7 @@ namespace GameServerStandIn
                 var list = Rank(q, q.I("rt") == 2);
                 int mine = list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode);
                 return R("mr", mine + 1, "mc", (int)q.User.Gold, "mp", list.Count == 0 ? 0 : 100 * (mine + 1) / list.Count,
-                    "rd", list.Select(e => { e["value"] = e["coin"]; e["per"] = 0; return (object)e; }).ToList());
+                    "rd", list.Select(e => { e["per"] = 0; return (object)e; }).ToList());
             };
             // --- equipment, party, growth
             t["changeuserequip"] = q =>
@@ -497,7 +503,8 @@ namespace GameServerStandIn
                 if (q.I("ai") > 0) UseItem(u, q.I("ai"), 1);
                 u.SearchToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.SearchSupporter = q.I("sid"); u.SearchPlace = q.I("sl"); u.SearchItem = q.I("ai"); u.SearchTime = q.I("st");
-                u.SearchEnd = DateTime.Now.AddHours(1 + u.SearchTime);
+                // The search lasts as long as the client's scale shows: 60, 180 or 540 minutes.
+                u.SearchEnd = DateTime.Now.AddMinutes(new[] { 0, 60, 180, 540 }[Math.Max(0, Math.Min(3, u.SearchTime))]);
                 return R("set", u.SearchEnd.ToString("yyyy-MM-dd HH:mm:ss"), "token", u.SearchToken);
             };
             t["result_search"] = q =>
@@ -506,8 +513,10 @@ namespace GameServerStandIn
                 if (u.SearchToken == -1 || q.I("token") != u.SearchToken) throw new ApiError(10000070);
                 bool done = DateTime.Now >= u.SearchEnd;
                 u.SearchToken = -1;
-                if (done) u.Gold += 100 * (1 + u.SearchTime);
-                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace);
+                // A finished search finds one of the item it looked for.
+                if (done) { u.Gold += 100 * (1 + u.SearchTime); AddItem(u, u.SearchPlace, 1); }
+                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace,
+                    "item", done ? ItemData(u, new[] { u.SearchPlace }) : new List<object>());
             };
             // --- casino
             t["casino_info"] = q => Casino(q.User, R());
@@ -639,15 +648,35 @@ namespace GameServerStandIn
         List<Dictionary<string, object>> Rank(Request q, bool friendsOnly)
         {
             return Users.All.Where(u => !friendsOnly || u == q.User || q.User.Friends.Contains(u.FriendCode)).OrderByDescending(u => u.Gold)
-                .Select((u, i) => { var e = FriendEntry(u); e["rank"] = i + 1; e["coin"] = u.Gold; return e; }).ToList();
+                .Select((u, i) => { var e = FriendEntry(u); e["rank"] = i + 1; e["coin"] = e["value"] = u.Gold; Party(u, (Dictionary<string, object>)e["chara_data"]); return e; }).ToList();
         }
+
+        /// <summary>The job and the party of the selected deck, as a ranking's entry shows them.</summary>
+        static void Party(UserRecord u, Dictionary<string, object> chara)
+        {
+            JsonElement decks = Formations(u), npc;
+            chara["chara_job"] = 0;
+            for (int n = 1; n <= 4; n++)
+                chara["chara_party_" + n] = decks.ValueKind == JsonValueKind.Array && decks.GetArrayLength() > u.SelectDeck
+                    && decks[u.SelectDeck].TryGetProperty("npc_" + n, out npc) && npc.ValueKind == JsonValueKind.Number ? npc.GetInt32() : 0;
+        }
+
+        /// <summary>A piece a player wears (item 0 when none).</summary>
+        static Dictionary<string, object> Worn(UserRecord u, int id)
+        {
+            int num, level;
+            return R("item_id", Math.Max(0, id), "item_level", u.ItemLevels.TryGetValue(id, out level) ? level : (id > 0 ? 1 : 0),
+                "item_num", u.Items.TryGetValue(id, out num) ? num : 0, "item_exp", 0, "master_flg", 0);
+        }
+
+        static int Unix(DateTime t) { return (int)new DateTimeOffset(t).ToUnixTimeSeconds(); }
 
         Dictionary<string, object> Ranking(Request q, bool friendsOnly)
         {
             var list = Rank(q, friendsOnly);
             return R("myrank", list.FindIndex(e => (int)e["friend_cd"] == q.User.FriendCode) + 1, "mycoin", q.User.Gold,
-                "update_period", q.I("update_period"), "start_period", DateTime.Today.ToString("yyyy-MM-dd HH:mm:ss"),
-                "end_period", DateTime.Today.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"), "ranking_data", list.Cast<object>().ToList());
+                "update_period", q.I("update_period"), "start_period", Unix(DateTime.Today),
+                "end_period", Unix(DateTime.Today.AddDays(7)), "ranking_data", list.Cast<object>().ToList());
         }
 
         /// <summary>The news lines of the world map's ticker.</summary>
