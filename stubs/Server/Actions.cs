@@ -685,11 +685,13 @@ namespace GameServerStandIn
         /// <summary>The job and the party of the selected deck, as a ranking's entry shows them.</summary>
         static void Party(UserRecord u, Dictionary<string, object> chara)
         {
-            JsonElement decks = Formations(u), npc;
+            List<object> decks = Formations(u);
+            object selected = u.SelectDeck >= 1 && u.SelectDeck <= decks.Count ? decks[u.SelectDeck - 1] : null;
+            JsonElement deck = selected is JsonElement ? (JsonElement)selected : default(JsonElement), npc;
             chara["chara_job"] = 0;
             for (int n = 1; n <= 4; n++)
-                chara["chara_party_" + n] = decks.ValueKind == JsonValueKind.Array && decks.GetArrayLength() > u.SelectDeck
-                    && decks[u.SelectDeck].TryGetProperty("npc_" + n, out npc) && npc.ValueKind == JsonValueKind.Number ? npc.GetInt32() : 0;
+                chara["chara_party_" + n] = deck.ValueKind == JsonValueKind.Object
+                    && deck.TryGetProperty("npc_" + n, out npc) && npc.ValueKind == JsonValueKind.Number ? npc.GetInt32() : 0;
         }
 
         /// <summary>A piece a player wears (item 0 when none).</summary>
