@@ -356,11 +356,19 @@ namespace GameServerStandIn
             };
             t["levelupnpc"] = q =>
             {
-                Pay(q.User, q.L("use_gold"));
+                // npc_level: the levels each companion (its character item, npc_id) gained.
+                UserRecord u = q.User;
+                Pay(u, q.L("use_gold"));
                 List<int> ids = q.Ints("npc_id"), levels = q.Ints("npc_level"), wnpc = q.Ints("weapon_npc_id"), wids = q.Ints("weapon_item_id");
-                for (int i = 0; i < ids.Count && i < levels.Count; i++) if (ids[i] != 0) q.User.NpcLevels[ids[i]] = levels[i];
-                for (int i = 0; i < wnpc.Count && i < wids.Count; i++) if (wnpc[i] != 0) q.User.NpcWeapons[wnpc[i]] = wids[i];
-                return R("after_gold", q.User.Gold, "item_data", new List<object>(), "npc_data", NpcData(q.User));
+                for (int i = 0; i < ids.Count && i < levels.Count; i++)
+                {
+                    if (ids[i] == 0) continue;
+                    if (!u.Items.ContainsKey(ids[i])) throw new ApiError(ErrorCodes.DbSearch);
+                    int level;
+                    u.ItemLevels[ids[i]] = u.NpcLevels[ids[i]] = (u.ItemLevels.TryGetValue(ids[i], out level) ? level : 1) + levels[i];
+                }
+                for (int i = 0; i < wnpc.Count && i < wids.Count; i++) if (wnpc[i] != 0) u.NpcWeapons[wnpc[i]] = wids[i];
+                return R("after_gold", u.Gold, "item_data", ItemData(u, ids.Where(id => id != 0)), "npc_data", NpcData(u));
             };
             t["learnskill"] = q =>
             {

@@ -149,28 +149,6 @@ public class EquipmentTests
         });
     }
 
-    /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
-    internal static void Avatars()
-    {
-        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) =>
-        {
-            var go = new GameObject(n);
-            go.SetActive(false);
-            go.AddComponent(i < 2 ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2));
-            go.AddComponent<BriterenSkillManager2>();
-            go.AddComponent<BriterenAvatar>();
-            // The prefab as the editor sets it up.
-            foreach (Component c in go.GetComponents<Component>())
-                c.GetType().GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(c, null);
-            return go;
-        }).ToArray();
-        CharaIcons();
-        var avatars = new GameObject("GoeAvatarManager");
-        avatars.SetActive(false);
-        avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;
-        avatars.SetActive(true);
-    }
-
     // An account with a weapon, its decks on the client, and the equipment screen after its start.
     static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null, int mastered = 0,
         int supporter = 0, int supporterLevel = 1)

@@ -88,6 +88,28 @@ public class ItemTests
             new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
     }
 
+    /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
+    internal static void Avatars()
+    {
+        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) =>
+        {
+            var go = new GameObject(n);
+            go.SetActive(false);
+            go.AddComponent(i < 2 ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2));
+            go.AddComponent<BriterenSkillManager2>();
+            go.AddComponent<BriterenAvatar>();
+            // The prefab as the editor sets it up.
+            foreach (Component c in go.GetComponents<Component>())
+                c.GetType().GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(c, null);
+            return go;
+        }).ToArray();
+        CharaIcons();
+        var avatars = new GameObject("GoeAvatarManager");
+        avatars.SetActive(false);
+        avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;
+        avatars.SetActive(true);
+    }
+
     /// <summary>The battle manager (skill previews, the world map's avatars) with its cameras and characters.</summary>
     internal static void BattleManager()
     {

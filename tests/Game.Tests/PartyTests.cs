@@ -114,4 +114,91 @@ public class PartyTests
         Assert.True(DialogUp);
         Assert.False(party.DeckOffset.GetComponentsInChildren<GoePartyDeck>()[1].SelectMark.enabled);
     }
+
+    // --- job 30: companion level-up, weapon and +1
+
+    // The companion screen with the parts its code looks up, after its start.
+    static BriterenNPCUpgradeEquipScene CompanionScreen()
+    {
+        Art(GoeSceneManager.Instance);
+        Avatars();
+        BattleManager();
+        Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
+        BriterenNPCUpgradeEquipScene scene = Build<BriterenNPCUpgradeEquipScene>(s =>
+        {
+            s.WindowBase = Part<BriterenWindowBase>(s);
+            s.Range = Part<GoeRangeSpecification>(s);
+            s.ScrollBarController = Part<GoeScrollBarController>(s);
+            s.BackButtonScr = Part<GoeBackButton>(s);
+            s.HelpButton = Part<GoeHelpButton>(s);
+            s.SupporterTicker = Part<GoeItemEquipUpgradeSupporterTicker>(s);
+            s.ma = Mask(s);
+            s.Transma = Mask(s);
+            s.UpgradeFrame = Part<BriterenNPCUpgradeFrame>(s, f =>
+            {
+                f.Parent = s;
+                f.StatusPopupScr = Part<GoeStatusPopup>(f);
+                f.MaxLevelUpConfirmationDialog = Part<GoeMaxLevelUpConfirmationDialog>(f);
+            });
+            s.NPCEquipChange = Part<GoeNPCEquipChange>(s, c =>
+            {
+                c.Parent = s;
+                c.Mine = c;
+                c.Range = Part<GoeRangeSpecification>(c);
+                c.cIcon = Part<NorvaLixRouletteIcon>(c);
+            });
+        });
+        scene.SceneInit();
+        EngineHost.Run(30);
+        return scene;
+    }
+
+    [Fact]
+    public void ACompanionLevelledUpOnItsScreenIsSentOnLeaving()
+    {
+        UserRecord u = Party();
+        u.Level = 5;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        BriterenNPCUpgradeEquipScene scene = CompanionScreen();
+
+        // Character 2 from level 1 to 3, for levelups' npc_gold at 1 and 2: 50 + 100.
+        scene.TapListButton(2);
+        EngineHost.Run(30);
+        int index = scene.GetListIndex(2);
+        scene.LVUPButtonTap(index, false);
+        scene.LVUPButtonTap(index, false);
+        Assert.Equal(3000, u.Gold);
+        scene.TapTopBackButton();
+        EngineHost.Run(30);
+        scene.TapTopBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.Gold == 2850, 600));
+        EngineHost.Run(10);
+        Assert.Equal(3, u.ItemLevels[2]);
+        Assert.Equal(3, GoeUserStatusManager.Instance.GetItemInfo(2).itemLevel);
+        Assert.Equal(2850, GoeUserStatusManager.Instance.GetGold());
+    }
+
+    [Fact]
+    public void ACompanionCannotPassThePlayersLevelByMoreThanTheLimit()
+    {
+        // Player level 1, limit 10: a companion at level 10 may still go up one, at 11 no more.
+        UserRecord u = Party();
+        u.ItemLevels[2] = 10;
+        u.ItemLevels[3] = 11;
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        BriterenNPCUpgradeEquipScene scene = CompanionScreen();
+        scene.LVUPButtonTap(scene.GetListIndex(3), false);
+        Assert.True(DialogUp);
+        Press("OK");
+        scene.LVUPButtonTap(scene.GetListIndex(2), false);
+        Assert.False(DialogUp);
+        scene.LVUPButtonTap(scene.GetListIndex(2), false);
+        Assert.True(DialogUp);
+        Press("OK");
+
+        scene.TapSceneBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.ItemLevels[2] == 11, 600));
+        Assert.Equal(11, u.ItemLevels[3]);
+        Assert.Equal(2500, u.Gold);
+    }
 }
