@@ -442,8 +442,12 @@ namespace GameServerStandIn
             };
             t["plus_one"] = q =>
             {
-                UseItem(q.User, q.I("iid"), 1);
-                return R("ui", ItemData(q.User, new[] { q.I("iid") })[0], "pc", R("item_id", q.I("cid"), "plus", 1));
+                // The +1 item (iid) a companion (cid, its plus_one_item) takes: one copy more of the companion.
+                UserRecord u = q.User;
+                if (!u.Items.ContainsKey(q.I("cid")) || PatchFiles.Int("itemdatas", q.I("cid"), "plus_one_item") != q.I("iid")) throw new ApiError(ErrorCodes.DbSearch);
+                UseItem(u, q.I("iid"), 1);
+                AddItem(u, q.I("cid"), 1);
+                return R("ui", ItemData(u, new[] { q.I("iid") })[0], "pc", ItemData(u, new[] { q.I("cid") })[0]);
             };
             // --- battle
             t["battleplanning"] = q =>

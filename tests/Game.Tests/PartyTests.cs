@@ -201,4 +201,52 @@ public class PartyTests
         Assert.Equal(11, u.ItemLevels[3]);
         Assert.Equal(2500, u.Gold);
     }
+
+    // The +1 screen with the parts its code looks up, after its start.
+    static GoeMemberPlusOneScene PlusOneScreen()
+    {
+        ItemIcons();
+        CharaIcons();
+        Build<GoeNPCUpgradeEquipMenuPoolManager>(p =>
+            p.NPCUpgradeEquipMenuPrefab = Prefab<BriterenNPCUpgradeEquipMenu>(m => m.Icon = Part<NorvaLixRouletteIcon>(m)));
+        Build<GoeCharacterHelpItemPoolManager>(p => p.HelpItemPrefab = Prefab<GoeCharacterHelpItem>());
+        GoeMemberPlusOneScene scene = Build<GoeMemberPlusOneScene>(s =>
+        {
+            s.ItemRange = Part<GoeRangeSpecification>(s);
+            s.ItemScrollBarController = Part<GoeScrollBarController>(s);
+            s.NPCRange = Part<GoeRangeSpecification>(s);
+            s.NPCScrollBarController = Part<GoeScrollBarController>(s);
+            s.Mask = Mask(s);
+            s.ItemIconListMove = Part<GoeItemIconListMove>(s, l => l.MemberPlusOne = s);
+            s.MemberListMove = Part<GoeMemberListMove>(s, l => l.MemberPlusOne = s);
+            s.MemberListPopUp = Part<GoeMemberListPopUp>(s, l => l.MemberPlusOne = s);
+        });
+        scene.SceneInit();
+        EngineHost.Run(30);
+        return scene;
+    }
+
+    [Fact]
+    public void APlusOneItemGivesItsCompanionACopyMore()
+    {
+        UserRecord u = Party();
+        Give(u, 2570002, 2);
+        GoeMemberPlusOneScene scene = PlusOneScreen();
+
+        GoeItemIcon item = scene.ItemIconListRoot.GetComponentsInChildren<GoeItemIcon>().Single();
+        Assert.Equal(2570002, item.iconId);
+        // The item shows its line's companions; the player closes that and taps his companion on the list.
+        item.SceneDown();
+        item.TapIcon();
+        EngineHost.Run(30);
+        scene.MemberListPopUp.TapCloseButton();
+        EngineHost.Run(30);
+        scene.MemberListMove.ListRoot.GetComponentInChildren<BriterenNPCUpgradeEquipMenu>().SendMessage("TapNpcIcon");
+        scene.TapPlusButton();
+        Assert.True(EngineHost.RunUntil(() => u.Items[2] == 2, 600));
+        EngineHost.Run(10);
+        Assert.Equal(1, u.Items[2570002]);
+        Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(2).itemNum);
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(2570002).itemNum);
+    }
 }
