@@ -37,6 +37,7 @@ public class GoeMixedCheck : GoeMixedCheckParamater
 	{
 		param = _param;
 		SelectItemID = param.select_item_id;
+		SelectItemResultID = (param.unionData != null) ? param.unionData.rid : 0;
 		IsBackWorldMap = param.isBackWorldMap;
 		TapBackButtonFlag = false;
 		mixResult = 0;

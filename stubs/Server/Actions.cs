@@ -417,7 +417,7 @@ namespace GameServerStandIn
                 for (int i = 0; i < ids.Count && i < nums.Count; i++) UseItem(u, ids[i], nums[i]);
                 AddItem(u, q.I("comp_id"), 1);
                 return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "item_data", ItemData(u, ids.Concat(new[] { q.I("comp_id") })),
-                    "mix_result", 1, "tutorial_data", u.Tutorial));
+                    "get_item", ItemData(u, new[] { q.I("comp_id") })[0], "mix_result", 0, "tutorial_data", u.Tutorial));
             };
             t["sellitem"] = q =>
             {

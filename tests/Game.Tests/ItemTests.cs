@@ -156,6 +156,76 @@ public class ItemTests
     internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
     internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
 
+    // --- job 27: mix
+
+    // The mix screen with the parts its code looks up, after its start.
+    static GoeMixedScene MixScreen()
+    {
+        ItemIcons();
+        Art(GoeSceneManager.Instance);
+        GoeMixedScene mix = Build<GoeMixedScene>(m =>
+        {
+            m.WindowBase = Part<BriterenWindowBase>(m);
+            m.BackButtonScr = Part<GoeBackButton>(m);
+            m.BackButtonScr2 = Part<GoeBackButton>(m);
+            m.FramePrefab = new[] { Prefab<GoeMixedFrame>(f =>
+            {
+                f.Range = Part<GoeRangeSpecification>(f);
+                f.ScrollBarController = Part<GoeScrollBarController>(f);
+            }) };
+            m.goeMixedCheck = Part<GoeMixedCheck>(m, c => { c.goeMixedScene = m; c.MixMoviePrefab = Prefab<GoeMixedMovie>(v =>
+                {
+                    v.frontRenderers = Enumerable.Range(0, 16).Select(i => Part<MeshRenderer>(v)).ToArray();
+                    v.backRenderes = Enumerable.Range(0, 16).Select(i => Part<MeshRenderer>(v)).ToArray();
+                }); });
+        });
+        mix.SceneInit();
+        EngineHost.Run(30);
+        return mix;
+    }
+
+    [Fact]
+    public void ARecipeMixedOnTheMixScreenTurnsItsMaterialsIntoItsItem()
+    {
+        Setup("A");
+        UserRecord u = Player("Alice");
+        Give(u, 3000001, 2, 10102, 3);
+        GoeMixedScene mix = MixScreen();
+
+        // The recipe 3000001 with two 10102s and 100 gold makes 10101; one copy of each material is kept.
+        GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
+        Assert.Equal(3000001, recipe.iconId);
+        recipe.SceneDown();
+        recipe.TapIcon();
+        EngineHost.Run(30);
+        mix.goeMixedCheck.TapCheck();
+        Assert.True(EngineHost.RunUntil(() => u.Items.ContainsKey(10101), 600));
+        EngineHost.Run(30);
+        Assert.Equal(new long[] { 2900, 1, 1, 1 }, new long[] { u.Gold, u.Items[3000001], u.Items[10102], u.Items[10101] });
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(10101).itemNum);
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(10102).itemNum);
+        Assert.Equal(2900, GoeUserStatusManager.Instance.GetGold());
+        Assert.Equal(10101, mix.goeMixedCheck.getMixedResultItem());
+    }
+
+    [Fact]
+    public void AMixShortOfAMaterialIsNotSent()
+    {
+        Setup("A");
+        UserRecord u = Player("Alice");
+        Give(u, 3000001, 2, 10102, 2);
+        GoeMixedScene mix = MixScreen();
+        GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
+        recipe.SceneDown();
+        recipe.TapIcon();
+        EngineHost.Run(30);
+        mix.goeMixedCheck.TapCheck();
+        Assert.True(DialogUp);
+        EngineHost.Run(30);
+        Assert.Equal(3000, u.Gold);
+        Assert.Equal(2, u.Items[10102]);
+    }
+
     // --- job 28: sell
 
     static GoeShopSell SellScreen(int category)
