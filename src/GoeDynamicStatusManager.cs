@@ -379,7 +379,7 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	/// <summary>Limited ranking on show; -1 for none.</summary>
 	public int LimitRankingDataID = -1;
 	public int InSessionLimitRankingID;
-	/// <summary>Rankings in session: index to ranking id.</summary>
+	/// <summary>Rankings in session: stage id to ranking id.</summary>
 	public Dictionary<int, int> InSessionLimitRankingIDList = new Dictionary<int, int>();
 	/// <summary>Time.time of the last request of each ranking; at the start, one interval or more ago.</summary>
 	public float requestRankingOverAllTime = -GoeRankingListScene.RequestRankingOverInterval;
@@ -549,11 +549,27 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The rankings in session (those whose id is kept) at login: the first of them is the one the
-	/// world map shows.
+	/// The limited rankings in session at login, from the master table: each stage holding one that is
+	/// neither deleted nor a test one, and whose period holds the server's time, keeps its id; the first
+	/// of them is the one the world map shows.
 	/// </summary>
 	public void CheckInSessionLimitRanking()
 	{
+		InSessionLimitRankingIDList.Clear();
+		GoeTableData table = GoeDataTableManager.Instance.GetTableData("mst_limit_ranking_datas");
+		System.DateTime now = GoeGenericFunction.Instance.GetOffsetNowClientTime();
+		for (int i = 0; table != null && i < table.GetDataCount(); i++)
+		{
+			System.DateTime start, end;
+			if (table.GetIntFromIndex(i, "dflg") == 1 || table.GetIntFromIndex(i, "mflg") == 1
+				|| !System.DateTime.TryParse(table.GetStringFromIndex(i, "start_date"), out start)
+				|| !System.DateTime.TryParse(table.GetStringFromIndex(i, "end_date"), out end)
+				|| now < start || end < now)
+			{
+				continue;
+			}
+			InSessionLimitRankingIDList[table.GetIntFromIndex(i, "stage_id")] = table.GetIntFromIndex(i, "id");
+		}
 		InSessionLimitRankingID = 0;
 		foreach (int id in InSessionLimitRankingIDList.Values)
 		{

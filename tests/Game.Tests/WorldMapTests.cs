@@ -202,6 +202,9 @@ public class WorldMapTests
         Assert.Equal(NorvaLix.TutorialsType2.StartTutorial, built.sTutorialManager.TutorialsType);
         Assert.Equal(101, GoeUserStatusManager.Instance.GetSelectStageID());
         Assert.Equal(NorvaLix.STAGE_PHASE.INIT_API, built.StagePhase);
+        // The limited ranking in session (stage 102's; stage 101's has ended) is fetched in the chain.
+        Assert.Equal(new[] { 102 }, status.InSessionLimitRankingIDList.Keys);
+        Assert.True(status.LimitRankingDataAll.ContainsKey(2));
 
         // The start-up then lays out the stage icons, whose art can't be had; the popups it decides after them:
         built.sDecision.CheckStageSelectEffect();
