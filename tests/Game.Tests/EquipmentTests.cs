@@ -151,7 +151,7 @@ public class EquipmentTests
 
     // An account with a weapon, its decks on the client, and the equipment screen after its start.
     static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null, int mastered = 0,
-        int supporter = 0, int supporterLevel = 1)
+        int supporter = 0, int supporterLevel = 1, Action<UserRecord> before = null)
     {
         Setup("A");
         u = Player("Alice");
@@ -160,6 +160,7 @@ public class EquipmentTests
         u.Supporter = supporter;
         u.ItemLevels[supporter] = supporterLevel;
         u.Decks = "[{\"deck_id\":1,\"suppo\":" + supporter + "}]";
+        if (before != null) before(u);
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF";
         Give(u, new[] { 1, 1, 10101, 1, 970001, 1, 980001, 1 }.Concat(items ?? new int[0]).ToArray());
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
@@ -415,6 +416,40 @@ public class EquipmentTests
         e.PetEvelution.ListRoot.GetComponentInChildren<GoePetEvolutionMenu>().SendMessage("TapEvolutionButton");
         Assert.True(DialogUp);
         Assert.False(e.PetEvelution.DrawEvolutionSupporterCheckDialog);
+    }
+
+    // --- the level caps of jobs 24 to 26
+
+    [Fact]
+    public void TheUpgradesStopAtTheirTopLevels()
+    {
+        UserRecord u;
+        GoeItemEquipUpgrade e = OpenEquip(out u, 5, items: new[] { 10102, 3 }, mastered: 10101, supporter: 2500003, supporterLevel: 10,
+            before: r => { r.ItemLevels[10101] = GoeUpGradeScene.MaxUpgradeLevel; r.SkillLevels.Add(4); r.Items[2500003] = 1; });
+
+        // An item at the top upgrade level: the upgrade screen does not open.
+        OpenUpgrade(e, 10101);
+        Assert.True(DialogUp);
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.CHANGE, e.SceneType);
+        Press("OK");
+        e.ItemConfirmationDialog.TapCancelButton();
+        e.TapSecondBackButton();
+        EngineHost.Run(30);
+
+        // A supporter at its rank's top level (10 for rank 0): no upgrade either.
+        PickPet(e, 2500003).TapUpGradeButton();
+        Assert.True(DialogUp);
+        Assert.Equal(GoeItemEquipUpgrade.SCENE_TYPE.PET, e.SceneType);
+        Press("OK");
+        e.PetChange.ConfirmationDialog.TapCancelButton();
+        e.TapSecondBackButton();
+        EngineHost.Run(30);
+
+        // The skill at level 4 of 5: one more, then the button stops.
+        e.TapSkillUpGradeButton();
+        e.SkillUpGrade.ButtonTap();
+        Assert.False(e.SkillUpGrade.BuyButton.enabled);
+        Assert.Equal("-", e.SkillUpGrade.ButtonPrice.text);
     }
 
     // --- job 26: skill level-up

@@ -280,6 +280,25 @@ public class ItemTests
     }
 
     [Fact]
+    public void TheSellListPutsTheRarestFirstUnlessThePlayerSortsItTheOtherWay()
+    {
+        Setup("A");
+        UserRecord u = Player("Alice");
+        Give(u, 10102, 2, 10103, 2);
+        GoeShopSell sell = SellScreen(1);
+        sell.SceneInit();
+        EngineHost.Run(5);
+        Func<int[]> order = () => Icons(sell.SellFrame).OrderBy(i => i.transform.localPosition.x)
+            .OrderByDescending(i => i.transform.localPosition.y).Select(i => i.iconId).ToArray();
+        Assert.Equal(new[] { 10103, 10102 }, order());
+
+        GoeUserStatusManager.Instance.SetItemSellSortType((int)BriterenSortMain.ITEM_SORT_TYPE.RareAscending);
+        sell.CreateList();
+        EngineHost.Run(5);
+        Assert.Equal(new[] { 10102, 10103 }, order());
+    }
+
+    [Fact]
     public void ASaleTheServerRefusesKeepsThePicksAndShowsTheError()
     {
         Setup("A");
