@@ -120,6 +120,7 @@ public class PartyTests
     // The companion screen with the parts its code looks up, after its start.
     static BriterenNPCUpgradeEquipScene CompanionScreen()
     {
+        ItemIcons();
         Art(GoeSceneManager.Instance);
         Avatars();
         BattleManager();
@@ -146,6 +147,11 @@ public class PartyTests
                 c.Mine = c;
                 c.Range = Part<GoeRangeSpecification>(c);
                 c.cIcon = Part<NorvaLixRouletteIcon>(c);
+                c.RemoveIconScr = Part<BriterenNPCRemoveIcon>(c);
+                // A tap: released within 0.23 s and 20 points of its press (the screen's settings).
+                c.tapApprovalTime = 0.23f;
+                c.tapApprovalDistance = 20f;
+                c.ItemConfirmationDialog = Part<BriterenNPCItemConfirmationDialog>(c, d => d.NPCEquipChange = c);
             });
         });
         scene.SceneInit();
@@ -248,5 +254,36 @@ public class PartyTests
         Assert.Equal(1, u.Items[2570002]);
         Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(2).itemNum);
         Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(2570002).itemNum);
+    }
+
+    [Fact]
+    public void ACompanionsNewWeaponIsSentOnLeaving()
+    {
+        // Character 2 at level 60 may hold its category 2's 10201 (rank 1).
+        UserRecord u = Party();
+        u.ItemLevels[2] = 60;
+        Give(u, 10201, 1);
+        BriterenNPCUpgradeEquipScene scene = CompanionScreen();
+        scene.TapListButton(2);
+        EngineHost.Run(30);
+        scene.TapEquipChangeButton();
+        EngineHost.Run(30);
+        Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.EQUIP, scene.SceneType);
+
+        GoeItemIcon weapon = scene.NPCEquipChange.Range.GetComponentsInChildren<GoeItemIcon>().Single(i => i.iconId == 10201);
+        weapon.SceneDown();
+        weapon.TapIcon();
+        EngineHost.Run(30);
+        scene.NPCEquipChange.ItemConfirmationDialog.TapEquipButton();
+        EngineHost.Run(30);
+        Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.LVUP, scene.SceneType);
+        Assert.Empty(u.NpcWeapons);
+        scene.TapTopBackButton();
+        EngineHost.Run(30);
+        scene.TapTopBackButton();
+        Assert.True(EngineHost.RunUntil(() => u.NpcWeapons.ContainsKey(2), 600));
+        EngineHost.Run(10);
+        Assert.Equal(10201, u.NpcWeapons[2]);
+        Assert.Equal(10201, GoeUserStatusManager.Instance.GetNPCWeaponInfo(2).Weapon);
     }
 }
