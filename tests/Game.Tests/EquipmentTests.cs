@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -149,7 +148,8 @@ public class EquipmentTests
         });
     }
 
-    // An account with a weapon, its decks on the client, and the equipment screen after its start.
+    // An account with its equipment and first character, its decks on the client, and the equipment screen after its
+    // start; before changes the account on the server first.
     static GoeItemEquipUpgrade OpenEquip(out UserRecord u, int level = 1, long gold = 3000, int[] items = null, int mastered = 0,
         int supporter = 0, int supporterLevel = 1, Action<UserRecord> before = null)
     {

@@ -8,7 +8,8 @@ using Xunit;
 using static GameWorld;
 
 // The item screens: mix (job 27) and sell (job 28), through the screens' own code, GalreBexManager and the
-// game server stand-in.
+// game server stand-in; and what the item, equipment and party screens share: a screen built with the parts its
+// code looks up, each part's blank art (widgets, prefabs), and the account as the slot screen's login leaves it.
 public class ItemTests
 {
     /// <summary>A screen's root T: its parts are wired by wire, and every Awake runs once all are set.</summary>
