@@ -113,6 +113,9 @@ public class GoeAvatarManager : MonoBehaviour
 		go.transform.rotation = rot;
 		BriterenAvatar ava = go.GetComponent<BriterenAvatar>();
 		if (ava == null) ava = go.AddComponent<BriterenAvatar>();
+		// A model made here has no editor setup: it holds its own transform and skill manager.
+		if (ava.myTransform == null) ava.myTransform = go.transform;
+		if (ava.mySkillManager == null) ava.mySkillManager = go.GetComponent<BriterenSkillManager2>();
 		ava.avatarName = avatarName;
 		name2ava[avatarName] = ava;
 		return ava;
@@ -126,6 +129,7 @@ public class GoeAvatarManager : MonoBehaviour
 	public BriterenAvatar CreateAvatar(string avatarName, Vector3 pos, Quaternion rot, bool active)
 	{
 		GameObject go = new GameObject(avatarName);
+		go.SetActive(false);
 		go.AddComponent<BriterenSkillManager2>();
 		BriterenAvatar ava = register(avatarName, go, pos, rot);
 		go.SetActive(active);
@@ -157,6 +161,7 @@ public class GoeAvatarManager : MonoBehaviour
 			if (prefab) go = Instantiate(prefab, pos, rot) as GameObject;
 		}
 		if (go == null) go = new GameObject(avatarName);
+		go.SetActive(false);
 		if (go.GetComponent<BriterenSkillManager2>() == null) go.AddComponent<BriterenSkillManager2>();
 		register(avatarName, go, pos, rot);
 		go.SetActive(active);
