@@ -150,7 +150,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			// Repeats until a pull ends in a real shot. A pull released back to Set cancels the
 			// aim and restarts the loop, which also re-arms the roulette flags.
 			while(true) {
-				if(princessUnit.UsingPrincessOrder() == GoePrincessBattleController2.PrincessType.Player) {
+				if(princessUnit.UsingPrincessOrder() == GoePrincessBattleController2.PrincessType.None) {
 					rouletteFlag = true;
 					rouletteUpdate = true;
 					princessSkillFlag = true;
@@ -217,7 +217,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			nowShotPlayer.ResetScoreWeakHitCount();
 			// hitPlayerOrder shots count as real kicks: they consume buffs, add forbid-shot buffs
 			// and advance the shot count. Any other princess order only clears the kick display.
-			if(princessUnit.UsingPrincessOrder() == GoePrincessBattleController2.PrincessType.Player)
+			if(princessUnit.UsingPrincessOrder() == GoePrincessBattleController2.PrincessType.None)
 			{
 				CheckAndLossSkillBuffAtShot();
 				
@@ -232,7 +232,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			nowShotPlayer.SetNowMode(NorvaLix.CharaMode.Shot);
 			
 			shotCount++;
-			if(princessUnit.UsingPrincessOrder() == GoePrincessBattleController2.PrincessType.Player)
+			if(princessUnit.UsingPrincessOrder() == GoePrincessBattleController2.PrincessType.None)
 			{
 				GoeDynamicStatusManager.Instance.BattleData.AddTotalShotCount(nowWaveIndex);
 				battleShotCount++;
@@ -304,7 +304,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			// A princess-order shot ends with a summon skill and removal of the order unit. It
 			// skips the pet, supporter, enemy and gimmick follow-ups, and does not advance
 			// battleTurn or checkNextCount.
-			if(princessUnit != null && princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.Player)
+			if(princessUnit != null && princessUnit.UsingPrincessOrder() != GoePrincessBattleController2.PrincessType.None)
 			{
 				yield return StartCoroutine("startSummonSkillByNowShotPlayer", shotCount-1);
 				yield return StartCoroutine(FadeOutAndDeletePrincessOrderUnit());
