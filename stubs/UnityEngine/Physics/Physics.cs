@@ -38,7 +38,8 @@ namespace UnityEngine
 
         public Collider collider { get { return m_Collider; } }
         public Rigidbody rigidbody { get { return m_Collider.attachedRigidbody; } }
-        public GameObject gameObject { get { return m_Collider.gameObject; } }
+        /// <summary>The object hit: the body's object when the collider belongs to a rigidbody, as in Unity.</summary>
+        public GameObject gameObject { get { Rigidbody body = m_Collider.attachedRigidbody; return body != null ? body.gameObject : m_Collider.gameObject; } }
         public ContactPoint[] contacts { get { return m_Contacts; } }
     }
 
