@@ -2924,7 +2924,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 		}
 
 		/* シーケンス処理 */
-		public virtual void SetDisplay(bool sw, bool linkcollider = true)
+		public virtual void SetDisplay(bool sw, bool linkcollider = false)
 		{
 			int layer = 0;
 			if (isInvisible) {
