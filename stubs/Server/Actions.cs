@@ -375,7 +375,9 @@ namespace GameServerStandIn
                 int best;
                 u.StageRanks.TryGetValue(u.BattleStage, out best);
                 u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
-                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", CharaInfo(u), "item_data", ItemData(u),
+                // chara_data is the list of per-character tables the result saves (chara, weapon, acce...);
+                // the stand-in keeps no character stats, so the list is empty.
+                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", new List<object>(), "item_data", ItemData(u),
                     "stage_data", Pairs(u.StageRanks, "stage_id", "rank"), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
             };
             t["battle_abort"] = q =>
