@@ -1846,6 +1846,9 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	private IEnumerator	startShot() {
 		this.ignoreShotStopCheck = false;
 		this.shotEndSpeedCheck = false;
+		// Each shot may start its hit skill once: the latch of the last shot is cleared.
+		this.goHitAttack = false;
+		this.runHitAttack = false;
 
 		// The launch force is held back until hit stop ends.
 		while (mySkillManager.IsHitStop() == true) {
