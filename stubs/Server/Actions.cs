@@ -355,9 +355,10 @@ namespace GameServerStandIn
                 UserRecord u = q.User;
                 u.BattleToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.BattleStage = q.I("stage_id"); u.BattleRank = q.I("stage_rank");
-                return R("battle_planning", R("token", u.BattleToken, "stage_id", u.BattleStage, "stage_rank", u.BattleRank,
-                    "missions", new List<object>(), "mission_values", new List<object>(), "enemy_popinfos", new List<object>(),
-                    "ep", new List<int>(), "s_atk", 0, "s_hp", 0, "stage_exp", 0, "pay_ticket_num", 0));
+                Dictionary<string, object> plan = PlanStage(u.BattleStage);
+                plan["token"] = u.BattleToken; plan["stage_id"] = u.BattleStage; plan["stage_rank"] = u.BattleRank;
+                plan["ep"] = new List<int>(); plan["s_atk"] = 0; plan["s_hp"] = 0;
+                return R("battle_planning", plan);
             };
             t["battle_recovery"] = q =>
             {
