@@ -5,24 +5,134 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
+// The battle jobs, driven through NorvaLixManager as the battle scene joins it (BattleWorld
+// builds what they look up). Stage 102 has two waves with one slime (HP 100, def 5) each; the
+// player (job 1) kicks once per wave.
 public class BattleTests
 {
 	readonly ITestOutputHelper output;
 	public BattleTests(ITestOutputHelper output) { this.output = output; }
 
+	BattleWorld world()
+	{
+		BattleWorld w = new BattleWorld();
+		w.LogTo(l => output.WriteLine(l));
+		return w;
+	}
+
+	static bool run(Func<bool> until, int frames = 3000)
+	{
+		return EngineHost.RunUntil(until, frames);
+	}
+
 	[Fact]
 	public void SetupReachesTheFirstTurn()
 	{
-		using (BattleWorld w = new BattleWorld())
+		using (BattleWorld w = world())
 		{
-			EngineHost.LogWritten += l => output.WriteLine(l);
 			w.StartBattle();
 			NorvaLixManager m = w.Manager;
-			output.WriteLine("phase " + m.battlePhase + " mode " + w.PlayerUnit.GetNowMode() + " enemy " + w.Enemy(1, 1).hpPower + "/" + w.Enemy(1,1).hpMaxPower + " at " + w.Enemy(1,1).transform.position + " player at " + w.PlayerUnit.transform.position);
 			Assert.Equal(NorvaLixManager.BattlePhase.Shot, m.battlePhase);
 			Assert.Same(w.PlayerUnit, m.NowShotPlayer);
-			Assert.Equal(1, m.enemyUnits.Count);
+			Assert.Equal(NorvaLix.CharaMode.Set, w.PlayerUnit.GetNowMode());
+			Assert.Single(m.enemyUnits);
 			Assert.Equal(100, w.Enemy(1, 1).hpPower);
+			Assert.Equal(0, m.nowWaveIndex);
+		}
+	}
+
+	[Fact]
+	public void AShotDamagesTheEnemy()
+	{
+		using (BattleWorld w = world())
+		{
+			w.StartBattle();
+			NorvaLixController2 enemy = w.Enemy(1, 1);
+			w.Shoot(4f);
+			Assert.True(run(() => enemy.hpPower < 100, 600));
+			// atk 100 - def 5, plus 1 to 1 + 95/16
+			float damage = 100 - enemy.hpPower;
+			Assert.InRange(damage, 96f, 102f);
+			Assert.Equal(1, GoeDynamicStatusManager.Instance.BattleData.GetTotalShotCount());
+		}
+	}
+
+	[Fact]
+	public void AKillClearsTheWave()
+	{
+		using (BattleWorld w = world())
+		{
+			w.StartBattle(atk: 1000);
+			w.Shoot(4f);
+			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.NextWave));
+			Assert.True(w.Enemy(1, 1).IsDead());
+			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.Battle && w.Manager.NowShotPlayer != null));
+			Assert.Equal(1, w.Manager.nowWaveIndex);
+			Assert.Equal(100, w.Enemy(2, 1).hpPower);
+			Assert.Same(w.PlayerUnit, w.Manager.NowShotPlayer);
+		}
+	}
+
+	[Fact]
+	public void TheLastWaveWinsAndTheResultIsSent()
+	{
+		using (BattleWorld w = world())
+		{
+			w.StartBattle(atk: 1000, plannedByServer: true);
+			int token = GoeDynamicStatusManager.Instance.BattleData.token;
+			Assert.Equal(w.User.BattleToken, token);
+			w.Shoot(4f);
+			Assert.True(run(() => w.Manager.nowWaveIndex == 1 && w.Manager.battleState == NorvaLixManager.BattleState.Battle && w.Manager.NowShotPlayer != null));
+			w.Shoot(4f);
+			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.WinGUI));
+			Assert.True(w.Manager.resultWin);
+			EngineHost.Run(30);
+			w.Manager.battleClearGUI.TapNextButton();
+			// the battle scene gives way to the result scene, which sends the result
+			Assert.True(run(() => w.ResultScene != null && w.ResultScene.FinishResultSceneInit));
+			Assert.Equal(NorvaLixData2.DataState.Success, GoeDynamicStatusManager.Instance.BattleData.state);
+			Assert.Equal(0, w.User.BattleToken);
+			Assert.Equal(1, w.User.StageRanks[102]);
+		}
+	}
+
+	[Fact]
+	public void ALossOffersAContinue()
+	{
+		using (BattleWorld w = world())
+		{
+			w.StartBattle(atk: 10);
+			GoeUserStatusManager.Instance.saveContinueTicket(1);
+			w.Shoot(4f);
+			// one kick per wave: the slime lives, so the battle is lost
+			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.Lose));
+			Assert.True(run(() => w.Manager.battleOverGUI.IsOpen(), 300));
+			w.Manager.battleOverGUI.TapContinueButton();
+			Assert.True(w.Manager.battleContinueGUI.IsOpen());
+			w.Manager.battleContinueGUI.TapContinueOkButton();
+			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.Battle && w.Manager.NowShotPlayer != null));
+			Assert.Equal(0, GoeUserStatusManager.Instance.getContinueTicket());
+			Assert.Equal(0, w.Manager.nowWaveIndex);
+			Assert.True(w.Enemy(1, 1).hpPower < 100);	// the wave goes on where it was
+			Assert.Equal(NorvaLix.CharaMode.Set, w.Manager.NowShotPlayer.GetNowMode());
+		}
+	}
+
+	[Fact]
+	public void ARetireSendsTheAbort()
+	{
+		using (BattleWorld w = world())
+		{
+			w.StartBattle(plannedByServer: true);
+			Assert.NotEqual(0, w.User.BattleToken);
+			w.Manager.battlePauseGUI.TapPauseButton();
+			Assert.True(run(() => w.Manager.battleMenuGUI_H.IsOpen(), 60));
+			w.Manager.battleMenuGUI_H.TapWorldButton();
+			Assert.True(run(() => w.User.BattleToken == 0, 600));
+			Assert.Equal(GoeDynamicStatusManager.BattleResult.Lose, GoeDynamicStatusManager.Instance.SelectBattleResult);
+			// back to the map
+			Assert.True(run(() => w.SceneLoads.Contains("STAGE_SELECT"), 600));
+			Assert.Equal(NorvaLixManager.BattleState.None, w.Manager.battleState);
 		}
 	}
 }

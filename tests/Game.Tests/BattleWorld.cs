@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
@@ -13,6 +14,12 @@ using UnityEngine;
 public class BattleWorld : IDisposable
 {
 	public GameServer Server;
+	public UserRecord User;
+	/// <summary>What each scene holds when GoeSceneManager loads it.</summary>
+	public Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
+	public NorvaLixResultScene ResultScene;
+	/// <summary>The scenes loaded, in order.</summary>
+	public List<string> SceneLoads = new List<string>();
 	public NorvaLixManager Manager;
 	public GameObject Holder;
 	public GameObject StagePrefab;
@@ -25,11 +32,21 @@ public class BattleWorld : IDisposable
 		Server.Start();
 		Holder = new GameObject("AssetHolder");
 		Holder.SetActive(false);
+		new GameObject("BodyMotion").AddComponent<BodyMotion>();
 	}
 
 	public void Dispose()
 	{
+		if (log != null) EngineHost.LogWritten -= log;
 		Server.Stop();
+	}
+
+	Action<string> log;
+	/// <summary>Where the engine's log goes while this world lives.</summary>
+	public void LogTo(Action<string> write)
+	{
+		log = write;
+		EngineHost.LogWritten += log;
 	}
 
 	public static T Add<T>(string name) where T : Component
@@ -62,16 +79,32 @@ public class BattleWorld : IDisposable
 		Add<GoePopUpManager>("GoePopUpManager");
 		Add<GoeSoundManager2>("GoeSoundManager2");
 		Add<GoeFadeSingleton>("GoeFadeSingleton");
+		Add<GoeMaskManager>("GoeMaskManager");
 		Add<GoeLayerCollisionMatrixManager>("GoeLayerCollisionMatrixManager");
 		Add<GoeOptionSettings>("GoeOptionSettings");
 		Add<BriterenObjectPoolManager>("BriterenObjectPoolManager");
 		Add<GoeSkillPoolManager>("GoeSkillPoolManager");
+		Add<BriterenInputManager>("BriterenInputManager");
 		Add<GoeAvatarManager>("GoeAvatarManager");
 		SetField(Add<GoeCharaIconList>("CharacterIconList"), "iconList", new Texture[] {
 			new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" },
 			new Texture2D(1, 1) { name = "chr_icon_1h" } });
 		Add<NorvaLixResume>("NorvaLixResume");
 		Add<GalreBexManager>("GalreBexManager").ServerURL = Server.ApiUrl;
+		// The account the login made: the server knows it by its session.
+		User = Server.Users.Add("battle-test", "Player");
+		User.Session = "battle-session";
+		SetField(GalreBexManager.Instance, "SessionKey", User.Session);
+		EngineHost.SceneLoader = (name, additive) => {
+			SceneLoads.Add(name);
+			Action build;
+			if (Scenes.TryGetValue(name, out build)) build();
+		};
+		Scenes["BATTLE"] = () => Scene = Add<NorvaLixScene>("NorvaLixScene");
+		Scenes["BATTLE_RESULT"] = () => {
+			Add<NorvaLixResultManager>("NorvaLixResultManager");
+			ResultScene = Add<NorvaLixResultScene>("NorvaLixResultScene");
+		};
 		bool done = false;
 		patch.StartCoroutine(loadTables(() => done = true));
 		if (!EngineHost.RunUntil(() => done, 3000)) throw new Exception("tables not loaded");
@@ -125,7 +158,7 @@ public class BattleWorld : IDisposable
 	/// NorvaLixTest3's own setup; SendBattlePlanning(Test3.gameObject, "DebugBattlePlanning") then
 	/// fills the battle data from the stage tables.
 	/// </summary>
-	public void Player(bool tutorialDone = true)
+	public void Player(int atk = 100, int hp = 100, bool tutorialDone = true)
 	{
 		if (tutorialDone) GoeUserStatusManager.Instance.SetTutorialsList((int)NorvaLix.TutorialsType2.FinishTutorial);
 		Test3 = Add<NorvaLixTest3>("NorvaLixTest3");
@@ -133,9 +166,9 @@ public class BattleWorld : IDisposable
 		Test3.playerWeaponItemId = 10101;
 		Test3.playerWeaponItemLevel = 1;
 		Test3.playerLevel = 1;
-		Test3.playerAtk = 100;
+		Test3.playerAtk = atk;
 		Test3.playerDef = 10;
-		Test3.playerHp = 100;
+		Test3.playerHp = hp;
 		Test3.playerAtkHpAutoCalc = false;
 		Test3.playerSupporterID = 0;
 		Test3.npcJob1 = Test3.npcJob2 = Test3.npcJob3 = Test3.npcJob4 = 0;
@@ -153,7 +186,11 @@ public class BattleWorld : IDisposable
 	{
 		Add<GoeSceneManager>("GoeSceneManager");
 		Add<Camera>("MainCamera");
+		// The battle is seen from the side: the camera looks down -x at the Y-Z plane, the
+		// players on the left (-z) and the enemies on the right (+z).
 		GameObject camObj = new GameObject("BattleCamera");
+		camObj.transform.position = new Vector3(50f, 0f, 0f);
+		camObj.transform.rotation = Quaternion.Euler(0f, -90f, 0f);
 		Camera cam = camObj.AddComponent<Camera>();
 		Goe2DCameraController camScr = camObj.AddComponent<Goe2DCameraController>();
 		camScr.nowCamera = cam;
@@ -168,6 +205,7 @@ public class BattleWorld : IDisposable
 			m.arrowObject.transform.parent = m.transform;
 			NorvaLixCharacter chara = m.gameObject.AddComponent<NorvaLixCharacter>();
 			chara.manager = m;
+			chara.petAssetManageObject = new GameObject("PetAssets");
 			SetField(chara, "presetJobAvatarNames", new string[] { "PresetJob0", "PresetJob1" });
 			SetField(chara, "presetEvolvedJobAvatarNames", new NorvaLixCharacter.AvatarInfo[0]);
 			SetField(chara, "presetGirlsMemberAvatarNames", new NorvaLixCharacter.AvatarInfo[0]);
@@ -202,16 +240,17 @@ public class BattleWorld : IDisposable
 	}
 
 	/// <summary>
-	/// The stage select's part: the stage chosen, the battle planned by the debug callback, the
-	/// player and princess avatars made.
+	/// The stage select's part: the stage chosen, the battle planned (by the debug scene's callback,
+	/// or by the server stand-in), the player and princess avatars made.
 	/// </summary>
-	public void Plan(int stageId, int rank)
+	public void Plan(int stageId, int rank, bool byServer = false)
 	{
 		GoeDynamicStatusManager.Instance.SelectStageID = stageId;
 		GoeDynamicStatusManager.Instance.SelectStageLV = rank;
 		GoeDynamicStatusManager.Instance.SelectBattleType = GoeDynamicStatusManager.BattleType.NormalBattle;
 		GoeDynamicStatusManager.Instance.SelectFriendCode = 0;
-		Run(Manager.SendBattlePlanning(Test3.gameObject, "DebugBattlePlanning"));
+		if (byServer) Run(Manager.SendBattlePlanning(null, null));
+		else Run(Manager.SendBattlePlanning(Test3.gameObject, "DebugBattlePlanning"));
 		if (!Manager.IsBattleDataDownload()) throw new Exception("no battle data");
 		Manager.LoadAllPlayerAndPrincess(true);
 		Manager.InitializeRankType(rank);
@@ -221,20 +260,24 @@ public class BattleWorld : IDisposable
 	public NorvaLixScene Scene;
 	public void EnterScene()
 	{
-		Scene = Add<NorvaLixScene>("NorvaLixScene");
-		EngineHost.Step();
-		Scene.SceneInit();
+		GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.BATTLE);
+		if (!EngineHost.RunUntil(() => Scene != null && GoeSceneManager.Instance.NowSceneBase == Scene, 100)) throw new Exception("no battle scene");
 	}
 
 	/// <summary>
 	/// An avatar preset as GoeAvatarManager keeps them: the model with its skill manager and its
-	/// battle controller, a collider and a body the physics moves.
+	/// battle controller on its side's layer (players 31, enemies 30), a body the physics moves
+	/// and a collision sphere.
 	/// </summary>
-	public GameObject Preset(string name, Type controller)
+	public GameObject Preset(string name, Type controller, int layer)
 	{
 		GameObject go = Prefab(name);
+		go.layer = layer;
 		go.AddComponent<Rigidbody>().useGravity = false;
-		go.AddComponent<SphereCollider>().radius = 0.5f;
+		GameObject body = new GameObject("Collision");
+		body.transform.parent = go.transform;
+		body.layer = layer;
+		body.AddComponent<SphereCollider>().radius = 0.5f;
 		go.AddComponent<BriterenSkillManager2>();
 		go.AddComponent(controller);
 		go.AddComponent<BriterenAvatar>();
@@ -245,9 +288,12 @@ public class BattleWorld : IDisposable
 	/// <summary>The presets the battle makes its player, princess and pets from.</summary>
 	public void Presets()
 	{
+		GameObject player = Preset("PresetJob1", typeof(BriterenPlayerBattleController2), 31);
+		player.GetComponent<BriterenPlayerBattleController2>().hitSkillName = "P_Job1:Hit";
+		HitSkill("P_Job1:Hit", 3f);
 		GoeAvatarManager.Instance.presetAvatars = new GameObject[] {
-			Preset("PresetJob1", typeof(BriterenPlayerBattleController2)),
-			Preset("PresetPrincess", typeof(GoePrincessBattleController2)),
+			player,
+			Preset("PresetPrincess", typeof(GoePrincessBattleController2), 29),
 		};
 	}
 
@@ -279,7 +325,7 @@ public class BattleWorld : IDisposable
 	}
 
 	/// <summary>
-	/// The stage asset stage 101 names (stagedatas stage_prefab1 "Stage01-01" is loaded as
+	/// The stage asset stages 101 and 102 name (stagedatas stage_prefab1 "Stage01-01" is loaded as
 	/// "P_Area01:WaveStage01-01"): one GoeStage2 per wave, each with the princess, player and
 	/// enemy areas and one enemy put at pop 1; and the enemy model "Slime" (enemys.enemy_name).
 	/// </summary>
@@ -304,7 +350,10 @@ public class BattleWorld : IDisposable
 		wave.waveStages = stages;
 		EditorSetup(root);
 		PutAsset("P_Area01:WaveStage01-01", root);
-		PutAsset("Slime", Preset("Slime", typeof(GoeEnemyBattleController2)));
+		GameObject slime = Preset("Slime", typeof(GoeEnemyBattleController2), 30);
+		slime.GetComponent<GoeEnemyBattleController2>().normalSkillNames = new string[] { "Slime:Attack" };
+		PutAsset("Slime", slime);
+		HitSkill("Slime:Attack", 30f);	// the enemy's turn: hits every player on the field
 		return root;
 	}
 
@@ -334,6 +383,9 @@ public class BattleWorld : IDisposable
 	{
 		Placeholders("P_Job1:Body", "P_Job1:Skin", "P_Item:10101", "P_20000000", "P_20010000",
 			"P_Player_Common:SweetsShield", "P_Player_Common:SweetsShieldBreak");
+		Skill("P_Common:PrincessBuff_1");	// the princess's buff at the first turn
+		Skill("P_Common:DeckBuffSkill");
+		Skill("P_Common:Player_Heal_Hit");	// the heal of a continue
 	}
 
 	/// <summary>
@@ -351,29 +403,50 @@ public class BattleWorld : IDisposable
 		});
 		Manager.battleDamageManagerGUI = damage;
 		// The roulette that picks who shoots next: one icon per player on a wheel.
-		GameObject icon = Prefab("RouletteIcon");
-		NorvaLixRouletteIcon iconScr = icon.AddComponent<NorvaLixRouletteIcon>();
-		iconScr.myTransform = icon.transform;
-		iconScr.iconRenderer = icon.AddComponent<MeshRenderer>();
-		iconScr.iconLabel = label(icon, "Level");
-		GameObject wait = new GameObject("ShotWaiting");
-		wait.transform.parent = icon.transform;
-		SetField(iconScr, "shotWaitingObject", wait);
-		SetField(iconScr, "labelShotWaitCount", label(wait, "Count"));
-		Manager.battleRouletteGUI = AddInactive<NorvaLixRouletteGUI>("RouletteGUI", g => {
-			g.transform.parent = root.transform;
+		GameObject icon = rouletteIcon(Prefab("RouletteIcon"));
+		Manager.battleRouletteGUI = Gui<NorvaLixRouletteGUI>("RouletteGUI", g => {
 			g.iconPrefab = icon;
-			g.roulette = new GameObject("Roulette").transform;
-			g.roulette.parent = g.transform;
-			g.nameLabel = label(g.gameObject, "Name");
-			g.lvLabel = label(g.gameObject, "Lv");
-			SetField(g, "attributeGraph", new GameObject("AttributeGraph").AddComponent<TweenScale>());
+			g.CharacteristicInfoPrafab = Prefab("CharacteristicInfo");
+			g.CharacteristicIcon = rouletteIcon(child(g.gameObject, "CharacteristicIcon", Vector3.zero)).GetComponent<NorvaLixRouletteIcon>();
 		});
+		Manager.battleHpManagerGUI = Gui<NorvaLixHpManagerGUI>("HpManagerGUI");
+		Manager.battleShotLineManagerGUI = Gui<NorvaLixShotLineManagerGUI>("ShotLineManagerGUI", g => {
+			g.battleManager = Manager;
+			g.groups = new Transform[] { new GameObject("Group0").transform, new GameObject("Group1").transform };
+			g.shotLinePrefabs = new GameObject[] { Prefab("ShotPoint"), Prefab("ShotPoint"), Prefab("ShotPoint"), Prefab("ShotPoint"), Prefab("TapPoint") };
+			g.navigatePrefab = Prefab("NavigatePoint");
+			label(g.navigatePrefab, "Sprite").gameObject.AddComponent<UISprite>();
+		});
+		Manager.battleMenuMissionGUI = Gui<NorvaLixMenuMissionGUI>("MenuMissionGUI");
+		Manager.battleStageGUI = Gui<NorvaLixStageGUI>("StageGUI");
+		Add<NorvaLixBuffInfoMenuPoolManager>("BuffInfoMenuPool").BuffInfoMenuPrefab = WiredPrefab<NorvaLixBuffInfoMenu>("BuffInfoMenu");
+		Manager.battleClearGUI = Gui<NorvaLixClearGUI>("ClearGUI");
+		Manager.battleOverGUI = Gui<NorvaLixOverGUI>("OverGUI");
+		// the ticket shop inside the continue window is awake before the window opens it
+		NorvaLixContinueTicketShopGUI shop = AddInactive<NorvaLixContinueTicketShopGUI>("TicketShop", t => Wire(t));
+		Manager.battleContinueGUI = Gui<NorvaLixContinueGUI>("ContinueGUI", g => {
+			shop.transform.parent = g.transform;
+			g.ticketShop = shop;
+		});
+		Manager.battlePauseGUI = Gui<NorvaLixPauseGUI>("PauseGUI");
+		Manager.battleMenuGUI_H = Gui<NorvaLixMenuGUI>("MenuGUI_H");
+		Manager.battleMenuGUI_V = Gui<NorvaLixMenuGUI>("MenuGUI_V");
+		Manager.battleMenuMaskGUI = Gui<NorvaLixGUIBase>("MenuMaskGUI");
+		Manager.battlePrincessSkillGUI = Gui<NorvaLixPrincessSkillGUI>("PrincessSkillGUI");
 		Manager.battleSystemGUI = AddInactive<NorvaLixSystemGUI>("SystemGUI", g => {
 			g.transform.parent = root.transform;
 			g.EnemyPopErrorLabel = label(g.gameObject, "EnemyPopError");
 			g.waveGUI.waveLabel = label(g.gameObject, "Wave");
 		});
+	}
+
+	static GameObject rouletteIcon(GameObject icon)
+	{
+		NorvaLixRouletteIcon iconScr = icon.AddComponent<NorvaLixRouletteIcon>();
+		iconScr.myTransform = icon.transform;
+		iconScr.iconRenderer = icon.AddComponent<MeshRenderer>();
+		Wire(iconScr);
+		return icon;
 	}
 
 	static UILabel label(GameObject parent, string name)
@@ -388,16 +461,16 @@ public class BattleWorld : IDisposable
 	/// manager with its GUIs, the assets, the planning and the battle scene; runs until the
 	/// battle waits for the first shot.
 	/// </summary>
-	public void StartBattle(int waves = 2)
+	public void StartBattle(int waves = 2, int atk = 100, int hp = 100, bool plannedByServer = false)
 	{
 		Managers();
-		Player();
+		Player(atk, hp);
 		BattleManager();
 		Presets();
 		BattleGUI();
 		Stage(waves);
 		AvatarAssets();
-		Plan(101, 1);
+		Plan(102, 1, plannedByServer);
 		EnterScene();
 		if (!EngineHost.RunUntil(() => Manager.battleState == NorvaLixManager.BattleState.Battle && Manager.NowShotPlayer != null, 3000))
 			throw new Exception("no first turn: " + Manager.battleState);
@@ -414,11 +487,177 @@ public class BattleWorld : IDisposable
 		return ava ? ava.GetBattleController() : null;
 	}
 
+	/// <summary>
+	/// A skill asset that hits what is within radius of its owner once (a sphere hit element
+	/// traced to the owner), as a job's hit skill does when its kick touches an enemy.
+	/// </summary>
+	public GameObject HitSkill(string path, float radius)
+	{
+		GameObject go = Skill(path);
+		BriterenSkillSphereHitElement2 hit = element<BriterenSkillSphereHitElement2>(go, "Hit");
+		hit.gameObject.AddComponent<GoeObjectTracer2>();
+		hit.hitRadius = radius;
+		hit.normalHitSkillAssetName = "P_Common:Damage";
+		hit.weakHitSkillAssetName = "P_Common:Damage";
+		Skill("P_Common:Damage");
+		element<BriterenSkillDamageElement2>(Asset("P_Common:Damage"), "Damage");
+		EditorSetup(go);
+		EditorSetup(Asset("P_Common:Damage"));
+		return go;
+	}
+
+	/// <summary>A skill asset: a GoeSkill2 that ends after a second, its elements added after.</summary>
+	public GameObject Skill(string path)
+	{
+		GameObject go = Prefab(path.Replace(':', '_'));
+		go.AddComponent<GoeSkill2>().endTime = 1f;
+		assets[path] = go;
+		PutAsset(path, go);
+		return go;
+	}
+
+	readonly Dictionary<string, GameObject> assets = new Dictionary<string, GameObject>();
+	public GameObject Asset(string path) { return assets[path]; }
+
+	static T element<T>(GameObject skill, string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = skill.transform;
+		return go.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// A finger on the battle camera's screen (the game runs as on a phone): down on the
+	/// shooter, pulled back (away from the enemies) by pull world units, lifted.
+	/// </summary>
+	public void Shoot(float pull)
+	{
+		EngineHost.Run(30);	// the shooter steps up to the shot position
+		BriterenPlayerBattleController2 pc = Manager.NowShotPlayer;
+		Camera cam = Manager.battleCameraScr.GetCamera();
+		Vector3 at = pc.myTransform.position;
+		Vector2 down = screen(cam, at);
+		Vector2 back = screen(cam, at - new Vector3(0f, 0f, pull));
+		touch(down, TouchPhase.Began);
+		for (int i = 1; i <= 5; i++) {
+			touch(down + (back - down) * (i / 5f), TouchPhase.Moved);
+		}
+		touch(back, TouchPhase.Ended);
+		EngineHost.Touches.Clear();
+	}
+
+	static void touch(Vector2 pos, TouchPhase phase)
+	{
+		EngineHost.Touches.Clear();
+		EngineHost.Touches.Add(new Touch { fingerId = 0, position = pos, phase = phase });
+		EngineHost.Step();
+	}
+
+	static Vector3 screen(Camera cam, Vector3 world)
+	{
+		Vector3 vp = cam.WorldToViewportPoint(world);
+		Rect r = cam.rect;
+		return new Vector3((r.x + vp.x * r.width) * Screen.width, (r.y + vp.y * r.height) * Screen.height, 0f);
+	}
+
+	/// <summary>
+	/// What a scene's inspector wires: every unset reference of c to an engine or NGUI component
+	/// (labels, sprites, tweens, colliders, transforms) gets a child object holding one, and so do
+	/// fields of the extra (game widget) types, and parts (GameObject fields) get an object.
+	/// Prefabs and game scripts are left to the caller.
+	/// </summary>
+	public static void Wire(Component c, params Type[] extra)
+	{
+		Assembly engine = typeof(UILabel).Assembly;
+		extra = extra.Concat(widgets).ToArray();
+		for (Type t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType) {
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
+				if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
+				Type ft = f.FieldType;
+				if (ft == typeof(GameObject)) {
+					// a part of the GUI; prefabs ("...Prefab", "...Prafab") are the caller's
+					if (f.Name.ToLower().Contains("pr") && f.Name.ToLower().Contains("fab")) continue;
+					if (f.GetValue(c) as GameObject) continue;
+					GameObject part = new GameObject(f.Name);
+					part.transform.parent = c.transform;
+					f.SetValue(c, part);
+					continue;
+				}
+				if (ft.IsArray && typeof(Component).IsAssignableFrom(ft.GetElementType())) {
+					// a list the inspector left empty
+					if (f.GetValue(c) == null) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					continue;
+				}
+				if (!typeof(Component).IsAssignableFrom(ft)) continue;
+				if (ft.Assembly != engine && Array.IndexOf(extra, ft) < 0) continue;
+				if (f.GetValue(c) as Component) continue;
+				if (ft == typeof(UITweener)) ft = typeof(TweenScale);
+				if (ft.IsAbstract) continue;
+				GameObject go = new GameObject(f.Name);
+				go.transform.parent = c.transform;
+				if (ft == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();	// it draws with its sprite
+				Component made = ft == typeof(Transform) ? go.transform : go.AddComponent(ft);
+				f.SetValue(c, made);
+				if (ft.Assembly != engine) Wire(made);	// a widget's own parts
+			}
+		}
+	}
+
+	// The game's own small widgets the GUIs hold.
+	static readonly Type[] widgets = { typeof(GoeTweenValuToOnUpdate), typeof(BriterenScreenRotationStretch), typeof(GoeNumberAnimationGUI),
+		typeof(NorvaLixContinueTicketShopGUI), typeof(GoeTicketShop), typeof(NorvaLixPauseBanner),
+		typeof(GoeBackButton), typeof(GoeMaskAnimation), typeof(NorvaLixRouletteIcon), typeof(GoeHelpButton),
+		typeof(GoeRangeSpecification) };
+
+	/// <summary>A prefab of a wired widget.</summary>
+	public GameObject WiredPrefab<T>(string name) where T : Component
+	{
+		GameObject go = Prefab(name);
+		Wire(go.AddComponent<T>());
+		return go;
+	}
+
+	/// <summary>A battle GUI under the UI root, wired, set up, then woken.</summary>
+	public T Gui<T>(string name, Action<T> setup = null, params Type[] extra) where T : Component
+	{
+		return AddInactive<T>(name, g => {
+			g.transform.parent = GoeSceneManager.Instance.uiRoot.transform;
+			if (g.GetComponent<UIAnchor>() == null) g.gameObject.AddComponent<UIAnchor>();
+			if (setup != null) setup(g);
+			Wire(g, extra);
+		});
+	}
+
 	/// <summary>A prefab: an object under the inactive holder, so its scripts wait for a copy.</summary>
 	public GameObject Prefab(string name)
 	{
 		GameObject go = new GameObject(name);
 		go.transform.parent = Holder.transform;
 		return go;
+	}
+}
+
+/// <summary>
+/// The physics step the engine stand-in leaves out: each fixed step, every moving body falls
+/// with gravity and moves by its velocity, and the stage floor (y = 0) stops it (the stand-in
+/// reports the contacts this makes).
+/// </summary>
+public class BodyMotion : MonoBehaviour
+{
+	void FixedUpdate()
+	{
+		foreach (Rigidbody rb in FindObjectsOfType(typeof(Rigidbody))) {
+			if (rb.isKinematic || !rb.gameObject.activeInHierarchy) continue;
+			if (rb.useGravity) rb.velocity += Physics.gravity * Time.fixedDeltaTime;
+			Vector3 p = rb.transform.position + rb.velocity * Time.fixedDeltaTime;
+			if (p.y < 0f) {
+				p.y = 0f;
+				Vector3 v = rb.velocity;
+				v.y = 0f;
+				v.z *= 0.9f;	// friction
+				rb.velocity = v;
+			}
+			rb.transform.position = p;
+		}
 	}
 }
