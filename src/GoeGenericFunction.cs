@@ -39,6 +39,8 @@ public partial class GoeGenericFunction : MonoBehaviour
 	public const int NGWordTextID = 800004001;
 	/// <summary>The achievement of the newest enjoy slot.</summary>
 	public const int EnjoySlotAchievementTextID = 800004002;
+	/// <summary>A supporter's highest level by its rank, "$" separated.</summary>
+	public const int SupporterMaxLevelTextID = 800004004;
 	/// <summary>Names of the casino prize exchange and of the way back to the map (those of the
 	/// slot and poker are GoeCasinoInfo.GetCasinoGameName's), and the "closed" line of the casino
 	/// entry dialog.</summary>
@@ -53,8 +55,6 @@ public partial class GoeGenericFunction : MonoBehaviour
 	/// type, the effect (with "%d") at the second.</summary>
 	public const int SearchParamTypeTextID = 2060100;
 	public const int SearchParamTextID = 2060200;
-	/// <summary>Supporter types by the supporter's "skill" (supporter_data).</summary>
-	public const int SupporterTypeTextID = 2060300;
 	/// <summary>Names of the item categories: CategoryTextID + category (a weapon's by its job).</summary>
 	public const int CategoryTextID = 2200000;
 	/// <summary>A princess skill opens at rank index 7 (eight stars).</summary>
@@ -63,8 +63,6 @@ public partial class GoeGenericFunction : MonoBehaviour
 	public const int StageLevelNum = 15;
 	/// <summary>The NPC level from which a transmigrated weapon may be held.</summary>
 	public const int TransWeaponLevel = 60;
-	/// <summary>A supporter's highest level by its rank, "$" separated.</summary>
-	public const int SupporterMaxLevelTextID = 800004004;
 
 	private static GoeGenericFunction instance;
 
@@ -417,6 +415,7 @@ public partial class GoeGenericFunction : MonoBehaviour
 		return Math.Floor(value * scale + 1e-4) / scale;
 	}
 	#endregion
+
 	#region アイテムカテゴリ
 	private static bool InRange(int value, NorvaLix.ItemCategory min, NorvaLix.ItemCategory max)
 	{
@@ -968,16 +967,12 @@ public partial class GoeGenericFunction : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shrinks a job's title to fit: long names (over eight characters) take a smaller font.
+	/// Fits a job's title into its plate: the names of transmigrated jobs, which carry their
+	/// form's mark, have less room.
 	/// </summary>
 	public void UpdateJobTitleFontSize(UILabel label, int job)
 	{
-		if (label == null)
-		{
-			return;
-		}
-		float size = (label.text != null && label.text.Length > 8) ? 20f : 24f;
-		label.transform.localScale = new Vector3(size, size, 1f);
+		AdjustmentTextFontSize(label, 24f, CheckTransJobCategory(job) ? 200f : 240f, 16f);
 	}
 	#endregion
 
@@ -1127,11 +1122,11 @@ public partial class GoeGenericFunction : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The name of a supporter's type, which its skill decides.
+	/// The name of a supporter's type (supporter_data "type_text").
 	/// </summary>
 	public string GetSupporterType(int supporterId)
 	{
-		return Text(SupporterTypeTextID + SupporterInt(supporterId, 1, "skill"));
+		return Text(SupporterInt(supporterId, 1, "type_text"));
 	}
 
 	public string GetSupporterSkillName(int supporterId, int level)
