@@ -180,7 +180,7 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int SelectEquipChangeDeck;
 	public int SelectFriendCode;
 	public int SelectFriendFlag;
-	public Hashtable SelectFriendData;
+	public Hashtable SelectFriendData = new Hashtable();
 	public int SelectFrinedSupporter;
 	public int SelectFrinedSupporterLV;
 	public int SelectFrinedSupporterAtk;
@@ -506,6 +506,8 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 		ht["dsm_navigation_ticket"] = UseNavigationTicket ? 1 : 0;
 		ht["dsm_challenge_stage"] = isChallengeStage ? 1 : 0;
 		ht["dsm_story"] = SelectStory;
+		// the battle's own data (tokens, waves, missions) goes with it
+		BattleData.Resume(ht);
 	}
 
 	/// <summary>
@@ -537,6 +539,7 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 		{
 			SelectStory = ht["dsm_story"] as string ?? string.Empty;
 		}
+		BattleData.Recovery(ht);
 	}
 
 	/// <summary>
