@@ -454,15 +454,16 @@ public partial class NorvaLixManager : MonoBehaviour
 
 			//ここからステートの設定をする
 			int returnMode = NorvaLixResume.Instance.GetResumeMode();
-			// A battle resumed mid-fight restarts through NextWave with firstWaveEndFlag set,
-			// which later skips the wave-start telop and the mission display; a resumed clear
-			// jumps straight to Win with the result already set.
+			// A battle saved as its wave was won (the NextWave state, before the index moves on)
+			// goes on through NextWave with firstWaveEndFlag set, which later skips the
+			// wave-start telop and the mission display; one saved mid-wave enters that wave
+			// again; a resumed clear jumps straight to Win with the result already set.
 			switch (returnMode)
 			{
 			case (int)NorvaLixResume.ResumeMode.BattleEnter:
 				changeBattleState( BattleState.Enter );
 				break;
-			case (int)NorvaLixResume.ResumeMode.BattleRunning:
+			case (int)NorvaLixResume.ResumeMode.BattleWaveEnter:
 				firstWaveEndFlag = true;
 				playBattleBgm( nowWaveIndex );
 				changeBattleState( BattleState.NextWave );
@@ -478,7 +479,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				dispAllStageUnits(null,true);
 				changeBattleState( BattleState.Lose );
 				break;
-			case (int)NorvaLixResume.ResumeMode.BattleWaveEnter:
+			case (int)NorvaLixResume.ResumeMode.BattleRunning:
 				changeBattleState( BattleState.Enter );
 				break;
 			case (int)NorvaLixResume.ResumeMode.BattleWin:
