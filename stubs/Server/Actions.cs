@@ -362,7 +362,10 @@ namespace GameServerStandIn
             t["battle_recovery"] = q =>
             {
                 if (q.I("token") != q.User.BattleToken || q.User.BattleToken == 0) throw new ApiError(10000070);
-                return R("battle_recovery", R("token", q.User.BattleToken, "stage_id", q.User.BattleStage, "stage_rank", q.User.BattleRank));
+                // the battle dealt again: the same stage plan as the planning gave
+                Dictionary<string, object> plan = PlanStage(q.User.BattleStage);
+                plan["token"] = q.User.BattleToken; plan["stage_id"] = q.User.BattleStage; plan["stage_rank"] = q.User.BattleRank;
+                return R("battle_recovery", plan);
             };
             t["battleresult"] = q =>
             {
