@@ -135,4 +135,31 @@ public class BattleTests
 			Assert.Equal(NorvaLixManager.BattleState.None, w.Manager.battleState);
 		}
 	}
+
+	[Fact]
+	public void AResumedBattleGoesOnFromItsWave()
+	{
+		using (BattleWorld w = world())
+		{
+			w.StartBattle(atk: 1000, plannedByServer: true);
+			w.Shoot(4f);
+			Assert.True(run(() => w.Manager.nowWaveIndex == 1 && w.Manager.battleState == NorvaLixManager.BattleState.Battle && w.Manager.NowShotPlayer != null));
+			EngineHost.Pause(true);	// the app goes to the background: the battle is saved
+			Assert.True(NorvaLixResume.Instance.CheckData(0));
+
+			w.Restart();
+			w.Build(atk: 1000);
+			// the login finds the battle; the stage select deals it again and reopens it
+			Assert.True(NorvaLixResume.Instance.LoadAndConsistency(0, w.User.LoginId));
+			Assert.Equal(GoeSceneManager.SCENE.BATTLE, NorvaLixResume.Instance.GetReopenScene());
+			w.Run(w.Manager.SendBattleRecovery());
+			Assert.Equal(NorvaLixData2.DataState.Success, GoeDynamicStatusManager.Instance.BattleData.state);
+			w.Manager.LoadAllPlayerAndPrincess(true);
+			w.EnterScene();
+			w.WaitTurn();
+			Assert.Equal(1, w.Manager.nowWaveIndex);
+			Assert.Equal(100, w.Enemy(2, 1).hpPower);
+			Assert.Single(w.Manager.enemyUnits);
+		}
+	}
 }

@@ -35,6 +35,22 @@ public class BattleWorld : IDisposable
 		new GameObject("BodyMotion").AddComponent<BodyMotion>();
 	}
 
+	/// <summary>
+	/// The app is killed and started again on the same device: every object is gone, the saved
+	/// data stays, the server keeps the account.
+	/// </summary>
+	public void Restart()
+	{
+		EngineHost.Reset();
+		Holder = new GameObject("AssetHolder");
+		Holder.SetActive(false);
+		new GameObject("BodyMotion").AddComponent<BodyMotion>();
+		assets.Clear();
+		Scene = null;
+		ResultScene = null;
+		SceneLoads.Clear();
+	}
+
 	public void Dispose()
 	{
 		if (log != null) EngineHost.LogWritten -= log;
@@ -92,8 +108,12 @@ public class BattleWorld : IDisposable
 		Add<NorvaLixResume>("NorvaLixResume");
 		Add<GalreBexManager>("GalreBexManager").ServerURL = Server.ApiUrl;
 		// The account the login made: the server knows it by its session.
-		User = Server.Users.Add("battle-test", "Player");
-		User.Session = "battle-session";
+		if (User == null) {
+			User = Server.Users.Add("battle-test", "Player");
+			User.Session = "battle-session";
+		}
+		GoeUserStatusManager.Instance.SelectSlot = 0;
+		GoeUserStatusManager.Instance.setLoginID(User.LoginId, 0);
 		SetField(GalreBexManager.Instance, "SessionKey", User.Session);
 		EngineHost.SceneLoader = (name, additive) => {
 			SceneLoads.Add(name);
@@ -463,6 +483,16 @@ public class BattleWorld : IDisposable
 	/// </summary>
 	public void StartBattle(int waves = 2, int atk = 100, int hp = 100, bool plannedByServer = false)
 	{
+		Build(waves, atk, hp);
+		Plan(102, 1, plannedByServer);
+		EnterScene();
+		if (!EngineHost.RunUntil(() => Manager.battleState == NorvaLixManager.BattleState.Battle && Manager.NowShotPlayer != null, 3000))
+			throw new Exception("no first turn: " + Manager.battleState);
+	}
+
+	/// <summary>The device with the player and the battle's objects and assets, before any planning.</summary>
+	public void Build(int waves = 2, int atk = 100, int hp = 100)
+	{
 		Managers();
 		Player(atk, hp);
 		BattleManager();
@@ -470,10 +500,13 @@ public class BattleWorld : IDisposable
 		BattleGUI();
 		Stage(waves);
 		AvatarAssets();
-		Plan(102, 1, plannedByServer);
-		EnterScene();
+	}
+
+	/// <summary>Runs until the battle waits for a shot.</summary>
+	public void WaitTurn()
+	{
 		if (!EngineHost.RunUntil(() => Manager.battleState == NorvaLixManager.BattleState.Battle && Manager.NowShotPlayer != null, 3000))
-			throw new Exception("no first turn: " + Manager.battleState);
+			throw new Exception("no turn: " + Manager.battleState);
 	}
 
 	public BriterenPlayerBattleController2 PlayerUnit
