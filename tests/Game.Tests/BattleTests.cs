@@ -162,4 +162,26 @@ public class BattleTests
 			Assert.Single(w.Manager.enemyUnits);
 		}
 	}
+
+	[Fact]
+	public void TheTutorialExplainsThePullThenWaitsForTheShot()
+	{
+		using (BattleWorld w = world())
+		{
+			w.Build(tutorialDone: false);	// a new player
+			w.Manager.InitTutorialData();	// as the title does
+			w.Plan(101, 1);	// stagetutorialdata 1: area 1, stage 1, wave 1
+			w.EnterScene();
+			// the first phase shows help page 1 and waits for it to close
+			Assert.True(run(() => GoePopUpManager.Instance.HelpID == 1));
+			Assert.True(w.Manager.CheckTutorial());
+			GoePopUpManager.Instance.CloseTutorials2();
+			w.WaitTurn();
+			// the pull hint, then the shot, which takes the hinted direction
+			Assert.True(w.Manager.CheckTutorial());
+			w.Shoot(10f);
+			Assert.True(run(() => !w.Manager.CheckTutorial(), 300));
+			Assert.True(run(() => w.Enemy(1, 1).hpPower < 100, 300));
+		}
+	}
 }

@@ -219,6 +219,9 @@ public class BattleWorld : IDisposable
 			m.battleCameraScr = camScr;
 			m.battle2DCamera = cam2d;
 			m.poisonTable = new NorvaLixPoisonTable();
+			// the scene's pull limit: the tutorial's hinted pull (11, of which 90% must be drawn)
+			// does not fit under the script's default of 7
+			m.maxPullDistance = 12f;
 			m.preloadAssetBundles = new string[0];
 			m.dropItemPrefabs = new GameObject[0];
 			m.arrowObject = new GameObject("Arrow");
@@ -326,11 +329,14 @@ public class BattleWorld : IDisposable
 		// The editor sees a prefab as active in its own asset: the holder counts as active while
 		// the scripts collect their children, without waking anything.
 		FieldInfo active = typeof(GameObject).GetField("m_ActiveSelf", BindingFlags.NonPublic | BindingFlags.Instance);
+		bool self = go.activeSelf;
 		active.SetValue(Holder, true);
+		active.SetValue(go, true);
 		try {
 			editorSetup(go);
 		} finally {
 			active.SetValue(Holder, false);
+			active.SetValue(go, self);
 		}
 	}
 
@@ -448,7 +454,7 @@ public class BattleWorld : IDisposable
 			shop.transform.parent = g.transform;
 			g.ticketShop = shop;
 		});
-		Manager.battlePauseGUI = Gui<NorvaLixPauseGUI>("PauseGUI");
+		Manager.battlePauseGUI = Gui<NorvaLixPauseGUI>("PauseGUI", g => child(g.gameObject, "Panel", Vector3.zero).AddComponent<UIPanel>());
 		Manager.battleMenuGUI_H = Gui<NorvaLixMenuGUI>("MenuGUI_H");
 		Manager.battleMenuGUI_V = Gui<NorvaLixMenuGUI>("MenuGUI_V");
 		Manager.battleMenuMaskGUI = Gui<NorvaLixGUIBase>("MenuMaskGUI");
@@ -481,20 +487,19 @@ public class BattleWorld : IDisposable
 	/// manager with its GUIs, the assets, the planning and the battle scene; runs until the
 	/// battle waits for the first shot.
 	/// </summary>
-	public void StartBattle(int waves = 2, int atk = 100, int hp = 100, bool plannedByServer = false)
+	public void StartBattle(int waves = 2, int atk = 100, int hp = 100, bool plannedByServer = false, int stage = 102)
 	{
 		Build(waves, atk, hp);
-		Plan(102, 1, plannedByServer);
+		Plan(stage, 1, plannedByServer);
 		EnterScene();
-		if (!EngineHost.RunUntil(() => Manager.battleState == NorvaLixManager.BattleState.Battle && Manager.NowShotPlayer != null, 3000))
-			throw new Exception("no first turn: " + Manager.battleState);
+		WaitTurn();
 	}
 
 	/// <summary>The device with the player and the battle's objects and assets, before any planning.</summary>
-	public void Build(int waves = 2, int atk = 100, int hp = 100)
+	public void Build(int waves = 2, int atk = 100, int hp = 100, bool tutorialDone = true)
 	{
 		Managers();
-		Player(atk, hp);
+		Player(atk, hp, tutorialDone);
 		BattleManager();
 		Presets();
 		BattleGUI();
@@ -658,6 +663,7 @@ public class BattleWorld : IDisposable
 			if (g.GetComponent<UIAnchor>() == null) g.gameObject.AddComponent<UIAnchor>();
 			if (setup != null) setup(g);
 			Wire(g, extra);
+			EditorSetup(g.gameObject);
 		});
 	}
 
