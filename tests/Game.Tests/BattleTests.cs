@@ -184,4 +184,41 @@ public class BattleTests
 			Assert.True(run(() => w.Enemy(1, 1).hpPower < 100, 300));
 		}
 	}
+
+	[Fact]
+	public void TheCharacterHelpPreviewsAJobsSkill()
+	{
+		using (BattleWorld w = world())
+		{
+			w.Build();
+			w.PreviewStage(GoeDynamicStatusManager.Instance.MaxSkillLevel);
+			GameObject previewWindow = w.WiredPrefab<GoeCharacterSkillPreView>("CharacterSkillPreView");
+			GoeCharacterSkillPreView window = previewWindow.GetComponent<GoeCharacterSkillPreView>();
+			window.BackBtn.AddComponent<UIAnchor>();
+			window.RssGUI.RSSPanel = new UIPanel[] { window.RssGUI.gameObject.AddComponent<UIPanel>() };
+			GoeCharacterHelp help = w.Gui<GoeCharacterHelp>("CharacterHelp", h => {
+				h.SkillPreViewPrefab = new GameObject[] { previewWindow, previewWindow };
+			});
+			help.ShowSkillPreview(1, 0);
+			NorvaLixManager m = w.Manager;
+			Assert.Equal(NorvaLixManager.BattleMode.Preview, m.battleMode);
+			Assert.True(run(() => m.InitSkillPreView && m.GetStageScr() != null, 600));
+			BriterenPlayerBattleController2 player = m.GetStageScr().myPutSkillPreViewPlayer.GetBC();
+			Assert.Equal(5, player.skillLevel);
+			NorvaLixController2 slime = (NorvaLixController2)m.enemyUnits[0];
+			Assert.True(slime.IsMuteki());	// a preview's enemies take no damage
+			// the loop plays the level's skill again and again
+			int runs = 0;
+			GoeSkill2 last = null;
+			Assert.True(run(() => {
+				GoeSkill2 sk = player.mySkillManager.GetRunningSkill();
+				if (sk && sk != last && sk.name.StartsWith("P_Job1_Skill")) runs++;
+				last = sk;
+				return runs >= 2;
+			}, 900));
+			help.CurrentSkillPreView.StopPreView();
+			Assert.Null(help.CurrentSkillPreView);
+			Assert.Equal(NorvaLixManager.BattleState.None, m.battleState);
+		}
+	}
 }

@@ -314,8 +314,14 @@ public class BattleWorld : IDisposable
 		GameObject player = Preset("PresetJob1", typeof(BriterenPlayerBattleController2), 31);
 		player.GetComponent<BriterenPlayerBattleController2>().hitSkillName = "P_Job1:Hit";
 		HitSkill("P_Job1:Hit", 3f);
+		// the job's skill as its previews play it: it hits what stands in front
+		GameObject preview = Preset("PresetJob1_PreView", typeof(BriterenPlayerBattleController2), 31);
+		// one skill per skill level (1 to 5)
+		preview.GetComponent<BriterenPlayerBattleController2>().normalSkillNames = new string[] {
+			"P_Job1:Skill", "P_Job1:Skill", "P_Job1:Skill", "P_Job1:Skill", "P_Job1:Skill" };
+		HitSkill("P_Job1:Skill", 30f);
 		GoeAvatarManager.Instance.presetAvatars = new GameObject[] {
-			player,
+			player, preview,
 			Preset("PresetPrincess", typeof(GoePrincessBattleController2), 29),
 		};
 	}
@@ -407,7 +413,7 @@ public class BattleWorld : IDisposable
 	/// <summary>The player's (job 1, weapon 10101) and the princess's models and effects.</summary>
 	public void AvatarAssets()
 	{
-		Placeholders("P_Job1:Body", "P_Job1:Skin", "P_Item:10101", "P_20000000", "P_20010000",
+		Placeholders("P_Job1:Body", "P_Job1:Skin", "P_Job1:SkinNpc", "P_Item:10101", "P_20000000", "P_20010000",
 			"P_Player_Common:SweetsShield", "P_Player_Common:SweetsShieldBreak");
 		Skill("P_Common:PrincessBuff_1");	// the princess's buff at the first turn
 		Skill("P_Common:DeckBuffSkill");
@@ -505,6 +511,7 @@ public class BattleWorld : IDisposable
 		BattleGUI();
 		Stage(waves);
 		AvatarAssets();
+		EngineHost.Step();	// the scene's objects start
 	}
 
 	/// <summary>Runs until the battle waits for a shot.</summary>
@@ -645,7 +652,7 @@ public class BattleWorld : IDisposable
 	static readonly Type[] widgets = { typeof(GoeTweenValuToOnUpdate), typeof(BriterenScreenRotationStretch), typeof(GoeNumberAnimationGUI),
 		typeof(NorvaLixContinueTicketShopGUI), typeof(GoeTicketShop), typeof(NorvaLixPauseBanner),
 		typeof(GoeBackButton), typeof(GoeMaskAnimation), typeof(NorvaLixRouletteIcon), typeof(GoeHelpButton),
-		typeof(GoeRangeSpecification) };
+		typeof(GoeRangeSpecification), typeof(GoeTextController), typeof(BriterenRssGUI) };
 
 	/// <summary>A prefab of a wired widget.</summary>
 	public GameObject WiredPrefab<T>(string name) where T : Component
@@ -665,6 +672,25 @@ public class BattleWorld : IDisposable
 			Wire(g, extra);
 			EditorSetup(g.gameObject);
 		});
+	}
+
+	/// <summary>
+	/// The skill preview stage of job 1 at skill level lv ("P_PreViewStage:PreView1-lv"): the
+	/// preview player's put and one slime facing it.
+	/// </summary>
+	public GameObject PreviewStage(int lv)
+	{
+		GameObject root = Prefab("PreView1-" + lv);
+		GoeStage2 stage = root.AddComponent<GoeStage2>();
+		stage.PrincessAreaObject = child(root, "PrincessArea", new Vector3(0f, 0f, -6f));
+		stage.playerComaAreaObject = child(root, "PlayerComaArea", new Vector3(0f, 0f, -4f));
+		stage.playerAreaObject = child(root, "PlayerArea", new Vector3(0f, 0f, -4f));
+		stage.enemyAreaObject = child(root, "EnemyArea", new Vector3(0f, 0f, 4f));
+		child(root, "PreViewPlayer", new Vector3(0f, 0f, -2f)).AddComponent<BriterenSkillPreViewPlayerPut>();
+		child(root, "PutEnemy1", new Vector3(0f, 0.5f, 2f)).AddComponent<BriterenPutEnemy2>().directEnemyId = 1;
+		EditorSetup(root);
+		PutAsset("P_PreViewStage:PreView1-" + lv, root);
+		return root;
 	}
 
 	/// <summary>A prefab: an object under the inactive holder, so its scripts wait for a copy.</summary>
