@@ -6,8 +6,9 @@ using System.Collections.Generic;
 /// スキル要素の基底.
 /// A skill (GoeSkill2) holds its elements and runs them in priority order. An element starts at
 /// runTime seconds of the skill, is called every frame while it runs (RunElement), ends after
-/// keepTime seconds or when it sets its end flag, and starts again runCount times, runIntervalTime
-/// apart (RepeatElement before each new run).
+/// keepTime seconds or when it sets its end flag (EndElement), and starts again runCount times,
+/// runIntervalTime apart (RepeatElement before each new run). A run still going when the skill
+/// ends gets EndElement then, or StopElement when the skill is cut short.
 /// </summary>
 public class BriterenSkillBaseElement2 : BriterenAssetBundleCollection
 {
@@ -91,7 +92,7 @@ public class BriterenSkillBaseElement2 : BriterenAssetBundleCollection
 	{
 	}
 
-	// スキル終了時.
+	// 実行の終了時(keepTimeが過ぎたか、終了フラグを立てた時).
 	public virtual void EndElement()
 	{
 	}
@@ -267,6 +268,7 @@ public class BriterenSkillBaseElement2 : BriterenAssetBundleCollection
 		onceFlag = true;
 		if (endFlag) {
 			running = false;
+			EndElement();
 		}
 	}
 
@@ -275,10 +277,16 @@ public class BriterenSkillBaseElement2 : BriterenAssetBundleCollection
 		return finished || (!running && startedCount >= runCount);
 	}
 
+	/// <summary>
+	/// The skill ends: a run still going ends (or is stopped when the skill is cut short); a run
+	/// that already ended has had its EndElement.
+	/// </summary>
 	public void FinishElement(bool stop)
 	{
+		bool wasRunning = running;
 		running = false;
 		finished = true;
+		if (!wasRunning) return;
 		if (stop) {
 			StopElement();
 		} else {
