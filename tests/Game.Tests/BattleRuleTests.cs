@@ -116,3 +116,58 @@ public class BattleRuleTests
 		}
 	}
 }
+
+/// <summary>A skill element that writes its runs into a log and ends after a number of them.</summary>
+public class LoggingElement : BriterenSkillBaseElement2
+{
+	public static readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>();
+	public int runsToEnd = 1;
+	int runs;
+
+	public override void SetupElement() { runs = 0; }
+
+	public override void RunElement()
+	{
+		log.Add(name);
+		if (++runs >= runsToEnd) SetEndFlag(true);
+	}
+
+	public override void EndElement() { log.Add(name + " ends"); }
+}
+
+public class BattleSkillTests
+{
+	readonly ITestOutputHelper output;
+	public BattleSkillTests(ITestOutputHelper output) { this.output = output; }
+
+	[Fact]
+	public void ASkillRunsItsElementsByPriorityEachUntilItEnds()
+	{
+		using (BattleWorld w = new BattleWorld())
+		{
+			w.LogTo(l => output.WriteLine(l));
+			w.StartBattle();
+			var log = LoggingElement.log;
+			log.Clear();
+			GameObject skill = w.Skill("P_Test:Order");
+			skill.GetComponent<GoeSkill2>().endTime = 0f;	// ends with its elements
+			foreach (var e in new[] { new { n = "low", p = 1, r = 3 }, new { n = "high", p = 5, r = 2 } }) {
+				GameObject go = new GameObject(e.n);
+				go.transform.parent = skill.transform;
+				LoggingElement el = go.AddComponent<LoggingElement>();
+				el.priority = e.p;
+				el.runsToEnd = e.r;
+				el.keepTime = 10f;	// runs until it ends itself
+			}
+			w.EditorSetup(skill);
+			GameObject run = w.PlayerUnit.GoDirectSkill("P_Test:Order", false, false);
+			Assert.NotNull(run);
+			Assert.True(EngineHost.RunUntil(() => log.Count >= 7, 60));
+			EngineHost.Run(3);
+			// each frame the higher priority runs first; each runs until it ends itself
+			Assert.Equal(new[] { "high", "low", "high", "high ends", "low", "low", "low ends" }, log.ToArray());
+			// with every element ended the skill ends
+			Assert.False(run.GetComponent<GoeSkill2>().IsRunning());
+		}
+	}
+}
