@@ -16,6 +16,13 @@ public class NorvaLixResultScene : BriterenSceneBase
 
 	private bool ending = false;
 
+	// The player's state before the rewards is taken as the scene loads, before the screen's
+	// controllers start and read it.
+	void Awake()
+	{
+		if (NorvaLixResultManager.Instance) NorvaLixResultManager.Instance.initialize();
+	}
+
 	public override void SceneInit()
 	{
 		FinishResultSceneInit = false;
@@ -24,7 +31,6 @@ public class NorvaLixResultScene : BriterenSceneBase
 
 	private IEnumerator sceneInit()
 	{
-		NorvaLixResultManager.Instance.initialize();
 		yield return StartCoroutine(NorvaLixManager.Instance.SendBattleResult());
 		if (GoeDynamicStatusManager.Instance.BattleData.state != NorvaLixData2.DataState.Success) {
 			Debug.LogWarning("SendBattleResult() 失敗！");
