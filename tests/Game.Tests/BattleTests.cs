@@ -221,4 +221,52 @@ public class BattleTests
 			Assert.Equal(NorvaLixManager.BattleState.None, m.battleState);
 		}
 	}
+
+	[Fact]
+	public void TheResultScreenGivesTheExperienceAndTheTreasure()
+	{
+		using (BattleWorld w = world())
+		{
+			w.Build();
+			w.ResultScreen();
+			// the won battle: its slime dropped a weapon experience ball and a gold chest
+			// (kind * 10000000 + item), both picked up; the stage gives 10 per ball
+			NorvaLixData2 data = GoeDynamicStatusManager.Instance.BattleData;
+			data.Init(true);
+			NorvaLixWaveData wave = data.AddWaveData();
+			wave.stageExpValue = 10;
+			EnemyPopInfo2 slime = wave.enemyPops[0];
+			slime.dropinfo[0] = (int)NorvaLix.DropItemType.ExpWeapon * 10000000;
+			slime.getinfo[0] = 1;
+			slime.dropinfo[1] = (int)NorvaLix.DropItemType.GoldBox * 10000000 + 3000001;
+			slime.getinfo[1] = 1;
+			GoeDynamicStatusManager.Instance.SelectStageID = 102;
+			GoeDynamicStatusManager.Instance.SelectStageLV = 1;
+			w.User.BattleToken = data.token = 77;
+			w.User.BattleStage = 102;
+			w.User.BattleRank = 1;
+
+			GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.BATTLE_RESULT);
+			Assert.True(run(() => w.ResultScene != null && w.ResultScene.FinishResultSceneInit));
+			Assert.Equal(0, w.User.BattleToken);	// the result was sent
+			NorvaLixResultManager result = NorvaLixResultManager.Instance;
+			Assert.Equal(1, result.treasureBoxCount);
+			Assert.Single(result.getResultArray(QuataTec.ResultType.weapon));
+
+			// "get all": the ball goes to the weapon and the player
+			int exp = result.UserExp;
+			w.ResultController.getAllAction();
+			Assert.True(run(() => result.getItemArray.Count == 1, 600));
+			Assert.Equal(exp + 10, result.UserExp);
+			// then the treasure screen: the chest opens on the new item
+			Assert.True(run(() => result.isMovedTreasure, 600));
+			w.TreasureController.getAllAction();
+			Assert.True(run(() => result.treasureArray.Count == 1, 600));
+			ST_BATTLE_RESULT_ITEM_DATA item = (ST_BATTLE_RESULT_ITEM_DATA)result.treasureArray[0];
+			Assert.Equal(3000001, item.itemID);
+			Assert.True(item.isNewItem);
+			// and back to the map
+			Assert.True(run(() => w.SceneLoads.Contains("STAGE_SELECT"), 600));
+		}
+	}
 }

@@ -96,6 +96,7 @@ public class BattleWorld : IDisposable
 		Add<GoeSoundManager2>("GoeSoundManager2");
 		Add<GoeFadeSingleton>("GoeFadeSingleton");
 		Add<GoeMaskManager>("GoeMaskManager");
+		Add<GoeIconManager2>("GoeIconManager2");
 		Add<GoeLayerCollisionMatrixManager>("GoeLayerCollisionMatrixManager");
 		Add<GoeOptionSettings>("GoeOptionSettings");
 		Add<BriterenObjectPoolManager>("BriterenObjectPoolManager");
@@ -154,7 +155,7 @@ public class BattleWorld : IDisposable
 		BriterenAssetContents contents;
 		if (!req2abc.TryGetValue(bundle, out contents)) {
 			contents = new GameObject(bundle).AddComponent<BriterenAssetContents>();
-			contents.transform.parent = patch.transform;
+			contents.transform.SetParent(patch.transform, false);
 			contents.SetInfo(bundle, true);
 			contents.resultCode = BriterenPatchManager.ResultCode.Success;
 			req2abc[bundle] = contents;
@@ -162,7 +163,7 @@ public class BattleWorld : IDisposable
 		var fname2aoc = (Dictionary<string, GoeAssetObjectContents>)typeof(BriterenAssetContents)
 			.GetField("fname2aoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contents);
 		GoeAssetObjectContents aoc = new GameObject(file).AddComponent<GoeAssetObjectContents>();
-		aoc.transform.parent = contents.transform;
+		aoc.transform.SetParent(contents.transform, false);
 		aoc.SetInfo(contents, file, false);
 		aoc.loadObject = obj;
 		aoc.isGameObject = obj is GameObject;
@@ -225,7 +226,7 @@ public class BattleWorld : IDisposable
 			m.preloadAssetBundles = new string[0];
 			m.dropItemPrefabs = new GameObject[0];
 			m.arrowObject = new GameObject("Arrow");
-			m.arrowObject.transform.parent = m.transform;
+			m.arrowObject.transform.SetParent(m.transform, false);
 			NorvaLixCharacter chara = m.gameObject.AddComponent<NorvaLixCharacter>();
 			chara.manager = m;
 			chara.petAssetManageObject = new GameObject("PetAssets");
@@ -298,7 +299,7 @@ public class BattleWorld : IDisposable
 		go.layer = layer;
 		go.AddComponent<Rigidbody>().useGravity = false;
 		GameObject body = new GameObject("Collision");
-		body.transform.parent = go.transform;
+		body.transform.SetParent(go.transform, false);
 		body.layer = layer;
 		body.AddComponent<SphereCollider>().radius = 0.5f;
 		go.AddComponent<BriterenSkillManager2>();
@@ -367,7 +368,7 @@ public class BattleWorld : IDisposable
 		GoeStage2[] stages = new GoeStage2[waves];
 		for (int i = 0; i < waves; i++) {
 			GameObject st = new GameObject("Wave" + (i + 1));
-			st.transform.parent = root.transform;
+			st.transform.SetParent(root.transform, false);
 			st.transform.localPosition = new Vector3(0f, 0f, i * 40f);
 			GoeStage2 stage = st.AddComponent<GoeStage2>();
 			// Play is in the Y-Z plane: the princess and the players behind, the enemy ahead.
@@ -392,7 +393,7 @@ public class BattleWorld : IDisposable
 	static GameObject child(GameObject parent, string name, Vector3 pos)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
+		go.transform.SetParent(parent.transform, false);
 		go.transform.localPosition = pos;
 		return go;
 	}
@@ -427,9 +428,10 @@ public class BattleWorld : IDisposable
 	public void BattleGUI()
 	{
 		UIRoot root = Add<UIRoot>("UI Root");
+		root.transform.localScale = Vector3.one * (2f / 640f);	// NGUI's pixel-sized widgets in a 2-unit-high screen
 		GoeSceneManager.Instance.uiRoot = root;
 		NorvaLixDamageManagerGUI damage = AddInactive<NorvaLixDamageManagerGUI>("DamageManagerGUI", g => {
-			g.transform.parent = root.transform;
+			g.transform.SetParent(root.transform, false);
 			g.gameObject.AddComponent<UIAnchor>();
 			g.panelTransform = g.transform;
 		});
@@ -457,7 +459,7 @@ public class BattleWorld : IDisposable
 		// the ticket shop inside the continue window is awake before the window opens it
 		NorvaLixContinueTicketShopGUI shop = AddInactive<NorvaLixContinueTicketShopGUI>("TicketShop", t => Wire(t));
 		Manager.battleContinueGUI = Gui<NorvaLixContinueGUI>("ContinueGUI", g => {
-			shop.transform.parent = g.transform;
+			shop.transform.SetParent(g.transform, false);
 			g.ticketShop = shop;
 		});
 		Manager.battlePauseGUI = Gui<NorvaLixPauseGUI>("PauseGUI", g => child(g.gameObject, "Panel", Vector3.zero).AddComponent<UIPanel>());
@@ -466,7 +468,7 @@ public class BattleWorld : IDisposable
 		Manager.battleMenuMaskGUI = Gui<NorvaLixGUIBase>("MenuMaskGUI");
 		Manager.battlePrincessSkillGUI = Gui<NorvaLixPrincessSkillGUI>("PrincessSkillGUI");
 		Manager.battleSystemGUI = AddInactive<NorvaLixSystemGUI>("SystemGUI", g => {
-			g.transform.parent = root.transform;
+			g.transform.SetParent(root.transform, false);
 			g.EnemyPopErrorLabel = label(g.gameObject, "EnemyPopError");
 			g.waveGUI.waveLabel = label(g.gameObject, "Wave");
 		});
@@ -484,7 +486,7 @@ public class BattleWorld : IDisposable
 	static UILabel label(GameObject parent, string name)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
+		go.transform.SetParent(parent.transform, false);
 		return go.AddComponent<UILabel>();
 	}
 
@@ -567,7 +569,7 @@ public class BattleWorld : IDisposable
 	static T element<T>(GameObject skill, string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
-		go.transform.parent = skill.transform;
+		go.transform.SetParent(skill.transform, false);
 		return go.AddComponent<T>();
 	}
 
@@ -613,8 +615,15 @@ public class BattleWorld : IDisposable
 	/// </summary>
 	public static void Wire(Component c, params Type[] extra)
 	{
+		wire(c, extra.Concat(widgets).ToArray(), new List<Type>());
+	}
+
+	// path: the widget types being wired above this one (a widget holding its holder's type
+	// is left to the caller)
+	static void wire(Component c, Type[] extra, List<Type> path)
+	{
 		Assembly engine = typeof(UILabel).Assembly;
-		extra = extra.Concat(widgets).ToArray();
+		path.Add(c.GetType());
 		for (Type t = c.GetType(); t != null && t.Assembly != engine; t = t.BaseType) {
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly)) {
 				if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
@@ -624,7 +633,7 @@ public class BattleWorld : IDisposable
 					if (f.Name.ToLower().Contains("pr") && f.Name.ToLower().Contains("fab")) continue;
 					if (f.GetValue(c) as GameObject) continue;
 					GameObject part = new GameObject(f.Name);
-					part.transform.parent = c.transform;
+					part.transform.SetParent(c.transform, false);
 					f.SetValue(c, part);
 					continue;
 				}
@@ -635,24 +644,34 @@ public class BattleWorld : IDisposable
 				}
 				if (!typeof(Component).IsAssignableFrom(ft)) continue;
 				if (ft.Assembly != engine && Array.IndexOf(extra, ft) < 0) continue;
+				if (path.Contains(ft)) continue;
 				if (f.GetValue(c) as Component) continue;
+				if (ft == typeof(Transform) && f.Name == "myTransform") {
+					f.SetValue(c, c.transform);	// a script's own transform, as its editor setup keeps it
+					continue;
+				}
 				if (ft == typeof(UITweener)) ft = typeof(TweenScale);
 				if (ft.IsAbstract) continue;
 				GameObject go = new GameObject(f.Name);
-				go.transform.parent = c.transform;
+				go.transform.SetParent(c.transform, false);
 				if (ft == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();	// it draws with its sprite
 				Component made = ft == typeof(Transform) ? go.transform : go.AddComponent(ft);
 				f.SetValue(c, made);
-				if (ft.Assembly != engine) Wire(made);	// a widget's own parts
+				if (ft.Assembly != engine) wire(made, extra, path);	// a widget's own parts
 			}
 		}
+		path.RemoveAt(path.Count - 1);
 	}
 
 	// The game's own small widgets the GUIs hold.
 	static readonly Type[] widgets = { typeof(GoeTweenValuToOnUpdate), typeof(BriterenScreenRotationStretch), typeof(GoeNumberAnimationGUI),
 		typeof(NorvaLixContinueTicketShopGUI), typeof(GoeTicketShop), typeof(NorvaLixPauseBanner),
 		typeof(GoeBackButton), typeof(GoeMaskAnimation), typeof(NorvaLixRouletteIcon), typeof(GoeHelpButton),
-		typeof(GoeRangeSpecification), typeof(GoeTextController), typeof(BriterenRssGUI) };
+		typeof(GoeRangeSpecification), typeof(GoeTextController), typeof(BriterenRssGUI),
+		typeof(GoeResultPlayerExpController), typeof(GoeResultIconController), typeof(NorvaLixResultCutInController),
+		typeof(GoeItemIconGUI), typeof(GoeResultExpRoute), typeof(NorvaLixResultTweenController),
+		typeof(NorvaLixResultLevelUpController), typeof(NorvaLixResultMasterController),
+		typeof(BriterenResultTreasureListController) };
 
 	/// <summary>A prefab of a wired widget.</summary>
 	public GameObject WiredPrefab<T>(string name) where T : Component
@@ -662,14 +681,15 @@ public class BattleWorld : IDisposable
 		return go;
 	}
 
-	/// <summary>A battle GUI under the UI root, wired, set up, then woken.</summary>
-	public T Gui<T>(string name, Action<T> setup = null, params Type[] extra) where T : Component
+	/// <summary>A battle GUI under the UI root, set up, wired, then woken.</summary>
+	public T Gui<T>(string name, Action<T> setup = null, Action<T> wired = null) where T : Component
 	{
 		return AddInactive<T>(name, g => {
-			g.transform.parent = GoeSceneManager.Instance.uiRoot.transform;
+			g.transform.SetParent(GoeSceneManager.Instance.uiRoot.transform, false);	// laid out in the root's space
 			if (g.GetComponent<UIAnchor>() == null) g.gameObject.AddComponent<UIAnchor>();
 			if (setup != null) setup(g);
-			Wire(g, extra);
+			Wire(g);
+			if (wired != null) wired(g);	// settings on the wired parts
 			EditorSetup(g.gameObject);
 		});
 	}
@@ -693,11 +713,80 @@ public class BattleWorld : IDisposable
 		return root;
 	}
 
+	public NorvaLixResultController ResultController;
+	public NorvaLixResultTreasureController TreasureController;
+
+	/// <summary>
+	/// The result scene as it loads: the result manager, the scene root, the experience screen
+	/// (player, four equipment gauges) and the treasure screen (one chest row for every kind).
+	/// </summary>
+	public void ResultScreen()
+	{
+		GameObject effect = WiredPrefab<BriterenHomingSkill>("GetEffect");
+		effect.GetComponent<BriterenHomingSkill>().rotSpeed = 20f;	// turns onto its target quickly
+		effect.GetComponent<BriterenHomingSkill>().rotSpeedAdd = 20f;
+		GameObject icon = WiredPrefab<GoeResultIcon>("ResultIcon");
+		label(icon, "Count");
+		icon.GetComponent<GoeResultIcon>().movePrefab = effect;
+		icon.GetComponent<GoeResultIcon>().moveEffectPrefab = effect;
+		GameObject chest = WiredPrefab<BriterenResultTreasureIcon>("TreasureIcon");
+		chest.GetComponent<BriterenResultTreasureIcon>().movePrefab = effect;
+		chest.GetComponent<BriterenResultTreasureIcon>().moveEffectPrefab = effect;
+		Scenes["BATTLE_RESULT"] = () => {
+			Add<NorvaLixResultManager>("NorvaLixResultManager");
+			ResultScene = AddInactive<NorvaLixResultScene>("NorvaLixResultScene", scene => {
+				ResultController = Gui<NorvaLixResultController>("ResultController", c => {
+					c.resultScene = scene;
+					c.ButtonImage = new UISprite[0];
+					c.ButtonCollider = new BoxCollider[0];
+				}, c => {
+					QuataTec.ResultType[] types = { QuataTec.ResultType.weapon, QuataTec.ResultType.acce, QuataTec.ResultType.prince, QuataTec.ResultType.princeAcce };
+					GoeResultIconController[] gauges = { c.weaponController, c.acceController, c.princeController, c.princeAcceController };
+					for (int i = 0; i < gauges.Length; i++) {
+						GoeResultIconController g = gauges[i];
+						g.type = types[i];
+						g.resultController = g.ResultController = c;
+						g.playerExpController = c.expController;
+						g.iconPrefab = icon;
+						g.movePrefab = effect;
+						g.panelObject.AddComponent<UIPanel>();
+						g.remainCountObject.AddComponent<UILabel>();
+						// the line the experience flies along, faded by its tween
+						Component route = (Component)GetField(g, "myRoute");
+						SetField(route, "parentController", g);
+						GameObject line = (GameObject)GetField(route, "objectRoute");
+						line.AddComponent<UISprite>();
+						line.AddComponent<TweenColor>();
+					}
+					c.expController.resultController = c;
+				});
+				scene.resultController = ResultController;
+				TreasureController = Gui<NorvaLixResultTreasureController>("TreasureController", t => {
+					t.resultScene = scene;
+					BriterenResultTreasureIconController row = child(t.gameObject, "Chests", Vector3.zero).AddComponent<BriterenResultTreasureIconController>();
+					Wire(row);
+					row.iconPrefab = row.iconPrefab2 = row.iconPrefab3 = chest;
+					row.iconPrefabsOfType = new GameObject[] { chest, chest, chest, chest, chest, chest, chest, chest };
+					row.useTypes = new QuataTec.TreasureType[] { QuataTec.TreasureType.cheap, QuataTec.TreasureType.normal,
+						QuataTec.TreasureType.rich, QuataTec.TreasureType.rainbow, QuataTec.TreasureType.thief,
+						QuataTec.TreasureType.jewel, QuataTec.TreasureType.platinum, QuataTec.TreasureType.ragBag };
+					row.panelObject.AddComponent<UIPanel>();
+					row.remainCountObject.AddComponent<UILabel>();
+					// the list of what the chests gave; the new item's own show is left out
+					// (a prefab without its script: the chest goes on without it)
+					row.listController.treasurePanelPrefab = WiredPrefab<GoeItemIconGUI>("TreasurePanelIcon");
+					row.newItemGetPrefab = Prefab("NewItemGet");
+					t.iconControllers = new BriterenResultTreasureIconController[] { row };
+				});
+			});
+		};
+	}
+
 	/// <summary>A prefab: an object under the inactive holder, so its scripts wait for a copy.</summary>
 	public GameObject Prefab(string name)
 	{
 		GameObject go = new GameObject(name);
-		go.transform.parent = Holder.transform;
+		go.transform.SetParent(Holder.transform, false);
 		return go;
 	}
 }
