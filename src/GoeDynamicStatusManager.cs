@@ -342,8 +342,9 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int TotalFriendRequstCount;
 	public List<int> FriendCodeList = new List<int>();
 	public ArrayList FriendResultList = new ArrayList();
-	public ArrayList MutualFollowerID = new ArrayList();
-	public ArrayList FaceBookFriendID = new ArrayList();
+	// The SNS friends who don't play, by id; null until the invite lists have asked for them.
+	public ArrayList MutualFollowerID;
+	public ArrayList FaceBookFriendID;
 	public int SearchFriendCode;
 	public int SearchResult;
 	public int RequestResult;
@@ -378,10 +379,10 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	/// <summary>Limited ranking on show; -1 for none.</summary>
 	public int LimitRankingDataID = -1;
 	public int InSessionLimitRankingID;
-	/// <summary>Rankings in session: index to ranking id.</summary>
+	/// <summary>Rankings in session: stage id to ranking id.</summary>
 	public Dictionary<int, int> InSessionLimitRankingIDList = new Dictionary<int, int>();
-	/// <summary>Time.time of the last request of each ranking.</summary>
-	public float requestRankingOverAllTime = -1000f;
+	/// <summary>Time.time of the last request of each ranking; at the start, one interval or more ago.</summary>
+	public float requestRankingOverAllTime = -GoeRankingListScene.RequestRankingOverInterval;
 	public float requestRankingFriendTime = -1000f;
 	public float requestLimitRankingOverAllTime = -1000f;
 	public float requestLimitRankingFriendTime = -1000f;
@@ -476,11 +477,11 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Remembers when the friend list was last asked for (seconds since the game started).
+	/// Remembers when the friend list was last asked for (seconds since 1970, as the friend list reads it).
 	/// </summary>
 	public void SetLastGetFriendListTime()
 	{
-		LastGetFriendListTime = (int)Time.realtimeSinceStartup;
+		LastGetFriendListTime = (int)((System.DateTime.UtcNow.Ticks - 621355968000000000L) / 10000000L);
 	}
 
 	/// <summary>
@@ -551,11 +552,27 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The rankings in session (those whose id is kept) at login: the first of them is the one the
-	/// world map shows.
+	/// The limited rankings in session at login, from the master table: each stage holding one that is
+	/// neither deleted nor a test one, and whose period holds the server's time, keeps its id; the first
+	/// of them is the one the world map shows.
 	/// </summary>
 	public void CheckInSessionLimitRanking()
 	{
+		InSessionLimitRankingIDList.Clear();
+		GoeTableData table = GoeDataTableManager.Instance.GetTableData("mst_limit_ranking_datas");
+		System.DateTime now = GoeGenericFunction.Instance.GetOffsetNowClientTime();
+		for (int i = 0; table != null && i < table.GetDataCount(); i++)
+		{
+			System.DateTime start, end;
+			if (table.GetIntFromIndex(i, "dflg") == 1 || table.GetIntFromIndex(i, "mflg") == 1
+				|| !System.DateTime.TryParse(table.GetStringFromIndex(i, "start_date"), out start)
+				|| !System.DateTime.TryParse(table.GetStringFromIndex(i, "end_date"), out end)
+				|| now < start || end < now)
+			{
+				continue;
+			}
+			InSessionLimitRankingIDList[table.GetIntFromIndex(i, "stage_id")] = table.GetIntFromIndex(i, "id");
+		}
 		InSessionLimitRankingID = 0;
 		foreach (int id in InSessionLimitRankingIDList.Values)
 		{

@@ -32,15 +32,24 @@ namespace GameServerStandIn
         public List<int> Titles = new List<int>(), Friends = new List<int>(), Banned = new List<int>();
         public List<int> ClearedAchievements = new List<int>(), ClearedQuests = new List<int>();
         public List<Dictionary<string, object>> News = new List<Dictionary<string, object>>();
-        public string TwitterName = string.Empty, FacebookName = string.Empty;
+        public string TwitterName = string.Empty, FacebookName = string.Empty, TwitterId = string.Empty, FacebookId = string.Empty;
         public int BattleToken, BattleStage, BattleRank;
         public int SearchToken = -1, SearchSupporter, SearchPlace, SearchItem = -1, SearchTime;
         public DateTime SearchEnd;
         public int CasinoStamina = 5, CasinoMaxStamina = 5, CasinoToken, CasinoEnemyHp = 100, CasinoDefeats;
         public DateTime CasinoStaminaTime = DateTime.Now;
+        public int CasinoMedalLimit = 1000, CasinoBetMax = 100;
+        /// <summary>Casino prizes exchanged, by exchange id.</summary>
+        public Dictionary<int, int> PrizesTaken = new Dictionary<int, int>();
         public HashSet<string> Orders = new HashSet<string>();
+        /// <summary>Purchases by product id (the packages allow a few).</summary>
+        public Dictionary<string, int> Bought = new Dictionary<string, int>();
         public int Purchased;
         public bool Reviewed;
+        /// <summary>The push token of the account's device.</summary>
+        public string DeviceToken = string.Empty;
+        /// <summary>The login bonus card's month (yyyyMM) and its stamped days (bit n: day n + 1).</summary>
+        public int BonusMonth, BonusStamps;
         public DateTime LastLogin = DateTime.Now;
     }
 
@@ -97,13 +106,14 @@ namespace GameServerStandIn
             byLogin[loginId] = user;
         }
 
-        /// <summary>Puts a friend request (type 0), a gift (1) or a message (3) in an account's inbox.</summary>
+        /// <summary>Puts a friend request (type 0), a gift (1) or a message (3) in an account's inbox; its title is
+        /// text 2004100 + type, a request's text 2004110 (2004111 once they are friends).</summary>
         public void Post(UserRecord to, int type, UserRecord from, string message, int itemId)
         {
             to.News.Add(new Dictionary<string, object> {
-                { "news_id", nextNews++ }, { "news_type", type }, { "news_time", GameServer.Now() },
+                { "news_id", nextNews++ }, { "news_type", type }, { "news_time", GameServer.Now() }, { "news_title", 2004100 + type },
                 { "news_friend", GameServer.FriendEntry(from) }, { "news_name", from.Name },
-                { "news_message", message }, { "news_text", message }, { "news_item", itemId } });
+                { "news_message", message }, { "news_text", type == 0 ? 2004110 : 0 }, { "news_item", itemId } });
         }
     }
 }
