@@ -455,14 +455,18 @@ namespace GameServerStandIn
                 UserRecord u = q.User;
                 u.BattleToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.BattleStage = q.I("stage_id"); u.BattleRank = q.I("stage_rank");
-                return R("battle_planning", R("token", u.BattleToken, "stage_id", u.BattleStage, "stage_rank", u.BattleRank,
-                    "missions", new List<object>(), "mission_values", new List<object>(), "enemy_popinfos", new List<object>(),
-                    "ep", new List<int>(), "s_atk", 0, "s_hp", 0, "stage_exp", 0, "pay_ticket_num", 0));
+                Dictionary<string, object> plan = PlanStage(u.BattleStage);
+                plan["token"] = u.BattleToken; plan["stage_id"] = u.BattleStage; plan["stage_rank"] = u.BattleRank;
+                plan["ep"] = new List<int>(); plan["s_atk"] = 0; plan["s_hp"] = 0;
+                return R("battle_planning", plan);
             };
             t["battle_recovery"] = q =>
             {
                 if (q.I("token") != q.User.BattleToken || q.User.BattleToken == 0) throw new ApiError(10000070);
-                return R("battle_recovery", R("token", q.User.BattleToken, "stage_id", q.User.BattleStage, "stage_rank", q.User.BattleRank));
+                // the battle dealt again: the same stage plan as the planning gave
+                Dictionary<string, object> plan = PlanStage(q.User.BattleStage);
+                plan["token"] = q.User.BattleToken; plan["stage_id"] = q.User.BattleStage; plan["stage_rank"] = q.User.BattleRank;
+                return R("battle_recovery", plan);
             };
             t["battleresult"] = q =>
             {
@@ -475,7 +479,9 @@ namespace GameServerStandIn
                 int best;
                 u.StageRanks.TryGetValue(u.BattleStage, out best);
                 u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
-                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", CharaInfo(u), "item_data", ItemData(u),
+                // chara_data is the list of per-character tables the result saves (chara, weapon, acce...);
+                // the stand-in keeps no character stats, so the list is empty.
+                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", new List<object>(), "item_data", ItemData(u),
                     "stage_data", Stages(u), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
             };
             t["battle_abort"] = q =>
