@@ -1,77 +1,19 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Pool of the world map event buff icons (GoeWorldMapEventBuffIcon), reused instead of rebuilt.
 /// </summary>
-public class GoeWorldMapEventBuffIconPoolManager : MonoBehaviour
+public class GoeWorldMapEventBuffIconPoolManager : GoeMenuPoolManager<GoeWorldMapEventBuffIconPoolManager>
 {
-	private static GoeWorldMapEventBuffIconPoolManager instance = null;
-
-	public static GoeWorldMapEventBuffIconPoolManager Instance
-	{
-		get {
-			if (instance == null) {
-				instance = FindObjectOfType(typeof(GoeWorldMapEventBuffIconPoolManager)) as GoeWorldMapEventBuffIconPoolManager;
-			}
-			return instance;
-		}
-	}
-
 	public GameObject EventBuffIconPrefab;
-
-	// ゲームオブジェクトのプールリスト
-	private List<GameObject> PoolList = new List<GameObject>();
-
-	void Awake()
-	{
-		instance = this;
-	}
 
 	public GameObject CreateWorldMapEventBuffIcon()
 	{
-		GameObject menu = null;
-		// An empty pool makes a new instance; otherwise the oldest pooled entry is reused first.
-		if (PoolList.Count <= 0)
-		{
-			if (EventBuffIconPrefab == null) return null;
-			menu = (GameObject)Instantiate(EventBuffIconPrefab);
-			menu.transform.parent = transform;
-			menu.transform.localScale = Vector3.one;
-		}
-		else
-		{
-			menu = PoolList[0];
-			PoolList.RemoveAt(0);
-		}
-		menu.SetActive(true);
-
-		return menu;
+		return CreateMenu(EventBuffIconPrefab);
 	}
 
-	/// <summary>
-	/// メニュー破棄
-	/// </summary>
 	public void RecycleWorldMapEventBuffIcon(GameObject menu)
 	{
-		if (menu == null)
-		{
-			return;
-		}
-
-		// A second return of the same object is refused, so it is never handed out twice.
-		if (PoolList.IndexOf(menu) != -1)
-		{
-			if (Debug.isDebugBuild)
-			{
-				Debug.LogWarning("Double destruction of the menu !!");
-			}
-			return;
-		}
-
-		PoolList.Add(menu);
-		menu.transform.parent = transform;
-		menu.transform.localRotation = Quaternion.identity;
-		menu.SetActive(false);
+		RecycleMenu(menu);
 	}
 }
