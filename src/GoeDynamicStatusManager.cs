@@ -60,7 +60,8 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public enum SPECIAL_EVENT_GROUP_TYPE
 	{
 		GROUP = 100,
-		CHALLENGE = 1000,
+		// NorvaLixManager.CheckItsChallengeStage counts a stage as a challenge from 10000.
+		CHALLENGE = 10000,
 	}
 
 	/// <summary>Stage id of the base island of group 0; group n is this plus n.</summary>
@@ -133,7 +134,8 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	public int MaxItemLevel = 15;
 	public int MaxCharaLV = 99;
 	public int MaxNPCDoubleCount = 2;
-	public int MaxOriginalNPCID = 1000;
+	/// <summary>The last id below the transmigrated jobs' weapons (ItemCategory.KAKUSEI_PLAYER_WEAPON_MIN, 600).</summary>
+	public int MaxOriginalNPCID = 599;
 	public int NPCLvUpperLimit = 10;
 	public int StrengtheningBallStartID = 70000;
 	public int DropItemListMaxNum = 5;
