@@ -55,13 +55,6 @@ public class CasinoTests
 		return scene;
 	}
 
-	/// <summary>GameWorld.Account on a device whose slot screen gave slot 0 its login id.</summary>
-	public static UserRecord Player(string name)
-	{
-		GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
-		return Account(name);
-	}
-
 	/// <summary>The device's answer to the native dialog on show.</summary>
 	internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
 
@@ -256,7 +249,7 @@ public class CasinoTests
 	public void TheEntranceShowsTheAccountsMedalsAndStaminaAndATapGoesToTheSlot()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 500;
 		account.CasinoStamina = 3;
 		GoeCasinoEntrance entrance = Entrance();
@@ -276,7 +269,7 @@ public class CasinoTests
 	public void ASavedSlotGameResumesOnlyForTheAccountThatSavedIt()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		casino.GemeType = NorvaLix.CasinoGameType.Slot;
 		casino.token = 7;
 		casino.Save(0, "someone-else");
@@ -339,7 +332,7 @@ public class CasinoTests
 	public void ThePrizeCounterExchangesTwoWeaponsForTheirMedalsAndCountsDownTheStock()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 1000;
 		GoeCasinoPrizeExChange counter = PrizeCounter();
 		GoeCasinoPrizeInfoMenu[] rows = OpenCounter(counter);
@@ -376,7 +369,7 @@ public class CasinoTests
 	public void AnExchangeBeyondTheMedalsOrTheStockIsExplainedAndNotSent()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 250;
 		GoeCasinoPrizeExChange counter = PrizeCounter();
 		GoeCasinoPrizeInfoMenu row = OpenCounter(counter)[0];
@@ -463,7 +456,7 @@ public class CasinoTests
 	public void TheEntrancesMedalWindowBuysMedalsForCoinsAndTheEntranceShowsThem()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		GoeCasinoEntrance entrance = Entrance();
 		GoeCasinoPurchase window = OpenPurchase(entrance);
 		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
@@ -487,7 +480,7 @@ public class CasinoTests
 	public void TheHoldingLimitCapsTheMedalsBoughtAndATicketRaisesIt()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 900;
 		GoeCasinoPurchase window = OpenPurchase(Entrance());
 		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
@@ -531,7 +524,7 @@ public class CasinoTests
 	public void StaminaRecoversUpToItsTopAndTheWindowRefillsItOnlyWhenNotFull()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		casino.stamina = 1;
 		casino.maxStamina = 5;
 		casino.staminaRecoveryTime = 30;
@@ -643,7 +636,7 @@ public class CasinoTests
 	public void ASlotSpinPaysTheResultsOddsAndTheServerGetsTheMedals()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 1000;
 		GoeCasinoSlotScene slot = OpenSlot();
 		for (int i = 0; i < 10; i++) slot.SendMessage("TapPlusButtonAction");
@@ -677,7 +670,7 @@ public class CasinoTests
 	public void TheBetStopsAtTheLimitAndAtTheMedalsHeld()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 1000;
 		GoeCasinoSlotScene slot = OpenSlot();
 		for (int i = 0; i < 120; i++) slot.SendMessage("TapPlusButtonAction");

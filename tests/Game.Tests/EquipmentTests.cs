@@ -154,7 +154,7 @@ public class EquipmentTests
         int supporter = 0, int supporterLevel = 1, Action<UserRecord> before = null)
     {
         Setup("A");
-        u = Player("Alice");
+        u = Account("Alice");
         u.Level = level; u.Gold = gold;
         u.ItemMasters[mastered] = 1;
         u.Supporter = supporter;

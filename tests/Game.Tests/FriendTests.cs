@@ -15,21 +15,11 @@ public class FriendTests
 {
     static GameServer server { get { return GameWorld.Server; } }
 
-    /// <summary>Alice's account in slot 0 of this device, with the login id the slot screen gives it and the name
-    /// its slot check shows.</summary>
-    public static UserRecord Alice()
-    {
-        GoeUserStatusManager.Instance.setLoginID(AndroidOpenUDID.GetOpenUDID() + "-1", 0);
-        UserRecord alice = Account("Alice");
-        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
-        return alice;
-    }
-
     /// <summary>Alice on this device, Bob elsewhere; friends when <paramref name="friends"/>.</summary>
     static UserRecord Bob(bool friends, out UserRecord alice)
     {
         UserRecord bob = server.Users.Add("bob", "Bob");
-        alice = Alice();
+        alice = Account("Alice");
         if (friends)
         {
             alice.Friends.Add(bob.FriendCode);

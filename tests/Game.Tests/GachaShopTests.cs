@@ -32,7 +32,7 @@ public class GachaShopTests
 	/// <summary>A player who has done the start tutorial and holds the given red tickets.</summary>
 	static UserRecord Drawer(int tickets)
 	{
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Tutorial = "7FFFFFFF";
 		account.ChargedTicket = tickets;
 		GoeUserStatusManager.Instance.SetTutorialsListAll(account.Tutorial);
@@ -229,7 +229,7 @@ public class GachaShopTests
 	public void TheShopScreenListsTheProductsAndARowsPaidPurchaseShowsItsTickets()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		BriterenShopMainScene screen = ShopScreen();
 		GoeSlotRedTicketItem[] rows = OpenShop(screen);
 		Assert.Equal(GameServer.Products.Length + GameServer.Packages.Length, rows.Length);
@@ -257,7 +257,7 @@ public class GachaShopTests
 	public void APackageIsBoughtFromItsFrameOnceAndBringsItsTicketsAndItem()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		BriterenShopMainScene screen = ShopScreen();
 		BriterenPackageFrameManager packages = OpenPackages(screen);
 		BriterenPackageFrame frame = packages.FrameManager;
@@ -276,7 +276,7 @@ public class GachaShopTests
 	public void APackageWhoseSaleEndedIsNotBought()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		Server.PackageSaleEnd = DateTime.Now.AddMinutes(-2);
 		BriterenShopMainScene screen = ShopScreen();
 		BriterenPackageFrameManager packages = OpenPackages(screen);

@@ -65,15 +65,29 @@ public static class GameWorld
         return reply.Value;
     }
 
-    /// <summary>An account in slot 0, registered, logged in and holding its start data, through the API.</summary>
+    /// <summary>An account in slot 0 as the slot screen and its login leave it, through the API: the login id and
+    /// the prefs key the slot screen makes from the device id; registered and named; the item categories and
+    /// character lists the login sets; logged in, the slot's data on the device loaded, and its start data.</summary>
     public static UserRecord Account(string name)
     {
-        GoeUserStatusManager.Instance.SelectSlot = 0;
+        GoeUserStatusManager user = GoeUserStatusManager.Instance;
+        GoeDynamicStatusManager d = GoeDynamicStatusManager.Instance;
+        string device = AndroidOpenUDID.GetOpenUDID();
+        user.setLoginID(device + "-1", 0);
+        GoeCryptPlayerPrefs.Instance.SetCryptKey(device);
+        user.SelectSlot = 0;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Regist(cb, 0, name)));
+        user.setUserName(name, 0);
+        d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
+        d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
+        d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
+        d.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
+        d.SetCharacterIDList(); user.CreateNPCWeaponInfo(); d.SetEvolutionPossibleSupporterList();
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 0)));
+        user.LoadUserData();
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
-        return Server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
+        return Server.Users.ByLogin(user.getLoginID(0));
     }
 
     /// <summary>Whether a dialog is on show.</summary>

@@ -9,7 +9,7 @@ using static GameWorld;
 
 // The item screens: mix (job 27) and sell (job 28), through the screens' own code, GalreBexManager and the
 // game server stand-in; and what the item, equipment and party screens share: a screen built with the parts its
-// code looks up, each part's blank art (widgets, prefabs), and the account as the slot screen's login leaves it.
+// code looks up and each part's blank art (widgets, prefabs).
 public class ItemTests
 {
     /// <summary>A screen's root T: its parts are wired by wire, and every Awake runs once all are set.</summary>
@@ -131,22 +131,6 @@ public class ItemTests
         GoeIconPoolManager.Instance.ItemIconPrefab = go;
     }
 
-    /// <summary>GameWorld.Account on a device whose slot 0 has its login id, as the slot screen makes it, with the
-    /// item categories the slot screen's login registers and the slot's data on the device it loads.</summary>
-    internal static UserRecord Player(string name)
-    {
-        GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
-        GoeDynamicStatusManager d = GoeDynamicStatusManager.Instance;
-        d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
-        d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
-        d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
-        d.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
-        d.SetCharacterIDList(); GoeUserStatusManager.Instance.CreateNPCWeaponInfo(); d.SetEvolutionPossibleSupporterList();
-        UserRecord u = Account(name);
-        GoeUserStatusManager.Instance.LoadUserData();
-        return u;
-    }
-
     /// <summary>The account's items on the server, then the start data that brings them to the client.</summary>
     internal static void Give(UserRecord u, params int[] idAndNum)
     {
@@ -189,7 +173,7 @@ public class ItemTests
     public void ARecipeMixedOnTheMixScreenTurnsItsMaterialsIntoItsItem()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 3000001, 2, 10102, 3);
         GoeMixedScene mix = MixScreen();
 
@@ -213,7 +197,7 @@ public class ItemTests
     public void AMixShortOfAMaterialIsNotSent()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 3000001, 2, 10102, 2);
         GoeMixedScene mix = MixScreen();
         GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
@@ -254,7 +238,7 @@ public class ItemTests
     public void TheSellScreenSellsThePickedItemsAndRebuildsItsList()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 3, 10101, 1);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();
@@ -284,7 +268,7 @@ public class ItemTests
     public void TheSellListPutsTheRarestFirstUnlessThePlayerSortsItTheOtherWay()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 2, 10103, 2);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();
@@ -303,7 +287,7 @@ public class ItemTests
     public void ASaleTheServerRefusesKeepsThePicksAndShowsTheError()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 3);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();

@@ -52,17 +52,6 @@ public class LoginTests
         return scene;
     }
 
-    // A device with an account in slot 0, registered, logged in and with its start data, through the API.
-    UserRecord Account(string name)
-    {
-        SlotScreen();
-        GoeUserStatusManager.Instance.SelectSlot = 0;
-        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Regist(cb, 0, name)));
-        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 0)));
-        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
-        return server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
-    }
-
     // The device's answer to the native dialog on show; whether a dialog is on show.
     internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
     internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }

@@ -67,7 +67,7 @@ public class OtherScreensTests
     public void AReachedAchievementIsReportedAndListedAsCleared()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeQuestAchievementManager quests = GoeQuestAchievementManager.Instance;
         quests.SetCheckAchievementList();
         // As the world map does with the help calls its stage info tells.
@@ -104,7 +104,7 @@ public class OtherScreensTests
     public void ReachedAchievementsWaitUntilTheServerTakesThem()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeQuestAchievementManager quests = GoeQuestAchievementManager.Instance;
         quests.SetCheckAchievementList();
         GoeDynamicStatusManager.Instance.TotalFriendRequstCount = 5;
@@ -132,7 +132,7 @@ public class OtherScreensTests
     public void TheQuestScreenAsksForTheClearedQuests()
     {
         Setup("A");
-        FriendTests.Alice().ClearedQuests.Add(1);
+        Account("Alice").ClearedQuests.Add(1);
         var go = new GameObject("QUEST");
         go.SetActive(false);
         GoeQuestScene scene = Fill(go.AddComponent<GoeQuestScene>(), "mainUIPanels", "scrollViewCamera", "viewH", "viewV", "backBtn",
@@ -152,7 +152,7 @@ public class OtherScreensTests
     public void AQuestOpensAtItsLevelAfterTheQuestItFollows()
     {
         Setup("A");
-        FriendTests.Alice();
+        Account("Alice");
         var quests = Make<OldQuestManager>();
         quests.UpdateQuestList(new ArrayList());
         Assert.Equal(new[] { 1 }, quests.processingQusetList);
@@ -187,7 +187,7 @@ public class OtherScreensTests
     public void ASupporterSearchFindsItsItem()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Items[2500001] = 1;
         alice.Items[5000001] = 1;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
@@ -218,7 +218,7 @@ public class OtherScreensTests
     public void ASearchNeedsASupporterAndAnItemToLookFor()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeDynamicStatusManager.Instance.SSD.SupporterID = 2500001;
         GoeEmployeeSearch scene = SupporterSearch();
         Assert.Equal(-1, scene.GetSSD().SupporterID);
@@ -239,7 +239,7 @@ public class OtherScreensTests
     public void ASearchStoppedEarlyFindsNothing()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Items[2500001] = 1;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
         GoeEmployeeSearch scene = SupporterSearch();
@@ -296,7 +296,7 @@ public class OtherScreensTests
     public void TheOptionsKeepTheMusicAndTheNoticesForTheNextStart()
     {
         Setup("A");
-        FriendTests.Alice();
+        Account("Alice");
         GoeOptionSettings.Instance.GameStartReflection();
         BriterenOtherMainScene menu = OtherMenu(Page<GoeOptionTop>(GoeOtherBase.OTHER_TYPE.OT_TOP),
             Page<GoeOptionSound>(GoeOtherBase.OTHER_TYPE.OT_OPTION_SOUND), Page<GoeOtherNotificationSettings>(GoeOtherBase.OTHER_TYPE.OT_NOTICE_SETTINGS));
@@ -327,7 +327,7 @@ public class OtherScreensTests
     public void TheCollectionListsTheTitlesAndSetsOne()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.ClearedAchievements.AddRange(new[] { 1, 3 });
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
         GoeListScene collection = Page<GoeListScene>(GoeOtherBase.OTHER_TYPE.OT_LIST);
@@ -358,7 +358,7 @@ public class OtherScreensTests
     public void HowToPlayListsTheTopicsAndOpensOne()
     {
         Setup("A");
-        FriendTests.Alice();
+        Account("Alice");
         GoeOtherHowToPlay howTo = Page<GoeOtherHowToPlay>(GoeOtherBase.OTHER_TYPE.OT_HOWTOPLAY);
         howTo.howToPlayListObjectPrefab = Prefab(Fill(Make<GoeOtherHowToPlayListObject>(), "textNameLabel"));
         howTo.rowMaxNum_H = howTo.rowMaxNum_V = 2;

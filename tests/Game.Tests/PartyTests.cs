@@ -17,7 +17,7 @@ public class PartyTests
     static UserRecord Party(int tickets = 0)
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF"; u.ChargedTicket = tickets;
         Give(u, 1, 1, 2, 1, 3, 1, 4, 1, 10101, 1, 970001, 1, 980001, 1);
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));

@@ -73,7 +73,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.ClearedAchievements.Add(1);
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
         BriterenProfileScene profile = Profile();
@@ -107,7 +107,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeProfileMyStatus status = Profile().MyStatus_H;
         status.TapNameChangeButton();
         GoeProfileNameChange window = All<GoeProfileNameChange>().Last();
@@ -134,7 +134,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.ClearedAchievements.AddRange(new[] { 1, 2, 3 });
         alice.TitleNameId = 1;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
@@ -159,7 +159,7 @@ public class ProfileRankingTests
         DialogBox();
         CharaIcons();
         server.Users.Add("bob", "Bob").TwitterId = "21";
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         BriterenProfileScene profile = Profile();
         profile.MyStatus_H.TapTwitterButton();
         Assert.Equal((int)BriterenProfileScene.POPUPTYPE.SNS_CONNECT, profile.oldType);
@@ -237,7 +237,7 @@ public class ProfileRankingTests
         UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
         bob.Gold = 5000;
         carol.Gold = 4000;
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Friends.Add(bob.FriendCode);
         GoeRankingScene2 scene = Ranking();
 
@@ -259,7 +259,7 @@ public class ProfileRankingTests
         server.Users.Add("bob", "Bob").Gold = 5000;
         server.Users.Add("carol", "Carol").Gold = 3000;
         server.Users.Add("dan", "Dan").Gold = 1000;
-        FriendTests.Alice();
+        Account("Alice");
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapScoreRankingButton");
         Assert.Equal(4, Names(scene).Length);
@@ -276,7 +276,7 @@ public class ProfileRankingTests
         UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
         bob.Gold = 5000;
         carol.Gold = 4000;
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Friends.Add(carol.FriendCode);
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapScoreRankingButton");
@@ -303,7 +303,7 @@ public class ProfileRankingTests
         Setup("A");
         CharaIcons();
         server.Users.Add("bob", "Bob");
-        FriendTests.Alice();
+        Account("Alice");
         GoeRankingScene2 scene = Ranking();
         server.AlterReply = text => text.Replace("Bob", "Mallory");
         scene.SendMessage("TapScoreRankingButton");
@@ -320,7 +320,7 @@ public class ProfileRankingTests
         Setup("A");
         CharaIcons();
         server.Users.Add("bob", "Bob").Gold = 5000;
-        FriendTests.Alice();
+        Account("Alice");
         GoeDynamicStatusManager.Instance.InSessionLimitRankingID = 1;
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapEventRankingButton");
@@ -340,7 +340,7 @@ public class ProfileRankingTests
         bob.Level = 12;
         bob.Weapon = 10101;
         bob.Items[10101] = 1;
-        FriendTests.Alice();
+        Account("Alice");
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetRankingUserStatusData(bob.FriendCode, cb)));
         UserStatusData status = GoeDynamicStatusManager.Instance.tempUserStatusData;
         Assert.True(status.IsValid());

@@ -122,7 +122,6 @@ public class WorldMapTests
     {
         Setup("A");
         built = null;
-        LoginTests.SlotScreen();
         UserRecord account = Account("Alice");
         account.Session = string.Empty;
         GoeIconManager2.Instance.Init();
