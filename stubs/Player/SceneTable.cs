@@ -21,7 +21,8 @@ public static class SceneTable
             typeof(GoePurchaseManager), typeof(GoeGooglePlayGameServiceManager), typeof(BriterenCollaborationManager),
             typeof(BriterenInputManager), typeof(GoeIconManager2), typeof(GoeEventStageIconManager),
             typeof(GoeIconPoolManager), typeof(NorvaLixResume), typeof(GoeOptionSettings),
-            typeof(GoeQuestAchievementManager) } },
+            typeof(GoeQuestAchievementManager), typeof(NorvaLixManager), typeof(GoeSkillPoolManager), typeof(GoeAvatarManager),
+            typeof(GoeCharaIconList) } },
         // GoeSceneManager loads each screen under its SCENE value's name (JUMP_EQUIP opens EQUIP).
         { "TITLE", new[] { typeof(GoeTitleScene) } },
         { "LOGIN", new[] { typeof(BriterenLoginScene) } },

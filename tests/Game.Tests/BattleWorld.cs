@@ -207,6 +207,14 @@ public class BattleWorld : IDisposable
 	{
 		Add<GoeSceneManager>("GoeSceneManager");
 		Add<Camera>("MainCamera");
+		Manager = ManagerWithCameras();
+	}
+
+	/// <summary>The battle manager with its cameras and character builder, in place of one there (the login
+	/// scene's in GameWorld, which has none).</summary>
+	public static NorvaLixManager ManagerWithCameras()
+	{
+		if (NorvaLixManager.Instance) UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
 		// The battle is seen from the side: the camera looks down -x at the Y-Z plane, the
 		// players on the left (-z) and the enemies on the right (+z).
 		GameObject camObj = new GameObject("BattleCamera");
@@ -216,7 +224,7 @@ public class BattleWorld : IDisposable
 		Goe2DCameraController camScr = camObj.AddComponent<Goe2DCameraController>();
 		camScr.nowCamera = cam;
 		Camera cam2d = Add<Camera>("Battle2DCamera");
-		Manager = AddInactive<NorvaLixManager>("NorvaLixManager", m => {
+		return AddInactive<NorvaLixManager>("NorvaLixManager", m => {
 			m.battleCameraScr = camScr;
 			m.battle2DCamera = cam2d;
 			m.poisonTable = new NorvaLixPoisonTable();

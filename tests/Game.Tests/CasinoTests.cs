@@ -590,7 +590,7 @@ public class CasinoTests
 		preset.transform.parent = holder.transform;
 		var avatar = preset.AddComponent<BriterenAvatar>();
 		typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
-		Make<GoeAvatarManager>().presetAvatars = new[] { preset };
+		GoeAvatarManager.Instance.presetAvatars = new[] { preset };
 		Asset("P_Casino_Enemy_01", new GameObject("Enemy"));
 		var symbol = Widgets(Make<GoeCasinoSlotSymbol>());
 		symbol.objSpriteRoot = new GameObject("Root");

@@ -17,7 +17,7 @@ public class EquipmentTests
         ItemIcons();
         Avatars();
         Art(GoeSceneManager.Instance);
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         return Build<GoeItemEquipUpgrade>(e =>
         {
             e.ActhiveController = Part<GoeItemEquipUpGradeActhiveController>(e, a =>

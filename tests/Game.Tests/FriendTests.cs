@@ -526,7 +526,7 @@ public static class ScreenParts
     /// <summary>The resident character icon list, with blank placeholders for the princess and question icons.</summary>
     public static void CharaIcons()
     {
-        var icons = Make<GoeCharaIconList>();
+        var icons = GoeCharaIconList.Instance;
         typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
             new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
     }

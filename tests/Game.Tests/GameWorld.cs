@@ -28,7 +28,6 @@ public static class GameWorld
         SceneTable.Install();
         SceneTable.ServerUrl = Server.BaseUrl;
         SceneTable.Load("login", true);
-        Make<NorvaLixManager>();
         GoePopUpManager.Instance.DialogManager = Make<BriterenDialogManager>();
         GalreBexVariable.Instance.networkErrorDummyWaitTime = 0f;
         bool loaded = false;

@@ -84,7 +84,7 @@ public class ItemTests
     /// <summary>The resident character icon list (a prefab): the princess and question icons.</summary>
     internal static void CharaIcons()
     {
-        var icons = new GameObject("CharacterIconList").AddComponent<GoeCharaIconList>();
+        var icons = GoeCharaIconList.Instance;
         typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
             new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
     }
@@ -105,22 +105,7 @@ public class ItemTests
             return go;
         }).ToArray();
         CharaIcons();
-        var avatars = new GameObject("GoeAvatarManager");
-        avatars.SetActive(false);
-        avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;
-        avatars.SetActive(true);
-    }
-
-    /// <summary>The battle manager (skill previews, the world map's avatars) with its cameras and characters.</summary>
-    internal static void BattleManager()
-    {
-        UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
-        Build<NorvaLixManager>(n =>
-        {
-            n.battleCameraScr = Part<Goe2DCameraController>(n);
-            n.battle2DCamera = Part<Camera>(n);
-            n.bchara = Part<NorvaLixCharacter>(n, c => c.manager = n);
-        });
+        GoeAvatarManager.Instance.presetAvatars = presets;
     }
 
     /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>

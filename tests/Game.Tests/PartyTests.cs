@@ -29,7 +29,7 @@ public class PartyTests
     {
         Art(GoeSceneManager.Instance);
         CharaIcons();
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
         Build<GoePartySupporterListMenuPoolManger>(p => p.PartyListMenuPrefab = Prefab<GoePetMenuButton>());
         GoePartyScene party = Build<GoePartyScene>(p =>
@@ -123,7 +123,7 @@ public class PartyTests
         ItemIcons();
         Art(GoeSceneManager.Instance);
         Avatars();
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
         BriterenNPCUpgradeEquipScene scene = Build<BriterenNPCUpgradeEquipScene>(s =>
         {

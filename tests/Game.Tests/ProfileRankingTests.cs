@@ -32,7 +32,6 @@ public class ProfileRankingTests
     {
         // The world map under it, whose lobby avatar a new name updates.
         NorvaLixManager.Instance.bchara = Make<NorvaLixCharacter>();
-        Make<GoeAvatarManager>();
         BriterenProfileScene scene = Scene<BriterenProfileScene>("SNSTween", "InviteTween", "SNSPanel", "InvitePanel", "ResultFriendTween", "ResultFriendLabel", "ResultTitleLabel", "ResultLabel", "ListTransform", "ListPanel",
             "maskBoxCollider", "maskSlicedSprits");
         GoeProfileMyStatus status = Screen<GoeProfileMyStatus>("Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "HP",
@@ -202,7 +201,7 @@ public class ProfileRankingTests
     // The ranking screen: its top menu, the list page with two top places and a pool of rows for the rest.
     static GoeRankingScene2 Ranking()
     {
-        Make<GoeAvatarManager>().presetAvatars = new[] { Preset("PresetPlayerEmpty"), Preset("PresetPrincessEmpty") };
+        GoeAvatarManager.Instance.presetAvatars = new[] { Preset("PresetPlayerEmpty"), Preset("PresetPrincessEmpty") };
         var item = Fill(Make<GoeRankingSubViewChildListItem>(), RankItem.Concat(new[] { "GoToStatusUIButtonMessage", "DragPanelContents" }).ToArray());
         Make<BriterenRankingListItemPoolManager>().RankingListItemPrefab = Prefab(item);
         GoeRankingScene2 scene = Scene<GoeRankingScene2>("BackButton", "BackButton.TitleLabel", "BackButton.TitleBase", "ObjectRoot", "ListButtons:4");

@@ -77,7 +77,6 @@ public class WorldMapTests
         m.DailyQuest = new GameObject("daily");
         m.StageScale = new GameObject("scale");
         m.LimitRankingRankRoot = new GameObject("rank");
-        Make<GoeAvatarManager>();
         ItemTests.ItemIcons();
         m.sController = Part<GoeStageSelectController>(m);
         m.sMenuController = Part<GoeStageSelectMenuController>(m);
