@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using GameServerStandIn;
 using UnityEngine;
+using static GameWorld;
 
 // What the battle's code looks up, built for a test: the login scene's managers, the master tables
 // from the patch server stand-in, the player's data, the battle manager with its camera and GUIs,
@@ -103,7 +104,7 @@ public class BattleWorld : IDisposable
 		Add<GoeSkillPoolManager>("GoeSkillPoolManager");
 		Add<BriterenInputManager>("BriterenInputManager");
 		Add<GoeAvatarManager>("GoeAvatarManager");
-		SetField(Add<GoeCharaIconList>("CharacterIconList"), "iconList", new Texture[] {
+		Field(Add<GoeCharaIconList>("CharacterIconList"), "iconList", new Texture[] {
 			new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" },
 			new Texture2D(1, 1) { name = "chr_icon_1h" } });
 		Add<NorvaLixResume>("NorvaLixResume");
@@ -115,7 +116,7 @@ public class BattleWorld : IDisposable
 		}
 		GoeUserStatusManager.Instance.SelectSlot = 0;
 		GoeUserStatusManager.Instance.setLoginID(User.LoginId, 0);
-		SetField(GalreBexManager.Instance, "SessionKey", User.Session);
+		Field(GalreBexManager.Instance, "SessionKey", User.Session);
 		EngineHost.SceneLoader = (name, additive) => {
 			SceneLoads.Add(name);
 			Action build;
@@ -127,48 +128,9 @@ public class BattleWorld : IDisposable
 			ResultScene = Add<NorvaLixResultScene>("NorvaLixResultScene");
 		};
 		bool done = false;
-		patch.StartCoroutine(loadTables(() => done = true));
+		patch.StartCoroutine(LoadTables(() => done = true));
 		if (!EngineHost.RunUntil(() => done, 3000)) throw new Exception("tables not loaded");
 		GoeBuff2.InitializeStatic();
-	}
-
-	IEnumerator loadTables(Action done)
-	{
-		yield return BriterenPatchManager.Instance.StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
-		BriterenPatchManager.Instance.SetupQueryStringMode();
-		GoeDataTableManager.Instance.LoadAllTable();
-		yield return BriterenPatchManager.Instance.StartCoroutine(GoeDataTableManager.Instance.WaitAllLoading());
-		done();
-	}
-
-	/// <summary>
-	/// Puts an object into the patch manager as the loaded asset at path ("Bundle:Name"), as a
-	/// downloaded asset bundle would.
-	/// </summary>
-	public static void PutAsset(string path, UnityEngine.Object obj)
-	{
-		BriterenPatchManager patch = BriterenPatchManager.Instance;
-		string bundle = path.Contains(":") ? path.Substring(0, path.IndexOf(':')) : path;
-		string file = path.Contains(":") ? path.Substring(path.IndexOf(':') + 1) : path;
-		var req2abc = (Dictionary<string, BriterenAssetContents>)typeof(BriterenPatchManager)
-			.GetField("req2abc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patch);
-		BriterenAssetContents contents;
-		if (!req2abc.TryGetValue(bundle, out contents)) {
-			contents = new GameObject(bundle).AddComponent<BriterenAssetContents>();
-			contents.transform.SetParent(patch.transform, false);
-			contents.SetInfo(bundle, true);
-			contents.resultCode = BriterenPatchManager.ResultCode.Success;
-			req2abc[bundle] = contents;
-		}
-		var fname2aoc = (Dictionary<string, GoeAssetObjectContents>)typeof(BriterenAssetContents)
-			.GetField("fname2aoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contents);
-		GoeAssetObjectContents aoc = new GameObject(file).AddComponent<GoeAssetObjectContents>();
-		aoc.transform.SetParent(contents.transform, false);
-		aoc.SetInfo(contents, file, false);
-		aoc.loadObject = obj;
-		aoc.isGameObject = obj is GameObject;
-		aoc.resultCode = BriterenPatchManager.ResultCode.Success;
-		fname2aoc[file] = aoc;
 	}
 
 	/// <summary>The debug battle scene's component: its player data and its planning callback.</summary>
@@ -238,23 +200,11 @@ public class BattleWorld : IDisposable
 			NorvaLixCharacter chara = m.gameObject.AddComponent<NorvaLixCharacter>();
 			chara.manager = m;
 			chara.petAssetManageObject = new GameObject("PetAssets");
-			SetField(chara, "presetJobAvatarNames", new string[] { "PresetJob0", "PresetJob1" });
-			SetField(chara, "presetEvolvedJobAvatarNames", new NorvaLixCharacter.AvatarInfo[0]);
-			SetField(chara, "presetGirlsMemberAvatarNames", new NorvaLixCharacter.AvatarInfo[0]);
+			Field(chara, "presetJobAvatarNames", new string[] { "PresetJob0", "PresetJob1" });
+			Field(chara, "presetEvolvedJobAvatarNames", new NorvaLixCharacter.AvatarInfo[0]);
+			Field(chara, "presetGirlsMemberAvatarNames", new NorvaLixCharacter.AvatarInfo[0]);
 			m.bchara = chara;
 		});
-	}
-
-	public static void SetField(object target, string name, object value)
-	{
-		FieldInfo f = target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-		f.SetValue(target, value);
-	}
-
-	public static object GetField(object target, string name)
-	{
-		FieldInfo f = target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
-		return f.GetValue(target);
 	}
 
 	/// <summary>Runs a coroutine on the manager to its end.</summary>
@@ -760,9 +710,9 @@ public class BattleWorld : IDisposable
 						g.panelObject.AddComponent<UIPanel>();
 						g.remainCountObject.AddComponent<UILabel>();
 						// the line the experience flies along, faded by its tween
-						Component route = (Component)GetField(g, "myRoute");
-						SetField(route, "parentController", g);
-						GameObject line = (GameObject)GetField(route, "objectRoute");
+						Component route = (Component)Field(g, "myRoute");
+						Field(route, "parentController", g);
+						GameObject line = (GameObject)Field(route, "objectRoute");
 						line.AddComponent<UISprite>();
 						line.AddComponent<TweenColor>();
 					}

@@ -15,32 +15,6 @@ public class CasinoTests
 {
 	static GoeCasinoInfo casino { get { return GoeDynamicStatusManager.Instance.casinoInfo; } }
 
-	/// <summary>An object the patch manager holds as loaded from an asset bundle ("Bundle:Name" or the
-	/// bundle's main object): the casino's art is not shipped, so a test puts what the code looks up.</summary>
-	internal static void Asset(string path, UnityEngine.Object obj)
-	{
-		BriterenPatchManager patch = BriterenPatchManager.Instance;
-		string bundle = path.Split(':')[0], file = path.Contains(":") ? path.Split(':')[1] : path;
-		var bundles = (Dictionary<string, BriterenAssetContents>)typeof(BriterenPatchManager)
-			.GetField("req2abc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patch);
-		BriterenAssetContents contents;
-		if (!bundles.TryGetValue(bundle, out contents))
-		{
-			contents = new GameObject(bundle).AddComponent<BriterenAssetContents>();
-			contents.SetInfo(bundle, true);
-			contents.resultCode = BriterenPatchManager.ResultCode.Success;
-			bundles[bundle] = contents;
-		}
-		var files = (Dictionary<string, GoeAssetObjectContents>)typeof(BriterenAssetContents)
-			.GetField("fname2aoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contents);
-		var held = new GameObject(file).AddComponent<GoeAssetObjectContents>();
-		held.SetInfo(contents, file, false);
-		held.loadObject = obj;
-		held.isGameObject = obj is GameObject;
-		held.resultCode = BriterenPatchManager.ResultCode.Success;
-		files[file] = held;
-	}
-
 	/// <summary>What an added scene's DrawAddScene moves: the scene manager's tweens and the window.</summary>
 	internal static T Scene<T>(Action<T> fields) where T : BriterenSceneBase
 	{
@@ -53,22 +27,6 @@ public class CasinoTests
 		fields(scene);
 		go.SetActive(true);
 		return scene;
-	}
-
-	/// <summary>The device's answer to the native dialog on show.</summary>
-	internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-
-	internal static GoeNumberAnimationGUI Number() { return Make<GoeNumberAnimationGUI>(typeof(UILabel)); }
-
-	/// <summary>Sets a field the scene's inspector would have set (NGUI screens keep some private).</summary>
-	internal static void Field(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
-	}
-
-	internal static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
 	}
 
 	/// <summary>The medal count, stamina gauge and bet buttons every casino screen shows.</summary>
@@ -125,8 +83,6 @@ public class CasinoTests
 		return script;
 	}
 
-	internal static GoeMaskAnimation Mask() { return Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor)); }
-
 	static long ShownMedals(BriterenCasinoCommonGUI gui) { return ((GoeNumberAnimationGUI)Field(gui, "labelMedal")).nowNumber; }
 	static string ShownStamina(BriterenCasinoCommonGUI gui) { return ((UILabel)Field(gui, "labelStamina")).text; }
 
@@ -134,7 +90,7 @@ public class CasinoTests
 
 	static GoeCasinoPokerScene PokerTable()
 	{
-		Asset("P_Poker_Default", Make<UIAtlas>().gameObject);
+		PutAsset("P_Poker_Default", Make<UIAtlas>().gameObject);
 		var card = new GameObject("Card").AddComponent<GoeCasinoPokerCard>();
 		card.spriteFront = Make<UISprite>();
 		card.spriteBack = Make<UISprite>();
@@ -241,7 +197,7 @@ public class CasinoTests
 
 	static GoeCasinoEntrance Entrance()
 	{
-		Asset("P_CasinoStage_Model", new GameObject("CasinoStage"));
+		PutAsset("P_CasinoStage_Model", new GameObject("CasinoStage"));
 		return Scene<GoeCasinoEntrance>(s => { s.CasinoCommonGUI = CommonGUI(); s.StageRoot = new GameObject("StageRoot"); });
 	}
 
@@ -591,7 +547,7 @@ public class CasinoTests
 		var avatar = preset.AddComponent<BriterenAvatar>();
 		typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
 		GoeAvatarManager.Instance.presetAvatars = new[] { preset };
-		Asset("P_Casino_Enemy_01", new GameObject("Enemy"));
+		PutAsset("P_Casino_Enemy_01", new GameObject("Enemy"));
 		var symbol = Widgets(Make<GoeCasinoSlotSymbol>());
 		symbol.objSpriteRoot = new GameObject("Root");
 		symbol.objSpriteRoot.transform.parent = symbol.transform;

@@ -13,12 +13,10 @@ using static ScreenParts;
 // search by friend code and the request, the SNS invite, and the inbox's news, gifts and friend requests.
 public class FriendTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
     /// <summary>Alice on this device, Bob elsewhere; friends when <paramref name="friends"/>.</summary>
     static UserRecord Bob(bool friends, out UserRecord alice)
     {
-        UserRecord bob = server.Users.Add("bob", "Bob");
+        UserRecord bob = Server.Users.Add("bob", "Bob");
         alice = Account("Alice");
         if (friends)
         {
@@ -125,7 +123,7 @@ public class FriendTests
         UserRecord alice, bob = Bob(true, out alice);
         FriendList().SceneInit();
         Assert.True(EngineHost.RunUntil(() => Row("Bob") != null, 600));
-        UserRecord carol = server.Users.Add("carol", "Carol");
+        UserRecord carol = Server.Users.Add("carol", "Carol");
         alice.Friends.Add(carol.FriendCode);
 
         GoeFriendList list = FriendList();
@@ -142,7 +140,7 @@ public class FriendTests
     }
 
     // A message counts one unit a letter and two a kana, 1 to 320 units; an empty or longer one is refused
-    // on the device, and one to a player who is no longer a friend is refused by the server.
+    // on the device, and one to a player who is no longer a friend is refused by the Server.
     [Fact]
     public void AMessageMustHoldOneTo320UnitsAndGoToAFriend()
     {
@@ -246,7 +244,7 @@ public class FriendTests
         TapOK();
         EngineHost.Run(30);
 
-        UserRecord carol = server.Users.Add("carol", "Carol");
+        UserRecord carol = Server.Users.Add("carol", "Carol");
         GoeDynamicStatusManager.Instance.SelectFriendCode = carol.FriendCode;
         Screen<GoeStageSelectAddFriend>("Panel", "bCollider", "CharaIcon").TapOkButton();
         Assert.True(EngineHost.RunUntil(() => carol.News.Count == 1, 600));
@@ -318,8 +316,8 @@ public class FriendTests
         DialogBox();
         CharaIcons();
         UserRecord alice, bob = Bob(false, out alice);
-        server.Users.Post(alice, 0, bob, string.Empty, 0);
-        server.Users.Post(alice, 3, bob, "Hello", 0);
+        Server.Users.Post(alice, 0, bob, string.Empty, 0);
+        Server.Users.Post(alice, 3, bob, "Hello", 0);
 
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 2, 600));
@@ -344,11 +342,11 @@ public class FriendTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice, bob = Bob(true, out alice), carol = server.Users.Add("carol", "Carol");
+        UserRecord alice, bob = Bob(true, out alice), carol = Server.Users.Add("carol", "Carol");
         alice.Items[10101] = 2;
-        server.Users.Post(alice, 0, carol, string.Empty, 0);
-        server.Users.Post(alice, 1, bob, string.Empty, 10101);
-        server.Users.Post(alice, 3, bob, "Hello", 0);
+        Server.Users.Post(alice, 0, carol, string.Empty, 0);
+        Server.Users.Post(alice, 1, bob, string.Empty, 10101);
+        Server.Users.Post(alice, 3, bob, "Hello", 0);
 
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 3, 600));
@@ -376,7 +374,7 @@ public class FriendTests
         DialogBox();
         CharaIcons();
         UserRecord alice, bob = Bob(true, out alice);
-        server.Users.Post(alice, 3, bob, "Hello", 0);
+        Server.Users.Post(alice, 3, bob, "Hello", 0);
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
         Rows(inbox)[0].TapBase();
@@ -398,10 +396,10 @@ public class FriendTests
         Setup("A");
         CharaIcons();
         UserRecord alice, bob = Bob(false, out alice);
-        server.Users.Post(alice, 0, bob, string.Empty, 0);
+        Server.Users.Post(alice, 0, bob, string.Empty, 0);
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
-        server.Users.Remove(bob);
+        Server.Users.Remove(bob);
         Rows(inbox)[0].TapBase();
         inbox.TapOkButton();
         Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
@@ -415,7 +413,7 @@ public class FriendTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice, bob = Bob(true, out alice), carol = server.Users.Add("carol", "Carol");
+        UserRecord alice, bob = Bob(true, out alice), carol = Server.Users.Add("carol", "Carol");
         carol.LastLogin = DateTime.Now.AddDays(-2);
         bob.LastLogin = DateTime.Now.AddHours(-1);
         alice.Friends.Add(carol.FriendCode);
@@ -523,14 +521,6 @@ public static class ScreenParts
         return c.gameObject;
     }
 
-    /// <summary>The resident character icon list, with blank placeholders for the princess and question icons.</summary>
-    public static void CharaIcons()
-    {
-        var icons = GoeCharaIconList.Instance;
-        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
-            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
-    }
-
     /// <summary>The dialog box of the C_OK dialogs (the YES_NO and OK ones are the device's own).</summary>
     public static void DialogBox()
     {
@@ -546,10 +536,6 @@ public static class ScreenParts
         EngineHost.Run(2);
         All<BriterenDialogOK>().Last(d => d.name.EndsWith("(Clone)")).TapOK();
     }
-
-    // The device's answer to the native dialog on show.
-    public static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    public static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
 
     /// <summary>The live objects holding T.</summary>
     public static T[] All<T>() where T : Component

@@ -1,6 +1,8 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -37,8 +39,8 @@ public static class GameWorld
         GalreBexVariable.Instance.Init();
     }
 
-    // The master tables, as the title's start loads them.
-    static IEnumerator LoadTables(Action done)
+    /// <summary>The master tables, as the title's start loads them.</summary>
+    public static IEnumerator LoadTables(Action done)
     {
         yield return BriterenPatchManager.Instance.StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
         BriterenPatchManager.Instance.SetupQueryStringMode();
@@ -91,4 +93,68 @@ public static class GameWorld
 
     /// <summary>Whether a dialog is on show.</summary>
     public static bool DialogUp { get { return GoePopUpManager.Instance.DialogManager.isDialog; } }
+
+    /// <summary>The device's answer to the native dialog on show.</summary>
+    public static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
+
+    /// <summary>The yes button of the native YES_NO dialogs.</summary>
+    public static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
+
+    /// <summary>Sets a field the scene's inspector would have set (NGUI screens keep some private).</summary>
+    public static void Field(object target, string name, object value)
+    {
+        target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
+    }
+
+    public static object Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+    }
+
+    /// <summary>Puts an object into the patch manager as the loaded asset at path ("Bundle:Name" or the bundle's main
+    /// object), as a downloaded asset bundle would: the art is not shipped, so a test puts what the code looks up.</summary>
+    public static void PutAsset(string path, UnityEngine.Object obj)
+    {
+        BriterenPatchManager patch = BriterenPatchManager.Instance;
+        int colon = path.IndexOf(':');
+        string bundle = colon < 0 ? path : path.Substring(0, colon), file = path.Substring(colon + 1);
+        var bundles = (Dictionary<string, BriterenAssetContents>)Field(patch, "req2abc");
+        BriterenAssetContents contents;
+        if (!bundles.TryGetValue(bundle, out contents))
+        {
+            contents = new GameObject(bundle).AddComponent<BriterenAssetContents>();
+            contents.transform.SetParent(patch.transform, false);
+            contents.SetInfo(bundle, true);
+            contents.resultCode = BriterenPatchManager.ResultCode.Success;
+            bundles[bundle] = contents;
+        }
+        var held = new GameObject(file).AddComponent<GoeAssetObjectContents>();
+        held.transform.SetParent(contents.transform, false);
+        held.SetInfo(contents, file, false);
+        held.loadObject = obj;
+        held.isGameObject = obj is GameObject;
+        held.resultCode = BriterenPatchManager.ResultCode.Success;
+        ((Dictionary<string, GoeAssetObjectContents>)Field(contents, "fname2aoc"))[file] = held;
+    }
+
+    /// <summary>A counting label (coins, medals, tickets).</summary>
+    public static GoeNumberAnimationGUI Number() { return Make<GoeNumberAnimationGUI>(typeof(UILabel)); }
+
+    /// <summary>A screen's dimming mask: the mask script on its sprite, collider and colour tween, under root if given.</summary>
+    public static GoeMaskAnimation Mask(Component root = null)
+    {
+        var go = new GameObject("Mask");
+        if (root != null) go.transform.parent = root.transform;
+        go.AddComponent<UISprite>();
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<TweenColor>();
+        return go.AddComponent<GoeMaskAnimation>();
+    }
+
+    /// <summary>The resident character icon list's icons: blank placeholders for the princess and question icons.</summary>
+    public static void CharaIcons()
+    {
+        Field(GoeCharaIconList.Instance, "iconList",
+            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
+    }
 }

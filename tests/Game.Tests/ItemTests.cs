@@ -33,17 +33,6 @@ public class ItemTests
         return t;
     }
 
-    /// <summary>A screen's dimming mask: the mask script on its sprite, collider and colour tween.</summary>
-    internal static GoeMaskAnimation Mask(Component root)
-    {
-        var go = new GameObject("Mask");
-        go.transform.parent = root.transform;
-        go.AddComponent<UISprite>();
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<TweenColor>();
-        return go.AddComponent<GoeMaskAnimation>();
-    }
-
     /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list;
     /// its tweens wait for their Play and take 0.3 s.</summary>
     internal static T Art<T>(T script) where T : Component
@@ -81,14 +70,6 @@ public class ItemTests
         return go;
     }
 
-    /// <summary>The resident character icon list (a prefab): the princess and question icons.</summary>
-    internal static void CharaIcons()
-    {
-        var icons = GoeCharaIconList.Instance;
-        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
-            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
-    }
-
     /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
     internal static void Avatars()
     {
@@ -122,9 +103,6 @@ public class ItemTests
         for (int i = 0; i + 1 < idAndNum.Length; i += 2) u.Items[idAndNum[i]] = idAndNum[i + 1];
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
     }
-
-    internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
 
     // --- job 27: mix
 

@@ -13,8 +13,6 @@ using static GameWorld;
 // server stand-in.
 public class LoginTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
     // The slot screen with the objects its code looks up; Awake runs once they are set.
     static BriterenLoginScene LoginScene()
     {
@@ -31,7 +29,7 @@ public class LoginTests
         scene.mTakeoverTop = new GameObject("takeover");
         scene.mTapTakeoverButtonObject = new GameObject("takeover button");
         scene.MaskPanel = Make<UIPanel>();
-        scene.ma = Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor));
+        scene.ma = Mask();
         scene.NameChangeLabel = Make<UILabel>();
         scene.NameInputTop = new GameObject("name input");
         scene.NameTween = Make<TweenPosition>();
@@ -52,10 +50,6 @@ public class LoginTests
         return scene;
     }
 
-    // The device's answer to the native dialog on show; whether a dialog is on show.
-    internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
-
     [Fact]
     public void TheSlotScreenRegistersANewPlayerAndLogsIn()
     {
@@ -67,8 +61,8 @@ public class LoginTests
         EngineHost.Run(15);
         scene.NameChangeLabel.text = "Alice";
         scene.NameChangeOK();
-        Assert.True(EngineHost.RunUntil(() => server.Users.All.Any(u => u.Session.Length > 0), 600));
-        UserRecord user = server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
+        Assert.True(EngineHost.RunUntil(() => Server.Users.All.Any(u => u.Session.Length > 0), 600));
+        UserRecord user = Server.Users.ByLogin(GoeUserStatusManager.Instance.getLoginID(0));
         Assert.Equal("Alice", user.Name);
         Assert.Equal(0, GoeUserStatusManager.Instance.SelectSlot);
 
@@ -90,7 +84,7 @@ public class LoginTests
         EngineHost.Run(30);
 
         Assert.True(DialogUp);
-        Assert.Empty(server.Users.All);
+        Assert.Empty(Server.Users.All);
         Assert.False(scene.StopAllTap);
     }
 
@@ -134,7 +128,7 @@ public class LoginTests
 
         Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.getLoginID(0) == account.LoginId, 600));
         Assert.NotEqual(oldLogin, account.LoginId);
-        Assert.Null(server.Users.ByLogin(oldLogin));
+        Assert.Null(Server.Users.ByLogin(oldLogin));
         Assert.Equal(string.Empty, account.PassCode);
         Assert.NotEqual(account.FriendCode.ToString(), shown.Replace(",", string.Empty));
         // The game restarts at the title, where this device's slot 0 now logs in to the account.
@@ -169,7 +163,7 @@ public class LoginTests
 
         scene.TapDeleateButton(0);
         Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
-        Assert.Empty(server.Users.All);
+        Assert.Empty(Server.Users.All);
         Press("OK");
         Assert.True(EngineHost.QuitRequested);
     }
@@ -180,7 +174,7 @@ public class LoginTests
         Setup("A");
         UserRecord account = Account("Alice");
         BriterenLoginScene scene = SlotScreen();
-        server.Users.Remove(account);
+        Server.Users.Remove(account);
 
         scene.TapDeleateButton(0);
         Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
@@ -200,11 +194,11 @@ public class LoginTests
         account.Gold = 99;
         var page = Make<GoeOtherDataDelete>();
         page.WarningTween = Make<TweenPosition>();
-        page.ma = Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor));
+        page.ma = Mask();
         page.SendMessage("TapOkButton");
         Press(Yes);
-        Assert.True(EngineHost.RunUntil(() => server.Users.ByLogin(account.LoginId).Name == "zenvitia", 600));
-        Assert.Equal(3000, server.Users.ByLogin(account.LoginId).Gold);
+        Assert.True(EngineHost.RunUntil(() => Server.Users.ByLogin(account.LoginId).Name == "zenvitia", 600));
+        Assert.Equal(3000, Server.Users.ByLogin(account.LoginId).Gold);
 
         BriterenLoginScene scene = SlotScreen();
         Assert.Equal(string.Empty, scene.SLotName[0].text);
@@ -212,8 +206,8 @@ public class LoginTests
         EngineHost.Run(15);
         scene.NameChangeLabel.text = "Bob";
         scene.NameChangeOK();
-        Assert.True(EngineHost.RunUntil(() => server.Users.ByLogin(account.LoginId).Name == "Bob", 600));
-        Assert.Single(server.Users.All);
+        Assert.True(EngineHost.RunUntil(() => Server.Users.ByLogin(account.LoginId).Name == "Bob", 600));
+        Assert.Single(Server.Users.All);
     }
 
     [Fact]
@@ -222,7 +216,7 @@ public class LoginTests
         Setup("A");
         Account("Alice");
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
-        server.AlterReply = text => text.Replace("Alice", "Mallory");
+        Server.AlterReply = text => text.Replace("Alice", "Mallory");
         Assert.Equal(ErrorCode.e_CheckSumError, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
         Assert.Equal("Alice", GoeUserStatusManager.Instance.getUserName(0));
         Assert.True(DialogUp);

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -13,13 +12,6 @@ using static ScreenParts;
 // collection and help pages (job 38); the input rules of the codes players type.
 public class OtherScreensTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-    }
-
     static readonly string[] AchievementRow = { "labelRewardName", "labelRewardNum", "labelCondition", "labelConditionBase", "iconSprite",
         "iconRoot", "spriteIconClear", "spriteBG", "spriteIconTreasureBox", "spriteIconTreasureBox2", "QuestIcon", "IconBG", "New", "SubIcon" };
 
@@ -43,13 +35,13 @@ public class OtherScreensTests
             "labelRewardBase", "ma", "ScrollBar", "AchivementNum", "TimeLabel", "EXPBar");
         detail.objBackButton.AddComponent<GoeBackButton>();
         detail.myContents = Fill(Make<GoeAchievementListContents>(), AchievementRow);
-        Set(detail, "contentsPrefab", Prefab(Fill(Make<GoeAchievementDetailContents>(), "labelRewardName", "labelRewardNum", "iconRoot",
+        Field(detail, "contentsPrefab", Prefab(Fill(Make<GoeAchievementDetailContents>(), "labelRewardName", "labelRewardNum", "iconRoot",
             "QuestIcon", "IconBG")));
         window.detailWindow = detail;
-        var tabs = (GoeAchievementTab[])window.GetType().GetField("tabArray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+        var tabs = (GoeAchievementTab[])Field(window, "tabArray");
         for (int i = 0; i < tabs.Length; i++) { tabs[i].tabID = i; tabs[i].parent = window; }
-        Set(scene, "achievementWindow", window);
-        Set(scene, "TopMenu", menu);
+        Field(scene, "achievementWindow", window);
+        Field(scene, "TopMenu", menu);
         scene.SceneInit();
         return scene;
     }
@@ -110,12 +102,12 @@ public class OtherScreensTests
         GoeDynamicStatusManager.Instance.TotalFriendRequstCount = 5;
         quests.CheckQuestNewClearedByCondition(GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes, 5,
             GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
-        server.AlterReply = text => text.Replace("\"ml\"", "\"mm\"");
+        Server.AlterReply = text => text.Replace("\"ml\"", "\"mm\"");
         quests.RequestUpdateQuestListData(null);
         Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
         Assert.Equal(new[] { 2, 3 }, quests.LoadNewQuestIDList());
 
-        server.AlterReply = null;
+        Server.AlterReply = null;
         quests.RequestUpdateQuestListData(null);
         Assert.True(EngineHost.RunUntil(() => quests.LoadNewQuestIDList() == null, 600));
         Assert.Equal(new[] { 2, 3 }, alice.ClearedAchievements);

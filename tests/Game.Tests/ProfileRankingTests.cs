@@ -12,8 +12,6 @@ using static ScreenParts;
 // The profile (job 33: status, name, title; the SNS link and invite list of job 32) and the rankings (job 34).
 public class ProfileRankingTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
     /// <summary>The title list (the profile's and the collection's), with its rows' prefab.</summary>
     public static GameObject TitleListPrefab()
     {
@@ -157,7 +155,7 @@ public class ProfileRankingTests
         Setup("A");
         DialogBox();
         CharaIcons();
-        server.Users.Add("bob", "Bob").TwitterId = "21";
+        Server.Users.Add("bob", "Bob").TwitterId = "21";
         UserRecord alice = Account("Alice");
         BriterenProfileScene profile = Profile();
         profile.MyStatus_H.TapTwitterButton();
@@ -233,7 +231,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
+        UserRecord bob = Server.Users.Add("bob", "Bob"), carol = Server.Users.Add("carol", "Carol");
         bob.Gold = 5000;
         carol.Gold = 4000;
         UserRecord alice = Account("Alice");
@@ -255,9 +253,9 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        server.Users.Add("bob", "Bob").Gold = 5000;
-        server.Users.Add("carol", "Carol").Gold = 3000;
-        server.Users.Add("dan", "Dan").Gold = 1000;
+        Server.Users.Add("bob", "Bob").Gold = 5000;
+        Server.Users.Add("carol", "Carol").Gold = 3000;
+        Server.Users.Add("dan", "Dan").Gold = 1000;
         Account("Alice");
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapScoreRankingButton");
@@ -272,7 +270,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
+        UserRecord bob = Server.Users.Add("bob", "Bob"), carol = Server.Users.Add("carol", "Carol");
         bob.Gold = 5000;
         carol.Gold = 4000;
         UserRecord alice = Account("Alice");
@@ -301,10 +299,10 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        server.Users.Add("bob", "Bob");
+        Server.Users.Add("bob", "Bob");
         Account("Alice");
         GoeRankingScene2 scene = Ranking();
-        server.AlterReply = text => text.Replace("Bob", "Mallory");
+        Server.AlterReply = text => text.Replace("Bob", "Mallory");
         scene.SendMessage("TapScoreRankingButton");
         Assert.Empty(Names(scene));
         Assert.True(DialogUp);
@@ -318,7 +316,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        server.Users.Add("bob", "Bob").Gold = 5000;
+        Server.Users.Add("bob", "Bob").Gold = 5000;
         Account("Alice");
         GoeDynamicStatusManager.Instance.InSessionLimitRankingID = 1;
         GoeRankingScene2 scene = Ranking();
@@ -335,7 +333,7 @@ public class ProfileRankingTests
     public void APlayersStatusReadsHisLevelAndWhatHeWears()
     {
         Setup("A");
-        UserRecord bob = server.Users.Add("bob", "Bob");
+        UserRecord bob = Server.Users.Add("bob", "Bob");
         bob.Level = 12;
         bob.Weapon = 10101;
         bob.Items[10101] = 1;

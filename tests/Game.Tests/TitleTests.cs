@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
@@ -30,17 +29,8 @@ public class TitleTests
     bool RunTitleLoad()
     {
         bool done = false;
-        patch.StartCoroutine(TitleLoad(() => done = true));
+        patch.StartCoroutine(GameWorld.LoadTables(() => done = true));
         return EngineHost.RunUntil(() => done, 3000);
-    }
-
-    IEnumerator TitleLoad(Action done)
-    {
-        yield return patch.StartCoroutine(BriterenPatchManager.Instance.WaitCheckHashList());
-        BriterenPatchManager.Instance.SetupQueryStringMode();
-        GoeDataTableManager.Instance.LoadAllTable();
-        yield return patch.StartCoroutine(GoeDataTableManager.Instance.WaitAllLoading());
-        done();
     }
 
     [Fact]

@@ -146,7 +146,7 @@ public class WorldMapTests
     {
         UserRecord account = LoggedOutAccount();
         GoeCasinoInfo info = TapSlotWithACasinoGame(account.LoginId);
-        LoginTests.Press(LoginTests.Yes);
+        Press(Yes);
         Assert.True(EngineHost.RunUntil(() => built != null, 600));
         Assert.True(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.True(info.CheckData(0));
@@ -159,7 +159,7 @@ public class WorldMapTests
     {
         UserRecord account = LoggedOutAccount();
         GoeCasinoInfo info = TapSlotWithACasinoGame(account.LoginId);
-        LoginTests.Press(GoeDataTableManager.Instance.GetText(4000159));
+        Press(GoeDataTableManager.Instance.GetText(4000159));
         Assert.True(EngineHost.RunUntil(() => built != null, 600));
         Assert.False(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.False(info.CheckData(0));
@@ -173,9 +173,9 @@ public class WorldMapTests
     {
         UserRecord account = LoggedOutAccount();
         GoeCasinoInfo info = TapSlotWithACasinoGame("someone-else");
-        LoginTests.Press(LoginTests.Yes);
+        Press(Yes);
         Assert.True(DialogUp);
-        LoginTests.Press("OK");
+        Press("OK");
         Assert.True(EngineHost.RunUntil(() => built != null, 600));
         Assert.False(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.False(info.CheckData(0));
@@ -363,7 +363,7 @@ public class WorldMapTests
         m.NeedCoin.TapOKButton();
         Assert.True(DialogUp);
         Assert.Equal(NorvaLix.STAGE_PHASE.NEED_COIN, m.StagePhase);
-        LoginTests.Press("OK");
+        Press("OK");
         Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.gameObject.activeSelf, 60));
         Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_STAGE, m.StagePhase);
 
