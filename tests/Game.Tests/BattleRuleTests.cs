@@ -159,7 +159,7 @@ public class BattleSkillTests
 				el.runsToEnd = e.r;
 				el.keepTime = 10f;	// runs until it ends itself
 			}
-			w.EditorSetup(skill);
+			GameWorld.EditorSetup(skill);
 			GameObject run = w.PlayerUnit.GoDirectSkill("P_Test:Order", false, false);
 			Assert.NotNull(run);
 			Assert.True(EngineHost.RunUntil(() => log.Count >= 7, 60));

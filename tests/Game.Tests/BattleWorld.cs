@@ -74,12 +74,7 @@ public class BattleWorld : IDisposable
 	// Adds a component to an object that stays inactive until its fields are set (Awake reads them).
 	public static T AddInactive<T>(string name, Action<T> setup) where T : Component
 	{
-		GameObject go = new GameObject(name);
-		go.SetActive(false);
-		T c = go.AddComponent<T>();
-		setup(c);
-		go.SetActive(true);
-		return c;
+		return Build<T>(c => { c.name = name; setup(c); }, null);
 	}
 
 	/// <summary>The managers of the login scene and the master tables from the patch server.</summary>
@@ -283,36 +278,6 @@ public class BattleWorld : IDisposable
 			player, preview,
 			Preset("PresetPrincess", typeof(GoePrincessBattleController2), 29),
 		};
-	}
-
-	/// <summary>
-	/// What the editor bakes into a prefab: each script's editorSetup (the references it collects
-	/// from its object), as the asset's inspector would have saved them.
-	/// </summary>
-	public void EditorSetup(GameObject go)
-	{
-		// The editor sees a prefab as active in its own asset: the holder counts as active while
-		// the scripts collect their children, without waking anything.
-		FieldInfo active = typeof(GameObject).GetField("m_ActiveSelf", BindingFlags.NonPublic | BindingFlags.Instance);
-		bool self = go.activeSelf;
-		active.SetValue(Holder, true);
-		active.SetValue(go, true);
-		try {
-			editorSetup(go);
-		} finally {
-			active.SetValue(Holder, false);
-			active.SetValue(go, self);
-		}
-	}
-
-	static void editorSetup(GameObject go)
-	{
-		foreach (Component c in go.GetComponentsInChildren<Component>(true)) {
-			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
-				MethodInfo m = t.GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				if (m != null) { m.Invoke(c, null); break; }
-			}
-		}
 	}
 
 	/// <summary>

@@ -15,20 +15,6 @@ public class CasinoTests
 {
 	static GoeCasinoInfo casino { get { return GoeDynamicStatusManager.Instance.casinoInfo; } }
 
-	/// <summary>What an added scene's DrawAddScene moves: the scene manager's tweens and the window.</summary>
-	internal static T Scene<T>(Action<T> fields) where T : BriterenSceneBase
-	{
-		GoeSceneManager.Instance.TPositon = Make<TweenPosition>();
-		GoeSceneManager.Instance.BGMoveTween = Make<TweenPosition>();
-		var go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T scene = go.AddComponent<T>();
-		scene.WindowBase = Make<BriterenWindowBase>();
-		fields(scene);
-		go.SetActive(true);
-		return scene;
-	}
-
 	/// <summary>The medal count, stamina gauge and bet buttons every casino screen shows.</summary>
 	static BriterenCasinoCommonGUI CommonGUI()
 	{
@@ -39,26 +25,6 @@ public class CasinoTests
 		Field(gui, "animAutoLabelFlush", Parts(Make<GoeCasinoFrameAnimation>()));
 		Field(gui, "boxButtons", new BoxCollider[0]);
 		return gui;
-	}
-
-	/// <summary>Gives each empty widget field of a script (the engine's and NGUI's labels, sprites, panels,
-	/// tweens, colliders) a fresh object under the script's own, as the scene's inspector would; tweens
-	/// wait to be played.</summary>
-	internal static T Widgets<T>(T script) where T : Component
-	{
-		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-		{
-			Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType == typeof(UITweener) ? typeof(TweenPosition)
-				: f.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : f.FieldType;
-			if (f.GetValue(script) != null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)
-				|| type.Assembly != typeof(UILabel).Assembly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-			var go = new GameObject(f.Name);
-			go.transform.parent = script.transform;
-			Component widget = go.AddComponent(type);
-			if (widget is UITweener) ((UITweener)widget).enabled = false;	// a tween waits to be played
-			f.SetValue(script, widget);
-		}
-		return script;
 	}
 
 	/// <summary>Widgets, and each empty field holding one of the screen's own parts (a script that is no
@@ -258,7 +224,6 @@ public class CasinoTests
 		var stageList = Widgets(Make<GoeCasinoStageList>());
 		return Scene<GoeCasinoPrizeExChange>(s =>
 		{
-			Widgets(s);
 			s.CasinoCommonGUI = CommonGUI();
 			s.CasinoStageListPrefab = stageList.gameObject;
 			s.CenterRoot = new GameObject("CenterRoot");
@@ -353,13 +318,6 @@ public class CasinoTests
 	}
 
 	// ---------------------------------------------------------------- medals, limits and stamina (job 30)
-
-	static T Part<T>(Transform window) where T : Component
-	{
-		T part = Widgets(Make<T>());
-		part.transform.parent = window;
-		return part;
-	}
 
 	/// <summary>The purchase window's prefab: the window, its bridge and its two dialogs in one tree.</summary>
 	static GameObject PurchaseWindow()
@@ -529,24 +487,11 @@ public class CasinoTests
 
 	// ---------------------------------------------------------------- slot (job 27)
 
-	static T Child<T>(Component parent) where T : Component
-	{
-		T c = Widgets(Make<T>());
-		c.transform.parent = parent.transform;
-		return c;
-	}
-
 	static GoeCasinoSlotScene SlotMachine()
 	{
 		// The princess beside the reels comes from the avatar manager's empty princess preset, an avatar
 		// prefab as the editor leaves it.
-		var holder = new GameObject("Presets");
-		holder.SetActive(false);
-		var preset = new GameObject("PresetPrincessEmpty");
-		preset.transform.parent = holder.transform;
-		var avatar = preset.AddComponent<BriterenAvatar>();
-		typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
-		GoeAvatarManager.Instance.presetAvatars = new[] { preset };
+		GoeAvatarManager.Instance.presetAvatars = new[] { Preset("PresetPrincessEmpty") };
 		PutAsset("P_Casino_Enemy_01", new GameObject("Enemy"));
 		var symbol = Widgets(Make<GoeCasinoSlotSymbol>());
 		symbol.objSpriteRoot = new GameObject("Root");

@@ -16,7 +16,7 @@ public class EquipmentTests
     {
         ItemIcons();
         Avatars();
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         BattleWorld.ManagerWithCameras();
         return Build<GoeItemEquipUpgrade>(e =>
         {
@@ -183,10 +183,7 @@ public class EquipmentTests
     {
         e.TapChangeEquipButton(new GameObject(button));
         EngineHost.Run(30);
-        GoeItemIcon icon = Icons(e.EquipChange.Range).First(i => i.iconId == item);
-        icon.SceneDown();
-        icon.TapIcon();
-        EngineHost.Run(30);
+        Tap(Icons(e.EquipChange.Range).First(i => i.iconId == item));
         e.ItemConfirmationDialog.TapEquipButton();
         EngineHost.Run(30);
     }
@@ -233,13 +230,6 @@ public class EquipmentTests
         e.ItemConfirmationDialog.TapUpGradeButton();
         EngineHost.Run(30);
         return e.ItemUpGrade;
-    }
-
-    static void Tap(GoeItemIcon icon)
-    {
-        icon.SceneDown();
-        icon.TapIcon();
-        EngineHost.Run(30);
     }
 
     // A material's count set on its dialog by the arrow buttons (from 1), then OK.

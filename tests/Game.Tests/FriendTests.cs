@@ -445,12 +445,7 @@ public static class ScreenParts
     /// a component on a child object for each (two for an array), or a child object.</summary>
     public static T Screen<T>(params string[] fields) where T : Component
     {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        Fill(c, fields);
-        go.SetActive(true);
-        return c;
+        return Build<T>(c => Fill(c, fields), null);
     }
 
     static int mark;
@@ -458,9 +453,8 @@ public static class ScreenParts
     /// <summary>A screen added over the world map: its window and the scene manager's tweens that show it.</summary>
     public static T Scene<T>(params string[] fields) where T : BriterenSceneBase
     {
-        Fill(GoeSceneManager.Instance, "TPositon", "BGMoveTween");
         mark = EngineHost.Log.Count;
-        return Screen<T>(fields.Concat(new[] { "WindowBase" }).ToArray());
+        return GameWorld.Scene<T>(s => Fill(s, fields), null);
     }
 
     /// <summary>Nothing the screen's code ran since the screen was made threw.</summary>
@@ -472,53 +466,17 @@ public static class ScreenParts
 
     public static T Fill<T>(T c, params string[] fields) where T : Component
     {
-        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4; "*": every
-        // empty public field that holds an object, a transform or engine or NGUI parts (not the game's own scripts).
-        foreach (string name in fields.Where(n => n != "*").Concat(fields.Contains("*") ? c.GetType().GetFields()
-            .Where(f => f.GetValue(c) == null && Widget(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)).Select(f => f.Name)
-            : new string[0]))
+        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4; "*": every other
+        // empty field the scene's inspector wires with objects, transforms or engine or NGUI parts (GameWorld.Widgets).
+        foreach (string name in fields.Where(n => n != "*"))
         {
             string[] path = name.Split('.'), count = path[0].Split(':');
             FieldInfo f = c.GetType().GetField(count[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (path.Length > 1)
                 foreach (object o in f.GetValue(c) as Array ?? new[] { f.GetValue(c) }) Fill((Component)o, name.Substring(name.IndexOf('.') + 1));
-            else f.SetValue(c, New(f.FieldType, c.transform, count[0], count.Length > 1 ? int.Parse(count[1]) : 2));
+            else f.SetValue(c, Widget(f.FieldType, c.transform, count[0], count.Length > 1 ? int.Parse(count[1]) : 2));
         }
-        return c;
-    }
-
-    static bool Widget(Type t)
-    {
-        return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(GoeFriendList).Assembly;
-    }
-
-    static object New(Type t, Transform parent, string name, int count)
-    {
-        if (t.IsArray)
-        {
-            Array a = Array.CreateInstance(t.GetElementType(), count);
-            for (int i = 0; i < count; i++) a.SetValue(New(t.GetElementType(), parent, name + i, 0), i);
-            return a;
-        }
-        var go = new GameObject(name);
-        go.transform.parent = parent;
-        if (t == typeof(GameObject)) return go;
-        if (t == typeof(Transform)) return go.transform;
-        if (t == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();
-        if (t == typeof(UITweener)) t = typeof(TweenPosition);
-        Component c = go.AddComponent(t);
-        // A screen's tweens rest until played.
-        if (c is UITweener) ((UITweener)c).enabled = false;
-        return c;
-    }
-
-    /// <summary>A prefab of the object holding c: kept under an inactive root, so it doesn't play itself.</summary>
-    public static GameObject Prefab(Component c)
-    {
-        var root = new GameObject("prefabs");
-        root.SetActive(false);
-        c.transform.parent = root.transform;
-        return c.gameObject;
+        return fields.Contains("*") ? Widgets(c, 2) : c;
     }
 
     /// <summary>The dialog box of the C_OK dialogs (the YES_NO and OK ones are the device's own).</summary>

@@ -4,7 +4,6 @@ using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
 using Xunit;
-using static CasinoTests;
 using static GameWorld;
 
 // The gacha (job 23) and the ticket shop (jobs 24, 25): the gacha screen's machines and draws, the
@@ -13,20 +12,18 @@ using static GameWorld;
 public class GachaShopTests
 {
 	/// <summary>The ticket shop part the gacha screen and the shop screen share.</summary>
-	static GoeTicketShop TicketShop()
+	internal static GoeTicketShop TicketShop()
 	{
-		var go = new GameObject("TicketShop");
-		go.SetActive(false);
-		GoeTicketShop shop = Widgets(go.AddComponent<GoeTicketShop>());
-		shop.CampainWebButton = new GameObject("Campaign");
-		shop.BuyTicketNumButton = new GameObject("TicketNum");
-		shop.PackageItemButton = new GameObject("Package");
-		shop.ticketGrid = new GameObject("Grid").transform;
-		shop.GUIPanel = new UIPanel[0];
-		shop.listPanelTransform = shop.listPanel.transform;
-		shop.ma = Mask();
-		go.SetActive(true);
-		return shop;
+		return Build<GoeTicketShop>(shop =>
+		{
+			shop.CampainWebButton = new GameObject("Campaign");
+			shop.BuyTicketNumButton = new GameObject("TicketNum");
+			shop.PackageItemButton = new GameObject("Package");
+			shop.ticketGrid = new GameObject("Grid").transform;
+			shop.GUIPanel = new UIPanel[0];
+			shop.listPanelTransform = shop.listPanel.transform;
+			shop.ma = Mask();
+		});
 	}
 
 	/// <summary>A player who has done the start tutorial and holds the given red tickets.</summary>
@@ -53,7 +50,6 @@ public class GachaShopTests
 		var run = Widgets(Make<GoeSlotRun>());
 		return Scene<GoeSlotScene2>(s =>
 		{
-			Widgets(s);
 			s.redTicketNumberGUI = Number();
 			s.whiteTicketNumberGUI = Number();
 			s.blueTicketNumberGUI = Number();
@@ -168,13 +164,6 @@ public class GachaShopTests
 
 	// ---------------------------------------------------------------- ticket shop and packages (jobs 24, 25)
 
-	static T Child<T>(Component parent) where T : Component
-	{
-		T c = Widgets(Make<T>());
-		c.transform.parent = parent.transform;
-		return c;
-	}
-
 	static GameObject Child(Component parent, string name)
 	{
 		var go = new GameObject(name);
@@ -186,7 +175,7 @@ public class GachaShopTests
 	static BriterenShopMainScene ShopScreen()
 	{
 		var row = Widgets(Make<GoeSlotRedTicketItem>());
-		row.Button.target = Child<UISprite>(row);
+		row.Button.target = Part<UISprite>(row);
 		row.ticket1 = Child(row, "Ticket1");
 		row.ticket2 = Child(row, "Ticket2");
 		row.presentItem = Child(row, "Present");
@@ -199,12 +188,11 @@ public class GachaShopTests
 		packages.PackageFrameObject = frame.gameObject;
 		packages.NoPackageLabel = Child(packages, "NoPackage");
 		packages.FrameListTop = Child(packages, "Frames");
-		packages.TapManager = Child<BriterenPackageFrmaeTapManager>(packages);
+		packages.TapManager = Part<BriterenPackageFrmaeTapManager>(packages);
 		packages.TapManager.NumBallPrefab = Widgets(Make<BriterenNumBall>()).gameObject;
 		packages.TapManager.SlotNumRoot = Child(packages, "Balls");
 		return Scene<BriterenShopMainScene>(s =>
 		{
-			Widgets(s);
 			s.Ticket = TicketShop();
 			s.Ticket.redTicketPrefab = row.gameObject;
 			s.Ticket.PackageFrameManagerPrefab = packages.gameObject;

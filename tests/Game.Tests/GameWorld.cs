@@ -157,4 +157,155 @@ public static class GameWorld
         Field(GoeCharaIconList.Instance, "iconList",
             new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
     }
+
+    /// <summary>A script T on an object of its own, asleep until wire has set its parts: every Awake runs once all are
+    /// set. Its widgets come first (Widgets, list to a list), unless list is null.</summary>
+    public static T Build<T>(Action<T> wire = null, int? list = 4) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        T t = go.AddComponent<T>();
+        if (list != null) Widgets(t, list.Value);
+        if (wire != null) wire(t);
+        go.SetActive(true);
+        return t;
+    }
+
+    /// <summary>A part T of a screen with its widgets, under the screen's root; its Awake waits for the root.</summary>
+    public static T Part<T>(Component root, Action<T> wire = null) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.transform.parent = root.transform;
+        T t = Widgets(go.AddComponent<T>());
+        if (wire != null) wire(t);
+        return t;
+    }
+
+    /// <summary>A prefab: an object holding T and its widgets, kept asleep under an inactive holder.</summary>
+    public static GameObject Prefab<T>(Action<T> wire = null) where T : Component
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        return Part<T>(holder.transform, wire).gameObject;
+    }
+
+    /// <summary>A prefab of the object holding c: kept under an inactive root, so it doesn't play itself.</summary>
+    public static GameObject Prefab(Component c)
+    {
+        var root = new GameObject("prefabs");
+        root.SetActive(false);
+        c.transform.parent = root.transform;
+        return c.gameObject;
+    }
+
+    /// <summary>A screen added over the world map (Build), with its window and the scene manager's tweens that show
+    /// it.</summary>
+    public static T Scene<T>(Action<T> wire = null, int? list = 4) where T : BriterenSceneBase
+    {
+        Widgets(GoeSceneManager.Instance);
+        return Build<T>(s =>
+        {
+            s.WindowBase = Part<BriterenWindowBase>(s);
+            if (wire != null) wire(s);
+        }, list);
+    }
+
+    /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
+    public static void ItemIcons()
+    {
+        GameObject go = Prefab<GoeItemIcon>();
+        go.GetComponent<GoeItemIcon>().boxIcons = new UISprite[0];
+        GoeIconPoolManager.Instance.ItemIconPrefab = go;
+    }
+
+    /// <summary>What the editor bakes into a prefab: each script's editorSetup (the references it collects from its
+    /// object), as the asset's inspector would have saved them.</summary>
+    public static void EditorSetup(GameObject go)
+    {
+        // The editor sees a prefab as active in its own asset: the prefab and its holder count as active while the
+        // scripts collect their children, without waking anything.
+        FieldInfo active = typeof(GameObject).GetField("m_ActiveSelf", BindingFlags.NonPublic | BindingFlags.Instance);
+        GameObject[] asleep = { go, go.transform.parent != null ? go.transform.parent.gameObject : go };
+        bool[] was = { asleep[0].activeSelf, asleep[1].activeSelf };
+        active.SetValue(asleep[0], true);
+        active.SetValue(asleep[1], true);
+        try
+        {
+            foreach (Component c in go.GetComponentsInChildren<Component>(true))
+                for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+                {
+                    MethodInfo m = t.GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance
+                        | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    if (m != null) { m.Invoke(c, null); break; }
+                }
+        }
+        finally
+        {
+            active.SetValue(asleep[1], was[1]);
+            active.SetValue(asleep[0], was[0]);
+        }
+    }
+
+    /// <summary>An avatar preset as the avatar manager keeps them (a prefab): the avatar with its skill manager and the
+    /// scripts given (its battle controller), set up as the editor sets up a preset.</summary>
+    public static GameObject Preset(string name, params Type[] with)
+    {
+        var holder = new GameObject("Prefabs");
+        holder.SetActive(false);
+        var go = new GameObject(name);
+        go.transform.parent = holder.transform;
+        foreach (Type t in with) go.AddComponent(t);
+        go.AddComponent<BriterenSkillManager2>();
+        go.AddComponent<BriterenAvatar>();
+        EditorSetup(go);
+        return go;
+    }
+
+    /// <summary>What a scene's inspector wires on a script: each empty field (public or serialized, or an empty list) for an
+    /// object, a transform or an engine or NGUI widget (labels, sprites, panels, colliders, tweens) gets blank ones of its
+    /// own under the script's object, <paramref name="list"/> to a list.</summary>
+    public static T Widgets<T>(T script, int list = 4) where T : Component
+    {
+        foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
+        {
+            Type type = Blank(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType);
+            object value = f.GetValue(script);
+            if (value != null && (value as Array)?.Length != 0 || !f.IsPublic && f.GetCustomAttribute<SerializeField>() == null
+                || type == null || type.Assembly != typeof(UILabel).Assembly) continue;
+            f.SetValue(script, Widget(f.FieldType, script.transform, f.Name, list));
+        }
+        return script;
+    }
+
+    // The kind of blank widget made for a field's type: a collider, renderer or tween of no kind named is a box, a mesh
+    // renderer or a position tween; none for a type that holds no object or component, or one that can't be made.
+    static Type Blank(Type type)
+    {
+        type = type == typeof(Collider) ? typeof(BoxCollider) : type == typeof(Renderer) ? typeof(MeshRenderer)
+            : type == typeof(UITweener) ? typeof(TweenPosition) : type;
+        return type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) && !type.IsAbstract ? type : null;
+    }
+
+    /// <summary>A blank widget of a field's type (Blank) under parent, or an array of count of them: a mask draws with
+    /// its sprite; a tween waits for its Play and takes the 0.3 s the screens wait for.</summary>
+    public static object Widget(Type type, Transform parent, string name, int count)
+    {
+        if (type.IsArray)
+        {
+            Array a = Array.CreateInstance(type.GetElementType(), count);
+            for (int i = 0; i < count; i++) a.SetValue(Widget(type.GetElementType(), parent, name + i, 0), i);
+            return a;
+        }
+        type = Blank(type);
+        if (type == null) return null;
+        var go = new GameObject(name);
+        go.transform.parent = parent;
+        if (type == typeof(GameObject)) return go;
+        if (type == typeof(Transform)) return go.transform;
+        if (type == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();
+        Component c = go.AddComponent(type);
+        UITweener tween = c as UITweener;
+        if (tween != null) { tween.enabled = false; tween.duration = 0.3f; }
+        return c;
+    }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -8,93 +7,25 @@ using Xunit;
 using static GameWorld;
 
 // The item screens: mix (job 27) and sell (job 28), through the screens' own code, GalreBexManager and the
-// game server stand-in; and what the item, equipment and party screens share: a screen built with the parts its
-// code looks up and each part's blank art (widgets, prefabs).
+// game server stand-in; and what the item, equipment and party screens share: the avatar presets, the tap on an
+// item icon and the items given to the account.
 public class ItemTests
 {
-    /// <summary>A screen's root T: its parts are wired by wire, and every Awake runs once all are set.</summary>
-    internal static T Build<T>(Action<T> wire) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T t = Art(go.AddComponent<T>());
-        wire(t);
-        go.SetActive(true);
-        return t;
-    }
-
-    /// <summary>A part T of a screen, under the screen's root; its Awake waits for the root.</summary>
-    internal static T Part<T>(Component root, Action<T> wire = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.parent = root.transform;
-        T t = Art(go.AddComponent<T>());
-        if (wire != null) wire(t);
-        return t;
-    }
-
-    /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list;
-    /// its tweens wait for their Play and take 0.3 s.</summary>
-    internal static T Art<T>(T script) where T : Component
-    {
-        foreach (FieldInfo f in script.GetType().GetFields().Where(f => f.GetValue(script) == null || (f.GetValue(script) as Array)?.Length == 0))
-        {
-            Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-            if (type == typeof(UITweener)) type = typeof(TweenScale);
-            if (type.Assembly == typeof(GoeItemIcon).Assembly || type.IsAbstract
-                || type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) continue;
-            Array parts = Array.CreateInstance(f.FieldType.IsArray ? f.FieldType.GetElementType() : type, f.FieldType.IsArray ? 4 : 1);
-            for (int i = 0; i < parts.Length; i++)
-            {
-                var part = new GameObject(f.Name);
-                part.transform.parent = script.transform;
-                parts.SetValue(type == typeof(GameObject) ? part : type == typeof(Transform) ? part.transform : (object)part.AddComponent(type), i);
-                // A tween waits for its Play, and takes the 0.3 s the screens wait for.
-                UITweener tween = parts.GetValue(i) as UITweener;
-                if (tween != null) { tween.enabled = false; tween.duration = 0.3f; }
-            }
-            f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
-        }
-        return script;
-    }
-
-    /// <summary>A prefab: an object holding T and its art, kept asleep under an inactive holder.</summary>
-    internal static GameObject Prefab<T>(Action<T> wire = null) where T : Component
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        var go = new GameObject(typeof(T).Name);
-        go.transform.parent = holder.transform;
-        T t = Art(go.AddComponent<T>());
-        if (wire != null) wire(t);
-        return go;
-    }
-
     /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
     internal static void Avatars()
     {
-        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) =>
-        {
-            var go = new GameObject(n);
-            go.SetActive(false);
-            go.AddComponent(i < 2 ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2));
-            go.AddComponent<BriterenSkillManager2>();
-            go.AddComponent<BriterenAvatar>();
-            // The prefab as the editor sets it up.
-            foreach (Component c in go.GetComponents<Component>())
-                c.GetType().GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(c, null);
-            return go;
-        }).ToArray();
+        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) => Preset(n, i < 2
+            ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2)));
         CharaIcons();
-        GoeAvatarManager.Instance.presetAvatars = presets;
+        GoeAvatarManager.Instance.presetAvatars = presets.ToArray();
     }
 
-    /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
-    internal static void ItemIcons()
+    /// <summary>The player's tap on an item icon (pressed, then let go), and the screen's answer.</summary>
+    internal static void Tap(GoeItemIcon icon)
     {
-        GameObject go = Prefab<GoeItemIcon>();
-        go.GetComponent<GoeItemIcon>().boxIcons = new UISprite[0];
-        GoeIconPoolManager.Instance.ItemIconPrefab = go;
+        icon.SceneDown();
+        icon.TapIcon();
+        EngineHost.Run(30);
     }
 
     /// <summary>The account's items on the server, then the start data that brings them to the client.</summary>
@@ -110,7 +41,7 @@ public class ItemTests
     static GoeMixedScene MixScreen()
     {
         ItemIcons();
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         GoeMixedScene mix = Build<GoeMixedScene>(m =>
         {
             m.WindowBase = Part<BriterenWindowBase>(m);
@@ -143,9 +74,7 @@ public class ItemTests
         // The recipe 3000001 with two 10102s and 100 gold makes 10101; one copy of each material is kept.
         GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
         Assert.Equal(3000001, recipe.iconId);
-        recipe.SceneDown();
-        recipe.TapIcon();
-        EngineHost.Run(30);
+        Tap(recipe);
         mix.goeMixedCheck.TapCheck();
         Assert.True(EngineHost.RunUntil(() => u.Items.ContainsKey(10101), 600));
         EngineHost.Run(30);
@@ -164,9 +93,7 @@ public class ItemTests
         Give(u, 3000001, 2, 10102, 2);
         GoeMixedScene mix = MixScreen();
         GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
-        recipe.SceneDown();
-        recipe.TapIcon();
-        EngineHost.Run(30);
+        Tap(recipe);
         mix.goeMixedCheck.TapCheck();
         Assert.True(DialogUp);
         EngineHost.Run(30);

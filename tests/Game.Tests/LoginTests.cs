@@ -282,18 +282,7 @@ public class LoginTests
     {
         Setup("A");
         UserRecord account = Account("Alice");
-        var go = new GameObject("TICKET");
-        go.SetActive(false);
-        var shop = go.AddComponent<GoeTicketShop>();
-        shop.CampainWebButton = new GameObject("campaign");
-        shop.CampainWebButtonCollider = Make<BoxCollider>();
-        shop.BuyTicketNumButton = new GameObject("ticket num");
-        shop.PackageItemButton = new GameObject("package");
-        shop.ticketGrid = new GameObject("grid").transform;
-        shop.ticketGridScr = Make<UIGrid>();
-        shop.scrollPanel = Make<UIDraggablePanel>();
-        shop.AgeVerificationTween = Make<TweenPosition>();
-        go.SetActive(true);
+        GoeTicketShop shop = GachaShopTests.TicketShop();
 
         shop.PushBuyButton(1);
         EngineHost.Run(60);

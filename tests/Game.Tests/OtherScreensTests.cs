@@ -156,7 +156,7 @@ public class OtherScreensTests
     // The supporter search screen with its parts; item icons come from the icon pool's prefab.
     static GoeEmployeeSearch SupporterSearch()
     {
-        GoeIconPoolManager.Instance.ItemIconPrefab = Prefab(Screen<GoeItemIcon>("*"));
+        ItemIcons();
         GoeEmployeeSearch scene = Scene<GoeEmployeeSearch>("*", "ma", "BackButton");
         scene.SupporterInfo = Screen<GoeSearchSupporterInfo>("*");
         scene.Destination = Screen<GoeSearchDestination>("*");

@@ -27,7 +27,7 @@ public class PartyTests
     // The party screen with the parts its code looks up, after its start.
     static GoePartyScene PartyScreen()
     {
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         CharaIcons();
         BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
@@ -121,7 +121,7 @@ public class PartyTests
     static BriterenNPCUpgradeEquipScene CompanionScreen()
     {
         ItemIcons();
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         Avatars();
         BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
@@ -242,9 +242,7 @@ public class PartyTests
         GoeItemIcon item = scene.ItemIconListRoot.GetComponentsInChildren<GoeItemIcon>().Single();
         Assert.Equal(2570002, item.iconId);
         // The item shows its line's companions; the player closes that and taps his companion on the list.
-        item.SceneDown();
-        item.TapIcon();
-        EngineHost.Run(30);
+        Tap(item);
         scene.MemberListPopUp.TapCloseButton();
         EngineHost.Run(30);
         scene.MemberListMove.ListRoot.GetComponentInChildren<BriterenNPCUpgradeEquipMenu>().SendMessage("TapNpcIcon");
@@ -271,9 +269,7 @@ public class PartyTests
         Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.EQUIP, scene.SceneType);
 
         GoeItemIcon weapon = scene.NPCEquipChange.Range.GetComponentsInChildren<GoeItemIcon>().Single(i => i.iconId == 10201);
-        weapon.SceneDown();
-        weapon.TapIcon();
-        EngineHost.Run(30);
+        Tap(weapon);
         scene.NPCEquipChange.ItemConfirmationDialog.TapEquipButton();
         EngineHost.Run(30);
         Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.LVUP, scene.SceneType);

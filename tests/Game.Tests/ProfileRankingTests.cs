@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -178,19 +177,6 @@ public class ProfileRankingTests
         Assert.Equal(new[] { "dan_tw", "eve_tw" }, rows.Select(m => m.AccountName.text));
         Assert.Equal(new[] { true, false }, rows.Select(m => m.bCollider.enabled));
         NoExceptions();
-    }
-
-    // An avatar preset of the scene, set up as the editor sets up a preset avatar.
-    static GameObject Preset(string name)
-    {
-        var go = new GameObject(name);
-        go.SetActive(false);
-        go.AddComponent<BriterenSkillManager2>();
-        var avatar = go.AddComponent<BriterenAvatar>();
-        typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
-        Prefab(avatar);
-        go.SetActive(true);
-        return go;
     }
 
     static readonly string[] RankItem = { "rankingUserName", "rankingUserScore", "rankingRank", "RankNumberIcon", "characterIcon",

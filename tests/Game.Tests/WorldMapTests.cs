@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -9,40 +8,16 @@ using static GameWorld;
 
 public class WorldMapTests
 {
-    // A part of the world map on its own object with its widgets, pointed at the manager; Awake runs once wire
-    // has set what else it looks up.
+    // A part of the world map on its own object with its widgets (sixteen to a list), pointed at the manager; Awake
+    // runs once wire has set what else it looks up.
     static T Part<T>(GoeStageSelectManager manager, Action<T> wire = null) where T : Component
     {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T part = Widgets(go.AddComponent<T>());
-        var field = typeof(T).GetField("sManager");
-        if (field != null) field.SetValue(part, manager);
-        if (wire != null) wire(part);
-        go.SetActive(true);
-        return part;
-    }
-
-    // Gives each empty widget field of a script (labels, sprites, panels, tweens, colliders, bare objects; sixteen
-    // of each in an array) objects of its own under the script's, as the scene does.
-    static T Widgets<T>(T script) where T : Component
-    {
-        foreach (FieldInfo f in typeof(T).GetFields())
+        return Build<T>(part =>
         {
-            Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-            var value = f.GetValue(script) as Array;
-            if ((f.GetValue(script) != null && (value == null || value.Length > 0)) || type.IsAbstract || type.Assembly != typeof(UILabel).Assembly
-                || !(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) continue;
-            var parts = Array.CreateInstance(type, f.FieldType.IsArray ? 16 : 1);
-            for (int i = 0; i < parts.Length; i++)
-            {
-                var go = new GameObject(f.Name);
-                go.transform.parent = script.transform;
-                parts.SetValue(type == typeof(GameObject) ? (object)go : go.AddComponent(type), i);
-            }
-            f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
-        }
-        return script;
+            var field = typeof(T).GetField("sManager");
+            if (field != null) field.SetValue(part, manager);
+            if (wire != null) wire(part);
+        }, 16);
     }
 
     // The login bonus card: a day icon for each day of a month, each with its stamp and turning face, the tweens
@@ -72,12 +47,12 @@ public class WorldMapTests
     {
         var go = new GameObject("STAGE_SELECT");
         go.SetActive(false);
-        var m = Widgets(go.AddComponent<GoeStageSelectManager>());
+        var m = Widgets(go.AddComponent<GoeStageSelectManager>(), 16);
         m.AllAnchor = new UIAnchor[0];
         m.DailyQuest = new GameObject("daily");
         m.StageScale = new GameObject("scale");
         m.LimitRankingRankRoot = new GameObject("rank");
-        ItemTests.ItemIcons();
+        ItemIcons();
         m.sController = Part<GoeStageSelectController>(m);
         m.sMenuController = Part<GoeStageSelectMenuController>(m);
         m.sModel = Part<GoeStageSelectModel>(m);
