@@ -10,7 +10,7 @@ using Xunit;
 
 // The world most jobs start from: one device with the "login" scene's managers (from the Player's scene
 // table), the master tables loaded from the patch server as the title loads them, and the API pointed at a
-// fresh game server stand-in.
+// fresh game server stand-in; and what the tests build screens from (widgets, parts, prefabs, presets, assets).
 public static class GameWorld
 {
     /// <summary>The server of the last Setup.</summary>
