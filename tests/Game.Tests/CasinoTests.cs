@@ -15,69 +15,6 @@ public class CasinoTests
 {
 	static GoeCasinoInfo casino { get { return GoeDynamicStatusManager.Instance.casinoInfo; } }
 
-	/// <summary>An object the patch manager holds as loaded from an asset bundle ("Bundle:Name" or the
-	/// bundle's main object): the casino's art is not shipped, so a test puts what the code looks up.</summary>
-	internal static void Asset(string path, UnityEngine.Object obj)
-	{
-		BriterenPatchManager patch = BriterenPatchManager.Instance;
-		string bundle = path.Split(':')[0], file = path.Contains(":") ? path.Split(':')[1] : path;
-		var bundles = (Dictionary<string, BriterenAssetContents>)typeof(BriterenPatchManager)
-			.GetField("req2abc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patch);
-		BriterenAssetContents contents;
-		if (!bundles.TryGetValue(bundle, out contents))
-		{
-			contents = new GameObject(bundle).AddComponent<BriterenAssetContents>();
-			contents.SetInfo(bundle, true);
-			contents.resultCode = BriterenPatchManager.ResultCode.Success;
-			bundles[bundle] = contents;
-		}
-		var files = (Dictionary<string, GoeAssetObjectContents>)typeof(BriterenAssetContents)
-			.GetField("fname2aoc", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(contents);
-		var held = new GameObject(file).AddComponent<GoeAssetObjectContents>();
-		held.SetInfo(contents, file, false);
-		held.loadObject = obj;
-		held.isGameObject = obj is GameObject;
-		held.resultCode = BriterenPatchManager.ResultCode.Success;
-		files[file] = held;
-	}
-
-	/// <summary>What an added scene's DrawAddScene moves: the scene manager's tweens and the window.</summary>
-	internal static T Scene<T>(Action<T> fields) where T : BriterenSceneBase
-	{
-		GoeSceneManager.Instance.TPositon = Make<TweenPosition>();
-		GoeSceneManager.Instance.BGMoveTween = Make<TweenPosition>();
-		var go = new GameObject(typeof(T).Name);
-		go.SetActive(false);
-		T scene = go.AddComponent<T>();
-		scene.WindowBase = Make<BriterenWindowBase>();
-		fields(scene);
-		go.SetActive(true);
-		return scene;
-	}
-
-	/// <summary>GameWorld.Account on a device whose slot screen gave slot 0 its login id.</summary>
-	public static UserRecord Player(string name)
-	{
-		GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
-		return Account(name);
-	}
-
-	/// <summary>The device's answer to the native dialog on show.</summary>
-	internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-
-	internal static GoeNumberAnimationGUI Number() { return Make<GoeNumberAnimationGUI>(typeof(UILabel)); }
-
-	/// <summary>Sets a field the scene's inspector would have set (NGUI screens keep some private).</summary>
-	internal static void Field(object target, string name, object value)
-	{
-		target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).SetValue(target, value);
-	}
-
-	internal static object Field(object target, string name)
-	{
-		return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
-	}
-
 	/// <summary>The medal count, stamina gauge and bet buttons every casino screen shows.</summary>
 	static BriterenCasinoCommonGUI CommonGUI()
 	{
@@ -88,26 +25,6 @@ public class CasinoTests
 		Field(gui, "animAutoLabelFlush", Parts(Make<GoeCasinoFrameAnimation>()));
 		Field(gui, "boxButtons", new BoxCollider[0]);
 		return gui;
-	}
-
-	/// <summary>Gives each empty widget field of a script (the engine's and NGUI's labels, sprites, panels,
-	/// tweens, colliders) a fresh object under the script's own, as the scene's inspector would; tweens
-	/// wait to be played.</summary>
-	internal static T Widgets<T>(T script) where T : Component
-	{
-		foreach (FieldInfo f in script.GetType().GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance))
-		{
-			Type type = f.FieldType == typeof(Collider) ? typeof(BoxCollider) : f.FieldType == typeof(UITweener) ? typeof(TweenPosition)
-				: f.FieldType == typeof(Renderer) ? typeof(MeshRenderer) : f.FieldType;
-			if (f.GetValue(script) != null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Transform)
-				|| type.Assembly != typeof(UILabel).Assembly || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
-			var go = new GameObject(f.Name);
-			go.transform.parent = script.transform;
-			Component widget = go.AddComponent(type);
-			if (widget is UITweener) ((UITweener)widget).enabled = false;	// a tween waits to be played
-			f.SetValue(script, widget);
-		}
-		return script;
 	}
 
 	/// <summary>Widgets, and each empty field holding one of the screen's own parts (a script that is no
@@ -132,8 +49,6 @@ public class CasinoTests
 		return script;
 	}
 
-	internal static GoeMaskAnimation Mask() { return Make<GoeMaskAnimation>(typeof(UISprite), typeof(TweenColor)); }
-
 	static long ShownMedals(BriterenCasinoCommonGUI gui) { return ((GoeNumberAnimationGUI)Field(gui, "labelMedal")).nowNumber; }
 	static string ShownStamina(BriterenCasinoCommonGUI gui) { return ((UILabel)Field(gui, "labelStamina")).text; }
 
@@ -141,7 +56,7 @@ public class CasinoTests
 
 	static GoeCasinoPokerScene PokerTable()
 	{
-		Asset("P_Poker_Default", Make<UIAtlas>().gameObject);
+		PutAsset("P_Poker_Default", Make<UIAtlas>().gameObject);
 		var card = new GameObject("Card").AddComponent<GoeCasinoPokerCard>();
 		card.spriteFront = Make<UISprite>();
 		card.spriteBack = Make<UISprite>();
@@ -248,7 +163,7 @@ public class CasinoTests
 
 	static GoeCasinoEntrance Entrance()
 	{
-		Asset("P_CasinoStage_Model", new GameObject("CasinoStage"));
+		PutAsset("P_CasinoStage_Model", new GameObject("CasinoStage"));
 		return Scene<GoeCasinoEntrance>(s => { s.CasinoCommonGUI = CommonGUI(); s.StageRoot = new GameObject("StageRoot"); });
 	}
 
@@ -256,7 +171,7 @@ public class CasinoTests
 	public void TheEntranceShowsTheAccountsMedalsAndStaminaAndATapGoesToTheSlot()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 500;
 		account.CasinoStamina = 3;
 		GoeCasinoEntrance entrance = Entrance();
@@ -276,7 +191,7 @@ public class CasinoTests
 	public void ASavedSlotGameResumesOnlyForTheAccountThatSavedIt()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		casino.GemeType = NorvaLix.CasinoGameType.Slot;
 		casino.token = 7;
 		casino.Save(0, "someone-else");
@@ -309,7 +224,6 @@ public class CasinoTests
 		var stageList = Widgets(Make<GoeCasinoStageList>());
 		return Scene<GoeCasinoPrizeExChange>(s =>
 		{
-			Widgets(s);
 			s.CasinoCommonGUI = CommonGUI();
 			s.CasinoStageListPrefab = stageList.gameObject;
 			s.CenterRoot = new GameObject("CenterRoot");
@@ -339,7 +253,7 @@ public class CasinoTests
 	public void ThePrizeCounterExchangesTwoWeaponsForTheirMedalsAndCountsDownTheStock()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 1000;
 		GoeCasinoPrizeExChange counter = PrizeCounter();
 		GoeCasinoPrizeInfoMenu[] rows = OpenCounter(counter);
@@ -376,7 +290,7 @@ public class CasinoTests
 	public void AnExchangeBeyondTheMedalsOrTheStockIsExplainedAndNotSent()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 250;
 		GoeCasinoPrizeExChange counter = PrizeCounter();
 		GoeCasinoPrizeInfoMenu row = OpenCounter(counter)[0];
@@ -404,13 +318,6 @@ public class CasinoTests
 	}
 
 	// ---------------------------------------------------------------- medals, limits and stamina (job 30)
-
-	static T Part<T>(Transform window) where T : Component
-	{
-		T part = Widgets(Make<T>());
-		part.transform.parent = window;
-		return part;
-	}
 
 	/// <summary>The purchase window's prefab: the window, its bridge and its two dialogs in one tree.</summary>
 	static GameObject PurchaseWindow()
@@ -463,7 +370,7 @@ public class CasinoTests
 	public void TheEntrancesMedalWindowBuysMedalsForCoinsAndTheEntranceShowsThem()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		GoeCasinoEntrance entrance = Entrance();
 		GoeCasinoPurchase window = OpenPurchase(entrance);
 		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
@@ -487,7 +394,7 @@ public class CasinoTests
 	public void TheHoldingLimitCapsTheMedalsBoughtAndATicketRaisesIt()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 900;
 		GoeCasinoPurchase window = OpenPurchase(Entrance());
 		GoeCasinoPurchaseBridgeController bridge = window.BridgeController;
@@ -531,7 +438,7 @@ public class CasinoTests
 	public void StaminaRecoversUpToItsTopAndTheWindowRefillsItOnlyWhenNotFull()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		casino.stamina = 1;
 		casino.maxStamina = 5;
 		casino.staminaRecoveryTime = 30;
@@ -580,25 +487,12 @@ public class CasinoTests
 
 	// ---------------------------------------------------------------- slot (job 27)
 
-	static T Child<T>(Component parent) where T : Component
-	{
-		T c = Widgets(Make<T>());
-		c.transform.parent = parent.transform;
-		return c;
-	}
-
 	static GoeCasinoSlotScene SlotMachine()
 	{
 		// The princess beside the reels comes from the avatar manager's empty princess preset, an avatar
 		// prefab as the editor leaves it.
-		var holder = new GameObject("Presets");
-		holder.SetActive(false);
-		var preset = new GameObject("PresetPrincessEmpty");
-		preset.transform.parent = holder.transform;
-		var avatar = preset.AddComponent<BriterenAvatar>();
-		typeof(BriterenAvatar).GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(avatar, null);
-		Make<GoeAvatarManager>().presetAvatars = new[] { preset };
-		Asset("P_Casino_Enemy_01", new GameObject("Enemy"));
+		GoeAvatarManager.Instance.presetAvatars = new[] { Preset("PresetPrincessEmpty") };
+		PutAsset("P_Casino_Enemy_01", new GameObject("Enemy"));
 		var symbol = Widgets(Make<GoeCasinoSlotSymbol>());
 		symbol.objSpriteRoot = new GameObject("Root");
 		symbol.objSpriteRoot.transform.parent = symbol.transform;
@@ -643,7 +537,7 @@ public class CasinoTests
 	public void ASlotSpinPaysTheResultsOddsAndTheServerGetsTheMedals()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 1000;
 		GoeCasinoSlotScene slot = OpenSlot();
 		for (int i = 0; i < 10; i++) slot.SendMessage("TapPlusButtonAction");
@@ -677,7 +571,7 @@ public class CasinoTests
 	public void TheBetStopsAtTheLimitAndAtTheMedalsHeld()
 	{
 		Setup("A");
-		UserRecord account = Player("Alice");
+		UserRecord account = Account("Alice");
 		account.Medal = 1000;
 		GoeCasinoSlotScene slot = OpenSlot();
 		for (int i = 0; i < 120; i++) slot.SendMessage("TapPlusButtonAction");

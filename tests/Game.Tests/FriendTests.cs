@@ -13,23 +13,11 @@ using static ScreenParts;
 // search by friend code and the request, the SNS invite, and the inbox's news, gifts and friend requests.
 public class FriendTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
-    /// <summary>Alice's account in slot 0 of this device, with the login id the slot screen gives it and the name
-    /// its slot check shows.</summary>
-    public static UserRecord Alice()
-    {
-        GoeUserStatusManager.Instance.setLoginID(AndroidOpenUDID.GetOpenUDID() + "-1", 0);
-        UserRecord alice = Account("Alice");
-        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.SlotCheck(cb)));
-        return alice;
-    }
-
     /// <summary>Alice on this device, Bob elsewhere; friends when <paramref name="friends"/>.</summary>
     static UserRecord Bob(bool friends, out UserRecord alice)
     {
-        UserRecord bob = server.Users.Add("bob", "Bob");
-        alice = Alice();
+        UserRecord bob = Server.Users.Add("bob", "Bob");
+        alice = Account("Alice");
         if (friends)
         {
             alice.Friends.Add(bob.FriendCode);
@@ -135,7 +123,7 @@ public class FriendTests
         UserRecord alice, bob = Bob(true, out alice);
         FriendList().SceneInit();
         Assert.True(EngineHost.RunUntil(() => Row("Bob") != null, 600));
-        UserRecord carol = server.Users.Add("carol", "Carol");
+        UserRecord carol = Server.Users.Add("carol", "Carol");
         alice.Friends.Add(carol.FriendCode);
 
         GoeFriendList list = FriendList();
@@ -152,7 +140,7 @@ public class FriendTests
     }
 
     // A message counts one unit a letter and two a kana, 1 to 320 units; an empty or longer one is refused
-    // on the device, and one to a player who is no longer a friend is refused by the server.
+    // on the device, and one to a player who is no longer a friend is refused by the Server.
     [Fact]
     public void AMessageMustHoldOneTo320UnitsAndGoToAFriend()
     {
@@ -256,7 +244,7 @@ public class FriendTests
         TapOK();
         EngineHost.Run(30);
 
-        UserRecord carol = server.Users.Add("carol", "Carol");
+        UserRecord carol = Server.Users.Add("carol", "Carol");
         GoeDynamicStatusManager.Instance.SelectFriendCode = carol.FriendCode;
         Screen<GoeStageSelectAddFriend>("Panel", "bCollider", "CharaIcon").TapOkButton();
         Assert.True(EngineHost.RunUntil(() => carol.News.Count == 1, 600));
@@ -328,8 +316,8 @@ public class FriendTests
         DialogBox();
         CharaIcons();
         UserRecord alice, bob = Bob(false, out alice);
-        server.Users.Post(alice, 0, bob, string.Empty, 0);
-        server.Users.Post(alice, 3, bob, "Hello", 0);
+        Server.Users.Post(alice, 0, bob, string.Empty, 0);
+        Server.Users.Post(alice, 3, bob, "Hello", 0);
 
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 2, 600));
@@ -354,11 +342,11 @@ public class FriendTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice, bob = Bob(true, out alice), carol = server.Users.Add("carol", "Carol");
+        UserRecord alice, bob = Bob(true, out alice), carol = Server.Users.Add("carol", "Carol");
         alice.Items[10101] = 2;
-        server.Users.Post(alice, 0, carol, string.Empty, 0);
-        server.Users.Post(alice, 1, bob, string.Empty, 10101);
-        server.Users.Post(alice, 3, bob, "Hello", 0);
+        Server.Users.Post(alice, 0, carol, string.Empty, 0);
+        Server.Users.Post(alice, 1, bob, string.Empty, 10101);
+        Server.Users.Post(alice, 3, bob, "Hello", 0);
 
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 3, 600));
@@ -386,7 +374,7 @@ public class FriendTests
         DialogBox();
         CharaIcons();
         UserRecord alice, bob = Bob(true, out alice);
-        server.Users.Post(alice, 3, bob, "Hello", 0);
+        Server.Users.Post(alice, 3, bob, "Hello", 0);
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
         Rows(inbox)[0].TapBase();
@@ -408,10 +396,10 @@ public class FriendTests
         Setup("A");
         CharaIcons();
         UserRecord alice, bob = Bob(false, out alice);
-        server.Users.Post(alice, 0, bob, string.Empty, 0);
+        Server.Users.Post(alice, 0, bob, string.Empty, 0);
         GoeInfoList inbox = Inbox();
         Assert.True(EngineHost.RunUntil(() => Rows(inbox).Length == 1, 600));
-        server.Users.Remove(bob);
+        Server.Users.Remove(bob);
         Rows(inbox)[0].TapBase();
         inbox.TapOkButton();
         Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
@@ -425,7 +413,7 @@ public class FriendTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice, bob = Bob(true, out alice), carol = server.Users.Add("carol", "Carol");
+        UserRecord alice, bob = Bob(true, out alice), carol = Server.Users.Add("carol", "Carol");
         carol.LastLogin = DateTime.Now.AddDays(-2);
         bob.LastLogin = DateTime.Now.AddHours(-1);
         alice.Friends.Add(carol.FriendCode);
@@ -457,12 +445,7 @@ public static class ScreenParts
     /// a component on a child object for each (two for an array), or a child object.</summary>
     public static T Screen<T>(params string[] fields) where T : Component
     {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T c = go.AddComponent<T>();
-        Fill(c, fields);
-        go.SetActive(true);
-        return c;
+        return Build<T>(c => Fill(c, fields), null);
     }
 
     static int mark;
@@ -470,9 +453,8 @@ public static class ScreenParts
     /// <summary>A screen added over the world map: its window and the scene manager's tweens that show it.</summary>
     public static T Scene<T>(params string[] fields) where T : BriterenSceneBase
     {
-        Fill(GoeSceneManager.Instance, "TPositon", "BGMoveTween");
         mark = EngineHost.Log.Count;
-        return Screen<T>(fields.Concat(new[] { "WindowBase" }).ToArray());
+        return GameWorld.Scene<T>(s => Fill(s, fields), null);
     }
 
     /// <summary>Nothing the screen's code ran since the screen was made threw.</summary>
@@ -484,61 +466,17 @@ public static class ScreenParts
 
     public static T Fill<T>(T c, params string[] fields) where T : Component
     {
-        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4; "*": every
-        // empty public field that holds an object, a transform or engine or NGUI parts (not the game's own scripts).
-        foreach (string name in fields.Where(n => n != "*").Concat(fields.Contains("*") ? c.GetType().GetFields()
-            .Where(f => f.GetValue(c) == null && Widget(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType)).Select(f => f.Name)
-            : new string[0]))
+        // "A.b": field b of the object (or each of the objects) made for field A; "A:4": an array of 4; "*": every other
+        // empty field the scene's inspector wires with objects, transforms or engine or NGUI parts (GameWorld.Widgets).
+        foreach (string name in fields.Where(n => n != "*"))
         {
             string[] path = name.Split('.'), count = path[0].Split(':');
             FieldInfo f = c.GetType().GetField(count[0], BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
             if (path.Length > 1)
                 foreach (object o in f.GetValue(c) as Array ?? new[] { f.GetValue(c) }) Fill((Component)o, name.Substring(name.IndexOf('.') + 1));
-            else f.SetValue(c, New(f.FieldType, c.transform, count[0], count.Length > 1 ? int.Parse(count[1]) : 2));
+            else f.SetValue(c, Widget(f.FieldType, c.transform, count[0], count.Length > 1 ? int.Parse(count[1]) : 2));
         }
-        return c;
-    }
-
-    static bool Widget(Type t)
-    {
-        return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && t.Assembly != typeof(GoeFriendList).Assembly;
-    }
-
-    static object New(Type t, Transform parent, string name, int count)
-    {
-        if (t.IsArray)
-        {
-            Array a = Array.CreateInstance(t.GetElementType(), count);
-            for (int i = 0; i < count; i++) a.SetValue(New(t.GetElementType(), parent, name + i, 0), i);
-            return a;
-        }
-        var go = new GameObject(name);
-        go.transform.parent = parent;
-        if (t == typeof(GameObject)) return go;
-        if (t == typeof(Transform)) return go.transform;
-        if (t == typeof(GoeMaskAnimation)) go.AddComponent<UISprite>();
-        if (t == typeof(UITweener)) t = typeof(TweenPosition);
-        Component c = go.AddComponent(t);
-        // A screen's tweens rest until played.
-        if (c is UITweener) ((UITweener)c).enabled = false;
-        return c;
-    }
-
-    /// <summary>A prefab of the object holding c: kept under an inactive root, so it doesn't play itself.</summary>
-    public static GameObject Prefab(Component c)
-    {
-        var root = new GameObject("prefabs");
-        root.SetActive(false);
-        c.transform.parent = root.transform;
-        return c.gameObject;
-    }
-
-    /// <summary>The resident character icon list, with blank placeholders for the princess and question icons.</summary>
-    public static void CharaIcons()
-    {
-        var icons = Make<GoeCharaIconList>();
-        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
-            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
+        return fields.Contains("*") ? Widgets(c, 2) : c;
     }
 
     /// <summary>The dialog box of the C_OK dialogs (the YES_NO and OK ones are the device's own).</summary>
@@ -556,10 +494,6 @@ public static class ScreenParts
         EngineHost.Run(2);
         All<BriterenDialogOK>().Last(d => d.name.EndsWith("(Clone)")).TapOK();
     }
-
-    // The device's answer to the native dialog on show.
-    public static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    public static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
 
     /// <summary>The live objects holding T.</summary>
     public static T[] All<T>() where T : Component

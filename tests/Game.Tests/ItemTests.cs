@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -8,143 +7,25 @@ using Xunit;
 using static GameWorld;
 
 // The item screens: mix (job 27) and sell (job 28), through the screens' own code, GalreBexManager and the
-// game server stand-in; and what the item, equipment and party screens share: a screen built with the parts its
-// code looks up, each part's blank art (widgets, prefabs), and the account as the slot screen's login leaves it.
+// game server stand-in; and what the item, equipment and party screens share: the avatar presets, the tap on an
+// item icon and the items given to the account.
 public class ItemTests
 {
-    /// <summary>A screen's root T: its parts are wired by wire, and every Awake runs once all are set.</summary>
-    internal static T Build<T>(Action<T> wire) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T t = Art(go.AddComponent<T>());
-        wire(t);
-        go.SetActive(true);
-        return t;
-    }
-
-    /// <summary>A part T of a screen, under the screen's root; its Awake waits for the root.</summary>
-    internal static T Part<T>(Component root, Action<T> wire = null) where T : Component
-    {
-        var go = new GameObject(typeof(T).Name);
-        go.transform.parent = root.transform;
-        T t = Art(go.AddComponent<T>());
-        if (wire != null) wire(t);
-        return t;
-    }
-
-    /// <summary>A screen's dimming mask: the mask script on its sprite, collider and colour tween.</summary>
-    internal static GoeMaskAnimation Mask(Component root)
-    {
-        var go = new GameObject("Mask");
-        go.transform.parent = root.transform;
-        go.AddComponent<UISprite>();
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<TweenColor>();
-        return go.AddComponent<GoeMaskAnimation>();
-    }
-
-    /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list;
-    /// its tweens wait for their Play and take 0.3 s.</summary>
-    internal static T Art<T>(T script) where T : Component
-    {
-        foreach (FieldInfo f in script.GetType().GetFields().Where(f => f.GetValue(script) == null || (f.GetValue(script) as Array)?.Length == 0))
-        {
-            Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-            if (type == typeof(UITweener)) type = typeof(TweenScale);
-            if (type.Assembly == typeof(GoeItemIcon).Assembly || type.IsAbstract
-                || type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type)) continue;
-            Array parts = Array.CreateInstance(f.FieldType.IsArray ? f.FieldType.GetElementType() : type, f.FieldType.IsArray ? 4 : 1);
-            for (int i = 0; i < parts.Length; i++)
-            {
-                var part = new GameObject(f.Name);
-                part.transform.parent = script.transform;
-                parts.SetValue(type == typeof(GameObject) ? part : type == typeof(Transform) ? part.transform : (object)part.AddComponent(type), i);
-                // A tween waits for its Play, and takes the 0.3 s the screens wait for.
-                UITweener tween = parts.GetValue(i) as UITweener;
-                if (tween != null) { tween.enabled = false; tween.duration = 0.3f; }
-            }
-            f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
-        }
-        return script;
-    }
-
-    /// <summary>A prefab: an object holding T and its art, kept asleep under an inactive holder.</summary>
-    internal static GameObject Prefab<T>(Action<T> wire = null) where T : Component
-    {
-        var holder = new GameObject("Prefabs");
-        holder.SetActive(false);
-        var go = new GameObject(typeof(T).Name);
-        go.transform.parent = holder.transform;
-        T t = Art(go.AddComponent<T>());
-        if (wire != null) wire(t);
-        return go;
-    }
-
-    /// <summary>The resident character icon list (a prefab): the princess and question icons.</summary>
-    internal static void CharaIcons()
-    {
-        var icons = new GameObject("CharacterIconList").AddComponent<GoeCharaIconList>();
-        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
-            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
-    }
-
     /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
     internal static void Avatars()
     {
-        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) =>
-        {
-            var go = new GameObject(n);
-            go.SetActive(false);
-            go.AddComponent(i < 2 ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2));
-            go.AddComponent<BriterenSkillManager2>();
-            go.AddComponent<BriterenAvatar>();
-            // The prefab as the editor sets it up.
-            foreach (Component c in go.GetComponents<Component>())
-                c.GetType().GetMethod("editorSetup", BindingFlags.NonPublic | BindingFlags.Instance)?.Invoke(c, null);
-            return go;
-        }).ToArray();
+        var presets = new[] { "PresetPlayerEmpty", "PresetNpcEmpty", "PresetPrincessEmpty", "PresetPetEmpty" }.Select((n, i) => Preset(n, i < 2
+            ? typeof(BriterenPlayerBattleController2) : i == 2 ? typeof(GoePrincessBattleController2) : typeof(BriterenSupporterBattleController2)));
         CharaIcons();
-        var avatars = new GameObject("GoeAvatarManager");
-        avatars.SetActive(false);
-        avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;
-        avatars.SetActive(true);
+        GoeAvatarManager.Instance.presetAvatars = presets.ToArray();
     }
 
-    /// <summary>The battle manager (skill previews, the world map's avatars) with its cameras and characters.</summary>
-    internal static void BattleManager()
+    /// <summary>The player's tap on an item icon (pressed, then let go), and the screen's answer.</summary>
+    internal static void Tap(GoeItemIcon icon)
     {
-        UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
-        Build<NorvaLixManager>(n =>
-        {
-            n.battleCameraScr = Part<Goe2DCameraController>(n);
-            n.battle2DCamera = Part<Camera>(n);
-            n.bchara = Part<NorvaLixCharacter>(n, c => c.manager = n);
-        });
-    }
-
-    /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
-    internal static void ItemIcons()
-    {
-        GameObject go = Prefab<GoeItemIcon>();
-        go.GetComponent<GoeItemIcon>().boxIcons = new UISprite[0];
-        GoeIconPoolManager.Instance.ItemIconPrefab = go;
-    }
-
-    /// <summary>GameWorld.Account on a device whose slot 0 has its login id, as the slot screen makes it, with the
-    /// item categories the slot screen's login registers and the slot's data on the device it loads.</summary>
-    internal static UserRecord Player(string name)
-    {
-        GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
-        GoeDynamicStatusManager d = GoeDynamicStatusManager.Instance;
-        d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
-        d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
-        d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
-        d.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
-        d.SetCharacterIDList(); GoeUserStatusManager.Instance.CreateNPCWeaponInfo(); d.SetEvolutionPossibleSupporterList();
-        UserRecord u = Account(name);
-        GoeUserStatusManager.Instance.LoadUserData();
-        return u;
+        icon.SceneDown();
+        icon.TapIcon();
+        EngineHost.Run(30);
     }
 
     /// <summary>The account's items on the server, then the start data that brings them to the client.</summary>
@@ -154,16 +35,13 @@ public class ItemTests
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
     }
 
-    internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
-
     // --- job 27: mix
 
     // The mix screen with the parts its code looks up, after its start.
     static GoeMixedScene MixScreen()
     {
         ItemIcons();
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         GoeMixedScene mix = Build<GoeMixedScene>(m =>
         {
             m.WindowBase = Part<BriterenWindowBase>(m);
@@ -189,16 +67,14 @@ public class ItemTests
     public void ARecipeMixedOnTheMixScreenTurnsItsMaterialsIntoItsItem()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 3000001, 2, 10102, 3);
         GoeMixedScene mix = MixScreen();
 
         // The recipe 3000001 with two 10102s and 100 gold makes 10101; one copy of each material is kept.
         GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
         Assert.Equal(3000001, recipe.iconId);
-        recipe.SceneDown();
-        recipe.TapIcon();
-        EngineHost.Run(30);
+        Tap(recipe);
         mix.goeMixedCheck.TapCheck();
         Assert.True(EngineHost.RunUntil(() => u.Items.ContainsKey(10101), 600));
         EngineHost.Run(30);
@@ -213,13 +89,11 @@ public class ItemTests
     public void AMixShortOfAMaterialIsNotSent()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 3000001, 2, 10102, 2);
         GoeMixedScene mix = MixScreen();
         GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
-        recipe.SceneDown();
-        recipe.TapIcon();
-        EngineHost.Run(30);
+        Tap(recipe);
         mix.goeMixedCheck.TapCheck();
         Assert.True(DialogUp);
         EngineHost.Run(30);
@@ -254,7 +128,7 @@ public class ItemTests
     public void TheSellScreenSellsThePickedItemsAndRebuildsItsList()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 3, 10101, 1);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();
@@ -284,7 +158,7 @@ public class ItemTests
     public void TheSellListPutsTheRarestFirstUnlessThePlayerSortsItTheOtherWay()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 2, 10103, 2);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();
@@ -303,7 +177,7 @@ public class ItemTests
     public void ASaleTheServerRefusesKeepsThePicksAndShowsTheError()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 3);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();

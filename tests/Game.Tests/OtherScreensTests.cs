@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -13,13 +12,6 @@ using static ScreenParts;
 // collection and help pages (job 38); the input rules of the codes players type.
 public class OtherScreensTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
-    static void Set(object o, string field, object value)
-    {
-        o.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
-    }
-
     static readonly string[] AchievementRow = { "labelRewardName", "labelRewardNum", "labelCondition", "labelConditionBase", "iconSprite",
         "iconRoot", "spriteIconClear", "spriteBG", "spriteIconTreasureBox", "spriteIconTreasureBox2", "QuestIcon", "IconBG", "New", "SubIcon" };
 
@@ -43,13 +35,13 @@ public class OtherScreensTests
             "labelRewardBase", "ma", "ScrollBar", "AchivementNum", "TimeLabel", "EXPBar");
         detail.objBackButton.AddComponent<GoeBackButton>();
         detail.myContents = Fill(Make<GoeAchievementListContents>(), AchievementRow);
-        Set(detail, "contentsPrefab", Prefab(Fill(Make<GoeAchievementDetailContents>(), "labelRewardName", "labelRewardNum", "iconRoot",
+        Field(detail, "contentsPrefab", Prefab(Fill(Make<GoeAchievementDetailContents>(), "labelRewardName", "labelRewardNum", "iconRoot",
             "QuestIcon", "IconBG")));
         window.detailWindow = detail;
-        var tabs = (GoeAchievementTab[])window.GetType().GetField("tabArray", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(window);
+        var tabs = (GoeAchievementTab[])Field(window, "tabArray");
         for (int i = 0; i < tabs.Length; i++) { tabs[i].tabID = i; tabs[i].parent = window; }
-        Set(scene, "achievementWindow", window);
-        Set(scene, "TopMenu", menu);
+        Field(scene, "achievementWindow", window);
+        Field(scene, "TopMenu", menu);
         scene.SceneInit();
         return scene;
     }
@@ -67,7 +59,7 @@ public class OtherScreensTests
     public void AReachedAchievementIsReportedAndListedAsCleared()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeQuestAchievementManager quests = GoeQuestAchievementManager.Instance;
         quests.SetCheckAchievementList();
         // As the world map does with the help calls its stage info tells.
@@ -104,18 +96,18 @@ public class OtherScreensTests
     public void ReachedAchievementsWaitUntilTheServerTakesThem()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeQuestAchievementManager quests = GoeQuestAchievementManager.Instance;
         quests.SetCheckAchievementList();
         GoeDynamicStatusManager.Instance.TotalFriendRequstCount = 5;
         quests.CheckQuestNewClearedByCondition(GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes, 5,
             GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
-        server.AlterReply = text => text.Replace("\"ml\"", "\"mm\"");
+        Server.AlterReply = text => text.Replace("\"ml\"", "\"mm\"");
         quests.RequestUpdateQuestListData(null);
         Assert.True(EngineHost.RunUntil(() => DialogUp, 600));
         Assert.Equal(new[] { 2, 3 }, quests.LoadNewQuestIDList());
 
-        server.AlterReply = null;
+        Server.AlterReply = null;
         quests.RequestUpdateQuestListData(null);
         Assert.True(EngineHost.RunUntil(() => quests.LoadNewQuestIDList() == null, 600));
         Assert.Equal(new[] { 2, 3 }, alice.ClearedAchievements);
@@ -132,7 +124,7 @@ public class OtherScreensTests
     public void TheQuestScreenAsksForTheClearedQuests()
     {
         Setup("A");
-        FriendTests.Alice().ClearedQuests.Add(1);
+        Account("Alice").ClearedQuests.Add(1);
         var go = new GameObject("QUEST");
         go.SetActive(false);
         GoeQuestScene scene = Fill(go.AddComponent<GoeQuestScene>(), "mainUIPanels", "scrollViewCamera", "viewH", "viewV", "backBtn",
@@ -152,7 +144,7 @@ public class OtherScreensTests
     public void AQuestOpensAtItsLevelAfterTheQuestItFollows()
     {
         Setup("A");
-        FriendTests.Alice();
+        Account("Alice");
         var quests = Make<OldQuestManager>();
         quests.UpdateQuestList(new ArrayList());
         Assert.Equal(new[] { 1 }, quests.processingQusetList);
@@ -164,7 +156,7 @@ public class OtherScreensTests
     // The supporter search screen with its parts; item icons come from the icon pool's prefab.
     static GoeEmployeeSearch SupporterSearch()
     {
-        GoeIconPoolManager.Instance.ItemIconPrefab = Prefab(Screen<GoeItemIcon>("*"));
+        ItemIcons();
         GoeEmployeeSearch scene = Scene<GoeEmployeeSearch>("*", "ma", "BackButton");
         scene.SupporterInfo = Screen<GoeSearchSupporterInfo>("*");
         scene.Destination = Screen<GoeSearchDestination>("*");
@@ -187,7 +179,7 @@ public class OtherScreensTests
     public void ASupporterSearchFindsItsItem()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Items[2500001] = 1;
         alice.Items[5000001] = 1;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
@@ -218,7 +210,7 @@ public class OtherScreensTests
     public void ASearchNeedsASupporterAndAnItemToLookFor()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeDynamicStatusManager.Instance.SSD.SupporterID = 2500001;
         GoeEmployeeSearch scene = SupporterSearch();
         Assert.Equal(-1, scene.GetSSD().SupporterID);
@@ -239,7 +231,7 @@ public class OtherScreensTests
     public void ASearchStoppedEarlyFindsNothing()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Items[2500001] = 1;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
         GoeEmployeeSearch scene = SupporterSearch();
@@ -296,7 +288,7 @@ public class OtherScreensTests
     public void TheOptionsKeepTheMusicAndTheNoticesForTheNextStart()
     {
         Setup("A");
-        FriendTests.Alice();
+        Account("Alice");
         GoeOptionSettings.Instance.GameStartReflection();
         BriterenOtherMainScene menu = OtherMenu(Page<GoeOptionTop>(GoeOtherBase.OTHER_TYPE.OT_TOP),
             Page<GoeOptionSound>(GoeOtherBase.OTHER_TYPE.OT_OPTION_SOUND), Page<GoeOtherNotificationSettings>(GoeOtherBase.OTHER_TYPE.OT_NOTICE_SETTINGS));
@@ -327,7 +319,7 @@ public class OtherScreensTests
     public void TheCollectionListsTheTitlesAndSetsOne()
     {
         Setup("A");
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.ClearedAchievements.AddRange(new[] { 1, 3 });
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
         GoeListScene collection = Page<GoeListScene>(GoeOtherBase.OTHER_TYPE.OT_LIST);
@@ -358,7 +350,7 @@ public class OtherScreensTests
     public void HowToPlayListsTheTopicsAndOpensOne()
     {
         Setup("A");
-        FriendTests.Alice();
+        Account("Alice");
         GoeOtherHowToPlay howTo = Page<GoeOtherHowToPlay>(GoeOtherBase.OTHER_TYPE.OT_HOWTOPLAY);
         howTo.howToPlayListObjectPrefab = Prefab(Fill(Make<GoeOtherHowToPlayListObject>(), "textNameLabel"));
         howTo.rowMaxNum_H = howTo.rowMaxNum_V = 2;

@@ -17,7 +17,7 @@ public class PartyTests
     static UserRecord Party(int tickets = 0)
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF"; u.ChargedTicket = tickets;
         Give(u, 1, 1, 2, 1, 3, 1, 4, 1, 10101, 1, 970001, 1, 980001, 1);
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
@@ -27,9 +27,9 @@ public class PartyTests
     // The party screen with the parts its code looks up, after its start.
     static GoePartyScene PartyScreen()
     {
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         CharaIcons();
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
         Build<GoePartySupporterListMenuPoolManger>(p => p.PartyListMenuPrefab = Prefab<GoePetMenuButton>());
         GoePartyScene party = Build<GoePartyScene>(p =>
@@ -121,9 +121,9 @@ public class PartyTests
     static BriterenNPCUpgradeEquipScene CompanionScreen()
     {
         ItemIcons();
-        Art(GoeSceneManager.Instance);
+        Widgets(GoeSceneManager.Instance);
         Avatars();
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
         BriterenNPCUpgradeEquipScene scene = Build<BriterenNPCUpgradeEquipScene>(s =>
         {
@@ -242,9 +242,7 @@ public class PartyTests
         GoeItemIcon item = scene.ItemIconListRoot.GetComponentsInChildren<GoeItemIcon>().Single();
         Assert.Equal(2570002, item.iconId);
         // The item shows its line's companions; the player closes that and taps his companion on the list.
-        item.SceneDown();
-        item.TapIcon();
-        EngineHost.Run(30);
+        Tap(item);
         scene.MemberListPopUp.TapCloseButton();
         EngineHost.Run(30);
         scene.MemberListMove.ListRoot.GetComponentInChildren<BriterenNPCUpgradeEquipMenu>().SendMessage("TapNpcIcon");
@@ -271,9 +269,7 @@ public class PartyTests
         Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.EQUIP, scene.SceneType);
 
         GoeItemIcon weapon = scene.NPCEquipChange.Range.GetComponentsInChildren<GoeItemIcon>().Single(i => i.iconId == 10201);
-        weapon.SceneDown();
-        weapon.TapIcon();
-        EngineHost.Run(30);
+        Tap(weapon);
         scene.NPCEquipChange.ItemConfirmationDialog.TapEquipButton();
         EngineHost.Run(30);
         Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.LVUP, scene.SceneType);

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServerStandIn;
 using GalreBex;
 using UnityEngine;
@@ -9,40 +8,16 @@ using static GameWorld;
 
 public class WorldMapTests
 {
-    // A part of the world map on its own object with its widgets, pointed at the manager; Awake runs once wire
-    // has set what else it looks up.
+    // A part of the world map on its own object with its widgets (sixteen to a list), pointed at the manager; Awake
+    // runs once wire has set what else it looks up.
     static T Part<T>(GoeStageSelectManager manager, Action<T> wire = null) where T : Component
     {
-        var go = new GameObject(typeof(T).Name);
-        go.SetActive(false);
-        T part = Widgets(go.AddComponent<T>());
-        var field = typeof(T).GetField("sManager");
-        if (field != null) field.SetValue(part, manager);
-        if (wire != null) wire(part);
-        go.SetActive(true);
-        return part;
-    }
-
-    // Gives each empty widget field of a script (labels, sprites, panels, tweens, colliders, bare objects; sixteen
-    // of each in an array) objects of its own under the script's, as the scene does.
-    static T Widgets<T>(T script) where T : Component
-    {
-        foreach (FieldInfo f in typeof(T).GetFields())
+        return Build<T>(part =>
         {
-            Type type = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-            var value = f.GetValue(script) as Array;
-            if ((f.GetValue(script) != null && (value == null || value.Length > 0)) || type.IsAbstract || type.Assembly != typeof(UILabel).Assembly
-                || !(typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))) continue;
-            var parts = Array.CreateInstance(type, f.FieldType.IsArray ? 16 : 1);
-            for (int i = 0; i < parts.Length; i++)
-            {
-                var go = new GameObject(f.Name);
-                go.transform.parent = script.transform;
-                parts.SetValue(type == typeof(GameObject) ? (object)go : go.AddComponent(type), i);
-            }
-            f.SetValue(script, f.FieldType.IsArray ? parts : parts.GetValue(0));
-        }
-        return script;
+            var field = typeof(T).GetField("sManager");
+            if (field != null) field.SetValue(part, manager);
+            if (wire != null) wire(part);
+        }, 16);
     }
 
     // The login bonus card: a day icon for each day of a month, each with its stamp and turning face, the tweens
@@ -72,13 +47,12 @@ public class WorldMapTests
     {
         var go = new GameObject("STAGE_SELECT");
         go.SetActive(false);
-        var m = Widgets(go.AddComponent<GoeStageSelectManager>());
+        var m = Widgets(go.AddComponent<GoeStageSelectManager>(), 16);
         m.AllAnchor = new UIAnchor[0];
         m.DailyQuest = new GameObject("daily");
         m.StageScale = new GameObject("scale");
         m.LimitRankingRankRoot = new GameObject("rank");
-        Make<GoeAvatarManager>();
-        ItemTests.ItemIcons();
+        ItemIcons();
         m.sController = Part<GoeStageSelectController>(m);
         m.sMenuController = Part<GoeStageSelectMenuController>(m);
         m.sModel = Part<GoeStageSelectModel>(m);
@@ -122,7 +96,6 @@ public class WorldMapTests
     {
         Setup("A");
         built = null;
-        LoginTests.SlotScreen();
         UserRecord account = Account("Alice");
         account.Session = string.Empty;
         GoeIconManager2.Instance.Init();
@@ -148,7 +121,7 @@ public class WorldMapTests
     {
         UserRecord account = LoggedOutAccount();
         GoeCasinoInfo info = TapSlotWithACasinoGame(account.LoginId);
-        LoginTests.Press(LoginTests.Yes);
+        Press(Yes);
         Assert.True(EngineHost.RunUntil(() => built != null, 600));
         Assert.True(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.True(info.CheckData(0));
@@ -161,7 +134,7 @@ public class WorldMapTests
     {
         UserRecord account = LoggedOutAccount();
         GoeCasinoInfo info = TapSlotWithACasinoGame(account.LoginId);
-        LoginTests.Press(GoeDataTableManager.Instance.GetText(4000159));
+        Press(GoeDataTableManager.Instance.GetText(4000159));
         Assert.True(EngineHost.RunUntil(() => built != null, 600));
         Assert.False(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.False(info.CheckData(0));
@@ -175,9 +148,9 @@ public class WorldMapTests
     {
         UserRecord account = LoggedOutAccount();
         GoeCasinoInfo info = TapSlotWithACasinoGame("someone-else");
-        LoginTests.Press(LoginTests.Yes);
+        Press(Yes);
         Assert.True(DialogUp);
-        LoginTests.Press("OK");
+        Press("OK");
         Assert.True(EngineHost.RunUntil(() => built != null, 600));
         Assert.False(GoeDynamicStatusManager.Instance.isCasinoResume);
         Assert.False(info.CheckData(0));
@@ -365,7 +338,7 @@ public class WorldMapTests
         m.NeedCoin.TapOKButton();
         Assert.True(DialogUp);
         Assert.Equal(NorvaLix.STAGE_PHASE.NEED_COIN, m.StagePhase);
-        LoginTests.Press("OK");
+        Press("OK");
         Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.gameObject.activeSelf, 60));
         Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_STAGE, m.StagePhase);
 
