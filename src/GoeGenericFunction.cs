@@ -1711,8 +1711,9 @@ public partial class GoeGenericFunction : MonoBehaviour
 	#region サーバーデータ
 	/// <summary>
 	/// The player's character from the server ("chara_data", "chara_info"): the values
-	/// GoeCharacterInfo.SetData reads; the weapon also sets the job, and "chara_sup" the
-	/// supporter. Attack, defence and HP are worked out again.
+	/// GoeCharacterInfo.SetData reads; the weapon also sets the job, "chara_sup" the
+	/// supporter, and "chara_party_1" to "_4" the party (the selected deck's members).
+	/// Attack, defence and HP are worked out again.
 	/// </summary>
 	public void SetCharacterData(Hashtable ht)
 	{
@@ -1722,6 +1723,11 @@ public partial class GoeGenericFunction : MonoBehaviour
 		}
 		GoeUserStatusManager user = GoeUserStatusManager.Instance;
 		user.GetPlayerCharacterInfo().SetData(ht);
+		int[] party = user.GetPlayerCharacterInfo().partyNpcIds;
+		for (int i = 0; i < party.Length; i++)
+		{
+			party[i] = IntOf(ht, "chara_party_" + (i + 1), party[i]);
+		}
 		if (ht.ContainsKey("chara_weapon"))
 		{
 			user.SetWeaponItemId(IntOf(ht, "chara_weapon", 0));

@@ -76,9 +76,11 @@ namespace GameServerStandIn
 
         public static Dictionary<string, object> CharaInfo(UserRecord u)
         {
-            return R("chara_name", u.Name, "chara_level", u.Level, "chara_exp", u.Exp, "chara_job", 0, "chara_weapon", u.Weapon,
+            var chara = R("chara_name", u.Name, "chara_level", u.Level, "chara_exp", u.Exp, "chara_job", 0, "chara_weapon", u.Weapon,
                 "chara_acce", u.Accessory, "chara_princess", u.Princess, "chara_p_acc1", u.PrincessAcc1, "chara_p_acc2", u.PrincessAcc2,
                 "chara_sup", u.Supporter, "title_name_id", u.TitleNameId);
+            Party(u, chara);
+            return chara;
         }
 
         public static Dictionary<string, object> FriendEntry(UserRecord u)
@@ -700,7 +702,7 @@ namespace GameServerStandIn
                 .Select((u, i) => { var e = FriendEntry(u); e["rank"] = i + 1; e["coin"] = e["value"] = u.Gold; Party(u, (Dictionary<string, object>)e["chara_data"]); return e; }).ToList();
         }
 
-        /// <summary>The job and the party of the selected deck, as a ranking's entry shows them.</summary>
+        /// <summary>The job and the party of the selected deck, as the player's character and a ranking's entry show them.</summary>
         static void Party(UserRecord u, Dictionary<string, object> chara)
         {
             List<object> decks = Formations(u);

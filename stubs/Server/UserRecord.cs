@@ -16,8 +16,8 @@ namespace GameServerStandIn
         public long Exp;
         /// <summary>The tutorial flags, as the client's hex text.</summary>
         public string Tutorial = "0";
-        /// <summary>Equipment: weapon, accessory, princess (-1 = none), her two accessories, supporter (0 = none).</summary>
-        public int Weapon = -1, Accessory = -1, Princess = -1, PrincessAcc1, PrincessAcc2, Supporter;
+        /// <summary>Equipment: weapon, accessory, princess, her two accessories, supporter (0 = none).</summary>
+        public int Weapon, Accessory, Princess, PrincessAcc1, PrincessAcc2, Supporter;
         public Dictionary<int, int> Items = new Dictionary<int, int>();
         public Dictionary<int, int> ItemLevels = new Dictionary<int, int>();
         /// <summary>Each item's upgrade gauge, and its master flag (1: mastered, may be upgraded).</summary>

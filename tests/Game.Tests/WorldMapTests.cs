@@ -335,21 +335,46 @@ public class WorldMapTests
     }
 
     // A rank with an entry cost asks for it, showing the price and the player's coins; OK goes on to the helper
-    // choice.
+    // choice. Taking a helper shows the party, and the kick-off with the selected deck sends the battle planning
+    // for the stage and rank, then the battle scene follows.
     [Fact]
-    public void ARankWithACostAsksForItThenGoesOnToTheHelperChoice()
+    public void ARankWithACostAsksForItThenGoesOnToTheHelperChoiceAndTheBattlePlanning()
     {
-        GoeStageSelectManager m = StageChoice(LoggedOutAccount());
+        UserRecord account = LoggedOutAccount();
+        account.Weapon = 10101;
+        foreach (int id in new[] { 1, 2, 3, 4, 10101, 970001, 980001 }) account.Items[id] = 1;
+        account.Decks = "[{\"deck_id\":1,\"npc_1\":1,\"npc_2\":2,\"npc_3\":3,\"npc_4\":4,\"weapon\":10101,\"acces\":970001,\"dress\":980001}]";
+        account.StageRanks[102] = 1; account.SkillLevels.Add(1);
+        GameWorld.Server.Users.Add("bob", "Bob");
+        GoeStageSelectManager m = StageChoice(account);
         m.sBattle.TapStageStartButton("LevelBase2");
         Assert.Equal(NorvaLix.STAGE_PHASE.NEED_COIN, m.StagePhase);
         Assert.Equal("100", m.NeedCoin.NeedLabel.text);
         Assert.Equal("3000", m.NeedCoin.HaveLabel.text);
 
         Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.tPosition.enabled, 60));
+        ItemTests.CharaIcons();
+        Func<Component, NorvaLixRouletteIcon> icon = c => Part<NorvaLixRouletteIcon>(m, i => { i.iconFramePrefab = null; i.transform.parent = c.transform; });
+        m.SelectBacker.FriendBasePrefab = Part<GoeFriendBase>(m, row => row.Icon = icon(row)).gameObject;
         m.NeedCoin.TapOKButton();
         Assert.Equal(NorvaLix.STAGE_PHASE.SELECT_BACKER, m.StagePhase);
         Assert.Equal(100, GoeDynamicStatusManager.Instance.eventStagePrice);
         Assert.True(m.SelectBacker.gameObject.activeSelf);
+
+        m.SelectBacker.Range = Part<GoeRangeSpecification>(m);
+        m.PartyVerification.CharaIcon = Enumerable.Range(0, 6).Select(i => icon(m.PartyVerification)).ToArray();
+        m.StageIconBaseScript = Part<GoeStageIconBase>(m, b => b.StageIconTable = new System.Collections.Hashtable());
+        ItemTests.BattleManager();
+        Func<GoeFriendBase> bob = () => UnityEngine.Object.FindObjectsOfType(typeof(GoeFriendBase)).Cast<GoeFriendBase>().SingleOrDefault(row => row.SelectBacker != null);
+        Assert.True(EngineHost.RunUntil(() => bob() != null && !m.WaitBattlePanelTween, 60));
+        bob().TapBase();
+        Assert.Equal(NorvaLix.STAGE_PHASE.PARTY_INFO, m.StagePhase);
+        Assert.True(EngineHost.RunUntil(() => !m.sMenuController.CheckWaitTap(), 60));
+        m.sBattle.TapKickButton();
+        Assert.True(EngineHost.RunUntil(() => account.BattleToken != 0, 600));
+        Assert.Equal(new[] { 102, 2 }, new[] { account.BattleStage, account.BattleRank });
+        Assert.True(EngineHost.RunUntil(() => GoeSceneManager.Instance.GetNowScene() == GoeSceneManager.SCENE.BATTLE, 600));
+        Assert.Equal(new[] { 1, 2, 3, 4 }, GoeUserStatusManager.Instance.GetPlayerCharacterInfo().partyNpcIds);
     }
 
     // Too few coins for the rank: a dialog says so and the stage choice comes back; a rank without a cost goes
