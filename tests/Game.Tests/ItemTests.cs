@@ -9,7 +9,7 @@ using static GameWorld;
 
 // The item screens: mix (job 27) and sell (job 28), through the screens' own code, GalreBexManager and the
 // game server stand-in; and what the item, equipment and party screens share: a screen built with the parts its
-// code looks up, each part's blank art (widgets, prefabs), and the account as the slot screen's login leaves it.
+// code looks up and each part's blank art (widgets, prefabs).
 public class ItemTests
 {
     /// <summary>A screen's root T: its parts are wired by wire, and every Awake runs once all are set.</summary>
@@ -31,17 +31,6 @@ public class ItemTests
         T t = Art(go.AddComponent<T>());
         if (wire != null) wire(t);
         return t;
-    }
-
-    /// <summary>A screen's dimming mask: the mask script on its sprite, collider and colour tween.</summary>
-    internal static GoeMaskAnimation Mask(Component root)
-    {
-        var go = new GameObject("Mask");
-        go.transform.parent = root.transform;
-        go.AddComponent<UISprite>();
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<TweenColor>();
-        return go.AddComponent<GoeMaskAnimation>();
     }
 
     /// <summary>The art of a script's object: blank widgets (or objects) for its unset widget fields, four to a list;
@@ -81,14 +70,6 @@ public class ItemTests
         return go;
     }
 
-    /// <summary>The resident character icon list (a prefab): the princess and question icons.</summary>
-    internal static void CharaIcons()
-    {
-        var icons = new GameObject("CharacterIconList").AddComponent<GoeCharaIconList>();
-        typeof(GoeCharaIconList).GetField("iconList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(icons,
-            new Texture[] { new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" } });
-    }
-
     /// <summary>The avatar manager with its empty presets (prefabs: an avatar with its battle controller).</summary>
     internal static void Avatars()
     {
@@ -105,22 +86,7 @@ public class ItemTests
             return go;
         }).ToArray();
         CharaIcons();
-        var avatars = new GameObject("GoeAvatarManager");
-        avatars.SetActive(false);
-        avatars.AddComponent<GoeAvatarManager>().presetAvatars = presets;
-        avatars.SetActive(true);
-    }
-
-    /// <summary>The battle manager (skill previews, the world map's avatars) with its cameras and characters.</summary>
-    internal static void BattleManager()
-    {
-        UnityEngine.Object.Destroy(NorvaLixManager.Instance.gameObject);
-        Build<NorvaLixManager>(n =>
-        {
-            n.battleCameraScr = Part<Goe2DCameraController>(n);
-            n.battle2DCamera = Part<Camera>(n);
-            n.bchara = Part<NorvaLixCharacter>(n, c => c.manager = n);
-        });
+        GoeAvatarManager.Instance.presetAvatars = presets;
     }
 
     /// <summary>The icon pool's item icon prefab, an icon with its widgets.</summary>
@@ -131,31 +97,12 @@ public class ItemTests
         GoeIconPoolManager.Instance.ItemIconPrefab = go;
     }
 
-    /// <summary>GameWorld.Account on a device whose slot 0 has its login id, as the slot screen makes it, with the
-    /// item categories the slot screen's login registers and the slot's data on the device it loads.</summary>
-    internal static UserRecord Player(string name)
-    {
-        GoeUserStatusManager.Instance.setLoginID(Guid.NewGuid() + "-1", 0);
-        GoeDynamicStatusManager d = GoeDynamicStatusManager.Instance;
-        d.SetWeaponNGCategory(); d.SetWeaponCategory(); d.SetUpgradeCategory(); d.SetRecipeCategory(); d.SetNonSaleCategory();
-        d.SetMixedSucssesUpItemCategory(); d.SetUltimateMaterialCategory(); d.SetMemberTransmigrationCategory();
-        d.SetPlayerTransmigrationCategory(); d.SetPlayerTransmigrationRecipeID(); d.SetSupporterSpecialEvolutionMaterialID();
-        d.MaxExtensionDeckNum = int.Parse(GoeDataTableManager.Instance.GetText(800002029));
-        d.SetCharacterIDList(); GoeUserStatusManager.Instance.CreateNPCWeaponInfo(); d.SetEvolutionPossibleSupporterList();
-        UserRecord u = Account(name);
-        GoeUserStatusManager.Instance.LoadUserData();
-        return u;
-    }
-
     /// <summary>The account's items on the server, then the start data that brings them to the client.</summary>
     internal static void Give(UserRecord u, params int[] idAndNum)
     {
         for (int i = 0; i + 1 < idAndNum.Length; i += 2) u.Items[idAndNum[i]] = idAndNum[i + 1];
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
     }
-
-    internal static void Press(string button) { EngineHost.Step(); EtceteraAndroidManager.alertButtonClicked(button); }
-    internal static string Yes { get { return GoeDataTableManager.Instance.GetText(4000158); } }
 
     // --- job 27: mix
 
@@ -189,7 +136,7 @@ public class ItemTests
     public void ARecipeMixedOnTheMixScreenTurnsItsMaterialsIntoItsItem()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 3000001, 2, 10102, 3);
         GoeMixedScene mix = MixScreen();
 
@@ -213,7 +160,7 @@ public class ItemTests
     public void AMixShortOfAMaterialIsNotSent()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 3000001, 2, 10102, 2);
         GoeMixedScene mix = MixScreen();
         GoeItemIcon recipe = mix.ListBase.GetComponentsInChildren<GoeItemIcon>().Single();
@@ -254,7 +201,7 @@ public class ItemTests
     public void TheSellScreenSellsThePickedItemsAndRebuildsItsList()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 3, 10101, 1);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();
@@ -284,7 +231,7 @@ public class ItemTests
     public void TheSellListPutsTheRarestFirstUnlessThePlayerSortsItTheOtherWay()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 2, 10103, 2);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();
@@ -303,7 +250,7 @@ public class ItemTests
     public void ASaleTheServerRefusesKeepsThePicksAndShowsTheError()
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         Give(u, 10102, 3);
         GoeShopSell sell = SellScreen(1);
         sell.SceneInit();

@@ -17,7 +17,7 @@ public class PartyTests
     static UserRecord Party(int tickets = 0)
     {
         Setup("A");
-        UserRecord u = Player("Alice");
+        UserRecord u = Account("Alice");
         u.Weapon = 10101; u.Accessory = 970001; u.Princess = 980001; u.Tutorial = "7FFFFFFF"; u.ChargedTicket = tickets;
         Give(u, 1, 1, 2, 1, 3, 1, 4, 1, 10101, 1, 970001, 1, 980001, 1);
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetUserDeck(cb)));
@@ -29,7 +29,7 @@ public class PartyTests
     {
         Art(GoeSceneManager.Instance);
         CharaIcons();
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
         Build<GoePartySupporterListMenuPoolManger>(p => p.PartyListMenuPrefab = Prefab<GoePetMenuButton>());
         GoePartyScene party = Build<GoePartyScene>(p =>
@@ -123,7 +123,7 @@ public class PartyTests
         ItemIcons();
         Art(GoeSceneManager.Instance);
         Avatars();
-        BattleManager();
+        BattleWorld.ManagerWithCameras();
         Build<GoeCharaIconPoolManager>(p => p.CharaIconPrefab = Prefab<BriterenCharaIcon>(i => i.ButtonHoldPress = Part<BriterenCasinoButtonHoldPress>(i)));
         BriterenNPCUpgradeEquipScene scene = Build<BriterenNPCUpgradeEquipScene>(s =>
         {

@@ -12,8 +12,6 @@ using static ScreenParts;
 // The profile (job 33: status, name, title; the SNS link and invite list of job 32) and the rankings (job 34).
 public class ProfileRankingTests
 {
-    static GameServer server { get { return GameWorld.Server; } }
-
     /// <summary>The title list (the profile's and the collection's), with its rows' prefab.</summary>
     public static GameObject TitleListPrefab()
     {
@@ -32,7 +30,6 @@ public class ProfileRankingTests
     {
         // The world map under it, whose lobby avatar a new name updates.
         NorvaLixManager.Instance.bchara = Make<NorvaLixCharacter>();
-        Make<GoeAvatarManager>();
         BriterenProfileScene scene = Scene<BriterenProfileScene>("SNSTween", "InviteTween", "SNSPanel", "InvitePanel", "ResultFriendTween", "ResultFriendLabel", "ResultTitleLabel", "ResultLabel", "ListTransform", "ListPanel",
             "maskBoxCollider", "maskSlicedSprits");
         GoeProfileMyStatus status = Screen<GoeProfileMyStatus>("Icon", "Icon.iconRenderer", "Honor", "PlayerName", "Atk", "HP",
@@ -73,7 +70,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.ClearedAchievements.Add(1);
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
         BriterenProfileScene profile = Profile();
@@ -107,7 +104,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         GoeProfileMyStatus status = Profile().MyStatus_H;
         status.TapNameChangeButton();
         GoeProfileNameChange window = All<GoeProfileNameChange>().Last();
@@ -134,7 +131,7 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.ClearedAchievements.AddRange(new[] { 1, 2, 3 });
         alice.TitleNameId = 1;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetAchievementList(cb)));
@@ -158,8 +155,8 @@ public class ProfileRankingTests
         Setup("A");
         DialogBox();
         CharaIcons();
-        server.Users.Add("bob", "Bob").TwitterId = "21";
-        UserRecord alice = FriendTests.Alice();
+        Server.Users.Add("bob", "Bob").TwitterId = "21";
+        UserRecord alice = Account("Alice");
         BriterenProfileScene profile = Profile();
         profile.MyStatus_H.TapTwitterButton();
         Assert.Equal((int)BriterenProfileScene.POPUPTYPE.SNS_CONNECT, profile.oldType);
@@ -202,7 +199,7 @@ public class ProfileRankingTests
     // The ranking screen: its top menu, the list page with two top places and a pool of rows for the rest.
     static GoeRankingScene2 Ranking()
     {
-        Make<GoeAvatarManager>().presetAvatars = new[] { Preset("PresetPlayerEmpty"), Preset("PresetPrincessEmpty") };
+        GoeAvatarManager.Instance.presetAvatars = new[] { Preset("PresetPlayerEmpty"), Preset("PresetPrincessEmpty") };
         var item = Fill(Make<GoeRankingSubViewChildListItem>(), RankItem.Concat(new[] { "GoToStatusUIButtonMessage", "DragPanelContents" }).ToArray());
         Make<BriterenRankingListItemPoolManager>().RankingListItemPrefab = Prefab(item);
         GoeRankingScene2 scene = Scene<GoeRankingScene2>("BackButton", "BackButton.TitleLabel", "BackButton.TitleBase", "ObjectRoot", "ListButtons:4");
@@ -234,10 +231,10 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
+        UserRecord bob = Server.Users.Add("bob", "Bob"), carol = Server.Users.Add("carol", "Carol");
         bob.Gold = 5000;
         carol.Gold = 4000;
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Friends.Add(bob.FriendCode);
         GoeRankingScene2 scene = Ranking();
 
@@ -256,10 +253,10 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        server.Users.Add("bob", "Bob").Gold = 5000;
-        server.Users.Add("carol", "Carol").Gold = 3000;
-        server.Users.Add("dan", "Dan").Gold = 1000;
-        FriendTests.Alice();
+        Server.Users.Add("bob", "Bob").Gold = 5000;
+        Server.Users.Add("carol", "Carol").Gold = 3000;
+        Server.Users.Add("dan", "Dan").Gold = 1000;
+        Account("Alice");
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapScoreRankingButton");
         Assert.Equal(4, Names(scene).Length);
@@ -273,10 +270,10 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        UserRecord bob = server.Users.Add("bob", "Bob"), carol = server.Users.Add("carol", "Carol");
+        UserRecord bob = Server.Users.Add("bob", "Bob"), carol = Server.Users.Add("carol", "Carol");
         bob.Gold = 5000;
         carol.Gold = 4000;
-        UserRecord alice = FriendTests.Alice();
+        UserRecord alice = Account("Alice");
         alice.Friends.Add(carol.FriendCode);
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapScoreRankingButton");
@@ -302,10 +299,10 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        server.Users.Add("bob", "Bob");
-        FriendTests.Alice();
+        Server.Users.Add("bob", "Bob");
+        Account("Alice");
         GoeRankingScene2 scene = Ranking();
-        server.AlterReply = text => text.Replace("Bob", "Mallory");
+        Server.AlterReply = text => text.Replace("Bob", "Mallory");
         scene.SendMessage("TapScoreRankingButton");
         Assert.Empty(Names(scene));
         Assert.True(DialogUp);
@@ -319,8 +316,8 @@ public class ProfileRankingTests
     {
         Setup("A");
         CharaIcons();
-        server.Users.Add("bob", "Bob").Gold = 5000;
-        FriendTests.Alice();
+        Server.Users.Add("bob", "Bob").Gold = 5000;
+        Account("Alice");
         GoeDynamicStatusManager.Instance.InSessionLimitRankingID = 1;
         GoeRankingScene2 scene = Ranking();
         scene.SendMessage("TapEventRankingButton");
@@ -336,11 +333,11 @@ public class ProfileRankingTests
     public void APlayersStatusReadsHisLevelAndWhatHeWears()
     {
         Setup("A");
-        UserRecord bob = server.Users.Add("bob", "Bob");
+        UserRecord bob = Server.Users.Add("bob", "Bob");
         bob.Level = 12;
         bob.Weapon = 10101;
         bob.Items[10101] = 1;
-        FriendTests.Alice();
+        Account("Alice");
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetRankingUserStatusData(bob.FriendCode, cb)));
         UserStatusData status = GoeDynamicStatusManager.Instance.tempUserStatusData;
         Assert.True(status.IsValid());
