@@ -351,7 +351,7 @@ public class WorldMapTests
         Assert.Equal("3000", m.NeedCoin.HaveLabel.text);
 
         Assert.True(EngineHost.RunUntil(() => !m.NeedCoin.tPosition.enabled, 60));
-        ItemTests.CharaIcons();
+        CharaIcons();
         Func<Component, NorvaLixRouletteIcon> icon = c => Part<NorvaLixRouletteIcon>(m, i => { i.iconFramePrefab = null; i.transform.parent = c.transform; });
         m.SelectBacker.FriendBasePrefab = Part<GoeFriendBase>(m, row => row.Icon = icon(row)).gameObject;
         m.NeedCoin.TapOKButton();
@@ -362,7 +362,7 @@ public class WorldMapTests
         m.SelectBacker.Range = Part<GoeRangeSpecification>(m);
         m.PartyVerification.CharaIcon = Enumerable.Range(0, 6).Select(i => icon(m.PartyVerification)).ToArray();
         m.StageIconBaseScript = Part<GoeStageIconBase>(m, b => b.StageIconTable = new System.Collections.Hashtable());
-        ItemTests.BattleManager();
+        BattleWorld.ManagerWithCameras();
         Func<GoeFriendBase> bob = () => UnityEngine.Object.FindObjectsOfType(typeof(GoeFriendBase)).Cast<GoeFriendBase>().SingleOrDefault(row => row.SelectBacker != null);
         Assert.True(EngineHost.RunUntil(() => bob() != null && !m.WaitBattlePanelTween, 60));
         bob().TapBase();
