@@ -121,6 +121,30 @@ public class GalreBexManager : GalreBexDataSave
     /// </summary>
     private IEnumerator Post(string action, Hashtable hashtable, string cKey, ConnectType connectType)
     {
+        yield return StartCoroutine(Send(action, hashtable, cKey, www =>
+        {
+            if (!www.isDone)
+            {
+                ErrorCode = (int)GalreBex.ErrorCode.e_TimeOut;
+                LastErrorMsg = action + " timeout";
+            }
+            else if (!string.IsNullOrEmpty(www.error))
+            {
+                ErrorCode = (int)GalreBex.ErrorCode.e_NetWorkError;
+                LastErrorMsg = action + " " + www.error;
+            }
+            else
+            {
+                ErrorCode = Receive(www.text, connectType);
+            }
+        }));
+    }
+
+    /// <summary>
+    /// フォームを作って POST し、終わるか MaxWaitTime が過ぎるまで待つ. 待ち終えた WWW を done に渡す.
+    /// </summary>
+    private IEnumerator Send(string action, Hashtable hashtable, string cKey, Action<WWW> done)
+    {
         string json;
         string csum;
         WWWForm form = CreateWWWForm(hashtable, cKey, out json, out csum);
@@ -130,21 +154,7 @@ public class GalreBexManager : GalreBexDataSave
         {
             yield return null;
         }
-
-        if (!www.isDone)
-        {
-            ErrorCode = (int)GalreBex.ErrorCode.e_TimeOut;
-            LastErrorMsg = action + " timeout";
-        }
-        else if (!string.IsNullOrEmpty(www.error))
-        {
-            ErrorCode = (int)GalreBex.ErrorCode.e_NetWorkError;
-            LastErrorMsg = action + " " + www.error;
-        }
-        else
-        {
-            ErrorCode = Receive(www.text, connectType);
-        }
+        done(www);
         www.Dispose();
     }
 
@@ -223,21 +233,14 @@ public class GalreBexManager : GalreBexDataSave
             hashtable["skey"] = SessionKey;
         }
         hashtable["ver"] = Version;
-        string json;
-        string csum;
-        WWWForm form = CreateWWWForm(hashtable, cKey, out json, out csum);
-        WWW www = new WWW(ServerURL + action, form);
-        float timeOut = Time.realtimeSinceStartup + MaxWaitTime;
-        while (!www.isDone && Time.realtimeSinceStartup < timeOut)
-        {
-            yield return null;
-        }
         int code = (int)GalreBex.ErrorCode.e_TimeOut;
-        if (www.isDone)
+        yield return StartCoroutine(Send(action, hashtable, cKey, www =>
         {
-            code = string.IsNullOrEmpty(www.error) ? Receive(www.text, connectType) : (int)GalreBex.ErrorCode.e_NetWorkError;
-        }
-        www.Dispose();
+            if (www.isDone)
+            {
+                code = string.IsNullOrEmpty(www.error) ? Receive(www.text, connectType) : (int)GalreBex.ErrorCode.e_NetWorkError;
+            }
+        }));
         Call(callBack, code);
     }
 
