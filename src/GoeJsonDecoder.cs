@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.Text;
-using System.Text.Json;
+using System.Text.RegularExpressions;
 
 /*
 * GoeJsonDecoderクラス
@@ -10,6 +10,9 @@ using System.Text.Json;
 */
 public static class GoeJsonDecoder
 {
+    /// JSON の数値 (index から)
+    private static readonly Regex NumberPattern = new Regex(@"\G-?(0|[1-9][0-9]*)(\.[0-9]+)?([eE][+-]?[0-9]+)?");
+
     /// <summary>
     /// JSON を解析する. オブジェクトは Hashtable、配列は ArrayList、整数は int (収まらなければ long)、
     /// 小数は double、文字列は string、true/false は bool になる. 解析できなければ null.
@@ -22,56 +25,173 @@ public static class GoeJsonDecoder
         }
         try
         {
-            using (JsonDocument doc = JsonDocument.Parse(json))
-            {
-                return ToObject(doc.RootElement);
-            }
+            int index = 0;
+            object value = ParseValue(json, ref index);
+            Next(json, ref index);
+            return index == json.Length ? value : null;
         }
-        catch (JsonException)
+        catch (FormatException)
         {
             return null;
         }
     }
 
-    private static object ToObject(JsonElement element)
+    private static object ParseValue(string json, ref int index)
     {
-        switch (element.ValueKind)
+        char c = Next(json, ref index);
+        if (Accept(json, ref index, '{'))
         {
-        case JsonValueKind.Object:
             Hashtable ht = new Hashtable();
-            foreach (JsonProperty property in element.EnumerateObject())
+            if (Accept(json, ref index, '}'))
             {
-                ht[property.Name] = ToObject(property.Value);
+                return ht;
             }
+            do
+            {
+                if (Next(json, ref index) != '"')
+                {
+                    throw new FormatException();
+                }
+                string key = ParseString(json, ref index);
+                Expect(json, ref index, ':');
+                ht[key] = ParseValue(json, ref index);
+            }
+            while (Accept(json, ref index, ','));
+            Expect(json, ref index, '}');
             return ht;
-        case JsonValueKind.Array:
+        }
+        if (Accept(json, ref index, '['))
+        {
             ArrayList list = new ArrayList();
-            foreach (JsonElement item in element.EnumerateArray())
+            if (Accept(json, ref index, ']'))
             {
-                list.Add(ToObject(item));
+                return list;
             }
+            do
+            {
+                list.Add(ParseValue(json, ref index));
+            }
+            while (Accept(json, ref index, ','));
+            Expect(json, ref index, ']');
             return list;
-        case JsonValueKind.String:
-            return element.GetString();
-        case JsonValueKind.Number:
+        }
+        if (c == '"')
+        {
+            return ParseString(json, ref index);
+        }
+        Match number = NumberPattern.Match(json, index);
+        if (number.Success)
+        {
+            index += number.Length;
             int intValue;
             long longValue;
-            if (element.TryGetInt32(out intValue))
+            if (int.TryParse(number.Value, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out intValue))
             {
                 return intValue;
             }
-            if (element.TryGetInt64(out longValue))
+            if (long.TryParse(number.Value, NumberStyles.AllowLeadingSign, CultureInfo.InvariantCulture, out longValue))
             {
                 return longValue;
             }
-            return element.GetDouble();
-        case JsonValueKind.True:
+            return double.Parse(number.Value, NumberStyles.Float, CultureInfo.InvariantCulture);
+        }
+        if (Word(json, ref index, "true"))
+        {
             return true;
-        case JsonValueKind.False:
+        }
+        if (Word(json, ref index, "false"))
+        {
             return false;
-        default:
+        }
+        if (Word(json, ref index, "null"))
+        {
             return null;
         }
+        throw new FormatException();
+    }
+
+    /// <summary>
+    /// index の " から閉じる " までを読む. エスケープは \" \\ \/ \b \f \n \r \t \uXXXX.
+    /// </summary>
+    private static string ParseString(string json, ref int index)
+    {
+        StringBuilder sb = new StringBuilder();
+        index++;
+        while (index < json.Length)
+        {
+            char c = json[index++];
+            if (c == '"')
+            {
+                return sb.ToString();
+            }
+            if (c < ' ')
+            {
+                break;
+            }
+            if (c != '\\' || index == json.Length)
+            {
+                sb.Append(c);
+                continue;
+            }
+            c = json[index++];
+            int escape = "\"\\/bfnrt".IndexOf(c);
+            int code;
+            if (escape >= 0)
+            {
+                sb.Append("\"\\/\b\f\n\r\t"[escape]);
+            }
+            else if (c == 'u' && index + 4 <= json.Length
+                && int.TryParse(json.Substring(index, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out code))
+            {
+                sb.Append((char)code);
+                index += 4;
+            }
+            else
+            {
+                break;
+            }
+        }
+        throw new FormatException();
+    }
+
+    /// <summary>
+    /// 空白を飛ばし、次の文字を返す (終わりなら '\0').
+    /// </summary>
+    private static char Next(string json, ref int index)
+    {
+        while (index < json.Length && " \t\n\r".IndexOf(json[index]) >= 0)
+        {
+            index++;
+        }
+        return index < json.Length ? json[index] : '\0';
+    }
+
+    private static bool Accept(string json, ref int index, char c)
+    {
+        if (Next(json, ref index) != c)
+        {
+            return false;
+        }
+        index++;
+        return true;
+    }
+
+    private static void Expect(string json, ref int index, char c)
+    {
+        if (!Accept(json, ref index, c))
+        {
+            throw new FormatException();
+        }
+    }
+
+    private static bool Word(string json, ref int index, string word)
+    {
+        if (index + word.Length > json.Length || string.CompareOrdinal(json, index, word, 0, word.Length) != 0)
+        {
+            return false;
+        }
+        index += word.Length;
+        return true;
     }
 
     /// <summary>
@@ -92,7 +212,24 @@ public static class GoeJsonDecoder
         }
         else if (value is string)
         {
-            sb.Append(JsonSerializer.Serialize((string)value));
+            sb.Append('"');
+            foreach (char c in (string)value)
+            {
+                int escape = "\\\b\f\n\r\t".IndexOf(c);
+                if (escape >= 0)
+                {
+                    sb.Append('\\').Append("\\bfnrt"[escape]);
+                }
+                else if (c < ' ' || c > '~' || "\"&'+<>`".IndexOf(c) >= 0)
+                {
+                    sb.Append("\\u").Append(((int)c).ToString("X4"));
+                }
+                else
+                {
+                    sb.Append(c);
+                }
+            }
+            sb.Append('"');
         }
         else if (value is bool)
         {

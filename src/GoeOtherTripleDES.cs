@@ -11,6 +11,7 @@ public static class GoeOtherTripleDES
     /// 共通鍵 (24 byte, サーバーと同じ)
     private static readonly byte[] Key = Encoding.UTF8.GetBytes("GoeOtherTripleDES-key-24");
     private const string IV_CHARS = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+    private static readonly RNGCryptoServiceProvider Rng = new RNGCryptoServiceProvider();
 
     /// <summary>
     /// 英数字の IV を作る. TripleDES には 8 文字を使う.
@@ -18,9 +19,15 @@ public static class GoeOtherTripleDES
     public static string GenerateIV(int length)
     {
         StringBuilder sb = new StringBuilder(length);
-        for (int i = 0; i < length; i++)
+        byte[] b = new byte[1];
+        while (sb.Length < length)
         {
-            sb.Append(IV_CHARS[RandomNumberGenerator.GetInt32(IV_CHARS.Length)]);
+            Rng.GetBytes(b);
+            // 256 を割り切れない分は捨てて、どの文字も同じ確率にする
+            if (b[0] < 256 / IV_CHARS.Length * IV_CHARS.Length)
+            {
+                sb.Append(IV_CHARS[b[0] % IV_CHARS.Length]);
+            }
         }
         return sb.ToString();
     }
@@ -29,8 +36,11 @@ public static class GoeOtherTripleDES
     {
         using (TripleDES des = TripleDES.Create())
         {
-            des.Key = Key;
-            return Convert.ToBase64String(des.EncryptCbc(Encoding.UTF8.GetBytes(text), Encoding.UTF8.GetBytes(iv)));
+            byte[] data = Encoding.UTF8.GetBytes(text);
+            using (ICryptoTransform transform = des.CreateEncryptor(Key, Encoding.UTF8.GetBytes(iv)))
+            {
+                return Convert.ToBase64String(transform.TransformFinalBlock(data, 0, data.Length));
+            }
         }
     }
 
@@ -38,8 +48,11 @@ public static class GoeOtherTripleDES
     {
         using (TripleDES des = TripleDES.Create())
         {
-            des.Key = Key;
-            return Encoding.UTF8.GetString(des.DecryptCbc(Convert.FromBase64String(text), Encoding.UTF8.GetBytes(iv)));
+            byte[] data = Convert.FromBase64String(text);
+            using (ICryptoTransform transform = des.CreateDecryptor(Key, Encoding.UTF8.GetBytes(iv)))
+            {
+                return Encoding.UTF8.GetString(transform.TransformFinalBlock(data, 0, data.Length));
+            }
         }
     }
 }
