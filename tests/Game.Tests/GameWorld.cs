@@ -19,16 +19,10 @@ public static class GameWorld
     /// <summary>A fresh device named <paramref name="device"/>; <paramref name="newServer"/>: a fresh server too.</summary>
     public static void Setup(string device, bool newServer = true)
     {
-        if (newServer || Server == null)
-        {
-            if (Server != null) Server.Stop();
-            Server = new GameServer(GameServer.FreePort());
-            Server.Start();
-        }
+        UseServer(newServer);
         EngineHost.Reset();
         EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + device + "-" + Guid.NewGuid());
         SceneTable.Install();
-        SceneTable.ServerUrl = Server.BaseUrl;
         SceneTable.Load("login", true);
         GoePopUpManager.Instance.DialogManager = Make<BriterenDialogManager>();
         GalreBexVariable.Instance.networkErrorDummyWaitTime = 0f;
@@ -37,6 +31,18 @@ public static class GameWorld
         Assert.True(EngineHost.RunUntil(() => loaded, 3000));
         AIDManager.Start();
         GalreBexVariable.Instance.Init();
+    }
+
+    /// <summary>Points the Player's scene table at the server stand-in; <paramref name="newServer"/>: a fresh one.</summary>
+    public static void UseServer(bool newServer)
+    {
+        if (newServer || Server == null)
+        {
+            if (Server != null) Server.Stop();
+            Server = new GameServer(GameServer.FreePort());
+            Server.Start();
+        }
+        SceneTable.ServerUrl = Server.BaseUrl;
     }
 
     /// <summary>The master tables, as the title's start loads them.</summary>

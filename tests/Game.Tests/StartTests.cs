@@ -12,6 +12,7 @@ public class StartTests
         EngineHost.Reset();
         EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "StartTests-" + Guid.NewGuid());
         SceneTable.Install();
+        GameWorld.UseServer(false);
     }
 
     // The splash: GoeLogo holds the logo 1.5 s + 3 s, fades in 0.5 s, then asks for the "Caution" scene.
