@@ -55,10 +55,16 @@ public class BriterenNPCUpgradeFrame : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gold a level-up costs, from the table cost of the level.
+	/// Gold a level-up costs, from the table cost of the level, less the GM cost-off in percent
+	/// (as the item upgrade takes its own off).
 	/// </summary>
 	public long GetNeedCoin(long baseCoin)
 	{
+		if (GoeDynamicStatusManager.Instance.MemberUpGradeCostOff && GoeDynamicStatusManager.Instance.MemberUpGradeCostOffGM
+			&& GoeDynamicStatusManager.Instance.MemberUpGradeCostOffValGM != 0)
+		{
+			baseCoin -= baseCoin * GoeDynamicStatusManager.Instance.MemberUpGradeCostOffValGM / 100;
+		}
 		return baseCoin;
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Linq;
 using GameServerStandIn;
 using GalreBex;
@@ -159,15 +160,18 @@ public class PartyTests
         return scene;
     }
 
-    [Fact]
-    public void ACompanionLevelledUpOnItsScreenIsSentOnLeaving()
+    [Theory]
+    [InlineData(0, 2850)]
+    [InlineData(20, 2880)]
+    public void ACompanionLevelledUpOnItsScreenIsSentOnLeaving(int costOffGM, int goldAfter)
     {
         UserRecord u = Party();
         u.Level = 5;
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
+        GoeDynamicStatusManager.Instance.SetUpGradeOffStatus(new Hashtable { { "member_gm", costOffGM } });
         BriterenNPCUpgradeEquipScene scene = CompanionScreen();
 
-        // Character 2 from level 1 to 3, for levelups' npc_gold at 1 and 2: 50 + 100.
+        // Character 2 from level 1 to 3, for levelups' npc_gold at 1 and 2: 50 + 100, less the GM cost-off (20%: 40 + 80).
         scene.TapListButton(2);
         EngineHost.Run(30);
         int index = scene.GetListIndex(2);
@@ -177,11 +181,11 @@ public class PartyTests
         scene.TapTopBackButton();
         EngineHost.Run(30);
         scene.TapTopBackButton();
-        Assert.True(EngineHost.RunUntil(() => u.Gold == 2850, 600));
+        Assert.True(EngineHost.RunUntil(() => u.Gold == goldAfter, 600));
         EngineHost.Run(10);
         Assert.Equal(3, u.ItemLevels[2]);
         Assert.Equal(3, GoeUserStatusManager.Instance.GetItemInfo(2).itemLevel);
-        Assert.Equal(2850, GoeUserStatusManager.Instance.GetGold());
+        Assert.Equal(goldAfter, GoeUserStatusManager.Instance.GetGold());
     }
 
     [Fact]
