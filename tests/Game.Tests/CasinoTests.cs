@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using static GameWorld;
 
-// The casino (jobs 26-30): the entrance, the slot, the poker table, the prize exchange and the medal
+// The casino (jobs 18-22): the entrance, the slot, the poker table, the prize exchange and the medal
 // purchase window, through their scenes' own code, GalreBexManager and the game server stand-in.
 public class CasinoTests
 {
@@ -52,7 +52,7 @@ public class CasinoTests
 	static long ShownMedals(BriterenCasinoCommonGUI gui) { return ((GoeNumberAnimationGUI)Field(gui, "labelMedal")).nowNumber; }
 	static string ShownStamina(BriterenCasinoCommonGUI gui) { return ((UILabel)Field(gui, "labelStamina")).text; }
 
-	// ---------------------------------------------------------------- poker (job 28, client only)
+	// ---------------------------------------------------------------- poker (job 20, client only)
 
 	static GoeCasinoPokerScene PokerTable()
 	{
@@ -159,7 +159,7 @@ public class CasinoTests
 		}
 	}
 
-	// ---------------------------------------------------------------- entrance (job 26)
+	// ---------------------------------------------------------------- entrance (job 18)
 
 	static GoeCasinoEntrance Entrance()
 	{
@@ -212,7 +212,7 @@ public class CasinoTests
 		Assert.Equal(0, entrance.StageRoot.transform.childCount);
 	}
 
-	// ---------------------------------------------------------------- prize exchange (job 29)
+	// ---------------------------------------------------------------- prize exchange (job 21)
 
 	static GoeCasinoPrizeExChange PrizeCounter()
 	{
@@ -317,7 +317,7 @@ public class CasinoTests
 		Assert.False(account.Items.ContainsKey(10101));
 	}
 
-	// ---------------------------------------------------------------- medals, limits and stamina (job 30)
+	// ---------------------------------------------------------------- medals, limits and stamina (job 22)
 
 	/// <summary>The purchase window's prefab: the window, its bridge and its two dialogs in one tree.</summary>
 	static GameObject PurchaseWindow()
@@ -485,7 +485,7 @@ public class CasinoTests
 		Assert.Equal(0, casino.token);
 	}
 
-	// ---------------------------------------------------------------- slot (job 27)
+	// ---------------------------------------------------------------- slot (job 19)
 
 	static GoeCasinoSlotScene SlotMachine()
 	{

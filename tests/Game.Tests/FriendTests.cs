@@ -9,7 +9,7 @@ using Xunit;
 using static GameWorld;
 using static ScreenParts;
 
-// The friends (jobs 31, 32 and 43, 35): the friend list and its status, message, gift and removal, the
+// The friends (jobs 31, 32, 35): the friend list and its status, message, gift and removal, the
 // search by friend code and the request, the SNS invite, and the inbox's news, gifts and friend requests.
 public class FriendTests
 {
@@ -222,7 +222,7 @@ public class FriendTests
 
     static string Shown(UserRecord u) { return GoeGenericFunction.Instance.ShuffleFriendCode(u.FriendCode.ToString()); }
 
-    // Job 32: the code Bob's profile shows finds him, and the request reaches his inbox; job 43: the friend
+    // Job 32: the code Bob's profile shows finds him, and the request reaches his inbox; the friend
     // request offered after a battle for its helper goes the same way.
     [Fact]
     public void TheIDSearchFindsAPlayerAndSendsAFriendRequest()
