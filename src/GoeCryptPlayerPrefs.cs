@@ -97,6 +97,14 @@ public class GoeCryptPlayerPrefs : MonoBehaviour
 	}
 
 	/// <summary>
+	/// defaultValue when nothing is stored or the value was not written by SetStringFixedCrypt.
+	/// </summary>
+	public string GetStringFixedCrypt(string key, string defaultValue)
+	{
+		return Decrypt(PlayerPrefs.GetString(key, string.Empty), FixedKey) ?? defaultValue;
+	}
+
+	/// <summary>
 	/// defaultValue when nothing is stored or the value was not written with the current key.
 	/// </summary>
 	public string GetStringCrypt(string key, string defaultValue)

@@ -32,6 +32,24 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 	}
 
 	/// <summary>
+	/// Reads back the device's ids that the slot screen saved (setUIID, setLoginID) before it
+	/// starts; a stored user id is the key of the encrypted values, as when the slot screen made it.
+	/// </summary>
+	private void Start()
+	{
+		GoeCryptPlayerPrefs crypt = GoeCryptPlayerPrefs.Instance;
+		UIID = crypt.GetStringFixedCrypt("UIID", string.Empty);
+		for (int index = 0; index < LoginID.Length; index++)
+		{
+			LoginID[index] = crypt.GetStringFixedCrypt("LoginID-" + index, string.Empty);
+		}
+		if (UIID.Length != 0)
+		{
+			crypt.SetCryptKey(UIID);
+		}
+	}
+
+	/// <summary>
 	/// Reads the data the selected slot keeps on the device: the encrypted values (SNS links,
 	/// friend pass code, purchase campaigns) and the plain ones (flags, sort types, read news).
 	/// </summary>
@@ -60,9 +78,9 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 		AccountingCommunication = new ArrayList(crypt.GetStringArrayCrypt("AccountingCommunication" + slot));
 		StockBuyCampaignID = new ArrayList(crypt.GetIntArrayCrypt("StockBuyCampaignID" + slot));
 
-		FirstPlayEffect = PlayerPrefs.GetInt("FirstPlayEffect" + slot, FirstPlayEffect);
-		SelectStageID = PlayerPrefs.GetInt("SelectStageID" + slot, SelectStageID);
-		LastSelectCasino = PlayerPrefs.GetString("LastSelectCasino" + slot, LastSelectCasino);
+		FirstPlayEffect = PlayerPrefs.GetInt("FirstPlayEffect" + slot, 0);
+		SelectStageID = PlayerPrefs.GetInt("SelectStageID" + slot, 101);
+		LastSelectCasino = PlayerPrefs.GetString("LastSelectCasino" + slot, string.Empty);
 		LastNewsID = PlayerPrefs.GetInt("LastNewsID" + slot, 0);
 		GetQuestID = PlayerPrefs.GetInt("GetQuestID" + slot, 0);
 		PreReviewed = PlayerPrefs.GetInt("PreReviewed" + slot, 0);
@@ -137,6 +155,9 @@ public class GoeUserStatusManager : BriterenUserDataUpdate
 		FriendPoint = 0;
 		CasinoMedal = 0;
 		MaterialPoint = 0;
+		FirstPlayEffect = 0;
+		SelectStageID = 101;
+		LastSelectCasino = string.Empty;
 		DeckInfo = null;
 		InventoryInfoDict.Clear();
 		NPCWeaponInfo.Clear();

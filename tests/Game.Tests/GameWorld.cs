@@ -16,7 +16,8 @@ public static class GameWorld
     /// <summary>The server of the last Setup.</summary>
     public static GameServer Server { get; private set; }
 
-    /// <summary>A fresh device named <paramref name="device"/>; <paramref name="newServer"/>: a fresh server too.</summary>
+    /// <summary>A fresh device named <paramref name="device"/> (null: the last device started again on its saved data);
+    /// <paramref name="newServer"/>: a fresh server too.</summary>
     public static void Setup(string device, bool newServer = true)
     {
         if (newServer || Server == null)
@@ -26,7 +27,7 @@ public static class GameWorld
             Server.Start();
         }
         EngineHost.Reset();
-        EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + device + "-" + Guid.NewGuid());
+        if (device != null) EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "GameTests-" + device + "-" + Guid.NewGuid());
         SceneTable.Install();
         SceneTable.ServerUrl = Server.BaseUrl;
         SceneTable.Load("login", true);

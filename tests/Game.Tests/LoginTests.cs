@@ -89,7 +89,7 @@ public class LoginTests
     }
 
     // Device A's profile shows a takeover code; device B enters A's shown friend code and that code.
-    GoeTakeoverLogin Takeover(UserRecord account, string passCode, out string shownCode)
+    GoeTakeoverLogin Takeover(UserRecord account, string passCode, out string shownCode, int slot = 0)
     {
         var status = Make<GoeProfileMyStatus>();
         status.labelFriendCode = Make<UILabel>();
@@ -113,6 +113,7 @@ public class LoginTests
         takeover.labelRun = Make<UILabel>();
         takeover.inputLabelFriendCode.text = shownCode;
         takeover.inputLabelFriendPassCode.text = code;
+        takeover.mSelectSlotIndex = slot;
         takeover.SendMessage("TapTakeover2");
         Press(Yes);
         return takeover;
@@ -124,16 +125,24 @@ public class LoginTests
         Setup("A");
         UserRecord account = Account("Alice");
         string oldLogin = account.LoginId, shown;
-        Takeover(account, null, out shown);
+        Takeover(account, null, out shown, 1);
 
-        Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.getLoginID(0) == account.LoginId, 600));
+        Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.getLoginID(1) == account.LoginId, 600));
         Assert.NotEqual(oldLogin, account.LoginId);
         Assert.Null(Server.Users.ByLogin(oldLogin));
         Assert.Equal(string.Empty, account.PassCode);
         Assert.NotEqual(account.FriendCode.ToString(), shown.Replace(",", string.Empty));
-        // The game restarts at the title, where this device's slot 0 now logs in to the account.
+        // The game restarts at the title, where this device's slot 2 now logs in to the account.
         Assert.True(EngineHost.RunUntil(() => GoeSceneManager.Instance.GetNowScene() == GoeSceneManager.SCENE.TITLE, 120));
-        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 0)));
+        Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.Login(cb, 1)));
+
+        // The device starts again on its saved data: its slot 2 still holds the account and logs in.
+        Setup(null, false);
+        BriterenLoginScene scene = SlotScreen();
+        Assert.Equal("Alice", scene.SLotName[1].text);
+        account.Session = string.Empty;
+        scene.TapSlotButton(new GameObject("Button2"));
+        Assert.True(EngineHost.RunUntil(() => account.Session.Length > 0, 600));
     }
 
     [Fact]
