@@ -24,7 +24,7 @@ namespace GameServerStandIn
 
         /// <summary>The art bundles the game loads and needs an object from, served as blank placeholders.</summary>
         public static readonly List<string> Placeholders = new List<string> {
-            "P_ItemIconAtlas", "P_PetSkillIcon", "P_PrincessSKillIcon", "P_SupporterIcon" };
+            "P_EventStageIconAtlas", "P_ItemIconAtlas", "P_PetSkillIcon", "P_PrincessSKillIcon", "P_SupporterIcon" };
 
         static string FindRoot()
         {
