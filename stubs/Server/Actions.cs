@@ -566,8 +566,8 @@ namespace GameServerStandIn
                 bool done = DateTime.Now >= u.SearchEnd;
                 u.SearchToken = -1;
                 // A finished search finds one of the item it looked for.
-                if (done) { u.Gold += 100 * (1 + u.SearchTime); AddItem(u, u.SearchPlace, 1); }
-                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace,
+                if (done) AddItem(u, u.SearchPlace, 1);
+                return R("result", done ? 1 : 0, "sid", u.SearchSupporter, "sl", u.SearchPlace,
                     "item", done ? ItemData(u, new[] { u.SearchPlace }) : new List<object>());
             };
             // --- casino

@@ -201,6 +201,7 @@ public class OtherScreensTests
         scene.SendMessage("TapResultButton");
         Assert.True(EngineHost.RunUntil(() => GoeUserStatusManager.Instance.GetItemInfo(5000001).itemNum == 2, 600));
         Assert.Equal(2, alice.Items[5000001]);
+        Assert.Equal(3000, alice.Gold);     // the item alone, no coins
         Assert.Equal(-1, GoeDynamicStatusManager.Instance.SearchToken);
         NoExceptions();
     }
