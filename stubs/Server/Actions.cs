@@ -538,7 +538,15 @@ namespace GameServerStandIn
             {
                 var added = q.Ints("achievement_ids").Where(id => !q.User.ClearedAchievements.Contains(id)).ToList();
                 q.User.ClearedAchievements.AddRange(added);
-                return Wallet(q.User, R("cal_item", new List<object>(), "ml", q.User.Medal));
+                // Each newly cleared achievement's rewards: item_id_n x item_num_n of mst_achievements, up to the first 0.
+                var items = new List<int>();
+                foreach (int id in added)
+                    for (int n = 1, item; (item = PatchFiles.Int("mst_achievements", id, "item_id_" + n)) > 0; n++)
+                    {
+                        AddItem(q.User, item, PatchFiles.Int("mst_achievements", id, "item_num_" + n));
+                        items.Add(item);
+                    }
+                return Wallet(q.User, R("cal_item", ItemData(q.User, items), "ml", q.User.Medal));
             };
             t["get_number_of_achievement"] = q => R("val", Users.All.Count(u => u.ClearedAchievements.Contains(q.I("aid"))), "et", DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"));
             // --- supporter search

@@ -53,8 +53,8 @@ public class OtherScreensTests
         return All<GoeAchievementListContents>().Where(r => r.parentObject != null).OrderByDescending(r => r.transform.localPosition.y).ToArray();
     }
 
-    // Job 36: a help call reaches the achievement for one; the world map reports it and the server records it;
-    // the achievement list shows it cleared, and the one for five calls open with its progress.
+    // Job 36: a help call reaches the achievement for one; the world map reports it and the server records it and
+    // grants its reward; the achievement list shows it cleared, and the one for five calls open with its progress.
     [Fact]
     public void AReachedAchievementIsReportedAndListedAsCleared()
     {
@@ -72,6 +72,9 @@ public class OtherScreensTests
         Assert.DoesNotContain(3, alice.ClearedAchievements);
         EngineHost.Run(2);
         Assert.Null(quests.LoadNewQuestIDList());
+        // achievement 2's reward in mst_achievements: item 3000001 x1, on the server and the device
+        Assert.Equal(1, alice.Items[3000001]);
+        Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(3000001).itemNum);
 
         GoeAchievementListBase scene = Achievements();
         EngineHost.Run(30);
