@@ -237,7 +237,10 @@ namespace GameServerStandIn
             t["banner"] = q => R("banner", new List<object>());
             t["ticker"] = q => R("ticker", Ticker.Select(line => (object)R("ticker_text", line, "ticker_url", string.Empty)).ToList());
             t["tips"] = q => R("tips", new List<object>());
-            t["character_movie"] = q => R("character_movie", new List<object>());
+            // The character help's rows: the characters (itemdatas category 0), each with its text and sort.
+            t["character_movie"] = q => R("character_movie", Table("itemdatas").Values.Where(row => Cell(row, "category") == 0)
+                .Select(row => (object)R("id", Cell(row, "item_id"), "btn_text_id", Cell(row, "text"), "sort_id", Cell(row, "sort"),
+                    "enable_flg", 1)).ToList());
             t["get_server_time"] = q =>
             {
                 DateTime client;

@@ -196,10 +196,15 @@ public class BattleTests
 			GoeCharacterSkillPreView window = previewWindow.GetComponent<GoeCharacterSkillPreView>();
 			window.BackBtn.AddComponent<UIAnchor>();
 			window.RssGUI.RSSPanel = new UIPanel[] { window.RssGUI.gameObject.AddComponent<UIPanel>() };
+			GameWorld.Build<GoeCharacterHelpItemPoolManager>(p => p.HelpItemPrefab = GameWorld.Prefab<GoeCharacterHelpItem>());
 			GoeCharacterHelp help = w.Gui<GoeCharacterHelp>("CharacterHelp", h => {
 				h.SkillPreViewPrefab = new GameObject[] { previewWindow, previewWindow };
 			});
-			help.ShowSkillPreview(1, 0);
+			// the list holds the characters the server tells, in their order; job 1's row opens its preview
+			help.SceneInit();
+			Assert.True(run(() => help.GridTransform.childCount == 4, 600));
+			help.GridTransform.GetChild(0).gameObject.SendMessage("OnClick");
+			Assert.Equal(1000001, help.CurrentSkillPreView.SlotBtnTextCtrl.TextID);
 			NorvaLixManager m = w.Manager;
 			Assert.Equal(NorvaLixManager.BattleMode.Preview, m.battleMode);
 			Assert.True(run(() => m.InitSkillPreView && m.GetStageScr() != null, 600));
