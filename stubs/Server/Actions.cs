@@ -227,9 +227,12 @@ namespace GameServerStandIn
             {
                 UserRecord u = q.User;
                 var news = u.News.Where(n => (int)n["news_id"] > q.I("news_id")).ToList();
+                // friend_point_diff: the friend points gained since the last world map, shown beside the total.
+                int gained = Math.Max(0, u.FriendPoint - u.FriendPointSeen);
+                u.FriendPointSeen = u.FriendPoint;
                 return R("stage_event_data", new List<object>(), "total_friend_point", u.FriendPoint,
-                    "helperlist", Helpers(q), "popup_data", LoginBonus(u, Wallet(u, R("info_count", news.Count, "friend_point_diff",
-                        u.News.Count(n => (int)n["news_type"] == 0)))), "user_type", 0, "onst", "0", "cgbsi", new List<object>(),
+                    "helperlist", Helpers(q), "popup_data", LoginBonus(u, Wallet(u, R("info_count", news.Count, "friend_point_diff", gained))),
+                    "user_type", 0, "onst", "0", "cgbsi", new List<object>(),
                     "ntrde", 1);    // the tickets a deck slot costs (extensiondeck)
             };
             t["admin_popup"] = q => R("popup_data", R("news_message", string.Empty));

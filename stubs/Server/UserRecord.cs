@@ -12,6 +12,8 @@ namespace GameServerStandIn
         public int FriendCode, LangType, TimeZone;
         public long Gold = 3000, MaterialPoint, Medal;
         public int ChargedTicket, ContinueTicket = 1, GoldTicket, NaviTicket, FriendPoint;
+        /// <summary>The friend points the last world map told of; the next tells the points gained since.</summary>
+        public int FriendPointSeen;
         public int Level = 1, TitleNameId;
         public long Exp;
         /// <summary>The tutorial flags, as the client's hex text.</summary>

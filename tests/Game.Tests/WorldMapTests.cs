@@ -158,19 +158,24 @@ public class WorldMapTests
     }
 
     // The login's scene change opens the world map, whose start-up fetches the player's data in a chain of calls
-    // and checks the tutorial; a new player starts the first one, and the popups wait until it is done.
+    // and checks the tutorial; a new player starts the first one, and the popups wait until it is done. The
+    // friend points gained since the last world map are told beside their total.
     [Fact]
     public void TheLoginOpensTheWorldMapWhichFetchesThePlayersDataAndStartsTheTutorial()
     {
         UserRecord account = LoggedOutAccount();
         UserRecord bob = GameWorld.Server.Users.Add("bob", "Bob");
         GameWorld.Server.Users.Post(account, 0, bob, "hi", 0);
+        account.FriendPoint = 40;
+        account.FriendPointSeen = 30;
         LoginTests.SlotScreen().TapSlotButton(new GameObject("Button1"));
         Assert.True(EngineHost.RunUntil(() => built != null && built.sTutorialManager.IsTutorial, 600));
 
         GoeDynamicStatusManager status = GoeDynamicStatusManager.Instance;
         Assert.False(status.GameStart);
-        Assert.Equal(1, status.FriendRequstCount);
+        Assert.Equal(10, status.FriendRequstCount);
+        Assert.Equal(40, status.TotalFriendRequstCount);
+        Assert.Equal(40, account.FriendPointSeen);
         Assert.Equal(1, status.DrawLoginBonus);
         Assert.Equal(NorvaLix.TutorialsType2.StartTutorial, built.sTutorialManager.TutorialsType);
         Assert.Equal(101, GoeUserStatusManager.Instance.GetSelectStageID());
@@ -179,9 +184,11 @@ public class WorldMapTests
         Assert.Equal(new[] { 102 }, status.InSessionLimitRankingIDList.Keys);
         Assert.True(status.LimitRankingDataAll.ContainsKey(2));
 
-        // The start-up then lays out the stage icons, whose art can't be had; the popups it decides after them:
+        // The start-up then lays out the stage icons, whose art can't be had; the popups it decides after them
+        // (the total of 40 reaches the help call achievements for one and five):
         built.sDecision.CheckStageSelectEffect();
-        Assert.Equal(new[] { NorvaLix.STAGE_PHASE.TUTORIAL_DRAW }, built.GetTask());
+        Assert.Equal(new[] { NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR, NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR, NorvaLix.STAGE_PHASE.TUTORIAL_DRAW },
+            built.GetTask());
         Assert.True(status.AfterLoginBonus);
         Assert.True(status.AfterInfoNum);
     }
@@ -200,12 +207,14 @@ public class WorldMapTests
         Assert.False(built.sTutorialManager.IsTutorial);
     }
 
-    // A player done with the first tutorials (and the help on title experience), whose friend Bob has sent
-    // him a friend request.
+    // A player done with the first tutorials (and the help on title experience) and the help call achievements,
+    // who has gained friend points since his last world map and whose friend Bob has sent him a friend request.
     static UserRecord Veteran()
     {
         UserRecord account = LoggedOutAccount();
         account.Tutorial = "2000007E";
+        account.ClearedAchievements.AddRange(new[] { 2, 3 });
+        account.FriendPoint = 10;
         GameWorld.Server.Users.Post(account, 0, GameWorld.Server.Users.Add("bob", "Bob"), "hi", 0);
         return account;
     }
@@ -232,6 +241,7 @@ public class WorldMapTests
         GoeStageSelectManager m = WorldMapPopups();
         Assert.Equal(new[] { NorvaLix.STAGE_PHASE.REQUEST_COUNT, NorvaLix.STAGE_PHASE.NEW_INFO_NUM }, m.GetTask());
         Assert.Equal(NorvaLix.STAGE_PHASE.REQUEST_COUNT, m.StagePhase);
+        Assert.Equal("10 friend points gained (10 in all)", m.AdminPopUp.Text.text);
 
         m.sPopUpController.TapAdminOkButton();
         Assert.True(EngineHost.RunUntil(() => m.StagePhase == NorvaLix.STAGE_PHASE.NEW_INFO_NUM, 60));
