@@ -227,9 +227,12 @@ namespace GameServerStandIn
             {
                 UserRecord u = q.User;
                 var news = u.News.Where(n => (int)n["news_id"] > q.I("news_id")).ToList();
+                // friend_point_diff: the friend points gained since the last world map, shown beside the total.
+                int gained = Math.Max(0, u.FriendPoint - u.FriendPointSeen);
+                u.FriendPointSeen = u.FriendPoint;
                 return R("stage_event_data", new List<object>(), "total_friend_point", u.FriendPoint,
-                    "helperlist", Helpers(q), "popup_data", LoginBonus(u, Wallet(u, R("info_count", news.Count, "friend_point_diff",
-                        u.News.Count(n => (int)n["news_type"] == 0)))), "user_type", 0, "onst", "0", "cgbsi", new List<object>(),
+                    "helperlist", Helpers(q), "popup_data", LoginBonus(u, Wallet(u, R("info_count", news.Count, "friend_point_diff", gained))),
+                    "user_type", 0, "onst", "0", "cgbsi", new List<object>(),
                     "ntrde", 1);    // the tickets a deck slot costs (extensiondeck)
             };
             t["admin_popup"] = q => R("popup_data", R("news_message", string.Empty));
@@ -237,7 +240,10 @@ namespace GameServerStandIn
             t["banner"] = q => R("banner", new List<object>());
             t["ticker"] = q => R("ticker", Ticker.Select(line => (object)R("ticker_text", line, "ticker_url", string.Empty)).ToList());
             t["tips"] = q => R("tips", new List<object>());
-            t["character_movie"] = q => R("character_movie", new List<object>());
+            // The character help's rows: the characters (itemdatas category 0), each with its text and sort.
+            t["character_movie"] = q => R("character_movie", Table("itemdatas").Values.Where(row => Cell(row, "category") == 0)
+                .Select(row => (object)R("id", Cell(row, "item_id"), "btn_text_id", Cell(row, "text"), "sort_id", Cell(row, "sort"),
+                    "enable_flg", 1)).ToList());
             t["get_server_time"] = q =>
             {
                 DateTime client;
@@ -538,7 +544,15 @@ namespace GameServerStandIn
             {
                 var added = q.Ints("achievement_ids").Where(id => !q.User.ClearedAchievements.Contains(id)).ToList();
                 q.User.ClearedAchievements.AddRange(added);
-                return Wallet(q.User, R("cal_item", new List<object>(), "ml", q.User.Medal));
+                // Each newly cleared achievement's rewards: item_id_n x item_num_n of mst_achievements, up to the first 0.
+                var items = new List<int>();
+                foreach (int id in added)
+                    for (int n = 1, item; (item = PatchFiles.Int("mst_achievements", id, "item_id_" + n)) > 0; n++)
+                    {
+                        AddItem(q.User, item, PatchFiles.Int("mst_achievements", id, "item_num_" + n));
+                        items.Add(item);
+                    }
+                return Wallet(q.User, R("cal_item", ItemData(q.User, items), "ml", q.User.Medal));
             };
             t["get_number_of_achievement"] = q => R("val", Users.All.Count(u => u.ClearedAchievements.Contains(q.I("aid"))), "et", DateTime.Now.AddDays(7).ToString("yyyy-MM-dd HH:mm:ss"));
             // --- supporter search
@@ -566,8 +580,8 @@ namespace GameServerStandIn
                 bool done = DateTime.Now >= u.SearchEnd;
                 u.SearchToken = -1;
                 // A finished search finds one of the item it looked for.
-                if (done) { u.Gold += 100 * (1 + u.SearchTime); AddItem(u, u.SearchPlace, 1); }
-                return R("result", done ? 1 : 0, "coin", u.Gold, "sid", u.SearchSupporter, "sl", u.SearchPlace,
+                if (done) AddItem(u, u.SearchPlace, 1);
+                return R("result", done ? 1 : 0, "sid", u.SearchSupporter, "sl", u.SearchPlace,
                     "item", done ? ItemData(u, new[] { u.SearchPlace }) : new List<object>());
             };
             // --- casino
