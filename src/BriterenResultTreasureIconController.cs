@@ -286,13 +286,13 @@ public class BriterenResultTreasureIconController : GoeResultController {
 						if(this.IsNew)
 						{
 							var newGetItemId = (int) this.newItemQueue.Dequeue();
+							this.IsNew = false;
 							// If the new-item animation cannot start, collection goes on at once
 							// so the queue still drains.
 							if(!this.CreateNewItemGetPerform(newGetItemId))
 							{
 								this.getIcon();
 							}
-							this.IsNew = false;
 						}
 						else
 						{
@@ -305,12 +305,12 @@ public class BriterenResultTreasureIconController : GoeResultController {
 						if(this.IsNew)
 						{
 							var newGetItemId = (int) this.newItemQueue.Dequeue();
+							this.IsNew = false;
 							if(!this.CreateNewItemGetPerform(newGetItemId))
 							{
 								this.isStartChain = true;
 								this.getIcon();
 							}
-							this.IsNew = false;
 						}
 						else
 						{
