@@ -456,6 +456,10 @@ namespace GameServerStandIn
             t["battleplanning"] = q =>
             {
                 UserRecord u = q.User;
+                // the rank's entry cost, as the cost popup shows it (stagedatas need_coin_rank<rank>)
+                int cost = PatchFiles.Int("stagedatas", q.I("stage_id"), "need_coin_rank" + q.I("stage_rank"));
+                if (u.Gold < cost) throw new ApiError(ErrorCodes.CheetCoin);
+                u.Gold -= cost;
                 u.BattleToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.BattleStage = q.I("stage_id"); u.BattleRank = q.I("stage_rank");
                 Dictionary<string, object> plan = PlanStage(u.BattleStage);

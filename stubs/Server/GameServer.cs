@@ -172,6 +172,7 @@ namespace GameServerStandIn
     {
         public const int Session = 10000003;
         public const int UserName = 10000005;
+        public const int CheetCoin = 10000030;
         public const int AlreadyFriend = 10000031;
         public const int NotFriendCode = 10000036;
         public const int CheckSum = 10000058;

@@ -346,6 +346,7 @@ public class WorldMapTests
         m.sBattle.TapKickButton();
         Assert.True(EngineHost.RunUntil(() => account.BattleToken != 0, 600));
         Assert.Equal(new[] { 102, 2 }, new[] { account.BattleStage, account.BattleRank });
+        Assert.Equal(2900, account.Gold);   // the rank's cost, taken by the server
         Assert.True(EngineHost.RunUntil(() => GoeSceneManager.Instance.GetNowScene() == GoeSceneManager.SCENE.BATTLE, 600));
         Assert.Equal(new[] { 1, 2, 3, 4 }, GoeUserStatusManager.Instance.GetPlayerCharacterInfo().partyNpcIds);
     }
