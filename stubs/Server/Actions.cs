@@ -462,7 +462,7 @@ namespace GameServerStandIn
                 u.Gold -= cost;
                 u.BattleToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.BattleStage = q.I("stage_id"); u.BattleRank = q.I("stage_rank");
-                Dictionary<string, object> plan = PlanStage(u.BattleStage);
+                Dictionary<string, object> plan = u.BattlePlan = PlanStage(u.BattleStage, u.BattleRank);
                 plan["token"] = u.BattleToken; plan["stage_id"] = u.BattleStage; plan["stage_rank"] = u.BattleRank;
                 plan["ep"] = new List<int>(); plan["s_atk"] = 0; plan["s_hp"] = 0;
                 return R("battle_planning", plan);
@@ -470,10 +470,8 @@ namespace GameServerStandIn
             t["battle_recovery"] = q =>
             {
                 if (q.I("token") != q.User.BattleToken || q.User.BattleToken == 0) throw new ApiError(10000070);
-                // the battle dealt again: the same stage plan as the planning gave
-                Dictionary<string, object> plan = PlanStage(q.User.BattleStage);
-                plan["token"] = q.User.BattleToken; plan["stage_id"] = q.User.BattleStage; plan["stage_rank"] = q.User.BattleRank;
-                return R("battle_recovery", plan);
+                // the battle dealt again: the plan the planning gave
+                return R("battle_recovery", q.User.BattlePlan);
             };
             t["battleresult"] = q =>
             {
@@ -482,13 +480,10 @@ namespace GameServerStandIn
                 u.BattleToken = 0;
                 u.Gold += Math.Max(0, ParseInt(q.Plain("small_coin"))) + Math.Max(0, ParseInt(q.Plain("big_coin")));
                 u.ContinueTicket = Math.Max(0, u.ContinueTicket - Math.Max(0, ParseInt(q.Plain("t_con"))));
-                foreach (int id in q.Ints("gets", true)) if (id > 0) AddItem(u, id, 1);
                 int best;
                 u.StageRanks.TryGetValue(u.BattleStage, out best);
                 u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
-                // chara_data is the list of per-character tables the result saves (chara, weapon, acce...);
-                // the stand-in keeps no character stats, so the list is empty.
-                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", new List<object>(), "item_data", ItemData(u),
+                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", GrantBattle(u), "item_data", ItemData(u),
                     "stage_data", Stages(u), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
             };
             t["battle_abort"] = q =>

@@ -22,6 +22,8 @@ namespace GameServerStandIn
         public Dictionary<int, int> ItemLevels = new Dictionary<int, int>();
         /// <summary>Each item's upgrade gauge, and its master flag (1: mastered, may be upgraded).</summary>
         public Dictionary<int, int> ItemGages = new Dictionary<int, int>(), ItemMasters = new Dictionary<int, int>();
+        /// <summary>The experience battles gave each piece of equipment.</summary>
+        public Dictionary<int, int> ItemExps = new Dictionary<int, int>();
         /// <summary>The skills' levels, by skill index.</summary>
         public List<int> SkillLevels = new List<int>();
         public Dictionary<int, int> NpcLevels = new Dictionary<int, int>();
@@ -36,6 +38,8 @@ namespace GameServerStandIn
         public List<Dictionary<string, object>> News = new List<Dictionary<string, object>>();
         public string TwitterName = string.Empty, FacebookName = string.Empty, TwitterId = string.Empty, FacebookId = string.Empty;
         public int BattleToken, BattleStage, BattleRank;
+        /// <summary>The battle on, as it was dealt (the battle planning's reply).</summary>
+        public Dictionary<string, object> BattlePlan;
         public int SearchToken = -1, SearchSupporter, SearchPlace, SearchItem = -1, SearchTime;
         public DateTime SearchEnd;
         public int CasinoStamina = 5, CasinoMaxStamina = 5, CasinoToken, CasinoEnemyHp = 100, CasinoDefeats;

@@ -81,13 +81,8 @@ public class BattleTests
 			w.StartBattle(atk: 1000, plannedByServer: true);
 			int token = GoeDynamicStatusManager.Instance.BattleData.token;
 			Assert.Equal(w.User.BattleToken, token);
-			w.Shoot(4f);
-			Assert.True(run(() => w.Manager.nowWaveIndex == 1 && w.Manager.battleState == NorvaLixManager.BattleState.Battle && w.Manager.NowShotPlayer != null));
-			w.Shoot(4f);
-			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.WinGUI));
+			w.Win();
 			Assert.True(w.Manager.resultWin);
-			EngineHost.Run(30);
-			w.Manager.battleClearGUI.TapNextButton();
 			// the battle scene gives way to the result scene, which sends the result
 			Assert.True(run(() => w.ResultScene != null && w.ResultScene.FinishResultSceneInit));
 			Assert.Equal(NorvaLixData2.DataState.Success, GoeDynamicStatusManager.Instance.BattleData.state);
@@ -227,44 +222,35 @@ public class BattleTests
 	{
 		using (BattleWorld w = world())
 		{
-			w.Build();
+			// the stand-in deals stage 102: each slime drops a weapon experience ball when hit (worth
+			// the stage's 10) and a gold chest (stagedrops 10203: item 3000001) when it dies
+			w.StartBattle(atk: 1000, plannedByServer: true);
+			w.User.Weapon = 10101;
 			w.ResultScreen();
-			// the won battle: its slime dropped a weapon experience ball and a gold chest
-			// (kind * 10000000 + item), both picked up; the stage gives 10 per ball
-			NorvaLixData2 data = GoeDynamicStatusManager.Instance.BattleData;
-			data.Init(true);
-			NorvaLixWaveData wave = data.AddWaveData();
-			wave.stageExpValue = 10;
-			EnemyPopInfo2 slime = wave.enemyPops[0];
-			slime.dropinfo[0] = (int)NorvaLix.DropItemType.ExpWeapon * 10000000;
-			slime.getinfo[0] = 1;
-			slime.dropinfo[1] = (int)NorvaLix.DropItemType.GoldBox * 10000000 + 3000001;
-			slime.getinfo[1] = 1;
-			GoeDynamicStatusManager.Instance.SelectStageID = 102;
-			GoeDynamicStatusManager.Instance.SelectStageLV = 1;
-			w.User.BattleToken = data.token = 77;
-			w.User.BattleStage = 102;
-			w.User.BattleRank = 1;
-
-			GoeSceneManager.Instance.ChangeScene(GoeSceneManager.SCENE.BATTLE_RESULT);
+			w.Win();
 			Assert.True(run(() => w.ResultScene != null && w.ResultScene.FinishResultSceneInit));
 			Assert.Equal(0, w.User.BattleToken);	// the result was sent
+			// the server granted what it dealt, and the reply gave the client its share
+			Assert.Equal(20, w.User.Exp);
+			Assert.Equal(20, w.User.ItemExps[10101]);
+			Assert.Equal(2, w.User.Items[3000001]);
+			Assert.Equal(20, GoeUserStatusManager.Instance.GetExp());
+			Assert.Equal(2, GoeUserStatusManager.Instance.GetItemInfo(3000001).itemNum);
 			NorvaLixResultManager result = NorvaLixResultManager.Instance;
-			Assert.Equal(1, result.treasureBoxCount);
-			Assert.Single(result.getResultArray(QuataTec.ResultType.weapon));
+			Assert.Equal(2, result.treasureBoxCount);
+			Assert.Equal(2, result.getResultArray(QuataTec.ResultType.weapon).Count);
 
-			// "get all": the ball goes to the weapon and the player
+			// "get all": the balls go to the weapon and the player
 			int exp = result.UserExp;
 			w.ResultController.getAllAction();
-			Assert.True(run(() => result.getItemArray.Count == 1, 600));
-			Assert.Equal(exp + 10, result.UserExp);
-			// then the treasure screen: the chest opens on the new item
+			Assert.True(run(() => result.getItemArray.Count == 2, 600));
+			Assert.Equal(exp + 20, result.UserExp);
+			// then the treasure screen: the chests open on the item
 			Assert.True(run(() => result.isMovedTreasure, 600));
 			w.TreasureController.getAllAction();
-			Assert.True(run(() => result.treasureArray.Count == 1, 600));
+			Assert.True(run(() => result.treasureArray.Count == 2, 600));
 			ST_BATTLE_RESULT_ITEM_DATA item = (ST_BATTLE_RESULT_ITEM_DATA)result.treasureArray[0];
 			Assert.Equal(3000001, item.itemID);
-			Assert.True(item.isNewItem);
 			// and back to the map
 			Assert.True(run(() => w.SceneLoads.Contains("STAGE_SELECT"), 600));
 		}

@@ -189,7 +189,7 @@ public class BattleWorld : IDisposable
 			// does not fit under the script's default of 7
 			m.maxPullDistance = 12f;
 			m.preloadAssetBundles = new string[0];
-			m.dropItemPrefabs = new GameObject[0];
+			m.dropItemPrefabs = new GameObject[14];	// one a drop kind: the drops are not shown
 			m.arrowObject = new GameObject("Arrow");
 			m.arrowObject.transform.SetParent(m.transform, false);
 			NorvaLixCharacter chara = m.gameObject.AddComponent<NorvaLixCharacter>();
@@ -444,6 +444,21 @@ public class BattleWorld : IDisposable
 	{
 		if (!EngineHost.RunUntil(() => Manager.battleState == NorvaLixManager.BattleState.Battle && Manager.NowShotPlayer != null, 3000))
 			throw new Exception("no turn: " + Manager.battleState);
+	}
+
+	/// <summary>
+	/// A battle of two waves won (a kick a wave, with the atk to kill), up to the clear screen's
+	/// Next, which gives way to the result scene.
+	/// </summary>
+	public void Win()
+	{
+		Shoot(4f);
+		if (!EngineHost.RunUntil(() => Manager.nowWaveIndex == 1, 3000)) throw new Exception("no second wave");
+		WaitTurn();
+		Shoot(4f);
+		if (!EngineHost.RunUntil(() => Manager.battleState == NorvaLixManager.BattleState.WinGUI, 3000)) throw new Exception("not won");
+		EngineHost.Run(30);
+		Manager.battleClearGUI.TapNextButton();
 	}
 
 	public BriterenPlayerBattleController2 PlayerUnit
