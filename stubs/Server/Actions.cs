@@ -479,7 +479,7 @@ namespace GameServerStandIn
                 if (q.I("token") != u.BattleToken || u.BattleToken == 0) throw new ApiError(10000070);
                 u.BattleToken = 0;
                 u.Gold += Math.Max(0, ParseInt(q.Plain("small_coin"))) + Math.Max(0, ParseInt(q.Plain("big_coin")));
-                u.ContinueTicket = Math.Max(0, u.ContinueTicket - Math.Max(0, ParseInt(q.Plain("t_con"))));
+                SpendBattleTickets(q, u);
                 int best;
                 u.StageRanks.TryGetValue(u.BattleStage, out best);
                 u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
@@ -488,6 +488,7 @@ namespace GameServerStandIn
             };
             t["battle_abort"] = q =>
             {
+                if (q.User.BattleToken != 0 && q.I("token") == q.User.BattleToken) SpendBattleTickets(q, q.User);
                 q.User.BattleToken = 0;
                 return Wallet(q.User, R());
             };

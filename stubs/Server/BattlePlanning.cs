@@ -118,6 +118,16 @@ namespace GameServerStandIn
 
         static int PieceExp(UserRecord u, int piece) { int exp; u.ItemExps.TryGetValue(piece, out exp); return exp; }
 
+        /// <summary>Takes off the tickets a battle's result or abort says were spent: con, the charged tickets its
+        /// continues took; t_con, the continue tickets; useticket 1 or 2, a paid wave bought with t_bet charged or
+        /// continue tickets.</summary>
+        static void SpendBattleTickets(Request q, UserRecord u)
+        {
+            int bet = Math.Max(0, ParseInt(q.Plain("t_bet"))), paid = ParseInt(q.Plain("useticket"));
+            u.ChargedTicket = Math.Max(0, u.ChargedTicket - Math.Max(0, ParseInt(q.Plain("con"))) - (paid == 1 ? bet : 0));
+            u.ContinueTicket = Math.Max(0, u.ContinueTicket - Math.Max(0, ParseInt(q.Plain("t_con"))) - (paid == 2 ? bet : 0));
+        }
+
         /// <summary>A master table by its first column.</summary>
         static Dictionary<string, Dictionary<string, string>> Table(string name)
         {

@@ -96,8 +96,8 @@ public class BattleTests
 	{
 		using (BattleWorld w = world())
 		{
-			w.StartBattle(atk: 10);
-			GoeUserStatusManager.Instance.saveContinueTicket(1);
+			w.StartBattle(atk: 10, plannedByServer: true);
+			GoeUserStatusManager.Instance.saveContinueTicket(w.User.ContinueTicket);	// the account's one, as the start of play gives it
 			w.Shoot(4f);
 			// one kick per wave: the slime lives, so the battle is lost
 			Assert.True(run(() => w.Manager.battleState == NorvaLixManager.BattleState.Lose));
@@ -110,6 +110,11 @@ public class BattleTests
 			Assert.Equal(0, w.Manager.nowWaveIndex);
 			Assert.True(w.Enemy(1, 1).hpPower < 100);	// the wave goes on where it was
 			Assert.Equal(NorvaLix.CharaMode.Set, w.Manager.NowShotPlayer.GetNowMode());
+			// giving up now, the abort (as the retire sends it) tells the server the ticket was spent
+			w.Run(w.Manager.SendBattleAbort());
+			Assert.Equal(0, w.User.BattleToken);
+			Assert.Equal(0, w.User.ContinueTicket);
+			Assert.Equal(0, GoeUserStatusManager.Instance.getContinueTicket());
 		}
 	}
 
