@@ -462,9 +462,13 @@ namespace GameServerStandIn
             t["battleplanning"] = q =>
             {
                 UserRecord u = q.User;
+                // the rank's entry cost, as the cost popup shows it (stagedatas need_coin_rank<rank>)
+                int cost = PatchFiles.Int("stagedatas", q.I("stage_id"), "need_coin_rank" + q.I("stage_rank"));
+                if (u.Gold < cost) throw new ApiError(ErrorCodes.CheetCoin);
+                u.Gold -= cost;
                 u.BattleToken = RandomNumberGenerator.GetInt32(1, int.MaxValue);
                 u.BattleStage = q.I("stage_id"); u.BattleRank = q.I("stage_rank");
-                Dictionary<string, object> plan = PlanStage(u.BattleStage);
+                Dictionary<string, object> plan = u.BattlePlan = PlanStage(u.BattleStage, u.BattleRank);
                 plan["token"] = u.BattleToken; plan["stage_id"] = u.BattleStage; plan["stage_rank"] = u.BattleRank;
                 plan["ep"] = new List<int>(); plan["s_atk"] = 0; plan["s_hp"] = 0;
                 return R("battle_planning", plan);
@@ -472,10 +476,8 @@ namespace GameServerStandIn
             t["battle_recovery"] = q =>
             {
                 if (q.I("token") != q.User.BattleToken || q.User.BattleToken == 0) throw new ApiError(10000070);
-                // the battle dealt again: the same stage plan as the planning gave
-                Dictionary<string, object> plan = PlanStage(q.User.BattleStage);
-                plan["token"] = q.User.BattleToken; plan["stage_id"] = q.User.BattleStage; plan["stage_rank"] = q.User.BattleRank;
-                return R("battle_recovery", plan);
+                // the battle dealt again: the plan the planning gave
+                return R("battle_recovery", q.User.BattlePlan);
             };
             t["battleresult"] = q =>
             {
@@ -483,18 +485,16 @@ namespace GameServerStandIn
                 if (q.I("token") != u.BattleToken || u.BattleToken == 0) throw new ApiError(10000070);
                 u.BattleToken = 0;
                 u.Gold += Math.Max(0, ParseInt(q.Plain("small_coin"))) + Math.Max(0, ParseInt(q.Plain("big_coin")));
-                u.ContinueTicket = Math.Max(0, u.ContinueTicket - Math.Max(0, ParseInt(q.Plain("t_con"))));
-                foreach (int id in q.Ints("gets", true)) if (id > 0) AddItem(u, id, 1);
+                SpendBattleTickets(q, u);
                 int best;
                 u.StageRanks.TryGetValue(u.BattleStage, out best);
                 u.StageRanks[u.BattleStage] = Math.Max(best, u.BattleRank);
-                // chara_data is the list of per-character tables the result saves (chara, weapon, acce...);
-                // the stand-in keeps no character stats, so the list is empty.
-                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", new List<object>(), "item_data", ItemData(u),
+                return R("battle_result", Wallet(u, R("coin_total", u.Gold, "chara_data", GrantBattle(u), "item_data", ItemData(u),
                     "stage_data", Stages(u), "tutorial_data", u.Tutorial, "ml", u.Medal, "ep", new List<int>())));
             };
             t["battle_abort"] = q =>
             {
+                if (q.User.BattleToken != 0 && q.I("token") == q.User.BattleToken) SpendBattleTickets(q, q.User);
                 q.User.BattleToken = 0;
                 return Wallet(q.User, R());
             };
