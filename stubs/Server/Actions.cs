@@ -94,7 +94,7 @@ namespace GameServerStandIn
         static List<object> ItemData(UserRecord u, IEnumerable<int> ids = null)
         {
             return (ids ?? u.Items.Keys).Distinct().Select(id => (object)R("item_id", id, "item_num", u.Items.ContainsKey(id) ? u.Items[id] : 0,
-                "item_level", u.ItemLevels.ContainsKey(id) ? u.ItemLevels[id] : 1, "item_exp", 0,
+                "item_level", u.ItemLevels.ContainsKey(id) ? u.ItemLevels[id] : 1, "item_exp", PieceExp(u, id),
                 "item_gage", u.ItemGages.ContainsKey(id) ? u.ItemGages[id] : 0, "master_flg", u.ItemMasters.ContainsKey(id) ? u.ItemMasters[id] : 0)).ToList();
         }
 
