@@ -36,25 +36,30 @@ public class TitleTests
     [Fact]
     public void TitleLoadsTheMasterTablesFromThePatchServer()
     {
-        var server = new GameServer(GameServer.FreePort());
-        server.Start();
-        try
-        {
-            Setup(server.BaseUrl);
-            Assert.True(RunTitleLoad());
+        // The "login" scene's managers, the tables loaded from the server stand-in as the title loads them.
+        GameWorld.Setup("title");
+        patch = BriterenPatchManager.Instance;
+        tables = GoeDataTableManager.Instance;
 
-            Assert.Equal(BriterenPatchManager.PatchHashResult.Success, patch.patchHashResult);
-            Assert.Equal(32, patch.versionMD5.Length);
-            Assert.True(patch.IsChangeMD5());
-            // The startup constants the title reads, and a table's rows by id.
-            Assert.Equal("5", tables.GetText(800000002));
-            Assert.Equal(120, tables.GetIntFromTextStartupData(800002058));
-            GoeTableData items = tables.GetTableData(GoeDataTableManager.Tables.itemdatas);
-            Assert.Equal(0, items.GetIntFromId(1, "category"));
-            Assert.Equal("Swordsman", tables.GetItemNameFromID(1));
-            Assert.Equal(100, tables.GetIntFromLabel("supporter_data", tables.GetSupporterDataID(2500001, 1), "exp"));
-        }
-        finally { server.Stop(); }
+        Assert.Equal(BriterenPatchManager.PatchHashResult.Success, patch.patchHashResult);
+        Assert.Equal(32, patch.versionMD5.Length);
+        Assert.True(patch.IsChangeMD5());
+        // The startup constants the title reads, and a table's rows by id.
+        Assert.Equal("5", tables.GetText(800000002));
+        Assert.Equal(120, tables.GetIntFromTextStartupData(800002058));
+        GoeTableData items = tables.GetTableData(GoeDataTableManager.Tables.itemdatas);
+        Assert.Equal(0, items.GetIntFromId(1, "category"));
+        Assert.Equal("Swordsman", tables.GetItemNameFromID(1));
+        Assert.Equal(100, tables.GetIntFromLabel("supporter_data", tables.GetSupporterDataID(2500001, 1), "exp"));
+
+        // The title's Awake runs through: off the production server it shows the shipped build version.
+        GoeTitleScene title = GameWorld.Build<GoeTitleScene>(t => t.IDCheck = GameWorld.Part<GoeIDCheck>(t));
+        Assert.Equal("Build Version : 1", title.BuildVersion.text);
+        Assert.False(title.GooglePlusButton.activeSelf);
+        // The back key asks before the game quits, in the table's words.
+        EngineHost.SetKey(KeyCode.Escape, true);
+        Assert.True(EngineHost.RunUntil(() => GameWorld.DialogUp, 30));
+        Assert.Contains("Log: EtceteraAndroid alert: Quit / Quit the game? [Yes] [No]", EngineHost.Log);
     }
 
     [Fact]
