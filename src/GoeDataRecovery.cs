@@ -10,7 +10,7 @@ using NorvaLix;
 public class GoeDataRecovery : MonoBehaviour
 {
     /// 復旧結果を表示するテキストID (%p0 にフレンドコードと引き継ぎコードの一覧)
-    public int RecoveryTextID = 20000001;
+    public int RecoveryTextID = 20000200;
 
     private bool isNetWork = false;
     private bool isSuccess = false;
