@@ -55,7 +55,7 @@ public class BriterenBulletBattleController2 : NorvaLixController2 {
                 }
                 foreach(RaycastHit hit in hits) {
                     NorvaLixController2 bc =
-                        GetBattleController(hit.rigidbody.gameObject.GetInstanceID());
+                        GetBattleController((hit.rigidbody != null ? hit.rigidbody.gameObject : hit.collider.gameObject).GetInstanceID());
                     // Coins and items are collected without blocking the bullet.
                     if (CheckAcquisitionObject(bc)) {
                         NorvaLixController2 pbc =
