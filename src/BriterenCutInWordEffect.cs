@@ -103,8 +103,8 @@ public class BriterenCutInWordEffect : MonoBehaviour
 	{
 		yield return new WaitForSeconds(WaitStopShakeTime);
 		// The shake tween is named after this GameObject in setShake, so this stops exactly that
-		// tween. The shake runs on the renderer's object, while the stop is called on this one.
-		iTween.StopByName(this.gameObject,gameObject.name);
+		// tween. The shake runs on the renderer's object, so the stop searches that object.
+		iTween.StopByName(wordRenderer.gameObject,gameObject.name);
 		yield break;
 	}
 
