@@ -314,13 +314,18 @@ public class BriterenDialogManager : MonoBehaviour
 			isDialog = false;
 		}
 
-		// 0.51 s lets the close tween end first; an index kept across this wait can point
-		// elsewhere if another dialog closes meanwhile.
+		GameObject target = DialogList[Index] as GameObject;
+
+		// 0.51 s lets the close tween end first; the dialog is looked up again afterwards
+		// because other dialogs may close meanwhile.
 		yield return new WaitForSeconds( 0.51f );
 
-		DestroyObject( DialogList[Index] as GameObject );
-		this.DialogList.RemoveAt( Index );
-		this.DialogBaseList.RemoveAt( Index );
+		int current = this.DialogList.IndexOf( target );
+		if( current < 0 ) yield break;
+
+		DestroyObject( target );
+		this.DialogList.RemoveAt( current );
+		this.DialogBaseList.RemoveAt( current );
 	}
 
 
