@@ -564,6 +564,7 @@ public class BriterenEva2ndPlayerBattleController : BriterenEvaPlayerBattleContr
 	/// after EndKick.
 	/// </summary>
 	void StopKick() {
+		StopCoroutine( "WaitForTapCommonSKill" );
 		StopCoroutine( "GoBackJump" );
 		StopCoroutine( "WaitForLanding" );
 		StopCoroutine( "GoKickSkill" );
