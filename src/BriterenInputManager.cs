@@ -506,6 +506,7 @@ public class BriterenInputManager : MonoBehaviour {
         }
         else
         {
+            bool pinchSent = false;
             for (int index = 0; index < count; ++index)
             {
                 Touch t = Input.GetTouch(index);
@@ -549,6 +550,7 @@ public class BriterenInputManager : MonoBehaviour {
                     // move delta is sent.
                     if (mainFingerId >= 0 && subFingerId >= 0)
                     {
+                        lastPos[fingerId] = t.position;
                         Vector2 pos1 = Vector2.zero;
                         Vector2 pos2 = Vector2.zero;
                         Vector2 delta1 = Vector2.zero;
@@ -572,8 +574,9 @@ public class BriterenInputManager : MonoBehaviour {
                             }
                         }
                         // 2本とも情報良し
-                        if (checkCount == 2)
+                        if (checkCount == 2 && !pinchSent)
                         {
+                            pinchSent = true;
                             // oldDistance is the distance now, and newDistance is the distance one
                             // frame earlier (each position minus its delta). So pinch is positive
                             // when the fingers spread apart. For example, 300 now against 250
@@ -616,6 +619,7 @@ public class BriterenInputManager : MonoBehaviour {
                 // リリース
                 else if (t.phase == TouchPhase.Ended)
                 {
+                    bool wasTracked = (mainFingerId == fingerId);
                     // タップ指かフリック指ならタップやフリック処理判定
                     if (fingerId == 0)
                     {
@@ -627,7 +631,7 @@ public class BriterenInputManager : MonoBehaviour {
                         subFingerId = -1;
                     }
                     
-                    if (fingerId == 0)
+                    if (fingerId == 0 && wasTracked)
                     {
                         float a = Vector2.Distance(downPos[fingerId], t.position);
                         // 移動量が一定以下ならタップ
