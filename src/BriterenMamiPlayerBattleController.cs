@@ -34,6 +34,7 @@ public class BriterenMamiPlayerBattleController : GoeMagicaPlayerBattleControlle
 	public iTween.EaseType jumpMoveEaseType = iTween.EaseType.linear;
 	private Vector3 jumpStartPos;
 	private Vector3 attackPosition;
+	private bool attackHooked;
 	
 	[Header("攻撃")]
 	public float attackWaitTime = 1;
@@ -280,6 +281,7 @@ public class BriterenMamiPlayerBattleController : GoeMagicaPlayerBattleControlle
 		// to it via offsetY.
 		attackStartPos = myTransform.position;
 		attackPosition = myTransform.position;
+		attackHooked = false;
 		Vector3 fv = myTransform.forward;
 		// Only the z part of forward is kept, so attackPosition moves 50 units along z; with
 		// forward z of -1 it moves 50 units toward negative z.
@@ -303,6 +305,7 @@ public class BriterenMamiPlayerBattleController : GoeMagicaPlayerBattleControlle
 			{
 				// Height of the jump target follows the hooked enemy; without a hook,
 				// attackPosition keeps the start height.
+				attackHooked = true;
 				attackPosition.y = hookTargetPosition.y;
 			}
 		}
@@ -330,9 +333,12 @@ public class BriterenMamiPlayerBattleController : GoeMagicaPlayerBattleControlle
 
 			Vector3 mypos = myTransform.position;
 			Vector3 tpos = mypos;
-			// hookTargetPosition is read even when setHookTarget found nothing, so the jump then
-			// goes to whatever height it last held.
-			attackPosition.y = hookTargetPosition.y;
+			// hookTargetPosition is read only when setHookTarget found a target; otherwise the
+			// height set at target lock is kept.
+			if (attackHooked)
+			{
+				attackPosition.y = hookTargetPosition.y;
+			}
 			tpos.y = attackPosition.y;
 
 			startMove(mypos, tpos, jumpMoveTime, jumpMoveEaseType);
