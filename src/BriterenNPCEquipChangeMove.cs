@@ -143,7 +143,7 @@ public class BriterenNPCEquipChangeMove : BriterenNPCEquipChangeParamater {
 		
 		yield return new WaitForSeconds(time);
 		
-		if ( Parent.SceneType != BriterenNPCUpgradeEquipScene.SCENE_TYPE.EQUIP ) { yield break; }
+		if ( Parent.SceneType != BriterenNPCUpgradeEquipScene.SCENE_TYPE.EQUIP ) { isMoveList = false; DownInput = false; yield break; }
 		if ( SecondMove ) {
 			// The frame jumps to the opposite side, +1500 if it left to the left, so the new page
 			// slides in from where the old one did not exit.
