@@ -291,9 +291,9 @@ public class BriterenPackageFrame : MonoBehaviour
 	/// NGUI press events on this collider tell the tap manager a press started on the message, and
 	/// released.
 	/// </summary>
-	private void OnPress()
+	private void OnPress( bool isPressed )
 	{
-		PackageFrameManager.TapManager.DownMessage = true;
+		PackageFrameManager.TapManager.DownMessage = isPressed;
 	}
 
 	private void OnRelease()
