@@ -372,6 +372,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 		StopCoroutine( "downloadWWWImage" );
 		if( www != null )	www.Dispose();
 		www = null;
+		semaphoreWWW = false;
 	}
 
 	/// <summary>
