@@ -350,6 +350,7 @@ public class BriterenParticleManager : BriterenAssetBundleCollection
 		if (BriterenObjectPoolManager.Instance)
 		{
 			BriterenObjectPoolManager.Instance.DestroyPooled(gameObject);
+			setupTime();
 		}
 	}
 
