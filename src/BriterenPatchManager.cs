@@ -1249,7 +1249,7 @@ public class BriterenPatchManager : MonoBehaviour {
 		if(string.IsNullOrEmpty(versionMD5) == true){
 			versionMD5 = text;
 		}else{
-			if(text.CompareTo(versionMD5) != 0){
+			if((string.IsNullOrEmpty(text) == false) && (text.CompareTo(versionMD5) != 0)){
 				yield return StartCoroutine(Instance.DispRestartDialog());
 			}
 		}
