@@ -257,11 +257,11 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 					pos = NorvaLixManager.Instance.ClampStageOutZ(pos);
 
 					float	t = specialSppedLimitValue * Time.deltaTime;
-					// The sampled displacement is scaled by deltaTime, then its Z part is capped
+					// The sampled displacement has its Z part capped
 					// at specialSppedLimitValue * deltaTime. Example: a limit of 10 at 0.02 s per
 					// frame allows at most 0.2 units of Z travel per frame; X and Y pass through
 					// unchanged.
-					Vector3	dirctionVelocity = (pos - this.fixedOldPos) * Time.deltaTime;
+					Vector3	dirctionVelocity = pos - this.fixedOldPos;
 					
 					if (Mathf.Abs(dirctionVelocity.z) >= t) {
 						dirctionVelocity.z = Mathf.Sign(dirctionVelocity.z) * t;
@@ -1202,7 +1202,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 		string assetName = null;
 
         // 特殊な死亡スキルは存在するか？
-		if (this.extendDeadSkillNames != null && skillLevel - 1 < this.extendDeadSkillNames.Length) {
+		if (this.extendDeadSkillNames != null && skillLevel - 1 >= 0 && skillLevel - 1 < this.extendDeadSkillNames.Length) {
 			assetName = this.extendDeadSkillNames[this.skillLevel - 1];
 		}
 
