@@ -96,11 +96,10 @@ public class BriterenResultTreasureIcon : MonoBehaviour {
 			// Eases out with a quarter sine: rate 0 at start, 1 once the timer reaches moveTime,
 			// so the icon slows as it arrives. With moveTime 0.15 and timer 0.075, rate is
 			// sin(π/4), about 0.71.
-			float rate = Mathf.Sin((Mathf.PI / 2.0f) * this.moveTimer / this.moveTime);
+			float rate = Mathf.Sin((Mathf.PI / 2.0f) * Mathf.Clamp01(this.moveTimer / this.moveTime));
 			this.gameObject.transform.localPosition = this.startPos * (1.0f - rate) + this.movePos * rate;
-			// The last frame can overshoot moveTime slightly, so the sine is past its peak and the
-			// position lands just short of movePos; the icon stays there because movement stops
-			// here.
+			// The last frame can overshoot moveTime slightly, so the progress is capped at 1 and the
+			// position lands exactly on movePos before movement stops here.
 			if (this.moveTimer > this.moveTime) {
 				this.moveTimer = 0.0f;
 				this.isMoving = false;
