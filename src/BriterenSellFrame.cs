@@ -51,6 +51,10 @@ public class BriterenSellFrame :MonoBehaviour{
 		}
 		ItemList = list;
 
+		if( ZokuseiPlate != null ) {
+			Destroy( ZokuseiPlate );
+			ZokuseiPlate = null;
+		}
 		if( ItemList != null ) {
 			openRank6 = false;
 			if( GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck( category ) ) {
