@@ -459,9 +459,9 @@ public class BriterenSkillAreaTargetNodeGenerateElement2 : BriterenSkillBaseElem
 	//親バトルコントローラーに攻撃対象を設定してスキルを発射する
 	private void generateSkillAsset( int tarId, string assetPath )
 	{
-		// A dummy generate happens only when the search found nothing and a fallback asset is set;
-		// the checks below are skipped for it.
-		bool isDummyGenerate = (targetIdList.Count == 0 && !string.IsNullOrEmpty(assetNameNoTarget));
+		// A dummy generate happens only when the search found nothing, a fallback asset is set and
+		// a battle controller exists; the checks below are skipped for it.
+		bool isDummyGenerate = (targetIdList.Count == 0 && !string.IsNullOrEmpty(assetNameNoTarget) && parentBattleController != null);
 		if ( tarId == 0 && !isDummyGenerate)
 		{
 			return;
