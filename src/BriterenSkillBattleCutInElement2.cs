@@ -130,7 +130,10 @@ public class BriterenSkillBattleCutInElement2 : BriterenSkillBattleCutInElementB
 		base.DispOff();
 		
 		// 振動を止める.
-		iTween.StopByName(gameObject,"updatePlaneShake");
+		if(planeRenderer != null)
+		{
+			iTween.StopByName(planeRenderer.gameObject,"updatePlaneShake");
+		}
 		
 		if(planeRenderer != null)
 		{
