@@ -146,11 +146,13 @@ public class BriterenSkillBattleCutInElementBase : BriterenSkillBaseElement2 {
 		// 移動を止める.
 		iTween.StopByName(gameObject,onupdate);
 		
-		// Durations under 0.01 s apply the end position at once and call completePlaneMove
-		// directly, whatever oncomplete name was passed.
+		// Durations under 0.01 s apply the end position at once and send the oncomplete
+		// message directly.
 		if(MoveTime < 0.01f){
-			updatePlaneMove(end);
-			completePlaneMove();
+			gameObject.SendMessage(onupdate, end);
+			if(string.IsNullOrEmpty(oncomplete) == false){
+				gameObject.SendMessage(oncomplete);
+			}
 		}else {
 			Vector3 start = _object.transform.localPosition;
 			
