@@ -98,7 +98,7 @@ public class BriterenSkillCyclopsStageGimmickElement2 :BriterenSkillBaseElement2
 		while(tRandCnt <= tRandNum) 
 		{
 					// 待機中リストから乱数で選ぶ
-					int tSleepListRnd = Random.Range(0, sleepList.Count - 1);
+					int tSleepListRnd = Random.Range(0, sleepList.Count);
 
 					// 範囲内にして参照しやすく
 					if(tSleepListRnd < 0 || tSleepListRnd >= sleepList.Count) {
