@@ -290,10 +290,10 @@ public class BriterenSkillDeathDamageElement2 : BriterenSkillDamageElement2
                 break;
         }
 
-        // Range with int arguments excludes the top, so num is 1 to 100; with the strict
-        // less-than, odds of 10 succeed on 9 of 100 rolls and odds of 100 or more always succeed.
+        // Range with int arguments excludes the top, so num is 1 to 100; with less-than-or-equal,
+        // odds of 10 succeed on 10 of 100 rolls and odds of 100 or more always succeed.
         int num = UnityEngine.Random.Range(1, 101);
-        if (num < odds)
+        if (num <= odds)
         {
             return true;
         }
