@@ -18,8 +18,8 @@ public class BriterenSkillHitCollisionElement2 : BriterenSkillBaseElement2
 	
 	public Collider[] hitColliders;
 	/// <summary>
-	/// Latches true on the first qualifying touch and is never reset in this class, so the
-	/// follow-up logic in RunElement keeps passing once set.
+	/// Latches true on the first qualifying touch and is cleared only in SetupElement, so the
+	/// follow-up logic in RunElement keeps passing once set until the next setup.
 	/// </summary>
 	bool	HitFlag = false;
 	//********* 命中対象 *********
@@ -204,6 +204,7 @@ public class BriterenSkillHitCollisionElement2 : BriterenSkillBaseElement2
 	//------------------------------------------------------------------------------
 	public override void SetupElement()
 	{
+		HitFlag = false;
 		//出発点と目標点のトレース開始設定
 		if (myTracerScr && parentSkill && parentSkillManagerScr) {
 			myTracerScr.SetTraceTarget(		 parentSkillManagerScr.GetAvatar(), myTransform,
