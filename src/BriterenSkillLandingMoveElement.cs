@@ -481,6 +481,8 @@ public class BriterenSkillLandingMoveElement : BriterenSkillBaseElement2 {
 		StopCoroutine( "MoveLandPosition");
 		StopCoroutine( "WaitForMoveEnd");
 		StopCoroutine( "StartFall");
+		StopCoroutine( "WaitAndLandingSkill");
+		iTween.Stop( myGameObject);
 
 		StopCoroutine( "WatchHitStopStatus");
 		
