@@ -97,7 +97,7 @@ public class BriterenSkillMechanicMovingElement2 : BriterenSkillBaseElement2{
 		moveCurve = moveCurveSpeed;
 		moveManualHitLayer = hitLayer;
 		
-		// Colliders stay off until Move2 finishes; stopping or ending early leaves them off.
+		// Colliders stay off until Move2 finishes or the move is stopped or ended early.
 		bc.SetColliderHit(false);
 	}
 
@@ -107,7 +107,7 @@ public class BriterenSkillMechanicMovingElement2 : BriterenSkillBaseElement2{
 	 */
 	public override void StopElement(){
 
-		nowMode = MovingMode.None;
+		releaseMoving();
 	}
 	
 	/**
@@ -115,7 +115,7 @@ public class BriterenSkillMechanicMovingElement2 : BriterenSkillBaseElement2{
 	 */
 	public override void EndElement(){
 		
-		nowMode = MovingMode.None;
+		releaseMoving();
 	}
 
 	
@@ -134,7 +134,7 @@ public class BriterenSkillMechanicMovingElement2 : BriterenSkillBaseElement2{
 		// 自動で停止させるようにしておく
 		if( GetEndFlag() == true){
 			// Once the skill's end flag is set the move stops wherever it is.
-			nowMode = MovingMode.None;
+			releaseMoving();
 		}
 		if( nowMode == MovingMode.None){
 			return;
@@ -184,6 +184,15 @@ public class BriterenSkillMechanicMovingElement2 : BriterenSkillBaseElement2{
 		}
 	}
 
+	
+	// 移動中なら判定を戻して停止する
+	private void releaseMoving()
+	{
+		if( nowMode != MovingMode.None){
+			parentBattleController.SetColliderHit(true);
+		}
+		nowMode = MovingMode.None;
+	}
 	
 	//モードstop
 	private bool stop( Transform tran)
