@@ -103,7 +103,7 @@ public class BriterenSkillNodeSpawnElement : BriterenSkillBaseElement2 {
 		Vector3 trans = myTransform.position;
 		Quaternion angle = myTransform.rotation;
 		// 生成位置が設定されていたら.
-		if (parentSkillManagerScr && !string.IsNullOrEmpty(spawnNodeName)) {
+		if (parentBattleController && !string.IsNullOrEmpty(spawnNodeName)) {
 			// The node is looked up on the battle controller's avatar. If the node is missing,
 			// this element's own transform is used.
 			Transform selfNodeTrans = parentBattleController.GetAvatar().GetNode(spawnNodeName);
