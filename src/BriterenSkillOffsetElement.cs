@@ -73,9 +73,8 @@ public class BriterenSkillOffsetElement : BriterenSkillBaseElement2 {
 
 	public override void EndElement() {
 		// ユニットの位置情報を書き換える
-		if (null != this.parentBattleController) {
-			// The saved position comes back at the end, or Vector3.zero if RunElement never saved
-			// one.
+		if (m_SetFlag && null != this.parentBattleController) {
+			// The saved position comes back at the end, only if RunElement saved one.
 			this.parentBattleController.myTransform.position =	this.m_PrevPosition;
 		}
 	}
