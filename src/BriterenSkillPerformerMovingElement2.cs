@@ -749,6 +749,7 @@ public class BriterenSkillPerformerMovingElement2 : BriterenSkillBaseElement2
         && battleController != null )
         {
             setMovingMode(MovingMode.EndForce);
+            endForceElapseTime = 0;
             endForceOldPos = battleController.GetTransform().position;
             if (true == colliderOff)
             {
