@@ -98,12 +98,21 @@ public class BriterenSkillPositionGoAndReturnMovingElement2 : BriterenSkillBaseE
 	// アクション終了時の処理
 	public override void StopElement()
 	{
-		nowMode = MovingMode.None;
+		endMoving();
 	}
 	
 	// エレメント終了時の処理
 	public override void EndElement()
 	{
+		endMoving();
+	}
+
+	// 移動を終了し、あたり判定をONに戻す
+	void endMoving()
+	{
+		if (nowMode != MovingMode.None && parentBattleController != null) {
+			parentBattleController.SetColliderHit(true);
+		}
 		nowMode = MovingMode.None;
 	}
 
@@ -113,15 +122,15 @@ public class BriterenSkillPositionGoAndReturnMovingElement2 : BriterenSkillBaseE
 		if (recoveryFlag) {
 			return;
 		}
-		// Collider is turned off on the first run frame and only turned back on after the return
-		// move completes; ending early leaves it off.
+		// Collider is turned off on the first run frame and turned back on after the return
+		// move completes or when the element ends early.
 		if (GetRunFrameCount() == 1 && parentBattleController != null) {
 			// あたり判定をOFFにしておく
 			parentBattleController.SetColliderHit(false);
 		}
 		
 		if (GetEndFlag()) {
-			nowMode = MovingMode.None;
+			endMoving();
 		}
 
 		if (nowMode == MovingMode.None) {
