@@ -58,9 +58,10 @@ public class BriterenSkillRaycastSpawnElement2 : BriterenSkillBaseElement2
 				tracerScr.SetTraceTarget( ava, myTransform, linkMode, linkNodeName, false, 0.0f, false );
 			}
 		}
-		// Only the interval is reset; isDone stays set, so a one-shot element does not fire again
+		// The interval and isDone are both reset, so a one-shot element can fire again
 		// after setup.
 		nextTime = 0.0f;
+		isDone = false;
 	}
 
 	/// <summary>
