@@ -552,10 +552,17 @@ public class BriterenSkillSearchTargetsSpawnElement : BriterenSkillBaseElement2
         if (parallelSkill)
         {
             parallelSkill.SetSkillTargetId(spawnData.TargetId);
-            // TargetNode is dereferenced without a check, so it must still exist when a delayed
-            // spawn fires.
-            parallelSkill.SetSkillTargetPosition(spawnData.TargetNode.position);
-            parallelSkill.SetSkillTargetNode(spawnData.TargetNode);
+            // If TargetNode was destroyed before a delayed spawn fires, the recorded skill
+            // position is used as the target position instead.
+            if (spawnData.TargetNode != null)
+            {
+                parallelSkill.SetSkillTargetPosition(spawnData.TargetNode.position);
+                parallelSkill.SetSkillTargetNode(spawnData.TargetNode);
+            }
+            else
+            {
+                parallelSkill.SetSkillTargetPosition(spawnData.SkillPosition);
+            }
         }
     }
 
