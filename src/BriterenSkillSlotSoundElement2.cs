@@ -158,6 +158,7 @@ public class BriterenSkillSlotSoundElement2 : BriterenSkillSoundElement2 {
         // clean state.
         this.runCount = 0;
         this.slotBattleCont = null;
+        this.setBc = false;
         if (parentSkill == null)
             return;
         parentSkill.EndSkill();
@@ -166,7 +167,7 @@ public class BriterenSkillSlotSoundElement2 : BriterenSkillSoundElement2 {
     //------------------------------------------------------------------------------
     private void setSlotBattleCont()
     {
-        // The first slot controller found is kept; setBc is never cleared, so a non-slot parent is
+        // The first slot controller found is kept until the skill ends; a non-slot parent is
         // checked again every frame.
         if (this.setBc)
         {
