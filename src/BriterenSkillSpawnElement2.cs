@@ -160,9 +160,9 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 				float charaScale = parentBattleController.myTransform.localScale.x;
 				float skillScale = parentSkill.myTransform.localScale.x;
 
-				parentHeight = parentHeight * charaScale;
+				float scaledHeight = parentHeight * charaScale;
 
-				float baseY = pos.y - parentHeight;
+				float baseY = pos.y - scaledHeight;
 				float adjust = (pos.y - baseY) * (skillScale / charaScale);
 				pos.y = adjust + baseY;
 			}
@@ -211,11 +211,13 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 		#endif
 		GoeSkill2 tgSk = tg.GetComponent<GoeSkill2>();
 		if(tgSk != null){
-			parentSkillManagerScr.ExecParallelAssetPoolSkill(
+			BriterenSkillManager2 execManager = topskillmanager;
+			if (parentSkillManagerScr) execManager = parentSkillManagerScr;
+			execManager.ExecParallelAssetPoolSkill(
 				pos,
-				myTransform.rotation,
+				rot,
 				GetTopOwnerID(),
-				parentSkillManagerScr.GetID(),
+				execManager.GetID(),
 				loadPrefab,
 				parentBattleController.GetAtkPower(),
 				parentBattleController.GetAtkAttribute(),
