@@ -304,9 +304,11 @@ public class BriterenSkillSphereHitElement2 : BriterenSkillBaseElement2
 		}
 
 		NorvaLixController2  target  =  skillmgr.GetBattleController();
+		if( target == null )
+		{
+			return;
+		}
 
-		// The target is looked up before this check and can be null if the skill manager has no
-		// controller.
 		if( ignoreSkillOwner && target.GetID() == parentBattleController.GetID() )
 		{
 			return;
