@@ -433,6 +433,8 @@ public class BriterenSkillSunMovingElement2 : BriterenSkillBaseElement2
         {
             // 当たっていない場合はDownに変更
             this.movingMode = BriterenSkillSunMovingElement2.MovingMode.Down;
+            this.moveDirection = Vector3.down;
+            this.downTime = 0.0f;
         }
 
         moveAndHitCheck(t, newpos);
@@ -587,7 +589,8 @@ public class BriterenSkillSunMovingElement2 : BriterenSkillBaseElement2
                                                 battleControllerScr.GetAtkAttribute(),
                                                 battleControllerScr.GetAtkCriticalPower(),
                                                 battleControllerScr.GetAtkHitRitu(), 0);
-                                        Vector3 attackPos = hit.point;
+                                        Vector3 attackPos = (hit.distance == 0.0f && hit.point == Vector3.zero)
+                                            ? hit.rigidbody.transform.position : hit.point;
                                         attackPos.x = 0.0f;
                                         // Spawns at the contact point moved onto the x = 0 plane.
                                         childSkill.transform.position = attackPos;
