@@ -7,6 +7,9 @@ public class BriterenSkillTargetForceElement : BriterenSkillBaseElement2
   [System.NonSerialized]
   private NorvaLix.DirMode tempDirMode;
 
+  [System.NonSerialized]
+  private bool dirModeSaved = false;
+
   #region implemeted BaseElement
 
   /// <summary>
@@ -37,7 +40,11 @@ public class BriterenSkillTargetForceElement : BriterenSkillBaseElement2
 
       // The current direction mode is saved before switching to Free so EndAddForce can restore it
       // on both normal end and interruption.
-      tempDirMode = bc.GetDirMode ();
+      if (!dirModeSaved)
+      {
+        tempDirMode = bc.GetDirMode ();
+        dirModeSaved = true;
+      }
       bc.SetDirMode (NorvaLix.DirMode.Free, true);
 
       Vector3 enemy = bc.GetEnemyTargetPoint ();
@@ -60,6 +67,7 @@ public class BriterenSkillTargetForceElement : BriterenSkillBaseElement2
   /// </summary>
   private void EndAddForce ()
   {
+    dirModeSaved = false;
     NorvaLixController2 bc = this.GetTopOwnerBattleController ();
     if (bc == null)
     {
