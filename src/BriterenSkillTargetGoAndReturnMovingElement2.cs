@@ -221,25 +221,25 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
     }
 		
     //パワーアップによるオフセットのスケーリング.
+    Vector3 offset = targetOffset;
     if (adjustAsPowerUpScale && bc.myUnitType == NorvaLix.UnitType.Player)
     {
       BriterenPlayerBattleController2 pbc = bc as BriterenPlayerBattleController2;
       if (pbc != null && pbc.CheckPowerUpSweets ())
       {
-        // This multiplies the serialized offset in place, so repeated calls while powered up
-        // compound the scaling.
-        this.targetOffset *= pbc.GetPowerUpScale ();
+        // This scales a local copy of the serialized offset for this use only.
+        offset *= pbc.GetPowerUpScale ();
       }
     }
 
     // When the mover faces -Z the offset's Z is mirrored so the offset stays relative to facing.
     if (parenttr.forward.z >= 0f)
     {
-      endMovePos += targetOffset;
+      endMovePos += offset;
     }
     else
     {
-      endMovePos += new Vector3 (targetOffset.x, targetOffset.y, -targetOffset.z);
+      endMovePos += new Vector3 (offset.x, offset.y, -offset.z);
     }
 
     if (this.adjustDirectionLR)
@@ -299,6 +299,10 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
   public override void StopElement ()
   {
     nowMode = MovingMode.None;
+    if (parentBattleController != null)
+    {
+      parentBattleController.SetColliderHit (true);
+    }
   }
   /// <summary>
   /// 要素の最後に呼ばれる（正常・異常で終了した場合に呼ばれる)
@@ -306,6 +310,10 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
   public override void EndElement ()
   {	
     nowMode = MovingMode.None;
+    if (parentBattleController != null)
+    {
+      parentBattleController.SetColliderHit (true);
+    }
   }
 
   /// <summary>
@@ -317,8 +325,8 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
     if (recoveryFlag) return;
 
 
-    // Collider hits are turned off on the first run frame and turned back on only when Move2
-    // finishes.
+    // Collider hits are turned off on the first run frame and turned back on when Move2
+    // finishes or the element stops or ends.
     if (GetRunFrameCount () == 1 && parentBattleController != null)
     {
       parentBattleController.SetColliderHit (false);
