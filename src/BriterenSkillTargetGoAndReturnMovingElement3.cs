@@ -123,7 +123,7 @@ public class BriterenSkillTargetGoAndReturnMovingElement3 : BriterenSkillTargetG
     bool next = false;
 
     //ターゲットロック
-    if (lockTarget)
+    if (lockTarget && nowMode == MovingMode.Move1)
     {
       // Target tracking runs before movement so this frame's interpolation uses the updated end
       // point.
