@@ -75,7 +75,7 @@ public class BriterenSkillTargetHomingMovingElement : BriterenSkillBaseElement2
   }
 
   /// <summary>
-  /// Pauses and resumes the iTween on this object when hit stop starts or ends; the flag keeps each
+  /// Pauses and resumes the iTween on the parent battle controller's object when hit stop starts or ends; the flag keeps each
   /// call to one per transition.
   /// </summary>
   IEnumerator startHitStopCheck ()
@@ -88,7 +88,7 @@ public class BriterenSkillTargetHomingMovingElement : BriterenSkillBaseElement2
         {
           if (!hitStopFlag)
           {
-            iTween.Pause (myGameObject);
+            iTween.Pause (parentBattleController.myGameObject);
             hitStopFlag = true;
           }
         }
@@ -96,7 +96,7 @@ public class BriterenSkillTargetHomingMovingElement : BriterenSkillBaseElement2
         {
           if (hitStopFlag)
           {
-            iTween.Resume (myGameObject);
+            iTween.Resume (parentBattleController.myGameObject);
             hitStopFlag = false;
           }
         }
