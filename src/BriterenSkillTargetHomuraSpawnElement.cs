@@ -60,10 +60,9 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
 
     public override void GetAssetBundles(System.Collections.ArrayList abnames)
     {
-        if (spawnNodeNames != null)
+        if (spawnAssetNames != null)
         {
-            // Only spawnNodeNames is checked for null, yet spawnAssetNames is iterated; with
-            // spawnNodeNames null no asset names are registered at all.
+            // Every spawn asset name is registered for loading.
             for (int j = 0; j < spawnAssetNames.Length; j++)
             {
                 abnames.Add(spawnAssetNames[j]);
@@ -330,6 +329,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
                     {
                         // 必殺の弱点を狙う
                         targetNode = wp.myTransform;
+                        targetPos = targetNode.position;
                     }
                 }
                 else if (searchWeakMode == SearchWeakMode.MultiWeakPoint)
@@ -342,6 +342,7 @@ public class BriterenSkillTargetHomuraSpawnElement : BriterenSkillBaseElement2
                         weakIndex = (weakIndex + 1) % wList.Count;
 
                         targetNode = wList[weakIndex].myTransform;
+                        targetPos = targetNode.position;
                     }
                 }
             }
