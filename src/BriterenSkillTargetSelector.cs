@@ -122,6 +122,7 @@ public class BriterenSkillTargetSelector
 		targetIndex = -1;
 		oldSelectId = 0;
 		hitLimitCount = -1;
+		targetBCArray = null;
 		
 		if (NorvaLixManager.Instance == null)
 		{
@@ -193,6 +194,7 @@ public class BriterenSkillTargetSelector
 			return 0;
 		}
 		
+		List<int> prevIds = new List<int>(targetList);
 		switch (targetSelectMode)
 		{
 		case TargetSelectMode.NearToFar:
@@ -228,8 +230,7 @@ public class BriterenSkillTargetSelector
 		case TargetSelectMode.HPLowToHight:
 			{
 				// The HP and strength modes rebuild targetList from the sorted controller array on
-				// each call, but targetDistList keeps its search order, so the returned distance
-				// need not belong to the returned ID.
+				// each call; targetDistList is reordered to match after the switch.
 				System.Array.Sort(targetBCArray, HPComparer);
 				
 				targetList.Clear();
@@ -244,8 +245,7 @@ public class BriterenSkillTargetSelector
 					targetList.Add(targetBCArray[n].GetID());
 				}
 				
-				// These modes never wrap targetIndex, so calling more times than there are targets
-				// runs past the end of the list.
+				// These modes wrap targetIndex after the switch, once the list is rebuilt.
 				targetIndex++;
 				break;
 			}
@@ -290,6 +290,17 @@ public class BriterenSkillTargetSelector
 		}
 		
 		
+		if (targetSelectMode == TargetSelectMode.HPLowToHight ||
+			targetSelectMode == TargetSelectMode.Strongest ||
+			targetSelectMode == TargetSelectMode.StrongestAndFar)
+		{
+			if (targetIndex >= targetList.Count)
+			{
+				targetIndex = 0;
+			}
+			matchTargetDistList(prevIds);
+		}
+		
 		int id = targetList[targetIndex];
 		
 		// 基本同じ敵がないように制御する
@@ -327,6 +338,7 @@ public class BriterenSkillTargetSelector
 	void searchTargetSub1(NorvaLix.UnitType ttype)
 	{
 		ArrayList units = null;
+		int bcOffset = 0;
 		if (ttype == NorvaLix.UnitType.Player)
 		{
 			units = NorvaLixManager.Instance.playerUnits;
@@ -353,8 +365,9 @@ public class BriterenSkillTargetSelector
 			targetSelectMode == TargetSelectMode.StrongestAndFar)
 		{
 			// Indexed by unit slot, so skipped units leave null slots; a later type in the same
-			// search replaces the array.
-			targetBCArray = new NorvaLixController2[units.Count];
+			// search extends the array.
+			bcOffset = (targetBCArray != null) ? targetBCArray.Length : 0;
+			System.Array.Resize(ref targetBCArray, bcOffset + units.Count);
 		}
 		
 		
@@ -468,7 +481,7 @@ public class BriterenSkillTargetSelector
 					targetSelectMode == TargetSelectMode.Strongest ||
 					targetSelectMode == TargetSelectMode.StrongestAndFar)
 				{
-					targetBCArray[n] = bc;
+					targetBCArray[bcOffset + n] = bc;
 				}
 				
 				// とりあえず属性だけで処理を分けてる
@@ -536,6 +549,17 @@ public class BriterenSkillTargetSelector
 			{
 				swapTargetList(0, targetList.Count - 1);
 			}
+		}
+	}
+	
+	// Reorders targetDistList to follow the rebuilt targetList, using the previous ID order.
+	private void matchTargetDistList(List<int> prevIds)
+	{
+		List<float> prevDists = new List<float>(targetDistList);
+		targetDistList.Clear();
+		for (int i = 0; i < targetList.Count; i++)
+		{
+			targetDistList.Add(prevDists[prevIds.IndexOf(targetList[i])]);
 		}
 	}
 	
