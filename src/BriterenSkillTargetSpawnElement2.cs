@@ -418,7 +418,7 @@ public class BriterenSkillTargetSpawnElement2 : BriterenSkillBaseElement2
 				if (Mathf.Abs(oneMeterHoseiAngle) >= 0.01f)
 				{
 					//設定値がある場合
-					Vector3 disPos = setPos;
+					Vector3 disPos = Vector3.forward;
 					Vector3 tarPos = target - setPos;
 					// X方向を無視
 					disPos.x = 0.0f;
