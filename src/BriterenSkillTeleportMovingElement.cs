@@ -81,8 +81,8 @@ public class BriterenSkillTeleportMovingElement : BriterenSkillBaseElement2
 		int layerMask = 1342177281;
 
 		RaycastHit nearHit = new RaycastHit();
-		// The ray uses the unmirrored offset direction but is limited to the absolute Z length.
-		Ray _ray = new Ray(owner.transform.position, destinationOffset.normalized);
+		// The ray uses the mirrored offset direction and is limited to the absolute Z length.
+		Ray _ray = new Ray(owner.transform.position, vecorData.normalized);
 
 		RaycastHit[] hits = Physics.RaycastAll(_ray, Mathf.Abs(destinationOffset.z), layerMask);
 
