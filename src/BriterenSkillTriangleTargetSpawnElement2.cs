@@ -217,7 +217,7 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 		}
 		if( targetId == 0 )
 		{
-			if( targetSearchMode == TargetSearchMode.EveryTime || ! completeTargetSearch )
+			if( targetSearchMode == TargetSearchMode.EveryTime || targetSearchMode == TargetSearchMode.IfNoTarget || ! completeTargetSearch )
 			{
 				// ターゲット索敵
 				searchTarget();
@@ -404,7 +404,7 @@ public class BriterenSkillTriangleTargetSpawnElement2 : BriterenSkillBaseElement
 					if( spawnType == SpawnType.MainSkill_Target_CenterTrace || spawnType == SpawnType.ParallelSkill_Target_CenterTrace )
 					{
 						GoeObjectTracer2 tracer = skillGameObject.GetComponent<GoeObjectTracer2>();
-						if( tracer )
+						if( tracer && tbc != null )
 						{
 							// 中心位置に追跡する
 							Transform center = tbc.GetTargetTransform();
