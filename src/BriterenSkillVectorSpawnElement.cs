@@ -231,7 +231,7 @@ public class BriterenSkillVectorSpawnElement : BriterenSkillBaseElement2
 			// is up and down around the spawn direction. With an angle of 30 the tilt falls
 			// anywhere from -30 to 30 degrees.
 			Quaternion randomRot = Quaternion.AngleAxis(UnityEngine.Random.Range(-rotationRandomAngle, rotationRandomAngle), Vector3.right);
-			spawnRotation = randomRot * spawnRotation;
+			spawnRotation = spawnRotation * randomRot;
 		}
 
 		// ベクトルの長さランダムを計算する
@@ -463,15 +463,18 @@ public class BriterenSkillVectorSpawnElement : BriterenSkillBaseElement2
 				endless.myTransform.localScale = new Vector3(scl, scl, scl);
 
 				endless.GetSkillManager().SetSkillScale(scl);
-				if (copyAtkPower)
+				if (parentBattleController != null)
 				{
-					// 親キャラクタの攻撃力をコピーする
-					endless.atkPower = parentBattleController.GetAtkPower();
-				}
+					if (copyAtkPower)
+					{
+						// 親キャラクタの攻撃力をコピーする
+						endless.atkPower = parentBattleController.GetAtkPower();
+					}
 
-				endless.hitRituPower = parentBattleController.GetAtkHitPower();
-				endless.SetParentBattleController(parentBattleController);
-				endless.attributeType = parentBattleController.GetAtkAttribute();
+					endless.hitRituPower = parentBattleController.GetAtkHitPower();
+					endless.SetParentBattleController(parentBattleController);
+					endless.attributeType = parentBattleController.GetAtkAttribute();
+				}
 
 				// 親の対象情報を更新する。
 				switch(spawnObjectSetType)
