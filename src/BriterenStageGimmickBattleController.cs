@@ -116,6 +116,7 @@ public class BriterenStageGimmickBattleController : GoeGimmickBattleController3
 	
 	public void ResetControl()
 	{
+		StopCoroutine( "FadeMatelialAlpha" );
 		DispObjects( false );
 		
 		switch( controlType )
