@@ -155,7 +155,7 @@ public class BriterenTicketCampainInfo : MonoBehaviour
 		}
 
 
-		if(cls.next_count != -1 && isAddPutSlotCountCasflg == false)
+		if(cls.next_count != -1 && isAddPutSlotCountCasflg == false && cls.item != null)
 		{
 			ItemTitle.enabled = true;
 			for(int i = 0; i < cls.item.Count; i++)
