@@ -195,6 +195,7 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 			case NorvaLix.CharaMode.DeadOut:
 				// Death resets drain power and destroys the bats at once, with no delay or effect.
 				AtkDrainPower = 0;
+				AddSmallBatCount = 0;
 				removeAllBatObject();
                 break;
 			// スタンバイ中（メインにすると戻る
@@ -306,7 +307,8 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 		yield return new WaitForSeconds(WaitBatAddEffectTime);
 
 		// 小さいAvatarがダメージ増に応じて追加していく
-		for (int i=0; i < AddSmallBatCount; i++) {
+		while (AddSmallBatCount > 0) {
+			AddSmallBatCount--;
 			addBatObject();
 			// 追加間隔を待つ
 			yield return new WaitForSeconds(IntervalBatAddEffectTime);
@@ -523,6 +525,7 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 
 		// 吸血鬼の特殊演出物
 		AtkDrainPower = 0;
+		AddSmallBatCount = 0;
 		removeAllBatObject();
 	}
 
