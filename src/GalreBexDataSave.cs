@@ -1144,7 +1144,14 @@ public class GalreBexDataSave : GalreBexAPI
         // The list is emptied before "cgbsi" is read, so when the key is absent it stays empty and
         // clear results from an earlier map load do not carry over. When the key is present, the
         // server's list replaces this object.
-        GoeDynamicStatusManager.Instance.ClearGuerrillaBossStageId.Clear();
+        if (GoeDynamicStatusManager.Instance.ClearGuerrillaBossStageId == null)
+        {
+            GoeDynamicStatusManager.Instance.ClearGuerrillaBossStageId = new ArrayList();
+        }
+        else
+        {
+            GoeDynamicStatusManager.Instance.ClearGuerrillaBossStageId.Clear();
+        }
         
         // クリアしたゲリラボスのステージID
         if(_ht.ContainsKey("cgbsi")) {
