@@ -175,7 +175,7 @@ public class GoeGimmickBattleController2 : NorvaLixController2
         isSpeedLimit = true;
 
         mySpringJoint = GetComponent<SpringJoint>();
-        if (mySpringJoint)
+        if (mySpringJoint && Application.isPlaying)
         {
             // Multiplied, not assigned: each prefab's joint values keep their relative tuning.
             mySpringJoint.spring *= 4.304f;
