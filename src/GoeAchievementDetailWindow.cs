@@ -117,8 +117,8 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 			myContents.SetlabelCondition(GoeDataTableManager.Instance.GetText(myData.GetIntFromIndex(myContents.myData.myRecordIndex,"mDetailTxtID")));
 		}
 
-		itemIDArray = new int[ITEM_MAX];
-		itemNumArray = new int[ITEM_MAX];
+		itemIDArray = new int[ITEM_MAX + 1];
+		itemNumArray = new int[ITEM_MAX + 1];
 
 		string prefix_id = string.Empty;
 		string prefix_num = string.Empty;
@@ -146,7 +146,7 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 		}
 		
 		// A quest reward occupies the slot after the last item, using item_list_id with count 0.
-		// With all 13 item slots filled this index would be 13, past the array end.
+		// The arrays hold one slot beyond the 13 item columns, so index 13 is valid for it.
 		if ( QuestID != "-" )
 		{
 			itemIDArray[rewardnum] = myData.GetIntFromIndex(myContents.myData.myRecordIndex,"item_list_id");
