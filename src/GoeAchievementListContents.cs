@@ -129,8 +129,10 @@ public class GoeAchievementListContents : MonoBehaviour
 			spriteIconTreasureBox.spriteName = NAME_TR_BOX + tmprareindex.ToString();
 			spriteIconTreasureBox2.spriteName = NAME_TR_BOX + tmprareindex.ToString();
 		} else {
-			spriteIconTreasureBox.gameObject.SetActive(false);
-			spriteIconTreasureBox2.gameObject.SetActive(false);
+			if (spriteIconTreasureBox != null)
+				spriteIconTreasureBox.gameObject.SetActive(false);
+			if (spriteIconTreasureBox2 != null)
+				spriteIconTreasureBox2.gameObject.SetActive(false);
 		}
 
 		// Hidden first so a reused row does not keep a mark from its previous data.
