@@ -25,10 +25,10 @@ public class GoeAchievementSortClass : IComparer
         int _xSort = _xData.myRecordSort;
         int _ySort = _yData.myRecordSort;
 
-        // Equal keys return 1, not 0, so the order of ties is not stable and Compare(a, a) is not
-        // zero.
+        // Equal keys return 0, so ties compare as equal and Compare(a, a) is zero.
         if (_xSort < _ySort) return -1;
-        return 1;
+        if (_xSort > _ySort) return 1;
+        return 0;
     }
 }
 
@@ -75,7 +75,8 @@ public class GoeAchievementRewardTicketSortClass : IComparer
 
         //進捗順に並び替え
         if (_xSort < _ySort) return -1;
-        return 1;
+        if (_xSort > _ySort) return 1;
+        return 0;
     }
 }
 /// <summary>
