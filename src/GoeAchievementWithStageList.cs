@@ -149,13 +149,14 @@ public class GoeAchievementWithStageList : MonoBehaviour
 		}
 
 		List<int> AchievementIDList = null;
+		sortedList.Clear() ;
 		// 999999 is the ID set by the level-up list button and means "level-up quests" rather than
 		// a stage.
 		if ( sManager.AchievementWithStageID == 999999){
 			Title.text = GoeDataTableManager.Instance.GetText(2002244);
 			AchievementIDList = GoeQuestAchievementManagerParamater.Instance.LvUpAchievementIDList;
-			// If the list is empty, sortedList keeps its old contents, because the early return
-			// happens before Clear.
+			// If the list is empty, sortedList stays empty, because it is cleared before the early
+			// return.
 			if(AchievementIDList == null || AchievementIDList.Count <= 0){
 				return ;
 			}
