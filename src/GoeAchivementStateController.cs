@@ -190,9 +190,14 @@ public class GoeAchivementStateController : MonoBehaviour
 		{
 			ancf = new GoeFriendRequestAchievementNumCheck(condition1_num1); // フレンド申請数達成判定
 		}
+		else
+		{
+			num = string.Empty;
+			per = 0;
+			return;
+		}
 		
-		// A category that matches no branch leaves ancf as whatever earlier call set it, or null
-		// on the first call.
+		// A category that matches no branch reports an empty string with ratio 0.
 		ancf.AchivementNumCheck(out num, out per);
 	}
 	
