@@ -452,6 +452,11 @@ public class GoeAssassinGirlsPlayerBattleController : GoeGirlsPlayerBattleContro
                         break;
                 }
 
+                if (nearTarget == null || farTarget == null)
+                {
+                        return false;
+                }
+
                 // ターゲットが一匹なら攻撃を複数回する
                 if (nearTarget.GetID() == farTarget.GetID())
                 {
