@@ -94,7 +94,9 @@ public sealed class GoeAutoZenigata : BriterenAutoNPCController {
         m_OutsidePosition = position;
 
         // ステート設定
-        SetState(State.ApproachTarget);
+        if (!IsError()) {
+            SetState(State.ApproachTarget);
+        }
     }
 
     protected override void Update() {
