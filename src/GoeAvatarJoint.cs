@@ -72,8 +72,10 @@ public class GoeAvatarJoint : MonoBehaviour {
     ConstreintLength();
 
     // Velocity is worked out from the clamped movement, so any motion the constraints removed is
-    // dropped. A dtime of 0 divides by zero.
-    velocity = (position - oldPosition) / dtime;
+    // dropped. A dtime of 0 keeps the previous velocity.
+    if (dtime > 0.0f) {
+      velocity = (position - oldPosition) / dtime;
+    }
 
     oldPosition = position;
   }
