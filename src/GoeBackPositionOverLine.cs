@@ -259,9 +259,9 @@ public class GoeBackPositionOverLine
                                 Collider hitEnemy = NorvaLixManager.Instance.IsHitEnemys(this.m_BattleController.GetInstanceID(), m_ToPosition, m_RadiusOverlapping);
                                 if (hitEnemy != null)
                                 {
-                                    // The target is pulled toward the blocking enemy's max edge
+                                    // The target is pulled past the blocking enemy's min edge
                                     // minus the radius, then checked again.
-                                    m_ToPosition.z = hitEnemy.bounds.max.z - m_RadiusOverlapping;
+                                    m_ToPosition.z = hitEnemy.bounds.min.z - m_RadiusOverlapping;
                                 }
                                 else
                                 {
