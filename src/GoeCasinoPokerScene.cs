@@ -361,6 +361,7 @@ public class GoeCasinoPokerScene : BriterenSceneBase
     /// <summary>ゲーム終了.</summary>
     IEnumerator GameEnd()
     {
+        pokerState = POKER_STATE.PS_DEAL;
         Debug.Log("GameEnd " + isBonusGame);
         if (isBonusGame)
         {
@@ -822,7 +823,7 @@ public class GoeCasinoPokerScene : BriterenSceneBase
             }
         }
 
-        if (isExistOne && max - min <= 4)
+        if ((isExistOne || 10 <= min) && max - min <= 4)
         {
             return true;
         }

@@ -145,6 +145,7 @@ public class CasinoTests
 			{ "h05 j01 h06 j02 h09", GoeCasinoPokerScene.POKER_RESULT.PR_STRAIGHT_FLUSH },
 			{ "h01 h13 h12 h11 h10", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
 			{ "d01 j05 d12 d11 d10", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
+			{ "s10 s11 s12 s13 j01", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
 			{ "c07 d07 h07 s07 j01", GoeCasinoPokerScene.POKER_RESULT.PR_FIVE_OF_A_KIND },
 			{ "c07 j01 j02 j03 j04", GoeCasinoPokerScene.POKER_RESULT.PR_FIVE_OF_A_KIND } };
 		foreach (var h in hands)
