@@ -289,6 +289,7 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 
 		//UI初期化
 		InitUIbeforeCreateList();
+		StopCoroutine("CreatePrizeInfoListObject");
 
 		//メダルをクリックした場合はリストを表示しなくてよい
 		if (PrizeType == PRIZE_TYPE.MEDAL) return;
