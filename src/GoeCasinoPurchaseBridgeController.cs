@@ -260,7 +260,7 @@ public class GoeCasinoPurchaseBridgeController : MonoBehaviour
 		{
 			NorvaLix.CasinoGameType type = this.CasinoPurchase.GetPurchaseType();
 			int Max = GoeDynamicStatusManager.Instance.casinoInfo.GetNowBETMax(type) + GoeDynamicStatusManager.Instance.casinoInfo.GetOneTimeOpenBet(type);
-			if (Max >= GoeDynamicStatusManager.Instance.casinoInfo.GetBETMaxLimit(type))
+			if (Max > GoeDynamicStatusManager.Instance.casinoInfo.GetBETMaxLimit(type))
 			{
 				//解放上限
 				text = 20000123;

@@ -433,6 +433,22 @@ public class CasinoTests
 		Assert.Equal(200, bridge.MaxBuyMedalNum);	// now the 2000 coins left limit it
 	}
 
+	// A ticket raises the bet limit a step at a time, the last step up to the top as well.
+	[Fact]
+	public void TheLastBetLimitStepReachesTheTop()
+	{
+		Setup("A");
+		UserRecord account = Account("Alice");
+		account.CasinoBetMax = 900;
+		account.ChargedTicket = 1;
+		GoeUserStatusManager.Instance.saveTicket(true, 1);
+		GoeCasinoPurchase window = OpenPurchase(Entrance());
+		window.SendMessage("TapBetLimitUpButton");
+		Assert.True(Confirm(window));
+		Assert.Equal(1000, account.CasinoBetMax);
+		Assert.Equal(0, account.ChargedTicket);
+	}
+
 	// Stamina comes back a point a recovery time up to its top, keeping the part of a period already
 	// waited; the window refills it for a ticket, and refuses when it is full.
 	[Fact]
