@@ -412,7 +412,7 @@ public class GoeCasinoSlotReel : MonoBehaviour
         //中央を指すカウンタから何個移動したら指定フリーゲーム数が停止するか計算
         int tmpFreeGameIndex = freeGameNumberCount - SYMBOL_PREFAB_NUM + GetOffsetCenterCount();
 
-        if( tmpFreeGameIndex < 0 )
+        while( tmpFreeGameIndex < 0 )
         {
             tmpFreeGameIndex += listFreeGameNumber.Length;
         }
