@@ -76,7 +76,7 @@ public class GoeCasinoStageList : MonoBehaviour
 		// Each entry is read as a Hashtable with int "stage_id" and "event_type". The casts throw
 		// if either key is missing or boxed as another type.
 		ArrayList EventStageList = GoeDynamicStatusManager.Instance.StageEventData;
-		if (EventStageList == null || EventStageList.Count <= 0) { return; }
+		if (EventStageList == null) { EventStageList = new ArrayList(); }
 
 		foreach(Hashtable CasinoStage in EventStageList)
 		{
