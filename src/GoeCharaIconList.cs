@@ -61,9 +61,9 @@ public class GoeCharaIconList : MonoBehaviour
     /// <param name="isHERO"> 勇者アイコンならtrue(jobIDの名前に+"h"で。例:chr_icon_014h)。 </param>
     public Texture GetIconTexture(int jobID, bool isHERO = false)
     {
-		// Name is prefix plus the decimal job id with no padding, e.g. job 14 gives "chr_icon_14",
-		// hero gives "chr_icon_14h".
-		string texName = ICON_PREFIX + jobID;
+		// Name is prefix plus the decimal job id zero-padded to three digits, e.g. job 14 gives "chr_icon_014",
+		// hero gives "chr_icon_014h".
+		string texName = ICON_PREFIX + jobID.ToString("D3");
 
 		if (isHERO)
 		{

@@ -101,7 +101,7 @@ public class BattleWorld : IDisposable
 		Add<GoeAvatarManager>("GoeAvatarManager");
 		Field(Add<GoeCharaIconList>("CharacterIconList"), "iconList", new Texture[] {
 			new Texture2D(1, 1) { name = "chr_icon_00p" }, new Texture2D(1, 1) { name = "chr_icon_00q" },
-			new Texture2D(1, 1) { name = "chr_icon_1h" } });
+			new Texture2D(1, 1) { name = "chr_icon_001h" } });
 		Add<NorvaLixResume>("NorvaLixResume");
 		Add<GalreBexManager>("GalreBexManager").ServerURL = Server.ApiUrl;
 		// The account the login made: the server knows it by its session.
