@@ -401,7 +401,7 @@ public class GoeCharacterCommander
 		var ydis = GetHorizontalDistance(ypos);
 		if (outOfRangeLength <= ydis)
 		{
-			ydis = -9999f;
+			ydis = 9999f;
 		}
 		else if (IsTapState() && IsBackPosition(ypos))
 		{
