@@ -76,6 +76,7 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 	private BriterenMagicaStage m_MagicaStage = null;
 	private bool m_IsShowHpGauge = false;
 	private int m_IdleMotionIndex = 0;
+	private bool m_IsAttackFlagOwner = false;
 	private Vector3 m_InitializeLocalPosition = Vector3.zero;
 	protected override void getAssetBundleNames(ArrayList assetBundleNames) {
 		base.getAssetBundleNames(assetBundleNames);
@@ -245,10 +246,13 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 		this.SetAlphaAnimation(1.0f, 0.0f, false);
 		this.SetEnableAvatarModelOffsetX(false);
 		if(this.m_MagicaStage != null) {
-			// Released here as well, so an interrupted attack loop cannot leave other dolls
-			// waiting forever.
-			this.m_MagicaStage.IsSomeoneAttacking = false;
+			// Released here as well when this doll holds it, so an interrupted attack loop cannot
+			// leave other dolls waiting forever.
+			if(this.m_IsAttackFlagOwner == true) {
+				this.m_MagicaStage.IsSomeoneAttacking = false;
+			}
 		}
+		this.m_IsAttackFlagOwner = false;
 	}
     private IEnumerator StartLeadEnterByClaraDolls() {
 		{
@@ -357,6 +361,7 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 						yield return null;
 					}
 					this.m_MagicaStage.IsSomeoneAttacking = true;
+					this.m_IsAttackFlagOwner = true;
 				}
 				// Roughly reverses the previous heading with up to 90 degrees of random deviation
 				// in pitch.
@@ -384,6 +389,7 @@ public class GoeClaraDollsEnemyBattleController : GoeRevivalEnemyBattleControlle
 				yield return this.StartCoroutine(this.m_ITweenSystem.WaitForSeconds(fade_time));
 				if(this.m_MagicaStage != null) {
 					this.m_MagicaStage.IsSomeoneAttacking = false;
+					this.m_IsAttackFlagOwner = false;
 					yield return null;	// HACK:スキルのリセットがあるので、フレームが変わるまで待つ必要がある.
 				}
 				this.m_ITweenSystem.Stop();
