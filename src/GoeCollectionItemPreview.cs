@@ -271,13 +271,13 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		{
 			return;
 		}
-		// Set even when the back press is ignored, so a pending skill-demo tap is refused until
+		// Set once the panel starts closing, so a pending skill-demo tap is refused until
 		// NonActive clears the flag.
-		this.WaitBackButton = true;
 		if (this.CollectionItemSrc.NowProgress != GoeCollectionItem.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW)
 		{
 			return;
 		}
+		this.WaitBackButton = true;
 		this.DeleteAvatar();
 		GoeSoundManager2.Instance.PlayAssetSe("P_SE01_006", 1f, 1f);
 		this.tweenPreview.Play(false);
@@ -447,6 +447,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		this.labelItemPower.enabled = true;
 		this.labelItemPower.text = "+" + power.ToString();
 		this.modelAttachTransform.gameObject.SetActive(true);
+		this.DeleteAvatar();
 		this.Ava = GoeAvatarManager.Instance.CreatePlayerEmptyAvatar(this.avatarName, job, itemId, skillLv, true);
 		this.AvatarSetting(this.Ava, this.modelPositionPC);
 		this.skillPreviewButton.SetActive(true);
@@ -472,7 +473,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		this.DownHyphon.enabled = false;
 		this.labelItemPower.enabled = true;
 		this.labelItemPower.text = "+" + power.ToString();
-		this.skillPreviewButton.SetActive(true);
+		this.skillPreviewButton.SetActive(false);
 		this.spritePower.enabled = true;
 		this.spritePower.spriteName = this.heartSpriteName;
 		this.labelPrincessItem.enabled = false;
