@@ -371,7 +371,7 @@ public class GoeCollectionListControl : MonoBehaviour {
 			// WaitListMove hides them again.
 			FrameEnableAllNotSellectFrame(true);
 		}
-		else
+		else if (lockType != MOVETYPE.V)
 		{
 			vMove = true;
 			MovePos = nowListFrame.iconListTop.transform.localPosition;
