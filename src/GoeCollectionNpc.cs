@@ -131,10 +131,10 @@ public class GoeCollectionNpc : GoeOtherBase
 	
 	private void CreateNpcListData()
 	{
-		// The list is rebuilt, but maxNpcCount is not reset here, so it keeps counting up if this
-		// runs again.
+		// The list and both counts are rebuilt from scratch each time this runs.
 		npcList[defaultCategory] = new List<GoeCollectionObjectInfo>();
 		npcCount = 0;
+		maxNpcCount = 0;
 		
 		GoeTableData objectItemArray = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		
