@@ -38,11 +38,11 @@ public class GoeDianePlayerBattleController : Goe7SinPlayerBattleController
 
     private void SetExEnemySearchBox()
     {
-        if (exEnemySearchBox == null || exEnemySearchBox.Length <= 0)
+        if (exEnemySearchBox == null || exEnemySearchBox.Length <= 0 || tmpEnemySearchBox != null)
             return;
 
-        // Empty ex slots keep the normal box and leave a null in tmp. Reverting assigns the tmp
-        // array directly.
+        // Empty ex slots keep the normal box and leave a null in tmp. Reverting restores only the
+        // swapped slots.
         tmpEnemySearchBox = new BriterenEnemySearchBox[exEnemySearchBox.Length];
         for (int i = 0; i < exEnemySearchBox.Length; ++i )
         {
@@ -56,7 +56,12 @@ public class GoeDianePlayerBattleController : Goe7SinPlayerBattleController
 
     private void RevertExEnemySearchBoc()
     {
-        enemySeartchBoxs = tmpEnemySearchBox;
+        for (int i = 0; i < tmpEnemySearchBox.Length; ++i)
+        {
+            if (exEnemySearchBox[i] != null)
+                enemySeartchBoxs[i] = tmpEnemySearchBox[i];
+        }
+        tmpEnemySearchBox = null;
     }
 
     /// <summary>
