@@ -477,7 +477,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			// Fallback with even spacing. Example: hpDropCount 4 gives thresholds of 1, 0.75, 0.5
 			// and 0.25 for counts 0 to 3. The threshold for count 0 is 1, so the first hit that
 			// takes any HP drops at once.
-			this.nextHpPercent = 1f - (float)1 / (float)this.hpDropCount * (float)this.nowDropCount;
+			this.nextHpPercent = 1f - (float)1 / (float)this.hpDropCount * (float)this.GetNowDropCount();
 		}
 	}
 
