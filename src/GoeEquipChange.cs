@@ -393,12 +393,11 @@ public class GoeEquipChange : MonoBehaviour
 		Range.SetLimitClear();
 		Range.SetLimitPos();
 		
-		// The scrollbar's row count comes from MoveCategory, not from the page at NowIndex, so
-		// after a swipe it reflects the edited category. Rows = Count / 4 + 1; for example, 8
-		// items give 3 and 3 items give 1.
-		ArrayList Arr = (ArrayList)ItemCategoryCount[MoveCategory];
+		// The scrollbar's row count comes from the page at NowIndex, so after a swipe it reflects
+		// the page shown. Rows = Count / 4 + 1; for example, 8 items give 3 and 3 items give 1.
+		ArrayList Arr = (CategoryList.Count > 0) ? (ArrayList)ItemCategoryCount[CategoryList[NowIndex]] : null;
 
-		int total = (Arr.Count/4) + 1;
+		int total = ((Arr != null) ? Arr.Count/4 : 0) + 1;
 		
 		ScrollBarController[GUIType].SetScrollBar(Range.transform,ScrollBar[GUIType],ListDrawSize[GUIType],total,false,Range.GetLimitPos(false));
 		
@@ -1183,7 +1182,8 @@ public class GoeEquipChange : MonoBehaviour
 	
 	/// <summary>
 	/// Steps one page left or right, clamped to [0, MaxIndex - 1]. At an edge nothing moves.
-	/// isMoveList is set before the clamp and blocks further input until WaitListMove runs.
+	/// isMoveList is set before the clamp and blocks further input until WaitListMove runs; it is
+	/// cleared at once when nothing moves.
 	/// </summary>
 	public void TapArrowButton(GameObject gameobject)
 	{
@@ -1218,6 +1218,8 @@ public class GoeEquipChange : MonoBehaviour
 		ListTween.Play(true);
 
 		StartCoroutine("WaitListMove",0.3f);
+		} else {
+			isMoveList = false;
 		}
 	}
 	
