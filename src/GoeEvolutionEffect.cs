@@ -150,10 +150,10 @@ public class GoeEvolutionEffect : MonoBehaviour
 		this.subFlashPolygon.SetActive(false);
 		// Opens the mask before the sequence starts.
 		GoeMaskManager.Instance.OpenMask(this.ma, 0.2f, 0.75f);
+		this.TapEnd = false;
 		this.isAnimation = true;
 		base.StartCoroutine(this.UpdateEvolutionEffect());
-		// TapEnd is never reset here, so a second run on the same object returns as soon as the
-		// animation is set up.
+		// TapEnd is cleared above, so each run waits for a tap made after its animation ends.
 		while (!this.TapEnd)
 		{
 			yield return new WaitForEndOfFrame();
