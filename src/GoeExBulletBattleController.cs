@@ -518,8 +518,8 @@ public class GoeExBulletBattleController : NorvaLixController2
 			}
 			aparabolaPositions[1] = spawnPosition;
 		}
-		// topBC is used here without a null check, though it was checked above.
-		if (topBC.GetSkillManager().IsHitStop())
+		// The hit stop wait applies only while the owner controller still exists.
+		if ((bool)topBC && topBC.GetSkillManager().IsHitStop())
 		{
 			yield return StartCoroutine(waitHitStop());
 		}
@@ -810,7 +810,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 	protected virtual void updateMove()
 	{
 		// Everything pauses while the owner is in hit stop; waitTime also freezes timers then.
-		if (nowStatus == Status.None || nowMoveMode == MoveMode.Stop || NorvaLixManager.Instance == null || NorvaLixManager.Instance.mainBattleCamera == null || GetTopBattleController().GetSkillManager().IsHitStop())
+		if (nowStatus == Status.None || nowMoveMode == MoveMode.Stop || NorvaLixManager.Instance == null || NorvaLixManager.Instance.mainBattleCamera == null || ((bool)GetTopBattleController() && GetTopBattleController().GetSkillManager().IsHitStop()))
 		{
 			return;
 		}
@@ -1358,6 +1358,8 @@ public class GoeExBulletBattleController : NorvaLixController2
 			// Dead status.
 			if (temp == null)
 			{
+				setMoveMode(MoveMode.Stop);
+				fixMoveEnd = true;
 				setStatus(Status.Dead);
 				GoDeadSkill();
 			}
@@ -1677,7 +1679,8 @@ public class GoeExBulletBattleController : NorvaLixController2
 		while (time > 0f)
 		{
 			yield return new WaitForEndOfFrame();
-			if (!GetTopBattleController().GetSkillManager().IsHitStop())
+			NorvaLixController2 topBattleController = GetTopBattleController();
+			if (!topBattleController || !topBattleController.GetSkillManager().IsHitStop())
 			{
 				time -= Time.deltaTime;
 			}
