@@ -137,7 +137,7 @@ public class GoeExDonutsSystem
 			if (bc.myGameObject.activeSelf)
 			{
 				// 多重にスケールダウンしても直線的になるので、現在のスケールにあわせます
-				float beforeScale = bc.myTransform.localScale.x / 2.0f;
+				float beforeScale = bc.myTransform.localScale.x;
 
 				bc.StartBodyScaling("BodyScalingOut", beforeScale, 1.0f, 1.0f);
 			}
