@@ -147,6 +147,9 @@ public class GoeFateBerserkerEnemyBattleController : GoeRevivalEnemyBattleContro
 			// EndProcess runs only when a target existed; with no target the collider stays as it
 			// was.
 			EndProcess();
+		} else {
+			ChangeState(State.None);
+			m_BackPositionOverLine.ManualSkillEndFlag = true;
 		}
 		yield break;
 	}
