@@ -330,19 +330,11 @@ public class GoeFriendBase : MonoBehaviour
 			int itemID = (int)ht["princess_id"];
 
 			// There is no princess skills
-			if(!princessTableData.ContainsId(princessID))
-            {
-				return;
-			}
-
-			if(!itemTableData.ContainsId(itemID))
-            {
-				return;
-			}
+			bool hasPrincess = princessTableData.ContainsId(princessID) && itemTableData.ContainsId(itemID);
 
 			// The column name is built from the princess level, so level 3 reads "power_lv3"; a
 			// value of zero or less shows the "not equipped" text.
-			int pawerLevel = itemTableData.GetIntFromId(itemID, "power_lv"+(int)ht["princess_level"]);
+			int pawerLevel = hasPrincess ? itemTableData.GetIntFromId(itemID, "power_lv"+(int)ht["princess_level"]) : 0;
 			if(pawerLevel > 0)
 			{
 				int textID = princessTableData.GetIntFromId(princessID, "param_text");
@@ -383,7 +375,7 @@ public class GoeFriendBase : MonoBehaviour
 			PrincessSkillName.text = GoeDataTableManager.Instance.GetText(4000052);
 
 			// Check 8 or more rank
-			if(GoeGenericFunction.Instance.CheckItemRankIsOver8(princessID))
+			if(hasPrincess && GoeGenericFunction.Instance.CheckItemRankIsOver8(princessID))
 			{
 				PrincessSkillName.text = GoeGenericFunction.Instance.GetPrincessSkillName(princessID);
 			}
