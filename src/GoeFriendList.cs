@@ -275,9 +275,9 @@ public class GoeFriendList : BriterenSceneBase
 		limit[2] = CreateMenuPosition(max);
 		limit[3] = CreateMenuPosition(0);
 	
-		Range[0].SetLimitClear();
-		Range[0].SetLimitPos( limit, 400.0f, (float)yInterval );
-		Range[0].StopCheckRange = false;
+		Range[GUIType].SetLimitClear();
+		Range[GUIType].SetLimitPos( limit, 400.0f, (float)yInterval );
+		Range[GUIType].StopCheckRange = false;
 		
 		// Row count for two columns, rounded up: 7 friends give 3 + 1 = 4 rows.
 		int cnt = arr.Count/2;
