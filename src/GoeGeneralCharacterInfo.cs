@@ -233,16 +233,17 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 		// The avatar is built only once while this screen lives; DeleteAvatar clears it on close.
 		if( ava == null )
 		{
+			int avatarItemID = ItemID;
 			if( GoeGenericFunction.Instance.CheckCollaboCharaOnlyWeapon( ItemID ) == true )
 			{
-				// ItemID is changed to -1 only for the avatar; the labels and characteristic info
+				// The weapon ID is changed to -1 only for the avatar; the labels and characteristic info
 				// above already used the real weapon ID.
-				ItemID = -1;
+				avatarItemID = -1;
 			}
 
 			if( JobID == 47 )//RXF（強化）の場合
 			{
-				ava = GoeAvatarManager.Instance.CreateNpcEmptyAvatar( "NPC_" + JobID, "PresetCyborgPlayerEmpty", JobID, ItemID, skillLV, true );
+				ava = GoeAvatarManager.Instance.CreateNpcEmptyAvatar( "NPC_" + JobID, "PresetCyborgPlayerEmpty", JobID, avatarItemID, skillLV, true );
 				if( null != ava )
 				{
 					// Started by name, so StopCoroutine("WaitAndSetCyborgEquip") is the only way
@@ -256,12 +257,12 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 				if( GoeAvatarManager.Instance.CheckPreset( presetKeyName ) == true )
 				{
 					ava = GoeAvatarManager.Instance.CreateNpcEmptyAvatar( "NPC_" + JobID, presetKeyName, 
-						JobID, ItemID, skillLV, true );
+						JobID, avatarItemID, skillLV, true );
 				}
 				else
 				{
 					ava = GoeAvatarManager.Instance.CreateNpcEmptyAvatar( "NPC_" + JobID, 
-						JobID, ItemID, skillLV, true );
+						JobID, avatarItemID, skillLV, true );
 				}
 
 				// Job 47 adjusts edge size in WaitAndSetCyborgEquip after loading instead of here.
@@ -422,6 +423,7 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 
 	void DeleteAvatar()
 	{
+		StopCoroutine("WaitAndSetCyborgEquip");
 		GoeAvatarManager.Instance.DestroyAvatar( ava );
 		ava = null;
 	}
