@@ -33,8 +33,8 @@ public class GoeGriamoreEnemyBattleController : GoeRankUpEnemyBattleController
         }
 
         // The shield breaks only when a buff-hide notice arrives and the shield buff is gone, and
-        // it plays the break skill each time that happens.
-        if (GetBuff(buffType) != null)
+        // it plays the break skill only the first time that happens.
+        if (shieldBroken || GetBuff(buffType) != null)
         {
             return;
         }
@@ -44,6 +44,7 @@ public class GoeGriamoreEnemyBattleController : GoeRankUpEnemyBattleController
 
     private void BreakShield()
     {
+        shieldBroken = true;
         shieldObject.SetActive(false);
         goSkill(shieldBrokenSkillName, false, false);
     }
