@@ -193,7 +193,7 @@ public class GoeHammerPlayerBattleController2 : BriterenPlayerBattleController2
                         // side the player faces.
                         if (myTransform.forward.z < 0)
                         {
-                            cameraOffset = -cameraOffset;
+                            cameraOffset.z = -cameraOffset.z;
                         }
                         cameraOffset += myTransform.position;
                         cam.SetAutoCameraToPosition(cameraOffset, cameraZoom, 0.6f, false, false);
