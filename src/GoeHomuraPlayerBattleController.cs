@@ -307,9 +307,9 @@ public class GoeHomuraPlayerBattleController : GoeMagicaPlayerBattleController
 		float scl = mySkillManager.GetSkillScale();
 		Vector3 mypos = myTransform.position;
 		Vector3	tpos = hookTargetPosition;
-		// The offset is scaled here and scaled again below, so it ends up multiplied by the skill
-		// scale twice: with scale 2 and dashMoveOffset.z = 1 the target point moves 4 along z.
-		Vector3	offset = dashMoveOffset * mySkillManager.GetSkillScale();
+		// The offset is scaled once below by the skill scale: with scale 2 and
+		// dashMoveOffset.z = 1 the target point moves 2 along z.
+		Vector3	offset = dashMoveOffset;
 		//相手が後ろにいる場合はoffsetが逆
 		if(tpos.z - mypos.z < 0f) {
 			offset.z = -offset.z;
