@@ -104,6 +104,10 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 
 	public void TapFriendStatus()
 	{
+		if (this.InfoList == null)
+		{
+			return;
+		}
 		this.InfoList.DrawFriendStatus(this.FriendCode);
 	}
 
