@@ -528,8 +528,15 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		if (this.ItemCategory != GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS && this.ItemCategory != GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE)
 		{
-			int intFromId2 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
-			this.ItmeParam.text = "+" + intFromId2;
+			if (ID > 0)
+			{
+				int intFromId2 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
+				this.ItmeParam.text = "+" + intFromId2;
+			}
+			else
+			{
+				this.ItmeParam.text = "-";
+			}
 			this.PrincessAccseParam.text = string.Empty;
 			this.UpdatePrincessParam(false);
 		}
