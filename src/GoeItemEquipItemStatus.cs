@@ -96,14 +96,15 @@ public class GoeItemEquipItemStatus : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// ItemIcon is not cleared after recycling, so a later UpdateItemInfo would re-initialise an
-	/// icon already returned to the pool.
+	/// ItemIcon is cleared after recycling, so a later UpdateItemInfo takes a new icon from the
+	/// pool.
 	/// </summary>
 	public	void	RecyclingIcon()
 	{
 		if(ItemIcon != null)
 		{
 			GoeIconPoolManager.Instance.RecycleItemIcon(ItemIcon);
+			ItemIcon = null;
 		}
 	}
 }
