@@ -258,7 +258,10 @@ public class GoeItemEquipSkillUpGrade : MonoBehaviour
     {
         GoePopUpManager.Instance.RemoveDialog();
         if (RemoveShopLearn)
+        {
+            RemoveShopLearn = false;
             EndSkillUpGrade();
+        }
     }
 
 
@@ -286,6 +289,9 @@ public class GoeItemEquipSkillUpGrade : MonoBehaviour
             if (TotalNeedGold > goldOrg)
             {// 現在所有してるゴールドが上げる度に必要な総ゴールドの数よりもマイナスになったらおかしい。。
                 RemoveShopLearn = true;
+                LevelUPSkill = false;
+                TotalNeedGold = 0;
+                CheckLevel = true;
                 CallBack.CallBack CallBack = new CallBack.CallBack(ErrorCallBack);
                 GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, CallBack, 20000002, null);
                 return;
