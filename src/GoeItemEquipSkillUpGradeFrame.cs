@@ -73,7 +73,7 @@ public class GoeItemEquipSkillUpGradeFrame : MonoBehaviour
     public void StopPreView()
     {
         // プレビュー判定
-        if (NorvaLixManager.Instance != null && NorvaLixManager.Instance.InitSkillPreView == false)
+        if (NorvaLixManager.Instance == null || NorvaLixManager.Instance.InitSkillPreView == false)
             return;
         NorvaLixManager.Instance.DestroyBattle(true);
     }
