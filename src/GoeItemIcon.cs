@@ -859,11 +859,11 @@ public class GoeItemIcon : MonoBehaviour {
         // The highlight shows when the id matches either the target item or the target mixed
         // recipe from the options.
         if (iconId == GoeOptionSettings.Instance.GetTargetItemId() || iconId == GoeOptionSettings.Instance.GetTargetMixedRecipeId()) {
-            TargetIcon.enabled = true;
-            TargetBg.enabled = true;
+            if (TargetIcon != null) TargetIcon.enabled = true;
+            if (TargetBg != null) TargetBg.enabled = true;
         } else {
-            TargetIcon.enabled = false;
-            TargetBg.enabled = false;
+            if (TargetIcon != null) TargetIcon.enabled = false;
+            if (TargetBg != null) TargetBg.enabled = false;
         }
     }
 }
