@@ -422,6 +422,9 @@ public class GoeKengouPlayerBattleController : GoeEvolvedPlayerBattleController 
 		// stunResistNo picks the rate row, so it must stay within the nine rows of buffRateTable.
 		int resistNo = targetController.stunResistNo;
 		float[] rateTable = buffRateTable[resistNo];
+		if (rateTable == null) {
+			rateTable = GetDefaultRateTable(resistNo);
+		}
 		
 		// ここに HP 比
 		float hprate = 0.0f;
@@ -445,6 +448,12 @@ public class GoeKengouPlayerBattleController : GoeEvolvedPlayerBattleController 
 		}
 		
 		return the3rdSwordSkillNames[index];
+	}
+
+	private float[] GetDefaultRateTable(int resistNo) {
+		float[][] defaults = { buffRateZako, buffRateZakoBoss, buffRateZakoRare, buffRateBoss, buffRateRareBoss,
+			buffRateMVPBoss, buffRateExBoss, buffRateTreasureBox, buffRateRaidBoss };
+		return defaults[resistNo];
 	}
 
 	private void EndExtraSkill() {
