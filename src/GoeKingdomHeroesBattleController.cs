@@ -504,7 +504,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 		// A target id of 0 means no lock, so the coroutine goes straight to EndProcess.
 		if (m_TargetId != 0) {
 			for (int i = 0; i < m_LittleCharacters.Count; i++) {
-				if (m_LittleCharacters[i] == null) continue;
+				if (m_LittleCharacters[i] == null || m_LittleCharacters[i].MyBattleController == null) continue;
 				if (m_LittleCharacters[i].MyBattleController != null && m_LittleCharacters[i].MyBattleController.myGameObject != null) {
 					// Any spread tween still running is stopped so it cannot fight the teleport.
 					iTween.Stop(m_LittleCharacters[i].MyBattleController.myGameObject);
