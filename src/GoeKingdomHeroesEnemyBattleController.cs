@@ -249,7 +249,7 @@ public class GoeKingdomHeroesEnemyBattleController : GoeEnemyBattleController2
         {
             for (int i = 0; i < m_LittleCharacters.Count; ++i)
             {
-                if (m_LittleCharacters[i] == null)
+                if (m_LittleCharacters[i] == null || m_LittleCharacters[i].MyBattleController == null)
                 {
                     continue;
                 }
@@ -290,10 +290,11 @@ public class GoeKingdomHeroesEnemyBattleController : GoeEnemyBattleController2
         yield return StartCoroutine(WaitForSeconds(m_LittleCharacters[index].MyBattleController.mySkillManager, m_LittleCharacters[index].WaitTimeForStartAttack));
         UnityEngine.Vector3 startPosition = m_LittleCharacters[index].MyBattleController.myTransform.position;
         // The target is looked up again after the delay, because it may have gone away. On that
-        // early exit IsAttacking stays true until EndProcess clears it.
+        // early exit IsAttacking is cleared, so the wait in the attack step can finish.
         NorvaLixController2 target = GoeSkillPoolManager.Instance.GetBattleController(m_TargetId);
         if (target == null)
         {
+            m_LittleCharacters[index].IsAttacking = false;
             yield break;
         }
         UnityEngine.Vector3 targetPosition = target.GetTargetPoint();
