@@ -69,9 +69,17 @@ public class GoeKnightPlayerBattleController : GoeEvolvedPlayerBattleController
 	/// </summary>
 	public override void GoStepSkill()
 	{
-		// Stopping by name first keeps only one step coroutine running when the skill is triggered
-		// again mid-step.
+		// Stopping by name first keeps only one step and one jump coroutine running when the skill
+		// is triggered again mid-step.
 		StopCoroutine(COROUTINE_ExecStepSkill);
+		StopCoroutine(COROUTINE_ExecJump);
+		if( isJumping )
+		{
+			isJumping = false;
+			iTween.StopByName(myGameObject, nameTweenHorizon);
+			iTween.StopByName(myGameObject, nameTweenVertical);
+			myRigidbody.useGravity = true;
+		}
 		StartCoroutine(COROUTINE_ExecStepSkill);
 	}
 
@@ -112,8 +120,8 @@ public class GoeKnightPlayerBattleController : GoeEvolvedPlayerBattleController
 				// step does nothing and the coroutine simply ends.
 				if( z >= (es.maxSearchLength * scl) && es.maxSearchLength >=0.01f )
 				{
-					// Waits for the whole jump to finish, so a later GoStepSkill call stopping
-					// this coroutine by name does not stop the jump coroutine itself.
+					// Waits for the whole jump to finish; a later GoStepSkill call stops the
+					// jump coroutine by name as well.
 					yield return StartCoroutine(COROUTINE_ExecJump, z);
 				}
 				else if( z <= (es.minSearchLength * scl) && es.minSearchLength >= 0.01f )
