@@ -108,7 +108,7 @@ public class GoeLevelBase : MonoBehaviour
 			openFlg = true;
 			
 			UpdateRecommendationLevel( sID, lv );
-			ArrayList mission = stageData.Mission[lv] as ArrayList;
+			ArrayList mission = ( stageData.Mission != null && stageData.Mission.Count != 0 ) ? stageData.Mission[lv] as ArrayList : new ArrayList();
 			// Event stages take missions from their own clear data; with none, three zeros are
 			// appended, which means no stars.
 			if( sID >= GoeUserStatusManager.Instance.StartEventStageID ) {
