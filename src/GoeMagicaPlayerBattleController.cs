@@ -1482,12 +1482,12 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 	// 移動後減速の更新処理
 	private void updateSlowdown (float value)
 	{
-		Vector3 cpos = myTransform.position;
+		Vector3 cpos = myTransform.position - new Vector3 (moveXOffset, 0, 0);
 		// Scaled by Time.deltaTime and by the tween value running 1 to 0, so the step shrinks to
 		// nothing as the tween ends; speed is in units per second.
 		Vector3 mdir = slowdownSpeed * slowdownDir * Time.deltaTime * value;
-		// moveXOffset is added every update, so a nonzero offset keeps shifting the character by
-		// that amount each frame while this tween runs.
+		// moveXOffset is taken out of the current position and added back, so the sideways offset
+		// stays fixed while this tween runs.
 		myTransform.position = cpos + mdir + new Vector3 (moveXOffset, 0, 0);
 	}
 
