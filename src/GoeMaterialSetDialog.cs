@@ -186,6 +186,12 @@ public class GoeMaterialSetDialog : MonoBehaviour
 			MaxCanUseItemNum = HaveNum;
 		}
 
+		if( ProvisionalUseNum > MaxCanUseItemNum )
+		{
+			ProvisionalUseNum = Mathf.Max( MaxCanUseItemNum, 0 );
+			InitUI();
+		}
+
 		// スライダーステップ
 		maxSliderSteps = HaveNum;
 		// The slider is scaled to the owned count, not to MaxCanUseItemNum. Input past the cap is
