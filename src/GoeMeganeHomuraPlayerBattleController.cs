@@ -294,8 +294,8 @@ public class GoeMeganeHomuraPlayerBattleController : GoeMagicaPlayerBattleContro
 			forceVector.y = forceY;
 			forceVector.z = forceZ;
 		}else if(!CheckRightDirection()){
-			// With no target and not facing right, only z flips to -1. The upward 3 stays.
-			forceVector.z = -1f;
+			// With no target and not facing right, only z is mirrored. The upward 3 stays.
+			forceVector.z *= -1f;
 		}
 		// The clamp shortens the vector but keeps its direction, so long jumps fall short of the
 		// target.
