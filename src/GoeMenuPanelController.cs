@@ -252,6 +252,8 @@ public class GoeMenuPanelController : MonoBehaviour
     private void OpenMenu()
     {
         // 三つの状態は非アクティブにすれば整合性は取れていると思う
+        // A close still waiting to hide the panel is dropped so it cannot hide the reopened menu.
+        this.StopAllCoroutines();
         EnabledMenuPanel();
         // ストップステージ
         sManager.sController.ChangeStagePhase(NorvaLix.STAGE_PHASE.MENU_OPEN, NorvaLix.STAGE_PHASE.MENU_OPEN);
