@@ -511,8 +511,8 @@ public class GoeMixedCheckPostParam
         }
         // Drops the trailing comma from each list, so two active materials with mid 10 and 20 and
         // mnum 3 and 1 give "10,20" and "3,1".
-        idstr = idstr.Substring(0, idstr.Length - 1);//終端カンマを削る
-        numstr = numstr.Substring(0, numstr.Length - 1);//終端カンマを削る
+        if (idstr.Length > 0) idstr = idstr.Substring(0, idstr.Length - 1);//終端カンマを削る
+        if (numstr.Length > 0) numstr = numstr.Substring(0, numstr.Length - 1);//終端カンマを削る
         this.itemIDListStr = idstr;
         this.itemNumListStr = numstr;
 
