@@ -43,6 +43,7 @@ public class GoeMixedMovie : MonoBehaviour
 	private bool isCancel;
 
 	private List<int> sourceItemIds = new List<int>();
+	private List<GameObject> spawnedPolygons = new List<GameObject>();
 	private int resultItemId;
 	private int recipeItemId;
 	private int resultBigSuccessItemId;
@@ -441,6 +442,7 @@ public class GoeMixedMovie : MonoBehaviour
 	private IEnumerator startCenterItem()
 	{
 		GameObject obj = Instantiate(mixCenterPolygonPrefab) as GameObject;
+		spawnedPolygons.Add(obj);
 		Transform t = obj.transform;
 		t.parent = scalingTransform.parent;
 		t.localPosition = Vector3.zero;
@@ -478,6 +480,7 @@ public class GoeMixedMovie : MonoBehaviour
 		pos.z -= 0.1f;	// とりあえず立方体の一部を見せるように
 		Quaternion rot = Quaternion.identity;
 		GameObject obj = Instantiate(mixPolygonPrefab) as GameObject;
+		spawnedPolygons.Add(obj);
 		Transform t = obj.transform;
 		t.parent = scalingTransform.parent;
 		t.position = pos;
@@ -909,6 +912,15 @@ public class GoeMixedMovie : MonoBehaviour
 		StopCoroutine("startSourceItem");
 		StopCoroutine("StartMixMoveSub");
 		StopCoroutine("loopstartRank8FlashEfefct");
+
+		foreach (GameObject spawned in spawnedPolygons)
+		{
+			if (spawned != null)
+			{
+				Destroy(spawned);
+			}
+		}
+		spawnedPolygons.Clear();
 
 		 for (int i = 0; i < Rank8StarFlash.Length; i++)
         {
