@@ -155,7 +155,7 @@ public class GoeMorgianaPlayerBattleController : GoeMagiPlayerBattleController
 				break;
 			}
 		}
-		if (norvaLixController == null)
+		if (norvaLixController == null || index >= skillTargetList.Count)
 		{
 			return 0;
 		}
