@@ -52,10 +52,9 @@ public class GoeNewItemGetSkillPreview : MonoBehaviour {
 	/// バトル画面をタッチしたときに動作をポーズする
 	/// </summary>
 	public void TouchSkillPreviewPause() {
-		// Returns without pausing only when a battle manager exists and the preview has not
-		// finished initializing. If the manager is null, the null check does not stop the call
-		// below.
-		if( NorvaLixManager.Instance != null &&
+		// Returns without pausing when there is no battle manager or the preview has not
+		// finished initializing.
+		if( NorvaLixManager.Instance == null ||
 			NorvaLixManager.Instance.InitSkillPreView == false ) {
 			return;
 		}
