@@ -359,7 +359,7 @@ public class GoeFriendBase : MonoBehaviour
 			// Support slot unused
 			if(SupporterId != 0)
 			{
-				int supporterLevel = (int)ht["chara_sup_lv"];
+				int supporterLevel = ht.ContainsKey("chara_sup_lv") ? (int)ht["chara_sup_lv"] : 1;
 				GoeTableData table = GoeDataTableManager.Instance.GetTableData("supporter_data");
 				int dataId = GoeDataTableManager.Instance.GetSupporterDataID(SupporterId, supporterLevel);
 				

@@ -369,7 +369,7 @@ public class GoePartyVerification : MonoBehaviour
 
 		// When InitNaviticketStatus is false, the checkbox keeps the player's last choice across
 		// refreshes. TapUseNavigationButton then applies it to the sprites and to the shared flag.
-		if (InitNaviticketStatus) {
+		if (InitNaviticketStatus || !NaviTicketRoot.activeSelf || !NavigationTicketCollider.enabled) {
 			NaviCheckBox.isChecked = false;
 		}
 		TapUseNavigationButton();
@@ -933,7 +933,7 @@ public class GoePartyVerification : MonoBehaviour
 		gISL.DisableMaxSprite();
 
 		if (supporterID != 0) {
-			int supporterSkillLevel = (int)FriendData["chara_sup_lv"];
+			int supporterSkillLevel = FriendData.ContainsKey("chara_sup_lv") ? (int)FriendData["chara_sup_lv"] : 1;
 			gISL = (GoeItemIcon)HelperIconScriptList[3];
 			gISL.AllErase();
 			gISL.Init(supporterID, false, false, 0);

@@ -852,7 +852,7 @@ public class GoeStageSelectBattle : MonoBehaviour
 		GoeDynamicStatusManager.Instance.SelectFrinedSupporterHP = 0;
 		GoeDynamicStatusManager.Instance.SelectFriendData = this.sManager.SelectBacker.SelectFriendData;
 		GoeDynamicStatusManager.Instance.SelectFrinedSupporter = (int)this.sManager.SelectBacker.SelectFriendData[ "chara_sup" ];
-		GoeDynamicStatusManager.Instance.SelectFrinedSupporterLV = (int)this.sManager.SelectBacker.SelectFriendData[ "chara_sup_lv" ];
+		GoeDynamicStatusManager.Instance.SelectFrinedSupporterLV = this.sManager.SelectBacker.SelectFriendData.ContainsKey( "chara_sup_lv" ) ? (int)this.sManager.SelectBacker.SelectFriendData[ "chara_sup_lv" ] : 1;
 		
 		this.sManager.sMenuController.SetWaitTapBackButton();
 		this.sManager.sController.ChangeStagePhase( NorvaLix.STAGE_PHASE.PARTY_INFO, NorvaLix.STAGE_PHASE.PARTY_INFO );
