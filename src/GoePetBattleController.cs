@@ -617,7 +617,7 @@ public class GoePetBattleController : NorvaLixController2
 		Vector3 myPos = myTransform.position;
 		// Steps one unit at a time along the facing z direction until solid ground is found,
 		// giving up after 100 units so the loop always ends.
-		while( IsFrontOfHole( angleLength ) == true )
+		while( IsFrontOfHole( Mathf.Abs( angleLength ) ) == true )
 		{
 			angleLength += myTransform.forward.z;
 
