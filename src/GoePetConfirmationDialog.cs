@@ -168,11 +168,12 @@ public class GoePetConfirmationDialog : MonoBehaviour {
 		CloseDialog();
 	}
 	/// <summary>
-	/// The reference is kept after recycling, so later reuse would re-init the recycled icon.
+	/// The reference is cleared after recycling, so the next SetSelectItem creates a new icon.
 	/// </summary>
 	public void RecyclingIcon() {
 		if(ItemIcon != null) {
 			GoeIconPoolManager.Instance.RecycleItemIcon(ItemIcon);
+			ItemIcon = null;
 		}
 	}
 
