@@ -207,8 +207,8 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("supporter_data");
 		int supporterDataID = GoeDataTableManager.Instance.GetSupporterDataID(uid, this.UpGradeItemInfo.itemLevel);
 		this.ProvisionalUseNum = this.ItemInfo.UseNum;
-		// A freshly opened dialog always proposes at least one item, even if none was chosen
-		// before.
+		// A freshly opened dialog proposes at least one item when one can be spent, even if none
+		// was chosen before.
 		if (this.ProvisionalUseNum <= 0)
 		{
 			this.ProvisionalUseNum = 1;
@@ -221,6 +221,10 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		if (intFromLabel != 251)
 		{
 			this.HaveNum--;
+		}
+		if (this.ProvisionalUseNum > this.HaveNum)
+		{
+			this.ProvisionalUseNum = Mathf.Max(this.HaveNum, 0);
 		}
 		this.isExpUp = false;
 		if (GoeDynamicStatusManager.Instance.PetUpGradeEXPPlusPatch)
