@@ -105,11 +105,11 @@ public class GoePetStatus : MonoBehaviour {
 		{
 			//テーブル取得
 			GoeTableData supTable = GoeDataTableManager.Instance.GetTableData("supporter_data");
-			// The row is looked up by id alone, while the values shown use the owned level.
-			int supData = GoeDataTableManager.Instance.GetSupporterDataID(supID);
-
 			//アイテム所持データ
 			GoeInventoryInfo item = GoeUserStatusManager.Instance.GetItemInfo(supID);
+
+			// The row is looked up by id and, when owned, by the owned level.
+			int supData = (item != null) ? GoeDataTableManager.Instance.GetSupporterDataID(supID, item.itemLevel) : GoeDataTableManager.Instance.GetSupporterDataID(supID);
 			int rank = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", supID, "rank");
 			int maxlv = GoeGenericFunction.Instance.GetSupporterMaxLevel(rank);
 
