@@ -31,8 +31,8 @@ public class GoePopupSendMessage : GoeFriendListPopUpBase
 
 
 	/// <summary>
-	/// isPost stops a second send while one is in flight; it is reset only after the success dialog
-	/// is closed.
+	/// isPost stops a second send while one is in flight; it is reset after the success dialog
+	/// is closed, or when the send does not succeed.
 	/// </summary>
 	public void TapOkButton()
 	{
@@ -77,7 +77,7 @@ public class GoePopupSendMessage : GoeFriendListPopUpBase
 
 
 	/// <summary>
-	/// Only s_OK shows the result dialog; any other code leaves isPost set.
+	/// Only s_OK shows the result dialog; any other code clears isPost so the message can be sent again.
 	/// </summary>
 	private void FinPostMessage(GalreBex.ErrorCode eCode)
 	{
@@ -85,6 +85,10 @@ public class GoePopupSendMessage : GoeFriendListPopUpBase
 		{
 			CallBack.CallBack cb = new CallBack.CallBack(this.FinPosCallBack);
 			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, cb, 20000020, null);
+		}
+		else
+		{
+			this.isPost = false;
 		}
 	}
 
