@@ -102,9 +102,8 @@ public class GoeProfileNameChange : MonoBehaviour
 	/// </summary>
 	void TapNameChangeOK()
 	{
-		// A second tap is ignored only when the window has ended and a request is still pending
-		// together.
-		if( this.EndFlag == true && this.NetworkFlag == true )
+		// A second tap is ignored when the window has ended or a request is still pending.
+		if( this.EndFlag == true || this.NetworkFlag == true )
 		{
 			return ;
 		}
@@ -201,7 +200,9 @@ public class GoeProfileNameChange : MonoBehaviour
 			NorvaLixManager.Instance.UpdatePlayerAvatar();
 
 			// 呼び出し先処理に命令をだす
-			endCallObject.SendMessage( "SetMyData" );
+			if( endCallObject != null ) {
+				endCallObject.SendMessage( "SetMyData" );
+			}
 
 			// 終了処理を呼ぶ
 			EndProcess();
