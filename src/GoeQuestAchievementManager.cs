@@ -110,6 +110,7 @@ public class GoeQuestAchievementManager : GoeQuestAchievementManagerParamater
         {
             return;
         }
+        AllAchievementWithStageIDList.Clear();
         GoeTableData td_achievement = GoeDataTableManager.Instance.GetTableData("mst_achievements");
 
         for (int i = 0; i < td_achievement.GetDataCount(); i++)
