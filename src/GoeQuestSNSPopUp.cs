@@ -202,6 +202,11 @@ public class GoeQuestSNSPopUp : MonoBehaviour {
 		    CallBack.CallBack callback = new CallBack.CallBack(FinCallBack);
             GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callback, 20000035, (ArrayList)null);
 		}
+		else
+		{
+			requestTwitter = false;
+			requestFacebook = false;
+		}
 		// The wait circle is hidden whether or not the post succeeded.
 		GoePopUpManager.Instance.DrawWaitCircle( false );
 	}
