@@ -40,6 +40,7 @@ public class GoeRankingHistoryList : MonoBehaviour
 	/// when going back.
 	/// </summary>
 	private	int OldLimitRankingID = 0;
+	private	bool IsHistoryTapped = false;
 	
 	public void InitRankingHistoryList()
 	{
@@ -111,7 +112,11 @@ public class GoeRankingHistoryList : MonoBehaviour
                 
 		yield return StartCoroutine(GoeFadeSingleton.Instance.WaitBlackOut(GoeDynamicStatusManager.Instance.FadeTime));
 		
-		GoeDynamicStatusManager.Instance.LimitRankingDataID = OldLimitRankingID;
+		if(IsHistoryTapped)
+		{
+			GoeDynamicStatusManager.Instance.LimitRankingDataID = OldLimitRankingID;
+			IsHistoryTapped = false;
+		}
 		RecycleItem();
 		ObjectRoot.SetActive(false);
 		
@@ -341,6 +346,7 @@ public class GoeRankingHistoryList : MonoBehaviour
 		// Saves the current ranking ID before overwriting it; FadeOutRankingHistoryScene restores
 		// it.
 		OldLimitRankingID = GoeDynamicStatusManager.Instance.LimitRankingDataID;
+		IsHistoryTapped = true;
 		GoeDynamicStatusManager.Instance.LimitRankingDataID = _id;
 		RankingScene2.TapRankingHistoryButton();
 	}
