@@ -385,7 +385,7 @@ public class GoeRankingListScene : MonoBehaviour
 			RankingScene2.BackButton.SetTitleLabel (2003000);
 			backBtnLimitLabel.enabled = false;
 		} else {
-			if (GoeDynamicStatusManager.Instance.LimitRankingDataID > 0) {
+			if (GoeDynamicStatusManager.Instance.LimitRankingDataID > 0 && LimitRankingData != null && RankingDataIndex >= 0) {
 				// This relies on SetLimitRankingData having found a row for the current event id.
 				string title = LimitRankingData.GetStringFromIndex (RankingDataIndex, "name");
 				GoeGenericFunction.Instance.UpdateLabelAndSpriteBase (title, RankingScene2.BackButton.TitleLabel, RankingScene2.BackButton.TitleBase.transform, 100, 17);
