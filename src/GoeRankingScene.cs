@@ -266,7 +266,7 @@ public class GoeRankingScene : BriterenSceneBase
 
         for (int i = 0; i < LimitRankingPercnetData.GetDataCount(); i++)
         {
-            int id = LimitRankingData.GetIntFromIndex(i, "id");
+            int id = LimitRankingPercnetData.GetIntFromIndex(i, "id");
             if (pid == id)
             {
                 RankingPercnetDataIndex = i;
@@ -696,7 +696,7 @@ public class GoeRankingScene : BriterenSceneBase
 
         RankingListData rankingOverAllData = GetRankingOverAllData();
 
-        if (rankingOverAllData.IsValid(false))
+        if (!rankingOverAllData.IsValid(false))
         {
         }
         else
@@ -1597,7 +1597,7 @@ public class GoeRankingScene : BriterenSceneBase
             TapSubViewLimitRankingFriend();
         }
 
-        viewRootH.SetActive(true);
+        GetCurrentRootView().SetActive(true);
         StartCoroutine(WaitFadeOut());
     }
 
