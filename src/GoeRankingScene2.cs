@@ -133,6 +133,7 @@ public class GoeRankingScene2 : BriterenSceneBase
 			ListButtons[0].transform.localPosition = Vector3.zero;
 			ListButtons[1].SetActive(false);
 			ListButtons[2].SetActive(false);
+			ListButtons[3].SetActive(true);
 			ListButtons[3].transform.localPosition = new Vector3(0, -100f, 0);
 		}
 	}
