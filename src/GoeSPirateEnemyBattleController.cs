@@ -61,6 +61,7 @@ public class GoeSPirateEnemyBattleController :  GoeRankUpEnemyBattleController
 				mySkillManager.ForceEndSkill();
 				spaceShip.mySkillManager.ForceEndSkill();
 				GoDirectSkill(cameraResetSkill, false, false);
+				spaceShip = null;
 			}
 		}
     }
