@@ -79,6 +79,7 @@ public class GoeSPiratePlayerBattleController : GoeEvolvedPlayerBattleController
 			// The stop uses the coroutine's string name, so the StartCoroutine calls must go on
 			// using that same name.
 			base.StopCoroutine("WaitAndCloseSkill");
+			CloseSkill();
 		}
     }
 
