@@ -109,8 +109,8 @@ public class GoeSearchScale : MonoBehaviour
 			return _time;
 		}
 
-		// Speed is a percentage of the base time: speed 10 on 180 minutes gives 10800*0.1/100,
-		// about 10.8, rounded up to 11 seconds.
+		// Speed is a percentage of the base time: speed 10 on 180 minutes gives 10800*0.1,
+		// 1080 seconds, which is 18 minutes.
 		float Ratio = (float)TimeStrength/100.0f;
 		if(Ratio <= 0)
 		{
@@ -119,7 +119,7 @@ public class GoeSearchScale : MonoBehaviour
 		
 		// サポーターによる時間の解説処理(CalcTimeは時間なので、秒に合わせるため計算に使う値を1時間=60分に変更)
 		int TransTime = CalcTime*60;
-		double Sec = System.Math.Ceiling((double)(TransTime * Ratio / 100f));
+		double Sec = System.Math.Ceiling((double)(TransTime * Ratio));
 		
 		// 60以下（1分以下の減算処理にしない）
 		if(Sec < 60)

@@ -190,6 +190,10 @@ public class OtherScreensTests
         scene.SetSelectSupporter(2500001);
         scene.SetSelectMap(5000001);
         scene.SetSearchTimeType((int)SearchSettingsData.SEARCH_TIME_TYPE.Little);
+        // The supporter's speed, 10 percent, takes six minutes off the hour the scale shows.
+        bool cut;
+        Assert.Equal(54, scene.SearchScale.TimeCrunchCheck(60, out cut));
+        Assert.True(cut);
         scene.SendMessage("TapSearchStartButton");
         scene.StartCheckDialog.TapYesButton();
         Assert.True(EngineHost.RunUntil(() => scene.GetSceneType() == GoeEmployeeSearch.SCENE_TYPE.SEARCHING, 600));
