@@ -112,6 +112,7 @@ public class GoeSearchSupporterController : MonoBehaviour
 		}
 		// The coroutines are started by name, so they can only be stopped by the same string.
 		StopCoroutine("DecisionNextAction");
+		StopCoroutine("WaitAction");
 	}
 
 	/// <summary> 次に行うアクションの決定・開始 </summary>
