@@ -702,7 +702,7 @@ public class GoeSelectBacker : MonoBehaviour
             },
             {
                 "princess_level",
-                this.GetSetItemLevel(GoeUserStatusManager.Instance.GetPrincessItemId(), "princess_id", hID, tData)
+                this.GetSetItemLevel(GoeUserStatusManager.Instance.GetPrincessItemId(), "princess_level", hID, tData)
             },
             {
                 "chara_p_acc1",
