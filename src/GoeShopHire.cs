@@ -622,6 +622,7 @@ public class GoeShopHire : BriterenSceneBase
                     // accumulate the pending level-ups.
                     this.TotalNeedGold += (long)num;
                     this.NowGold -= (long)num;
+                    this.NowIndex = this.GetListIndex(job);
                     this.FinLevelUpNPC();
                 }
             }
@@ -640,8 +641,8 @@ public class GoeShopHire : BriterenSceneBase
 
     private void FinLevelUpNPC()
     {
-        // Levels up the companion on the current page, not necessarily the job that ButtonTap
-        // looked up.
+        // Levels up the companion on the current page, which ButtonTap sets to the job it looked
+        // up.
         GoeNPCSortClass goeNPCSortClass = (GoeNPCSortClass)this.NPCList[this.NowIndex];
         GoeHireFrame goeHireFrame = (GoeHireFrame)this.ScriptList[goeNPCSortClass.JobID];
         goeNPCSortClass.LV++;
