@@ -67,6 +67,9 @@ public class GoeShopScene : BriterenSceneBase {
 		if (DrawType == DRAW_TYPE.LEARN) {
 			Learn.ChangeScreenRotation(screenAspect);
 		}
+		if (DrawType == DRAW_TYPE.SELL) {
+			Sell.ChangeScreenRotation(screenAspect);
+		}
 	}
 	
 	/// <summary>
