@@ -332,7 +332,7 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 			break;
 		case TargetSelectMode.FarToNear:
 			targetIndex--;
-			if (targetIndex < 0)
+			if (targetIndex < 0 || targetIndex >= targetList.Count)
 			{
 				targetIndex = targetList.Count - 1;
 			}
@@ -373,6 +373,7 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 		completeTargetSearch = true;
 		targetList.Clear();
 		targetDistList.Clear();
+		randomSelectList.Clear();
 		if (parentSkillManagerScr == null)
 		{
 			return;
