@@ -375,6 +375,7 @@ public class GoeSkillFlyingMoveElement2 : BriterenSkillBaseElement2
 		base.StopElement();
 		
 		// Stopping from outside ends the flight and starts the follow-up skill as well.
-		FinishFlyingMove();
+		if(moveState != MoveState.None && moveState != MoveState.Finished)
+			FinishFlyingMove();
 	}
 }
