@@ -212,6 +212,7 @@ public class GoeSkillHitLaserElement2 : BriterenSkillBaseElement2
 			return;
 		}
 
+		StopCoroutine("ExecFadeOutLaser");
 		StartCoroutine("ExecFadeOutLaser");
 	}
 
@@ -222,9 +223,9 @@ public class GoeSkillHitLaserElement2 : BriterenSkillBaseElement2
 		// regardless of frame rate.
 		float alphaDelta = 1.0f / (40.0f * fadeTime);
 
-		// Loop runs while alpha is at least 0; the clamp leaves alpha at exactly 0, so the loop
-		// keeps running with alpha held at 0.
-		while (0.0f <= col.a)
+		// Loop runs while alpha is above 0; the clamp leaves alpha at exactly 0, which ends the
+		// loop.
+		while (0.0f < col.a)
 		{
 			col.a -= alphaDelta;
 			if (col.a < 0.0f)
@@ -244,6 +245,8 @@ public class GoeSkillHitLaserElement2 : BriterenSkillBaseElement2
 
 			yield return new WaitForEndOfFrame();
 		}
+
+		dynamicEffect.SetActive(false);
 	}
 
 	void LaserRay()
