@@ -140,7 +140,8 @@ public class GoeSkillToaruHitLaserElement2 : BriterenSkillBaseElement2 {
 	private void FadeOutLaser(){
 		if((quiteType==QuiteType.ActiveOFF) || (laserRenderer==null)){
 			dynamicEffect.SetActiveRecursively(false);
-		}else{
+		}else if(!isFading){
+			isFading = true;
 			StartCoroutine("ExecFadeOutLaser");
 		}
 	}
@@ -153,9 +154,14 @@ public class GoeSkillToaruHitLaserElement2 : BriterenSkillBaseElement2 {
 	public QuiteType quiteType;
 	
 	private bool isPause = false;
+	private bool isFading = false;
 
 	IEnumerator ExecFadeOutLaser () {
 		Color col = laserRenderer.material.color;
+		Vector3 startPos = Vector3.zero;
+		if(quiteType == QuiteType.SlideFadeOut) {
+			startPos = bone.transform.parent.localPosition;
+		}
 		// The alpha drops by a fixed step each frame. With fadeTime 1, the step is 1/40 = 0.025,
 		// so the fade takes about 40 frames whatever the frame rate.
 		float alphaDelta = (1.0f/(40.0f*fadeTime));
@@ -175,6 +181,13 @@ public class GoeSkillToaruHitLaserElement2 : BriterenSkillBaseElement2 {
 			}
 			yield return new WaitForEndOfFrame();
 		}
+		dynamicEffect.SetActiveRecursively(false);
+		col.a = 1.0f;
+		laserRenderer.material.color = col;
+		if(quiteType == QuiteType.SlideFadeOut) {
+			bone.transform.parent.localPosition = startPos;
+		}
+		isFading = false;
 	}
 	
 	private void LaserRay() {
@@ -256,7 +269,7 @@ public class GoeSkillToaruHitLaserElement2 : BriterenSkillBaseElement2 {
 						}
 						if (enableHitLayerStageCoin) {
 							// 敵に向けてレーザーが当たる範囲でコイン取得
-							if (hit.collider.gameObject.layer == 23 && !Newlist.Contains (hit)) {
+							if (hit.collider.gameObject.layer == 23 && !hitCoinList.Exists (h => h.collider == hit.collider)) {
 								hitCoinList.Add (hit);
 							} 
 						}
@@ -362,6 +375,7 @@ public class GoeSkillToaruHitLaserElement2 : BriterenSkillBaseElement2 {
 	}
 	
 	public override void SetupElement() {
+		isFading = false;
 		id2hit.Clear();
 		id2weak.Clear();
 		id2end.Clear();
