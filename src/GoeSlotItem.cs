@@ -140,6 +140,7 @@ public class GoeSlotItem : MonoBehaviour
         // the 180 turn for long animations.
         if (IsLongAnimation())
         {
+            frontNazoSprite.enabled = false;
             backSprite.enabled = false;
             frontItemSprite.enabled = true;
 
