@@ -465,9 +465,9 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 				{
 					if(www.error == null || www.error == string.Empty)
 					{
-						if(null != www.texture)
+						Texture2D tex = www.texture;
+						if(null != tex)
 						{
-							Texture2D tex = www.texture;
 							
 							mainFrame.SlotImageRenderer.material.mainTexture = tex;
 							mainFrame.SlotImageRenderer.enabled = true;
