@@ -299,6 +299,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 	public void DrawItemPreView(int[] _FeaturedProductItemID)
 	{
 		FeaturedProductItemID = _FeaturedProductItemID;
+		WaitBackButton = false;
 
 		NowIndex = 0;
 		MaxIndex = 0;
