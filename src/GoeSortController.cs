@@ -422,6 +422,11 @@ public class GoeSortController : MonoBehaviour
 		}
 		
 		// Toggles between 1 (on) and 0. An unknown button name falls through to index 0.
+		if(Index >= FilterSettings.Count)
+		{
+			return;
+		}
+		
 		FilterSettings[Index] = (int)FilterSettings[Index] == 1 ? 0 : 1;
 		
 		UpdateFilterButton((int)FilterSettings[Index] == 1 ? true : false, Index);
