@@ -1083,17 +1083,17 @@ public class GoeStage2 : BriterenAssetBundleCollection
 				float totalDistance = Vector3.Distance( playerAreaTr.position, enemyAreaTr.position );
 				// In the normal case, the z offset from the player area as a fraction of the
 				// distance between the two areas sets the interpolation point. For example, a
-				// distance of 20 with z 5 past the player area gives rate 0.25, and the whole
-				// position is replaced by that lerp.
+				// distance of 20 with z 5 past the player area gives rate 0.25, and the height
+				// of the position is taken from that lerp.
 				float nowDistance = position.z - playerAreaTr.position.z;
 				float rate = 0.0f;
 				if ( totalDistance > 0.0f )
 				{
 					rate = nowDistance / totalDistance;
 				}
-				// Lerp clamps rate to 0..1, so positions outside the span snap to the nearest
+				// Lerp clamps rate to 0..1, so heights outside the span snap to the nearest
 				// area.
-				position = Vector3.Lerp( playerAreaTr.position, enemyAreaTr.position, rate );
+				position.y = Vector3.Lerp( playerAreaTr.position, enemyAreaTr.position, rate ).y;
 			}
 			else
 			{
