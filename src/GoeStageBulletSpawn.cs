@@ -104,6 +104,8 @@ public class GoeStageBulletSpawn : MonoBehaviour
             // frame.
             if(itime > 0)
                 yield return new WaitForSeconds(itime);
+            else
+                yield return null;
             count++;
         }
     }
