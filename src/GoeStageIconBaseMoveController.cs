@@ -487,7 +487,7 @@ public class GoeStageIconBaseMoveController : MonoBehaviour {
 			return;
 		}
 		
-		if (EventStageList == null || EventStageList.Count == 0) {
+		if (GUIList.Count == 0) {
 			return;
 		}
 
