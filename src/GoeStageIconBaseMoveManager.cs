@@ -842,6 +842,7 @@ public class GoeStageIconBaseMoveManager : MonoBehaviour {
 		// イベント恒常ステータスに触れて表示った吹き出しを消す処理
 		if (sManager.EventBuffExplanationObject != null)
 		{
+			StopCoroutine("WaitDisableEventBuffExplanation");
 			StartCoroutine("WaitDisableEventBuffExplanation");
 		}
 	}
