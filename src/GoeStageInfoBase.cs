@@ -372,8 +372,10 @@ public class GoeStageInfoBase : MonoBehaviour {
         } else if(type==GoeRangeSpecification.TYPE.OVER_UP) {
             // Past an edge, only the drag base is reset to that edge; no snap tween starts.
             MoveOffset=Move;
+            SelectLevel=0;
         } else {
             MoveOffset=0;
+            SelectLevel=UnderLevel.Length-1;
         }
         UpdateArrow();
         UpdateUnderLevel();
