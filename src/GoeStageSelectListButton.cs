@@ -540,6 +540,8 @@ public class GoeStageSelectListButton : MonoBehaviour
 
 		}
 
+		MaxTime = maxTime;
+
 		isUpdate = true;
 
 
