@@ -863,9 +863,9 @@ public class GoeStageSelectManager : BriterenSceneBase
 
 	public NorvaLix.STAGE_PHASE GetTopTask()
 	{
-		// Returns the front entry of the shared queue. SELECT_STAGE is returned only when the
-		// queue reference itself is null.
-		if(GoeDynamicStatusManager.Instance.WorlMapTaskQue != null)
+		// Returns the front entry of the shared queue. SELECT_STAGE is returned when the queue
+		// reference is null or the queue is empty.
+		if(GoeDynamicStatusManager.Instance.WorlMapTaskQue != null && GoeDynamicStatusManager.Instance.WorlMapTaskQue.Count > 0)
 		{
 			return GoeDynamicStatusManager.Instance.WorlMapTaskQue[0];
 		}
