@@ -489,13 +489,13 @@ public class GoeStageSelectMiscellaneous : MonoBehaviour
 			}
 			else
 			{
-                if (GoeDynamicStatusManager.Instance.LoginBonusListNext == null || GoeDynamicStatusManager.Instance.LoginBonusListNext.Count <= 0)
+                if (GoeDynamicStatusManager.Instance.LoginBonusListNext == null || GoeDynamicStatusManager.Instance.LoginBonusListNext.Count <= weekPresentCount)
                 {
                     break;
                 }
 
-				// Once isNextList is set, the same running index reads LoginBonusListNext. It is
-				// bounded by LoginBonusList.Count, not by the next list's own count.
+				// Once isNextList is set, the same running index reads LoginBonusListNext. Scheduling
+				// stops when it reaches the end of the next list.
 				presentID  = (int)GoeDynamicStatusManager.Instance.LoginBonusListNext[weekPresentCount];
 			}
             //プレゼントログイン日数
