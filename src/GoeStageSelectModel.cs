@@ -603,6 +603,7 @@ public class GoeStageSelectModel : MonoBehaviour
 			{
 				Icon = (GoeStageIcon)sManager.StageIconBaseScript.StageIconTable[ GoeUserStatusManager.Instance.GetSelectStageID().ToString() ];
             	sManager.StageIconBaseMoveManager.SetSelectAreaID( Icon.GetStageID() );
+            	StandPointFlg = ( Icon.StandPoint != null );
 			}
 		
             GameObject tgObj = sManager.StageIconBaseScript.AreaTrans[ sManager.StageIconBaseMoveManager.NowArea ];
