@@ -564,7 +564,7 @@ public class GoeStageSelectUI : MonoBehaviour
             }
             else
             {
-                HelpButon.transform.localPosition = new Vector3(80, 75, -300);
+                HelpButton.transform.localPosition = new Vector3(80, 75, -300);
             }
             StageSelect.HelpState = GoeStageSelectVariable.MENU_STATE.CLOSE;
             UpdateDragStageState(true);
@@ -579,7 +579,7 @@ public class GoeStageSelectUI : MonoBehaviour
             }
             else
             {
-	            HelpButon.transform.localPosition = new Vector3(80, 75, -680);
+	            HelpButton.transform.localPosition = new Vector3(80, 75, -680);
 	        }
             StageSelect.HelpState = GoeStageSelectVariable.MENU_STATE.OPEN;
             UpdateDragStageState(false);
