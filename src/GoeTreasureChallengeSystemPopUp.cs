@@ -201,6 +201,7 @@ public class GoeTreasureChallengeSystemPopUp : MonoBehaviour
 			
 		if( isDefault ) {
 			mImageRenderer.material.mainTexture = DefaultImage;
+			mImageRenderer.enabled = true;
 			Image.SetActive( true );
 			yield break;
 		}
