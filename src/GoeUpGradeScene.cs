@@ -475,19 +475,19 @@ public class GoeUpGradeScene : BriterenSceneBase {
 
 	/// <summary>
 	/// Opens the master list on the category of the equipped weapon. If that category is not in the
-	/// list, the index is -1.
+	/// list, the first category is used.
 	/// </summary>
 	IEnumerator InitItemListPos()
 	{
 		yield return new WaitForEndOfFrame();
 		GoeCharacterInfo CharaInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
 		int type = (int)GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", CharaInfo.weaponItemId, "category");
-		int categoryIndex = this.GetCategoryIndex(ref this.categoryMasterList, type);
+		int categoryIndex = Mathf.Max(this.GetCategoryIndex(ref this.categoryMasterList, type), 0);
 
-		masterTouchPanelList[0].currentIndexX = categoryIndex;
-		// The value is negated here and then passed to UpdateArrowBtnVisible as if it were an
-		// index. This matches the rest of the arrow logic only when categoryIndex is 0.
-		int CategoryIndex = categoryIndex * -1;
+		masterTouchPanelList[0].currentIndexX = categoryIndex * -1;
+		// currentIndexX holds the negated index, while UpdateArrowBtnVisible takes the index
+		// itself.
+		int CategoryIndex = categoryIndex;
 		
 		this.UpdateArrowBtnVisible(categoryMasterList.Count, CategoryIndex);
 		
