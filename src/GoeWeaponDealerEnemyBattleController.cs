@@ -216,7 +216,7 @@ public class GoeWeaponDealerEnemyBattleController : GoeRankUpEnemyBattleControll
 	
 	/// <summary>
 	/// Sort order: units not on the field or not running go last, evolved jobs before others, then
-	/// nearer first; distance differences under one unit floor to 0 and count as ties.
+	/// nearer first; distance differences under one unit truncate to 0 and count as ties.
 	/// </summary>
 	int TargetComparer( BriterenPlayerBattleController2 bcX, BriterenPlayerBattleController2 bcY)
 	{
@@ -239,7 +239,7 @@ public class GoeWeaponDealerEnemyBattleController : GoeRankUpEnemyBattleControll
 		{
 			float distX = Vector3.Distance( myTransform.position, bcX.myTransform.position );
 			float distY = Vector3.Distance( myTransform.position, bcY.myTransform.position );
-			tmp = Mathf.FloorToInt( distX - distY );
+			tmp = (int)( distX - distY );
 		}
 		
 		return tmp;
