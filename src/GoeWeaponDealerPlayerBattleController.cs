@@ -357,7 +357,7 @@ public class GoeWeaponDealerPlayerBattleController : GoeEvolvedPlayerBattleContr
 		if( bcX != null && bcY != null && bcX.GetID() == bcY.GetID() )
 			return 0;
 		if( bcX == null || bcX.IsRunning() == false )
-			return 9999;
+			return ( bcY == null || bcY.IsRunning() == false ) ? 0 : 9999;
 		if( bcY == null || bcY.IsRunning() == false )
 			return -9999;
 		
