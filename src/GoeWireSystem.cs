@@ -129,8 +129,8 @@ public class GoeWireSystem
 			// ここで速度が渡されたら距離を割り出して、スピードを算出する.
 			if ( 0.0f < animationTime )
 			{
-				// Example: 0.6s asked for against an original 0.3s gives speed 2.0, set as is.
-				float animRate = animationTime / this.m_OriginalStartAnimationTime;
+				// Example: 0.6s asked for against an original 0.3s gives speed 0.5, set as is.
+				float animRate = this.m_OriginalStartAnimationTime / animationTime;
 				anim_speed	= 1.0f * animRate;	// アニメーション時間に対しての比率.
 				ret	= animationTime;
 			}
@@ -169,7 +169,7 @@ public class GoeWireSystem
 			// Zero or less keeps speed 1.0, the normal end animation.
 			if ( 0.0f < animationTime )
 			{
-				float animRate = animationTime / this.m_OriginalEndAnimationTime;
+				float animRate = this.m_OriginalEndAnimationTime / animationTime;
 				anim_speed = 1.0f * animRate;
 			}
 
