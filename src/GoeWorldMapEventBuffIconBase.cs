@@ -307,6 +307,7 @@ public class GoeWorldMapEventBuffIconBase : MonoBehaviour {
 		}
 		IconObjectList.Clear();
 		IconScriptList.Clear();
+		EffectIndex = 0;
 	}
 
 	public void StartEventBuffIconEffectFunction() {
