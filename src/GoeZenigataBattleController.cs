@@ -440,6 +440,7 @@ public class GoeZenigataBattleController:GoeLT3BattleController
 		{
 		case NorvaLix.CharaMode.RouletteWait:
 		case NorvaLix.CharaMode.None:
+			stopAttackCoroutine();
 			resetZenigataData();
 			break;
 		case NorvaLix.CharaMode.Dead:
