@@ -52,6 +52,7 @@ public class NorvaLixContinueTicketShopGUI : MonoBehaviour {
             int num = GoeUserStatusManager.Instance.getTicket(true);
             if(oldTicketNum != num){
                 oldTicketNum = num;
+                UpdateTicketDisp();
             }
         }
     }
