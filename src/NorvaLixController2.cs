@@ -1260,6 +1260,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 			var blockbufftype = IsBuff(blockBuffFlag);
 			if (blockbufftype != NorvaLix.BuffType.None) {
 				turedamage = 0;
+				expDead = 0;
 				buffBreak = true;	
 			}
 			return execDamage(topAssailantBc,turedamage,0,damageTarget,hitpos,weak,null,buffBreak,blockbufftype,allowReflect,NorvaLixDamageGUI.AnimeType.None, nonStopRevival, expDead);
