@@ -207,7 +207,10 @@ public partial class NorvaLixData2
 						ret.Append("},");
 					}
 					//ポップ情報の最後の","を削除
-					ret.Remove(ret.Length - 1, 1);
+					if (ret[ret.Length - 1] == ',')
+					{
+						ret.Remove(ret.Length - 1, 1);
+					}
 				}
 				//ウェーブデータ終了
 				ret.Append("],");
