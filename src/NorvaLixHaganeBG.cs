@@ -129,7 +129,7 @@ public class NorvaLixHaganeBG : NorvaLixCameraBG
         // カメラーの移動量を求めて、スライド量を求める
         float nowMoveZ = Mathf.Clamp(targetCameraTransform.position.z - startZ, 0.0f, 200.0f);
         // 移動はスピードに変える必要がある
-        float w = startPlaneX + (nowMoveZ * slidePlaneXSize);
+        float w = startPlaneX - (nowMoveZ * slidePlaneXSize);
 
         // Written for a positive startPlaneX. If startPlaneX is negative, Mathf.Clamp gets min
         // above max.
