@@ -239,6 +239,9 @@ public partial class NorvaLixManager : MonoBehaviour {
         //モンスター討伐系イベント
         foreach (NorvaLixWaveData waveData in battleData.waveDatas)
         {
+            if (waveData.enemyPops == null)
+                continue;
+
             // Pop slots with enemyID 0 are empty, and IDs missing from the "enemys" table are
             // skipped, so the lookups below never hit an unknown row.
             foreach (EnemyPopInfo2 info in waveData.enemyPops)
