@@ -145,6 +145,7 @@ public class CasinoTests
 			{ "h05 j01 h06 j02 h09", GoeCasinoPokerScene.POKER_RESULT.PR_STRAIGHT_FLUSH },
 			{ "h01 h13 h12 h11 h10", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
 			{ "d01 j05 d12 d11 d10", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
+			{ "s10 s11 s12 s13 j01", GoeCasinoPokerScene.POKER_RESULT.PR_ROYAL_STRAIGHT_FLUSH },
 			{ "c07 d07 h07 s07 j01", GoeCasinoPokerScene.POKER_RESULT.PR_FIVE_OF_A_KIND },
 			{ "c07 j01 j02 j03 j04", GoeCasinoPokerScene.POKER_RESULT.PR_FIVE_OF_A_KIND } };
 		foreach (var h in hands)
@@ -430,6 +431,22 @@ public class CasinoTests
 		bridge.PurchaseMessageDialog.TapOKButton();
 		window.SendMessage("TapBuyMedalButton");
 		Assert.Equal(200, bridge.MaxBuyMedalNum);	// now the 2000 coins left limit it
+	}
+
+	// A ticket raises the bet limit a step at a time, the last step up to the top as well.
+	[Fact]
+	public void TheLastBetLimitStepReachesTheTop()
+	{
+		Setup("A");
+		UserRecord account = Account("Alice");
+		account.CasinoBetMax = 900;
+		account.ChargedTicket = 1;
+		GoeUserStatusManager.Instance.saveTicket(true, 1);
+		GoeCasinoPurchase window = OpenPurchase(Entrance());
+		window.SendMessage("TapBetLimitUpButton");
+		Assert.True(Confirm(window));
+		Assert.Equal(1000, account.CasinoBetMax);
+		Assert.Equal(0, account.ChargedTicket);
 	}
 
 	// Stamina comes back a point a recovery time up to its top, keeping the part of a period already
