@@ -710,7 +710,7 @@ public class GoeAssassinGirlsPlayerBattleController : GoeGirlsPlayerBattleContro
                 float distanceY = Vector3.Distance(this.myTransform.position, pointY);
 
                 // 近い方から並べ替える
-                int ret = Mathf.FloorToInt((distanceX - distanceY) * 100);
+                int ret = (int)((distanceX - distanceY) * 100);
                 return ret;
         }
 }

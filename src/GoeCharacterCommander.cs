@@ -413,13 +413,13 @@ public class GoeCharacterCommander
 		var yval = GetPriorityAtDistance(ydis);
 
 		// A lower priority number wins. Ties go to the nearer target, with the gap scaled by 100
-		// and floored, so gaps under 0.01 can compare equal.
+		// and truncated toward zero, so gaps under 0.01 compare equal in either order.
 		if (xval != yval)
 		{
 			return xval - yval;
 		}
 
-		int val = Mathf.FloorToInt((xdis - ydis) * 100f);
+		int val = (int)((xdis - ydis) * 100f);
 
 		return val;
 	}

@@ -262,7 +262,7 @@ public class GoeMorgianaPlayerBattleController : GoeMagiPlayerBattleController
 		targetPointY.x = 0f;
 		float distanceY = Vector3.Distance(targetPoint, targetPointY);
 		// Scaled by 100 so differences under 1 unit still order; e.g. 2.35 vs 2.30 gives 5.
-		int result = Mathf.FloorToInt((distanceX - distanceY) * 100f);
+		int result = (int)((distanceX - distanceY) * 100f);
 		return result;
 	}
 

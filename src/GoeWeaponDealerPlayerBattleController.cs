@@ -348,7 +348,7 @@ public class GoeWeaponDealerPlayerBattleController : GoeEvolvedPlayerBattleContr
 	
 	/// <summary>
 	/// Units that are not running sort last; otherwise the lower rank wins, then the nearer unit,
-	/// with distance differences under one unit floored to 0.
+	/// with distance differences under one unit truncated to 0.
 	/// </summary>
 	int TargetComparer( NorvaLixController2 bcX, NorvaLixController2 bcY)
 	{
@@ -369,7 +369,7 @@ public class GoeWeaponDealerPlayerBattleController : GoeEvolvedPlayerBattleContr
 		{
 			float distX = Vector3.Distance( myTransform.position, bcX.myTransform.position );
 			float distY = Vector3.Distance( myTransform.position, bcY.myTransform.position );
-			tmp = Mathf.FloorToInt( distX - distY );
+			tmp = (int)( distX - distY );
 		}
 		
 		return tmp;
