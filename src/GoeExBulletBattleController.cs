@@ -518,8 +518,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 			}
 			aparabolaPositions[1] = spawnPosition;
 		}
-		// The hit stop wait applies only while the owner controller still exists.
-		if ((bool)topBC && topBC.GetSkillManager().IsHitStop())
+		if (isOwnerHitStop())
 		{
 			yield return StartCoroutine(waitHitStop());
 		}
@@ -810,7 +809,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 	protected virtual void updateMove()
 	{
 		// Everything pauses while the owner is in hit stop; waitTime also freezes timers then.
-		if (nowStatus == Status.None || nowMoveMode == MoveMode.Stop || NorvaLixManager.Instance == null || NorvaLixManager.Instance.mainBattleCamera == null || ((bool)GetTopBattleController() && GetTopBattleController().GetSkillManager().IsHitStop()))
+		if (nowStatus == Status.None || nowMoveMode == MoveMode.Stop || NorvaLixManager.Instance == null || NorvaLixManager.Instance.mainBattleCamera == null || isOwnerHitStop())
 		{
 			return;
 		}
@@ -1679,12 +1678,20 @@ public class GoeExBulletBattleController : NorvaLixController2
 		while (time > 0f)
 		{
 			yield return new WaitForEndOfFrame();
-			NorvaLixController2 topBattleController = GetTopBattleController();
-			if (!topBattleController || !topBattleController.GetSkillManager().IsHitStop())
+			if (!isOwnerHitStop())
 			{
 				time -= Time.deltaTime;
 			}
 		}
+	}
+
+	/// <summary>
+	/// The owner's hit stop; a bullet whose owner controller is gone never waits for one.
+	/// </summary>
+	private bool isOwnerHitStop()
+	{
+		NorvaLixController2 topBattleController = GetTopBattleController();
+		return (bool)topBattleController && topBattleController.GetSkillManager().IsHitStop();
 	}
 
 	protected IEnumerator waitHitStop()
