@@ -175,8 +175,6 @@ public class GoeAchievementWithStageList : MonoBehaviour
 
 		List<int> ClearAchievementList = GoeUserStatusManager.Instance.GetClearAchievementList();
 
-		sortedList.Clear() ;
-
 		for(int i = 0 ; i < AchievementIDList.Count ; i++){
 
 			int id =  AchievementIDList[i];
