@@ -617,7 +617,7 @@ public partial class NorvaLixManager : MonoBehaviour
 						scr.MoveShotWaitPosition(0.5f);
 					}else{
 						scr.SetNowMode(NorvaLix.CharaMode.Set);
-						nowShotPlayer.MoveShotSetPosition(0.5f);
+						scr.MoveShotSetPosition(0.5f);
 					}
 				}else{
 					Vector3 marchPos = targetPos;
