@@ -137,7 +137,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			// A hide request always goes through, but a show request while the pause menu itself
 			// is open leaves the window as it is, so closing the menu does not race with this
 			// call.
-			if (sw || pauseMenuOpenFlag == false)
+			if (sw == false || pauseMenuOpenFlag == false)
 			{
 				battlePauseGUI.ShowWindow(sw);
 			}
@@ -792,8 +792,8 @@ public partial class NorvaLixManager : MonoBehaviour
 		landingLen = 0f;
 
 		landingVector.Normalize();
-		firstZLengthBase *= skillScale;
-		secondZLengthBase *= skillScale;
+		float firstZLength = firstZLengthBase * skillScale;
+		float secondZLength = secondZLengthBase * skillScale;
 		float height = heightBase * skillScale;
 
 		float division = 1f;
@@ -808,7 +808,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		for (int j = 0; j < 2; j++)
 		{
 			Vector3 start2 = startPosBase;
-			float zLength = j == 0 ? firstZLengthBase : secondZLengthBase;
+			float zLength = j == 0 ? firstZLength : secondZLength;
 			// A direction whose length is below 0.01 is skipped. The first direction is scanned
 			// fully before the second, and landingLen is the signed distance stepped to reach the
 			// hit.
