@@ -232,9 +232,10 @@ public class NorvaLixMenuGUI : NorvaLixGUIBase
 		
 		HowToPlayOpenFlag = true;
 		// Back-button input is ignored until the fade-in finishes (ActiveWaitTap). If the rotation
-		// does not match, nothing is invoked and the flag stays true until the next OpenHowToPlay
-		// sequence completes.
-		WaitTap = true;
+		// does not match, nothing is invoked and the flag is not set.
+		if( isMaching ) {
+			WaitTap = true;
+		}
 	}
 	
 	public void CloseHowToPlay()
