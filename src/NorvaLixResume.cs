@@ -290,8 +290,7 @@ public class NorvaLixResume : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Returns null for a missing key; an empty string makes Split give one "" and int.Parse
-	/// throws.
+	/// Returns null for a missing key; an empty string gives an empty array.
 	/// </summary>
 	public int[] RecoveryIntArray (Hashtable ht, string key)
 	{
@@ -299,7 +298,7 @@ public class NorvaLixResume : MonoBehaviour
 		
 		if (tmp != null)
 		{
-			string[] text = tmp.Split(',');
+			string[] text = tmp.Split(new char[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
 			int[] resumes = new int[text.Length];
 			for (int i = 0; i < resumes.Length; i++)
 			{
