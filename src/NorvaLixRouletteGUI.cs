@@ -257,10 +257,10 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 		this.id2scr.Clear();
 		
 		
-		// A whole number of turns (10000 × 360), so the wheel starts at 0°. The angle stays far
+		// A whole number of turns (100 × 360), so the wheel starts at 0°. The angle stays far
 		// above zero, so the integer division by 360 in getNearIcon and AdjustRouletteRotation
 		// works the same when dragged either way.
-		this.defaultAngle = 3600000;
+		this.defaultAngle = 36000;
 		this.nowAngle = this.defaultAngle;
 		this.targetAngle = this.nowAngle;
 		this.setRouletteAngle(nowAngle);
