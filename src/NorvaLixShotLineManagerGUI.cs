@@ -320,6 +320,7 @@ public class NorvaLixShotLineManagerGUI : NorvaLixGUIBase
 					//座標設定
 					var pp = Vector3.Lerp(beforep, nowPoint, (navigatePointInterval + t0 - len) / len3);
 					shootPoints.Add(pp);
+					len -= (navigatePointInterval + t0);
 				}
 
 				len = len2;

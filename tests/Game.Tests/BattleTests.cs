@@ -48,7 +48,16 @@ public class BattleTests
 		{
 			w.StartBattle();
 			NorvaLixController2 enemy = w.Enemy(1, 1);
-			w.Shoot(4f);
+			// a full pull; while it is held, the guide's dots stand one navigatePointInterval (1)
+			// apart along the path, none stacked where a time step covers more than that
+			w.Shoot(8f, () => {
+				List<float> z = new List<float>();
+				foreach (GameObject g in UnityEngine.Object.FindObjectsOfType(typeof(GameObject)))
+					if (g.name.StartsWith("NavigatePoint") && g.activeSelf) z.Add(g.transform.position.z);
+				z.Sort();
+				Assert.True(z.Count > 2);
+				for (int i = 1; i < z.Count; i++) Assert.InRange(z[i] - z[i - 1], 0.9f, 1.001f);
+			});
 			Assert.True(run(() => enemy.hpPower < 100, 600));
 			// atk 100 - def 5, plus 1 to 1 + 95/16
 			float damage = 100 - enemy.hpPower;

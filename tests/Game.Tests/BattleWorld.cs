@@ -513,9 +513,10 @@ public class BattleWorld : IDisposable
 
 	/// <summary>
 	/// A finger on the battle camera's screen (the game runs as on a phone): down on the
-	/// shooter, pulled back (away from the enemies) by pull world units, lifted.
+	/// shooter, pulled back (away from the enemies) by pull world units, lifted; held runs while
+	/// the finger is still down.
 	/// </summary>
-	public void Shoot(float pull)
+	public void Shoot(float pull, Action held = null)
 	{
 		EngineHost.Run(30);	// the shooter steps up to the shot position
 		BriterenPlayerBattleController2 pc = Manager.NowShotPlayer;
@@ -527,6 +528,7 @@ public class BattleWorld : IDisposable
 		for (int i = 1; i <= 5; i++) {
 			touch(down + (back - down) * (i / 5f), TouchPhase.Moved);
 		}
+		if (held != null) held();
 		touch(back, TouchPhase.Ended);
 		EngineHost.Touches.Clear();
 	}
