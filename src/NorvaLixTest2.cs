@@ -400,9 +400,9 @@ public class NorvaLixTest2 : MonoBehaviour
             for (int j = 0; j < coinNum; j++)
             {
                 // Weighted roll over the three coin weights. With small 60, big 30 and none 10, a
-                // roll of 0–59 counts as small, 60–89 as big and 90–99 as the last branch. If all
+                // roll of 0–59 counts as small, 60–89 as big and 90–99 gives no coin. If all
                 // three weights are 0, Unity's integer Random.Range(0, 0) returns 0, which fails
-                // both comparisons and lands in the last branch.
+                // both comparisons and counts as small.
                 int coinProb = Random.Range(0, smallProb + bigProb + noneProb);
 
                 if (coinProb < smallProb)
@@ -413,7 +413,7 @@ public class NorvaLixTest2 : MonoBehaviour
                 {
                     stageCoinCountB++;
                 }
-                else
+                else if (noneProb <= 0)
                 {
                     stageCoinCountA++;
                 }
