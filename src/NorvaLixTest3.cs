@@ -553,19 +553,20 @@ public class NorvaLixTest3 : MonoBehaviour
                 // if that sum is 0 or less, Range(0, 0) returns 0.
                 int rand = UnityEngine.Random.Range(0, coinSmallProb + coinBigProb + coinNoneProb);
 
-                // The second test compares rand against coinBigProb alone, not a running total, so
-                // every non-small roll below that value counts as B; the rest count as A.
+                // The second test compares rand against the running total of the small and big
+                // weights, so rolls in the big range count as B; a roll in the none range gives no
+                // coin, and only when every weight is 0 does the roll count as A.
                 if (rand < coinSmallProb)
                 {
                     //AXOR
                     addCoinAXOR1 += 1;
                 }
-                else if (rand < coinBigProb)
+                else if (rand < coinSmallProb + coinBigProb)
                 {
                     //BXOR
                     addCoinBXOR1 += 1;
                 }
-                else
+                else if (coinNoneProb <= 0)
                 {
                     //AXOR
                     addCoinAXOR1 += 1;
