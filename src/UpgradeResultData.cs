@@ -22,7 +22,7 @@ public class UpgradeResultData
 	/// </summary>
 	public void SaveUpgradeResultData(ref Hashtable _ht)
 	{
-		isValid = false;
+		isValid = true;
 
 		if(_ht.ContainsKey("after_gold"))
 		{
@@ -103,9 +103,9 @@ public class UpgradeResultData
 			isValid = false;// データが未送信のケース
 		}
 
-		// Every path ends here, so IsValid is true after any call that does not throw; the earlier
-		// false assignments have no effect on the result.
-		isValid = true;// 通常完了
+		// IsValid stays true only when every expected key was present; the earlier
+		// false assignments mark the missing ones.
+		// 通常完了
 	}
 	
 	public bool IsValid()

@@ -394,6 +394,7 @@ namespace GameServerStandIn
                 // Each copy used fills the item's gauge by its refining value (twice for a copy of the item itself).
                 // An item (at 1, mastered) whose gauge reaches itemmasters gage_lv<level> goes up a level and empties;
                 // a supporter (at 0) spends its gauge on the levels' supporter_data exp, up to its rank's top level.
+                // No great success is rolled here (gsf 0).
                 UserRecord u = q.User;
                 int item = q.I("refining_item_id"), level, gage, master;
                 u.ItemMasters.TryGetValue(item, out master);
@@ -416,7 +417,7 @@ namespace GameServerStandIn
                 u.ItemLevels[item] = level;
                 u.ItemGages[item] = gage;
                 return Wallet(u, R("after_gold", u.Gold, "chara_info", CharaInfo(u), "refining_item_level", level,
-                    "refining_item_exp", 0, "refining_item_gage", gage, "refining_item_master_flag", master, "item_data", ItemData(u)));
+                    "refining_item_exp", 0, "refining_item_gage", gage, "refining_item_master_flag", master, "gsf", 0, "item_data", ItemData(u)));
             };
             t["mixed"] = q =>
             {
