@@ -17,13 +17,14 @@ public class GoeEquipItemIcon : MonoBehaviour
 		if (id == GoeUserStatusManager.Instance.GetWeaponItemId() || id == GoeUserStatusManager.Instance.GetAcceItemId() || id == GoeUserStatusManager.Instance.GetPrincessItemId())
 		{
 			this.CheckIcon.enabled = true;
-			// isEquip is only ever set here, never cleared, so a reused icon keeps a stale flag
-			// unless CheckIconSet(false) is called.
+			// isEquip is set or cleared here so a reused icon never keeps a stale flag;
+			// CheckIconSet can also change it later.
 			this.isEquip = true;
 		}
 		else
 		{
 			this.CheckIcon.enabled = false;
+			this.isEquip = false;
 		}
 		this.Select.enabled = false;
 	}
