@@ -42,7 +42,7 @@ public class GoePlayerStatus : MonoBehaviour
 		this.ItemStatus[0].UpdateItemInfo(playerCharacterInfo.weaponItemId);
 		this.ItemStatus[1].UpdateItemInfo(playerCharacterInfo.acceItemId);
 		// Skill id combines job and skill level, for example job 12 at skill level 3 gives 1203.
-		int skillId = playerCharacterInfo.charaJob * 100 + GoeUserStatusManager.Instance.GetSkillLevel(playerCharacterInfo.charaJob);
+		int skillId = playerCharacterInfo.charaJob * 100 + GoeUserStatusManager.Instance.GetSkillLevel(playerCharacterInfo.charaJob - 1);
 		this.SkillName.text = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("skilldatas", skillId, "text"));
 		// Skill sprite names pad the job to six digits, for example job 12 gives "skill_000012".
 		string spriteName = string.Format("skill_{0:D6}", playerCharacterInfo.charaJob);
