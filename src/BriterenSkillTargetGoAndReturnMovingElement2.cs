@@ -298,17 +298,19 @@ public class BriterenSkillTargetGoAndReturnMovingElement2 : BriterenSkillBaseEle
   /// </summary>
   public override void StopElement ()
   {
-    nowMode = MovingMode.None;
-    if (parentBattleController != null)
-    {
-      parentBattleController.SetColliderHit (true);
-    }
+    endMoving ();
   }
   /// <summary>
   /// 要素の最後に呼ばれる（正常・異常で終了した場合に呼ばれる)
   /// </summary>
   public override void EndElement ()
   {	
+    endMoving ();
+  }
+
+  // 移動を終了し、あたり判定をONに戻す
+  void endMoving ()
+  {
     nowMode = MovingMode.None;
     if (parentBattleController != null)
     {
