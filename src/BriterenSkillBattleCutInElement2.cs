@@ -129,14 +129,10 @@ public class BriterenSkillBattleCutInElement2 : BriterenSkillBattleCutInElementB
 	{
 		base.DispOff();
 		
-		// 振動を止める.
 		if(planeRenderer != null)
 		{
+			// 振動を止める.
 			iTween.StopByName(planeRenderer.gameObject,"updatePlaneShake");
-		}
-		
-		if(planeRenderer != null)
-		{
 			planeRenderer.gameObject.transform.localPosition = dispPlaneMoveInfo.planeEndPosition;
 		}
 		
