@@ -487,9 +487,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		masterTouchPanelList[0].currentIndexX = categoryIndex * -1;
 		// currentIndexX holds the negated index, while UpdateArrowBtnVisible takes the index
 		// itself.
-		int CategoryIndex = categoryIndex;
-		
-		this.UpdateArrowBtnVisible(categoryMasterList.Count, CategoryIndex);
+		this.UpdateArrowBtnVisible(categoryMasterList.Count, categoryIndex);
 		
 		// Maps the category index to 0..1 across the list. With a single category the divisor is
 		// 0.
