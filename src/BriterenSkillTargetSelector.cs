@@ -194,7 +194,12 @@ public class BriterenSkillTargetSelector
 			return 0;
 		}
 		
-		List<int> prevIds = new List<int>(targetList);
+		// The HP and strength modes rebuild targetList below; its order before that lets
+		// targetDistList follow.
+		bool rebuildsList = (targetSelectMode == TargetSelectMode.HPLowToHight ||
+			targetSelectMode == TargetSelectMode.Strongest ||
+			targetSelectMode == TargetSelectMode.StrongestAndFar);
+		List<int> prevIds = rebuildsList ? new List<int>(targetList) : null;
 		switch (targetSelectMode)
 		{
 		case TargetSelectMode.NearToFar:
@@ -290,9 +295,7 @@ public class BriterenSkillTargetSelector
 		}
 		
 		
-		if (targetSelectMode == TargetSelectMode.HPLowToHight ||
-			targetSelectMode == TargetSelectMode.Strongest ||
-			targetSelectMode == TargetSelectMode.StrongestAndFar)
+		if (rebuildsList)
 		{
 			if (targetIndex >= targetList.Count)
 			{
