@@ -6,7 +6,7 @@ using System.Collections.Generic;
 /// ゲーム状況管理: the state of play kept between scenes, held by the "login" scene: what the
 /// player chose (stage, level, deck, friend, battle type), what came back (battle result, server
 /// lists of the world map, rankings, casino), the screen to open next over the world map, and
-/// the game's settings read at login. GoeDynamicStatusManager.2.cs holds the members whose
+/// the game's settings read at login. GoeDynamicStatusManager.PartData.cs holds the members whose
 /// types belong to the battle, casino, slot and ranking parts.
 /// </summary>
 public partial class GoeDynamicStatusManager : MonoBehaviour
@@ -619,7 +619,7 @@ public partial class GoeDynamicStatusManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Clears the members of GoeDynamicStatusManager.2.cs.
+	/// Clears the members of GoeDynamicStatusManager.PartData.cs.
 	/// </summary>
 	partial void ClearPartData();
 }
