@@ -9,7 +9,7 @@ using UnityEngine;
 using Xunit;
 using static GameWorld;
 
-// The casino (jobs 18-22): the entrance, the slot, the poker table, the prize exchange and the medal
+// The casino: the entrance, the slot, the poker table, the prize exchange and the medal
 // purchase window, through their scenes' own code, GalreBexManager and the game server stand-in.
 public class CasinoTests
 {
@@ -52,7 +52,7 @@ public class CasinoTests
 	static long ShownMedals(BriterenCasinoCommonGUI gui) { return ((GoeNumberAnimationGUI)Field(gui, "labelMedal")).nowNumber; }
 	static string ShownStamina(BriterenCasinoCommonGUI gui) { return ((UILabel)Field(gui, "labelStamina")).text; }
 
-	// ---------------------------------------------------------------- poker (job 20, client only)
+	// ---------------------------------------------------------------- poker (client only)
 
 	static GoeCasinoPokerScene PokerTable()
 	{
@@ -160,7 +160,7 @@ public class CasinoTests
 		}
 	}
 
-	// ---------------------------------------------------------------- entrance (job 18)
+	// ---------------------------------------------------------------- entrance
 
 	static GoeCasinoEntrance Entrance()
 	{
@@ -213,7 +213,7 @@ public class CasinoTests
 		Assert.Equal(0, entrance.StageRoot.transform.childCount);
 	}
 
-	// ---------------------------------------------------------------- prize exchange (job 21)
+	// ---------------------------------------------------------------- prize exchange
 
 	static GoeCasinoPrizeExChange PrizeCounter()
 	{
@@ -318,7 +318,7 @@ public class CasinoTests
 		Assert.False(account.Items.ContainsKey(10101));
 	}
 
-	// ---------------------------------------------------------------- medals, limits and stamina (job 22)
+	// ---------------------------------------------------------------- medals, limits and stamina
 
 	/// <summary>The purchase window's prefab: the window, its bridge and its two dialogs in one tree.</summary>
 	static GameObject PurchaseWindow()
@@ -502,7 +502,7 @@ public class CasinoTests
 		Assert.Equal(0, casino.token);
 	}
 
-	// ---------------------------------------------------------------- slot (job 19)
+	// ---------------------------------------------------------------- slot
 
 	static GoeCasinoSlotScene SlotMachine()
 	{

@@ -7,8 +7,8 @@ using Xunit;
 using static GameWorld;
 using static ItemTests;
 
-// The equipment screen (SCENE.EQUIP): change equipment (job 23), item upgrade (24), supporter upgrade and
-// evolution (25) and skill level-up (26), through the screen's own code, GalreBexManager and the server stand-in.
+// The equipment screen (SCENE.EQUIP): change equipment, item upgrade, supporter upgrade and
+// evolution and skill level-up, through the screen's own code, GalreBexManager and the server stand-in.
 public class EquipmentTests
 {
     // The equipment screen with the parts its code looks up.
@@ -170,7 +170,7 @@ public class EquipmentTests
         return e;
     }
 
-    // --- job 23: change equipment
+    // --- change equipment
 
     // The change list's icons on show.
     static GoeItemIcon[] Icons(Component list)
@@ -219,7 +219,7 @@ public class EquipmentTests
         Assert.Equal(10101, GoeUserStatusManager.Instance.GetWeaponItemId());
     }
 
-    // --- job 24: item upgrade
+    // --- item upgrade
 
     // The weapon's confirmation dialog from the change list, then its upgrade screen.
     static GoeItemUpGrade OpenUpgrade(GoeItemEquipUpgrade e, int item)
@@ -304,7 +304,7 @@ public class EquipmentTests
         Assert.Equal(3, u.Items[10102]);
     }
 
-    // --- job 25: supporter upgrade and evolution
+    // --- supporter upgrade and evolution
 
     // The supporter list, then the supporter's confirmation dialog.
     static GoePetConfirmationDialog PickPet(GoeItemEquipUpgrade e, int pet)
@@ -408,7 +408,7 @@ public class EquipmentTests
         Assert.False(e.PetEvelution.DrawEvolutionSupporterCheckDialog);
     }
 
-    // --- the level caps of jobs 24 to 26
+    // --- the level caps of the item, supporter and skill upgrades
 
     [Fact]
     public void TheUpgradesStopAtTheirTopLevels()
@@ -442,7 +442,7 @@ public class EquipmentTests
         Assert.Equal("-", e.SkillUpGrade.ButtonPrice.text);
     }
 
-    // --- job 26: skill level-up
+    // --- skill level-up
 
     // The skill preview is a battle on a stage whose asset bundle (art) the patch server does not hold:
     // the battle manager is told its preview is set up, as it is once the stage has loaded.

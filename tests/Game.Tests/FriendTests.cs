@@ -9,7 +9,7 @@ using Xunit;
 using static GameWorld;
 using static ScreenParts;
 
-// The friends (jobs 31, 32, 35): the friend list and its status, message, gift and removal, the
+// The friends: the friend list and its status, message, gift and removal, the
 // search by friend code and the request, the SNS invite, and the inbox's news, gifts and friend requests.
 public class FriendTests
 {
@@ -65,7 +65,7 @@ public class FriendTests
         return All<GoeFriendMenu>().FirstOrDefault(r => r.FriendData != null && r.FriendData.UserName == name);
     }
 
-    // Job 31: the list shows Bob; his row opens his status, from which a message and a gift reach his inbox and
+    // The list shows Bob; his row opens his status, from which a message and a gift reach his inbox and
     // the removal ends the friendship on both sides.
     [Fact]
     public void TheFriendListSendsAMessageAndAGiftAndRemovesAFriend()
@@ -222,7 +222,7 @@ public class FriendTests
 
     static string Shown(UserRecord u) { return GoeGenericFunction.Instance.ShuffleFriendCode(u.FriendCode.ToString()); }
 
-    // Job 32: the code Bob's profile shows finds him, and the request reaches his inbox; the friend
+    // The code Bob's profile shows finds him, and the request reaches his inbox; the friend
     // request offered after a battle for its helper goes the same way.
     [Fact]
     public void TheIDSearchFindsAPlayerAndSendsAFriendRequest()
@@ -307,7 +307,7 @@ public class FriendTests
             .ThenBy(m => m.transform.localPosition.x).ToArray();
     }
 
-    // Job 35: the inbox lists Bob's friend request and message as new; opening the request and accepting it
+    // The inbox lists Bob's friend request and message as new; opening the request and accepting it
     // makes them friends on both sides.
     [Fact]
     public void TheInboxAcceptsAFriendRequest()

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static GameWorld;
 
-// The gacha (job 16) and the ticket shop (job 17): the gacha screen's machines and draws, the
+// The gacha and the ticket shop: the gacha screen's machines and draws, the
 // shop screen's list and purchase, and the package list's purchase, through their scenes' own code,
 // GalreBexManager, the billing stand-in (which answers unpaid unless a test pays) and the server stand-in.
 public class GachaShopTests
@@ -37,7 +37,7 @@ public class GachaShopTests
 		return account;
 	}
 
-	// ---------------------------------------------------------------- gacha (job 16)
+	// ---------------------------------------------------------------- gacha
 
 	static GoeSlotScene2 GachaScreen()
 	{
@@ -162,7 +162,7 @@ public class GachaShopTests
 		Assert.Empty(account.Items);
 	}
 
-	// ---------------------------------------------------------------- ticket shop and packages (job 17)
+	// ---------------------------------------------------------------- ticket shop and packages
 
 	static GameObject Child(Component parent, string name)
 	{

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static GameWorld;
 
-// The item screens: mix (job 27) and sell (job 28), through the screens' own code, GalreBexManager and the
+// The item screens: mix and sell, through the screens' own code, GalreBexManager and the
 // game server stand-in; and what the item, equipment and party screens share: the avatar presets, the tap on an
 // item icon and the items given to the account.
 public class ItemTests
@@ -35,7 +35,7 @@ public class ItemTests
         Assert.Equal(ErrorCode.s_OK, Call(cb => GalreBexVariable.Instance.GetStartGameData(cb)));
     }
 
-    // --- job 27: mix
+    // --- mix
 
     // The mix screen with the parts its code looks up, after its start.
     static GoeMixedScene MixScreen()
@@ -101,7 +101,7 @@ public class ItemTests
         Assert.Equal(2, u.Items[10102]);
     }
 
-    // --- job 28: sell
+    // --- sell
 
     static GoeShopSell SellScreen(int category)
     {

@@ -8,8 +8,8 @@ using UnityEngine;
 using Xunit;
 using static GameWorld;
 
-// The save slots (jobs 3-6): the slot screen's check, register and login, the account takeover and the
-// deletion of a slot or of its data, and the ticket purchase (job 17), through GalreBexManager and the game
+// The save slots: the slot screen's check, register and login, the account takeover and the
+// deletion of a slot or of its data, and the ticket purchase, through GalreBexManager and the game
 // server stand-in.
 public class LoginTests
 {
@@ -284,7 +284,7 @@ public class LoginTests
         Assert.False(NorvaLixResume.Instance.CheckData(0));
     }
 
-    // The ticket shop's purchase (job 17): the billing stand-in answers unpaid, so nothing is granted; a
+    // The ticket shop's purchase: the billing stand-in answers unpaid, so nothing is granted; a
     // purchase the test pays reaches the server, which grants the product's tickets to the account.
     [Fact]
     public void ATicketIsGrantedOnlyForAPaidPurchase()

@@ -8,8 +8,8 @@ using Xunit;
 using static GameWorld;
 using static ScreenParts;
 
-// The other screens: achievements and quests (job 36), the supporter search (job 37), and the options,
-// collection and help pages (job 38); the input rules of the codes players type.
+// The other screens: achievements and quests, the supporter search, and the options,
+// collection and help pages; the input rules of the codes players type.
 public class OtherScreensTests
 {
     static readonly string[] AchievementRow = { "labelRewardName", "labelRewardNum", "labelCondition", "labelConditionBase", "iconSprite",
@@ -53,7 +53,7 @@ public class OtherScreensTests
         return All<GoeAchievementListContents>().Where(r => r.parentObject != null).OrderByDescending(r => r.transform.localPosition.y).ToArray();
     }
 
-    // Job 36: a help call reaches the achievement for one; the world map reports it and the server records it and
+    // A help call reaches the achievement for one; the world map reports it and the server records it and
     // grants its reward; the achievement list shows it cleared, and the one for five calls open with its progress.
     [Fact]
     public void AReachedAchievementIsReportedAndListedAsCleared()
@@ -122,7 +122,7 @@ public class OtherScreensTests
         Assert.Equal(GoeAchievementListBase.SCENE_TYPE.TOP, scene.SceneType);
     }
 
-    // Job 36, quests: the quest screen asks for the quests cleared and keeps them.
+    // Quests: the quest screen asks for the quests cleared and keeps them.
     [Fact]
     public void TheQuestScreenAsksForTheClearedQuests()
     {
@@ -177,7 +177,7 @@ public class OtherScreensTests
         return scene;
     }
 
-    // Job 37: a supporter goes to look for an item; once the time is up the result brings it home.
+    // A supporter goes to look for an item; once the time is up the result brings it home.
     [Fact]
     public void ASupporterSearchFindsItsItem()
     {
@@ -290,7 +290,7 @@ public class OtherScreensTests
         return All<T>().Single();
     }
 
-    // Job 38: the option menu's sound page turns the music off and the notice page the search's notice; both
+    // The option menu's sound page turns the music off and the notice page the search's notice; both
     // are kept for the next start.
     [Fact]
     public void TheOptionsKeepTheMusicAndTheNoticesForTheNextStart()
@@ -321,7 +321,7 @@ public class OtherScreensTests
         NoExceptions();
     }
 
-    // Job 38, collection: the titles of the cleared achievements are listed, and one chosen there becomes the
+    // Collection: the titles of the cleared achievements are listed, and one chosen there becomes the
     // player's title.
     [Fact]
     public void TheCollectionListsTheTitlesAndSetsOne()
@@ -353,7 +353,7 @@ public class OtherScreensTests
         NoExceptions();
     }
 
-    // Job 38, how to play: the topics of the help table are listed in their order, and one opens its help page.
+    // How to play: the topics of the help table are listed in their order, and one opens its help page.
     [Fact]
     public void HowToPlayListsTheTopicsAndOpensOne()
     {

@@ -8,11 +8,11 @@ using Xunit;
 using static GameWorld;
 using static ItemTests;
 
-// The party screens: party and deck edit (job 29), companion level-up, weapon and +1 (job 30), through the
+// The party screens: party and deck edit, companion level-up, weapon and +1, through the
 // screens' own code, GalreBexManager and the game server stand-in.
 public class PartyTests
 {
-    // --- job 29: party and deck edit
+    // --- party and deck edit
 
     // An account with its equipment and the four characters, its decks on the client.
     static UserRecord Party(int tickets = 0)
@@ -116,7 +116,7 @@ public class PartyTests
         Assert.False(party.DeckOffset.GetComponentsInChildren<GoePartyDeck>()[1].SelectMark.enabled);
     }
 
-    // --- job 30: companion level-up, weapon and +1
+    // --- companion level-up, weapon and +1
 
     // The companion screen with the parts its code looks up, after its start.
     static BriterenNPCUpgradeEquipScene CompanionScreen()

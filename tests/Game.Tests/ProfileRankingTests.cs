@@ -8,7 +8,7 @@ using Xunit;
 using static GameWorld;
 using static ScreenParts;
 
-// The profile (job 33: status, name, title; the SNS link and invite list of job 32) and the rankings (job 34).
+// The profile (status, name, title; the SNS link and invite list) and the rankings.
 public class ProfileRankingTests
 {
     /// <summary>The title list (the profile's and the collection's), with its rows' prefab.</summary>
@@ -62,7 +62,7 @@ public class ProfileRankingTests
         return All<GoeProfileHornorListObject>().Where(r => r.profileHornor == list).OrderByDescending(r => r.transform.localPosition.y).ToArray();
     }
 
-    // Job 33: the profile shows the player; a new name and a title of a cleared achievement reach the server and
+    // The profile shows the player; a new name and a title of a cleared achievement reach the server and
     // the profile shows them.
     [Fact]
     public void TheProfileChangesTheNameAndTheTitle()
@@ -146,7 +146,7 @@ public class ProfileRankingTests
         NoExceptions();
     }
 
-    // Job 32, SNS: linking Twitter on the profile tells the server the account; the invite list then shows the
+    // SNS: linking Twitter on the profile tells the server the account; the invite list then shows the
     // mutual followers who don't play, one already invited without its button.
     [Fact]
     public void LinkingTwitterListsTheFollowersWhoDontPlay()
@@ -211,7 +211,7 @@ public class ProfileRankingTests
                 .OrderByDescending(r => r.transform.localPosition.y).Select(r => r.rankingUserName.text)).ToArray();
     }
 
-    // Job 34: the score ranking ranks every player by coins; its friends tab only Alice and her friends.
+    // The score ranking ranks every player by coins; its friends tab only Alice and her friends.
     [Fact]
     public void TheRankingShowsAllPlayersAndTheFriendsTab()
     {

@@ -7,7 +7,7 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// The title's start (job 2): the patch hash list, then the master tables from the patch server.
+// The title's start: the patch hash list, then the master tables from the patch server.
 public class TitleTests
 {
     BriterenPatchManager patch;
