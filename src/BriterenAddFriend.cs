@@ -380,7 +380,7 @@ public class BriterenAddFriend : BriterenSceneBase
             return;
         }
 
-        FriendStatus = Instantiate(FriendStatusPrefab) as GameObject;
+        FriendStatus = Instantiate(FriendStatusPrefab);
 
         if (FriendStatus != null)
         {

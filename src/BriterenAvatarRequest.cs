@@ -92,7 +92,7 @@ public class BriterenAvatarRequest : MonoBehaviour
 		if (BriterenPatchManager.Instance) {
 			prefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, assetName) as GameObject;
 		}
-		GameObject go = prefab ? (Instantiate(prefab) as GameObject) : new GameObject(assetName);
+		GameObject go = prefab ? Instantiate(prefab) : new GameObject(assetName);
 		go.name = assetName;
 		go.transform.parent = parent;
 		go.transform.localPosition = Vector3.zero;

@@ -11,7 +11,7 @@ public class BriterenBounusScoreGUI : MonoBehaviour
 		// A negative number counts its minus sign as a digit.
 		string text = string.Empty + number;
 		this.numberLabel.text = "×" + text;
-		float num = (float)text.Length * this.fontSize;
+		float num = text.Length * this.fontSize;
 		float num2 = 40f + num;
 		Vector3 localScale = this.backSprite.transform.localScale;
 		localScale.x = num2;

@@ -104,7 +104,7 @@ public class BriterenCasinoAnimFreeGame : GoeCasinoAnimBase
 		if (_assetSlotCutIn == null)
 			return;
 
-		GameObject effectSlotCutIn = (GameObject)Instantiate (_assetSlotCutIn);
+		GameObject effectSlotCutIn = Instantiate (_assetSlotCutIn);
 		if (effectSlotCutIn == null) {
 			GoeLogManager.Instance.LogError ("CreateSlotCutInObjectNone");
 			return;

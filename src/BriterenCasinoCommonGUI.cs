@@ -536,7 +536,7 @@ public class BriterenCasinoCommonGUI : MonoBehaviour
 		labelStamina.text = (_nowValue + "/" + _maxValue);
 
 		// 割合（最大1）
-		float value = (float)_nowValue / (float)_maxValue;
+		float value = _nowValue / (float)_maxValue;
 
 		// スタミナフィル
 		if(_animation)

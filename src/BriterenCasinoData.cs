@@ -179,7 +179,7 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
 		_resumeHt["slot_bn"] = GetBetNumberString();
 		_resumeHt["slot_sr"] = GetSlotResultString();
 		_resumeHt["slot_ss"] = (int)slotState;
-		_resumeHt["slot_fgc"] = (int)freeGameCount;
+		_resumeHt["slot_fgc"] = freeGameCount;
 		_resumeHt["slot_fglc"] = ConvertIntArrayToString( freeGameLimitCount );
 		_resumeHt["slot_srsi"] = ConvertIntArrayToString( reelStopIndex );
 
@@ -205,23 +205,23 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
         SetBetNumberString( GetString( _resumeHt, "slot_bn" ) );
         SetSlotResultString( GetString( _resumeHt, "slot_sr" ) );
         slotState = (SLOT_STATE)(GetInt(_resumeHt,"slot_ss") );
-		freeGameCount =  (int)(GetInt(_resumeHt,"slot_fgc") );
+		freeGameCount =  GetInt(_resumeHt,"slot_fgc");
 		// Needs arrays sized by the true constructor; the element count must match what Save
 		// wrote.
 		ConvertStringToIntArray( GetString( _resumeHt, "slot_fglc" ), freeGameLimitCount );
 		ConvertStringToIntArray( GetString( _resumeHt, "slot_srsi" ), reelStopIndex );
 
-		defeatEventId = (int)( GetInt( _resumeHt, "slot_dei" ) );
-		enemyId = (int)( GetInt( _resumeHt, "slot_ei" ) );
-		enemyHp = (int)( GetInt( _resumeHt, "slot_eh" ) );
-		enemyMaxHp = (int)( GetInt( _resumeHt, "slot_emh" ) );
-		enemyTotalDamage = (int)( GetInt( _resumeHt, "slot_etd" ) );
-		enemyDefeatCount = (int)( GetInt( _resumeHt, "slot_edc" ) );
-		enemyAddDefeatCount = (int)( GetInt( _resumeHt, "slot_eadc" ) );
-		enemyCompleteRewardMedal = (int)( GetInt( _resumeHt, "slot_ecrm" ) );
-		enemyAddDamage = (int)( GetInt( _resumeHt, "slot_ead" ) );
+		defeatEventId = GetInt( _resumeHt, "slot_dei" );
+		enemyId = GetInt( _resumeHt, "slot_ei" );
+		enemyHp = GetInt( _resumeHt, "slot_eh" );
+		enemyMaxHp = GetInt( _resumeHt, "slot_emh" );
+		enemyTotalDamage = GetInt( _resumeHt, "slot_etd" );
+		enemyDefeatCount = GetInt( _resumeHt, "slot_edc" );
+		enemyAddDefeatCount = GetInt( _resumeHt, "slot_eadc" );
+		enemyCompleteRewardMedal = GetInt( _resumeHt, "slot_ecrm" );
+		enemyAddDamage = GetInt( _resumeHt, "slot_ead" );
 		strResult = GetString( _resumeHt, "slot_str_result" );
-		addMedal = (int)( GetInt( _resumeHt, "slot_add_medal" ) );
+		addMedal = GetInt( _resumeHt, "slot_add_medal" );
 		isEnemyDead = GetInt( _resumeHt, "slot_enemy_dead" ) == 1 ? true : false;
 		isFreeGameStart = GetInt( _resumeHt, "slot_free_game_start" ) == 1 ? true : false;
 		isSendStaminaMax = GetInt( _resumeHt, "slot_ssm" ) == 1 ? true : false;
@@ -285,7 +285,7 @@ public class BriterenCasinoSlotData : BriterenCasinoDataBase {
 		string[] ary = srString.Split( ',' );
 		listSlotResult.Clear();
 		for( int i = 0; i < ary.Length; i++ ) {
-			listSlotResult.Add( ary[i] as string );
+			listSlotResult.Add( ary[i] );
 		}
 	}
 

@@ -41,7 +41,7 @@ public class BriterenCasinoPurchaseExChangeMedalLimitUpImplementation : Briteren
 		// Stage 0 leaves the bar empty without dividing; a MaxStage of 0 is only reached when
 		// NowStage is above 0.
 		if( 0 < NowStage ) {
-			progressVal = (float)NowStage / (float)MaxStage;
+			progressVal = NowStage / (float)MaxStage;
 		}
 		BridgeController.MedalExChangeEXPBar.SetHp( progressVal, NorvaLixHpAnimation.AnimeType.None );
 

@@ -170,7 +170,7 @@ public class BriterenCharacteristicIcon : MonoBehaviour
 		}
 		this.CharacteristicInfoText.transform.parent = base.transform;
 		this.CharacteristicInfoText.transform.localScale = Vector3.one;
-		this.CharacteristicInfoText.transform.localPosition = new Vector3(0f, 40f, (float)this.InfoTextZPos);
+		this.CharacteristicInfoText.transform.localPosition = new Vector3(0f, 40f, this.InfoTextZPos);
 		this.CharacteristicInfoTextScr.StartCharacteristicInfoTextUpdate(this.infoTextID, false);
 	}
 

@@ -108,7 +108,7 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 	{
 		Vector3 zero = Vector3.zero;
 		// Icons stack downward, 48 units apart. Example: index 2 sits at y = -96.
-		zero.y -= (float)(index * this.yInterval);
+		zero.y -= index * this.yInterval;
 		return zero;
 	}
 

@@ -79,12 +79,12 @@ public class BriterenDialogManager : MonoBehaviour
 			switch( DialogType )
 			{
 			case NorvaLix.DialogType.YES_NO:
-				Dialog = Instantiate( YesNO ) as GameObject;
+				Dialog = Instantiate( YesNO );
 				break;
 				
 			case NorvaLix.DialogType.OK:
 			case NorvaLix.DialogType.C_OK:
-				Dialog = Instantiate( OK ) as GameObject;
+				Dialog = Instantiate( OK );
 				break;
 			}
 			
@@ -201,7 +201,7 @@ public class BriterenDialogManager : MonoBehaviour
 		Dialog = null;
 		DialogType = Type;
 
-		Dialog = Instantiate( OK ) as GameObject;
+		Dialog = Instantiate( OK );
 		
 
 		SetDialog( Dialog , cb, TextID , TitleTextID ,param );

@@ -158,7 +158,7 @@ public class BriterenListItemFrame : MonoBehaviour
 		if (this.ZokuseiPlatePrefab != null && GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck(this.ListCategory))
 		{
 			this.openRank6 = true;
-			UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.ZokuseiPlatePrefab) as UnityEngine.GameObject;
+			UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.ZokuseiPlatePrefab);
 			gameObject.transform.parent = this.Range.transform;
 			gameObject.transform.localScale = UnityEngine.Vector3.one;
 			// A 5-per-row grid is wider, so the plate goes further right.
@@ -221,7 +221,7 @@ public class BriterenListItemFrame : MonoBehaviour
 		int oldPos = -2147483648;
 		int oldStart = 0;
 		int oldEnd = 0;
-		int iconYOffset = (int)Mathf.Abs((float)this.intervalColumnPosition);
+		int iconYOffset = (int)Mathf.Abs(this.intervalColumnPosition);
 		int xNum = this.rowMaxNum;
 		int yNum = this.CreateAreaYnum[GUIType];
 		int listPosOffset = (int)this.StartListPos.y;
@@ -371,8 +371,8 @@ public class BriterenListItemFrame : MonoBehaviour
 		Vector3 pos = Vector3.zero;
 		// Example: with rowMaxNum 5, index 7 lands in column 2 and row 1. The x value has a
 		// 10-unit margin added.
-		float x = this.intervalRowPosition * (float)(count % this.rowMaxNum) + 10f;
-		float y = this.intervalColumnPosition * (float)(count / this.rowMaxNum);
+		float x = this.intervalRowPosition * (count % this.rowMaxNum) + 10f;
+		float y = this.intervalColumnPosition * (count / this.rowMaxNum);
 		if (openRank6)
 		{
 			y -= 65f;

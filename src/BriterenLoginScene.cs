@@ -1080,7 +1080,7 @@ public class BriterenLoginScene : BriterenSceneBase
 
 			// Each prefab is instantiated and destroyed at once, only to warm up its assets before
 			// the next scene.
-			GameObject instance = Instantiate(prefab) as GameObject;
+			GameObject instance = Instantiate(prefab);
 			if (instance == null)
 			{
 				continue;

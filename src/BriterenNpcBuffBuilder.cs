@@ -227,7 +227,7 @@ public sealed class BriterenNpcBuffBuilder
 		}
 
 		// 読み込むカラムを決定する
-		int id				= (int)pbc.GetJob() * 100 + jobPlusNum;
+		int id				= pbc.GetJob() * 100 + jobPlusNum;
 		string skillName	= "skill_lv" + skillLevel.ToString();
 		if (juz.ContainsId(id) == false)
 			return null;	// 指定したカラムが無ければ終了

@@ -169,7 +169,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 		// discarded.
 		for( int i = 0 ; i < TicketCampainData.Count ; i++ )
 		{
-			GameObject obj = Instantiate( PackageFrameObject ) as GameObject;
+			GameObject obj = Instantiate( PackageFrameObject );
 			obj.name = obj.name + index;
 
 			Transform t = obj.transform;
@@ -614,7 +614,7 @@ public class BriterenPackageFrameManager : MonoBehaviour
 	{
 		// Each call instantiates a new preview. EndDrawItemPreView destroys only the one stored
 		// here.
-		ItemPreviewObject = Instantiate( ItemPreviewPrafab ) as GameObject;
+		ItemPreviewObject = Instantiate( ItemPreviewPrafab );
 		if( ItemPreviewObject == null )
 			return;
 		ItemPreViewScr = ItemPreviewObject.GetComponent<GoeSlotScene2ItemPreView>();

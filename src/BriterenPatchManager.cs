@@ -1154,7 +1154,7 @@ public class BriterenPatchManager : MonoBehaviour {
 			}
 		}
 		float per2 = ab2per[progressName];
-		float width = (float)Screen.width;
+		float width = Screen.width;
 		float space = 1f;
 		float height = 8f;
 		GUI.Box(new Rect(0, 0, width, height + space * 2f), string.Empty);

@@ -1753,10 +1753,10 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 	//----------------------------------------
 	private void calcPullTargetPos(Vector3 pos) {
 		Vector3	shotTargetVector;
-		Vector3	shotPos = ((Component)NorvaLixManager.Instance.battleCameraScr).GetComponent<Camera>().ScreenToWorldPoint(pos);
+		Vector3	shotPos = NorvaLixManager.Instance.battleCameraScr.GetComponent<Camera>().ScreenToWorldPoint(pos);
         // The drag is measured from the original touch point, not the character. It only updates
         // the target past minPullDistance and is capped at maxPullDistance.
-        this.tapWallPosition = ((Component)NorvaLixManager.Instance.battleCameraScr).GetComponent<Camera>().ScreenToWorldPoint(this.pullScreenPos);
+        this.tapWallPosition = NorvaLixManager.Instance.battleCameraScr.GetComponent<Camera>().ScreenToWorldPoint(this.pullScreenPos);
 		shotTargetVector		= shotPos - this.tapWallPosition;
 		shotTargetVector.x		= 0.0f;
 		
@@ -2003,7 +2003,7 @@ public class BriterenPlayerBattleController2 : NorvaLixController2 {
 
 	//----------------------------------------
 	private bool checkTapHit(Vector2 pos) {
-		Camera camera = ((Component)NorvaLixManager.Instance.battleCameraScr).GetComponent<Camera>();
+		Camera camera = NorvaLixManager.Instance.battleCameraScr.GetComponent<Camera>();
 		Vector3	shotPos = this.shotSetPosition;
 		shotPos.y = this.getPlayerComaY();
 		

@@ -153,7 +153,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
             Debug.LogWarning("ポップID[" + popID + "]の配置情報 enemyPopInfo2 がありません！->" + enemyid);
             yield break;
         }
-        string assetPath = (string)tdata.GetStringFromId(enemyid,"enemy_name");
+        string assetPath = tdata.GetStringFromId(enemyid,"enemy_name");
         // With no asset name nothing can be loaded, so the spawn is skipped without a warning.
         if(assetPath == null ){ yield break; }
 		
@@ -476,7 +476,7 @@ public class BriterenPutEnemy2 : MonoBehaviour
             yield break;
         }
 
-        string assetPath = (string)tdata.GetStringFromId (enemyid, "enemy_name");
+        string assetPath = tdata.GetStringFromId (enemyid, "enemy_name");
         if(assetPath == null ){ yield break; }
 		
         Vector3 pos = choisePopPosition();

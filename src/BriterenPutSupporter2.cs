@@ -76,7 +76,7 @@ public class BriterenPutSupporter2 : MonoBehaviour
         string ranktag = "rank" + rank;
         
         // エネミーときよほぼ同様
-        string assetPath = (string)tdata.GetStringFromId(enemyid,"enemy_name");
+        string assetPath = tdata.GetStringFromId(enemyid,"enemy_name");
         if(assetPath == null ){ yield break; }
 		
         // Supporters are placed at the marker itself, with X forced to 0; they do not use a random

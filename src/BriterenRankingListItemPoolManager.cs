@@ -55,7 +55,7 @@ public class BriterenRankingListItemPoolManager : MonoBehaviour
 		if (RankingListItemPoolList.Count <= 0)
 		{
 			// プールに使用されていないアイコンがない場合、新しいアイコンを作る
-			result = (GameObject)Instantiate(RankingListItemPrefab);
+			result = Instantiate(RankingListItemPrefab);
 			result.transform.localScale = Vector3.one;
 			// Parented here so a new object sits in the same place in the hierarchy as a recycled
 			// one.
@@ -64,7 +64,7 @@ public class BriterenRankingListItemPoolManager : MonoBehaviour
 		else
 		{
 			// プールから使用による有効化されていない物(Active == false)を取得
-			result = (GameObject)RankingListItemPoolList[0];
+			result = RankingListItemPoolList[0];
 			// Takes from the front while returns are appended at the back, so the longest-idle
 			// object is reused first.
 			RankingListItemPoolList.RemoveAt(0);
@@ -116,14 +116,14 @@ public class BriterenRankingListItemPoolManager : MonoBehaviour
 		if (RankingHistroyObjectPoolList.Count <= 0)
 		{
 			// プールに使用されていないアイコンがない場合、新しいアイコンを作る
-			result = (GameObject)Instantiate(RankingHistroyObjectPrefab);
+			result = Instantiate(RankingHistroyObjectPrefab);
 			result.transform.localScale = Vector3.one;
 			result.transform.parent = transform;
 		}
 		else
 		{
 			// プールから使用による有効化されていない物(Active == false)を取得
-			result = (GameObject)RankingHistroyObjectPoolList[0];
+			result = RankingHistroyObjectPoolList[0];
 			RankingHistroyObjectPoolList.RemoveAt(0);
 		}
 		if (result != null)

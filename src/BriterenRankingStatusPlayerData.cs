@@ -70,7 +70,7 @@ public class BriterenRankingStatusPlayerData : MonoBehaviour
         int maxExp = GoeDataTableManager.Instance.GetIntFromLabel("levelups", data.chara_level, "exp_ball_0");
         Exp.text = "" + data.chara_exp.ToString() + "/" + maxExp.ToString();
 
-        EXPBar.SetHp(((float)data.chara_exp) / ((float)maxExp), NorvaLixHpAnimation.AnimeType.None);
+        EXPBar.SetHp(data.chara_exp / ((float)maxExp), NorvaLixHpAnimation.AnimeType.None);
         Icon.SetLevel(data.chara_level);
         Icon.SetIconJob(data.chara_job, false);
 

@@ -249,7 +249,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
             // destroyed.
             for (int j = scrollPanelItemListCount; j < dataCount; j++)
             {
-                GameObject subViewListItemObj = (GameObject)Instantiate(listItemObjectRef);
+                GameObject subViewListItemObj = Instantiate(listItemObjectRef);
                 subViewListItemObj.transform.parent = listItemParent.transform;
                 subViewListItemObj.name = "childItem" + j;
 

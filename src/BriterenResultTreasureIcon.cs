@@ -140,7 +140,7 @@ public class BriterenResultTreasureIcon : MonoBehaviour {
 	public void getAction2 (Vector3 targetPos, GameObject notifyObject, string notifyFunction, int effectType) {
 		// Hands the flight off to a separate homing object and destroys this icon, so nothing may
 		// use this component after the call returns.
-		GameObject moveObject = (GameObject)GameObject.Instantiate(movePrefab);
+		GameObject moveObject = GameObject.Instantiate(movePrefab);
 		Transform moveTransform = moveObject.transform;
 		// Pushed 2 units toward the camera on z so the flying copy draws in front of the stack.
 		moveTransform.position = transform.position + new Vector3(0.0f, 0.0f, -2.0f);

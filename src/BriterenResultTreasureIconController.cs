@@ -264,7 +264,7 @@ public class BriterenResultTreasureIconController : GoeResultController {
 				// and collecting continues every frame without waiting for the timer.
 				if(!this.IsNewItemGetPerform && newItemQueue.Count > 0)
 				{
-					var newGetItemId = (int) this.newItemQueue.Dequeue();
+					var newGetItemId = this.newItemQueue.Dequeue();
 					this.CreateNewItemGetPerform(newGetItemId);
 					this.IsNew = false;
 				}
@@ -285,7 +285,7 @@ public class BriterenResultTreasureIconController : GoeResultController {
 						this.getTimer = 0.0f;
 						if(this.IsNew)
 						{
-							var newGetItemId = (int) this.newItemQueue.Dequeue();
+							var newGetItemId = this.newItemQueue.Dequeue();
 							this.IsNew = false;
 							// If the new-item animation cannot start, collection goes on at once
 							// so the queue still drains.
@@ -304,7 +304,7 @@ public class BriterenResultTreasureIconController : GoeResultController {
 						this.getTimer = 0.0f;
 						if(this.IsNew)
 						{
-							var newGetItemId = (int) this.newItemQueue.Dequeue();
+							var newGetItemId = this.newItemQueue.Dequeue();
 							this.IsNew = false;
 							if(!this.CreateNewItemGetPerform(newGetItemId))
 							{
@@ -415,14 +415,14 @@ public class BriterenResultTreasureIconController : GoeResultController {
 			if (this.useTypes[i] == type) {
 				// iconPrefabsOfType is indexed in parallel with useTypes, so the two arrays must
 				// line up and iconPrefabsOfType must be at least as long.
-				prefab = (GameObject)GameObject.Instantiate(this.iconPrefabsOfType[i]);
+				prefab = GameObject.Instantiate(this.iconPrefabsOfType[i]);
 				break;
 			}
 
 		}
 		// A type not found in useTypes falls back to the first prefab.
 		if (prefab == null) {
-			prefab = (GameObject)GameObject.Instantiate(this.iconPrefabsOfType[0]);
+			prefab = GameObject.Instantiate(this.iconPrefabsOfType[0]);
 		}
 		BriterenResultTreasureIcon icon = prefab.GetComponent<BriterenResultTreasureIcon>();
 		icon.initialize(itemId, type);
@@ -715,7 +715,7 @@ public class BriterenResultTreasureIconController : GoeResultController {
 	public bool CreateNewItemGetPerform(int itemId)
 	{
 
-		var newItemGet = (GameObject)GameObject.Instantiate (newItemGetPrefab);
+		var newItemGet = GameObject.Instantiate (newItemGetPrefab);
 		if (newItemGet == null)
 		{
 			return false;

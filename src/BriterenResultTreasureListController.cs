@@ -72,7 +72,7 @@ public class BriterenResultTreasureListController : MonoBehaviour {
 	/// <param name="itemId">Item identifier.</param>
 	/// <param name="isNew">New item flag.</param>
 	public void setTreasurePanelIcon(int itemId, bool isNew) {
-		GameObject prefab = (GameObject)GameObject.Instantiate (this.treasurePanelPrefab);
+		GameObject prefab = GameObject.Instantiate (this.treasurePanelPrefab);
 		this.count++;
 		// Names are zero-padded to six digits, for example i_000012, so the grid's name order
 		// matches arrival order.

@@ -205,7 +205,7 @@ public class BriterenRssGUI : MonoBehaviour {
 		
 		if(clip_screen_size) {
 			//	画面を左右いっぱいに貼る
-			if((GoeSceneManager.SCREEN_ACPECT)GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
+			if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 				// Horizontal layout widens the fixed UI height by the aspect factor, while
 				// vertical layout divides by it. This keeps the ticker spanning the screen width
 				// in either orientation.
@@ -214,7 +214,7 @@ public class BriterenRssGUI : MonoBehaviour {
 				width = GoeSceneManager.Instance.uiRoot.manualHeight / GoeGenericFunction.Instance.ScreenAcpect;
 			}
 		} else {
-			if((GoeSceneManager.SCREEN_ACPECT)GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
+			if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 				width = baseWidthH - clipDiffH;
 			} else {
 				width = baseWidthV - clipDiffV;
@@ -392,7 +392,7 @@ public class BriterenRssGUI : MonoBehaviour {
 		float RSSArea = GetClipRangeWidth( clipScreenSize );
 
 		//  RssLabelをセットする
-		if((GoeSceneManager.SCREEN_ACPECT)GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
+		if(GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {
 			//  横向き稼働
 			{
 				// Half the clip width minus TickerSpace. A width of 680 starts the label at x =

@@ -59,7 +59,7 @@ public class BriterenSellFrame :MonoBehaviour{
 			openRank6 = false;
 			if( GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck( category ) ) {
 				openRank6 = true;
-				ZokuseiPlate = Instantiate( ZokuseiPlatePrefab ) as GameObject;
+				ZokuseiPlate = Instantiate( ZokuseiPlatePrefab );
 				ZokuseiPlate.transform.parent = Range.transform;
 				ZokuseiPlate.transform.localScale = Vector3.one;
 				if( GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL ) {

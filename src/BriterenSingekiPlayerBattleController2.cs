@@ -1074,7 +1074,7 @@ public class BriterenSingekiPlayerBattleController2 : BriterenPlayerBattleContro
 		if(wirePrefab == null) {
 			return;
 		}
-		GameObject obj = GameObject.Instantiate(wirePrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(wirePrefab);
 		if(obj) {
 			myWireScr = obj.GetComponent<BriterenSingekiWire>();
 			if(myWireScr) {

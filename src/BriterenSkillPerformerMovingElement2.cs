@@ -1185,7 +1185,7 @@ public class BriterenSkillPerformerMovingElement2 : BriterenSkillBaseElement2
 
         if (cameraInfo != null && parentBattleController != null)
         {
-            parentBattleController.AdjustBattleCamera(cameraInfo, (List<int>)null);
+            parentBattleController.AdjustBattleCamera(cameraInfo, null);
 
             // A camera with keep set is reapplied every frame for that phase. Otherwise it is
             // applied once.

@@ -339,7 +339,7 @@ public class BriterenSkillSphereHitElement2 : BriterenSkillBaseElement2
 			return;
 		}
 		
-		if( ignoreHitTargetFeature != (NorvaLix.UnitFeature)0 && target.CheckFeature( ignoreHitTargetFeature ) )
+		if( ignoreHitTargetFeature != 0 && target.CheckFeature( ignoreHitTargetFeature ) )
 		{
 			return;
 		}

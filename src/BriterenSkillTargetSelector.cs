@@ -67,7 +67,7 @@ public class BriterenSkillTargetSelector
 	List<int> targetList = new List<int>();
 	List<float> targetDistList = new List<float>();	// 対象との距離
 
-	int oldSelectId = (int)(0);
+	int oldSelectId = 0;
 	/// <summary>
 	/// Stays -1 until a search with limmitOfTargetHitCounts records the candidate count.
 	/// </summary>

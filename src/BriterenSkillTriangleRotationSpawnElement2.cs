@@ -388,7 +388,7 @@ public class BriterenSkillTriangleRotationSpawnElement2 : BriterenSkillBaseEleme
 		downVector = downQuat * (Vector3.forward * (targetRange * scale));
 		
 		// 敵だけじゃないのでチェック
-		int hitLayers = (int)parentSkill.GetHitLayer();
+		int hitLayers = parentSkill.GetHitLayer();
 		// Bit 30 of the hit mask selects enemies and bit 31 selects players.
 		if ((hitLayers & (1 << 30)) != 0) {
 			searchTargetSub1(NorvaLix.UnitType.Enemy);

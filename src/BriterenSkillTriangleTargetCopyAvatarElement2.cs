@@ -377,7 +377,7 @@ public class BriterenSkillTriangleTargetCopyAvatarElement2 : BriterenSkillBaseEl
 		downQuat = extraQuat * Quaternion.AngleAxis(targetDownAngle, Vector3.right);
 		downVector = downQuat * (Vector3.forward * (targetRange * scale));
 		
-		int hitLayers = (int)parentSkill.GetHitLayer();
+		int hitLayers = parentSkill.GetHitLayer();
 		if ((hitLayers & (1 << 30)) != 0) {
 			searchTargetSub1(NorvaLix.UnitType.Enemy);
 		}

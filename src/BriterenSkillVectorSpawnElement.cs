@@ -135,7 +135,7 @@ public class BriterenSkillVectorSpawnElement : BriterenSkillBaseElement2
 		{
 			foreach (string abname in spawnAssetNames)
 			{
-				abnames.Add((object)abname);
+				abnames.Add(abname);
 			}
 		}
 	}

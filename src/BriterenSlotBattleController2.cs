@@ -594,7 +594,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		}
 		for (int k = 0; k < num; k++)
 		{
-			this.slotReelRotX[k] = (float)array[k] * this.slotReelRotBaseX;
+			this.slotReelRotX[k] = array[k] * this.slotReelRotBaseX;
 			if (this.slotStopType == NorvaLix.GamblerSlotType.OH_MY_GOD)
 			{
 				if (this.slotReelCont[k] != null)
@@ -690,7 +690,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// with 8 images (45 degrees each) the reel stops at 0 degrees. A type of 0 or
 				// above slotReelImageNum indexes out of range.
 				int num2 = (int)slotReelCont.stopImgType - 1;
-				float num3 = (float)this.slotTempReelImage[num2] * this.slotReelRotBaseX;
+				float num3 = this.slotTempReelImage[num2] * this.slotReelRotBaseX;
 				transform.localRotation = Quaternion.AngleAxis(num3, Vector3.right);
 				this.slotReelRotX[i] = num3;
 				// The stop sound plays once per reel because stop is set right after and stopped
@@ -724,7 +724,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		this.initSlotReel();
 		// Must be set before the shuffle that follows, because start angles are image index times
 		// this base; with 8 images it is 45 degrees.
-		this.slotReelRotBaseX = 360f / (float)this.slotReelImageNum;
+		this.slotReelRotBaseX = 360f / this.slotReelImageNum;
 		this.setReelState(BriterenSlotBattleController2.SlotReelState._SHUFFLE);
 		// Runs one reel update straight away so the shuffle and the switch to rolling (with its
 		// loop sound) happen before the first frame.
@@ -1206,12 +1206,12 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		bool flag = this.slotGoEventSkill(NorvaLix.GamblerSlotType.OH_MY_GOD, false, true, (BriterenSlotBattleController2.EventSkillIndex)index, false, true, effectLoopRandomPos);
 		// Only effects that actually fired count towards slotDropNum, which caps how many
 		// scattered effects are spawned.
-		if (flag && this.slotLoopEffectNumCount < (float)this.slotDropNum)
+		if (flag && this.slotLoopEffectNumCount < this.slotDropNum)
 		{
 			this.slotLoopEffectNumCount += 1f;
-			if (this.slotLoopEffectNumCount >= (float)this.slotDropNum)
+			if (this.slotLoopEffectNumCount >= this.slotDropNum)
 			{
-				this.slotLoopEffectNumCount = (float)this.slotDropNum;
+				this.slotLoopEffectNumCount = this.slotDropNum;
 			}
 		}
 	}
@@ -1276,8 +1276,8 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// reachable, since the int Range excludes its upper bound.
 				int num = UnityEngine.Random.Range((int)(zero.x * 10f), (int)((zero2.x + 0.1f) * 10f));
 				int num2 = UnityEngine.Random.Range((int)(zero.y * 10f), (int)((zero2.y + 0.1f) * 10f));
-				result.x = (float)num * 0.1f;
-				result.y = (float)num2 * 0.1f;
+				result.x = num * 0.1f;
+				result.y = num2 * 0.1f;
 				// The first offset is classified by quadrant (A..D); any offset on an axis,
 				// including zero, counts as E.
 				if (result.x > 0f && result.y > 0f)
@@ -1307,8 +1307,8 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			}
 			int num3 = UnityEngine.Random.Range((int)(zero3.x * 10f), (int)((zero4.x + 0.1f) * 10f));
 			int num4 = UnityEngine.Random.Range((int)(zero3.y * 10f), (int)((zero4.y + 0.1f) * 10f));
-			result.x += (float)num3 * 0.1f;
-			result.y += (float)num4 * 0.1f;
+			result.x += num3 * 0.1f;
+			result.y += num4 * 0.1f;
 			// A candidate whose quadrant was already used in this round is rejected and redrawn,
 			// so scattered effects spread over different quadrants until all five slots are
 			// filled.
@@ -1415,7 +1415,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			if (this.slotLoopEffectTimeCount >= this.slotLoopEffectTimeDelay)
 			{
 				this.slotLoopEffectTimeCount = this.slotLoopEffectTimeDelay;
-				if (this.slotLoopEffectNumCount >= (float)this.slotDropNum)
+				if (this.slotLoopEffectNumCount >= this.slotDropNum)
 				{
 					return false;
 				}

@@ -443,7 +443,7 @@ public class BriterenSlotScene2TapManager : MonoBehaviour
 
 		for(int i = 0; i < MaxIndex; i++)
 		{
-			GameObject obj = Instantiate(NumBallPrefab) as GameObject;
+			GameObject obj = Instantiate(NumBallPrefab);
 			BriterenNumBall scr = obj.GetComponent<BriterenNumBall>();
 			scr.transform.parent = SlotNumRoot.transform;
 			scr.transform.localScale = Vector3.one;

@@ -72,7 +72,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
             GUIType = 1;
         }
         UIScr.SetGUIPos();
-        StageIconBase = UnityEngine.Object.Instantiate(StageIconBasePrefab) as UnityEngine.GameObject;
+        StageIconBase = UnityEngine.Object.Instantiate(StageIconBasePrefab);
         if (StageIconBase != null)
         {
             StageIconBase.transform.parent = UIScr.StageScale.transform;
@@ -751,7 +751,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     {
         GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
         TechnicalBattleOoenNoticeList.Clear();
-        for (int i = 0; i < (int)GoeDynamicStatusManager.Instance.MaxAreaNum; i++)
+        for (int i = 0; i < GoeDynamicStatusManager.Instance.MaxAreaNum; i++)
         {
             // The first stage of each area: area 3 gives 3 * 100 + 1 = 301.
             int intVal = (i + 1) * 100 + 1;
@@ -1012,12 +1012,12 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         else if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
-            float num = (float)GoeSceneManager.Instance.uiRoot.manualHeight / 614f;
+            float num = GoeSceneManager.Instance.uiRoot.manualHeight / 614f;
             UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * num, H_Scale * num, H_Scale * num);
         }
         else
         {
-            float num2 = (float)GoeSceneManager.Instance.uiRoot.manualHeight / 1024f;
+            float num2 = GoeSceneManager.Instance.uiRoot.manualHeight / 1024f;
             UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * num2, H_Scale * num2, H_Scale * num2);
         }
         GoeAvatarManager.Instance.AdjustAllAvatarEdgeSize();
@@ -1547,7 +1547,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 {
                     briterenStageIcon.EraseIcon();
                 }
-                else if (stageStatusStr.Open && stageStatusStr.StageID / 100 > (int)GoeDynamicStatusManager.Instance.MaxAreaNum)
+                else if (stageStatusStr.Open && stageStatusStr.StageID / 100 > GoeDynamicStatusManager.Instance.MaxAreaNum)
                 {
                     briterenStageIcon.EraseIcon();
                 }
@@ -1674,7 +1674,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                         // frames.
                         yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(base.gameObject, assetPath, false));
                         UnityEngine.GameObject Prefab = BriterenPatchManager.Instance.GetAssetBundleObject(base.gameObject, assetPath) as UnityEngine.GameObject;
-                        UnityEngine.GameObject EventIcon = UnityEngine.Object.Instantiate(Prefab) as UnityEngine.GameObject;
+                        UnityEngine.GameObject EventIcon = UnityEngine.Object.Instantiate(Prefab);
                         EventIcon.transform.parent = StageIcon.EventBase.transform;
                         EventIcon.transform.localScale = UnityEngine.Vector3.one;
                         // New icons are parked at y = -5000 and kept inactive until the grouping
@@ -1694,7 +1694,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                                 yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(base.gameObject, assetPath, false));
                                 EventIcon.transform.localPosition = UnityEngine.Vector3.zero;
                                 Prefab = (BriterenPatchManager.Instance.GetAssetBundleObject(base.gameObject, assetPath) as UnityEngine.GameObject);
-                                UnityEngine.GameObject EventModel = UnityEngine.Object.Instantiate(Prefab) as UnityEngine.GameObject;
+                                UnityEngine.GameObject EventModel = UnityEngine.Object.Instantiate(Prefab);
                                 EventModel.transform.parent = Icon.EventModelBase.transform;
                                 // Limit-stage models are drawn at 300, others at 200.
                                 if (type == 4)
@@ -1720,7 +1720,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                             Icon.SetUIAtlas(Atlas);
                             if (Icon.ItemInfoTra != null)
                             {
-                                UnityEngine.GameObject ItemInfoObject = UnityEngine.Object.Instantiate(ItemInfo) as UnityEngine.GameObject;
+                                UnityEngine.GameObject ItemInfoObject = UnityEngine.Object.Instantiate(ItemInfo);
                                 ItemInfoObject.transform.parent = Icon.ItemInfoTra;
                                 ItemInfoObject.transform.localScale = new UnityEngine.Vector3(0.5f, 0.5f, 1f);
                                 ItemInfoObject.transform.localPosition = UnityEngine.Vector3.zero;
@@ -1746,7 +1746,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                             {
                                 if (stage.ContainsKey("time_limit"))
                                 {
-                                    UnityEngine.GameObject TimeLimitObject = UnityEngine.Object.Instantiate(TimeLimitPrefab) as UnityEngine.GameObject;
+                                    UnityEngine.GameObject TimeLimitObject = UnityEngine.Object.Instantiate(TimeLimitPrefab);
                                     TimeLimitObject.transform.parent = Icon.transform;
                                     TimeLimitObject.transform.localScale = new UnityEngine.Vector3(1.5f, 1.5f, 1f);
                                     if (Icon.StandPoint != null)
@@ -3022,7 +3022,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
         if (GoeUserStatusManager.Instance.GetTutorialsBonusEffect() == 0)
         {
             GoeUserStatusManager.Instance.SetTutorialsBonusEffect();
-            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(ticketGetPerformPrefab) as UnityEngine.GameObject;
+            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(ticketGetPerformPrefab);
             gameObject.transform.parent = base.transform;
             gameObject.transform.localPosition = UnityEngine.Vector3.zero;
             gameObject.transform.localRotation = UnityEngine.Quaternion.identity;
@@ -3137,7 +3137,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     private void UpdateNeedCoinPopUp(int _coin, bool isSecond)
     {
         StageNeedCoin = _coin;
-        NeedCoinPopUp.SetUp((long)_coin, isSecond);
+        NeedCoinPopUp.SetUp(_coin, isSecond);
         changeStageSelectState(PHASE.NEED_COIN);
     }
 
@@ -3178,7 +3178,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 return;
             }
         }
-        else if ((long)StageNeedCoin > GoeUserStatusManager.Instance.GetGold())
+        else if (StageNeedCoin > GoeUserStatusManager.Instance.GetGold())
         {
             CallBack.CallBack cb2 = new CallBack.CallBack(CloseNeedCoinError);
             GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000017, null);
@@ -3654,7 +3654,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
         string name = _name;
         if (name != null && name == "MemberUpGrade")
         {
-            if (GoeUserStatusManager.Instance.GetLevel() < (int)GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel)
+            if (GoeUserStatusManager.Instance.GetLevel() < GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel)
             {
                 flag = true;
                 arrayList.Add(GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel);
@@ -3688,7 +3688,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     public void DrawFriendStatus(int cd)
     {
-        FriendStatus = (UnityEngine.Object.Instantiate(FriendStatusPrefab) as UnityEngine.GameObject);
+        FriendStatus = UnityEngine.Object.Instantiate(FriendStatusPrefab);
         if (FriendStatus != null)
         {
             OldPhase = StagePhase;
@@ -4508,7 +4508,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                     }
                     flag = false;
                     UpdateNeedCoinPopUp(intFromId, EventStageisSecond);
-                    GoeDynamicStatusManager.Instance.eventStagePrice = (long)intFromId;
+                    GoeDynamicStatusManager.Instance.eventStagePrice = intFromId;
                 }
             }
         }

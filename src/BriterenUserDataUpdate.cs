@@ -415,7 +415,7 @@ public class BriterenUserDataUpdate : GoeUserData
 		int intervalSpan = GoeDynamicStatusManager.Instance.SlotData.GetLatestSlotCoinLevelInterval();
 		// intervalSpan must be non-zero. Dividing by zero as floats gives infinity here rather
 		// than an exception.
-		count = Mathf.CeilToInt((float)slv/(float)intervalSpan);	// levelup_count
+		count = Mathf.CeilToInt(slv/(float)intervalSpan);	// levelup_count
 
 		int cl_n = cl * count;
 		// Integer division truncates, so anything below 10000 becomes 0 in this unit.

@@ -374,7 +374,7 @@ public class BriterenVampirePlayerBattleController2 : BriterenPlayerBattleContro
 	/// </summary>
 	private void addBatObject() {
 		if (BatRotationTransform && BatPrefab) {
-			GameObject obj = Instantiate(BatPrefab) as GameObject;
+			GameObject obj = Instantiate(BatPrefab);
 			if (obj) {
 				Transform tf = obj.transform;
 

@@ -531,7 +531,7 @@ public class BriterenOtherMainScene : BriterenSceneBase
             return;
         }
 
-        GoeOtherBase OtherBaseScr = Instantiate(prefabObject) as GoeOtherBase;
+        GoeOtherBase OtherBaseScr = Instantiate(prefabObject);
         if (OtherBaseScr == null)
         {
             return;
@@ -989,7 +989,7 @@ public class BriterenShopMainScene : BriterenSceneBase
             i = 1;
         }
         int ticketNum = GoeUserStatusManager.Instance.getTicket(true);
-        redTicketNumberGUI[i].SetNumberAnime1((long)ticketNum, true);
+        redTicketNumberGUI[i].SetNumberAnime1(ticketNum, true);
         // The baseline is updated after a purchase so the next poll does not play the same
         // increase a second time.
         oldTicketNum = ticketNum;
@@ -1003,7 +1003,7 @@ public class BriterenShopMainScene : BriterenSceneBase
             i = 1;
         }
         int ticketNum = GoeUserStatusManager.Instance.getTicket(true);
-        redTicketNumberGUI[i].SetNumberAnime1((long)ticketNum, true);
+        redTicketNumberGUI[i].SetNumberAnime1(ticketNum, true);
     }
 
     public void BackTicketScene()

@@ -482,7 +482,7 @@ public class EnemyPopInfo2
 			if (getinfo != null) {
 				// Only the number of collected regular drops (indexes below 50) is saved, not
 				// their positions.
-				for (int i = 0; i < getinfo.Length && i < (int)DROP_INFO_MAX; i++) {
+				for (int i = 0; i < getinfo.Length && i < DROP_INFO_MAX; i++) {
 					if(getinfo[i] > 0) {
 						++getInfo;
 					}

@@ -5,6 +5,6 @@ public static class EventManager
 {
 	public enum EventType
 	{
-		Casino = (int)NorvaLix.EventStageType.Casino,
+		Casino = NorvaLix.EventStageType.Casino,
 	}
 }

@@ -477,7 +477,7 @@ public class Goe2DCameraController : MonoBehaviour
 			}
 		}
 		if (prefab == null) return null;
-		GameObject go = Instantiate(prefab) as GameObject;
+		GameObject go = Instantiate(prefab);
 		NorvaLixCameraBG scr = go.GetComponent<NorvaLixCameraBG>();
 		if (scr == null) {
 			Destroy(go);

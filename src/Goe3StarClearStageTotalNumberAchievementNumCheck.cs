@@ -90,7 +90,7 @@ public class Goe3StarClearStageTotalNumberAchievementNumCheck : GoeAchievementNu
 		else
 		{
 			num = nowNum.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
-			per = (float)nowNum / (float)need;
+			per = nowNum / (float)need;
 		}	
 	}
 }

@@ -295,21 +295,21 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 		else if ( overTime >= 86400 )
 		{
 			//あと"[ff3333]0[-]日"
-			long dayNum = (long)overTime / 86400;
+			long dayNum = overTime / 86400;
 			resultTime = resultTime + "[ff3333]" + dayNum.ToString() + "[-]";
 			resultTime += GoeDataTableManager.Instance.GetText(2002083);
 		}
 		else if ( overTime >= 3600 )
 		{
 			//あと"[ff3333]0[-]時間"
-			long hourNum = (long)overTime / 3600;
+			long hourNum = overTime / 3600;
 			resultTime = resultTime + "[ff3333]" + hourNum.ToString() + "[-]";
 			resultTime += GoeDataTableManager.Instance.GetText(2002084);
 		}
 		else 
 		{
 			//あと"[ff3333]0[-]分"
-			long minuteNum = (long)overTime / 60;
+			long minuteNum = overTime / 60;
 			resultTime = resultTime + "[ff3333]" + minuteNum.ToString() + "[-]";
 			resultTime += GoeDataTableManager.Instance.GetText(2002085);
 		}

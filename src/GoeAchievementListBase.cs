@@ -264,7 +264,7 @@ public class GoeAchievementListBase : BriterenSceneBase
 		// Hashtable indexing returns null for an absent key instead of throwing, so a category
 		// with no entries just updates the button and stops.
 		ArrayList arr = (ArrayList)achievementList [SelectType];
-		if ( (object)arr == null) {
+		if ( arr == null) {
 			return;
 		}
 		SortAchivementList (arr);
@@ -286,7 +286,7 @@ public class GoeAchievementListBase : BriterenSceneBase
 		SelectType = type;
 		ArrayList arr = (ArrayList)achievementList[SelectType];
 		// No achievements in this category: show an OK dialog and stay on the top menu.
-		if ((object)arr == null) 
+		if (arr == null) 
 		{
             CallBack.CallBack d = new CallBack.CallBack(this.CloseDialog);
             GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, d, 20000131, null);

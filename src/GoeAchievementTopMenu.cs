@@ -26,7 +26,7 @@ public class GoeAchievementTopMenu : MonoBehaviour {
         TopMenuList.Clear();
         // Bound 14 is the length of AchievementIndexList. The two must change together.
         for(int i=1;i<14;i++){
-            GameObject _pref = (GameObject)Instantiate(ContentPrefab);
+            GameObject _pref = Instantiate(ContentPrefab);
             if(_pref != null) {
                 GoeAchievementTopObject _obj = _pref.GetComponent<GoeAchievementTopObject>();
                 _obj.SetAchievemeneType(AchievementIndexList[i], MainPanel, this.gameObject,"TapTopMenuListContents");

@@ -200,7 +200,7 @@ public class GoeCasinoAnimDefeatComplete : GoeCasinoAnimBase
 			int setNum = _number % 10;
 	
 			// 小数点以下の切り捨て
-			_number = (int)(_number / 10);
+			_number = _number / 10;
 			
 			UISprite setSprits = null;
 			
@@ -213,7 +213,7 @@ public class GoeCasinoAnimDefeatComplete : GoeCasinoAnimBase
 			else
 			{
 				// 生成
-				GameObject createObject = Object.Instantiate( prefabNumberObject ) as GameObject;
+				GameObject createObject = Object.Instantiate( prefabNumberObject );
 		
 				// If instantiation fails no sprite is added, so later slots shift down by one on
 				// the next call.

@@ -93,7 +93,7 @@ public class GoeCasinoAnimSymbolHit : GoeCasinoAnimBase {
 			// instantiated.
 			if (i < list.Count) continue;
 
-			GameObject effectObject = UnityEngine.Object.Instantiate(_effectObject) as GameObject;
+			GameObject effectObject = UnityEngine.Object.Instantiate(_effectObject);
 			if (effectObject == null) {
 				GoeLogManager.Instance.LogError("HitDischargeEffectObjectNone");
 				break;
@@ -151,7 +151,7 @@ public class GoeCasinoAnimSymbolHit : GoeCasinoAnimBase {
 			if(numberSprits.Count > i) {
 				useSprite = numberSprits[i];
 			} else {
-				GameObject pointObject = GameObject.Instantiate(prefabNumberObject) as GameObject;
+				GameObject pointObject = GameObject.Instantiate(prefabNumberObject);
 				if(pointObject) {
 					useSprite = pointObject.GetComponent<UISprite>();
 					Transform ptr = pointObject.transform;
@@ -275,7 +275,7 @@ public class GoeCasinoAnimSymbolHit : GoeCasinoAnimBase {
 	private void getAction2() {
 
 		// 移動オブジェクトの生成
-		GameObject moveObj = UnityEngine.Object.Instantiate(movePrefab) as GameObject;
+		GameObject moveObj = UnityEngine.Object.Instantiate(movePrefab);
 		Transform tr = moveObj.transform;
 		// The -8 z offset puts the moving object in front of the slot graphics.
 		tr.position = pointStartMoveEffect.position + new Vector3(0.0f, 0.0f, -8.0f);

@@ -288,7 +288,7 @@ public class GoeCasinoAnimation : MonoBehaviour {
 		
 		int range = animParam.endFrame - animParam.startFrame;
 		// Fraction through the track: start 10, end 30, frame 20 gives 0.5.
-		float v = ((float)frameCount-(float)animParam.startFrame)/(float)range;
+		float v = (frameCount-(float)animParam.startFrame)/range;
 		paramValue.param1 = ((animParam.end.param1 - animParam.start.param1) * v) + animParam.start.param1;
 		paramValue.param2 = ((animParam.end.param2 - animParam.start.param2) * v) + animParam.start.param2;
 		paramValue.param3 = ((animParam.end.param3 - animParam.start.param3) * v) + animParam.start.param3;

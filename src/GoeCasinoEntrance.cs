@@ -70,7 +70,7 @@ public class GoeCasinoEntrance : BriterenSceneBase {
 		
 		yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(gameObject, "P_CasinoStage_Model", false));
 		GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, "P_CasinoStage_Model") as GameObject;
-		GameObject StageModel = Instantiate(prefab) as GameObject;
+		GameObject StageModel = Instantiate(prefab);
 		StageModel.transform.parent = StageRoot.transform;
 		StageModel.transform.localScale = StageScale;
 		StageModel.transform.localPosition = new Vector3(0,0,0);
@@ -169,7 +169,7 @@ public class GoeCasinoEntrance : BriterenSceneBase {
 	
 	private void TapCasinoPurchaseButton()
 	{
-		CasinoPurchase = Instantiate(CasinoPurchasePrefab) as GameObject;
+		CasinoPurchase = Instantiate(CasinoPurchasePrefab);
 		if(CasinoPurchase != null){
 			CasinoPurchase.transform.parent = this.transform;
 			// Pushed far forward on z so the window draws over the entrance UI.

@@ -291,7 +291,7 @@ public class GoeCasinoFrameAnimation : MonoBehaviour {
 		ParameterValue paramValue = new ParameterValue();
 		
 		int sa = animParam.endFrame - animParam.startFrame;
-		float count1 = (((float)frameCount - (float)animParam.startFrame) / sa);
+		float count1 = ((frameCount - (float)animParam.startFrame) / sa);
 		
 		paramValue.param1 = ((animParam.end.param1 - animParam.start.param1) * count1) + animParam.start.param1;
 		paramValue.param2 = ((animParam.end.param2 - animParam.start.param2) * count1) + animParam.start.param2;

@@ -48,7 +48,7 @@ public class GoeCasinoPokerGUI : MonoBehaviour {
 		if(_isAnim)
 		{
 			// The animated path widens to long. The plain path passes the int straight through.
-			this.labelCoin.SetNumberAnime1((long)_num,true);
+			this.labelCoin.SetNumberAnime1(_num,true);
 		}
 		else
 		{
@@ -65,7 +65,7 @@ public class GoeCasinoPokerGUI : MonoBehaviour {
 	{
 		if(_isAnim)
 		{
-			this.labelBetCoin.SetNumberAnime1((long)_num,true);
+			this.labelBetCoin.SetNumberAnime1(_num,true);
 		}
 		else
 		{
@@ -103,7 +103,7 @@ public class GoeCasinoPokerGUI : MonoBehaviour {
 	{
 		if(_isAnim)
 		{
-			this.labelPlusCoin.SetNumberAnime1((long)_num,true);
+			this.labelPlusCoin.SetNumberAnime1(_num,true);
 		}
 		else
 		{

@@ -94,7 +94,7 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 		GoeMaskManager.Instance.CloseMask(ma2, 0f);
 		ItemGetEndPerform = false;
 
-		CasinoStageList = Instantiate(CasinoStageListPrefab) as GameObject;
+		CasinoStageList = Instantiate(CasinoStageListPrefab);
 		CasinoStageList.transform.parent = CenterRoot.transform;
 		CasinoStageList.transform.localScale = Vector3.one;
 		CasinoStageList.transform.localPosition = new Vector3(0f, 0f, -1000f);
@@ -595,7 +595,7 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 
 		//エフェクト再生
 		if (PrizeExChangeConfirmationDialog.DrawNewGetEffect) {
-			GameObject newItemGetObject = Instantiate (newItemGetPrefab) as GameObject;
+			GameObject newItemGetObject = Instantiate (newItemGetPrefab);
 			if (newItemGetObject == null) {
 				ItemGetEndPerform = false;
 				yield break;
@@ -652,7 +652,7 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 		//アイテム表示
 		if (DrawItemPreView) return;
 
-		ItemPreviewObject = Instantiate(ItemPreviewPrafab) as GameObject;
+		ItemPreviewObject = Instantiate(ItemPreviewPrafab);
 
 		if (ItemPreviewObject == null) return;
 
@@ -713,7 +713,7 @@ public class GoeCasinoPrizeExChange : BriterenSceneBase {
 	}
 
 	void TapCasinoPurchaseButton() {
-		CasinoPurchase = Instantiate(CasinoPurchasePrefab) as GameObject;
+		CasinoPurchase = Instantiate(CasinoPurchasePrefab);
 		if (CasinoPurchase != null) {
 			CasinoPurchase.transform.parent = transform;
 			CasinoPurchase.transform.localPosition = new Vector3(0f, 0f, -2700f);

@@ -60,7 +60,7 @@ public class GoeCasinoPurchaseBetLimitUpImplementation : BriterenCasinoPurchaseI
 		float per = 0;
 		if (doneLevel > 0)
 		{
-			per = (float)doneLevel / (float)LevelMax;
+			per = doneLevel / (float)LevelMax;
 		}
 		this.BridgeController.BetEXPBar.SetHp(per, NorvaLixHpAnimation.AnimeType.None);
 

@@ -78,7 +78,7 @@ public class GoeCasinoSlotDefeatGUI : MonoBehaviour {
 	/** 敵のアバターの生成 */
 	public void CreateEnemyModel(GameObject _assetEnemy) {
 
-		GameObject avaEnemy = UnityEngine.Object.Instantiate(_assetEnemy) as GameObject;
+		GameObject avaEnemy = UnityEngine.Object.Instantiate(_assetEnemy);
 
 		if (avaEnemy == null) {
 			return;
@@ -185,7 +185,7 @@ public class GoeCasinoSlotDefeatGUI : MonoBehaviour {
 		float fillAmount = 0.0f;
 		// Zero HP gives an empty bar without dividing. Example: 30 of 120 gives a fill of 0.25.
 		if(_nowValue != 0) {
-			fillAmount = (float)_nowValue / (float)_maxValue;
+			fillAmount = _nowValue / (float)_maxValue;
 		}
 
 		if (_animation) {

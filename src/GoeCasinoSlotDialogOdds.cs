@@ -110,7 +110,7 @@ public class GoeCasinoSlotDialogOdds : MonoBehaviour {
 			result = listContents[_listCount];
 		} else {
 			// 生成する
-			GameObject workObject = UnityEngine.Object.Instantiate(oddsContentsPrefab) as GameObject;
+			GameObject workObject = UnityEngine.Object.Instantiate(oddsContentsPrefab);
 			if (workObject == null) return null;
 
 			result = workObject.GetComponent<GoeCasinoSlotDialogOddsContents>();

@@ -81,7 +81,7 @@ public class GoeCasinoSlotPlayer : MonoBehaviour
 
 	private GoeCasinoSlotReel InstantiateSlotReelObject(Transform _parent)
 	{
-		GameObject reelObject = UnityEngine.Object.Instantiate(slotReelPrefab) as GameObject;
+		GameObject reelObject = UnityEngine.Object.Instantiate(slotReelPrefab);
 
 		if(reelObject == null)
 		{

@@ -104,7 +104,7 @@ public class GoeCasinoSlotReel : MonoBehaviour
         centerPrefabIndex = 2;
         for (int i=0; i<slotSymbol.Length; i++)
         {
-            GameObject obj = (GameObject)Instantiate(slotSymbolPrefab);
+            GameObject obj = Instantiate(slotSymbolPrefab);
             GoeCasinoSlotSymbol tmpSlot = obj.GetComponent<GoeCasinoSlotSymbol>();
             // Only the reel with index 1 passes true.
             tmpSlot.Init(_reelIndex == 1);
@@ -131,7 +131,7 @@ public class GoeCasinoSlotReel : MonoBehaviour
 
         // The recycle limit matches the lowest starting slot, -220.
         limitHeight = CELL_HEIGHT * -2.0f;
-        limitResetAddValue = CELL_HEIGHT * (float)SYMBOL_PREFAB_NUM;
+        limitResetAddValue = CELL_HEIGHT * SYMBOL_PREFAB_NUM;
 
         reelIndex = _reelIndex;
     }

@@ -318,7 +318,7 @@ public class GoeCasinoSlotScene : BriterenSceneBase
 			guiSlot.EnableAllLine(false);
 		}
 
-		CasinoStageList = (GameObject)Instantiate(CasinoStageListPrefab);
+		CasinoStageList = Instantiate(CasinoStageListPrefab);
 		CasinoStageList.transform.parent = CenterRoot.transform;
 		CasinoStageList.transform.localScale = Vector3.one;
 		CasinoStageList.transform.localPosition = new Vector3(0.0f, 0.0f, -100.0f);
@@ -1776,7 +1776,7 @@ public class GoeCasinoSlotScene : BriterenSceneBase
 			CInfo.Delete(GoeUserStatusManager.Instance.SelectSlot);
 		}
 
-		CasinoPurchase = (GameObject)Instantiate(CasinoPurchasePrefab);
+		CasinoPurchase = Instantiate(CasinoPurchasePrefab);
 		if (CasinoPurchase != null)
 		{
 			CasinoPurchase.transform.parent = transform;

@@ -116,7 +116,7 @@ public class GoeCasinoStageList : MonoBehaviour
 	{
 		for (int i = 0; i < CasinoStageIDList.Count; i++)
 		{	
-			GameObject CasinoStageListButton = (GameObject)Instantiate(CasinoStageListButtonPrefab);
+			GameObject CasinoStageListButton = Instantiate(CasinoStageListButtonPrefab);
 			if(CasinoStageListButton == null) { continue; }
 
 			CasinoStageListButton.transform.parent	= this.ListRoot.transform;

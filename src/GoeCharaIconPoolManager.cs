@@ -39,7 +39,7 @@ public class GoeCharaIconPoolManager : MonoBehaviour
 		if(CharaIconPoolList.Count <= 0)
 		{
 			// ゲームオブジェクトの生成
-			menu = Instantiate(CharaIconPrefab) as GameObject ;
+			menu = Instantiate(CharaIconPrefab) ;
 			menu.transform.localScale = Vector3.one ;
 			menu.transform.parent = this.transform ;
 		}

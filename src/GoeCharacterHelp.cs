@@ -340,7 +340,7 @@ public class GoeCharacterHelp : BriterenSceneBase
         
         // GUIType indexes the prefab array, so SkillPreViewPrefab needs two entries: landscape and
         // vertical.
-        GameObject obj = (GameObject)Instantiate( SkillPreViewPrefab[GUIType] );
+        GameObject obj = Instantiate( SkillPreViewPrefab[GUIType] );
         obj.transform.parent = SelfTransform;
         obj.transform.localScale = Vector3.one;
         // Placed at z -2000 so the preview sits in front of the list.

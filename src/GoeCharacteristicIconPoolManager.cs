@@ -40,7 +40,7 @@ public class GoeCharacteristicIconPoolManager : MonoBehaviour
 		if(CharacteristicIconPoolList.Count <= 0)
 		{
 			// ゲームオブジェクトの生成
-			menu = Instantiate(CharacteristicIconPrefab) as GameObject ;
+			menu = Instantiate(CharacteristicIconPrefab) ;
 			menu.transform.localScale = Vector3.one ;
 			menu.transform.parent = this.transform ;
 		}

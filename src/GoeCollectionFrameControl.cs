@@ -122,8 +122,8 @@ public class GoeCollectionFrameControl : MonoBehaviour
 		{
 			// Index to grid: column is num % rowMaxNum and row num / rowMaxNum, e.g. index 7 with
 			// 5 per row sits at column 2, row 1.
-			float x = intervalRowPosition * (float)(num % rowMaxNum);
-			float num2 = intervalColumnPosition * (float)(num / rowMaxNum);
+			float x = intervalRowPosition * (num % rowMaxNum);
+			float num2 = intervalColumnPosition * (num / rowMaxNum);
 			if (openRank6)
 			{
 				num2 -= 65f;
@@ -232,8 +232,8 @@ public class GoeCollectionFrameControl : MonoBehaviour
 	{
 		Vector3 result = Vector3.zero;
 		// Same layout as CreateIconList, moved 10 units right and placed at z -250.
-		float num = intervalRowPosition * (float)(count % rowMaxNum) + 10f;
-		float num2 = intervalColumnPosition * (float)(count / rowMaxNum);
+		float num = intervalRowPosition * (count % rowMaxNum) + 10f;
+		float num2 = intervalColumnPosition * (count / rowMaxNum);
 		if (bOpenRank6)
 		{
 			num2 -= 65f;

@@ -579,7 +579,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		}
 		else
 		{
-			ava.transform.rotation = Quaternion.AngleAxis((float)tableData.GetIntFromIndex(num2, "rotation"), Vector3.up);
+			ava.transform.rotation = Quaternion.AngleAxis(tableData.GetIntFromIndex(num2, "rotation"), Vector3.up);
 		}
 		if (num2 < 0)
 		{
@@ -587,7 +587,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		}
 		else
 		{
-			this.rotAnglePlayer = (float)tableData.GetIntFromIndex(num2, "rotation");
+			this.rotAnglePlayer = tableData.GetIntFromIndex(num2, "rotation");
 		}
 		ava.SetRendererLayer(8);
 	}
@@ -636,7 +636,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 			num += byteCount;
 		}
 		Vector3 localScale = this.baseTitle.transform.localScale;
-		localScale.x = (float)(this.defaultTitleSize + num * 20);
+		localScale.x = this.defaultTitleSize + num * 20;
 		this.baseTitle.transform.localScale = localScale;
 	}
 

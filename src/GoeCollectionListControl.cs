@@ -141,7 +141,7 @@ public class GoeCollectionListControl : MonoBehaviour {
 		
 		foreach (var listData in itemList)
 		{
-			GameObject frame = (GameObject)Instantiate(framePrefab);
+			GameObject frame = Instantiate(framePrefab);
 			frame.transform.parent = frameTop.transform;
 			frame.transform.localPosition = new Vector3(intervalPosition * listCount, 0, 0);
 			frame.transform.localRotation = Quaternion.identity;

@@ -81,7 +81,7 @@ public class GoeCostOffPopUp : MonoBehaviour
 		isType  = true;
 		isRecipeDraw = false;
 		// Rates come in tenths of a percent: 125 becomes 12.5, rounded down to one decimal.
-		float ResultPer = ((float)per/10.0f);
+		float ResultPer = (per/10.0f);
 		ResultPer = (float)GoeGenericFunction.Instance.ToRoundDown(ResultPer, 1);
 		string str = string.Empty;
 		if(isdrop)
@@ -102,12 +102,12 @@ public class GoeCostOffPopUp : MonoBehaviour
 		isRecipeDraw = true;
 		Cnt = 0;
 		if(dropper != 0)
-			DropUpPer = (float)GoeGenericFunction.Instance.ToRoundDown((((float)dropper)/10.0f), 1);
+			DropUpPer = (float)GoeGenericFunction.Instance.ToRoundDown((dropper/10.0f), 1);
 		else
 			DropUpPer = 0f;
 		
 		if(succsessper != 0)
-			SuccessPer = (float)GoeGenericFunction.Instance.ToRoundDown((((float)succsessper)/10.0f), 1);
+			SuccessPer = (float)GoeGenericFunction.Instance.ToRoundDown((succsessper/10.0f), 1);
 		else
 			SuccessPer = 0f;
 		

@@ -23,7 +23,7 @@ public class GoeCumulativeAchievementNumCheck : GoeAchievementNumCheckFunction
 			num = val.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
 			// A need of zero never reaches this division, because any non-negative val already
 			// meets it.
-			per = (float)val / (float)need;
+			per = val / (float)need;
 		}	
 	}
 }

@@ -341,7 +341,7 @@ private enum ViewMode
 		
 		this.Range.ResetOriginPos();
 		this.Range.SetLimitClear();
-		this.Range.SetLimitPos(limit, (float)this.intervalHeight, (float)this.intervalHeight, true);
+		this.Range.SetLimitPos(limit, this.intervalHeight, this.intervalHeight, true);
 		this.Range.StopCheckRange = false;
 		this.ScrollBarController.SetScrollBar( this.Range.transform, this.ScrollBar, 3.1f, listnum, false, this.Range.GetLimitPos(false) );
 		
@@ -498,8 +498,8 @@ private enum ViewMode
 		int	y = count / this.xMaxNum;
 		int	x = count % this.xMaxNum;
 		
-		pos.x += (float)x * (float)this.intervalHeight;
-		pos.y -= (float)y * (float)this.intervalHeight;
+		pos.x += x * (float)this.intervalHeight;
+		pos.y -= y * (float)this.intervalHeight;
 		
 		return pos;
 	}
@@ -571,7 +571,7 @@ private enum ViewMode
 			return;
 		}
 		
-		this.ItemPreviewObject = Instantiate(this.ItemPreviewPrafab) as GameObject;
+		this.ItemPreviewObject = Instantiate(this.ItemPreviewPrafab);
 		if(	this.ItemPreviewObject == null ) {
 			return;
 		}

@@ -157,7 +157,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	public override void SetStatus(int setLevel, float setHp, float setAtk, float setDef, int partsHp1, int partsHp2, int partsHp3, int reflectValue)
 	{
 		base.SetStatus(setLevel, setHp, setAtk, setDef, partsHp1, partsHp2, partsHp3, reflectValue);
-		this.reflectRate = (float)reflectValue * 0.0001f;
+		this.reflectRate = reflectValue * 0.0001f;
 	}
 
 	public void SetPopID(int id)
@@ -201,21 +201,21 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			}
 			if (this.partsStatus1 != null && enemyPopInfo.NowParts1HpForRecovery >= 0)
 			{
-				this.partsStatus1.hpPower = (float)enemyPopInfo.NowParts1HpForRecovery;
+				this.partsStatus1.hpPower = enemyPopInfo.NowParts1HpForRecovery;
 			}
 			if (this.partsStatus2 != null && enemyPopInfo.NowParts2HpForRecovery >= 0)
 			{
-				this.partsStatus2.hpPower = (float)enemyPopInfo.NowParts2HpForRecovery;
+				this.partsStatus2.hpPower = enemyPopInfo.NowParts2HpForRecovery;
 			}
 			if (this.partsStatus3 != null && enemyPopInfo.NowParts3HpForRecovery >= 0)
 			{
-				this.partsStatus3.hpPower = (float)enemyPopInfo.NowParts3HpForRecovery;
+				this.partsStatus3.hpPower = enemyPopInfo.NowParts3HpForRecovery;
 			}
 			if (enemyPopInfo.TotalHpForRecovery >= 0L)
 			{
 				if (reviveController != null)
 				{
-					this.hpPower = (float)reviveController.CalculateNowHp(this, enemyPopInfo.TotalHpForRecovery);
+					this.hpPower = reviveController.CalculateNowHp(this, enemyPopInfo.TotalHpForRecovery);
 				}
 				else
 				{
@@ -298,9 +298,9 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	{
 		base.Recovery(key);
 		NorvaLixResume instance = NorvaLixResume.Instance;
-		this.partsStatus1.hpPower = (float)instance.GetInt(key + "parts1_hp");
-		this.partsStatus2.hpPower = (float)instance.GetInt(key + "parts2_hp");
-		this.partsStatus3.hpPower = (float)instance.GetInt(key + "parts3_hp");
+		this.partsStatus1.hpPower = instance.GetInt(key + "parts1_hp");
+		this.partsStatus2.hpPower = instance.GetInt(key + "parts2_hp");
+		this.partsStatus3.hpPower = instance.GetInt(key + "parts3_hp");
 		this.nowDropCount = instance.GetInt(key + "nowDropCount");
 		if (this.mySpringJoint)
 		{
@@ -413,7 +413,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			}
 			list.Add(new BriterenDropItem(true, 53, hitpos, isThief));
 			list.Add(new BriterenDropItem(true, 54, hitpos, isThief));
-			this.dropItem(list, (float)this.dropDelayTime, assailant, isPopUp);
+			this.dropItem(list, this.dropDelayTime, assailant, isPopUp);
 		}
 		else
 		{
@@ -477,7 +477,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			// Fallback with even spacing. Example: hpDropCount 4 gives thresholds of 1, 0.75, 0.5
 			// and 0.25 for counts 0 to 3. The threshold for count 0 is 1, so the first hit that
 			// takes any HP drops at once.
-			this.nextHpPercent = 1f - (float)1 / (float)this.hpDropCount * (float)this.GetNowDropCount();
+			this.nextHpPercent = 1f - 1 / (float)this.hpDropCount * this.GetNowDropCount();
 		}
 	}
 
@@ -531,10 +531,10 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		{
 			return false;
 		}
-		float num = (float)UnityEngine.Random.Range(0, 100);
+		float num = UnityEngine.Random.Range(0, 100);
 		// Random.Range with ints leaves out the upper bound, giving 0 to 99. So runawayRate is a
 		// percent chance and 100 or more always flees.
-		return num < (float)this.runawayRate;
+		return num < this.runawayRate;
 	}
 
 	protected override float GetDamageReflectRate(NorvaLixController2 assailantBC)
@@ -560,7 +560,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 					{
 						num2 = GoeEnemyBattleController2.reflectRatesDefault[num];
 					}
-					GoeEnemyBattleController2.reflectRates[num] = (float)num2 * 0.0001f;
+					GoeEnemyBattleController2.reflectRates[num] = num2 * 0.0001f;
 					num++;
 				}
 			}
@@ -600,8 +600,8 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 					Debug.LogError("数値でないデータが入力されています");
 					return 0f;
 				}
-				GoeEnemyBattleController2.distancePoints[num5] = (float)num3;
-				GoeEnemyBattleController2.distanceRates[num5] = (float)num4 * 0.01f;
+				GoeEnemyBattleController2.distancePoints[num5] = num3;
+				GoeEnemyBattleController2.distanceRates[num5] = num4 * 0.01f;
 			}
 		}
 		float num6 = 1f;
@@ -612,9 +612,9 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		}
 		else
 		{
-			num6 = (float)GoeEnemyBattleController2.reflectRatesDefault[this.stunResistNo] * 0.0001f;
+			num6 = GoeEnemyBattleController2.reflectRatesDefault[this.stunResistNo] * 0.0001f;
 		}
-		num6 *= (float)this.level;
+		num6 *= this.level;
 		Vector3 b;
 		float num7;
 		this.GetTargetPointAndRadius(out b, out num7);

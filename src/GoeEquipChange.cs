@@ -657,7 +657,7 @@ public class GoeEquipChange : MonoBehaviour
 	/// </summary>
 	private void UpdateSelectEquipItemStatus(int ID)
 	{
-		int type = (int)GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", ID, "category");
+		int type = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", ID, "category");
 		
 		if(!getItemCategoryTypeCheck(ItemCategory, (NorvaLix.ItemCategory)type))
 		{
@@ -965,7 +965,7 @@ public class GoeEquipChange : MonoBehaviour
 		// move down by 65 (see CreateIconPosition).
 		if(GoeGenericFunction.Instance.CheckOpenRank6() && category < 94 ){
 			openRank6 = true;
-			GameObject zokusei = Instantiate(ZokuseiPlatePrefab) as GameObject;
+			GameObject zokusei = Instantiate(ZokuseiPlatePrefab);
 			zokusei.transform.parent = Range.transform;
 			zokusei.transform.localScale = Vector3.one;
 			zokusei.transform.localPosition = new Vector3(index*ListXOffset+240f,-40.0f,-100.0f);
@@ -974,7 +974,7 @@ public class GoeEquipChange : MonoBehaviour
 		}
 		for(int i=0; i<count; i++)
 		{
-			GameObject Icon = (GameObject)Instantiate(ItemIconPrefab);
+			GameObject Icon = Instantiate(ItemIconPrefab);
 			
 			GoeItemSortClass Class = (GoeItemSortClass)arr[i];
 			
@@ -1030,8 +1030,8 @@ public class GoeEquipChange : MonoBehaviour
 		
 		pos.x += index * ListXOffset;
 		
-		int i=(int)(count / ListXnum);
-		int j=(int)(count % ListXnum);
+		int i=count / ListXnum;
+		int j=count % ListXnum;
 		
 		pos.x += j * IconXOffset;
 		pos.y += i * IconYOffset;

@@ -40,7 +40,7 @@ public class GoeEquipParamDiffBar : MonoBehaviour
         // 割合計算
         int   sum = (power - now) + after;
         int   power2 = power + power;
-        float per = (float)sum / (float)power2;
+        float per = sum / (float)power2;
         // Clamped to 0..1 because a large change would push the bar past its ends.
         if (per > 1.0f) {
             per = 1.0f;

@@ -75,7 +75,7 @@ public class GoeEvaRSHopperManager
 			return null;
 		}
 
-		GameObject obj = GameObject.Instantiate(RSHopperPrefab) as GameObject;
+		GameObject obj = GameObject.Instantiate(RSHopperPrefab);
 		if (obj == null) {
 			return null;
 		}

@@ -327,7 +327,7 @@ public class GoeEventStageIcon : MonoBehaviour
 		if (num > 0)
 		{
 			// Truncated rather than rounded: 2 owned of 3 shows 66.
-			float num2 = (float)num / (float)list.Count * 100f;
+			float num2 = num / (float)list.Count * 100f;
 			val = (int)num2;
 		}
 		DropItemPercent.text = val.ToString();

@@ -616,7 +616,7 @@ public class GoeEventStageList : MonoBehaviour
 	//タイトル表示GameObject登録
 	void CreateTitle(int _id, int text, ViewMode mode)
 	{
-		GameObject obj = Instantiate(EventStageTitlePrefab) as GameObject;
+		GameObject obj = Instantiate(EventStageTitlePrefab);
 		if (obj != null)
 		{
 			obj.transform.parent = Offset.transform;

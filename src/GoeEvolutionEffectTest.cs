@@ -127,7 +127,7 @@ public class GoeEvolutionEffectTest : MonoBehaviour
     public IEnumerator StartTest ()
     {
         // set obj
-        EvolutionEffect = Instantiate (EvolutionEffectPrefab) as GameObject;
+        EvolutionEffect = Instantiate (EvolutionEffectPrefab);
         Transform t = EvolutionEffect.transform;
         // Parenting before resetting local values makes the effect sit exactly at linkTransform
         // with its own scale.

@@ -233,7 +233,7 @@ public class GoeFateCasterPlayerBattleController : GoeFatePlayerBattleController
 			if (ruleBreakerResult == true)
 			{
 				//クールタイム時間の倍率
-				float waitrate = (float)waitRate; //効果中には指定クールタイムが足される
+				float waitrate = waitRate; //効果中には指定クールタイムが足される
 
 				//クールタイム終了時間を◆再取得◆して延長する
 				endTime = Time.time + tapIntervalTime * waitrate;

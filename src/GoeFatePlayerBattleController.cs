@@ -194,7 +194,7 @@ public class GoeFatePlayerBattleController : GoeFlightPlayerBattleController
 
 		int useID = 0;
 		// battleMode 0 reads the equipped item; any other mode uses the preview item ID.
-		if ((int)NorvaLixManager.Instance.battleMode == 0)
+		if (NorvaLixManager.Instance.battleMode == 0)
 		{
 			//GOEキャラデータから現在の装備IDを取得
 			useID = GetEquipWeaponItemId();

@@ -197,7 +197,7 @@ public class GoeFirstBillingCampaignInfoPopUp : MonoBehaviour {
 		 
 		this.Image.material.mainTexture = tex; 
 		 
-		(this.tPosition as UITweener).Play(true); 
+		this.tPosition.Play(true); 
 		 
 		GoePopUpManager.Instance.DrawSpace(); 
 		 

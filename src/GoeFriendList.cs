@@ -276,7 +276,7 @@ public class GoeFriendList : BriterenSceneBase
 		limit[3] = CreateMenuPosition(0);
 	
 		Range[GUIType].SetLimitClear();
-		Range[GUIType].SetLimitPos( limit, 400.0f, (float)yInterval );
+		Range[GUIType].SetLimitPos( limit, 400.0f, yInterval );
 		Range[GUIType].StopCheckRange = false;
 		
 		// Row count for two columns, rounded up: 7 friends give 3 + 1 = 4 rows.
@@ -721,7 +721,7 @@ private void WaitMoveList()
 
 		DrawFriendStatusView		= true;
 
-		FriendStatusObj				= Instantiate( FriendStatusPrefab ) as GameObject;
+		FriendStatusObj				= Instantiate( FriendStatusPrefab );
 		if( FriendStatusObj != null )
 		{
 			FriendStatusObj.transform.parent		= transform;
@@ -819,7 +819,7 @@ private void WaitMoveList()
 		}
 		else
 		{
-			Total = (float)FriendObjectList.Count;
+			Total = FriendObjectList.Count;
 		}
 		
 		int Max = 0;
@@ -969,8 +969,8 @@ private void WaitMoveList()
 		string p1 = data1.LastTime;
 		string p2 = data2.LastTime;
 		
-		int	tm1 = (int)GoeGenericFunction.Instance.TimeComparison( p1 );
-		int	tm2 = (int)GoeGenericFunction.Instance.TimeComparison( p2 );
+		int	tm1 = GoeGenericFunction.Instance.TimeComparison( p1 );
+		int	tm2 = GoeGenericFunction.Instance.TimeComparison( p2 );
 		
 		if ( tm1 < tm2 )	{ return -1; }
 		if ( tm1 > tm2 )	{ return 1; }

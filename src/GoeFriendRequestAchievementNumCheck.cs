@@ -18,7 +18,7 @@ public class GoeFriendRequestAchievementNumCheck : GoeAchievementNumCheckFunctio
 		{
 			// Text reads current, a separator text, then need, e.g. 3 of 10 gives ratio 0.3.
 			num = nowNum.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
-			per = (float)nowNum / (float)need;
+			per = nowNum / (float)need;
 		}	
 	}
 }

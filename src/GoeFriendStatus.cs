@@ -176,7 +176,7 @@ public class GoeFriendStatus : GoeFriendListPopUpBase
 	{
 		//本当に消すか？
 		CallBack.CallBack cb = new CallBack.CallBack(DeleteCheck);
-		GoePopUpManager.Instance.CreateDialog( NorvaLix.DialogType.YES_NO,cb,20000012,(System.Collections.ArrayList)null);
+		GoePopUpManager.Instance.CreateDialog( NorvaLix.DialogType.YES_NO,cb,20000012,null);
 		
 	}
 	

@@ -155,7 +155,7 @@ public class GoeFrinedStatus : MonoBehaviour
 		// all go down the close path instead.
 		if(GoeDynamicStatusManager.Instance.tempUserStatusData != null && GoeDynamicStatusManager.Instance.tempUserStatusData.IsValid())
 		{
-			StatusObj = Instantiate(StatusPrefab) as GameObject;
+			StatusObj = Instantiate(StatusPrefab);
 			if(StatusObj != null)
 			{
 				StatusScene = StatusObj.GetComponent<GoeRankingFriendStatusScene>();

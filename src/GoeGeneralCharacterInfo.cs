@@ -322,7 +322,7 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 		int npc_id_index = tableData.ContainsIntData( "npc_id", JobID );
 		if( npc_id_index >= 0 )
 		{
-			GoeGenericFunction.Instance.RotateObject( ava.transform, 0.0f, (float)tableData.GetIntFromIndex( npc_id_index, "rotation" ), 0.0f );
+			GoeGenericFunction.Instance.RotateObject( ava.transform, 0.0f, tableData.GetIntFromIndex( npc_id_index, "rotation" ), 0.0f );
 		}
 		else
 		{
@@ -345,7 +345,7 @@ public class GoeGeneralCharacterInfo : MonoBehaviour
 	void CreateCharacteristicInfo( int _JobID, int _itemID )
 	{
 		// Instantiated on every CreateAvatar call; the back button destroys it.
-		CharacteristicInfo = (GameObject)Instantiate( CharacteristicInfoPrafab );
+		CharacteristicInfo = Instantiate( CharacteristicInfoPrafab );
 
 		if( CharacteristicInfo == null )
 		{

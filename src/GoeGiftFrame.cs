@@ -47,14 +47,14 @@ public class GoeGiftFrame : MonoBehaviour
 			foreach(GoeItemSortClass Items in ItemList)
 			{
 				//プレハブを表示
-				GameObject	instance = Instantiate( IconPrefab ) as GameObject;
+				GameObject	instance = Instantiate( IconPrefab );
 				if( instance != null )
 				{
 					GoeGiftIcon icon = instance.GetComponent<GoeGiftIcon>();
 					icon.SetIcon( Items.itemId ,Items.itemLevel );
 					icon.GiftSelect = GiftSelect;
 					IconList.Add( instance );
-					ScriptList.Add( (GoeGiftIcon)icon );
+					ScriptList.Add( icon );
 					instance.transform.parent = ListBase.transform;
 					instance.transform.localPosition = CreatePosition(i);
 					instance.transform.localScale = Vector3.one;

@@ -176,7 +176,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	{
 		// Page n sits at x = n * XOffset, so showing it means shifting the list by the negative
 		// amount, e.g. page 2 gives -1800.
-		this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+		this.MoveOffset = this.NowIndex * this.XOffset * -1f;
 		Vector3 localPosition = this.ListBase.transform.localPosition;
 		localPosition.x = this.MoveOffset;
 		this.ListBase.transform.localPosition = localPosition;
@@ -260,7 +260,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		this.MaxIndex = this.ItemList.Count;
 		// barSize is computed before the zero check; with one category the divisor is 0 and the
 		// float result is infinity, with none it is -1.
-		this.horizontalScrollBar.barSize = 1f / (float)(this.MaxIndex - 1);
+		this.horizontalScrollBar.barSize = 1f / (this.MaxIndex - 1);
 		if (this.MaxIndex == 0)
 		{
 			this.ScrollBar.SetActiveRecursively(false);
@@ -317,7 +317,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			int num = 0;
 			foreach (ArrayList list in sortedDictionary.Values)
 			{
-				GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
+				GameObject gameObject = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
 				gameObject.transform.parent = this.ListBase.transform;
 				gameObject.transform.localPosition = this.CreatePosition(num);
 				gameObject.transform.localScale = Vector3.one;
@@ -332,7 +332,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		}
 		else
 		{
-			GameObject gameObject2 = (GameObject)UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
+			GameObject gameObject2 = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
 			gameObject2.transform.parent = this.ListBase.transform;
 			gameObject2.transform.localPosition = this.CreatePosition(0);
 			gameObject2.transform.localScale = Vector3.one;
@@ -372,15 +372,15 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	private Vector3 CreatePosition(int index)
 	{
 		Vector3 zero = Vector3.zero;
-		zero.x = (float)index * this.XOffset;
-		zero.y = (float)this.FrameYPos[this.GUIType];
+		zero.x = index * this.XOffset;
+		zero.y = this.FrameYPos[this.GUIType];
 		return zero;
 	}
 	
 	private void CheckNextMove()
 	{
 		int nowIndex = this.NowIndex;
-		float num = (float)this.NowIndex * this.XOffset * -1f;
+		float num = this.NowIndex * this.XOffset * -1f;
 		// A drag snaps to the neighbouring page only when it has moved more than 100 units away
 		// from the current page's resting x; otherwise it springs back.
 		if (Mathf.Abs(Mathf.Abs(num) - Mathf.Abs(this.MoveOffset)) > 100f)
@@ -404,10 +404,10 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 				this.NowIndex = this.MaxIndex - 1;
 			}
 		}
-		this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+		this.MoveOffset = this.NowIndex * this.XOffset * -1f;
 		this.ListTween.from = this.ListBase.transform.localPosition;
 		this.ListTween.duration = 0.3f;
-		this.ListTween.to = new Vector3((float)this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
+		this.ListTween.to = new Vector3(this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
 		this.ListTween.Reset();
 		this.ListTween.Play(true);
 		this.isMove = true;
@@ -491,15 +491,15 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		{
 			// Integer division: with BackGroundSize 558 and 4 pages each step is 558 / 3 = 186, so
 			// page 2 sits at 186 * 2 + 35 = 407.
-			localPosition.x = (float)(this.BackGroundSize / (this.MaxIndex - 1) * this.NowIndex + this.PagePointSize);
+			localPosition.x = this.BackGroundSize / (this.MaxIndex - 1) * this.NowIndex + this.PagePointSize;
 		}
 		else if (this.MaxIndex <= 0)
 		{
-			localPosition.x = (float)this.PagePointSize;
+			localPosition.x = this.PagePointSize;
 		}
 		else
 		{
-			localPosition.x = (float)(this.BackGroundSize / this.MaxIndex * this.NowIndex + this.PagePointSize);
+			localPosition.x = this.BackGroundSize / this.MaxIndex * this.NowIndex + this.PagePointSize;
 		}
 		this.ScrollbarFront.transform.localPosition = localPosition;
 	}
@@ -540,12 +540,12 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		{
 			this.NowIndex = this.MaxIndex - 1;
 		}
-		this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+		this.MoveOffset = this.NowIndex * this.XOffset * -1f;
 		if (nowIndex != this.NowIndex)
 		{
 			this.ListTween.from = this.ListBase.transform.localPosition;
 			this.ListTween.duration = 0.3f;
-			this.ListTween.to = new Vector3((float)this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
+			this.ListTween.to = new Vector3(this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
 			this.ListTween.Reset();
 			this.ListTween.Play(true);
 			this.isMove = true;
@@ -750,9 +750,9 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			{
 				this.MoveOffset = 0f;
 			}
-			if (this.MoveOffset < (float)(this.MaxIndex - 1) * this.XOffset * -1f)
+			if (this.MoveOffset < (this.MaxIndex - 1) * this.XOffset * -1f)
 			{
-				this.MoveOffset = (float)(this.MaxIndex - 1) * this.XOffset * -1f;
+				this.MoveOffset = (this.MaxIndex - 1) * this.XOffset * -1f;
 			}
 			Vector3 localPosition = this.ListBase.transform.localPosition;
 			localPosition.x = this.MoveOffset;
@@ -821,18 +821,18 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			{
 				// When clamped at either end, num is reduced to the pages actually travelled so
 				// the tween lasts 0.3 s per page.
-				num += (float)this.NowIndex;
+				num += this.NowIndex;
 				this.NowIndex = 0;
 			}
 			if (this.NowIndex >= this.MaxIndex)
 			{
-				num = (float)(this.MaxIndex - 1 - (this.NowIndex - (int)num));
+				num = this.MaxIndex - 1 - (this.NowIndex - (int)num);
 				this.NowIndex = this.MaxIndex - 1;
 			}
-			this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+			this.MoveOffset = this.NowIndex * this.XOffset * -1f;
 			this.ListTween.from = this.ListBase.transform.localPosition;
 			this.ListTween.duration = num * 0.3f;
-			this.ListTween.to = new Vector3((float)this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
+			this.ListTween.to = new Vector3(this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
 			this.ListTween.Reset();
 			this.ListTween.Play(true);
 			this.isMove = true;
@@ -860,7 +860,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		float num = (!(this.horizontalScrollBar != null)) ? 0f : this.horizontalScrollBar.scrollValue;
 		// The scroll value 0..1 is split into MaxIndex equal bands, e.g. 0.6 with 4 pages gives
 		// 0.6 / 0.25 = page 2; value 1 is clamped to the last page.
-		this.NowIndex = (int)(num / (1f / (float)this.MaxIndex));
+		this.NowIndex = (int)(num / (1f / this.MaxIndex));
 		if (this.NowIndex < 0)
 		{
 			this.NowIndex = 0;
@@ -869,7 +869,7 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		{
 			this.NowIndex = this.MaxIndex - 1;
 		}
-		this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+		this.MoveOffset = this.NowIndex * this.XOffset * -1f;
 		Vector3 localPosition = this.ListBase.transform.localPosition;
 		localPosition.x = this.MoveOffset;
 		this.ListBase.transform.localPosition = localPosition;

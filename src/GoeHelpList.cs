@@ -185,7 +185,7 @@ public class GoeHelpList : MonoBehaviour
         foreach (GoeHelpMenuInfo listInfo in ListInfo)
         {
             // ヘルプメニュー
-            GameObject HelpMenu = Instantiate(HelpMenuPrefab) as GameObject;                
+            GameObject HelpMenu = Instantiate(HelpMenuPrefab);                
             HelpMenu.transform.parent = Offset.transform;
             HelpMenu.transform.localPosition = CreateBasePos( count );
             HelpMenu.transform.localScale = Vector3.one;

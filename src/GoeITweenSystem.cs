@@ -543,7 +543,7 @@ public class GoeOnmyoujiSystem
             {
                 if (ofudaTransforms[i] != null)
                 {
-                    GameObject obj = (ofudaTransforms[i] as Transform).gameObject;
+                    GameObject obj = ofudaTransforms[i].gameObject;
                     ofudaTransforms[i] = null;
                     GameObject.Destroy(obj);
                 }

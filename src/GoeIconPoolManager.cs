@@ -98,7 +98,7 @@ public class GoeIconPoolManager : MonoBehaviour
 		if (ItemIconPoolList.Count <= 0)
 		{
 			if (ItemIconPrefab == null) return null;
-			obj = (GameObject)Instantiate(ItemIconPrefab);
+			obj = Instantiate(ItemIconPrefab);
 		}
 		else
 		{

@@ -255,7 +255,7 @@ public class GoeInfoList : BriterenSceneBase {
 		}
 		
 		if(getItemInfoList.Count > 0) {
-			GameObject	go	= GameObject.Instantiate(newItemGetPrefab) as GameObject;
+			GameObject	go	= GameObject.Instantiate(newItemGetPrefab);
 			if(go != null) {
 				ItemGetEndPerform	= true;
 				
@@ -403,7 +403,7 @@ public class GoeInfoList : BriterenSceneBase {
 			for( int i = 0; i < InfoList.Count; i++ ) {
 				Hashtable ht = (Hashtable)InfoList[i];
 				
-				GameObject InfoMenu = GameObject.Instantiate( MenuPrefab ) as GameObject;
+				GameObject InfoMenu = GameObject.Instantiate( MenuPrefab );
 				// Items are placed while Offset is at its origin. The offset for the current
 				// orientation is applied afterwards.
 				InfoMenu.transform.parent = Offset.transform;
@@ -716,15 +716,15 @@ public class GoeInfoList : BriterenSceneBase {
 	}
 	
 	public void TapMenuButton( Hashtable _ht ) {
-		int _info  = (int)DetaileType[(int)_ht["news_type"]];
+		int _info  = DetaileType[(int)_ht["news_type"]];
 		int _newsID = (int)_ht["news_id"];
 		// Stored for TapViewBackButton, which compares it against PREFAB_TYPE.GIFT.
-		InfoType = (int)_info;
+		InfoType = _info;
 		Hashtable friend = null;
 
 		NewsID = _newsID;
 
-		GameObject PopUpDetailesObj = GameObject.Instantiate( PopUpDetaile[(int)_info] ) as GameObject;
+		GameObject PopUpDetailesObj = GameObject.Instantiate( PopUpDetaile[_info] );
 		if( PopUpDetailesObj != null ) {
 			PopUpDetailesObj.transform.parent = PopUpBase.transform;
 			PopUpDetailesObj.transform.localPosition = new Vector3(0, -40, 0);
@@ -790,7 +790,7 @@ public class GoeInfoList : BriterenSceneBase {
 	}
 	
 	public void DrawFriendStatus( int cd ) {
-		FriendStatus = GameObject.Instantiate( FriendStatusPrefab ) as GameObject;
+		FriendStatus = GameObject.Instantiate( FriendStatusPrefab );
 		if( FriendStatus != null ) {
 			FriendStatus.transform.parent = transform;
 			FriendStatus.transform.localScale = Vector3.one;

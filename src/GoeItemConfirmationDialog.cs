@@ -439,7 +439,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		if (ItemInfo.itemExp > 0)
 		{
 			// For example, 30 out of a cap of 120 fills the bar to 0.25.
-			value = (float)ItemInfo.itemExp / (float)MaxItemEXP;
+			value = ItemInfo.itemExp / (float)MaxItemEXP;
 		}
 		ItemEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.None);
 		GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
@@ -447,7 +447,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		value = 0f;
 		if (playerCharacterInfo.charaExp > 0)
 		{
-			value = (float)playerCharacterInfo.charaExp / (float)CharaMaxEXP;
+			value = playerCharacterInfo.charaExp / (float)CharaMaxEXP;
 		}
 		CharaEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.None);
 		CharaEXPLabel.text = playerCharacterInfo.charaExp + "/" + CharaMaxEXP;
@@ -735,7 +735,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private IEnumerator WaitHomingEffect()
 	{
 		// The pool counter runs from the held amount down by the granted amount over 1 second.
-		NumberAnimation[0].SetNum(HavePoolExpVal, (long)(HavePoolExpVal - ItemGrantUpgradeCheckDialog.GetgrantEXP()), 1f);
+		NumberAnimation[0].SetNum(HavePoolExpVal, HavePoolExpVal - ItemGrantUpgradeCheckDialog.GetgrantEXP(), 1f);
 		NowGrantEffect = true;
 		yield return new WaitForSeconds(0.5f);
 		NowGrantEXP = ItemGrantUpgradeCheckDialog.GetgrantEXP();
@@ -811,7 +811,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		// The item bar is not capped, but the grant button is already disabled at the cap.
 		int num = OldItemEXP + ItemGrantUpgradeCheckDialog.GetgrantEXP();
 		NumberAnimation[2].SetNum(OldItemEXP, num, 1f);
-		float value = (float)num / (float)MaxItemEXP;
+		float value = num / (float)MaxItemEXP;
 		ItemEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.EaseOut);
 		EXPEffectTweenColor.Reset();
 		EXPEffectTweenColor2.Reset();
@@ -881,7 +881,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		{
 			CharaEXPBar.SetHp(0f, NorvaLixHpAnimation.AnimeType.None);
 		}
-		float value = (float)num / (float)CharaMaxEXP;
+		float value = num / (float)CharaMaxEXP;
 		CharaEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.EaseOut);
 		NowGrantEffect = true;
 	}

@@ -83,7 +83,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.MaxIndex = this.CategoryList.Count;
 		// MaxIndex is at least 1, because category 201 is always added in CreateItemList. With a
 		// single category the divisor is zero and the float result is infinity.
-		this.horizontalScrollBar.barSize = 1f / (float)(this.MaxIndex - 1);
+		this.horizontalScrollBar.barSize = 1f / (this.MaxIndex - 1);
 		if (this.GUIType == 0)
 		{
 			this.RangeCheckController.clipRange = new Vector4(0f, -85f, 770f, 290f);
@@ -612,8 +612,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	{
 		if (this.RemoveIcon == null)
 		{
-			this.RemoveIcon = (UnityEngine.Object.Instantiate(this.RemoveIconPrefab) as GameObject);
-			this.RemoveIcon.transform.parent = ((Component)this.Range).transform;
+			this.RemoveIcon = UnityEngine.Object.Instantiate(this.RemoveIconPrefab);
+			this.RemoveIcon.transform.parent = this.Range.transform;
 			this.RemoveIcon.transform.localScale = Vector3.one;
 			this.RemoveIcon.transform.localPosition = this.CreateIconPosition(0, false);
 			BriterenNPCRemoveIcon component = this.RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
@@ -637,7 +637,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			itemList = this.SortItemList(itemList);
 		}
 		this.Range.StopCheckRange = true;
-		((Component)this.Range).transform.localPosition = Vector3.zero;
+		this.Range.transform.localPosition = Vector3.zero;
 		// These maps are cleared here without recycling, because ClearItemIcon has already sent
 		// the icons back to the pool.
 		this.ItemIconScript.Clear();
@@ -887,8 +887,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		Vector3 result = this.IconStartPos[this.GUIType];
 		int num = count / this.ListXnum[this.GUIType];
 		int num2 = count % this.ListXnum[this.GUIType];
-		result.x += (float)num2 * this.IconXOffset;
-		result.y += (float)num * this.IconYOffset;
+		result.x += num2 * this.IconXOffset;
+		result.y += num * this.IconYOffset;
 		if (openRank6)
 		{
 			result.y -= 65f;
@@ -1183,7 +1183,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			return;
 		}
-		this.SortFilter = (UnityEngine.Object.Instantiate(this.SortFilterPrefab) as GameObject);
+		this.SortFilter = UnityEngine.Object.Instantiate(this.SortFilterPrefab);
 		this.SortFilter.transform.parent = base.gameObject.transform;
 		this.SortFilter.transform.localScale = UnityEngine.Vector3.one;
 		this.SortFilter.transform.localPosition = new Vector3(0f, 0f, -350f);
@@ -1555,8 +1555,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.Range.StopCheckRange = true;
 		this.Range.reMove = false;
 		this.ListTween.duration = 0.3f;
-		this.ListTween.from = new Vector3(((Component)this.Range).transform.localPosition.x, ((Component)this.Range).transform.localPosition.y, 0f);
-		this.ListTween.to = new Vector3((float)d, 0f, 0f);
+		this.ListTween.from = new Vector3(this.Range.transform.localPosition.x, this.Range.transform.localPosition.y, 0f);
+		this.ListTween.to = new Vector3(d, 0f, 0f);
 		this.ListTween.Reset();
 		this.ListTween.Play(true);
 		// The wait is set just longer than the 0.3 s tween, so the list is rebuilt after the slide
@@ -1581,20 +1581,20 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void UpdateScrollBar()
 	{
-		Vector3 localPosition = ((Component)this.ScrollbarFront).transform.localPosition;
+		Vector3 localPosition = this.ScrollbarFront.transform.localPosition;
 		if (this.MaxIndex <= 1)
 		{
 			// With MaxIndex of 1 or less the usual divisor MaxIndex-1 would be zero, so the whole
 			// width is divided by MaxIndex instead. With MaxIndex 0 this still divides by zero.
-			localPosition.x = (float)this.BackGroundSize / (float)this.MaxIndex * (float)this.NowIndex + this.PagePointSize;
+			localPosition.x = this.BackGroundSize / (float)this.MaxIndex * this.NowIndex + this.PagePointSize;
 		}
 		else
 		{
 			// The page marker spreads evenly so the first page sits at PagePointSize and the last
 			// page at BackGroundSize+PagePointSize.
-			localPosition.x = (float)this.BackGroundSize / (float)(this.MaxIndex - 1) * (float)this.NowIndex + this.PagePointSize;
+			localPosition.x = this.BackGroundSize / (float)(this.MaxIndex - 1) * this.NowIndex + this.PagePointSize;
 		}
-		((Component)this.ScrollbarFront).transform.localPosition = localPosition;
+		this.ScrollbarFront.transform.localPosition = localPosition;
 	}
 
 	private void MoveTypeCheck(Vector2 pos)
@@ -1856,7 +1856,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// The bar value maps to a page by dividing it into MaxIndex equal bands. Example: with
 		// MaxIndex 4, a value of 0.6 gives 0.6/0.25=2.4, which becomes page 2. A value of 1.0
 		// gives 4, which the clamp below brings back to 3.
-		this.NowIndex = (int)(num / (1f / (float)this.MaxIndex));
+		this.NowIndex = (int)(num / (1f / this.MaxIndex));
 		if (this.NowIndex < 0)
 		{
 			this.NowIndex = 0;
@@ -1902,7 +1902,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			// when its exp has reached the max for that level. The cap per item is
 			// MaxUpgradeLevel*2+1. Example: with MaxUpgradeLevel 5 and two items at level 3 and
 			// level 5 (exp full), the sum is 6+11=17 over 2*11=22, which gives 77.2%.
-			num2 = (float)num3 / (float)(list.Count * (num + 1));
+			num2 = num3 / (float)(list.Count * (num + 1));
 			// This truncates to one decimal place of a percent instead of rounding, so 0.77272
 			// becomes 772.72, then 772, then 77.2.
 			num2 = Mathf.Floor(num2 * 1000f) / 10f;

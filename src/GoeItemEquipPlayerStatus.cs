@@ -96,7 +96,7 @@ public class GoeItemEquipPlayerStatus : MonoBehaviour
 		// EXP of 120 fills a quarter.
 		if(cInfo.charaExp > 0)
 		{
-			barRate = (float)cInfo.charaExp / (float)need_exp;
+			barRate = cInfo.charaExp / (float)need_exp;
 		}
 		EXPBar.SetHp(barRate, anim_type);
 		Icon.SetLevel(cInfo.charaLevel);

@@ -689,7 +689,7 @@ public class GoeItemEquipStatus : MonoBehaviour {
 			CharacteristicInfo = null;
 		}
 		// ゲームオブジェクトの作成
-		CharacteristicInfo = GameObject.Instantiate(CharacteristicInfoPrafab) as GameObject;
+		CharacteristicInfo = GameObject.Instantiate(CharacteristicInfoPrafab);
 
 		// ゲームオブジェクトの作成に失敗したら、returnする
 		if(CharacteristicInfo == null){

@@ -345,7 +345,7 @@ public class GoeItemEquipUpgradeSupporterTicker : MonoBehaviour {
 		TickerTween.Play(true);
 		
 		float textwidth = 0.0f;
-		textwidth = (float)TickerLabel.relativeSize.x;
+		textwidth = TickerLabel.relativeSize.x;
 		// The label's relative width is scaled by 28 to get local units, so the restart point is
 		// one label width plus the gap past the left end.
 		textwidth = 28.0f * textwidth;

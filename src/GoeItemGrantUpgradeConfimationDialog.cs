@@ -461,7 +461,7 @@ public class GoeItemGrantUpgradeConfimationDialog : MonoBehaviour {
 		// Zero EXP skips the division and shows an empty bar.
 		if ( CharaInfo.charaExp > 0 )
 		{
-			CharacterHPPercent = (float)CharaInfo.charaExp / (float)CharaMaxEXP;
+			CharacterHPPercent = CharaInfo.charaExp / (float)CharaMaxEXP;
 		}
 		EXPBar.SetHp( CharacterHPPercent, AnimeNum );
 	}
@@ -589,7 +589,7 @@ public class GoeItemGrantUpgradeConfimationDialog : MonoBehaviour {
 		}
 		NumberAnimation[ 1 ].SetNum( OldCharaEXP, newCharaEXP, 1.0f );
 		NumberAnimation[ 2 ].SetNum( OldItemEXP, OldItemEXP + CheckDialog.GetgrantEXP(), 1.0f );
-		float decPercent = (float)newCharaEXP / (float)CharaMaxEXP;
+		float decPercent = newCharaEXP / (float)CharaMaxEXP;
 		EXPBar.SetHp( decPercent, NorvaLixHpAnimation.AnimeType.EaseOut );
 		NowGrantEffect = true;
 	}

@@ -20,7 +20,7 @@ public class GoeItemMAXCountAchievementNumCheck : GoeAchievementNumCheckFunction
 			num = nowNum.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
 			// Integer counts are cast to float so the ratio is fractional, e.g. 7 of 20 gives
 			// 0.35.
-			per = (float)nowNum / (float)need;
+			per = nowNum / (float)need;
 		}	
 	}
 }

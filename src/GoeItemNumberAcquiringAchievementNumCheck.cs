@@ -47,7 +47,7 @@ public class GoeItemNumberAcquiringAchievementNumCheck : GoeAchievementNumCheckF
 		else
 		{
 			num = nowNum.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
-			per = (float)nowNum / (float)need;
+			per = nowNum / (float)need;
 		}	
 	}
 }

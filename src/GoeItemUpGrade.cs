@@ -846,7 +846,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 			return;
 		}
 		
-		SortFilter = (GameObject)Instantiate(SortFilterPrefab);
+		SortFilter = Instantiate(SortFilterPrefab);
 		SortFilter.transform.parent = gameObject.transform;
 		SortFilter.transform.localScale = Vector3.one;
 		SortFilter.transform.localPosition = new Vector3(0, 0, -350);
@@ -1388,7 +1388,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 	//! アイテムレベルアップ演出開始
 	private void PlayUpgradePerform(){
 		DrawUpGradeEffect = true;
-		GameObject pop = (GameObject)GameObject.Instantiate(upgradePerformPrefab);
+		GameObject pop = GameObject.Instantiate(upgradePerformPrefab);
 		pop.transform.parent = this.transform;
 		pop.transform.localPosition = new Vector3(0, 0, 2000);
 		pop.transform.localRotation = Quaternion.identity;
@@ -1637,7 +1637,7 @@ public class GoeItemUpGrade : GoeItemUpGradeParamater {
 		long TotalCoin = 0;
 		// The price is per material unit and is looked up for the selected item's current level,
 		// not for the material's level.
-		long unitcoin = (long)table.GetIntFromId(SelectItemID, "price_lv" + SelectItemInfo.itemLevel.ToString());  
+		long unitcoin = table.GetIntFromId(SelectItemID, "price_lv" + SelectItemInfo.itemLevel.ToString());  
 		
 		
 		if(GoeDynamicStatusManager.Instance.ItemUpGradeCostOff == true){

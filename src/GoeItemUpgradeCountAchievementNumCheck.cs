@@ -53,7 +53,7 @@ public class GoeItemUpgradeCountAchievementNumCheck : GoeAchievementNumCheckFunc
 		else
 		{
 			num = nowNum.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
-			per = (float)nowNum / (float)need;
+			per = nowNum / (float)need;
 		}	
 	}
 

@@ -706,7 +706,7 @@ public class GoeKingdomHeroesBattleController : GoeFlightPlayerBattleController
 				// 560. The result is truncated to an int, and an unknown job gives 0.
 				atkPower = (int)((float)GetAtkPower() * m_CharacterAtkRate);
 			} else {
-				atkPower = (int)((float)GetAtkPower() * m_CharacterAtkRate + (float)lvAtkPow * m_LittleCharacterAtkRate);
+				atkPower = (int)((float)GetAtkPower() * m_CharacterAtkRate + lvAtkPow * m_LittleCharacterAtkRate);
 			}
 		}
 		return atkPower;

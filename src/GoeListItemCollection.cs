@@ -421,7 +421,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			int key = keylist [i];
 			List<GoeCollectionObjectInfo> kvp = itemList [key];
 			
-			GameObject go = Instantiate (framePrefab [GUIType]) as GameObject;//リストスクロールフレーム
+			GameObject go = Instantiate (framePrefab [GUIType]);//リストスクロールフレーム
 			go.transform.parent = frameTop.transform;
 			// Each frame is placed at CreateCount × intervalPosition; the same counter acts as the
 			// page index, so resuming picks up at the next slot.
@@ -442,7 +442,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			listFrame.Add (frameControl);
 
 			// FrameInit
-			if (((int)i) == NowIndex) {
+			if (i == NowIndex) {
 				FrameEnable(NowIndex, true);
 
 				// ItemIcon生成
@@ -461,7 +461,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			CreateCount++;
 			// Builds two frames, then waits until the end of the frame to spread the cost over
 			// several frames. Input can move NowIndex while it waits.
-			if ((int)icnt >= 2) {
+			if (icnt >= 2) {
 				icnt = 0;
 				yield return new WaitForEndOfFrame ();
 			}
@@ -488,7 +488,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 	private void StartPreview (GoeInventoryInfo inventoryInfo, bool layoutChange)
 	{
 		// アイテムプレビューのインスタンス生成
-		ItemPreviewObject = Instantiate (ItemPreviewPrafab) as GameObject;
+		ItemPreviewObject = Instantiate (ItemPreviewPrafab);
 		//プレビューの生成が取れない場合は、動作させない。
 		if(ItemPreviewObject == null) { return ; }
 		

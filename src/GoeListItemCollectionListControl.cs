@@ -95,9 +95,9 @@ public class GoeListItemCollectionListControl : BriterenListItemCollectionParama
 		if (listCount > 1) {
 			// Moves the thumb by BackGroundSize / (listCount - 1) per page. For example, a size of
 			// 400 over 5 pages gives 100 per step.
-			setPos.x = ((float)BackGroundSize / (float)(listCount-1)) * NowIndex + PagePointSize;
+			setPos.x = (BackGroundSize / (float)(listCount-1)) * NowIndex + PagePointSize;
 		} else {
-			setPos.x = ((float)BackGroundSize / (float)(listCount)) * NowIndex + PagePointSize;
+			setPos.x = (BackGroundSize / (float)(listCount)) * NowIndex + PagePointSize;
 		}
 		ScrollBarFront.transform.localPosition = setPos;
 

@@ -517,7 +517,7 @@ public class GoeListItemPreView : MonoBehaviour
 
         // skillPreview index 0 is the horizontal layout and index 1 is the vertical one, so the
         // array needs two entries.
-        GameObject go = Instantiate(skillPreview[GUIType]) as GameObject; 
+        GameObject go = Instantiate(skillPreview[GUIType]); 
 		go.transform.parent = CollectionItemSrc.transform;
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localRotation = Quaternion.identity;

@@ -257,7 +257,7 @@ public class GoeListNPCCollection : MonoBehaviour {
 
 		// Starts at CreateCount so a restarted coroutine continues where a stopped one left off.
 		while (count < npcList.Count) {
-			GameObject obj = Instantiate(npcPrefab) as GameObject;
+			GameObject obj = Instantiate(npcPrefab);
 
 			obj.transform.parent = ListTop.transform;
 			obj.transform.localPosition = CreateObjectPos(count);

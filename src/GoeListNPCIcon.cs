@@ -128,11 +128,11 @@ public class GoeListNPCIcon : MonoBehaviour {
 			return;
 		}
 		Material mat = iconCharacterRenderer.material;
-		float iconOffsetX = 1.0f/(float)iconTextureYokoCount;
+		float iconOffsetX = 1.0f/iconTextureYokoCount;
 		// Example: iconid 10 gives column 2, row 1, an offset of (0.25, -0.125). The y offset is
 		// negative to move down the sheet.
-		float tx = ((float)(iconid%iconTextureYokoCount) * iconOffsetX);
-		float ty = ((float)(iconid/iconTextureYokoCount) * iconOffsetX);
+		float tx = ((iconid%iconTextureYokoCount) * iconOffsetX);
+		float ty = ((iconid/iconTextureYokoCount) * iconOffsetX);
 		mat.SetTextureOffset ("_MainTex", new Vector2 (tx, -ty));
 	}
 		

@@ -332,7 +332,7 @@ public class GoeListNPCPreView : MonoBehaviour {
 	//----------------------------------
 	void TapSkillPreview() {
 		// Rebuilding after rotation relies on GUIType already being updated by the caller.
-		GameObject nowSkillPreview = (GameObject)Instantiate(skillPreview[GUIType]);
+		GameObject nowSkillPreview = Instantiate(skillPreview[GUIType]);
 		nowSkillPreview.transform.parent = transform;
 		nowSkillPreview.transform.localPosition = new Vector3(0.0f, 0.0f, -500.0f);
 		nowSkillPreview.transform.localRotation = Quaternion.identity;

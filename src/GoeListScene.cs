@@ -128,7 +128,7 @@ public class GoeListScene : GoeOtherBase {
 		// new state in Init.
 		ListScene = LISTSCENE.ITEM;
 		if( Item == null ){
-			Item = (GameObject)Instantiate( ItemPrefab );
+			Item = Instantiate( ItemPrefab );
 			if( Item == null ){
 				ListScene = LISTSCENE.TOP;
 				return;
@@ -163,7 +163,7 @@ public class GoeListScene : GoeOtherBase {
 		}
 		ListScene = LISTSCENE.MEMBER;
 		if( NPC == null ){
-			NPC = (GameObject)Instantiate( NPCPrefab );
+			NPC = Instantiate( NPCPrefab );
 			if( NPC == null ){
 				ListScene = LISTSCENE.TOP;
 				return;
@@ -196,7 +196,7 @@ public class GoeListScene : GoeOtherBase {
 		}
 		ListScene = LISTSCENE.STORY;
 		if( Story == null ){
-			Story = (GameObject)Instantiate( StoryPrefab );
+			Story = Instantiate( StoryPrefab );
 			if( Story == null ){
 				ListScene = LISTSCENE.TOP;
 				return;
@@ -229,7 +229,7 @@ public class GoeListScene : GoeOtherBase {
 		}
 		ListScene = LISTSCENE.RECIPE;
 		if( RecipeList == null ){
-			RecipeList = (GameObject)Instantiate( RecipeListPrefab );
+			RecipeList = Instantiate( RecipeListPrefab );
 			if( RecipeList == null ){
 				ListScene = LISTSCENE.TOP;
 				return;
@@ -267,7 +267,7 @@ public class GoeListScene : GoeOtherBase {
 		if( Hornor == null ){
 			// The title list is placed at z 2000 unlike other lists and has no instantiation
 			// failure check.
-			Hornor = (GameObject)Instantiate( HornorPrefab );
+			Hornor = Instantiate( HornorPrefab );
 			Hornor.transform.parent = ListBaseTrans;
 			Hornor.transform.localPosition = new Vector3( 0.0f , 0.0f , 2000.0f );
 			Hornor.transform.localScale = Vector3.one;
@@ -458,7 +458,7 @@ public class GoeListScene : GoeOtherBase {
 		}
 		
 		// A paused item list passes back to its item preview instead of leaving the list.
-		if( ( int )ListScene == ( int )LISTSCENE.ITEM && ItemScr.IsStop == true ) {
+		if( ListScene == ( int )LISTSCENE.ITEM && ItemScr.IsStop == true ) {
 			if( ItemScr.NowProgress == BriterenListItemCollectionParamater.COLLECTION_ITEM_PROGRESS.CIP_ITEM_PREVIEW &&
 			    ItemScr.GetItemPreViewScr() != null ){
 				ItemScr.GetItemPreViewScr().TapBackButton();

@@ -216,7 +216,7 @@ public class GoeListStoryCollection : MonoBehaviour
 
         for (count = zero; count < storyList.Count; count++)
         {			//アイコン生成
-            GameObject storyObject = Instantiate(storyPrefab) as GameObject;
+            GameObject storyObject = Instantiate(storyPrefab);
             storyObject.transform.parent = ListTop.transform;
             storyObject.transform.localPosition = CreateObjectPos(count);
             storyObject.transform.localRotation = Quaternion.identity;

@@ -566,7 +566,7 @@ public class GoeLoginBonus : MonoBehaviour {
 				continue;
 			}
 
-			CalenderInfo setIcon = (CalenderInfo)calenderInfo[l];
+			CalenderInfo setIcon = calenderInfo[l];
 
 			// 判定
 			if ( setIcon.openTweenFlag != OpenTween.OPENED_LINE_CALENDER ) {
@@ -616,7 +616,7 @@ public class GoeLoginBonus : MonoBehaviour {
 		}
 
 		if ( Icon[index] != null ) {
-			GoeLoginItemIcon getIcon = (GoeLoginItemIcon)Icon[index];
+			GoeLoginItemIcon getIcon = Icon[index];
 			if ( getIcon.IsGameObjectActive() ) {
 				retTransform = getIcon.GetTransform();
 			}
@@ -704,7 +704,7 @@ public class GoeLoginBonus : MonoBehaviour {
 				continue;
 			}
 
-			CalenderInfo setIcon = (CalenderInfo)calenderInfo[l];
+			CalenderInfo setIcon = calenderInfo[l];
 			if ( setIcon.openTweenFlag != OpenTween.NOW_OPEN_LINE_CALENDER ) {
 				continue;
 			}
@@ -785,7 +785,7 @@ public class GoeLoginBonus : MonoBehaviour {
 		{
 			if (NewID > 0)
 			{
-				GameObject NewGet = GameObject.Instantiate(NewGetPrefab) as GameObject;
+				GameObject NewGet = GameObject.Instantiate(NewGetPrefab);
 				NewGet.transform.parent        = this.transform;
 				NewGet.transform.localScale    = Vector3.one;
 				NewGet.transform.localPosition = new Vector3(  0,  0, -2500.0f );
@@ -874,18 +874,18 @@ public class GoeLoginBonus : MonoBehaviour {
 		UILabel getWeekDayText = null;
 
 		for ( int i = (int)WeekDay.Mon; i <= (int)WeekDay.Fri; ++i ) {
-			getWeekDayText = (UILabel)WeekLabel[i];
+			getWeekDayText = WeekLabel[i];
 			if ( getWeekDayText != null ) {
 				getWeekDayText.color = textColorDefault;
 			}
 		}
 
-		getWeekDayText = (UILabel)WeekLabel[(int)WeekDay.Sat];
+		getWeekDayText = WeekLabel[(int)WeekDay.Sat];
 		if ( getWeekDayText != null ) {
 			getWeekDayText.color = textColorBlue;
 		}
 
-		getWeekDayText = (UILabel)WeekLabel[(int)WeekDay.Sun];
+		getWeekDayText = WeekLabel[(int)WeekDay.Sun];
 		if ( getWeekDayText != null ) {
 			getWeekDayText.color = textColorRed;
 		}
@@ -902,7 +902,7 @@ public class GoeLoginBonus : MonoBehaviour {
 			return line;
 		}
 
-		CalenderInfo setIcon = (CalenderInfo)calenderInfo[line];
+		CalenderInfo setIcon = calenderInfo[line];
 
 		int checkDate = index + 1;
 
@@ -925,7 +925,7 @@ public class GoeLoginBonus : MonoBehaviour {
 							continue;
 						}
 						
-						CalenderInfo setIcon2 = (CalenderInfo)calenderInfo[l];
+						CalenderInfo setIcon2 = calenderInfo[l];
 						
 						// 回転待機カレンダー
 						if ( setIcon2.openTweenFlag == OpenTween.NON_OPEN ) {
@@ -944,7 +944,7 @@ public class GoeLoginBonus : MonoBehaviour {
 							continue;
 						}
 						
-						CalenderInfo setIcon2 = (CalenderInfo)calenderInfo[l];
+						CalenderInfo setIcon2 = calenderInfo[l];
 						
 						// 回転待機カレンダー
 						if ( setIcon2.openTweenFlag == OpenTween.NON_OPEN ) {
@@ -1048,7 +1048,7 @@ public class GoeLoginBonus : MonoBehaviour {
 				return;
 			}
 
-			CalenderInfo setIcon2 = (CalenderInfo)calenderInfo[line_checlkDown];
+			CalenderInfo setIcon2 = calenderInfo[line_checlkDown];
 			if ( setIcon2 == null ) {
 				return;
 			}
@@ -1056,7 +1056,7 @@ public class GoeLoginBonus : MonoBehaviour {
 			bool checkNextDateStamp = false;
 
 			// 次射影は終了っスタンプのサーチ
-			for ( int recheckNextLine = (int)setIcon2.minWeekDay; recheckNextLine < setIcon2.maxWeekDay; ++recheckNextLine ) {
+			for ( int recheckNextLine = setIcon2.minWeekDay; recheckNextLine < setIcon2.maxWeekDay; ++recheckNextLine ) {
 
 				int checkNextDate = recheckNextLine + 1;
 				DateTime checkNextDateTimeData = new DateTime( nowYear, nowMonth, checkNextDate );
@@ -1098,7 +1098,7 @@ public class GoeLoginBonus : MonoBehaviour {
 					return;
 				}
 				
-				CalenderInfo setIcon3 = (CalenderInfo)calenderInfo[expandLine];
+				CalenderInfo setIcon3 = calenderInfo[expandLine];
 				if ( setIcon3 == null ) {
 					return;
 				}
@@ -1119,7 +1119,7 @@ public class GoeLoginBonus : MonoBehaviour {
 			return;
 		}
 		
-		CalenderInfo setIcon4 = (CalenderInfo)calenderInfo[line_checlkUp];
+		CalenderInfo setIcon4 = calenderInfo[line_checlkUp];
 		if ( setIcon4 == null ) {
 			return;
 		}

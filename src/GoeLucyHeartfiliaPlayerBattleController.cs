@@ -212,7 +212,7 @@ public class GoeLucyHeartfiliaPlayerBattleController : BriterenFairyTailPlayerBa
         StarSpiritIndex starSpiritIndex = GetStarSpiritIndex();
         // GetStarSpiritIndex never returns None today; this check only guards the enum's zero
         // value.
-        if (0 != (int)starSpiritIndex)
+        if (0 != starSpiritIndex)
         {
             GoeSkill2 skill = ExecMainAssetPoolSkill(GetSummonStartSkillName());
             if (null != skill)

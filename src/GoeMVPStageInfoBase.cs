@@ -81,7 +81,7 @@ public class GoeMVPStageInfoBase : MonoBehaviour {
         int index=0;
 
         foreach(Hashtable ht in HTs) {
-            GameObject go = Instantiate(RankingPrefab) as GameObject;
+            GameObject go = Instantiate(RankingPrefab);
             if(go!=null) {
                 GoeRanker ranker=go.GetComponent<GoeRanker>();
                 SetFriendRanking(ht,ranker);
@@ -201,7 +201,7 @@ public class GoeMVPStageInfoBase : MonoBehaviour {
 
     // Status
     private void SetBonusPower(POWER_TYPE _type,int _category,int _rate) {
-        GameObject go=Instantiate(BonusPrefab) as GameObject;
+        GameObject go=Instantiate(BonusPrefab);
         if(go!=null) {
             GoePowerLabel label=go.GetComponent<GoePowerLabel>();
             label.PowerLabel.text=CreateBonusPowerText(_type,_category,_rate);
@@ -218,7 +218,7 @@ public class GoeMVPStageInfoBase : MonoBehaviour {
         Text+=GoeDataTableManager.Instance.GetText(4000000+(int)_type);
 
         // Rates are percentages: a rate of 150 becomes 1.5 and replaces "%d".
-        float Value=(float)_rate/100.0f;
+        float Value=_rate/100.0f;
 
         Text=Text.Replace("%d",Value.ToString());
 

@@ -746,13 +746,13 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 		// Out of range indices leave the matching mesh null, and the mesh toggles skip null
 		// meshes.
 		if (0 <= indexBody && indexBody < nowEquipData.equipSkinRenderers.Count)
-			meshBody = (SkinnedMeshRenderer)nowEquipData.equipSkinRenderers[indexBody];
+			meshBody = nowEquipData.equipSkinRenderers[indexBody];
 		
 		if (0 <= indexSoulGem && indexSoulGem < nowEquipData.equipSkinRenderers.Count)
-			meshSoulGem  = (SkinnedMeshRenderer)nowEquipData.equipSkinRenderers[indexSoulGem];
+			meshSoulGem  = nowEquipData.equipSkinRenderers[indexSoulGem];
 		
 		if (0 <= indexWeapon && indexWeapon < nowEquipData.equipSkinRenderers.Count)
-			meshWeapon = (SkinnedMeshRenderer)nowEquipData.equipSkinRenderers[indexWeapon];
+			meshWeapon = nowEquipData.equipSkinRenderers[indexWeapon];
 
 		// ソウルジェム化状態
 		ChangeBodyToGem( isSoulGem, false);
@@ -1588,7 +1588,7 @@ public class GoeMagicaPlayerBattleController : GoeFlightPlayerBattleController
 					// A random weak point is chosen each call; a null entry falls back to the
 					// avatar's target.
 					int r = UnityEngine.Random.Range(0, weakList.Count);
-					BriterenAvatarWeakPoint wp = (BriterenAvatarWeakPoint)weakList [r];
+					BriterenAvatarWeakPoint wp = weakList [r];
 					
 					if (wp != null) {
 						bombTarget = wp.myTransform;

@@ -402,7 +402,7 @@ public class GoeMaterialSetDialog : MonoBehaviour
 		{
 			// Fraction of the slider range. Example: 3 used of 8 steps gives 0.375. With no steps
 			// used the slider stays at 0.
-			num = ( 1.0f * (float)ProvisionalUseNum ) / ( maxSliderSteps );
+			num = ( 1.0f * ProvisionalUseNum ) / ( maxSliderSteps );
 			
 			if( num > 1.0f )
 			{

@@ -153,12 +153,12 @@ public class GoeMaxLevelUpConfirmationDialog : MonoBehaviour {
 
 		// Limits are checked before the coin check, so at the cap the result is 1 even when coins
 		// are short.
-		if(Level>=(int)GoeDynamicStatusManager.Instance.MaxCharaLV)
+		if(Level>=GoeDynamicStatusManager.Instance.MaxCharaLV)
 		{
 			//エラーダイアログを出力
 			return 1;//LvMax
 		}
-		else if(Level>= (int)(GoeUserStatusManager.Instance.GetLevel() + GoeDynamicStatusManager.Instance.NPCLvUpperLimit))
+		else if(Level>= (GoeUserStatusManager.Instance.GetLevel() + GoeDynamicStatusManager.Instance.NPCLvUpperLimit))
 		{
 			//エラーダイアログを出力
 			return 2;//プレイヤーLv*Lv10アップ限度

@@ -38,7 +38,7 @@ public abstract class GoeMenuPoolManager<T> : MonoBehaviour where T : GoeMenuPoo
 		if (PoolList.Count <= 0)
 		{
 			if (prefab == null) return null;
-			menu = (GameObject)Instantiate(prefab);
+			menu = Instantiate(prefab);
 			menu.transform.parent = transform;
 			menu.transform.localScale = Vector3.one;
 		}

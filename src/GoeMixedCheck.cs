@@ -204,7 +204,7 @@ public class GoeMixedCheck : GoeMixedCheckParamater
 
 		if (MixMoviePrefab != null)
 		{
-			GameObject movieObj = (GameObject)Instantiate(MixMoviePrefab);
+			GameObject movieObj = Instantiate(MixMoviePrefab);
 			GoeMixedMovie movie = movieObj.GetComponent<GoeMixedMovie>();
 			if (movie != null)
 			{
@@ -217,7 +217,7 @@ public class GoeMixedCheck : GoeMixedCheckParamater
 
 		if (NewGetPrefab != null)
 		{
-			GameObject getObj = (GameObject)Instantiate(NewGetPrefab);
+			GameObject getObj = Instantiate(NewGetPrefab);
 			getObj.transform.parent = transform;
 			getObj.transform.localPosition = new Vector3(0f, 0f, ItemGetRootZ);
 			GoeNewItemGet itemGet = getObj.GetComponent<GoeNewItemGet>();

@@ -453,7 +453,7 @@ public class GoeMixedFrame : MonoBehaviour
       }
       if( this.goeMixedScene.isMixedRecipeItemCategory( category ) == true ){
         this.openRank6  = true;
-        this.ZokuseiPlate = GameObject.Instantiate( this.ZokuseiPlatePrefab ) as GameObject;
+        this.ZokuseiPlate = GameObject.Instantiate( this.ZokuseiPlatePrefab );
         if( this.ZokuseiPlate != null ){
           this.ZokuseiPlate.transform.parent      = this.Range.transform;
           this.ZokuseiPlate.transform.localScale  = Vector3.one;
@@ -625,7 +625,7 @@ public class GoeMixedFrame : MonoBehaviour
             // An item gets a popup only when at least one active event gives it a non-zero bonus.
             if (drop != 0 || success != 0)
             {
-                GameObject Popup = GameObject.Instantiate(CostOffPrefab) as GameObject;
+                GameObject Popup = GameObject.Instantiate(CostOffPrefab);
 
                 if (Popup != null)
                 {
@@ -942,11 +942,11 @@ public void RankSelctItem()
               int use = 0;
               if (GoeGenericFunction.Instance.UpgradeCategoryCheck(category))
               {
-                have = (int)InvInfo.itemNum;
+                have = InvInfo.itemNum;
               }
               else
               {
-                have = (int)InvInfo.itemNum - 1;
+                have = InvInfo.itemNum - 1;
               }
 
               Dictionary<int, GoeMixedRecipeItem> mixedRecipeCategoryList = this.goeMixedScene.GetMixedRecipeCategoryList();

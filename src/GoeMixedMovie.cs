@@ -441,7 +441,7 @@ public class GoeMixedMovie : MonoBehaviour
 	// 中央のポリゴンを表示
 	private IEnumerator startCenterItem()
 	{
-		GameObject obj = Instantiate(mixCenterPolygonPrefab) as GameObject;
+		GameObject obj = Instantiate(mixCenterPolygonPrefab);
 		spawnedPolygons.Add(obj);
 		Transform t = obj.transform;
 		t.parent = scalingTransform.parent;
@@ -479,7 +479,7 @@ public class GoeMixedMovie : MonoBehaviour
 		// Moves the polygon 0.1 closer to the camera than the panel.
 		pos.z -= 0.1f;	// とりあえず立方体の一部を見せるように
 		Quaternion rot = Quaternion.identity;
-		GameObject obj = Instantiate(mixPolygonPrefab) as GameObject;
+		GameObject obj = Instantiate(mixPolygonPrefab);
 		spawnedPolygons.Add(obj);
 		Transform t = obj.transform;
 		t.parent = scalingTransform.parent;

@@ -97,7 +97,7 @@ public class GoeMixedMovieTest : MonoBehaviour {
 		// fresh instance from the prefab is.
 		if(MixMovieObject==null)
 		{
-			MixMovie = (GameObject)Instantiate(MixMoviePrefab);
+			MixMovie = Instantiate(MixMoviePrefab);
 		}
 		
 		Transform t = MixMovie.transform;

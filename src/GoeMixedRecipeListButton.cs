@@ -49,7 +49,7 @@ public class GoeMixedRecipeListButton : MonoBehaviour {
 		// Destroys any list that is still open, so repeated taps never leave two lists behind.
 		ClearRecipeList();
 		
-		RecipeListObject = Instantiate(RecipeListPrefab) as GameObject;
+		RecipeListObject = Instantiate(RecipeListPrefab);
 		if ( RecipeListObject == null) {
 			return ;
 		}

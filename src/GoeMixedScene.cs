@@ -790,7 +790,7 @@ public class GoeMixedScene : BriterenSceneBase
 				
 				if(null == arr){ continue; }
 				
-				GameObject prefab = (GameObject)Instantiate(FramePrefab[GUIType]);
+				GameObject prefab = Instantiate(FramePrefab[GUIType]);
 				if(prefab == null){ continue; }
 				
 				prefab.transform.parent = ListBase.transform;
@@ -816,7 +816,7 @@ public class GoeMixedScene : BriterenSceneBase
 			ScrollBarFront[GUIType].enabled = false;
 			ScrollBarBackGround[GUIType].enabled = false;
 			
-			GameObject prefab = (GameObject)Instantiate(FramePrefab[GUIType]);
+			GameObject prefab = Instantiate(FramePrefab[GUIType]);
 			if(prefab != null)
 			{
 				prefab.transform.parent = ListBase.transform;

@@ -26,7 +26,7 @@ public class GoeMixedUtil : MonoBehaviour
         }
 
         //プレハブからインスタンスを作成
-        GameObject create_game_object = (GameObject)GameObject.Instantiate(prefab);
+        GameObject create_game_object = GameObject.Instantiate(prefab);
 
         if (create_game_object == null)
         {
@@ -43,7 +43,7 @@ public class GoeMixedUtil : MonoBehaviour
 
         // Null if the prefab lacks a GoeMixedSelectItem component, even though the object was
         // still created and parented.
-        out_select_item = (GoeMixedSelectItem)create_game_object.GetComponent<GoeMixedSelectItem>();
+        out_select_item = create_game_object.GetComponent<GoeMixedSelectItem>();
 
 
     }
@@ -139,7 +139,7 @@ public class GoeMixedUtil : MonoBehaviour
             return;
         }
 
-        GameObject create_game_object = (GameObject)GameObject.Instantiate(prefab);
+        GameObject create_game_object = GameObject.Instantiate(prefab);
 
         if (create_game_object == null)
         {
@@ -151,7 +151,7 @@ public class GoeMixedUtil : MonoBehaviour
         create_game_object.transform.localRotation = Quaternion.identity;
         create_game_object.transform.localScale = Vector3.one;
 
-        out_ = (GoeMixedDialog)create_game_object.GetComponent<GoeMixedDialog>();
+        out_ = create_game_object.GetComponent<GoeMixedDialog>();
 
     }
 
@@ -177,7 +177,7 @@ public class GoeMixedUtil : MonoBehaviour
         }
 
         //プレハブからインスタンスを作成
-        GameObject create_game_object = (GameObject)GameObject.Instantiate(prefab);
+        GameObject create_game_object = GameObject.Instantiate(prefab);
 
         if (create_game_object == null)
         {
@@ -190,7 +190,7 @@ public class GoeMixedUtil : MonoBehaviour
         create_game_object.transform.localRotation = Quaternion.identity;
         create_game_object.transform.localScale = Vector3.one;
 
-        out_ = (GoeMixedItemInfo)create_game_object.GetComponent<GoeMixedItemInfo>();
+        out_ = create_game_object.GetComponent<GoeMixedItemInfo>();
     }
 
     #endregion
@@ -212,7 +212,7 @@ public class GoeMixedUtil : MonoBehaviour
             return false;
         }
 
-        BriterenDialogOK temp_dialog_ok = (BriterenDialogOK)create_dialog_game_object.GetComponent<BriterenDialogOK>();
+        BriterenDialogOK temp_dialog_ok = create_dialog_game_object.GetComponent<BriterenDialogOK>();
 
         if (temp_dialog_ok == null)
         {
@@ -229,7 +229,7 @@ public class GoeMixedUtil : MonoBehaviour
             return false;
         }
 
-        UIButtonMessage disable_button_message = (UIButtonMessage)ok_button.GetComponent<UIButtonMessage>();
+        UIButtonMessage disable_button_message = ok_button.GetComponent<UIButtonMessage>();
 
         if (disable_button_message == null)
         {

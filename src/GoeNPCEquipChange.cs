@@ -77,7 +77,7 @@ public class GoeNPCEquipChange : BriterenNPCEquipChangeMove
              !GoeDynamicStatusManager.Instance.ForcingDrawTutorials ){
             // 属性の描画プレハブを作成する
             openRank6 = true;
-            ZokuseiPlate = (GameObject)UnityEngine.Object.Instantiate(ZokuseiPlatePrefab);
+            ZokuseiPlate = UnityEngine.Object.Instantiate(ZokuseiPlatePrefab);
             ZokuseiPlate.transform.parent = this.Range.transform;
             ZokuseiPlate.transform.localScale = Vector3.one;
             ZokuseiPlateScr = ZokuseiPlate.GetComponent<GoeZokuseiPlate>();

@@ -156,7 +156,7 @@ public class GoeNPCFriendBase : MonoBehaviour
 		SelectBacker.ViewCamera.gameObject.SetActive(false);
 		GoeMaskManager.Instance.OpenMask(SelectBacker.ma, 0.2f, 0.5f);
 		
-		objectSkillPreview = Instantiate (skillPreview[GUIType]) as GameObject;
+		objectSkillPreview = Instantiate (skillPreview[GUIType]);
 		objectSkillPreview.transform.parent = SelectBacker.SkillPreViewRoot.transform;
 		objectSkillPreview.transform.localPosition = Vector3.zero;
 		objectSkillPreview.transform.localRotation = Quaternion.identity;

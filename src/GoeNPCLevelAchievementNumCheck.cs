@@ -40,7 +40,7 @@ public class GoeNPCLevelAchievementNumCheck : GoeAchievementNumCheckFunction
 		else
 		{
 			num = level.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
-			per = (float)level / (float)need;
+			per = level / (float)need;
 		}		
 	}
 	

@@ -77,12 +77,12 @@ public class GoeNagisaPlayerBattleController : GoeMagicaPlayerBattleController {
 		if(nowEquip != null){
 			//basic,wing,		firebase,firewrote(二極)
 			//魔砲：なぎさは魔砲の上にアーマーパーツを森変える仕様
-			if(!bodyOnly)			((Renderer)nowEquip.equipSkinRenderers[1]).enabled = isGem;
-			((Renderer)nowEquip.equipSkinRenderers[0]).enabled = !isGem;
-			((Renderer)nowEquip.equipSkinRenderers[2]).enabled = !isGem;
-			((Renderer)nowEquip.equipSkinRenderers[3]).enabled = !isGem;
-			((Renderer)nowEquip.equipSkinRenderers[4]).enabled = !isGem;
-			((Renderer)nowEquip.equipSkinRenderers[5]).enabled = !isGem;
+			if(!bodyOnly)			nowEquip.equipSkinRenderers[1].enabled = isGem;
+			nowEquip.equipSkinRenderers[0].enabled = !isGem;
+			nowEquip.equipSkinRenderers[2].enabled = !isGem;
+			nowEquip.equipSkinRenderers[3].enabled = !isGem;
+			nowEquip.equipSkinRenderers[4].enabled = !isGem;
+			nowEquip.equipSkinRenderers[5].enabled = !isGem;
 		}
 	}
 	/// <summary>
@@ -93,7 +93,7 @@ public class GoeNagisaPlayerBattleController : GoeMagicaPlayerBattleController {
 		// Index 2 is also hidden by gem form, so the last of the two calls decides it.
 		BriterenAvatarRequest nowEquip = myAvatar.GetNowEquip();
 		if(nowEquip != null){
-			((Renderer)nowEquip.equipSkinRenderers[2]).enabled = enable;
+			nowEquip.equipSkinRenderers[2].enabled = enable;
 		}
 	}
 

@@ -107,7 +107,7 @@ public class GoeNightStarEnemyBattleController : GoeRankUpEnemyBattleController
 			return;
 		}
 
-		GameObject			obj	= Instantiate( papillonPrefab ) as GameObject;
+		GameObject			obj	= Instantiate( papillonPrefab );
 		if( obj == null )
 		{
 			return;

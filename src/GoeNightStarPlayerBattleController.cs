@@ -165,7 +165,7 @@ public class GoeNightStarPlayerBattleController : GoeEvolvedPlayerBattleControll
 		if ( node == null )
 			return;
 
-		GameObject prefab = GameObject.Instantiate( papillonPrefab ) as GameObject;
+		GameObject prefab = GameObject.Instantiate( papillonPrefab );
 		if ( prefab == null )
 			return;
 

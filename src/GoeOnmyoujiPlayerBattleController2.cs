@@ -212,7 +212,7 @@ public class GoeOnmyoujiPlayerBattleController2 : BriterenPlayerBattleController
 	{
 		if (ofudaRotationTransform && ofudaPrefab)
 		{
-			GameObject	obj = GameObject.Instantiate(ofudaPrefab) as GameObject;
+			GameObject	obj = GameObject.Instantiate(ofudaPrefab);
 
 			if (obj)
 			{
@@ -272,7 +272,7 @@ public class GoeOnmyoujiPlayerBattleController2 : BriterenPlayerBattleController
 		if (num > 0)
 		{
 			//! 各tranformの角度そ計算.
-			float angleOffset = (360.0f / (float)num) * Mathf.Deg2Rad;
+			float angleOffset = (360.0f / num) * Mathf.Deg2Rad;
 
 			//! 各tranform毎に回転して並べる.
 			float angle = 0.0f;

@@ -91,11 +91,11 @@ public class GoeOpenRank6NoticePopUp : MonoBehaviour
 		{
 			// ImageTexture must hold at least two entries: index 0 for technical, index 1 for the
 			// other notice.
-			ImageRenderer.material.mainTexture = (Texture)ImageTexture[ 0 ];
+			ImageRenderer.material.mainTexture = ImageTexture[ 0 ];
 		}
 		else
 		{
-			ImageRenderer.material.mainTexture = (Texture)ImageTexture[ 1 ];
+			ImageRenderer.material.mainTexture = ImageTexture[ 1 ];
 		}
 		
 		tPosition.Play(true);

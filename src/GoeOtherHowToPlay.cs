@@ -267,7 +267,7 @@ public class GoeOtherHowToPlay : GoeOtherBase
 			float columPos = intervalColumnPosition * (num / rowMaxNum);
 
 			//ヘルプリストオブジェクトのインスタンス化、パラメータの割り当て
-			GameObject goChild = (GameObject)Instantiate(howToPlayListObjectPrefab);
+			GameObject goChild = Instantiate(howToPlayListObjectPrefab);
 			goChild.transform.parent = go.transform;
 			// Column offset is negated so later lines go downward.
 			goChild.transform.localPosition = new Vector3(roswPos, -columPos, 0);

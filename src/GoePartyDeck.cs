@@ -139,7 +139,7 @@ public class GoePartyDeck : MonoBehaviour
 		if (PartyScene.nameChangeFlg) {
 			return;
 		}
-		GameObject dialog = (GameObject)Instantiate(DeckNameChangePrefab);
+		GameObject dialog = Instantiate(DeckNameChangePrefab);
 		dialog.GetComponent<GoeDeckNameChange>().PartyDeck = this;
 	}
 }

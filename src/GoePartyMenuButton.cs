@@ -66,7 +66,7 @@ public class GoePartyMenuButton : MonoBehaviour
 			CharaIcon.SetAttribute( -1 );
 		}
 
-		Name.text = GoeDataTableManager.Instance.GetText( (int)GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", (int)id, "text") );
+		Name.text = GoeDataTableManager.Instance.GetText( GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", id, "text") );
 		// The count minus one is the number of extra copies, so 3 owned shows "+2"; with one or
 		// none, no suffix is added.
 		int iNumInfo = GoeUserStatusManager.Instance.GetItemNumInfo( GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID( iconJob ) ) - 1;

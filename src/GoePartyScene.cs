@@ -454,7 +454,7 @@ public class GoePartyScene : BriterenSceneBase
 		// The remove button is created once and reused. It sits at supporter position 0, ahead of
 		// every list item.
 		if(RemoveButton == null){
-			RemoveButton = (GameObject)Instantiate(PetRemovePrefab);
+			RemoveButton = Instantiate(PetRemovePrefab);
 			RemoveButton.transform.parent = PetOffset.transform;
 	     	RemoveButton.transform.localScale = Vector3.one;
 	     	RemoveButton.transform.localPosition = CreatePosition(0);
@@ -1237,7 +1237,7 @@ public class GoePartyScene : BriterenSceneBase
       	// indexes therefore stop at MaxDeckNum - 1.
       	for (int i = 0; i < MaxDeckNum; i++){
 
-	  	   		GameObject CreateParty = (GameObject)Instantiate(DeckPrefab);
+	  	   		GameObject CreateParty = Instantiate(DeckPrefab);
      	   		CreateParty.transform.parent = DeckOffset.transform;
      	   		CreateParty.transform.localScale = Vector3.one;
      	  		CreateParty.transform.localPosition = Vector3.zero;
@@ -1666,7 +1666,7 @@ public class GoePartyScene : BriterenSceneBase
     private void KeepPressMenu(int job)
     {
 
-    	CharaInfoObject = (GameObject)Instantiate(CharaInfoPrefab);
+    	CharaInfoObject = Instantiate(CharaInfoPrefab);
     	if(CharaInfoObject == null){
     		return;
     	}
@@ -1767,7 +1767,7 @@ public class GoePartyScene : BriterenSceneBase
 	{
 
     	if(CharacteristicInfoScr.ContainsKey(index)){
-      		BriterenCharacteristicInfo CharaChar = (BriterenCharacteristicInfo)CharacteristicInfoScr[index];
+      		BriterenCharacteristicInfo CharaChar = CharacteristicInfoScr[index];
       		if (CharaChar != null) {
 		      	CharaChar.RecycleCharacteristicIcon();
 		      	CharaChar = null;
@@ -2202,7 +2202,7 @@ public class GoePartyScene : BriterenSceneBase
   /// </summary>
   private void CreateCharacteristicInfo(int _JobID, int _itemID, int _index){
 
-    CharacteristicInfo[_index] = (GameObject)Instantiate(CharacteristicInfoPrafab);
+    CharacteristicInfo[_index] = Instantiate(CharacteristicInfoPrafab);
 
     if(CharacteristicInfo[_index] == null){
       return;

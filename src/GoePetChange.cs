@@ -301,7 +301,7 @@ public class GoePetChange : MonoBehaviour {
 	/// </summary>
 	private void CreateRemoveButton() {
 		if(RemoveIcon == null) {
-			RemoveIcon = Instantiate(RemoveIconPrefab) as GameObject;
+			RemoveIcon = Instantiate(RemoveIconPrefab);
 			RemoveIcon.transform.parent = Range.transform;
 			RemoveIcon.transform.localScale = Vector3.one;
 			RemoveIcon.transform.localPosition = CreateIconPosition(0);

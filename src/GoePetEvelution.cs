@@ -106,10 +106,10 @@ public class GoePetEvelution : MonoBehaviour {
 		// 進化するサポーターのメニューを作成
 		for(int i = 0; i < SupporterIDList.Count; i++) {
 			// サポーターリストからID取得
-			int	tid = (int)SupporterIDList[i];
+			int	tid = SupporterIDList[i];
 			
 			// 先にメニューリストに詰めておく
-			GameObject go = UnityEngine.Object.Instantiate( PetEvolutionMenuPrefab ) as GameObject;
+			GameObject go = UnityEngine.Object.Instantiate( PetEvolutionMenuPrefab );
 			SupporterMenuList.Add(go);
 			
 			// メニューの設定
@@ -181,7 +181,7 @@ public class GoePetEvelution : MonoBehaviour {
 	
 	//進化演出
 	private	IEnumerator	StartEvolutionEffect() {
-		EvolutionEffect = Instantiate(	EvolutionEffectPrefab )	as GameObject;
+		EvolutionEffect = Instantiate(	EvolutionEffectPrefab );
 		
 		Transform t = EvolutionEffect.transform;
 		t.parent = transform;
@@ -208,7 +208,7 @@ public class GoePetEvelution : MonoBehaviour {
 		GameObject	newItemGetObject;
 		
 		// 新規取得演出
-		newItemGetObject = Instantiate( newItemGetPrefab ) as GameObject;
+		newItemGetObject = Instantiate( newItemGetPrefab );
 		
 		if(newItemGetObject != null){
 			Transform	mt	=	newItemGetObject.transform;
@@ -499,12 +499,12 @@ public class GoePetEvelution : MonoBehaviour {
 		// Each menu's pooled icons must be returned before its object is destroyed, or the pool
 		// loses them.
 		for(int i = 0; i < SupporterMenuList.Count; i++) {
-			GoePetEvolutionMenu	petMenu	 =	SupporterMenuScriptList[i] as GoePetEvolutionMenu;
+			GoePetEvolutionMenu	petMenu	 =	SupporterMenuScriptList[i];
 			
 			petMenu.RecyclingIcon();
 			
 				
-			GameObject	tgo	=	(GameObject)SupporterMenuList[i];
+			GameObject	tgo	=	SupporterMenuList[i];
 			DestroyObject(tgo);
 		}
 		

@@ -254,9 +254,9 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		this.UpdateBeforeUpGradeSlider();
 		this.UpdateOrangeBar(true);
 		this.UpdateAfterUpGradeSlider(false);
-		this.StartTextEffectVal = (float)this.ProvisionalUseNum;
-		this.EndTextEffectVal = (float)this.ProvisionalUseNum;
-		this.NowTextEffectVal = (float)this.ProvisionalUseNum;
+		this.StartTextEffectVal = this.ProvisionalUseNum;
+		this.EndTextEffectVal = this.ProvisionalUseNum;
+		this.NowTextEffectVal = this.ProvisionalUseNum;
 		this.CostOffPopUp.ErasePercent();
 		this.DrawMaterialSetDialog = true;
 		this.DialogTween.Play(true);
@@ -269,13 +269,13 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		this.GagePlusPoint = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "refining_value");
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("supporter_data");
 		int supporterDataID = GoeDataTableManager.Instance.GetSupporterDataID(this.UpGradeItemID, this.UpGradeItemInfo.itemLevel);
-		this.CostCoin = (long)tableData.GetIntFromId(supporterDataID, "gold");
+		this.CostCoin = tableData.GetIntFromId(supporterDataID, "gold");
 		if (GoeDynamicStatusManager.Instance.PetUpGradeCostOff && !GoeDynamicStatusManager.Instance.PetUpGradeCostOffPatch && GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal != 0)
 		{
 			// The price is multiplied before dividing so the integer division keeps precision. For
 			// example, 1000 gold at 15 off gives 1000 - 15000/100 = 850, and 999 at 15 off gives
 			// 999 - 149 = 850, because the remainder is dropped.
-			this.CostCoin -= this.CostCoin * (long)GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal / 100L;
+			this.CostCoin -= this.CostCoin * GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal / 100L;
 		}
 		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
 		// Spending the same item as the one being levelled costs nothing and doubles the points
@@ -387,7 +387,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// The current points are converted to a 0–1 fill against the next level's requirement and
 		// clamped, so surplus points show as a full bar.
-		float num = 1f * (float)this.PetUpGrade.GetBeforeGagePoint() / (float)this.NextLevelGage;
+		float num = 1f * this.PetUpGrade.GetBeforeGagePoint() / this.NextLevelGage;
 		if (num > 1f)
 		{
 			num = 1f;
@@ -404,7 +404,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		float num = 0f;
 		if (this.ProvisionalUseNum != 0)
 		{
-			num = 1f * (float)this.ProvisionalUseNum / (float)this.maxSliderSteps;
+			num = 1f * this.ProvisionalUseNum / this.maxSliderSteps;
 			if (num > 1f)
 			{
 				num = 1f;
@@ -419,7 +419,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 
 	private void UpdateAfterUpGradeSlider(bool amime)
 	{
-		float num = 1f * (float)this.ProvisionalGageVal / (float)this.NextLevelGage;
+		float num = 1f * this.ProvisionalGageVal / this.NextLevelGage;
 		if (num > 1f)
 		{
 			num = 1f;
@@ -454,7 +454,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		if (this.FinInit)
 		{
 			this.StartTextEffectVal = this.NowTextEffectVal;
-			this.EndTextEffectVal = (float)this.ProvisionalUseNum;
+			this.EndTextEffectVal = this.ProvisionalUseNum;
 			if (this.ProvisionalUseNum != this.ProvisionalUseNumOld && this.EndTextEffectVal != this.StartTextEffectVal)
 			{
 				this.TextincrementDirection = ((this.EndTextEffectVal <= this.StartTextEffectVal) ? -1 : 1);
@@ -491,7 +491,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	private void UpdateProvisionalTotalCoin()
 	{
 		this.ProvisionalTotalCoin = this.PetUpGrade.GetUseCoin(this.SelectItemID);
-		this.ProvisionalTotalCoin += this.CostCoin * (long)this.ProvisionalUseNum;
+		this.ProvisionalTotalCoin += this.CostCoin * this.ProvisionalUseNum;
 	}
 
 	public void UpdateThirdMask(bool _state)
@@ -517,7 +517,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		}
 		// The slider fraction is mapped to an item count. With 4 steps, 0.5 gives 2.
 		// Mathf.RoundToInt rounds halves to even, so 0.625 × 4 = 2.5 gives 2.
-		this.ProvisionalUseNum = Mathf.RoundToInt(val * (float)this.maxSliderSteps);
+		this.ProvisionalUseNum = Mathf.RoundToInt(val * this.maxSliderSteps);
 		if (this.ProvisionalUseNum < 0)
 		{
 			this.ProvisionalUseNum = 0;
@@ -697,7 +697,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// SliderEffectTime is a rate in bar fractions per second. At 0.3, a move across the whole
 		// bar takes about 3.3 seconds.
-		float num = this.SliderEffectTime * (float)this.incrementDirection * Time.deltaTime;
+		float num = this.SliderEffectTime * this.incrementDirection * Time.deltaTime;
 		this.NowEffectVal += num;
 		bool flag = false;
 		if (this.StartEffectVal < this.EndEffectVal && this.NowEffectVal >= this.EndEffectVal)
@@ -724,7 +724,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 
 	private void UpdateTextEffect()
 	{
-		float num = this.TextEffectTimeReal * (float)this.TextincrementDirection * Time.deltaTime;
+		float num = this.TextEffectTimeReal * this.TextincrementDirection * Time.deltaTime;
 		this.NowTextEffectVal += num;
 		bool flag = false;
 		if (this.StartTextEffectVal < this.EndTextEffectVal && this.NowTextEffectVal >= this.EndTextEffectVal)
@@ -751,7 +751,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		}
 		this.NeedPointLabel.text = "[ff8600]" + num2 + "[-]/" + this.NextLevelGage;
 		long num3 = this.PetUpGrade.GetUseCoin(this.SelectItemID);
-		num3 += this.CostCoin * (long)Mathf.CeilToInt(this.NowTextEffectVal);
+		num3 += this.CostCoin * Mathf.CeilToInt(this.NowTextEffectVal);
 		this.TotalCoinLabel.text = num3.ToString();
 		if (num3 > GoeUserStatusManager.Instance.GetGold())
 		{

@@ -231,7 +231,7 @@ public class GoePetPreView : MonoBehaviour {
 				{
 					// Fraction of the level filled, e.g. 30 of 120 gives 0.25. If the gauge is at
 					// or below zero the bar stays at 0.
-					nowHP = (float)item.itemGage / (float)supEXP;
+					nowHP = item.itemGage / (float)supEXP;
 				}
 
                 EXPBar.SetHp(nowHP ,animType);
@@ -355,7 +355,7 @@ public class GoePetPreView : MonoBehaviour {
 				if (exp > 0)
 				{
 					// Fraction of the level requirement, e.g. 50 of 200 gives 0.25.
-					nowHP = (float)exp / (float)supEXP;
+					nowHP = exp / (float)supEXP;
 				}
 
 				EXPBar.SetHp(nowHP ,animType);

@@ -198,7 +198,7 @@ public class GoePetStatus : MonoBehaviour {
 				if (item.itemGage > 0)
 				{
 					// Fraction of the level requirement, e.g. 30 of 120 gives 0.25.
-					nowHP = (float)item.itemGage / (float)supEXP;
+					nowHP = item.itemGage / (float)supEXP;
 				}
              
                 EXPBar.SetHp(nowHP ,animType);
@@ -332,7 +332,7 @@ public class GoePetStatus : MonoBehaviour {
 
 			if (exp > 0)
 			{
-				nowHP = (float)exp / (float)supEXP;
+				nowHP = exp / (float)supEXP;
 			}
                         
 			// Set before SetHp so the bar accepts the value even if it has not finished its own

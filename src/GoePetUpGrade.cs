@@ -821,7 +821,7 @@ public class GoePetUpGrade : GoePetUpGradeParamater {
 		GoeUserStatusManager.Instance.SaveGold(resultData.after_gold);
 		// Overwrites local inventory with the server's values for the pet and each consumed
 		// material, rather than recomputing them locally.
-		GoeInventoryInfo data = GoeUserStatusManager.Instance.InventoryInfoDict[SelectItemID] as GoeInventoryInfo;
+		GoeInventoryInfo data = GoeUserStatusManager.Instance.InventoryInfoDict[SelectItemID];
 		data.itemLevel = resultData.refining_item_level;
 		data.itemGage = resultData.refining_item_gage;
 		data.itemMaster = resultData.refining_item_master_flag;
@@ -835,7 +835,7 @@ public class GoePetUpGrade : GoePetUpGradeParamater {
 			int sourceNum = (int)SourceItem["item_num"];
 			int sourceExp = (int)SourceItem["item_exp"];
 			int sourceMaster = (int)SourceItem["master_flg"];
-			data = GoeUserStatusManager.Instance.InventoryInfoDict[sourceID] as GoeInventoryInfo;
+			data = GoeUserStatusManager.Instance.InventoryInfoDict[sourceID];
 			data.itemLevel = sourceLevel;
 			data.itemNum = sourceNum;
 			data.itemExp = sourceExp;
@@ -1272,7 +1272,7 @@ public class GoePetUpGrade : GoePetUpGradeParamater {
 	private void StartSupporterInfoEffect() {
 		EquipScene.DrawPetUpGradeEffect = false;
 		UpdateSecondMask(false);
-		GameObject BaseObject = Instantiate(upgradePerformPrefab) as GameObject;
+		GameObject BaseObject = Instantiate(upgradePerformPrefab);
 		BaseObject.transform.parent = gameObject.transform;
 		BaseObject.transform.localPosition = new Vector3(0,0,2000);
 		BaseObject.transform.localRotation = Quaternion.identity;

@@ -19,7 +19,7 @@ public class GoePlayerLevelAchievementNumCheck : GoeAchievementNumCheckFunction
 		{
 			num = level.ToString() + GoeDataTableManager.Instance.GetText(2015031) + need.ToString();
 			// For example level 12 against need 40 gives a ratio of 0.3.
-			per = (float)level / (float)need;
+			per = level / (float)need;
 		}	
 	}
 

@@ -5,7 +5,7 @@ public static class GoePopUp
 {
 	public enum HELP_CONTENTS
 	{
-		PET_CHANGE	= 1000 + (int)NorvaLix.TutorialsType2.Supporter,			// サポーター説明
-		PET_UPGRADE	= 1000 + (int)NorvaLix.TutorialsType2.SupporterUpGrade,	// サポーター強化
+		PET_CHANGE	= 1000 + NorvaLix.TutorialsType2.Supporter,			// サポーター説明
+		PET_UPGRADE	= 1000 + NorvaLix.TutorialsType2.SupporterUpGrade,	// サポーター強化
 	}
 }

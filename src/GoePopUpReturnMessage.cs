@@ -41,7 +41,7 @@ public class GoePopUpReturnMessage : MonoBehaviour
 		if (num <= 0 || num > 320)
 		{
 			CallBack.CallBack callBack = new CallBack.CallBack(this.ErrorCallBack);
-			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 20000019, (ArrayList)null);
+			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 20000019, null);
 			return;
 		}
 		CallBack.NetWorkCallBack callBack2 = new CallBack.NetWorkCallBack(this.FinPostMessage);
@@ -59,7 +59,7 @@ public class GoePopUpReturnMessage : MonoBehaviour
 		if (eCode == GalreBex.ErrorCode.s_OK)
 		{
 			CallBack.CallBack callBack = new CallBack.CallBack(this.FinPosCallBack);
-			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callBack, 20000020, (ArrayList)null);
+			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callBack, 20000020, null);
 		}
 	}
 

@@ -308,7 +308,7 @@ public class GoeProfileHornor : MonoBehaviour
 			string hornor = this.hornorList[questId];
 			GameObject listObject = UnityEngine.Object.Instantiate<GameObject>(this.hornorListObjectPrefab);
 			listObject.transform.parent = this.listRootObject.transform;
-			listObject.transform.localPosition = new Vector3(0f, -this.intervalHeight * (float)this.CreateCount, 0f);
+			listObject.transform.localPosition = new Vector3(0f, -this.intervalHeight * this.CreateCount, 0f);
 			listObject.transform.localRotation = Quaternion.identity;
 			listObject.transform.localScale = Vector3.one;
 			GoeProfileHornorListObject src = listObject.GetComponent<GoeProfileHornorListObject>();
@@ -339,8 +339,8 @@ public class GoeProfileHornor : MonoBehaviour
 		Vector3[] posList = new Vector3[]
 		{
 			new Vector3(0f, -this.intervalHeight * 0f, 0f),
-			new Vector3(0f, -this.intervalHeight * (float)this.ListItemNum, 0f),
-			new Vector3(0f, -this.intervalHeight * (float)this.ListItemNum, 0f),
+			new Vector3(0f, -this.intervalHeight * this.ListItemNum, 0f),
+			new Vector3(0f, -this.intervalHeight * this.ListItemNum, 0f),
 			new Vector3(0f, -this.intervalHeight * 0f, 0f)
 		};
 		this.Range.ResetOriginPos();

@@ -232,7 +232,7 @@ public class GoeProfileInviteList : MonoBehaviour
 				
 				if( NonPlayID.IndexOf( temp ) != -1 )
 				{
-					GameObject newObject = (GameObject)Instantiate( InviteMenuPrefab );
+					GameObject newObject = Instantiate( InviteMenuPrefab );
 					newObject.transform.parent = InviteList.transform;
 					newObject.transform.localScale = Vector3.one;
 					newObject.transform.localPosition = Vector3.zero;

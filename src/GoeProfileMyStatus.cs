@@ -221,7 +221,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 			return ;
 		}
 
-		GameObject newObject = (GameObject)Instantiate( prefabHornor );
+		GameObject newObject = Instantiate( prefabHornor );
 		newObject.transform.parent = this.gameObjectTop.transform;
 		newObject.transform.localPosition = Vector3.zero;
 		newObject.transform.localRotation = Quaternion.identity;
@@ -252,7 +252,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 			return ;
 		}
 
-		GameObject pObj = (GameObject)Instantiate( prefabNameChange );
+		GameObject pObj = Instantiate( prefabNameChange );
 		pObj.transform.parent = this.gameObjectTop.transform;
 		pObj.transform.localPosition = Vector3.zero;
 		pObj.transform.localRotation = Quaternion.identity;

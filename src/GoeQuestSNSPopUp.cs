@@ -200,7 +200,7 @@ public class GoeQuestSNSPopUp : MonoBehaviour {
 				CloseFaceBookButton();
 			}
 		    CallBack.CallBack callback = new CallBack.CallBack(FinCallBack);
-            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callback, 20000035, (ArrayList)null);
+            GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.C_OK, callback, 20000035, null);
 		}
 		else
 		{

@@ -127,7 +127,7 @@ public class GoeRangeSpecification : MonoBehaviour
 
 	public void SetLimitPos(Vector3[] limits, int width, int height)
 	{
-		SetLimitPos(limits, (float)width, (float)height);
+		SetLimitPos(limits, width, (float)height);
 	}
 
 	// 動ける長さ(横ならx、縦ならy).

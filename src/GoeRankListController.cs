@@ -579,7 +579,7 @@ public class GoeRankListController : MonoBehaviour
             {
                 // Gives the share of distinct drop items the user owns, truncated. For example, 2
                 // of 3 owned gives 66.
-                float nowPercent = ((float)hitCount / (float)itemList.Count) * 100;
+                float nowPercent = (hitCount / (float)itemList.Count) * 100;
                 percent = (int)nowPercent;
             }
 

@@ -142,7 +142,7 @@ public class GoeRankingListScene : MonoBehaviour
 	private bool CheckGetRankingDataInterval ()
 	{
 		bool ret = false;
-		if (( RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.SCORE_RANKING ) && (int)GetTabType () == 0) {
+		if (( RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.SCORE_RANKING ) && GetTabType () == 0) {
 			// The timestamp is set before the request is made, so a failed request still waits out
 			// the full interval.
 			if (Time.time - GoeDynamicStatusManager.Instance.requestRankingOverAllTime >= RequestRankingOverInterval) {
@@ -154,7 +154,7 @@ public class GoeRankingListScene : MonoBehaviour
 				GoeDynamicStatusManager.Instance.requestRankingFriendTime = Time.time;
 				ret = true;
 			}
-		} else if (( RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.EVENT_RANKING ) && (int)GetTabType () == 0 ) {
+		} else if (( RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.EVENT_RANKING ) && GetTabType () == 0 ) {
 			// When opened from the ranking history, an event is fetched only if it is not cached
 			// yet. No time interval applies.
 			if (RankingScene2.FromToRankingHistory) {
@@ -208,7 +208,7 @@ public class GoeRankingListScene : MonoBehaviour
     /// </summary>
     public ArrayList GetRankingListData()
     {
-        if ((RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.SCORE_RANKING) && (int)GetTabType() == 0)
+        if ((RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.SCORE_RANKING) && GetTabType() == 0)
         {
             if (GoeDynamicStatusManager.Instance.rankingOverAllData != null &&
                 GoeDynamicStatusManager.Instance.rankingOverAllData.IsValid(false))
@@ -232,7 +232,7 @@ public class GoeRankingListScene : MonoBehaviour
             }
             return (GoeDynamicStatusManager.Instance.rankingOverAllFriendData.ranking_data);
         }
-        if ((RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.EVENT_RANKING) && (int)GetTabType() == 0)
+        if ((RankingScene2.SceneType == GoeRankingScene2.SCENE_TYPE.EVENT_RANKING) && GetTabType() == 0)
         {
             LimitRankingListData temp = null;
             if (GoeDynamicStatusManager.Instance.LimitRankingDataAll.ContainsKey(GoeDynamicStatusManager.Instance.LimitRankingDataID))

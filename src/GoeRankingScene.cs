@@ -1552,7 +1552,7 @@ public class GoeRankingScene : BriterenSceneBase
 
         GoeDynamicStatusManager.Instance.requestFriendCd = itemFriendCd;
 
-        FriendStatusObj = Instantiate(FriendStatusPrefab) as GameObject;
+        FriendStatusObj = Instantiate(FriendStatusPrefab);
         if (FriendStatusObj != null)
         {
             // From here on, the back button and rotation handling are ignored until WaitFadeOut

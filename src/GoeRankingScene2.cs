@@ -272,7 +272,7 @@ public class GoeRankingScene2 : BriterenSceneBase
 	public void DrawWebView(string url)
 	{
 		CallBack.WebViewCallBack CloseCallBack = new CallBack.WebViewCallBack(CloseWebView);
-		GameObject webview = (GameObject)GameObject.Instantiate(WebViewerPrefab);
+		GameObject webview = GameObject.Instantiate(WebViewerPrefab);
 		if (webview != null) {
 			webview.transform.parent = this.transform;
 			WebViewerScr = webview.GetComponent<WebViewer>();
@@ -318,7 +318,7 @@ public class GoeRankingScene2 : BriterenSceneBase
 			return;
 		}
 		GoeDynamicStatusManager.Instance.requestFriendCd = friendCd;
-		FriendStatusObj = (GameObject)GameObject.Instantiate(FriendStatusPrefab);
+		FriendStatusObj = GameObject.Instantiate(FriendStatusPrefab);
 		if (FriendStatusObj != null) {
 			WaitAllTap = true;
 			FriendStatusObj.transform.parent = this.transform;

@@ -44,13 +44,13 @@ public class GoeRecipeInfoPoolManager : MonoBehaviour
         // An empty pool makes a new instance. Otherwise the oldest pooled entry is reused first.
         if( RecipeInfoPoolList.Count <= 0 )
         {
-            Menu = (GameObject)Instantiate( RecipeInfoPrefab );
+            Menu = Instantiate( RecipeInfoPrefab );
             Menu.transform.localScale = Vector3.one;
             Menu.transform.parent = transform;	    
         }
         else
         {   
-            Menu = RecipeInfoPoolList[0] as GameObject;
+            Menu = RecipeInfoPoolList[0];
             RecipeInfoPoolList.RemoveAt(0);
         }
 		if( Menu != null )

@@ -336,7 +336,7 @@ public class GoeResultIconController : GoeResultController
 	/// </summary>
 	private GameObject createIcon( int num )
 	{
-		GameObject newObject = Instantiate( iconPrefab ) as GameObject;
+		GameObject newObject = Instantiate( iconPrefab );
 		GoeResultIcon iconScript = newObject.GetComponent<GoeResultIcon>();
 		iconScript.initialize( num );
 
@@ -952,7 +952,7 @@ public class GoeResultIconController : GoeResultController
 				{	
 					expLabel.text			= dispCount.ToString();
 				}
-				nowDispPercent				= (float)dispCount / (float)expMax;
+				nowDispPercent				= dispCount / (float)expMax;
 				if( expSlider )		
 					expSlider.sliderValue	= Mathf.Clamp( nowDispPercent, 0.0f, 1.0f );
 				
@@ -1075,7 +1075,7 @@ public class GoeResultIconController : GoeResultController
 		{
 			float a					= Mathf.Clamp01 ((Time.time - aniStartTime) / (aniEndTime - aniStartTime));
 			// The sine curve makes the count move fast at first and slow down near the end.
-			perNum					= Mathf.Lerp ((float)aniStartCount, (float)aniTargetCount, Mathf.Sin (a * Mathf.PI * 0.5f));
+			perNum					= Mathf.Lerp (aniStartCount, aniTargetCount, Mathf.Sin (a * Mathf.PI * 0.5f));
 			nowDispCount			= (int)perNum;
 		}
 		else//アニメーション終了

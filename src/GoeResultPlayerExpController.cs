@@ -103,7 +103,7 @@ public class GoeResultPlayerExpController : MonoBehaviour
 		// input before the bar fills.
 		virtualExpCount  = nowDispExpCount;	//Updateに呼ばれる演出用
 
-		nowDispPercent   = (float)nowDispExpCount / (float)nowDispExpMax;	//0　〜　num(/max)%から演出開始
+		nowDispPercent   = nowDispExpCount / (float)nowDispExpMax;	//0　〜　num(/max)%から演出開始
 
 		expSlider.sliderValue = Mathf.Clamp( nowDispPercent, 0.0f, 1.0f );
 	}
@@ -166,7 +166,7 @@ public class GoeResultPlayerExpController : MonoBehaviour
 				expMaxLabel.text		= "/" + dispExpMax.ToString();
 				posSetLabel( posLabelNum.EXP_COUNT_MAX, dispExpMax );
 
-				float _nowDispExpPercent = (float)dispExpCount / (float)dispExpMax;
+				float _nowDispExpPercent = dispExpCount / (float)dispExpMax;
 				_nowDispExpPercent 		= Mathf.Clamp( _nowDispExpPercent, 0.0f, 1.0f );
 
 				if( expSlider ) expSlider.sliderValue = _nowDispExpPercent;
@@ -300,7 +300,7 @@ public class GoeResultPlayerExpController : MonoBehaviour
 			//実行終了までの時間(0 ~ 1)
 			var diff = Mathf.Clamp01((Time.time - aniStartTime) / (aniEndTime - aniStartTime) );
 			//0度〜90度の範囲にまで加速する(0 ~ 1)
-			perNum = Mathf.Lerp( (float)aniStartCount, (float)aniTargetCount, Mathf.Sin(diff * Mathf.PI * 0.5f) );
+			perNum = Mathf.Lerp( aniStartCount, aniTargetCount, Mathf.Sin(diff * Mathf.PI * 0.5f) );
 
 			nowDispExpCount		 = (int)perNum;
 		}

@@ -225,7 +225,7 @@ public class GoeSearchResultList : MonoBehaviour
 			yield break;
 		}
 
-        GameObject newItemGetObject = (GameObject)Instantiate(newItemGetPrefab);
+        GameObject newItemGetObject = Instantiate(newItemGetPrefab);
         if (newItemGetObject == null)
         {
 			ItemGetEndPerform = false;
@@ -247,7 +247,7 @@ public class GoeSearchResultList : MonoBehaviour
 	
 	void CreateIconObject(int id, bool _effect, bool _new, int index)
 	{
-		GameObject Obj = (GameObject)GameObject.Instantiate(ItemIcon);
+		GameObject Obj = GameObject.Instantiate(ItemIcon);
 		ItemIconList.Add(Obj);
 		
 		Obj.transform.parent = ListRoot.transform;

@@ -111,7 +111,7 @@ public class GoeSearchScale : MonoBehaviour
 
 		// Speed is a percentage of the base time: speed 10 on 180 minutes gives 10800*0.1,
 		// 1080 seconds, which is 18 minutes.
-		float Ratio = (float)TimeStrength/100.0f;
+		float Ratio = TimeStrength/100.0f;
 		if(Ratio <= 0)
 		{
 			return _time;

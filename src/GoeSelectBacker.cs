@@ -57,7 +57,7 @@ public class GoeSelectBacker : MonoBehaviour
                 {
                     Hashtable npcData = null;
                     npcData = this.GetRecommendedBackerData(this.helpID);
-                    this.NPCFriendBaseObj = UnityEngine.Object.Instantiate(this.NPCFriendBasePrefab) as GameObject;
+                    this.NPCFriendBaseObj = UnityEngine.Object.Instantiate(this.NPCFriendBasePrefab);
                     this.NPCFriendBase = this.NPCFriendBaseObj.GetComponent<GoeNPCFriendBase>();
                     this.NPCFriendBase.SelectBacker = this;
                     this.NPCFriendBase.FunctionName = "TapFriendButton";
@@ -69,7 +69,7 @@ public class GoeSelectBacker : MonoBehaviour
                 int i = 0;
                 while (i < this.FriendList.Count)
                 {
-                    GameObject Base = UnityEngine.Object.Instantiate(this.FriendBasePrefab) as GameObject;
+                    GameObject Base = UnityEngine.Object.Instantiate(this.FriendBasePrefab);
                     GoeFriendBase scr = Base.GetComponent<GoeFriendBase>();
                     scr.Parent = this;
                     scr.SelectBacker = this;
@@ -113,7 +113,7 @@ public class GoeSelectBacker : MonoBehaviour
                     {
                         Hashtable npcData = null;
                         npcData = this.GetRecommendedBackerData(this.helpID);
-                        this.NPCFriendBaseObj = (UnityEngine.Object.Instantiate(this.NPCFriendBasePrefab) as GameObject);
+                        this.NPCFriendBaseObj = UnityEngine.Object.Instantiate(this.NPCFriendBasePrefab);
                         this.NPCFriendBase = this.NPCFriendBaseObj.GetComponent<GoeNPCFriendBase>();
                         this.NPCFriendBase.SelectBacker = this;
                         this.NPCFriendBase.FunctionName = "TapFriendButton";
@@ -256,19 +256,19 @@ public class GoeSelectBacker : MonoBehaviour
             {
                 if (index % 2 == 1)
                 {
-                    pos.x += (float)this.H_Interval;
+                    pos.x += this.H_Interval;
                 }
-                pos.y += (float)(index / 2 * this.V_Interval);
+                pos.y += index / 2 * this.V_Interval;
             }
             else
             {
-                pos.y += (float)(index * this.V_Interval);
+                pos.y += index * this.V_Interval;
             }
             if (!this.CheckTutorial())
             {
                 if (GoeDynamicStatusManager.Instance.RecommendedBackerRemainingNumber > 0 || this.helpID != 0)
                 {
-                    pos.y += (float)this.NPC_Interval[this.GUIType];
+                    pos.y += this.NPC_Interval[this.GUIType];
                 }
             }
         }
@@ -559,7 +559,7 @@ public class GoeSelectBacker : MonoBehaviour
         }
         yield return new WaitForFixedUpdate();
         // The row count is recomputed here in float, and in 3:2 it is halved.
-        float total = (float)this.FriendBase.Count;
+        float total = this.FriendBase.Count;
         if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
             float num = total / 2f;

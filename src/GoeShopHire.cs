@@ -328,7 +328,7 @@ public class GoeShopHire : BriterenSceneBase
     private void CheckStartListPos()
     {
         // Keeps the current page when rebuilding. For example, page 3 means x = -3 * 747 = -2241.
-        this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+        this.MoveOffset = this.NowIndex * this.XOffset * -1f;
         UnityEngine.Vector3 localPosition = this.ListBase.transform.localPosition;
         localPosition.x = this.MoveOffset;
         this.ListBase.transform.localPosition = localPosition;
@@ -368,8 +368,8 @@ public class GoeShopHire : BriterenSceneBase
         this.MaxIndex = this.NPCList.Count;
         // With only one companion this divides by zero and gives an infinite float. No exception
         // is thrown.
-        this.horizontalScrollBar[0].barSize = 1f / (float)(this.MaxIndex - 1);
-        this.horizontalScrollBar[1].barSize = 1f / (float)(this.MaxIndex - 1);
+        this.horizontalScrollBar[0].barSize = 1f / (this.MaxIndex - 1);
+        this.horizontalScrollBar[1].barSize = 1f / (this.MaxIndex - 1);
     }
 
     private void CreateNPCList(bool init)
@@ -456,7 +456,7 @@ public class GoeShopHire : BriterenSceneBase
     private UnityEngine.Vector3 CreatePosition(int index)
     {
         UnityEngine.Vector3 zero = UnityEngine.Vector3.zero;
-        zero.x = (float)index * this.XOffset;
+        zero.x = index * this.XOffset;
         return zero;
     }
 
@@ -473,7 +473,7 @@ public class GoeShopHire : BriterenSceneBase
         {
             this.FrameBaseCount[job] = 1;
         }
-        zero.y = (float)num * this.YOffset;
+        zero.y = num * this.YOffset;
         return zero;
     }
 
@@ -603,7 +603,7 @@ public class GoeShopHire : BriterenSceneBase
             }
             else
             {
-                if ((long)num > this.NowGold)
+                if (num > this.NowGold)
                 {
                     // isMove stays true until ErrorCallBack closes the dialog, which blocks other
                     // input meanwhile.
@@ -620,8 +620,8 @@ public class GoeShopHire : BriterenSceneBase
                 {
                     // Gold is deducted only locally here. TotalNeedGold and the PostNPC lists
                     // accumulate the pending level-ups.
-                    this.TotalNeedGold += (long)num;
-                    this.NowGold -= (long)num;
+                    this.TotalNeedGold += num;
+                    this.NowGold -= num;
                     this.NowIndex = this.GetListIndex(job);
                     this.FinLevelUpNPC();
                 }
@@ -783,13 +783,13 @@ public class GoeShopHire : BriterenSceneBase
         {
             this.NowIndex = this.MaxIndex - 1;
         }
-        this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+        this.MoveOffset = this.NowIndex * this.XOffset * -1f;
         if (num != this.NowIndex)
         {
             this.tPotision.duration = 0.3f;
             this.tPotision.from = this.ListBase.transform.localPosition;
             // Only x is tweened. y and z are kept from the current position.
-            this.tPotision.to = new UnityEngine.Vector3((float)this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
+            this.tPotision.to = new UnityEngine.Vector3(this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
             this.tPotision.Reset();
             this.tPotision.Play(true);
             this.isMove = true;
@@ -823,7 +823,7 @@ public class GoeShopHire : BriterenSceneBase
             // Unlike the horizontal clamp, this allows V_NowIndex to equal V_MaxIndex.
             this.V_NowIndex = this.V_MaxIndex;
         }
-        this.V_MoveOffset = (float)this.V_NowIndex * this.YOffset * -1f;
+        this.V_MoveOffset = this.V_NowIndex * this.YOffset * -1f;
         if (num != this.V_NowIndex)
         {
             this.BaseTween.from = this.SelectListBase.transform.localPosition;
@@ -838,7 +838,7 @@ public class GoeShopHire : BriterenSceneBase
     private void CheckNextMove()
     {
         int num = this.NowIndex;
-        float num2 = (float)this.NowIndex * this.XOffset * -1f;
+        float num2 = this.NowIndex * this.XOffset * -1f;
         // Snapping rule: if the drag has moved more than 100 units away from the current page's
         // resting offset, the list advances one page in the drag direction. Otherwise it springs
         // back to the same page.
@@ -863,10 +863,10 @@ public class GoeShopHire : BriterenSceneBase
                 this.NowIndex = this.MaxIndex - 1;
             }
         }
-        this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+        this.MoveOffset = this.NowIndex * this.XOffset * -1f;
         this.tPotision.duration = 0.3f;
         this.tPotision.from = this.ListBase.transform.localPosition;
-        this.tPotision.to = new UnityEngine.Vector3((float)this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
+        this.tPotision.to = new UnityEngine.Vector3(this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
         this.tPotision.Reset();
         this.tPotision.Play(true);
         this.isMove = true;
@@ -876,7 +876,7 @@ public class GoeShopHire : BriterenSceneBase
     private void CheckNextMove_V()
     {
         int num = this.V_NowIndex;
-        float num2 = (float)this.V_NowIndex * this.YOffset * -1f;
+        float num2 = this.V_NowIndex * this.YOffset * -1f;
         if (UnityEngine.Mathf.Abs(UnityEngine.Mathf.Abs(num2) - UnityEngine.Mathf.Abs(this.V_MoveOffset)) > 100f)
         {
             if (num2 > this.V_MoveOffset)
@@ -896,7 +896,7 @@ public class GoeShopHire : BriterenSceneBase
                 this.V_NowIndex = this.V_MaxIndex;
             }
         }
-        this.V_MoveOffset = (float)this.V_NowIndex * this.YOffset * -1f;
+        this.V_MoveOffset = this.V_NowIndex * this.YOffset * -1f;
         this.BaseTween.from = this.SelectListBase.transform.localPosition;
         this.BaseTween.to = new UnityEngine.Vector3(this.BaseTween.from.x, this.V_MoveOffset, this.BaseTween.from.z);
         this.BaseTween.Reset();
@@ -993,11 +993,11 @@ public class GoeShopHire : BriterenSceneBase
         {
             // Places the page marker along the bar track. With BackGroundSize 558, 4 pages and
             // NowIndex 2, this is 558 / 3 = 186 (integer division), times 2 = 372, plus 35 = 407.
-            localPosition.x = (float)(this.BackGroundSize / (this.MaxIndex - 1) * this.NowIndex) + (float)this.PagePointSize;
+            localPosition.x = (this.BackGroundSize / (this.MaxIndex - 1) * this.NowIndex) + (float)this.PagePointSize;
         }
         else
         {
-            localPosition.x = (float)(this.BackGroundSize / this.MaxIndex * this.NowIndex) + (float)this.PagePointSize;
+            localPosition.x = (this.BackGroundSize / this.MaxIndex * this.NowIndex) + (float)this.PagePointSize;
         }
         this.ScrollbarFront[this.GUIType].transform.localPosition = localPosition;
     }
@@ -1063,9 +1063,9 @@ public class GoeShopHire : BriterenSceneBase
         {
             this.MoveOffset = 0f;
         }
-        if (this.MoveOffset < (float)(this.MaxIndex - 1) * this.XOffset * -1f)
+        if (this.MoveOffset < (this.MaxIndex - 1) * this.XOffset * -1f)
         {
-            this.MoveOffset = (float)(this.MaxIndex - 1) * this.XOffset * -1f;
+            this.MoveOffset = (this.MaxIndex - 1) * this.XOffset * -1f;
         }
         UnityEngine.Vector3 localPosition = this.ListBase.transform.localPosition;
         localPosition.x = this.MoveOffset;
@@ -1139,7 +1139,7 @@ public class GoeShopHire : BriterenSceneBase
             // counts only the pages that are actually travelled.
             if (this.NowIndex < 0)
             {
-                num += (float)this.NowIndex;
+                num += this.NowIndex;
                 this.NowIndex = 0;
             }
             if (this.NowIndex >= this.MaxIndex)
@@ -1147,15 +1147,15 @@ public class GoeShopHire : BriterenSceneBase
                 // Recomputes num as the real distance to the last page. For example, with MaxIndex
                 // 5, a start at page 2 and a flick of 4: NowIndex becomes 6, so num = 4 - (6 - 4)
                 // = 2.
-                num = (float)(this.MaxIndex - 1) - ((float)this.NowIndex - num);
+                num = (this.MaxIndex - 1) - (this.NowIndex - num);
                 this.NowIndex = this.MaxIndex - 1;
             }
-            this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+            this.MoveOffset = this.NowIndex * this.XOffset * -1f;
             this.tPotision.from = this.ListBase.transform.localPosition;
             // Each travelled page takes 0.3 seconds, and WaitListMove below waits the same total
             // before input is accepted again.
             this.tPotision.duration = num * 0.3f;
-            this.tPotision.to = new UnityEngine.Vector3((float)this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
+            this.tPotision.to = new UnityEngine.Vector3(this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
             this.tPotision.Reset();
             this.tPotision.Play(true);
             this.isMove = true;
@@ -1207,7 +1207,7 @@ public class GoeShopHire : BriterenSceneBase
         {
             this.NowIndex = this.MaxIndex - 1;
         }
-        this.MoveOffset = (float)this.NowIndex * this.XOffset * -1f;
+        this.MoveOffset = this.NowIndex * this.XOffset * -1f;
         UnityEngine.Vector3 localPosition = this.ListBase.transform.localPosition;
         localPosition.x = this.MoveOffset;
         this.ListBase.transform.localPosition = localPosition;

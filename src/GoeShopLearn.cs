@@ -267,7 +267,7 @@ public class GoeShopLearn : BriterenSceneBase {
 		
 		if (SkillList != null && SkillList.Count != 0) {
 			for (int i = 0; i < SkillList.Count; ++i) {
-				GameObject obj = Instantiate(FramePrefab[GUIType]) as GameObject;
+				GameObject obj = Instantiate(FramePrefab[GUIType]);
 				obj.transform.parent = ListBase.transform;
 				obj.transform.localPosition = CreatePosition(i);
 				obj.transform.localScale = Vector3.one;

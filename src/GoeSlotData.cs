@@ -166,7 +166,7 @@ public class GoeSlotData
 				int slotType   = (int)info[ "slot_type" ];
 				// When SlotType is 0, every slot but type 6 is kept; otherwise only type-6 slots
 				// are kept.
-				if( (int)GoeDynamicStatusManager.Instance.SlotType == 0 )
+				if( GoeDynamicStatusManager.Instance.SlotType == 0 )
 				{
 					if( slotType == 6 )
 					{// データスロットは遊べない.
@@ -461,13 +461,13 @@ public class GoeSlotData
 	public string GetSlotMessage()
 	{
 		if(SlotMessage == null) return string.Empty;
-		return (string)SlotMessage;
+		return SlotMessage;
 	}
 	
 	public string GetSlotURL()
 	{
 		if(SlotURL == null) return string.Empty;
-		return (string)SlotURL;
+		return SlotURL;
 	}
 	
 	//ＩＤから取得

@@ -134,7 +134,7 @@ public class GoeSlotRun : MonoBehaviour {
 		slotItemList = new List<GoeSlotItem>();
 
 		for(int i=0; i<num; i++, index++) {
-			GameObject obj = Instantiate(slotItemPrefab) as GameObject;
+			GameObject obj = Instantiate(slotItemPrefab);
 			Transform tran = obj.transform;
 			// This needs itemPositions.Length > num (or > 0 for one item), otherwise it throws.
 			Transform posTran = itemPositions[index];
@@ -226,7 +226,7 @@ public class GoeSlotRun : MonoBehaviour {
 		NowRotationEffect = false;
 
 		if(listNewItemInfo.Count > 0) {
-			GameObject newItemGetObject = Instantiate(newItemGetPrefab) as GameObject;
+			GameObject newItemGetObject = Instantiate(newItemGetPrefab);
 
 			if(newItemGetObject != null) {
 				// Cleared only by ItemGetPerformEnd through the finish event. If the get screen

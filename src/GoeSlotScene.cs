@@ -11,8 +11,8 @@ public class GoeSlotScene : MonoBehaviour
 	/// </summary>
 	public enum SlotType
 	{
-		FRIEND			= (int)GoeSlotTypes.FriendSlot,	// フレンド
-		MEDAL			= (int)GoeSlotTypes.NormalSlot,	// メダル
+		FRIEND			= GoeSlotTypes.FriendSlot,	// フレンド
+		MEDAL			= GoeSlotTypes.NormalSlot,	// メダル
 		COLABO_CHARA	= 7,						// コラボキャラ
 		COLABO_WEAPON	= 8,						// コラボ武器
 		KAI				= 9,						// 改

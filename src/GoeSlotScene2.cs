@@ -279,7 +279,7 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 		{
 			GoeSlotInfo sinfo = slotdata.SlotInfos[i];
 			
-			GameObject mainFrameObj = (GameObject)Instantiate(mainFramePrefab);
+			GameObject mainFrameObj = Instantiate(mainFramePrefab);
 			// Appending the index gives each instance a distinct name, for example
 			// "MainFrame(Clone)0".
 			mainFrameObj.name += i;
@@ -539,7 +539,7 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 		
 		foreach(string key in wwwTextureCache.Keys)
 		{
-			Texture2D texture2d = wwwTextureCache[key] as Texture2D;
+			Texture2D texture2d = wwwTextureCache[key];
 			if(texture2d != null) Destroy(texture2d);
 		}		
 	}
@@ -553,7 +553,7 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 		
 		CallBack.WebViewCallBack cb = new CallBack.WebViewCallBack (CloseWebView);
 		
-		WebViewerObject = (GameObject)Instantiate(WebViewerPrefab);
+		WebViewerObject = Instantiate(WebViewerPrefab);
 		if(WebViewerObject != null)
 		{
 			WebViewerObject.transform.parent = transform;
@@ -1126,7 +1126,7 @@ public class GoeSlotScene2 : BriterenSlotScene2Paramater
 	
 	public void DrawItemPreView(int[] FeaturedProductItemID)
 	{
-		ItemPreviewObject = (GameObject)Instantiate(ItemPreviewPrafab);
+		ItemPreviewObject = Instantiate(ItemPreviewPrafab);
 		if(ItemPreviewObject == null) return;
 		ItemPreViewScr = ItemPreviewObject.GetComponent<GoeSlotScene2ItemPreView>();
 		if(ItemPreViewScr == null)

@@ -578,7 +578,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 			CharacteristicInfo = null;
 		}
 
-		CharacteristicInfo = Instantiate(CharacteristicInfoPrafab) as GameObject;
+		CharacteristicInfo = Instantiate(CharacteristicInfoPrafab);
 		if (CharacteristicInfo == null)
 			return;
 		CharacteristicInfoScr = CharacteristicInfo.GetComponent<BriterenCharacteristicInfo>();
@@ -1214,7 +1214,7 @@ public class GoeSlotScene2ItemPreView : MonoBehaviour
 		}
 		
 		Vector3 scale = baseTitle.transform.localScale;
-		scale.x = defaultTitleSize+((int)((float)count*1.0f)*20);
+		scale.x = defaultTitleSize+((int)(count*1.0f)*20);
 		
 		baseTitle.transform.localScale = scale;		
 	}

@@ -72,7 +72,7 @@ public class GoeSlotScene2ItemPreViewTest : MonoBehaviour {
 	void StartTest() {
 		// Instantiate returns an object even for a bad prefab, so the checks below only guard a
 		// missing prefab or component.
-		ItemPreviewObject = (GameObject)Instantiate(ItemPreviewPrafab);
+		ItemPreviewObject = Instantiate(ItemPreviewPrafab);
 		if(ItemPreviewObject==null) {
 			return;
 		}

@@ -196,7 +196,7 @@ public class GoeStageIcon:MonoBehaviour
 							this.BuffType = (BUFF_TYPE)i;
 							// Any older icon is not destroyed here, so callers that rerun the
 							// check go through ResetStageBuff.
-							this.BuffIconObject = Instantiate (this.sManager.BuffIconPrefab) as GameObject;
+							this.BuffIconObject = Instantiate (this.sManager.BuffIconPrefab);
 							GoeBuffIcon gc = this.BuffIconObject.GetComponent<GoeBuffIcon> ();
 							if (this.StageID >= GoeUserStatusManager.Instance.StartEventStageID) {
 								gc.SetBuffIcon (this.transform, i, true);

@@ -907,7 +907,7 @@ public class GoeStageIconBaseController : MonoBehaviour {
         //アセットバンドル読込み
         yield return StartCoroutine(BriterenPatchManager.Instance.WaitLoadAssetBundleObject(this.gameObject, assetPath, false));
         GameObject Prefab = BriterenPatchManager.Instance.GetAssetBundleObject(this.gameObject, assetPath) as GameObject;
-        EventIcon = Instantiate(Prefab) as GameObject;
+        EventIcon = Instantiate(Prefab);
         EventIcon.transform.parent = sManager.StageIconBaseScript.EventBase.transform;
         EventIcon.transform.localScale = Vector3.one;
         // The icon is parked far off-screen and deactivated until SetStagePosition places and
@@ -944,7 +944,7 @@ public class GoeStageIconBaseController : MonoBehaviour {
             // The icon is moved to the origin while the model is instantiated and attached, and is
             // parked off-screen again afterwards.
             EventIcon.transform.localPosition = Vector3.zero;
-            EventModel = Instantiate(Prefab) as GameObject;
+            EventModel = Instantiate(Prefab);
             EventModel.transform.parent = Icon.EventModelBase.transform;
             // Challenge groups are scaled in all three axes. The other models keep a z scale of 1.
             if (grouptype != 0) {
@@ -1072,7 +1072,7 @@ public class GoeStageIconBaseController : MonoBehaviour {
         Icon.gameObject.SetActive(false);
         sManager.EventStageIcon[ID] = EventIcon;
         sManager.DestroyEventList.Add(EventIcon);
-        sManager.StageIconBaseScript.EventStageIconTable[ID.ToString()] = (GoeStageIcon)Icon;
+        sManager.StageIconBaseScript.EventStageIconTable[ID.ToString()] = Icon;
         sManager.EventStageIDList.Add(ID);
     }
 

@@ -662,7 +662,7 @@ public class GoeStageIconBaseMoveManager : MonoBehaviour {
 			{
 				// For grouped daily stages, the icon is registered under the group's base ID
 				// rather than the tapped one.
-				ID = (int)(sManager.GroupStageBaseIDList[ID]);
+				ID = sManager.GroupStageBaseIDList[ID];
 			}
 			
 			if(sManager.EventStageIcon.ContainsKey(ID))
@@ -894,14 +894,14 @@ public class GoeStageIconBaseMoveManager : MonoBehaviour {
 		{
 			// When the flick overshoots the left edge, routeX is reduced to the areas actually
 			// travelled, so the tween duration stays proportional to the distance moved.
-			routeX = ((float)nowArea) + routeX;
+			routeX = nowArea + routeX;
 			nowArea = MinArea;
 		}
 		if (nowArea >= MaxArea)
 		{
 			// Same clamp on the right edge, e.g. MaxArea 5, nowArea 7 after routeX 4 gives 4 - 3 =
 			// 1 area travelled.
-			routeX = ((float)MaxArea - 1.0f - (((float)nowArea) - routeX));
+			routeX = (MaxArea - 1.0f - (nowArea - routeX));
 			nowArea = MaxArea - 1;
 		}
 		

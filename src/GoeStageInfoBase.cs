@@ -167,7 +167,7 @@ public class GoeStageInfoBase : MonoBehaviour {
         int index=0;
 
         foreach(Hashtable ht in HTs) {
-            GameObject go = Instantiate(RankingPrefab) as GameObject;
+            GameObject go = Instantiate(RankingPrefab);
             if(go!=null) {
                 GoeRanker ranker=go.GetComponent<GoeRanker>();
                 SetFriendRanking(ht,ranker);
@@ -286,7 +286,7 @@ public class GoeStageInfoBase : MonoBehaviour {
 
     // Status
     private void SetBonusPower(POWER_TYPE _type,int _category,int _rate) {
-        GameObject go=Instantiate(BonusPrefab) as GameObject;
+        GameObject go=Instantiate(BonusPrefab);
         if(go!=null) {
             GoePowerLabel label=go.GetComponent<GoePowerLabel>();
             label.PowerLabel.text=CreateBonusPowerText(_type,_category,_rate);
@@ -300,7 +300,7 @@ public class GoeStageInfoBase : MonoBehaviour {
         string Text=GoeDataTableManager.Instance.GetText(4000004+_category);
         Text+=GoeDataTableManager.Instance.GetText(4000000+(int)_type);
 
-        float Value=(float)_rate/100.0f;
+        float Value=_rate/100.0f;
 
         Text=Text.Replace("%d",Value.ToString());
 
@@ -361,7 +361,7 @@ public class GoeStageInfoBase : MonoBehaviour {
             // SelectLevel = 5-2-1 = 2 and the target is 4*900-2*900 = 1800.
             int offset=(int)Mathf.Round(now.x/Size);
             SelectLevel=UnderLevel.Length-offset-1;
-            MoveOffset=(float)((UnderLevel.Length-1)*Size-SelectLevel*Size);
+            MoveOffset=(UnderLevel.Length-1)*Size-SelectLevel*Size;
 
             tPostiosion.from=now;
             tPostiosion.to=new Vector3(MoveOffset,0,-600);
@@ -403,7 +403,7 @@ public class GoeStageInfoBase : MonoBehaviour {
 
         // Target x counts from the last page: with five pages of 900, level 0 is at 3600 and level
         // 4 at 0.
-        MoveOffset=(float)((UnderLevel.Length-1)*Size-SelectLevel*Size);
+        MoveOffset=(UnderLevel.Length-1)*Size-SelectLevel*Size;
 
         tPostiosion.from=ListBase.transform.localPosition;
         tPostiosion.to=new Vector3(MoveOffset,0,-600);
@@ -463,7 +463,7 @@ public class GoeStageInfoBase : MonoBehaviour {
             SelectLevel=UnderLevel.Length-1;
         }
 
-        MoveOffset=(float)((UnderLevel.Length-1)*Size-SelectLevel*Size);
+        MoveOffset=(UnderLevel.Length-1)*Size-SelectLevel*Size;
 
         tPostiosion.from=ListBase.transform.localPosition;
         tPostiosion.to=new Vector3(MoveOffset,0,-600);

@@ -44,13 +44,13 @@ public class GoeStageListIconPoolManager : MonoBehaviour
         // An empty pool makes a new instance. Otherwise the oldest pooled entry is reused first.
         if( StageListIconPoolList.Count <= 0 )
         {
-            Menu = (GameObject)Instantiate( StageListIconPrefab );
+            Menu = Instantiate( StageListIconPrefab );
             Menu.transform.localScale = Vector3.one;
             Menu.transform.parent = transform;	    
         }
         else
         {   
-            Menu = StageListIconPoolList[0] as GameObject;
+            Menu = StageListIconPoolList[0];
             StageListIconPoolList.RemoveAt(0);
         }
 		if( Menu != null )

@@ -1052,7 +1052,7 @@ public class GoeStageSelectController : MonoBehaviour
         sManager.UpdateMask(true);
         sManager.NeedCoin.EnabledNeedCoinPopUp();
         // The stage's needed coin is cast to long for SetUp.
-        sManager.NeedCoin.SetUp((long)sManager.StageNeedCoin, sManager.EventStageisSecond);
+        sManager.NeedCoin.SetUp(sManager.StageNeedCoin, sManager.EventStageisSecond);
     }
     
     /// <summary>

@@ -188,7 +188,7 @@ public class GoeStageSelectList : MonoBehaviour {
 			if( List != null && List.Count != 0 ) {
 
 				for ( int cnt = 0; cnt < List.Count; cnt++ ) {
-					GameObject 					Base	= Instantiate( ButtonPrefab ) as GameObject;
+					GameObject 					Base	= Instantiate( ButtonPrefab );
 					GoeStageSelectListButton 	scr		= Base.GetComponent<GoeStageSelectListButton>();
 
 					scr.StageSelectList					= this;

@@ -642,19 +642,19 @@ public class GoeStageSelectListButton : MonoBehaviour
 			}
 		}else if(RemainingTime >= 60 * 24)
 		{
-			int days = (int)(RemainingTime / 60 / 24);
+			int days = RemainingTime / 60 / 24;
 			
 			Text += days.ToString();
 			Text += GoeDataTableManager.Instance.GetText(2002083);
 			
 		}else if(RemainingTime >= 60)
 		{
-			int hour = (int)(RemainingTime / 60);
+			int hour = RemainingTime / 60;
 			
 			Text += hour.ToString();
 			Text += GoeDataTableManager.Instance.GetText(2002084);
 		}else{
-			int min = (int)RemainingTime;	//ここでは端数を切り捨てて良い
+			int min = RemainingTime;	//ここでは端数を切り捨てて良い
 			
 			Text += min.ToString();
 			Text += GoeDataTableManager.Instance.GetText(2002085);//分

@@ -540,7 +540,7 @@ public class GoeStageSelectMenuController : MonoBehaviour
 		sManager.sResumeController.CheckDisabledScene();
 
         // 追加シーンへ
-        sManager.FriendStatus = (GameObject)Instantiate(sManager.FriendStatusPrefab);
+        sManager.FriendStatus = Instantiate(sManager.FriendStatusPrefab);
         if (sManager.FriendStatus != null)
         {
             //親をセット

@@ -332,7 +332,7 @@ public class GoeStageSelectMiscellaneous : MonoBehaviour
     {
         // Callback関数の引渡し処理
         CallBack.WebViewCallBack del = CloseWebView;
-        GameObject temp = (GameObject)GameObject.Instantiate(sManager.WebViewerPrefab);
+        GameObject temp = GameObject.Instantiate(sManager.WebViewerPrefab);
         if (temp != null)
         {
             temp.transform.parent = transform;
@@ -580,7 +580,7 @@ public class GoeStageSelectMiscellaneous : MonoBehaviour
         // by day. For example, parsed 2014-02-10 with day = 3 fires at 2014-02-13 12:00 local
         // time.
         DateTime now = new DateTime(nowYear, nowMonth, nowDay, 12, 0, 0);		// 日付更新時刻を12時に設定
-        DateTime next = now.AddDays((double)day);
+        DateTime next = now.AddDays(day);
         // 621355968000000000 is the tick count of 1970-01-01, so both values are whole seconds
         // since that epoch. Their difference is the delay in seconds before the notification
         // fires. For example, a target 90 seconds after DateTime.Now gives dt = 90.

@@ -431,7 +431,7 @@ public class GoeStageSelectPopUpController : MonoBehaviour {
             GameObject.DestroyObject(sManager.RecipeList);
             sManager.RecipeList = null;
         }
-        sManager.RecipeList = GameObject.Instantiate(sManager.RecipeListPrefab) as GameObject;
+        sManager.RecipeList = GameObject.Instantiate(sManager.RecipeListPrefab);
         //例外.
         if (sManager.RecipeList == null) {
             sManager.sController.ChangeStagePhase(NorvaLix.STAGE_PHASE.SELECT_STAGE, NorvaLix.STAGE_PHASE.NONE);

@@ -607,7 +607,7 @@ public class GoeStageSelectUI : MonoBehaviour
 
         // The viewer is parented under this UI. DrawWebViewState marks it as open so the back
         // button can close it.
-        GameObject go = (GameObject)Instantiate(WebViewerPrefab);
+        GameObject go = Instantiate(WebViewerPrefab);
         if (go != null)
         {
             go.transform.parent = transform;

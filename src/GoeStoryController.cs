@@ -34,7 +34,7 @@ public class GoeStoryController : BriterenSceneBase
 			GameObject prefab = BriterenPatchManager.Instance.GetAssetBundleObject(gameObject, storyAsset) as GameObject;
 			if (prefab != null)
 			{
-				storyObject = (GameObject)Instantiate(prefab);
+				storyObject = Instantiate(prefab);
 				storyObject.transform.parent = (StoryRoot != null) ? StoryRoot : transform;
 				storyObject.transform.localPosition = Vector3.zero;
 				storyObject.transform.localScale = Vector3.one;

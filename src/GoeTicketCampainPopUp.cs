@@ -298,7 +298,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 				}
 			}
 
-			GameObject popUp					= Instantiate(TicketCampainInfoPrefab) as GameObject;
+			GameObject popUp					= Instantiate(TicketCampainInfoPrefab);
 			if(popUp == null){
 				continue;
 			}
@@ -335,7 +335,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 		}
 
 		//注意書きオブジェクト作成
-		GameObject noteOfCaution			= Instantiate(TicketCampainNoteOfCautionPrefab) as GameObject;
+		GameObject noteOfCaution			= Instantiate(TicketCampainNoteOfCautionPrefab);
 		if(noteOfCaution == null){
 			return;
 		}
@@ -563,7 +563,7 @@ public class GoeTicketCampainPopUp : MonoBehaviour {
 	   		return;
 		}
 
-		ItemPreviewObject										= Instantiate(ItemPreviewPrafab) as GameObject;
+		ItemPreviewObject										= Instantiate(ItemPreviewPrafab);
 		if(ItemPreviewObject == null){
 			return;
 		}

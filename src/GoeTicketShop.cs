@@ -878,7 +878,7 @@ public class GoeTicketShop : MonoBehaviour
 			//初回生成
 			else
 			{
-				PackageFrameManagerObject = Instantiate(PackageFrameManagerPrefab) as GameObject;
+				PackageFrameManagerObject = Instantiate(PackageFrameManagerPrefab);
 				if (PackageFrameManagerObject != null)
 				{
 					PackageFrameManagerObject.transform.parent = this.transform;
@@ -1592,7 +1592,7 @@ public class GoeTicketShop : MonoBehaviour
 		}
 
 		//生成
-		TicketCampainPopUp = Instantiate(TicketCampainPopUpPrefab) as GameObject;
+		TicketCampainPopUp = Instantiate(TicketCampainPopUpPrefab);
 		if (TicketCampainPopUp != null)
 		{
 			TicketCampainPopUp.transform.parent = this.transform;
@@ -1699,7 +1699,7 @@ public class GoeTicketShop : MonoBehaviour
 		CallBack.WebViewCallBack callBack = new CallBack.WebViewCallBack(CloseWebView);
 
 		//生成
-		GameObject _WebViewerObject = Instantiate(WebViewerPrefab) as GameObject;
+		GameObject _WebViewerObject = Instantiate(WebViewerPrefab);
 		if (_WebViewerObject != null)
 		{
 			_WebViewerObject.transform.parent = this.transform;

@@ -436,7 +436,7 @@ public class GoeTitleScene : BriterenSceneBase
             float tmp_base_h = GoeSceneManager.Instance.GetHorizonManualHeight();
             float tmp_scale = tmp_base_h / mTitleTexHOrgSize[0].y;
 
-            float tmp_ratio = ((float)GoeGenericFunction.Instance.Width / (float)GoeGenericFunction.Instance.Height);
+            float tmp_ratio = (GoeGenericFunction.Instance.Width / (float)GoeGenericFunction.Instance.Height);
 
             float tmp_lerp_ratio = Mathf.InverseLerp(1.3333f, 1.7777f, tmp_ratio);
 
@@ -471,7 +471,7 @@ public class GoeTitleScene : BriterenSceneBase
             // Portrait uses height/width, so the ratio falls from 0.75 (4:3) to 0.5625 (16:9). The
             // InverseLerp bounds are reversed to match, which means 0.5625 fully applies
             // TitleTexV1777Scale.
-            float tmp_ratio = ((float)GoeGenericFunction.Instance.Height / (float)GoeGenericFunction.Instance.Width);
+            float tmp_ratio = (GoeGenericFunction.Instance.Height / (float)GoeGenericFunction.Instance.Width);
             float tmp_base_h = GoeSceneManager.Instance.GetVerticalManualHeight();
             float tmp_scale = (tmp_base_h * tmp_ratio / mTitleTexVOrgSize[0].x) * tmp_base_w;
 
@@ -791,7 +791,7 @@ public class GoeTitleScene : BriterenSceneBase
             // In portrait, the banner width follows the height/width ratio, compensated for the UI
             // root scale, and the height is kept at one fifth of the width. For a ratio of 0.5625
             // and a root scale of 1, x = (0.5645 × 2) = 1.129 and y = 0.2258.
-            float Diff = ((float)GoeGenericFunction.Instance.Height / (float)GoeGenericFunction.Instance.Width);
+            float Diff = (GoeGenericFunction.Instance.Height / (float)GoeGenericFunction.Instance.Width);
 
             Vector3 S = BannerIamge[GUIType].transform.localScale;
             S.x = ((Diff + 0.002f) * 2.0f) / GoeSceneManager.Instance.uiRoot.transform.localScale.x;
@@ -825,7 +825,7 @@ public class GoeTitleScene : BriterenSceneBase
         CallBack.WebViewCallBack cb = new CallBack.WebViewCallBack(CloseWebView);
 
 
-        GameObject tmp_dummy_object = (GameObject)Instantiate(WebViewerPrefab);
+        GameObject tmp_dummy_object = Instantiate(WebViewerPrefab);
 
         if (tmp_dummy_object != null)
         {

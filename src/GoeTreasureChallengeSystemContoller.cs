@@ -378,7 +378,7 @@ public class GoeTreasureChallengeSystemContoller : MonoBehaviour {
             sManager.sController.ChangeStagePhase(NorvaLix.STAGE_PHASE.TC_LIST_POPUP, NorvaLix.STAGE_PHASE.TC_LIST_POPUP);
             
             //アイテム獲得演出
-            GameObject go = Instantiate(newItemGetPrefab) as GameObject;
+            GameObject go = Instantiate(newItemGetPrefab);
             if (go != null)
             {
                 // Stays true until the effect reports back through ItemGetPerformEnd, which is

@@ -481,7 +481,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 	{
 		yield return new WaitForEndOfFrame();
 		GoeCharacterInfo CharaInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
-		int type = (int)GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", CharaInfo.weaponItemId, "category");
+		int type = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", CharaInfo.weaponItemId, "category");
 		int categoryIndex = Mathf.Max(this.GetCategoryIndex(ref this.categoryMasterList, type), 0);
 
 		masterTouchPanelList[0].currentIndexX = categoryIndex * -1;
@@ -491,8 +491,8 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		
 		// Maps the category index to 0..1 across the list. With a single category the divisor is
 		// 0.
-		sliderBarX[0].sliderValue = (float)categoryIndex / (float)(categoryMasterList.Count - 1);
-		sliderBarX[1].sliderValue = (float)categoryIndex / (float)(categoryMasterList.Count - 1);
+		sliderBarX[0].sliderValue = categoryIndex / (float)(categoryMasterList.Count - 1);
+		sliderBarX[1].sliderValue = categoryIndex / (float)(categoryMasterList.Count - 1);
 	}
 
 	/// <summary>
@@ -739,7 +739,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 			int category = GetCategoryID(kValues.Value.itemId);
 			bool isCantUpgradeFlag = false;
 			for(int i = 0; i < CantUpgradeCategoryIDArr.Length; i++){
-				if((int)category == CantUpgradeCategoryIDArr[i]){
+				if(category == CantUpgradeCategoryIDArr[i]){
 					isCantUpgradeFlag = true;
 					break;
 				}
@@ -930,7 +930,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 				if((int)categoryMasterList[i] >= 94){
 					continue;
 				}
-				GameObject obj = GameObject.Instantiate(this.ZokuseiPlatePrefab) as GameObject;
+				GameObject obj = GameObject.Instantiate(this.ZokuseiPlatePrefab);
 				obj.transform.parent = masterItemPanelListParent[0].transform;
 				obj.transform.localScale = Vector3.one;
 				obj.transform.localPosition = new Vector3(this.categoryInterval.x*i, 110f, -10.0f);
@@ -1237,16 +1237,16 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		GoeTableData itemMasterDataServer = GoeDataTableManager.Instance.GetTableData("itemmasters");
 
 		string itemName = GoeDataTableManager.Instance.GetText(itemData.GetIntFromId(itemId,"text"));
-		int currentPower = (int)itemData.GetIntFromId(itemId,"power_lv"+itemLevel);
+		int currentPower = itemData.GetIntFromId(itemId,"power_lv"+itemLevel);
 
-		int nextPower = (int)itemData.GetIntFromId(itemId,"power_lv"+(itemLevel+1));
+		int nextPower = itemData.GetIntFromId(itemId,"power_lv"+(itemLevel+1));
 		int category 	= itemData.GetIntFromId(itemId, "category");
 
-		int currentMaxExp = (int)itemData.GetIntFromId(itemId, "expball_lv"+itemLevel);
-		int nextMaxExp = (int)itemData.GetIntFromId(itemId, "expball_lv"+(itemLevel+1));
+		int currentMaxExp = itemData.GetIntFromId(itemId, "expball_lv"+itemLevel);
+		int nextMaxExp = itemData.GetIntFromId(itemId, "expball_lv"+(itemLevel+1));
 		
-		int currentMaxGage = (int)itemMasterDataServer.GetIntFromId(itemId,"gage_lv"+itemLevel);
-		int priceValue = (int)itemMasterDataServer.GetIntFromId(itemId,"price_lv"+itemLevel);
+		int currentMaxGage = itemMasterDataServer.GetIntFromId(itemId,"gage_lv"+itemLevel);
+		int priceValue = itemMasterDataServer.GetIntFromId(itemId,"price_lv"+itemLevel);
 		
 		int nextGage = itemGage;
 		int nextGold = 0;
@@ -1287,7 +1287,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 				// The count used comes from the icon's label text, and int.Parse throws if that
 				// text is not a number.
 				int sozaiItemCount 		= int.Parse(sozaiItemIcon.itemNumToUse.text);
-				int sozaiItemUpGagePower=(int)itemData.GetIntFromId(sozaiItemId, "refining_value");
+				int sozaiItemUpGagePower=itemData.GetIntFromId(sozaiItemId, "refining_value");
 				
 				int selectedId = selectedItemIcon.GetItemID();
 				if(sozaiItemId == selectedId){
@@ -1328,13 +1328,13 @@ public class GoeUpGradeScene : BriterenSceneBase {
 			Step3_Label_UseGold[1].text = "" + nextGold;
 			Step3_Slider_Gage[1].sliderValue = nextGeageSliderValue;
 
-			currentGageAnim = (int)itemGage;
-			currGage = (int)itemGage;
-			maxGage = (int)currentMaxGage;
+			currentGageAnim = itemGage;
+			currGage = itemGage;
+			maxGage = currentMaxGage;
 
 			this.nextGage = nextGage>maxGage ? maxGage : nextGage;
 				
-			costGoldAnim = (int)nextGold;
+			costGoldAnim = nextGold;
 			costGold = nextGold;
 			// This hashtable is stored but never passed to a tween in this file.
 			Step5_Itween_ht = iTween.Hash("from", currentGeageSliderValue, "to", nextGeageSliderValue, "time", 2, "onupdatetarget", Step5_Slider_Gage[0].gameObject, "onupdate", "sliderValue");
@@ -1427,7 +1427,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		int itemLevel = selectedItemIcon.GetInventoryInfo().itemLevel;
 		int itemGage = selectedItemIcon.GetInventoryInfo().itemGage;
 		
-		int currentMaxGage = (int)GoeDataTableManager.Instance.GetIntFromLabel("itemmasters", itemId, "gage_lv"+itemLevel);
+		int currentMaxGage = GoeDataTableManager.Instance.GetIntFromLabel("itemmasters", itemId, "gage_lv"+itemLevel);
 		int nextGage = itemGage;
 
 		foreach(string key in selectedSozaiItemTable.Keys)
@@ -1435,7 +1435,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 			GoeUpgradeItemIcon sozaiItemIcon = (GoeUpgradeItemIcon)selectedSozaiItemTable[key];
 			int sozaiItemCount 		= int.Parse(sozaiItemIcon.itemNumToUse.text);
 			int sozaiItemId 		= sozaiItemIcon.GetInventoryInfo().itemId;
-			int sozaiItemUpGagePower= (int)GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", sozaiItemId, "refining_value");
+			int sozaiItemUpGagePower= GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", sozaiItemId, "refining_value");
 			
 			if(sozaiItemId == itemId){
 				sozaiItemUpGagePower *= 2;
@@ -1468,7 +1468,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		int itemGage = selectedItemIcon.GetInventoryInfo().itemGage;
 
 		GoeTableData itemMasterDataServer = GoeDataTableManager.Instance.GetTableData("itemmasters");
-		int currentMaxGage = (int)itemMasterDataServer.GetIntFromId(itemId2, "gage_lv"+itemLevel);
+		int currentMaxGage = itemMasterDataServer.GetIntFromId(itemId2, "gage_lv"+itemLevel);
 		
 		long nextGold = 0;
 
@@ -1477,9 +1477,9 @@ public class GoeUpGradeScene : BriterenSceneBase {
 			GoeUpgradeItemIcon sozaiItemIcon = (GoeUpgradeItemIcon)selectedSozaiItemTable[key];
 			int sozaiItemCount 		= int.Parse(sozaiItemIcon.itemNumToUse.text);
 			int sozaiItemId 		= sozaiItemIcon.GetInventoryInfo().itemId;
-			int sozaiItemUpGagePower= (int)GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", sozaiItemId, "refining_value");
+			int sozaiItemUpGagePower= GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", sozaiItemId, "refining_value");
 		
-			int sozaiItemCost 		= (int)itemMasterDataServer.GetIntFromId(itemId2, "price_lv"+itemLevel);
+			int sozaiItemCost 		= itemMasterDataServer.GetIntFromId(itemId2, "price_lv"+itemLevel);
 		
 			if(itemId != sozaiItemId){
 				
@@ -1562,8 +1562,8 @@ public class GoeUpGradeScene : BriterenSceneBase {
 			GoeTableData tdata = GoeDataTableManager.Instance.GetTableData("itemdatas");
 			int categoryID = tdata.GetIntFromId(itemID,"category");
 			int sort = tdata.GetIntFromId(itemID, "sort");
-			int currentPower = (int)tdata.GetIntFromId(itemID, "power_lv"+itemLevel);
-			int nextPower = (int)tdata.GetIntFromId(itemID, "power_lv"+(itemLevel+1));
+			int currentPower = tdata.GetIntFromId(itemID, "power_lv"+itemLevel);
+			int nextPower = tdata.GetIntFromId(itemID, "power_lv"+(itemLevel+1));
 			int ToMaxPower = nextPower - currentPower;
 			// Three or more rare copies in total, across all materials, bring up an extra
 			// confirmation with the count. Otherwise it goes straight to the commit dialog.
@@ -1616,7 +1616,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		int itemId = selectedItemIcon.GetItemID();
 		int itemLevel = selectedItemIcon.GetInventoryInfo().itemLevel;
 		
-		int priceValue 		= (int)GoeDataTableManager.Instance.GetIntFromLabel("itemmasters", itemId, "price_lv"+itemLevel);
+		int priceValue 		= GoeDataTableManager.Instance.GetIntFromLabel("itemmasters", itemId, "price_lv"+itemLevel);
 		
 		long costGold = 0;
 		string iDArrStr = "";
@@ -1677,7 +1677,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 	/// </summary>
 	public void updateStep5GageValue(float newValue){
 		currentGageAnim = newValue;
-		Step5_Label_GageBefore[0].text = ""+(int)Mathf.RoundToInt(currentGageAnim)+"/"+maxGage;
+		Step5_Label_GageBefore[0].text = ""+Mathf.RoundToInt(currentGageAnim)+"/"+maxGage;
 		//nextGageは、currentGageからきちんと足されるわけではないので、差分で加算する。
 		Step5_Label_GageAfter[0].text = "+" + Mathf.RoundToInt(nextGage - (newValue-currGage));
 		//パーセンテージを求める
@@ -1921,14 +1921,14 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		GoeTableData itemMasterDataServer = GoeDataTableManager.Instance.GetTableData("itemmasters");
 
 		string itemName = GoeDataTableManager.Instance.GetText(itemData.GetIntFromId(itemId,"text"));
-		int currentPower = (int)itemData.GetIntFromId(itemId,"power_lv"+itemLevel);
-		int nextPower = (int)itemData.GetIntFromId(itemId,"power_lv"+(itemLevel+1));
+		int currentPower = itemData.GetIntFromId(itemId,"power_lv"+itemLevel);
+		int nextPower = itemData.GetIntFromId(itemId,"power_lv"+(itemLevel+1));
 
-		int currentMaxExp = (int)itemData.GetIntFromId(itemId, "expball_lv"+itemLevel);
-		int nextMaxExp = (int)itemData.GetIntFromId(itemId, "expball_lv"+(itemLevel+1));
+		int currentMaxExp = itemData.GetIntFromId(itemId, "expball_lv"+itemLevel);
+		int nextMaxExp = itemData.GetIntFromId(itemId, "expball_lv"+(itemLevel+1));
 		
-		int currentMaxGage = (int)itemMasterDataServer.GetIntFromId(itemId,"gage_lv"+itemLevel);
-		int priceCost = (int)itemMasterDataServer.GetIntFromId(itemId,"price_lv"+itemLevel);		//ゴールド
+		int currentMaxGage = itemMasterDataServer.GetIntFromId(itemId,"gage_lv"+itemLevel);
+		int priceCost = itemMasterDataServer.GetIntFromId(itemId,"price_lv"+itemLevel);		//ゴールド
 
 		int nextGage = itemGage;
 		long nextGold = 0;
@@ -1938,7 +1938,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		
 		//ここから使用素材分の情報
 
-		int selectedSozaiH 	= (int)itemData.GetIntFromId(this.selectedItemIconForSozai.GetInventoryInfo().itemId, "category");
+		int selectedSozaiH 	= itemData.GetIntFromId(this.selectedItemIconForSozai.GetInventoryInfo().itemId, "category");
 		// The player can use all copies except one. Category 100 and above can use all of them.
 		int selectedOrigiCount = this.selectedItemIconForSozai.GetInventoryInfo().itemNum - 1;
 		if(selectedSozaiH >= 100){
@@ -1953,7 +1953,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		{
 			selectedSozaiItemCount = 1;
 		}
-		int selectedSozaiItemUpGagePower= (int)itemData.GetIntFromId(selectedSozaiItemId, "refining_value");
+		int selectedSozaiItemUpGagePower= itemData.GetIntFromId(selectedSozaiItemId, "refining_value");
 		
 		//同じならパワー２倍になる
 		if(itemId == selectedSozaiItemId){
@@ -2324,7 +2324,7 @@ public class GoeUpGradeScene : BriterenSceneBase {
 		int itemID = selectedItemIcon.GetInventoryInfo().itemId;
 		int itemLevel = selectedItemIcon.GetInventoryInfo().itemLevel;
 		
-		GameObject o = GameObject.Instantiate(this.upgradePerformPrefab) as GameObject;
+		GameObject o = GameObject.Instantiate(this.upgradePerformPrefab);
 		o.transform.parent = this.transform;
 		o.transform.localPosition = Vector3.zero;
 		o.transform.localRotation = Quaternion.identity;

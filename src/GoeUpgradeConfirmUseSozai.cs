@@ -76,7 +76,7 @@ public class GoeUpgradeConfirmUseSozai : MonoBehaviour
 		
 		SetVisible(true);
 		
-		int ItemID = (int)UpGradeScene.GetselectedItemIcon().GetItemID();
+		int ItemID = UpGradeScene.GetselectedItemIcon().GetItemID();
 		
 		// valid is cleared while slider values are set in code, so change callbacks fired by that
 		// assignment are ignored by UpdateByUseSozaiNum and the input handler.

@@ -417,7 +417,7 @@ public class GoeUpgradePerform : MonoBehaviour
 
         // Category 98 and princess accessory categories share the princess panel; the layout
         // inside it differs and is decided in ActivePrincessItemInfo.
-        if (Category == 98 || GoeGenericFunction.Instance.CheckPrinncessAccseCategory((int)Category))
+        if (Category == 98 || GoeGenericFunction.Instance.CheckPrinncessAccseCategory(Category))
         {
             //96アクセサリは新しい方式のダイアログになったので、アクセサリーは別に行かない
             ActivePrincessItemInfo();
@@ -716,7 +716,7 @@ public class GoeUpgradePerform : MonoBehaviour
         {
             SettingSupporter();
         }
-        else if(category == 98 || GoeGenericFunction.Instance.CheckPrinncessAccseCategory((int)category))
+        else if(category == 98 || GoeGenericFunction.Instance.CheckPrinncessAccseCategory(category))
         {
             SettingPrincess(itemId, newPower, oldPower, newExp, oldExp, category);
         }
@@ -770,7 +770,7 @@ public class GoeUpgradePerform : MonoBehaviour
                 labelNewPrincessSkillCount.text = GoeDataTableManager.Instance.GetText( 4000052 );
             }
         }
-        else if(GoeGenericFunction.Instance.CheckPrinncessAccseCategory((int)category))
+        else if(GoeGenericFunction.Instance.CheckPrinncessAccseCategory(category))
         {
 
             if( PrincessAccseNo == 0)

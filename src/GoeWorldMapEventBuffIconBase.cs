@@ -89,7 +89,7 @@ public class GoeWorldMapEventBuffIconBase : MonoBehaviour {
 		}
 		AchievementIDList = GoeQuestAchievementManagerParamater.Instance.AchievementWithStageIDList[ sID ];
 
-		AchievementWithStageButton = Instantiate( AchievementWithStageButtonPrafab ) as GameObject;
+		AchievementWithStageButton = Instantiate( AchievementWithStageButtonPrafab );
 
 		if( AchievementWithStageButton != null ) {
 			Vector3 pos = CreatePosition( ListCount );
@@ -125,7 +125,7 @@ public class GoeWorldMapEventBuffIconBase : MonoBehaviour {
 
 		DropItemIDList = GoeDynamicStatusManager.Instance.WorldMapDropItemIDList[ sID ];
 
-		DropItemListWithStageButton = Instantiate( DropItemListWithStageButtonPrafab ) as GameObject;
+		DropItemListWithStageButton = Instantiate( DropItemListWithStageButtonPrafab );
 		
 		if( DropItemListWithStageButton != null ) {
 			int cnt = 0;
@@ -363,7 +363,7 @@ public class GoeWorldMapEventBuffIconBase : MonoBehaviour {
 		if( sManager.EventBuffExplanationObject == null ) {
 			isEnable = false;
 
-			sManager.EventBuffExplanationObject	= Instantiate( EventBuffExplanationPrafab ) as GameObject;
+			sManager.EventBuffExplanationObject	= Instantiate( EventBuffExplanationPrafab );
 
 			sManager.EventBuffExplanationObject.transform.parent		= gameObject.transform;
 			sManager.EventBuffExplanationObject.transform.localPosition = new Vector3( 0.0f, -90.0f, 0.0f );

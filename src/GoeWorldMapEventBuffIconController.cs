@@ -85,7 +85,7 @@ public class GoeWorldMapEventBuffIconController : MonoBehaviour {
 	}
 
 	private GoeWorldMapEventBuffIconBase CreateWorldMapEventBuffIconBase( int key ) {
-		GameObject temp = Instantiate( WorldMapEventBuffIconBasePrefab ) as GameObject;
+		GameObject temp = Instantiate( WorldMapEventBuffIconBasePrefab );
 
 		if( temp == null ) {
 			return null ;

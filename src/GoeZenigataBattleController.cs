@@ -68,7 +68,7 @@ public class GoeZenigataBattleController:GoeLT3BattleController
 			parent = owner;
 
 			// 手錠オブジェクトを作成する
-			GameObject tmp = (GameObject)GameObject.Instantiate(tejoPrefab);
+			GameObject tmp = GameObject.Instantiate(tejoPrefab);
 			// If the prefab has no GoeSingekiWire, myWireScr stays null and every wire method
 			// below skips the visual part.
 			if(tmp)

@@ -733,7 +733,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			BriterenAvatar ava = GoeAvatarManager.Instance.GetAvatar( avaname );
 			if( ava )
 			{
-				NorvaLixController2 bc = ava.GetBattleController() as NorvaLixController2;
+				NorvaLixController2 bc = ava.GetBattleController();
 				if( bc )
 				{
 					while( !bc.CheckLoading() )

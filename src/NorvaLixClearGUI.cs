@@ -369,7 +369,7 @@ public class NorvaLixClearGUI : NorvaLixGUIBase {
     
     public void AddRanker(int rank, string rname, long rcoin, int fdcode, bool empty) {
         if(battleRankerPrefab) {
-            GameObject go = GameObject.Instantiate(battleRankerPrefab) as GameObject;
+            GameObject go = GameObject.Instantiate(battleRankerPrefab);
             NorvaLixRankerGUI rsrc = go.GetComponent<NorvaLixRankerGUI>();
             if(rsrc) {
                 bool forPlayer = false;
@@ -641,7 +641,7 @@ public class NorvaLixClearGUI : NorvaLixGUIBase {
         }
         
         // インスタンス生成
-        GameObject instanceOfTicketGetPerform = GameObject.Instantiate(ticketGetPerformPrefab)as GameObject;
+        GameObject instanceOfTicketGetPerform = GameObject.Instantiate(ticketGetPerformPrefab);
         // On either early return TicketPeformFlag stays false, so code waiting on that flag does
         // not wait for a finish event that will never come.
         if (instanceOfTicketGetPerform == null){

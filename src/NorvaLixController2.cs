@@ -4048,7 +4048,7 @@ public class NorvaLixController2 : BriterenAssetBundleCollection
 
 				var assetPartsHead = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, assetUrlPartsHead) as GameObject;
 				if (assetPartsHead) {
-					var animalPartsGameObjHead = Instantiate(assetPartsHead) as GameObject; 
+					var animalPartsGameObjHead = Instantiate(assetPartsHead); 
 					if (animalPartsGameObjHead) {
 						var animalPartsHead = animalPartsGameObjHead.GetComponent<NorvaLixController2>();
 						animalPartsHead.AttachNode(parTra, GetID());

@@ -589,7 +589,7 @@ public class NorvaLixDamageGUI : MonoBehaviour
             else
             {
                 float t = numberAnimeNowtime / numberAnimeTime;
-                nowNumber = (long)Mathf.Lerp((float)startNumber, (float)endNumber, t);
+                nowNumber = (long)Mathf.Lerp(startNumber, endNumber, t);
             }
             createNumber(nowNumber);
             yield return new WaitForEndOfFrame();

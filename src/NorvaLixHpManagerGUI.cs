@@ -241,7 +241,7 @@ public class NorvaLixHpManagerGUI : NorvaLixGUIBase {
 		// 無いときはHP用プレハブを作成して、設定する
 		if(charaHpPrefab)
 		{
-			GameObject goe		= (GameObject)UnityEngine.Object.Instantiate(charaHpPrefab);
+			GameObject goe		= UnityEngine.Object.Instantiate(charaHpPrefab);
 			if(goe)
 			{	
 				NorvaLixHpGUI		scr		= goe.GetComponent<NorvaLixHpGUI>();

@@ -708,7 +708,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 			for (int i = 0; i < a_exvalue.Count; i++)
 			{
 				int expvalue = (int)a_exvalue[i];
-				battledata.poolEXP[i] = (int)expvalue;
+				battledata.poolEXP[i] = expvalue;
 			}
 		}
 

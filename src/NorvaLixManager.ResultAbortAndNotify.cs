@@ -502,7 +502,7 @@ public partial class NorvaLixManager : MonoBehaviour {
             battleAbortData.UsePayWaveTicket,
             battleAbortData.UseNavigatingTicket,
             battleAbortData.UseTiaraTicketBetNum,
-            (int)battleAbortData.SelectBattleType,
+            battleAbortData.SelectBattleType,
             battleData.PlayerPrincessSkillCount,
             battleData.FriendPrincessSkillCount,
             GoeUserStatusManager.Instance.GetPrincessItemId(),

@@ -829,7 +829,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		GameObject stagePrefab	= BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, nowStageAssetName) as GameObject;
 		if( stagePrefab )
 		{
-			GameObject stage = GameObject.Instantiate(stagePrefab) as GameObject;
+			GameObject stage = GameObject.Instantiate(stagePrefab);
 			stage.transform.parent = this.transform;
 			nowStageObject = stage;
 			nowWaveScr = stage.GetComponent<BriterenWaveStage>();
@@ -929,7 +929,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				preViewSuffix = suffix;
 			}
 
-			GameObject stage = GameObject.Instantiate(stagePrefab) as GameObject;
+			GameObject stage = GameObject.Instantiate(stagePrefab);
 			stage.transform.parent = this.transform;
 			nowWaveScr = stage.GetComponent<BriterenWaveStage>();
 			// A preview stage may be a single stage without a wave stage, in which case nowWaveScr
@@ -946,7 +946,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			// (expend機能は未対応)
 			if(stageLayer != 0)
 			{
-				MeshFilter[] meshs = nowStageScr.GetComponentsInChildren<MeshFilter>() as MeshFilter[];
+				MeshFilter[] meshs = nowStageScr.GetComponentsInChildren<MeshFilter>();
 				if(meshs != null)
 				{
 					foreach(MeshFilter mesh in meshs)

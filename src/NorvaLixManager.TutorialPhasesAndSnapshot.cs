@@ -369,7 +369,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 		
 		if (mainBattleCamera) {
 			bool isVirtical = (screenAspect == GoeSceneManager.SCREEN_ACPECT.VERTICAL);
-			mainBattleCamera.SendMessage("SetVirtical", (object)isVirtical, SendMessageOptions.DontRequireReceiver);
+			mainBattleCamera.SendMessage("SetVirtical", isVirtical, SendMessageOptions.DontRequireReceiver);
 		}
 		
 		setGUIRotation(screenAspect);
@@ -498,7 +498,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 		}
 
 		// プリンセスを入れる
-		if ( princessUnit != null && (int)princessUnit.UsingPrincessOrder() != 0 && nowShotPlayer != null ) {
+		if ( princessUnit != null && princessUnit.UsingPrincessOrder() != 0 && nowShotPlayer != null ) {
 			Vector3 pos = nowShotPlayer.myTransform.position;
 			float radius = 3f;
 			minZ = Mathf.Min ( minZ, pos.z - radius );

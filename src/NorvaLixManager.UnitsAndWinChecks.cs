@@ -249,7 +249,7 @@ public partial class NorvaLixManager : MonoBehaviour
 				// Each drop item is instantiated once on the warmup layer and destroyed after
 				// DROP_INTERVAL_TIME, then MAX_PHASE_DATA copies are pooled so the first real drop
 				// does not stall.
-				GameObject tmpobj = (GameObject)GameObject.Instantiate(itemobj);
+				GameObject tmpobj = GameObject.Instantiate(itemobj);
 				setWarmupLayer(tmpobj);
 				GameObject.Destroy(tmpobj, DROP_INTERVAL_TIME);
 				BriterenObjectPoolManager.Instance.PrePooled(itemobj, MAX_PHASE_DATA, true);
@@ -432,7 +432,7 @@ public partial class NorvaLixManager : MonoBehaviour
 		}
 
 		if(effectprefab == null) return null;
-		GameObject instObj = (GameObject)Instantiate(effectprefab);
+		GameObject instObj = Instantiate(effectprefab);
 		if(instObj == null) return null;
 		Transform instTransform = instObj.transform;
 		instTransform.parent = battleObjectsNode;

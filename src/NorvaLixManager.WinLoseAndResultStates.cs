@@ -446,7 +446,7 @@ public partial class NorvaLixManager : UnityEngine.MonoBehaviour {
   /// </summary>
   private System.Collections.IEnumerator startPreViewState() {
     InitSkillPreView = false;
-    ((UnityEngine.Behaviour)battleCameraScr.GetCamera()).enabled = false;
+    battleCameraScr.GetCamera().enabled = false;
     if (BriterenCameraQuakeManager.Instance) {
       BriterenCameraQuakeManager.Instance.StopCameraQuake();
     }

@@ -157,7 +157,7 @@ public class NorvaLixResultController : NorvaLixResultBase
 		{
 			return;
 		}
-		abilityAttack.SetNumberAnime1((long)this.playerPower,0.5f,true);
+		abilityAttack.SetNumberAnime1(this.playerPower,0.5f,true);
 	}
 
 	//=========================================================
@@ -171,7 +171,7 @@ public class NorvaLixResultController : NorvaLixResultBase
 		{
 			return;
 		}
-		this.abilityHeart.SetNumberAnime1((long)this.playerHeart,0.5f,true);
+		this.abilityHeart.SetNumberAnime1(this.playerHeart,0.5f,true);
 	}
 
 	//=========================================================
@@ -187,8 +187,8 @@ public class NorvaLixResultController : NorvaLixResultBase
 
 		if (anim)
 		{
-			abilityAttack.SetNumberAnime1((long)this.playerPower,0.5f,true);
-			abilityHeart.SetNumberAnime1((long)this.playerHeart,0.5f,true);
+			abilityAttack.SetNumberAnime1(this.playerPower,0.5f,true);
+			abilityHeart.SetNumberAnime1(this.playerHeart,0.5f,true);
 		}
 		else
 		{

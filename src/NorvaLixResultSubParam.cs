@@ -38,7 +38,7 @@ public class NorvaLixResultSubParam : MonoBehaviour
 		if (rate <= 1) {
 			return param;
 		}
-		GameObject go = Instantiate(param.prefab) as GameObject;
+		GameObject go = Instantiate(param.prefab);
 		go.transform.parent = param.parent_trans;
 		go.transform.localPosition = Vector3.zero;
 		go.transform.localScale = Vector3.one;

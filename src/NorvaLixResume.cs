@@ -669,9 +669,9 @@ public class NorvaLixResume : MonoBehaviour
 		
 		resumeHt[key+"hp"] = (int) bc.hpPower;
 		resumeHt[key+"mode"] = (int) bc.GetNowMode();
-		resumeHt[key+"turn"] = (int) bc.GetBattleTurn();
-		resumeHt[key+"normal_skill_index"] = (int) bc.GetNormalSkillNowIndex();
-		resumeHt[key+"atkOrder"] = (int) bc.GetAttackOrder();
+		resumeHt[key+"turn"] = bc.GetBattleTurn();
+		resumeHt[key+"normal_skill_index"] = bc.GetNormalSkillNowIndex();
+		resumeHt[key+"atkOrder"] = bc.GetAttackOrder();
 		
 		
 		if (useDirMode)
@@ -692,7 +692,7 @@ public class NorvaLixResume : MonoBehaviour
 		int index = 0;
 		for( int i=0; i<bc.buffStatus.Count; i++ )
 		{
-			GoeBuff2 buff = (GoeBuff2)bc.buffStatus[i];
+			GoeBuff2 buff = bc.buffStatus[i];
 			
 			buff.Resume( key+"skill_buff"+index+"_" );
 			

@@ -344,7 +344,7 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 			CharacteristicInfo = null;
 		}
 		
-		CharacteristicInfo = (GameObject)Instantiate( CharacteristicInfoPrafab );
+		CharacteristicInfo = Instantiate( CharacteristicInfoPrafab );
 		if (CharacteristicInfo == null)
 		{
 			return;
@@ -507,7 +507,7 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 		this.id2ang[id] = 0f;
 		this.id2name[id] = bc.GetCharacterName();
 		
-		GameObject gm = (GameObject)GameObject.Instantiate( iconPrefab );
+		GameObject gm = GameObject.Instantiate( iconPrefab );
 		NorvaLixRouletteIcon scr = gm.GetComponent<NorvaLixRouletteIcon>();
 		
 		Transform trm = scr.myTransform;
@@ -537,7 +537,7 @@ public class NorvaLixRouletteGUI : MonoBehaviour {
 		this.id2ang[id] = 0f;
 		this.id2name[id] = iconname;
 		
-		GameObject gm = (GameObject)GameObject.Instantiate( iconPrefab );
+		GameObject gm = GameObject.Instantiate( iconPrefab );
 		NorvaLixRouletteIcon scr = gm.GetComponent<NorvaLixRouletteIcon>();
 		
 		Transform trm = scr.myTransform;

@@ -70,14 +70,14 @@ public class NorvaLixRouletteIcon : MonoBehaviour
 
 		if (bc.GetPlayerType() != PlayerType.MINE)
 		{
-            bool isCollaborationChara = GoeDataTableManager.Instance.IsCollaborationCharacterByNpcEquipItemCategories((int)bc.charaJob);
+            bool isCollaborationChara = GoeDataTableManager.Instance.IsCollaborationCharacterByNpcEquipItemCategories(bc.charaJob);
 			// A collaboration character counts as an NPC, anything else becomes a non-NPC, so this
 			// overwrites bc.IsNpc() for non-MINE types.
 			isNpc = isCollaborationChara ? true : false;
 
             // A job that passes the member check is forced to NPC even when the collaboration
             // check said no.
-            if (GoeDataTableManager.Instance.IsMusuMemberJobIDCheck((int)bc.charaJob))
+            if (GoeDataTableManager.Instance.IsMusuMemberJobIDCheck(bc.charaJob))
             {
                 isNpc = true;
             }
@@ -331,7 +331,7 @@ public class NorvaLixRouletteIcon : MonoBehaviour
 	void CreateIconFrame(float u,float v)
 	{
 		// Each call adds a new frame under myTransform; earlier frames are not removed.
-		GameObject iconFrameObj = Instantiate(iconFramePrefab)as GameObject;
+		GameObject iconFrameObj = Instantiate(iconFramePrefab);
 		iconFrameObj.transform.parent = this.myTransform;
 		iconFrameObj.transform.localPosition = Vector3.zero;
 		iconFrameObj.transform.localRotation = Quaternion.identity;

@@ -118,7 +118,7 @@ public class NorvaLixScene : BriterenSceneBase
 		}
 		
         CallBack.WebViewCallBack webcallback = new CallBack.WebViewCallBack(closeWebViewCallBack);
-		GameObject webview = Instantiate(webViewPrefab) as GameObject;
+		GameObject webview = Instantiate(webViewPrefab);
 		if(webview != null){
 			webview.transform.parent = this.transform;
 			webViewScr = webview.GetComponent<WebViewer>();

@@ -114,15 +114,15 @@ public class NorvaLixScoreGUI : NorvaLixGUIBase
 		// The five counters start in a fixed order 0.2 seconds apart, so NumberAnimations needs at
 		// least five entries.
 		yield return new WaitForSeconds(0.5f);
-		NumberAnimations[0].SetNumberAnime1((long)ultimateInfo.CharacterRatioPoint);
+		NumberAnimations[0].SetNumberAnime1(ultimateInfo.CharacterRatioPoint);
 		yield return new WaitForSeconds(0.2f);
-		NumberAnimations[1].SetNumberAnime1((long)ultimateInfo.KeriCountPoint);
+		NumberAnimations[1].SetNumberAnime1(ultimateInfo.KeriCountPoint);
 		yield return new WaitForSeconds(0.2f);
-		NumberAnimations[2].SetNumberAnime1((long)ultimateInfo.CoinPoint);
+		NumberAnimations[2].SetNumberAnime1(ultimateInfo.CoinPoint);
 		yield return new WaitForSeconds(0.2f);
-		NumberAnimations[3].SetNumberAnime1((long)ultimateInfo.ActivityPoint);
+		NumberAnimations[3].SetNumberAnime1(ultimateInfo.ActivityPoint);
 		yield return new WaitForSeconds(0.2f);
-		NumberAnimations[4].SetNumberAnime1((long)ultimateInfo.TotalScore);
+		NumberAnimations[4].SetNumberAnime1(ultimateInfo.TotalScore);
 		yield return new WaitForSeconds(0.2f);
 		if (isOverScore)
 		{         

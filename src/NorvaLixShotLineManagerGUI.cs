@@ -148,10 +148,10 @@ public class NorvaLixShotLineManagerGUI : NorvaLixGUIBase
 	{
 		if (weakPrefab)
 		{
-			GameObject wp=(GameObject)GameObject.Instantiate(weakPrefab);
+			GameObject wp=GameObject.Instantiate(weakPrefab);
 			if (wp)
 			{
-				NorvaLixWeakPointGUI gwp = wp.GetComponent<NorvaLixWeakPointGUI>() as NorvaLixWeakPointGUI;
+				NorvaLixWeakPointGUI gwp = wp.GetComponent<NorvaLixWeakPointGUI>();
 				gwp.Init();
 				gwp.SetTarget(id, target);
                 gwp.myTransform.parent = weakTransform; // weakTransfromの表示Layerは、検索対象側である必要あり

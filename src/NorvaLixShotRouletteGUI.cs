@@ -326,7 +326,7 @@ public class NorvaLixShotRouletteGUI : MonoBehaviour
 		// Falls back to a 614-unit UI height when there is no scene manager.
 		float height = 614;
 		if( GoeSceneManager.Instance ) {
-			height = (float)GoeSceneManager.Instance.uiRoot.manualHeight;
+			height = GoeSceneManager.Instance.uiRoot.manualHeight;
 		}
 		float widthRatio = camera.aspect;	// 横の画面サイズ ÷ 縦の画面サイズ
 		Vector3 viewPos = camera.WorldToViewportPoint( worldPos );

@@ -54,7 +54,7 @@ public class NorvaLixTutorialGUI : MonoBehaviour
 
             // Scales the vertical offset by 614 over the UI root's manual height; a manual height
             // of zero would divide by zero.
-            float scal = (float)(614) / (float)(GoeSceneManager.Instance.uiRoot.manualHeight);
+            float scal = 614 / (float)(GoeSceneManager.Instance.uiRoot.manualHeight);
 
             anchorPos.x += anchorOffset.x;
             anchorPos.y += (anchorOffset.y * scal);

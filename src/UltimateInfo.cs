@@ -565,16 +565,16 @@ public class UltimateInfo
 
 
 		//アクティビティ加点
-		int sc = (int)(((float)NoTapNoHitScore / (float)waveCount) * NoTapNoHitCount);
+		int sc = (int)((NoTapNoHitScore / (float)waveCount) * NoTapNoHitCount);
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("NoTapNoHitScore", sc);
-		sc = (int)(((float)NoTapAddHitScore / (float)waveCount) * NoTapAddHitCount);
+		sc = (int)((NoTapAddHitScore / (float)waveCount) * NoTapAddHitCount);
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("NoTapAddHitScore", sc);
-		sc = (int)(((float)WeakHitScore / (float)waveCount) * WeakHitCount);
+		sc = (int)((WeakHitScore / (float)waveCount) * WeakHitCount);
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("WeakHitScore", sc);
-		sc = (int)(((float)CharacterDeadScore / (float)waveCount) * CharacterDeadCount);
+		sc = (int)((CharacterDeadScore / (float)waveCount) * CharacterDeadCount);
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("CharacterDeadScore", sc);
 		// Continues are not divided by waves. ContinueScore is meant to be negative, so
@@ -582,10 +582,10 @@ public class UltimateInfo
 		sc = ContinueScore * ContinueCount;
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("ContinueScore", sc);
-		sc = (int)(((float)mCriticalHitScore / (float)waveCount) * mCriticalHitCount);
+		sc = (int)((mCriticalHitScore / (float)waveCount) * mCriticalHitCount);
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("CriticalHitScore", sc);
-		sc = (int)(((float)mAvoidScore / (float)waveCount) * mAvoidCount);
+		sc = (int)((mAvoidScore / (float)waveCount) * mAvoidCount);
 		ActivityPoint += sc;
 		if(isAddLog)			AddLog("AvoidCount", sc);
 		sc = m_IsTapSkillParallelKill ? m_TapSkillParallelKillScore : 0;
@@ -676,19 +676,19 @@ public class UltimateInfo
 
 		int totalScore = 0;
 		sb.Append( string.Format("アクティビティPT{0}"		, System.Environment.NewLine	) );
-		int sc = (int)(((float)NoTapNoHitScore / (float)waveCount) * NoTapNoHitCount);
+		int sc = (int)((NoTapNoHitScore / (float)waveCount) * NoTapNoHitCount);
 		sb.Append( string.Format("TapSkillを使わずに着地->{0}{1}"		, sc	, System.Environment.NewLine	) );	totalScore+=sc;
-		sc = (int)(((float)NoTapAddHitScore / (float)waveCount) * NoTapAddHitCount);
+		sc = (int)((NoTapAddHitScore / (float)waveCount) * NoTapAddHitCount);
 		sb.Append( string.Format("TapSkillを使わずに体当たり->{0}{1}"	, sc	, System.Environment.NewLine	) );	totalScore+=sc;
-		sc = (int)(((float)WeakHitScore / (float)waveCount) * WeakHitCount);
+		sc = (int)((WeakHitScore / (float)waveCount) * WeakHitCount);
 		sb.Append( string.Format("弱点攻撃->{0}{1}"							, sc	, System.Environment.NewLine	) );	totalScore+=sc;
-		sc = (int)(((float)CharacterDeadScore / (float)waveCount) * CharacterDeadCount);
+		sc = (int)((CharacterDeadScore / (float)waveCount) * CharacterDeadCount);
 		sb.Append( string.Format("キャラクタの死亡->{0}{1}"					, sc	, System.Environment.NewLine	) );	totalScore+=sc;
 		sc = ContinueScore * ContinueCount;
 		sb.Append( string.Format("コンティニュ->{0}{1}"						, sc	, System.Environment.NewLine	) );	totalScore+=sc;
-		sc = (int)(((float)mCriticalHitScore / (float)waveCount) * mCriticalHitCount);
+		sc = (int)((mCriticalHitScore / (float)waveCount) * mCriticalHitCount);
 		sb.Append( string.Format("クリティカル発生->{0}{1}"					, sc	, System.Environment.NewLine	) );	totalScore+=sc;
-		sc = (int)(((float)mAvoidScore / (float)waveCount) * mAvoidCount);
+		sc = (int)((mAvoidScore / (float)waveCount) * mAvoidCount);
 		sb.Append( string.Format("回避発生->{0}{1}"							, sc	, System.Environment.NewLine	) );	totalScore+=sc;
 		// These lines print the flag itself, while the total adds the matching bonus.
 		sb.Append( string.Format("タップスキルで2体以上同時に倒した->{0}{1}", m_IsTapSkillParallelKill,	System.Environment.NewLine	) );	totalScore += m_IsTapSkillParallelKill ? m_TapSkillParallelKillScore : 0;

@@ -27,7 +27,7 @@ public static partial class UtilFunc
 		{
 			return null;
 		}
-		GameObject obj = Object.Instantiate(param.help_button_prefab) as GameObject;
+		GameObject obj = Object.Instantiate(param.help_button_prefab);
 		obj.transform.parent = param.help_button_parent_trans;
 		obj.transform.localPosition = Vector3.zero;
 		obj.transform.localScale = Vector3.one;

@@ -27,7 +27,7 @@ public class GoePlayerStatus : MonoBehaviour
 		{
 			type = NorvaLixHpAnimation.AnimeType.EaseOut;
 		}
-		this.EXPBar.SetHp((float)playerCharacterInfo.charaExp / (float)intFromLabel, type);
+		this.EXPBar.SetHp(playerCharacterInfo.charaExp / (float)intFromLabel, type);
 		this.Icon.SetLevel(playerCharacterInfo.charaLevel);
 		this.Icon.SetIconJob(playerCharacterInfo.charaJob, false);
 		int attrType = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(playerCharacterInfo.charaJob);

@@ -9,8 +9,8 @@ namespace NorvaLix
 	{
 		EventTreasure2	= 2,
 		EventTreasure3	= 3,
-		EventTreasure1	= (int)EventStageType.ExTreasureShip,
-		EventEnemy1		= (int)EventStageType.ChaseTreasureShip,
+		EventTreasure1	= EventStageType.ExTreasureShip,
+		EventEnemy1		= EventStageType.ChaseTreasureShip,
 	}
 
 }
