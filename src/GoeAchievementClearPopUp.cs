@@ -284,43 +284,43 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		switch (DType)
 		{
 		case 1:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002167);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_LEVEL);
 			break;
 		case 2:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002168);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_MEMBER);
 			break;
 		case 3:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002169);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_SKILL);
 			break;
 		case 4:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002170);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_STAGE);
 			break;
 		case 5:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002171);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_ITEM_CREATE);
 			break;
 		case 6:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002172);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_MONSTER);
 			break;
 		case 7:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002173);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_COIN_TREASURE);
 			break;
 		case 8:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002174);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_OTHER);
 			break;
 		case 9:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002192);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_SEARCH);
 			break;
 		case 10:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002193);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_SUPPORTER);
 			break;
 		case 11:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002197);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_CASINO);
 			break;
 		case 50:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002207);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_COLLABO);
 			break;
 		case 51:
-			SalariesTitle.text = GoeDataTableManager.Instance.GetText(2002208);
+			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_SEASON);
 			break;
 		}
 		string text = GoeDataTableManager.Instance.GetText(2002133);

@@ -297,21 +297,21 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 			//あと"[ff3333]0[-]日"
 			long dayNum = overTime / 86400;
 			resultTime = resultTime + "[ff3333]" + dayNum.ToString() + "[-]";
-			resultTime += GoeDataTableManager.Instance.GetText(2002083);
+			resultTime += GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 		}
 		else if ( overTime >= 3600 )
 		{
 			//あと"[ff3333]0[-]時間"
 			long hourNum = overTime / 3600;
 			resultTime = resultTime + "[ff3333]" + hourNum.ToString() + "[-]";
-			resultTime += GoeDataTableManager.Instance.GetText(2002084);
+			resultTime += GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 		}
 		else 
 		{
 			//あと"[ff3333]0[-]分"
 			long minuteNum = overTime / 60;
 			resultTime = resultTime + "[ff3333]" + minuteNum.ToString() + "[-]";
-			resultTime += GoeDataTableManager.Instance.GetText(2002085);
+			resultTime += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 		}
 		TimeLabel.text = resultTime;
 	}

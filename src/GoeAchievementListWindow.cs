@@ -229,10 +229,10 @@ public class GoeAchievementListWindow : MonoBehaviour {
     public const int ID_TYPE_SEASON     = 2018037;
 
     // ソート用
-    public static int[] TicketSort  = new int[]{95,  91,  94,  249, 90,  1000, 2000,3000};
-    public static int[] ItemSort    = new int[]{1000,2000,95,  91,  94,  249,  90,  3000};
-    public static int[] UpgradeSort = new int[]{2000,95,  91,  94,  249, 90,   1000,3000};
-    public static int[] TitleSort   = new int[]{3000,95,  91,  94,  249, 90,   1000,2000};
+    public static int[] TicketSort  = new int[]{95,  91,  94,  249, 90,  EquipItem, UpgradeStone, Title};
+    public static int[] ItemSort    = new int[]{EquipItem, UpgradeStone, 95,  91,  94,  249,  90,  Title};
+    public static int[] UpgradeSort = new int[]{UpgradeStone, 95,  91,  94,  249, 90,   EquipItem, Title};
+    public static int[] TitleSort   = new int[]{Title, 95,  91,  94,  249, 90,   EquipItem, UpgradeStone};
 
     /// <summary>
     /// Pseudo categories that CheckSortCategory maps items to. They must match the entries in the

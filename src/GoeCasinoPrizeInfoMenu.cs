@@ -127,17 +127,17 @@ public class GoeCasinoPrizeInfoMenu : MonoBehaviour {
 				}
 				else {
 					text = textnum.ToString();
-					text += GoeDataTableManager.Instance.GetText(2002083);
+					text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 				}
 
 			}
 			else if(remainingTime >= 3600) {
 				text = (remainingTime / 3600).ToString();
-				text += GoeDataTableManager.Instance.GetText(2002084);
+				text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 			}
 			else {
 				text = (remainingTime / 60).ToString();
-				text += GoeDataTableManager.Instance.GetText(2002085);
+				text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			}
 		}
 		return text;

@@ -108,8 +108,8 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		{
 			// Inspector spring and damper are scaled once here. maxSpringPower keeps the scaled
 			// value, so every later clamp compares like with like.
-			this.mySpringJoint.spring *= 4.304f;
-			this.mySpringJoint.damper *= 7.11f;
+			this.mySpringJoint.spring *= GoeEnemyBattleController2.springPowerUnity5;
+			this.mySpringJoint.damper *= GoeEnemyBattleController2.springDamperUnity5;
 			this.maxSpringPower = this.mySpringJoint.spring;
 		}
 		this.OffsetDropCount = 0;
@@ -157,7 +157,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	public override void SetStatus(int setLevel, float setHp, float setAtk, float setDef, int partsHp1, int partsHp2, int partsHp3, int reflectValue)
 	{
 		base.SetStatus(setLevel, setHp, setAtk, setDef, partsHp1, partsHp2, partsHp3, reflectValue);
-		this.reflectRate = reflectValue * 0.0001f;
+		this.reflectRate = reflectValue * GoeEnemyBattleController2.TABLE_VALUE_RATE;
 	}
 
 	public void SetPopID(int id)
@@ -261,7 +261,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 				// minSpringPower and recoverySpringPower are stored unscaled and are multiplied by
 				// the same 4.304 factor at each use. Example: min 1 and recovery 0.5 give a floor
 				// of 4.304 and a step of 2.152 per call.
-				num = Mathf.Clamp(num + this.recoverySpringPower * 4.304f, this.minSpringPower * 4.304f, this.maxSpringPower);
+				num = Mathf.Clamp(num + this.recoverySpringPower * GoeEnemyBattleController2.springPowerUnity5, this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5, this.maxSpringPower);
 				this.mySpringJoint.spring = num;
 				return true;
 			}
@@ -541,7 +541,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	{
 		if (GoeEnemyBattleController2.reflectRates == null)
 		{
-			string text = GoeDataTableManager.Instance.GetText(800001402);
+			string text = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.REFLACT_RATE_ID);
 			if (!string.IsNullOrEmpty(text))
 			{
 				string[] array = text.Split(new char[]
@@ -560,14 +560,14 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 					{
 						num2 = GoeEnemyBattleController2.reflectRatesDefault[num];
 					}
-					GoeEnemyBattleController2.reflectRates[num] = num2 * 0.0001f;
+					GoeEnemyBattleController2.reflectRates[num] = num2 * GoeEnemyBattleController2.TABLE_VALUE_RATE;
 					num++;
 				}
 			}
 		}
 		if (GoeEnemyBattleController2.distancePoints == null || GoeEnemyBattleController2.distanceRates == null)
 		{
-			string text3 = GoeDataTableManager.Instance.GetText(800001403);
+			string text3 = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.DISTANCE_POINTS_ID);
 			if (string.IsNullOrEmpty(text3))
 			{
 				Debug.LogError("テキストスタートアップテーブルにデータがありません");
@@ -612,7 +612,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		}
 		else
 		{
-			num6 = GoeEnemyBattleController2.reflectRatesDefault[this.stunResistNo] * 0.0001f;
+			num6 = GoeEnemyBattleController2.reflectRatesDefault[this.stunResistNo] * GoeEnemyBattleController2.TABLE_VALUE_RATE;
 		}
 		num6 *= this.level;
 		Vector3 b;
@@ -698,9 +698,9 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 				// The spring loses the share of its usable range equal to the share of max HP
 				// taken. Example: max 100, min 10 (floor 43.04) and 25% of max HP as damage take
 				// 14.24 off, clamped to the floor.
-				float num2 = (this.maxSpringPower - this.minSpringPower * 4.304f) * num;
+				float num2 = (this.maxSpringPower - this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5) * num;
 				float num3 = this.mySpringJoint.spring;
-				num3 = Mathf.Clamp(num3 - num2, this.minSpringPower * 4.304f, this.maxSpringPower);
+				num3 = Mathf.Clamp(num3 - num2, this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5, this.maxSpringPower);
 				this.mySpringJoint.spring = num3;
 			}
 		}

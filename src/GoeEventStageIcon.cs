@@ -410,7 +410,7 @@ public class GoeEventStageIcon : MonoBehaviour
 		if (sType == 4)
 		{
 			rTime.text = TimeLimit.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002085);
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 		else if (TimeLimit >= 1440)
@@ -418,21 +418,21 @@ public class GoeEventStageIcon : MonoBehaviour
 			// 3000 minutes shows as 2 days; the remainder is dropped.
 			int num = TimeLimit / 1440;
 			rTime.text = num.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002083);
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 		else if (TimeLimit >= 60)
 		{
 			int num2 = TimeLimit / 60;
 			rTime.text = num2.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002084);
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 			rTime.transform.localPosition = HourPos;
 		}
 		else
 		{
 			int num3 = TimeLimit;
 			rTime.text = num3.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002085);
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 	}

@@ -106,7 +106,7 @@ public class GoeGimmickBattleController3 : GoeGimmickBattleController2
             // gives points {0, 10} and rates {0, 0.5}. Any bad entry stops the call and returns 0.
             if (this.m_DistancePoints == null || this.m_DistanceRates == null)
             {
-                string powerForDist = GoeDataTableManager.Instance.GetText(800001403);
+                string powerForDist = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.DISTANCE_POINTS_ID);
                 if (string.IsNullOrEmpty(powerForDist))
                 {
                     Debug.LogError("テキストスタートアップテーブルにデータがありません");

@@ -437,7 +437,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		else
 		{
-			this.ItemCategoryLabel.text = GoeDataTableManager.Instance.GetText(2200000 + category);
+			this.ItemCategoryLabel.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.CategoryTextID + category);
 		}
 		switch (this.ItemCategory)
 		{

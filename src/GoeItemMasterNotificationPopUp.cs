@@ -145,30 +145,30 @@ public class GoeItemMasterNotificationPopUp : MonoBehaviour
 
 	private void SetUpText()
 	{
-		string text = GoeDataTableManager.Instance.GetText(2002182);
+		string text = GoeDataTableManager.Instance.GetText(MainTextID);
 		if (this.ItemMasterState == GoeItemMasterNotificationPopUp.ITEM_MASTER_STATE.PLAYER_ONLY)
 		{
-			text = text.Replace("%s", GoeDataTableManager.Instance.GetText(2002184));
+			text = text.Replace("%s", GoeDataTableManager.Instance.GetText(PlayerTextID));
 		}
 		else if (this.ItemMasterState == GoeItemMasterNotificationPopUp.ITEM_MASTER_STATE.PRINCESS_ONLY)
 		{
-			text = text.Replace("%s", GoeDataTableManager.Instance.GetText(2002183));
+			text = text.Replace("%s", GoeDataTableManager.Instance.GetText(PrincessTextID));
 		}
 		else
 		{
-			text = text.Replace("%s", GoeDataTableManager.Instance.GetText(2002185));
+			text = text.Replace("%s", GoeDataTableManager.Instance.GetText(PrincessAndPlayerID));
 		}
 		this.Text.text = text;
 		// The equip button reads as equip-and-upgrade once the upgrade menu is open at this level,
 		// with a smaller font scale (28 rather than 30) for the longer text.
 		if (GoeUserStatusManager.Instance.GetLevel() >= GoeDynamicStatusManager.Instance.DrawItemUpGradeLevel)
 		{
-			this.EquipButtonText.text = GoeDataTableManager.Instance.GetText(2002094);
+			this.EquipButtonText.text = GoeDataTableManager.Instance.GetText(EquipAndUpgradeTextID);
 			this.EquipButtonText.transform.localScale = new Vector3(28f, 28f, 1f);
 		}
 		else
 		{
-			this.EquipButtonText.text = GoeDataTableManager.Instance.GetText(2002186);
+			this.EquipButtonText.text = GoeDataTableManager.Instance.GetText(EquipTextID);
 			this.EquipButtonText.transform.localScale = new Vector3(30f, 30f, 1f);
 		}
 	}

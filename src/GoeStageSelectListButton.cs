@@ -634,7 +634,7 @@ public class GoeStageSelectListButton : MonoBehaviour
 			Text += RemainingTime.ToString();
 			Text += "/";
 			Text += maxTime.ToString();
-			Text += GoeDataTableManager.Instance.GetText(2002085);
+			Text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 
 			if(RemainingTime <= 0)
 			{
@@ -645,19 +645,19 @@ public class GoeStageSelectListButton : MonoBehaviour
 			int days = RemainingTime / 60 / 24;
 			
 			Text += days.ToString();
-			Text += GoeDataTableManager.Instance.GetText(2002083);
+			Text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 			
 		}else if(RemainingTime >= 60)
 		{
 			int hour = RemainingTime / 60;
 			
 			Text += hour.ToString();
-			Text += GoeDataTableManager.Instance.GetText(2002084);
+			Text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 		}else{
 			int min = RemainingTime;	//ここでは端数を切り捨てて良い
 			
 			Text += min.ToString();
-			Text += GoeDataTableManager.Instance.GetText(2002085);//分
+			Text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);//分
 		}
 
 		LimitTime.text = Text;

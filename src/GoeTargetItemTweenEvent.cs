@@ -55,12 +55,12 @@ public class GoeTargetItemTweenEvent : MonoBehaviour
 		// On the first call it only arms the timer, so no highlight plays in the first frame.
 		if (nextPlayTime <= 0f)
 		{
-			nextPlayTime = Time.time + 4f;
+			nextPlayTime = Time.time + NEXT_PLAY_TIME;
 			return;
 		}
 		// Rescheduled before the enabled check, so a hidden icon still keeps the 4-second rhythm
 		// and is tried again later.
-		nextPlayTime = Time.time + 4f;
+		nextPlayTime = Time.time + NEXT_PLAY_TIME;
 		if (!TargetIcon.enabled)
 		{
 			return;
@@ -125,7 +125,7 @@ public class GoeTargetItemTweenEvent : MonoBehaviour
 			flashIndex++;
 			// After the last index (4) every sprite is hidden and flashing stops until the next
 			// StartEvent.
-			if (flashIndex > 4)
+			if (flashIndex > MAX_FLASH_INDEX)
 			{
 				flashIndex = 0;
 				startIconFlash = false;

@@ -114,7 +114,7 @@ public class GoeTimeLimit : MonoBehaviour
 			text += RemainingTime.ToString();
 			text += "/";
 			text += maxTime.ToString();
-			text += GoeDataTableManager.Instance.GetText(2002085);
+			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			if (RemainingTime <= 0)
 			{
 				LimitLabel.color = Color.red;
@@ -124,19 +124,19 @@ public class GoeTimeLimit : MonoBehaviour
 		{
 			int num = RemainingTime / 1440;
 			text += num.ToString();
-			text += GoeDataTableManager.Instance.GetText(2002083);
+			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 		}
 		else if (RemainingTime >= 60)
 		{
 			int num2 = RemainingTime / 60;
 			text += num2.ToString();
-			text += GoeDataTableManager.Instance.GetText(2002084);
+			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 		}
 		else
 		{
 			int num3 = RemainingTime;
 			text += num3.ToString();
-			text += GoeDataTableManager.Instance.GetText(2002085);
+			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 		}
 		LimitLabel.text = text;
 	}

@@ -20,7 +20,7 @@ public class GoeZokuseiPlate : MonoBehaviour {
 				if( 253 == job ){
 					Label.text = GoeDataTableManager.Instance.GetText(2200999);
 				} else {
-					Label.text = GoeDataTableManager.Instance.GetText(2200000+job);
+					Label.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.CategoryTextID+job);
 				}
 			} else {
 				// A job ID of 800 or above is shifted down by 200 before the attribute and text
@@ -30,7 +30,7 @@ public class GoeZokuseiPlate : MonoBehaviour {
 				}
 				BG.spriteName = GoeGenericFunction.Instance.GetCharaAttribute(job);
 				BG.enabled = true;
-				Label.text = GoeDataTableManager.Instance.GetText(2200000+job);
+				Label.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.CategoryTextID+job);
 			}
 		} else {
 			BG.enabled = false;

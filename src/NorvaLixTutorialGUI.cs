@@ -147,7 +147,7 @@ public class NorvaLixTutorialGUI : MonoBehaviour
 
             moveTransform.localPosition = Vector3.zero;
 
-            changeSprite( 0);
+            changeSprite( GUI_YUBI_HIKI );
 
             // 移動開始
             iTween.MoveTo( moveTransform.gameObject , iTween.Hash( "position" , v , "time" , 0.7f , "easeType" , "easeOutQuad" , "islocal" , true ) );
@@ -157,7 +157,7 @@ public class NorvaLixTutorialGUI : MonoBehaviour
             yield return new WaitForSeconds( 1f );	// 移動終了のディレイ
 
             // 指の画像を戻す
-            changeSprite( 1 );
+            changeSprite( GUI_YUBI_HANASHI );
 
             yield return new WaitForSeconds( 1.0f );
         }
@@ -169,10 +169,10 @@ public class NorvaLixTutorialGUI : MonoBehaviour
         moveTransform.localScale = Vector3.one;
         while ( true ) {
             // Tap flips between the two tap sprites every 0.4 seconds, giving a 0.8 second cycle.
-            changeSprite( 2 );
+            changeSprite( GUI_YUBI_TAP1 );
             yield return new WaitForSeconds( 0.4f );	// 移動終了のディレイ
             // 指の画像を戻す
-            changeSprite( 3 );
+            changeSprite( GUI_YUBI_TAP2 );
             yield return new WaitForSeconds( 0.4f );
         }
     }
