@@ -41,7 +41,7 @@ public class CasinoTests
 				|| (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
 			var go = new GameObject(f.Name);
 			go.transform.parent = script.transform;
-			f.SetValue(script, Parts((Component)go.AddComponent(type), depth - 1));
+			f.SetValue(script, Parts(go.AddComponent(type), depth - 1));
 		}
 		var frames = script as GoeCasinoFrameAnimation;
 		if (frames != null) frames.animList = Enumerable.Range(0, 5).Select(i => new GoeCasinoFrameAnimation.AnimationParameterList {
