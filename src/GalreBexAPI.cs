@@ -30,46 +30,46 @@ public class GalreBexAPI : GalreBexVariable
 	/// </summary>
 	protected WWWForm CreateWWWForm(Hashtable ht, string _cKey, out string _json, out string _csum)
 	{
-		string text = "{";
-		foreach (string text2 in ht.Keys)
+		string json = "{";
+		foreach (string key in ht.Keys)
 		{
-			string text3 = string.Empty;
+			string value = string.Empty;
 			// A null value throws here, because GetType is called on it. A value of any type other
 			// than int, long, float or string (a bool, for instance) falls through and is sent as
 			// an empty string.
-			if (ht[text2].GetType() == typeof(int))
+			if (ht[key].GetType() == typeof(int))
 			{
-				int num = (int)ht[text2];
-				text3 = num.ToString();
+				int intValue = (int)ht[key];
+				value = intValue.ToString();
 			}
-			else if (ht[text2].GetType() == typeof(long))
+			else if (ht[key].GetType() == typeof(long))
 			{
-				long num2 = (long)ht[text2];
-				text3 = num2.ToString();
+				long longValue = (long)ht[key];
+				value = longValue.ToString();
 			}
-			else if (ht[text2].GetType() == typeof(float))
+			else if (ht[key].GetType() == typeof(float))
 			{
-				float num3 = (float)ht[text2];
-				text3 = num3.ToString();
+				float floatValue = (float)ht[key];
+				value = floatValue.ToString();
 			}
-			else if (ht[text2].GetType() == typeof(string))
+			else if (ht[key].GetType() == typeof(string))
 			{
-				text3 = (string)ht[text2];
-				if (text2 == "lasterr")
+				value = (string)ht[key];
+				if (key == "lasterr")
 				{
-					bool flag = true;
-					while (flag)
+					bool hasQuote = true;
+					while (hasQuote)
 					{
 						// Replace removes every quote in one pass, so the loop ends on its second
 						// check. Only "lasterr" is stripped this way. Every string still goes
 						// through EscapeJsonString below.
-						if (text3.IndexOf("\"") != -1)
+						if (value.IndexOf("\"") != -1)
 						{
-							text3 = text3.Replace("\"", string.Empty);
+							value = value.Replace("\"", string.Empty);
 						}
 						else
 						{
-							flag = false;
+							hasQuote = false;
 						}
 					}
 				}
@@ -77,38 +77,38 @@ public class GalreBexAPI : GalreBexVariable
 			// These four keys are written without quotes or escaping, so their values must already
 			// be valid JSON fragments. The caller supplies them, and a malformed one breaks the
 			// whole object and its checksum.
-			if (text2 == "signed_data" || text2 == "purchase_data" || text2 == "npc_formation" || text2 == "uprep_infos")
+			if (key == "signed_data" || key == "purchase_data" || key == "npc_formation" || key == "uprep_infos")
 			{
-				text = text + "\"" + text2 + "\":" + text3 + ",";
+				json = json + "\"" + key + "\":" + value + ",";
 			}
 			else
 			{
 				// Every other value is sent as a quoted, escaped JSON string, numbers included.
 				// For example, area = 3 becomes "area":"3". This is why callers that turn numbers
 				// into strings first produce the same output as callers that pass the int.
-				text = text + "\"" + text2 + "\":\"" + GalreBexAPI.EscapeJsonString(text3) + "\",";
+				json = json + "\"" + key + "\":\"" + GalreBexAPI.EscapeJsonString(value) + "\",";
 			}
 		}
 		// Removes the comma left after the last pair. The brace is added afterwards, so at least
 		// one pair must have been written for this to cut only the comma.
-		text = text.Remove(text.Length - 1);
-		text += "}";
+		json = json.Remove(json.Length - 1);
+		json += "}";
 		// The checksum is upper-cased. The same text is used for the form field, for Createcsum
 		// and for the out parameter, so all three always agree.
-		string text4 = this._calcKeriKey(text).ToUpper();
+		string csum = this._calcKeriKey(json).ToUpper();
 		WWWForm wwwform = new WWWForm();
 		wwwform.AddField("ckey", _cKey);
-		wwwform.AddField("csum", text4);
-		wwwform.AddField("json", text);
-		this.Createcsum = text4;
+		wwwform.AddField("csum", csum);
+		wwwform.AddField("json", json);
+		this.Createcsum = csum;
 		// The raw JSON and checksum are logged only in debug builds.
 		if (Debug.isDebugBuild)
 		{
-			GoeLogManager.Instance.Log("json -> " + text);
-			GoeLogManager.Instance.Log("csum -> " + text4);
+			GoeLogManager.Instance.Log("json -> " + json);
+			GoeLogManager.Instance.Log("csum -> " + csum);
 		}
-		_json = text;
-		_csum = text4;
+		_json = json;
+		_csum = csum;
 		return wwwform;
 	}
 
@@ -173,8 +173,7 @@ public class GalreBexAPI : GalreBexVariable
 		hashtable["enablelimit"] = AIDManager.EnableLimit;
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("slotchk");
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		GalreBexVariable.instance.StartConnect();
 	}
 
@@ -182,8 +181,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["loginid"] = GoeUserStatusManager.Instance.getLoginID(_slot);
 		hashtable["user_name"] = _name;
@@ -206,8 +204,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.Login);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["loginid"] = GoeUserStatusManager.Instance.getLoginID(_slot);
 		hashtable["friend_cd"] = GoeUserStatusManager.Instance.GetFriendCode();
@@ -220,8 +217,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.Login);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["loginid"] = GoeUserStatusManager.Instance.getLoginID(_slot);
 		hashtable["friend_cd"] = _code;
@@ -236,8 +232,7 @@ public class GalreBexAPI : GalreBexVariable
 		// queued. It runs before them, and the lists stay aligned by index.
 		this.CallBackList.Insert(0, _cb);
 		this.ConnectTypelList.Insert(0, GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Insert(0, text);
+		this.CkeyList.Insert(0, GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["loginid"] = GoeUserStatusManager.Instance.getLoginID();
 		this.HashtableList.Insert(0, hashtable);
@@ -249,8 +244,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetStartGameData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["country_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
 		hashtable["platform_type"] = (int)GoeUserStatusManager.Instance.getTerminalType();
@@ -275,8 +269,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ReGetStartGameData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["country_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
 		hashtable["platform_type"] = (int)GoeUserStatusManager.Instance.getTerminalType();
@@ -297,8 +290,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetStageInfo);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("getstageinfo");
@@ -309,8 +301,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetStageDetail);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["area"] = _area;
 		hashtable["stage"] = _stage;
@@ -324,25 +315,24 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.PostMutualFollower);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["twitter_id"] = GoeUserStatusManager.Instance.GetMyTwitterID();
 		hashtable["twitter_name"] = GoeUserStatusManager.Instance.GetMyTwitterName();
 		hashtable["twitter_screen_name"] = GoeUserStatusManager.Instance.GetMyTwitterScreenName();
-		string text2 = string.Empty;
+		string ids = string.Empty;
 		ArrayList otherTwitterID = GoeUserStatusManager.Instance.GetOtherTwitterID();
 		// Joins the IDs with commas and no trailing comma. An empty list sends an empty string.
 		// Elements must be strings, because the cast throws otherwise.
 		for (int i = 0; i < otherTwitterID.Count; i++)
 		{
-			text2 += (string)otherTwitterID[i];
+			ids += (string)otherTwitterID[i];
 			if (i < otherTwitterID.Count - 1)
 			{
-				text2 += ",";
+				ids += ",";
 			}
 		}
-		hashtable["friend_mutualfollower_ids"] = text2;
+		hashtable["friend_mutualfollower_ids"] = ids;
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("postmutualfollower");
 		GalreBexVariable.instance.StartConnect();
@@ -352,22 +342,21 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.PostFaceBookFriend);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["facebook_id"] = GoeUserStatusManager.Instance.GetMyFaceBookID();
 		hashtable["facebook_name"] = GoeUserStatusManager.Instance.GetMyFaceBookName();
-		string text2 = string.Empty;
+		string ids = string.Empty;
 		ArrayList faceBookFriendID = GoeUserStatusManager.Instance.GetFaceBookFriendID();
 		for (int i = 0; i < faceBookFriendID.Count; i++)
 		{
-			text2 += (string)faceBookFriendID[i];
+			ids += (string)faceBookFriendID[i];
 			if (i < faceBookFriendID.Count - 1)
 			{
-				text2 += ",";
+				ids += ",";
 			}
 		}
-		hashtable["friend_facebook_ids"] = text2;
+		hashtable["friend_facebook_ids"] = ids;
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("postfacebookfriend");
 		GalreBexVariable.instance.StartConnect();
@@ -377,20 +366,19 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetMutualFollower);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
-		string text2 = string.Empty;
+		string ids = string.Empty;
 		ArrayList otherTwitterID = GoeUserStatusManager.Instance.GetOtherTwitterID();
 		for (int i = 0; i < otherTwitterID.Count; i++)
 		{
-			text2 += (string)otherTwitterID[i];
+			ids += (string)otherTwitterID[i];
 			if (i < otherTwitterID.Count - 1)
 			{
-				text2 += ",";
+				ids += ",";
 			}
 		}
-		hashtable["friend_mutualfollower_ids"] = text2;
+		hashtable["friend_mutualfollower_ids"] = ids;
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("getmutualfollower");
 		GalreBexVariable.instance.StartConnect();
@@ -400,20 +388,19 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetFaceBookFriend);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
-		string text2 = string.Empty;
+		string ids = string.Empty;
 		ArrayList faceBookFriendID = GoeUserStatusManager.Instance.GetFaceBookFriendID();
 		for (int i = 0; i < faceBookFriendID.Count; i++)
 		{
-			text2 += (string)faceBookFriendID[i];
+			ids += (string)faceBookFriendID[i];
 			if (i < faceBookFriendID.Count - 1)
 			{
-				text2 += ",";
+				ids += ",";
 			}
 		}
-		hashtable["friend_facebook_ids"] = text2;
+		hashtable["friend_facebook_ids"] = ids;
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("getfacebookfriend");
 		GalreBexVariable.instance.StartConnect();
@@ -423,8 +410,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.SearchFriendcd);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = _cd;
 		this.HashtableList.Add(hashtable);
@@ -436,8 +422,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.FriendRequest);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = _cd;
 		hashtable["mode"] = _type;
@@ -450,8 +435,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetHelperList);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("getHelperList");
@@ -462,8 +446,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.BattlePlanning);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["battle_type"] = _battletype;
 		hashtable["stage_id"] = _stageid;
@@ -491,8 +474,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.BattleRecovery);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["token"] = _token;
 		hashtable["stage_id"] = _stageid;
@@ -521,28 +503,27 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.BattleResult);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["token"] = _token;
 		hashtable["total_damage"] = _totalDamage;
 		hashtable["small_coin"] = GoeGenericFunction.Instance.RatioEncript(_totalStageCoinA.ToString());
 		hashtable["big_coin"] = GoeGenericFunction.Instance.RatioEncript(_totalStageCoinB.ToString());
-		string text2 = string.Empty;
+		string missions = string.Empty;
 		for (int i = 0; i < _missions.Length; i++)
 		{
 			if (i > 0)
 			{
-				text2 += ",";
+				missions += ",";
 			}
 			// Each mission is reduced to a 0/1 flag. For example, {0, 5, -2, 1} becomes "0,1,0,1".
-			text2 += ((_missions[i] <= 0) ? 0 : 1);
+			missions += ((_missions[i] <= 0) ? 0 : 1);
 		}
-		hashtable["missions"] = text2;
+		hashtable["missions"] = missions;
 		hashtable["retry"] = GoeGenericFunction.Instance.RatioEncript(_retry.ToString());
 		hashtable["keri"] = GoeGenericFunction.Instance.RatioEncript(_keri.ToString());
 		hashtable["ex"] = ((!_exWave) ? 0 : 1);
-		string text3 = string.Empty;
+		string gets = string.Empty;
 		// A null array is sent as "0", and an empty array as an empty string. The same rule
 		// applies to "dis" below.
 		if (_gets != null)
@@ -551,77 +532,77 @@ public class GalreBexAPI : GalreBexVariable
 			{
 				if (j > 0)
 				{
-					text3 += ",";
+					gets += ",";
 				}
-				text3 += _gets[j].ToString();
+				gets += _gets[j].ToString();
 			}
 		}
 		else
 		{
-			text3 = "0";
+			gets = "0";
 		}
-		hashtable["gets"] = GoeGenericFunction.Instance.RatioEncript(text3.ToString());
-		string text4 = string.Empty;
+		hashtable["gets"] = GoeGenericFunction.Instance.RatioEncript(gets.ToString());
+		string dis = string.Empty;
 		if (_dis != null)
 		{
 			for (int k = 0; k < _dis.Length; k++)
 			{
 				if (k > 0)
 				{
-					text4 += ",";
+					dis += ",";
 				}
-				text4 += _dis[k].ToString();
+				dis += _dis[k].ToString();
 			}
 		}
 		else
 		{
-			text4 = "0";
+			dis = "0";
 		}
-		hashtable["dis"] = GoeGenericFunction.Instance.RatioEncript(text4.ToString());
+		hashtable["dis"] = GoeGenericFunction.Instance.RatioEncript(dis.ToString());
 		// Builds nested brackets. For example, {{1,2},{3}} becomes "[[1,2],[3]]". Each inner list
 		// and the outer list need at least one element, because each trailing-comma removal
 		// otherwise takes the opening bracket instead.
 		if (_thiefGets != null)
 		{
-			string text5 = "[";
+			string thiefGets = "[";
 			for (int l = 0; l < _thiefGets.Count; l++)
 			{
-				List<int> list = _thiefGets[l];
-				text5 += "[";
-				for (int m = 0; m < list.Count; m++)
+				List<int> thiefGet = _thiefGets[l];
+				thiefGets += "[";
+				for (int m = 0; m < thiefGet.Count; m++)
 				{
-					int num = list[m];
-					text5 += num.ToString();
-					text5 += ",";
+					int itemId = thiefGet[m];
+					thiefGets += itemId.ToString();
+					thiefGets += ",";
 				}
-				text5 = text5.Remove(text5.Length - 1, 1);
-				text5 += "],";
+				thiefGets = thiefGets.Remove(thiefGets.Length - 1, 1);
+				thiefGets += "],";
 			}
-			text5 = text5.Remove(text5.Length - 1, 1);
-			text5 += "]";
-			hashtable["ths"] = GoeGenericFunction.Instance.RatioEncript(text5.ToString());
+			thiefGets = thiefGets.Remove(thiefGets.Length - 1, 1);
+			thiefGets += "]";
+			hashtable["ths"] = GoeGenericFunction.Instance.RatioEncript(thiefGets.ToString());
 		}
 		// The slot summary is sent only when the gambler attacked at least once, and slotSummary
 		// must be non-null then.
 		if (0 < numOfGamblerAtk)
 		{
-			string[] array = new string[slotSummary.Length];
-			int num2 = 0;
-			foreach (int num3 in slotSummary)
+			string[] summaries = new string[slotSummary.Length];
+			int index = 0;
+			foreach (int summary in slotSummary)
 			{
-				array[num2] = num3.ToString();
-				num2++;
+				summaries[index] = summary.ToString();
+				index++;
 			}
-			string text6 = string.Empty;
-			for (int n = 0; n < array.Length; n++)
+			string slotSummaryText = string.Empty;
+			for (int n = 0; n < summaries.Length; n++)
 			{
-				text6 += array[n];
-				if (n < array.Length - 1)
+				slotSummaryText += summaries[n];
+				if (n < summaries.Length - 1)
 				{
-					text6 += ",";
+					slotSummaryText += ",";
 				}
 			}
-			hashtable["ssum"] = GoeGenericFunction.Instance.RatioEncript(text6);
+			hashtable["ssum"] = GoeGenericFunction.Instance.RatioEncript(slotSummaryText);
 			hashtable["noga"] = GoeGenericFunction.Instance.RatioEncript(numOfGamblerAtk.ToString());
 		}
 		hashtable["con"] = GoeGenericFunction.Instance.RatioEncript(_continue.ToString());
@@ -643,15 +624,15 @@ public class GalreBexAPI : GalreBexVariable
 		}
 		// ep must be non-null and non-empty. For example, {4,9} becomes "[4,9]". "ep" is not one
 		// of the raw keys, so it is sent as the quoted string "[4,9]" rather than as a JSON array.
-		string text7 = "[";
-		for (int num4 = 0; num4 < ep.Length; num4++)
+		string epText = "[";
+		for (int e = 0; e < ep.Length; e++)
 		{
-			text7 += ep[num4].ToString();
-			text7 += ",";
+			epText += ep[e].ToString();
+			epText += ",";
 		}
-		text7 = text7.Remove(text7.Length - 1, 1);
-		text7 += "]";
-		hashtable["ep"] = text7;
+		epText = epText.Remove(epText.Length - 1, 1);
+		epText += "]";
+		hashtable["ep"] = epText;
 		hashtable["rt"] = (int)GoeSceneManager.Instance.ScreenAcpect;
 		this.SetGamblerGirlsSlotData(hashtable);
 		if (GoeDynamicStatusManager.Instance != null)
@@ -691,8 +672,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.BattleAbort);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["token"] = _token;
 		hashtable["retry"] = _retry;
@@ -726,8 +706,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetNewsList);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		// On the first fetch, 0 is sent instead of the last stored news id.
 		if (GoeDynamicStatusManager.Instance.FirstGetNewsList)
@@ -747,8 +726,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ApprovalFriendRequest);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["news_id"] = _id;
 		this.HashtableList.Add(hashtable);
@@ -760,8 +738,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["social_id_delete"] = 1;
 		this.HashtableList.Add(hashtable);
@@ -773,8 +750,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = _cd;
 		this.HashtableList.Add(hashtable);
@@ -786,8 +762,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ChangeUserEquip);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		// A zero weapon, accessory or avatar id is sent as -1. The princess accessories and s_id
 		// are sent as given.
@@ -819,8 +794,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ChangeNPCFormation);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["select_deck"] = GoeDynamicStatusManager.Instance.SelectDeck;
 		// npc_formation is a raw key, so the deck string must already be valid JSON.
@@ -834,8 +808,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.HireNPC);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["use_gold"] = _use;
 		hashtable["after_gold"] = _after;
@@ -860,8 +833,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.LevelUPNPC);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["use_gold"] = _use;
 		hashtable["after_gold"] = _after;
@@ -869,24 +841,24 @@ public class GalreBexAPI : GalreBexVariable
 		// must be boxed ints, because the unboxing cast throws on anything else.
 		if (_id.Count != 0)
 		{
-			string text2 = "[";
+			string npcList = "[";
 			for (int i = 0; i < _id.Count; i++)
 			{
-				int num = (int)_id[i];
-				text2 = text2 + num.ToString() + ",";
+				int npcId = (int)_id[i];
+				npcList = npcList + npcId.ToString() + ",";
 			}
-			text2 = text2.Remove(text2.Length - 1, 1);
-			text2 += "]";
-			hashtable["npc_id"] = text2;
-			text2 = "[";
+			npcList = npcList.Remove(npcList.Length - 1, 1);
+			npcList += "]";
+			hashtable["npc_id"] = npcList;
+			npcList = "[";
 			for (int j = 0; j < _lv.Count; j++)
 			{
-				int num2 = (int)_lv[j];
-				text2 = text2 + num2.ToString() + ",";
+				int npcLevel = (int)_lv[j];
+				npcList = npcList + npcLevel.ToString() + ",";
 			}
-			text2 = text2.Remove(text2.Length - 1, 1);
-			text2 += "]";
-			hashtable["npc_level"] = text2;
+			npcList = npcList.Remove(npcList.Length - 1, 1);
+			npcList += "]";
+			hashtable["npc_level"] = npcList;
 		}
 		else
 		{
@@ -897,24 +869,24 @@ public class GalreBexAPI : GalreBexVariable
 		// element then.
 		if (_nid.Count != 0)
 		{
-			string text3 = "[";
+			string weaponList = "[";
 			for (int k = 0; k < _nid.Count; k++)
 			{
-				int num3 = (int)_nid[k];
-				text3 = text3 + num3.ToString() + ",";
+				int weaponNpcId = (int)_nid[k];
+				weaponList = weaponList + weaponNpcId.ToString() + ",";
 			}
-			text3 = text3.Remove(text3.Length - 1, 1);
-			text3 += "]";
-			hashtable["weapon_npc_id"] = text3;
-			text3 = "[";
+			weaponList = weaponList.Remove(weaponList.Length - 1, 1);
+			weaponList += "]";
+			hashtable["weapon_npc_id"] = weaponList;
+			weaponList = "[";
 			for (int l = 0; l < _wid.Count; l++)
 			{
-				int num4 = (int)_wid[l];
-				text3 = text3 + num4.ToString() + ",";
+				int weaponItemId = (int)_wid[l];
+				weaponList = weaponList + weaponItemId.ToString() + ",";
 			}
-			text3 = text3.Remove(text3.Length - 1, 1);
-			text3 += "]";
-			hashtable["weapon_item_id"] = text3;
+			weaponList = weaponList.Remove(weaponList.Length - 1, 1);
+			weaponList += "]";
+			hashtable["weapon_item_id"] = weaponList;
 		}
 		else
 		{
@@ -937,8 +909,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.LearnSkill);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["use_gold"] = _use;
 		hashtable["after_gold"] = _after;
@@ -966,8 +937,7 @@ public class GalreBexAPI : GalreBexVariable
 		{
 			this.ConnectTypelList.Add(GalreBex.ConnectType.GetRankingOverAllFriendList);
 		}
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["ranking_type"] = string.Empty + rankingType;
 		hashtable["update_period"] = updatePeriod;
@@ -990,8 +960,7 @@ public class GalreBexAPI : GalreBexVariable
 		{
 			this.ConnectTypelList.Add(GalreBex.ConnectType.GetLimitRankingDataFriend);
 		}
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		// When ownflag is 1, rt is forced to 1 whatever rankingType is.
 		if (ownflag == 1)
@@ -1013,8 +982,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetUserStatus);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = string.Empty + friendCode;
 		this.HashtableList.Add(hashtable);
@@ -1026,8 +994,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetUpgradeResult);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["at"] = string.Empty + _at;
 		hashtable["use_gold"] = string.Empty + use_gold;
@@ -1037,27 +1004,27 @@ public class GalreBexAPI : GalreBexVariable
 		// uep and ep are left out completely when null or empty, rather than sent as "[]".
 		if (_uep != null && _uep.Length != 0)
 		{
-			string text2 = "[";
+			string uepText = "[";
 			for (int i = 0; i < _uep.Length; i++)
 			{
-				int num = _uep[i];
-				text2 = text2 + num.ToString() + ",";
+				int uep = _uep[i];
+				uepText = uepText + uep.ToString() + ",";
 			}
-			text2 = text2.Remove(text2.Length - 1, 1);
-			text2 += "]";
-			hashtable["uep"] = text2;
+			uepText = uepText.Remove(uepText.Length - 1, 1);
+			uepText += "]";
+			hashtable["uep"] = uepText;
 		}
 		if (_ep != null && _ep.Length != 0)
 		{
-			string text3 = "[";
+			string epText = "[";
 			for (int j = 0; j < _ep.Length; j++)
 			{
-				int num2 = _ep[j];
-				text3 = text3 + num2.ToString() + ",";
+				int ep = _ep[j];
+				epText = epText + ep.ToString() + ",";
 			}
-			text3 = text3.Remove(text3.Length - 1, 1);
-			text3 += "]";
-			hashtable["ep"] = text3;
+			epText = epText.Remove(epText.Length - 1, 1);
+			epText += "]";
+			hashtable["ep"] = epText;
 		}
 		// The item cost-off flag zeroes the coin ratio before encryption.
 		if (GoeDynamicStatusManager.Instance.ItemUpGradeCostOffPatch)
@@ -1085,8 +1052,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetQuestList);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("quest_view");
@@ -1097,8 +1063,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetQuestList);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["quest_ids"] = questIDsStr;
 		this.HashtableList.Add(hashtable);
@@ -1110,26 +1075,25 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.SellItem);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["sell_gold"] = _gold;
 		hashtable["after_gold"] = _after;
-		string text2 = string.Empty;
-		string text3 = string.Empty;
+		string sellItemIds = string.Empty;
+		string sellItemNums = string.Empty;
 		// Keys and values are read in the same single enumeration, so position n in both lists
 		// belongs to one item. For example, {101:2, 205:1} gives "101,205" and "2,1", in whatever
 		// order the Hashtable yields. _item must be non-empty so that the comma removal cuts only
 		// a comma.
 		foreach (DictionaryEntry dictionaryEntry in _item)
 		{
-			text2 = text2 + dictionaryEntry.Key.ToString() + ",";
-			text3 = text3 + dictionaryEntry.Value.ToString() + ",";
+			sellItemIds = sellItemIds + dictionaryEntry.Key.ToString() + ",";
+			sellItemNums = sellItemNums + dictionaryEntry.Value.ToString() + ",";
 		}
-		text2 = text2.Remove(text2.Length - 1);
-		text3 = text3.Remove(text3.Length - 1);
-		hashtable["sell_item_id"] = text2;
-		hashtable["sell_item_num"] = text3;
+		sellItemIds = sellItemIds.Remove(sellItemIds.Length - 1);
+		sellItemNums = sellItemNums.Remove(sellItemNums.Length - 1);
+		hashtable["sell_item_id"] = sellItemIds;
+		hashtable["sell_item_num"] = sellItemNums;
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("sellitem");
 		GalreBexVariable.instance.StartConnect();
@@ -1139,8 +1103,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetFriendList);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("getfriendlist");
@@ -1151,8 +1114,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		// The tutorial flags are sent as lowercase hex. For example, 255 becomes "ff".
 		hashtable["tutorials"] = Convert.ToString(GoeUserStatusManager.Instance.GetTutorialsList(), 16);
@@ -1165,8 +1127,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NameChange);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["user_name"] = name;
 		this.HashtableList.Add(hashtable);
@@ -1178,8 +1139,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.SlotView);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("SlotView");
@@ -1190,8 +1150,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.SlotRun);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["slot_id"] = slot_id;
 		hashtable["slot_type"] = slot_type;
@@ -1210,8 +1169,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.BuyItemForAndroid);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		// signed_data and purchase_data are raw JSON keys, so they must already be JSON text. The
 		// signature is sent as a quoted string.
@@ -1228,8 +1186,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.BuyItemForIos);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["receipt"] = receipt;
 		hashtable["friend_cd"] = friend_cd;
@@ -1242,8 +1199,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.AdminPopup);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["lang_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
 		this.HashtableList.Add(hashtable);
@@ -1255,8 +1211,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.UserPopup);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["news_id"] = GoeUserStatusManager.Instance.GetLastNewsID();
 		hashtable["lang_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
@@ -1269,8 +1224,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("user_reset");
@@ -1281,8 +1235,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		// Facebook and Twitter unlinking use the same action and differ only in sns_type (2 here,
 		// 1 for Twitter).
@@ -1296,8 +1249,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["sns_type"] = 1;
 		this.HashtableList.Add(hashtable);
@@ -1309,8 +1261,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.TakeoverView);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("Takeover_View");
@@ -1325,8 +1276,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.TakeoverViewForTitle);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("Takeover_View");
@@ -1337,8 +1287,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.TakeoverRun);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = friendCode;
 		hashtable["friend_pass_cd"] = friendPassCode;
@@ -1352,8 +1301,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = _friendcd;
 		hashtable["message"] = _mes;
@@ -1366,8 +1314,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.PostFriendGift);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = _friendcd;
 		hashtable["item_id"] = itemID;
@@ -1380,8 +1327,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.SNSPopup);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["quest_id"] = _id;
 		hashtable["sns_type"] = _type;
@@ -1394,8 +1340,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["title_name_id"] = questId;
 		this.HashtableList.Add(hashtable);
@@ -1419,8 +1364,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ReViewWrote);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("review_wrote");
@@ -1431,8 +1375,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.WorldMap);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["news_id"] = GoeUserStatusManager.Instance.GetLastNewsID();
 		hashtable["lang_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
@@ -1457,8 +1400,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.NonData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["device_token"] = device_token;
 		hashtable["device_model"] = SystemInfo.deviceModel;
@@ -1472,8 +1414,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetTicketData);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["country_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
 		hashtable["platform_type"] = (int)GoeUserStatusManager.Instance.getTerminalType();
@@ -1488,8 +1429,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.UrlSchemePresent);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["collab_id"] = collabId;
 		this.HashtableList.Add(hashtable);
@@ -1501,8 +1441,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.PurchaseHistory);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["friend_cd"] = GoeUserStatusManager.Instance.GetFriendCode();
 		this.HashtableList.Add(hashtable);
@@ -1525,8 +1464,7 @@ public class GalreBexAPI : GalreBexVariable
 		// Clears the same flag as GetTicker, although this request then goes through the normal
 		// queue.
 		this.isGetBanner = false;
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.Tips);
@@ -1539,8 +1477,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetUserDeck);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("getuserdeck");
@@ -1551,8 +1488,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ChangeCurrentDeck);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["deck_id"] = GoeDynamicStatusManager.Instance.SelectDeck;
 		this.HashtableList.Add(hashtable);
@@ -1564,8 +1500,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CheckTicketBonusCampaign);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["country_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
 		hashtable["platform_type"] = (int)GoeUserStatusManager.Instance.getTerminalType();
@@ -1582,8 +1517,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CharacterMovie);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("character_movie");
@@ -1594,8 +1528,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetAchievementList);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("get_clear_achievement");
@@ -1606,8 +1539,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetMixedResult);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["need_gold"] = string.Empty + need_gold;
 		hashtable["after_gold"] = string.Empty + after_gold;
@@ -1626,8 +1558,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.AchievementClear);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["achievement_ids"] = achievementIDsStr;
 		this.HashtableList.Add(hashtable);
@@ -1639,8 +1570,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetEventStageLocalNotification);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["esph"] = _hash;
 		this.HashtableList.Add(hashtable);
@@ -1652,8 +1582,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetPurchaseCampain);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["country_type"] = (int)GoeUserStatusManager.Instance.getLaungage();
 		hashtable["platform_type"] = (int)GoeUserStatusManager.Instance.getTerminalType();
@@ -1667,8 +1596,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ExtensionDeck);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["did"] = _index;
 		hashtable["ntrde"] = GoeDynamicStatusManager.Instance.NeedExtensionDeckNum;
@@ -1681,8 +1609,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.StartSearch);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["sid"] = sid;
 		hashtable["sl"] = sl;
@@ -1697,8 +1624,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.ResultSearch);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["token"] = GoeDynamicStatusManager.Instance.SearchToken;
 		hashtable["type"] = type;
@@ -1711,8 +1637,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetSearchInfo);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		this.HashtableList.Add(hashtable);
 		this.APIActionList.Add("get_search_info");
@@ -1723,8 +1648,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.EvolutionSupporter);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["sid"] = sid;
 		hashtable["asid"] = asid;
@@ -1743,8 +1667,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoInfo);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["stage_id"] = stage_id;
 		this.HashtableList.Add(hashtable);
@@ -1756,8 +1679,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoSlotPlanning);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["stage_id"] = stage_id;
 		this.HashtableList.Add(hashtable);
@@ -1769,8 +1691,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoSlotResult);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		BriterenCasinoSlotData casinoSlotData = GoeDynamicStatusManager.Instance.casinoInfo.casinoSlotData;
 		long casinoMedal = GoeUserStatusManager.Instance.GetCasinoMedal();
 		string betNumberString = casinoSlotData.GetBetNumberString();
@@ -1796,8 +1717,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoPurchase);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["stage_id"] = stage_id;
 		hashtable["type"] = type;
@@ -1832,8 +1752,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoPurchaseInfo);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["stage_id"] = stage_id;
 		this.HashtableList.Add(hashtable);
@@ -1845,8 +1764,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoPrizeExchange);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["iid"] = iid;
 		hashtable["eid"] = eid;
@@ -1862,8 +1780,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.CasinoPrizeExchangeInfo);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["hash"] = GoeDynamicStatusManager.Instance.CasinoPrizeInfoHash;
 		this.HashtableList.Add(hashtable);
@@ -1875,8 +1792,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetNumberOfAchievement);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["aid"] = aid;
 		this.HashtableList.Add(hashtable);
@@ -1901,8 +1817,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.MemberPlusOne);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		hashtable["iid"] = iid;
 		hashtable["cid"] = cid;
@@ -1915,8 +1830,7 @@ public class GalreBexAPI : GalreBexVariable
 	{
 		this.CallBackList.Add(_cb);
 		this.ConnectTypelList.Add(GalreBex.ConnectType.GetServerTime);
-		string text = GalreBexVariable.Instance.GeneratePassword();
-		this.CkeyList.Add(text);
+		this.CkeyList.Add(GalreBexVariable.Instance.GeneratePassword());
 		Hashtable hashtable = new Hashtable();
 		DateTime now = DateTime.Now;
 		// Uses the device's local clock with no time zone, formatted as 14 digits (year, month,
