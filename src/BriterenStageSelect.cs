@@ -204,8 +204,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         if (FriendStatus != null)
         {
-            GoeFrinedStatus component = FriendStatus.GetComponent<GoeFrinedStatus>();
-            component.ChangeScreenRotation(screenAspect);
+            GoeFrinedStatus friendStatus = FriendStatus.GetComponent<GoeFrinedStatus>();
+            friendStatus.ChangeScreenRotation(screenAspect);
         }
     }
 
@@ -465,10 +465,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
         ArrayList isBuyCampaignProductID = GoeUserStatusManager.Instance.GetisBuyCampaignProductID();
         for (int i = 0; i < isBuyCampaignProductID.Count; i++)
         {
-            string text = (string)isBuyCampaignProductID[i];
-            if (!GoeUserStatusManager.Instance.GetAccountingCommunication(text))
+            string productId = (string)isBuyCampaignProductID[i];
+            if (!GoeUserStatusManager.Instance.GetAccountingCommunication(productId))
             {
-                isBuyCampaignProductIDCount.Add(text);
+                isBuyCampaignProductIDCount.Add(productId);
             }
         }
         StartCoroutine("PostCheckTicketBonusCampaign");
@@ -734,8 +734,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         {
             GoeUserStatusManager.Instance.SetTotalFriendRequstCount(GoeDynamicStatusManager.Instance.TotalFriendRequstCount);
             GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = GoeQuestAchievementManagerParamater.QuestAchievementCondition.HelpCallTimes;
-            bool flag = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, GoeUserStatusManager.Instance.GetTotalFriendRequstCount(), GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
-            if (flag)
+            bool newCleared = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, GoeUserStatusManager.Instance.GetTotalFriendRequstCount(), GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+            if (newCleared)
             {
                 // A null callback means the quest refresh result is ignored.
                 GoeQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(null);
@@ -764,24 +764,24 @@ public class BriterenStageSelect : GoeStageSelectVariable
         foreach (object obj in stageEventData)
         {
             Hashtable hashtable = (Hashtable)obj;
-            int num = (int)hashtable["stage_id"];
-            int num2 = (int)hashtable["event_type"];
+            int stageId = (int)hashtable["stage_id"];
+            int eventType = (int)hashtable["event_type"];
             // Event types 1, 3 and 5 are excluded, matching the event icon filter in
             // CreateEventStageIcon.
-            if (num >= GoeUserStatusManager.Instance.StartEventStageID && num2 != 1 && num2 != 5 && num2 != 3 && tableData.GetIntFromId(num, "open_flg_rank6") != 0 && tableData.GetIntFromId(num, "open_rank6_text") != 0)
+            if (stageId >= GoeUserStatusManager.Instance.StartEventStageID && eventType != 1 && eventType != 5 && eventType != 3 && tableData.GetIntFromId(stageId, "open_flg_rank6") != 0 && tableData.GetIntFromId(stageId, "open_rank6_text") != 0)
             {
-                StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(num);
+                StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(stageId);
                 if (stageClearData != null && stageClearData.OpenRank >= 6)
                 {
-                    if (GoeDynamicStatusManager.Instance.OpenUltimateBattle.IndexOf(num) == -1)
+                    if (GoeDynamicStatusManager.Instance.OpenUltimateBattle.IndexOf(stageId) == -1)
                     {
                         // Event stages reaching rank 6 are added to OpenUltimateBattle here; area
                         // stages are expected to be there already.
-                        GoeDynamicStatusManager.Instance.OpenUltimateBattle.Add(num);
+                        GoeDynamicStatusManager.Instance.OpenUltimateBattle.Add(stageId);
                     }
-                    if (!GoeUserStatusManager.Instance.GetTechnicalBattleOoenNotice(num))
+                    if (!GoeUserStatusManager.Instance.GetTechnicalBattleOoenNotice(stageId))
                     {
-                        TechnicalBattleOoenNoticeList.Add(num);
+                        TechnicalBattleOoenNoticeList.Add(stageId);
                     }
                 }
             }
@@ -951,9 +951,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
             int stageID = briterenStageIcon.GetStageID();
             // Area index from stage ID: 305 / 100 - 1 = 2, which is AreaTrans[2]. The base is
             // moved by the negated area offset so that area sits at the origin.
-            int num = stageID / 100 - 1;
-            StageIconBaseMoveController.NowArea = num;
-            UnityEngine.GameObject gameObject = StageIcon.AreaTrans[num];
+            int area = stageID / 100 - 1;
+            StageIconBaseMoveController.NowArea = area;
+            UnityEngine.GameObject gameObject = StageIcon.AreaTrans[area];
             UnityEngine.Vector3 localPosition = gameObject.transform.localPosition * -1f;
             StageIconBase.transform.localPosition = localPosition;
             StageIconBaseMoveController.UpdateCursorUI();
@@ -1012,13 +1012,13 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         else if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
         {
-            float num = GoeSceneManager.Instance.uiRoot.manualHeight / 614f;
-            UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * num, H_Scale * num, H_Scale * num);
+            float heightScale = GoeSceneManager.Instance.uiRoot.manualHeight / 614f;
+            UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * heightScale, H_Scale * heightScale, H_Scale * heightScale);
         }
         else
         {
-            float num2 = GoeSceneManager.Instance.uiRoot.manualHeight / 1024f;
-            UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * num2, H_Scale * num2, H_Scale * num2);
+            float tallHeightScale = GoeSceneManager.Instance.uiRoot.manualHeight / 1024f;
+            UIScr.StageScale.transform.localScale = new UnityEngine.Vector3(H_Scale * tallHeightScale, H_Scale * tallHeightScale, H_Scale * tallHeightScale);
         }
         GoeAvatarManager.Instance.AdjustAllAvatarEdgeSize();
     }
@@ -1031,15 +1031,15 @@ public class BriterenStageSelect : GoeStageSelectVariable
     {
         GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_quests");
         ClearQuestList.Clear();
-        int[] array = GoeQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
-        if (array != null)
+        int[] questIds = GoeQuestAchievementManagerParamater.Instance.LoadNewQuestIDList();
+        if (questIds != null)
         {
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < questIds.Length; i++)
             {
-                int intVal = array[i];
+                int intVal = questIds[i];
                 if (tableData.ContainsId(intVal) && tableData.ContainsKey("mPopupFlag") && tableData.GetIntFromId(intVal, "mPopupFlag") == 1)
                 {
-                    ClearQuestList.Add(array[i]);
+                    ClearQuestList.Add(questIds[i]);
                 }
             }
         }
@@ -1262,11 +1262,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
         foreach (object obj in stageEventData)
         {
             Hashtable hashtable = (Hashtable)obj;
-            int num = (int)hashtable["stage_id"];
-            int num2 = (int)hashtable["event_type"];
-            if (num < GoeUserStatusManager.Instance.StartEventStageID && (num2 == 3 || num2 == 5))
+            int stageId = (int)hashtable["stage_id"];
+            int eventType = (int)hashtable["event_type"];
+            if (stageId < GoeUserStatusManager.Instance.StartEventStageID && (eventType == 3 || eventType == 5))
             {
-                arrayList.Add(num);
+                arrayList.Add(stageId);
             }
         }
         StartCoroutine(CreateTreasureShipModel(arrayList));
@@ -1564,22 +1564,22 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private bool CheckCreateEventIcon(int ID, int type, Hashtable stage, int stageId)
     {
-        int num = (int)stage["weekday"];
+        int weekday = (int)stage["weekday"];
         if (type == 2 || type == 7 || type == 8 || type == 9)
         {
             return true;
         }
         if (type == 6 || type == 4)
         {
-            if (num <= 0)
+            if (weekday <= 0)
             {
                 return true;
             }
             GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
-            string text = string.Empty;
+            string modelName = string.Empty;
             if (tableData.ContainsId(stageId))
             {
-                text = tableData.GetStringFromId(stageId, "event_stage_model_name");
+                modelName = tableData.GetStringFromId(stageId, "event_stage_model_name");
             }
             if (type == 6)
             {
@@ -1591,13 +1591,13 @@ public class BriterenStageSelect : GoeStageSelectVariable
             }
             if (type == 6)
             {
-                WeakStageWeak = num;
+                WeakStageWeak = weekday;
             }
             else
             {
-                LimitStageWeak = num;
+                LimitStageWeak = weekday;
             }
-            if (!string.IsNullOrEmpty(text) && text != "none")
+            if (!string.IsNullOrEmpty(modelName) && modelName != "none")
             {
                 return true;
             }
@@ -1845,34 +1845,34 @@ public class BriterenStageSelect : GoeStageSelectVariable
         {
             if (EventStageID.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1 || WeakStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1 || LimitStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1)
             {
-                int num = GoeUserStatusManager.Instance.GetSelectStageID();
+                int stageId = GoeUserStatusManager.Instance.GetSelectStageID();
                 if (WeakStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1)
                 {
-                    num = WeakStageTopID;
+                    stageId = WeakStageTopID;
                 }
                 if (LimitStageIDList.IndexOf(GoeUserStatusManager.Instance.GetSelectStageID()) != -1)
                 {
-                    num = LimitStageTopID;
+                    stageId = LimitStageTopID;
                 }
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[num];
+                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[stageId];
                 if (gameObject != null)
                 {
-                    bool flag = false;
-                    GoeStageIcon component = gameObject.GetComponent<GoeStageIcon>();
-                    if (component != null && component.StandPoint != null)
+                    bool hasStandPoint = false;
+                    GoeStageIcon stageIcon = gameObject.GetComponent<GoeStageIcon>();
+                    if (stageIcon != null && stageIcon.StandPoint != null)
                     {
-                        flag = true;
+                        hasStandPoint = true;
                     }
                     UnityEngine.Vector3 localPosition = gameObject.transform.localPosition;
                     // Each event slot is taken as 1200 units wide, so an icon at x = 2500 is event
                     // area 2.
-                    int num2 = (int)(localPosition.x / 1200f);
-                    StageIconBaseMoveController.NowArea = num2;
-                    StageIconBaseMoveController.SetSelectEventAreaID(num2);
+                    int eventArea = (int)(localPosition.x / 1200f);
+                    StageIconBaseMoveController.NowArea = eventArea;
+                    StageIconBaseMoveController.SetSelectEventAreaID(eventArea);
                     StageIconBase.transform.localPosition = new UnityEngine.Vector3(localPosition.x * -1f, -70f, 0f);
-                    if (flag)
+                    if (hasStandPoint)
                     {
-                        SetModelPos(gameObject.transform.localPosition + component.StandPoint.transform.localPosition);
+                        SetModelPos(gameObject.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
                     }
                     else
                     {
@@ -1889,11 +1889,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 GoeStageIcon briterenStageIcon = StageIcon.StageIconTable["101"] as GoeStageIcon;
                 StageIconBaseMoveController.SetSelectAreaID(101);
                 int stageID = briterenStageIcon.GetStageID();
-                int num3 = stageID / 100 - 1;
-                StageIconBaseMoveController.NowArea = num3;
+                int area = stageID / 100 - 1;
+                StageIconBaseMoveController.NowArea = area;
                 StageIconBaseMoveController.SetSelectAreaID(101);
-                UnityEngine.GameObject gameObject2 = StageIcon.AreaTrans[num3];
-                UnityEngine.Vector3 localPosition2 = gameObject2.transform.localPosition * -1f;
+                UnityEngine.GameObject areaObject = StageIcon.AreaTrans[area];
+                UnityEngine.Vector3 localPosition2 = areaObject.transform.localPosition * -1f;
                 StageIconBase.transform.localPosition = localPosition2;
                 SetModelPos(briterenStageIcon.transform.localPosition);
             }
@@ -1962,8 +1962,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         else if (GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.STAGE || GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.AREA)
         {
-            int num = GoeDynamicStatusManager.Instance.OpenStageID;
-            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[num.ToString()] as GoeStageIcon;
+            int openStageId = GoeDynamicStatusManager.Instance.OpenStageID;
+            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[openStageId.ToString()] as GoeStageIcon;
         }
     }
 
@@ -2040,11 +2040,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
-            GoeStageIcon component = iObj.GetComponent<GoeStageIcon>();
+            GoeStageIcon stageIcon = iObj.GetComponent<GoeStageIcon>();
             iObj.SetActiveRecursively(_enabled);
-            if (component != null)
+            if (stageIcon != null)
             {
-                component.UpdateEventEffect(_enabled);
+                stageIcon.UpdateEventEffect(_enabled);
             }
         }
         MenuBaseCollider.enabled = _enabled;
@@ -2199,20 +2199,20 @@ public class BriterenStageSelect : GoeStageSelectVariable
             WaitResumePopUp = true;
             return;
         }
-        // Many checks below require !flag, but flag is always true, so those pop-ups never show
+        // Many checks below require !skipPopUps, but skipPopUps is always true, so those pop-ups never show
         // from this method.
-        bool flag = true;
-        if (GoeDynamicStatusManager.Instance.DrawLoginBonus == 1 && !flag)
+        bool skipPopUps = true;
+        if (GoeDynamicStatusManager.Instance.DrawLoginBonus == 1 && !skipPopUps)
         {
             changeStageSelectState(PHASE.LOGIN_BONUS);
             return;
         }
-        if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0 && !flag)
+        if (GoeDynamicStatusManager.Instance.FriendRequstCount != 0 && !skipPopUps)
         {
             changeStageSelectState(PHASE.REQUEST_COUNT);
             return;
         }
-        if (GoeDynamicStatusManager.Instance.NewNewsCount != 0 && !flag)
+        if (GoeDynamicStatusManager.Instance.NewNewsCount != 0 && !skipPopUps)
         {
             changeStageSelectState(PHASE.NEW_INFO_NUM);
             return;
@@ -2223,8 +2223,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         {
             if (GoeDynamicStatusManager.Instance.BattleData.BattleResultHash != null)
             {
-                int num = (int)GoeDynamicStatusManager.Instance.BattleData.BattleResultHash["helper_stat"];
-                if (num == 1)
+                int helperStat = (int)GoeDynamicStatusManager.Instance.BattleData.BattleResultHash["helper_stat"];
+                if (helperStat == 1)
                 {
                     GoeDynamicStatusManager.Instance.SelectBattleResult = GoeDynamicStatusManager.BattleResult.None;
                     FriendRequestData = GoeDynamicStatusManager.Instance.BattleData.friendInfo;
@@ -2233,17 +2233,17 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 }
             }
         }
-        if (DrawReVirwPopUp && !flag)
+        if (DrawReVirwPopUp && !skipPopUps)
         {
             changeStageSelectState(PHASE.WRITE_REVIEW);
             return;
         }
-        if (DrawCollaborationPopUp && !flag)
+        if (DrawCollaborationPopUp && !skipPopUps)
         {
             changeStageSelectState(PHASE.COLLABORATION);
             return;
         }
-        if (GoeDynamicStatusManager.Instance.GetBattleFreeTicket && !flag)
+        if (GoeDynamicStatusManager.Instance.GetBattleFreeTicket && !skipPopUps)
         {
             GoeDynamicStatusManager.Instance.GetBattleFreeTicket = false;
             if (GoeDynamicStatusManager.Instance.SlotData.CheckSlotPopup(false, GoeUserStatusManager.Instance.getTicket(false)))
@@ -2252,17 +2252,17 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 return;
             }
         }
-        if (DrawFirstBillingCampaignInfo && !flag)
+        if (DrawFirstBillingCampaignInfo && !skipPopUps)
         {
             changeStageSelectState(PHASE.FIRST_BILLING_INFO);
             return;
         }
-        if (DrawLimitStageUsedTime && !flag)
+        if (DrawLimitStageUsedTime && !skipPopUps)
         {
             changeStageSelectState(PHASE.DRAW_LIMIT_USED);
             return;
         }
-        if (PremiumSlotLimitTime.Count != 0 && !flag)
+        if (PremiumSlotLimitTime.Count != 0 && !skipPopUps)
         {
             changeStageSelectState(PHASE.PREMIUM_SLOT_LIMIT);
             return;
@@ -2433,64 +2433,64 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void DecisionMVPBossMove(int _area)
     {
-        int num = UnityEngine.Random.Range(1, 3);
-        int num2 = _area * 100 + GoeUserStatusManager.Instance.GetMVPBossPosition(_area);
-        int num3 = num2;
-        int num4 = 0;
+        int moveCount = UnityEngine.Random.Range(1, 3);
+        int stageId = _area * 100 + GoeUserStatusManager.Instance.GetMVPBossPosition(_area);
+        int fromStageId = stageId;
+        int steps = 0;
         int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
         ArrayList arrayList = new ArrayList();
         ArrayList arrayList2 = new ArrayList();
         ArrayList arrayList3 = new ArrayList();
         for (;;)
         {
-            int num5 = UnityEngine.Random.Range(1, 3);
-            if (num5 == 1)
+            int direction = UnityEngine.Random.Range(1, 3);
+            if (direction == 1)
             {
-                num2--;
+                stageId--;
             }
             else
             {
-                num2++;
+                stageId++;
             }
             // Stage 0 is invalid, so the step is undone and the walk tries again.
-            if (num2 % 100 <= 0)
+            if (stageId % 100 <= 0)
             {
-                num2++;
+                stageId++;
             }
             else
             {
-                if (num2 % 100 <= intFromLabel)
+                if (stageId % 100 <= intFromLabel)
                 {
-                    arrayList.Add(num2);
-                    num4++;
-                    if (num4 >= num)
+                    arrayList.Add(stageId);
+                    steps++;
+                    if (steps >= moveCount)
                     {
                         break;
                     }
                     continue;
                 }
-                num2--;
+                stageId--;
             }
         }
         for (int i = 0; i < arrayList.Count; i++)
         {
-            int num6 = (int)arrayList[i];
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[num6.ToString()] as GoeStageIcon;
-            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[num3.ToString()] as GoeStageIcon;
+            int nextStageId = (int)arrayList[i];
+            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[nextStageId.ToString()] as GoeStageIcon;
+            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[fromStageId.ToString()] as GoeStageIcon;
             float f = briterenStageIcon2.transform.localPosition.x - briterenStageIcon.transform.localPosition.x;
             float f2 = briterenStageIcon2.transform.localPosition.y - briterenStageIcon.transform.localPosition.y;
             // 57.29578 converts radians to degrees. The angle is measured from the new stage to
             // the previous one, and each quadrant picks a facing.
-            float num7 = UnityEngine.Mathf.Atan2(f2, f) * 57.29578f;
-            if (num7 >= 0f && num7 <= 90f)
+            float angle = UnityEngine.Mathf.Atan2(f2, f) * 57.29578f;
+            if (angle >= 0f && angle <= 90f)
             {
                 arrayList3.Add(GoeStageSelectVariable.DIRECTION.BL);
             }
-            else if (num7 > 90f && num7 <= 180f)
+            else if (angle > 90f && angle <= 180f)
             {
                 arrayList3.Add(GoeStageSelectVariable.DIRECTION.BR);
             }
-            else if (num7 < 0f && num7 >= -90f)
+            else if (angle < 0f && angle >= -90f)
             {
                 arrayList3.Add(GoeStageSelectVariable.DIRECTION.TL);
             }
@@ -2501,7 +2501,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
             UnityEngine.Vector3 localPosition = briterenStageIcon.transform.localPosition;
             localPosition.z = MVPBossZPos;
             arrayList2.Add(localPosition);
-            num3 = num6;
+            fromStageId = nextStageId;
         }
         // The longest path decides how many steps the move loop runs.
         if (MaxMoveMVPBossCount < arrayList.Count)
@@ -2510,8 +2510,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         MoveStageIDList[_area] = arrayList2;
         MVPDirection[_area] = arrayList3;
-        GoeUserStatusManager.Instance.SetMVPBossPosition(_area, num3 % 100);
-        MVPBossStageID.Add(num3);
+        GoeUserStatusManager.Instance.SetMVPBossPosition(_area, fromStageId % 100);
+        MVPBossStageID.Add(fromStageId);
     }
 
     private void EffectMVPBossMove(int _area)
@@ -2662,43 +2662,43 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void DecisionTreasureShipMove(int _area, int _eventid, int _stageid)
     {
-        int num = 0;
-        int num2 = GoeUserStatusManager.Instance.GetTreasureShipPosition(_eventid);
+        int shipStageId = 0;
+        int position = GoeUserStatusManager.Instance.GetTreasureShipPosition(_eventid);
         // Retries until a free stage turns up; this never ends if every stage in the area holds a
         // ship.
         for (;;)
         {
             int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
-            int num3 = UnityEngine.Random.Range(1, intFromLabel + 1);
-            int num4 = _area * 100 + num3;
-            if (!TreasureEventID.ContainsKey(num4) && num4 != _stageid)
+            int stageNo = UnityEngine.Random.Range(1, intFromLabel + 1);
+            int candidateId = _area * 100 + stageNo;
+            if (!TreasureEventID.ContainsKey(candidateId) && candidateId != _stageid)
             {
-                num = num4;
-                TreasureEventID[num] = _eventid;
+                shipStageId = candidateId;
+                TreasureEventID[shipStageId] = _eventid;
                 break;
             }
         }
-        int num5 = _stageid;
+        int routeStageId = _stageid;
         ArrayList arrayList = new ArrayList();
         for (;;)
         {
-            if (num < _stageid)
+            if (shipStageId < _stageid)
             {
-                num5--;
+                routeStageId--;
             }
             else
             {
-                num5++;
+                routeStageId++;
             }
-            int intVal = num5;
+            int intVal = routeStageId;
             GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[intVal.ToString()] as GoeStageIcon;
             UnityEngine.Vector3 localPosition = briterenStageIcon.transform.localPosition;
             localPosition.x += 100f;
             localPosition.z = TreasureShipZPos;
             arrayList.Add(localPosition);
-            // The assignment does not change num5.
-            num5 = intVal;
-            if (num5 == num)
+            // The assignment does not change routeStageId.
+            routeStageId = intVal;
+            if (routeStageId == shipStageId)
             {
                 break;
             }
@@ -2708,8 +2708,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             MaxMoveTreasureShipCount = arrayList.Count;
         }
         MoveShipStageIDList[_eventid] = arrayList;
-        GoeUserStatusManager.Instance.SetTreasureShipPosition(_eventid, num5);
-        TreasureShipStageID.Add(num5);
+        GoeUserStatusManager.Instance.SetTreasureShipPosition(_eventid, routeStageId);
+        TreasureShipStageID.Add(routeStageId);
     }
 
     private void startMoveShip()
@@ -2783,9 +2783,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         PopUpPanel.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -100f);
         PopUpPanel.clipRange = new UnityEngine.Vector4(0f, 25f, 500f, 270f);
         PopUpTitle.text = GoeDataTableManager.Instance.GetText(4000116);
-        string text = GoeDataTableManager.Instance.GetText(4000113);
-        text = text.Replace("%d", GoeDynamicStatusManager.Instance.FriendRequstCount.ToString());
-        PopUpText.text = text;
+        string message = GoeDataTableManager.Instance.GetText(4000113);
+        message = message.Replace("%d", GoeDynamicStatusManager.Instance.FriendRequstCount.ToString());
+        PopUpText.text = message;
         PopUpTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
@@ -2797,9 +2797,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         PopUpPanel.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -100f);
         PopUpPanel.clipRange = new UnityEngine.Vector4(0f, 25f, 500f, 270f);
         PopUpTitle.text = GoeDataTableManager.Instance.GetText(4000117);
-        string text = GoeDataTableManager.Instance.GetText(4000114);
-        text = text.Replace("%d", GoeDynamicStatusManager.Instance.NewNewsCount.ToString());
-        PopUpText.text = text;
+        string message = GoeDataTableManager.Instance.GetText(4000114);
+        message = message.Replace("%d", GoeDynamicStatusManager.Instance.NewNewsCount.ToString());
+        PopUpText.text = message;
         PopUpTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
@@ -2888,48 +2888,48 @@ public class BriterenStageSelect : GoeStageSelectVariable
         PopUpPhase = PHASE.PREMIUM_SLOT_LIMIT;
         PremiumPopUpPanel.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -100f);
         PremiumPopUpPanel.clipRange = new UnityEngine.Vector4(0f, 35f, 500f, 260f);
-        string text = string.Empty;
-        bool flag = false;
-        bool flag2 = false;
-        bool flag3 = false;
-        text = GoeDataTableManager.Instance.GetText(2002101) + "\n";
+        string message = string.Empty;
+        bool normalHeaderAdded = false;
+        bool eventHeaderAdded = false;
+        bool otherHeaderAdded = false;
+        message = GoeDataTableManager.Instance.GetText(2002101) + "\n";
         foreach (GoeSlotInfo briterenSlotInfo in PremiumSlotLimitTime)
         {
             if (!string.IsNullOrEmpty(briterenSlotInfo.SlotName))
             {
                 if (briterenSlotInfo.slotId < 100)
                 {
-                    if (!flag)
+                    if (!normalHeaderAdded)
                     {
-                        flag = true;
-                        text += GoeDataTableManager.Instance.GetText(2002102);
-                        text += "\n";
+                        normalHeaderAdded = true;
+                        message += GoeDataTableManager.Instance.GetText(2002102);
+                        message += "\n";
                     }
                 }
                 else if (briterenSlotInfo.slotId < 10000)
                 {
-                    if (!flag2)
+                    if (!eventHeaderAdded)
                     {
-                        flag2 = true;
-                        text += GoeDataTableManager.Instance.GetText(2002103);
-                        text += "\n";
+                        eventHeaderAdded = true;
+                        message += GoeDataTableManager.Instance.GetText(2002103);
+                        message += "\n";
                     }
                 }
-                else if (!flag3)
+                else if (!otherHeaderAdded)
                 {
-                    flag3 = true;
-                    text += GoeDataTableManager.Instance.GetText(2002104);
-                    text += "\n";
+                    otherHeaderAdded = true;
+                    message += GoeDataTableManager.Instance.GetText(2002104);
+                    message += "\n";
                 }
-                text += briterenSlotInfo.SlotName;
-                text += "[ffaa00]";
-                string text2 = GoeDataTableManager.Instance.GetText(4000166);
-                int num = briterenSlotInfo.LimitTime / 60 / 60 + 1;
-                text += text2.Replace("%d", num.ToString());
-                text += GoeDataTableManager.Instance.GetText(2002116);
+                message += briterenSlotInfo.SlotName;
+                message += "[ffaa00]";
+                string hoursText = GoeDataTableManager.Instance.GetText(4000166);
+                int hours = briterenSlotInfo.LimitTime / 60 / 60 + 1;
+                message += hoursText.Replace("%d", hours.ToString());
+                message += GoeDataTableManager.Instance.GetText(2002116);
             }
         }
-        SlotInfoPopUpText.text = text;
+        SlotInfoPopUpText.text = message;
         SlotInfoPopUpTween.Play(true);
         UpdateMask(true);
         UIScr.UpdateAllButtonState(false);
@@ -3027,12 +3027,12 @@ public class BriterenStageSelect : GoeStageSelectVariable
             gameObject.transform.localPosition = UnityEngine.Vector3.zero;
             gameObject.transform.localRotation = UnityEngine.Quaternion.identity;
             gameObject.transform.localScale = UnityEngine.Vector3.one;
-            BriterenTicketGetPerform component = gameObject.GetComponent<BriterenTicketGetPerform>();
-            if (component == null)
+            BriterenTicketGetPerform ticketGetPerform = gameObject.GetComponent<BriterenTicketGetPerform>();
+            if (ticketGetPerform == null)
             {
                 return;
             }
-            bool flag = component.Init(950009, true);
+            ticketGetPerform.Init(950009, true);
         }
     }
 
@@ -3202,16 +3202,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
             GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000058, null);
             return;
         }
-        bool flag = false;
+        bool inParty = false;
         GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
         for (int i = 0; i < playerCharacterInfo.partyNpcIds.Length; i++)
         {
             if (playerCharacterInfo.partyNpcIds[i] == StageNeedNPC)
             {
-                flag = true;
+                inParty = true;
             }
         }
-        if (!flag)
+        if (!inParty)
         {
             CallBack.CallBack cb2 = new CallBack.CallBack(CloseNeedNPCError);
             GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000058, null);
@@ -3410,7 +3410,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
         PopUpPhase = PHASE.STAGE_SELECT_LIST;
         UIScr.UpdateMenuButtonState(false);
         UIScr.UpdateDragStageState(false);
-        int num = 0;
+        int titleTextId = 0;
         int n;
         if (ListStageType == GoeStageSelectList.STAGE_TYPE.WEAK)
         {
@@ -3425,25 +3425,25 @@ public class BriterenStageSelect : GoeStageSelectVariable
             switch (n)
             {
                 case 1:
-                    num = 400020101;
+                    titleTextId = 400020101;
                     break;
                 case 2:
-                    num = 400020201;
+                    titleTextId = 400020201;
                     break;
                 case 3:
-                    num = 400020301;
+                    titleTextId = 400020301;
                     break;
                 case 4:
-                    num = 400020401;
+                    titleTextId = 400020401;
                     break;
                 case 5:
-                    num = 400020501;
+                    titleTextId = 400020501;
                     break;
                 case 6:
-                    num = 400020601;
+                    titleTextId = 400020601;
                     break;
                 case 7:
-                    num = 400020701;
+                    titleTextId = 400020701;
                     break;
             }
         }
@@ -3452,29 +3452,29 @@ public class BriterenStageSelect : GoeStageSelectVariable
             switch (n)
             {
                 case 1:
-                    num = 410000001;
+                    titleTextId = 410000001;
                     break;
                 case 2:
-                    num = 410000002;
+                    titleTextId = 410000002;
                     break;
                 case 3:
-                    num = 410000003;
+                    titleTextId = 410000003;
                     break;
                 case 4:
-                    num = 410000004;
+                    titleTextId = 410000004;
                     break;
                 case 5:
-                    num = 410000005;
+                    titleTextId = 410000005;
                     break;
                 case 6:
-                    num = 410000006;
+                    titleTextId = 410000006;
                     break;
                 case 7:
-                    num = 410000007;
+                    titleTextId = 410000007;
                     break;
             }
         }
-        BackButtonScr.SetTitleLabel(num);
+        BackButtonScr.SetTitleLabel(titleTextId);
         BackButtonTween.Play(true);
         UpdateMask(true);
         StageSelectList.SetUp(ListStageType);
@@ -3648,7 +3648,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private bool CheckOpen(string _name)
     {
-        bool flag = false;
+        bool locked = false;
         int intVal = 0;
         ArrayList arrayList = new ArrayList();
         string name = _name;
@@ -3656,12 +3656,12 @@ public class BriterenStageSelect : GoeStageSelectVariable
         {
             if (GoeUserStatusManager.Instance.GetLevel() < GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel)
             {
-                flag = true;
+                locked = true;
                 arrayList.Add(GoeDynamicStatusManager.Instance.DrawNPCUpGradeLevel);
                 intVal = 20000039;
             }
         }
-        if (flag)
+        if (locked)
         {
             CallBack.CallBack cb = new CallBack.CallBack(LVisnotEnough);
             GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, intVal, arrayList);
@@ -3694,8 +3694,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             OldPhase = StagePhase;
             FriendStatus.transform.parent = base.transform;
             FriendStatus.transform.localScale = UnityEngine.Vector3.one;
-            GoeFrinedStatus component = FriendStatus.GetComponent<GoeFrinedStatus>();
-            component.StartDrawFriendStatus(cd, base.transform, "EraseFriendStatus", new UnityEngine.Vector3(0f, 0f, -700f));
+            GoeFrinedStatus friendStatus = FriendStatus.GetComponent<GoeFrinedStatus>();
+            friendStatus.StartDrawFriendStatus(cd, base.transform, "EraseFriendStatus", new UnityEngine.Vector3(0f, 0f, -700f));
         }
     }
 
@@ -3888,7 +3888,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     public void TapBattlePlanBackButton()
     {
-        bool flag = false;
+        bool playPlanTween = false;
         if (StagePhase == PHASE.SELECT_BACKER)
         {
             WindowType = WINDOW_TYPE.NONE;
@@ -3906,7 +3906,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 WaitResumePopUp = false;
                 CheckNextStageEffect();
             }
-            flag = true;
+            playPlanTween = true;
         }
         else if (StagePhase == PHASE.PARTY_INFO)
         {
@@ -3916,7 +3916,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
             BattlePlanTween.to = new UnityEngine.Vector3(-1512f, 0f, 0f);
             BackButtonScr.StartChangeEffect(2014008);
             SelectBackerScr.Range.StopCheckRange = false;
-            flag = true;
+            playPlanTween = true;
         }
         else if (StagePhase == PHASE.STAGE_SELECT_LIST)
         {
@@ -3941,7 +3941,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
             EventStageList.DisabledEvenstStageList();
             changeStageSelectState(PHASE.SELECT_STAGE);
         }
-        if (flag)
+        if (playPlanTween)
         {
             BattlePlanTween.Reset();
             BattlePlanTween.Play(true);
@@ -4045,18 +4045,18 @@ public class BriterenStageSelect : GoeStageSelectVariable
         changeStageSelectState(PHASE.LEVEL_SELECT);
         GoeUserStatusManager.Instance.SetSelectStageID(sID);
         isMVPBossStage = false;
-        int num = MVPBossStageID.IndexOf(sID);
+        int mvpBossIndex = MVPBossStageID.IndexOf(sID);
         isTreasureShipStage = false;
-        int num2 = TreasureShipStageID.IndexOf(sID);
-        if (num != -1)
+        int treasureShipIndex = TreasureShipStageID.IndexOf(sID);
+        if (mvpBossIndex != -1)
         {
         }
-        else if (num2 != -1)
+        else if (treasureShipIndex != -1)
         {
             isTreasureShipStage = true;
-            int num3 = (int)TreasureEventID[sID];
-            GoeDynamicStatusManager.Instance.SelectStageID = num3;
-            GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(num3);
+            int eventStageId = (int)TreasureEventID[sID];
+            GoeDynamicStatusManager.Instance.SelectStageID = eventStageId;
+            GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(eventStageId);
             GoeDynamicStatusManager.Instance.SelectStory = string.Empty;
         }
         else
@@ -4132,22 +4132,22 @@ public class BriterenStageSelect : GoeStageSelectVariable
                     ListStageType = GoeStageSelectList.STAGE_TYPE.LIMIT;
                 }
                 changeStageSelectState(PHASE.STAGE_SELECT_LIST);
-                int num;
+                int stageId;
                 if (SelectStageID == WeakButtonID)
                 {
-                    num = WeakStageTopID;
+                    stageId = WeakStageTopID;
                 }
                 else
                 {
-                    num = LimitStageTopID;
+                    stageId = LimitStageTopID;
                 }
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[num];
+                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[stageId];
                 if (gameObject != null)
                 {
-                    GoeStageIcon component = gameObject.GetComponent<GoeStageIcon>();
-                    if (component != null && component.StandPoint != null)
+                    GoeStageIcon stageIcon = gameObject.GetComponent<GoeStageIcon>();
+                    if (stageIcon != null && stageIcon.StandPoint != null)
                     {
-                        SetModelPos(gameObject.transform.localPosition + component.StandPoint.transform.localPosition);
+                        SetModelPos(gameObject.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
                     }
                     else
                     {
@@ -4158,7 +4158,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 {
                     SetModelPos(UnityEngine.Vector3.zero);
                 }
-                GoeUserStatusManager.Instance.SetSelectStageID(num);
+                GoeUserStatusManager.Instance.SetSelectStageID(stageId);
                 return;
             }
             ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
@@ -4166,8 +4166,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             foreach (object obj in stageEventData)
             {
                 Hashtable hashtable2 = (Hashtable)obj;
-                int num2 = (int)hashtable2["stage_id"];
-                if (SelectStageID == num2)
+                int eventStageId = (int)hashtable2["stage_id"];
+                if (SelectStageID == eventStageId)
                 {
                     hashtable = hashtable2;
                     break;
@@ -4175,8 +4175,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             }
             if (hashtable != null && (int)hashtable["event_type"] == 4)
             {
-                int num3 = (int)hashtable["time_limit"];
-                if (num3 <= 0)
+                int timeLimit = (int)hashtable["time_limit"];
+                if (timeLimit <= 0)
                 {
                     CallBack.CallBack cb = new CallBack.CallBack(LVisnotEnough);
                     GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb, 20000080, null);
@@ -4213,12 +4213,12 @@ public class BriterenStageSelect : GoeStageSelectVariable
             UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[sID];
             if (gameObject != null)
             {
-                GoeStageIcon component = gameObject.GetComponent<GoeStageIcon>();
-                if (component != null)
+                GoeStageIcon stageIcon = gameObject.GetComponent<GoeStageIcon>();
+                if (stageIcon != null)
                 {
-                    if (component.StandPoint != null)
+                    if (stageIcon.StandPoint != null)
                     {
-                        SetModelPos(gameObject.transform.localPosition + component.StandPoint.transform.localPosition);
+                        SetModelPos(gameObject.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
                     }
                     else
                     {
@@ -4261,7 +4261,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
         {
             GoeDynamicStatusManager.Instance.SelectBattleType = GetEventStageType(sID);
         }
-        bool flag = true;
+        bool openLevelBase = true;
         int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
         if (tableData.ContainsId(intVal))
         {
@@ -4270,8 +4270,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             foreach (object obj in stageEventData)
             {
                 Hashtable hashtable3 = (Hashtable)obj;
-                int num = (int)hashtable3["stage_id"];
-                if (SelectStageID == num)
+                int stageId = (int)hashtable3["stage_id"];
+                if (SelectStageID == stageId)
                 {
                     hashtable2 = hashtable3;
                     break;
@@ -4287,7 +4287,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 int intFromId = tableData.GetIntFromId(intVal, "need_npc_id");
                 if (intFromId != 0)
                 {
-                    flag = false;
+                    openLevelBase = false;
                     UpdateNeedNPCPopUp(intFromId);
                 }
                 else
@@ -4296,7 +4296,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 }
             }
         }
-        if (flag)
+        if (openLevelBase)
         {
             UpdateLevelBase();
         }
@@ -4312,23 +4312,23 @@ public class BriterenStageSelect : GoeStageSelectVariable
         foreach (object obj in stageEventData)
         {
             Hashtable hashtable = (Hashtable)obj;
-            int num = (int)hashtable["stage_id"];
-            if (num == sID)
+            int stageId = (int)hashtable["stage_id"];
+            if (stageId == sID)
             {
-                int num2 = (int)hashtable["event_type"];
-                if (num2 == 4)
+                int eventType = (int)hashtable["event_type"];
+                if (eventType == 4)
                 {
                     result = GoeDynamicStatusManager.BattleType.Guerrilla;
                 }
-                else if (num2 == 3)
+                else if (eventType == 3)
                 {
                     result = GoeDynamicStatusManager.BattleType.TreasureShip;
                 }
-                else if (num2 == 5)
+                else if (eventType == 5)
                 {
                     result = GoeDynamicStatusManager.BattleType.ExTreasureShip;
                 }
-                else if (num2 == 13)
+                else if (eventType == 13)
                 {
                     result = GoeDynamicStatusManager.BattleType.ChaseTreasureShip;
                 }
@@ -4413,16 +4413,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         if (StageNeedNPC != -1)
         {
-            bool flag = false;
+            bool inDeck = false;
             GoeDeckInfo deckInfo = GoeUserStatusManager.Instance.GetDeckInfo(PartyVerification.NowIndex);
             for (int i = 0; i < deckInfo.NpcIDs.Length; i++)
             {
                 if (deckInfo.NpcIDs[i] == StageNeedNPC)
                 {
-                    flag = true;
+                    inDeck = true;
                 }
             }
-            if (!flag)
+            if (!inDeck)
             {
                 CallBack.CallBack cb2 = new CallBack.CallBack(LVisnotEnough);
                 GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, cb2, 20000058, null);
@@ -4466,21 +4466,21 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void TapStageStartButton(string ID)
     {
-        int num = int.Parse(ID.Replace("LevelBase", string.Empty));
-        GoeDynamicStatusManager.Instance.SelectStageLV = num;
-        if (num != 1)
+        int level = int.Parse(ID.Replace("LevelBase", string.Empty));
+        GoeDynamicStatusManager.Instance.SelectStageLV = level;
+        if (level != 1)
         {
             GoeDynamicStatusManager.Instance.SelectStory = string.Empty;
         }
         GoeDynamicStatusManager.Instance.eventStagePrice = 0L;
         LevelState = MENU_STATE.CLOSE;
         UIScr.CloseLevelBase();
-        bool flag = true;
+        bool selectBacker = true;
         GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("stagedatas");
         int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
         if (tableData.ContainsId(intVal))
         {
-            string col = "need_coin_rank" + num.ToString();
+            string col = "need_coin_rank" + level.ToString();
             if (tableData.ContainsKey(col))
             {
                 int intFromId = tableData.GetIntFromId(intVal, col);
@@ -4495,24 +4495,24 @@ public class BriterenStageSelect : GoeStageSelectVariable
                     foreach (object obj in stageEventData)
                     {
                         Hashtable hashtable = (Hashtable)obj;
-                        int num2 = (int)hashtable["stage_id"];
-                        int num3 = (int)hashtable["event_type"];
-                        if (num2 == GoeDynamicStatusManager.Instance.SelectStageID)
+                        int stageId = (int)hashtable["stage_id"];
+                        int eventType = (int)hashtable["event_type"];
+                        if (stageId == GoeDynamicStatusManager.Instance.SelectStageID)
                         {
-                            if (num3 == 4 && hashtable.ContainsKey("second_time") && (int)hashtable["second_time"] == 1)
+                            if (eventType == 4 && hashtable.ContainsKey("second_time") && (int)hashtable["second_time"] == 1)
                             {
                                 EventStageisSecond = true;
                             }
                             break;
                         }
                     }
-                    flag = false;
+                    selectBacker = false;
                     UpdateNeedCoinPopUp(intFromId, EventStageisSecond);
                     GoeDynamicStatusManager.Instance.eventStagePrice = intFromId;
                 }
             }
         }
-        if (flag)
+        if (selectBacker)
         {
             TapSelectBacker();
         }
@@ -4777,10 +4777,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
     public bool IsAreaIdTreasureShip(int id)
     {
         bool result = false;
-        foreach (int num in TreasureShipStageID)
+        foreach (int shipStageId in TreasureShipStageID)
         {
-            int num2 = num / 100;
-            if (id == num2)
+            int area = shipStageId / 100;
+            if (id == area)
             {
                 result = true;
                 break;
