@@ -325,10 +325,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		this.slotTargetObjTrans = base.gameObject.transform;
 		if (this.scrRotStretch == null)
 		{
-			BriterenScreenRotationStretch component = base.gameObject.GetComponent<BriterenScreenRotationStretch>();
-			if (component != null)
+			BriterenScreenRotationStretch stretch = base.gameObject.GetComponent<BriterenScreenRotationStretch>();
+			if (stretch != null)
 			{
-				this.scrRotStretch = component;
+				this.scrRotStretch = stretch;
 			}
 		}
 		Animation[] componentsInChildren = base.gameObject.GetComponentsInChildren<Animation>();
@@ -357,10 +357,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		{
 			return;
 		}
-		Transform[] array = componentsInChildren2;
-		for (int j = 0; j < array.Length; j++)
+		Transform[] bones = componentsInChildren2;
+		for (int j = 0; j < bones.Length; j++)
 		{
-			Transform transform = array[j];
+			Transform transform = bones[j];
 			if (!(transform == null))
 			{
 				string name = transform.name;
@@ -372,10 +372,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 					{
 						if (this.slotReelNodeTrans[k] == null)
 						{
-							string text = this.slotBoneReelNodeName[k];
-							if (!string.IsNullOrEmpty(text))
+							string nodeName = this.slotBoneReelNodeName[k];
+							if (!string.IsNullOrEmpty(nodeName))
 							{
-								if (name == text)
+								if (name == nodeName)
 								{
 									this.slotReelNodeTrans[k] = transform;
 								}
@@ -556,45 +556,45 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 
 	private void slotReelShuffle()
 	{
-		int num = 3;
-		int[] array = new int[num];
-		for (int i = 0; i < num; i++)
+		int reelCount = 3;
+		int[] startImages = new int[reelCount];
+		for (int i = 0; i < reelCount; i++)
 		{
-			array[i] = -1;
+			startImages[i] = -1;
 		}
-		bool flag = false;
-		int num2 = 0;
+		bool allDrawn = false;
+		int reel = 0;
 		// Draws one start position per reel and redraws a reel until it differs from the other
 		// two, so the three reels never start on the same image. This needs at least three
 		// distinct values in the range or the loop never ends.
-		while (!flag)
+		while (!allDrawn)
 		{
 			// Random.Range with int arguments excludes the maximum, so with slotReelImageNum 8 the
 			// values are 0..6; the last image index is never drawn here.
-			array[num2] = UnityEngine.Random.Range(0, this.slotReelImageNum - 1);
-			bool flag2 = false;
-			for (int j = 0; j < num; j++)
+			startImages[reel] = UnityEngine.Random.Range(0, this.slotReelImageNum - 1);
+			bool sameAsOther = false;
+			for (int j = 0; j < reelCount; j++)
 			{
-				if (num2 != j)
+				if (reel != j)
 				{
-					if (array[num2] == array[j])
+					if (startImages[reel] == startImages[j])
 					{
-						flag2 = true;
+						sameAsOther = true;
 					}
 				}
 			}
-			if (!flag2)
+			if (!sameAsOther)
 			{
-				num2++;
-				if (num2 >= num)
+				reel++;
+				if (reel >= reelCount)
 				{
-					flag = true;
+					allDrawn = true;
 				}
 			}
 		}
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < reelCount; k++)
 		{
-			this.slotReelRotX[k] = array[k] * this.slotReelRotBaseX;
+			this.slotReelRotX[k] = startImages[k] * this.slotReelRotBaseX;
 			if (this.slotStopType == NorvaLix.GamblerSlotType.OH_MY_GOD)
 			{
 				if (this.slotReelCont[k] != null)
@@ -602,7 +602,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 					// For an OH_MY_GOD result each reel stops on the image type it started on
 					// (index + 1, since stopImgType is 1-based here), so the three reels show
 					// three different types.
-					this.slotReelCont[k].stopImgType = (NorvaLix.GamblerSlotType)(array[k] + 1);
+					this.slotReelCont[k].stopImgType = (NorvaLix.GamblerSlotType)(startImages[k] + 1);
 				}
 			}
 		}
@@ -610,10 +610,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 
 	private void slotReelRool()
 	{
-		float num = this.slotReelRoolSpeed;
+		float speed = this.slotReelRoolSpeed;
 		if (this.slotReelState >= BriterenSlotBattleController2.SlotReelState._ROOL2 && this.slotReelState <= BriterenSlotBattleController2.SlotReelState._STOP2)
 		{
-			num = this.slotReelRoolSpeed2;
+			speed = this.slotReelRoolSpeed2;
 		}
 		for (int i = 0; i < 3; i++)
 		{
@@ -625,7 +625,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 					Transform transform = this.slotReelNodeTrans[i];
 					if (!(transform == null))
 					{
-						float speedReelRot = this.getSpeedReelRot(num, this.slotReelRotX[i]);
+						float speedReelRot = this.getSpeedReelRot(speed, this.slotReelRotX[i]);
 						transform.localRotation = Quaternion.AngleAxis(speedReelRot, Vector3.right);
 						this.slotReelRotX[i] = speedReelRot;
 					}
@@ -659,10 +659,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			// A reel only starts its stop timer once the reel to its left has stopped, so the
 			// reels stop strictly left to right and each stop time counts from the previous reel's
 			// stop.
-			int num = i - 1;
-			if (num >= 0 && num < this.slotReelCont.Length)
+			int prevIndex = i - 1;
+			if (prevIndex >= 0 && prevIndex < this.slotReelCont.Length)
 			{
-				BriterenSlotBattleController2.SlotReelCont slotReelCont2 = this.slotReelCont[num];
+				BriterenSlotBattleController2.SlotReelCont slotReelCont2 = this.slotReelCont[prevIndex];
 				if (slotReelCont2 != null && !slotReelCont2.stop)
 				{
 					continue;
@@ -689,10 +689,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// stopImgType is 1-based; for example type 3 reads slotTempReelImage[2] = 0, and
 				// with 8 images (45 degrees each) the reel stops at 0 degrees. A type of 0 or
 				// above slotReelImageNum indexes out of range.
-				int num2 = (int)slotReelCont.stopImgType - 1;
-				float num3 = this.slotTempReelImage[num2] * this.slotReelRotBaseX;
-				transform.localRotation = Quaternion.AngleAxis(num3, Vector3.right);
-				this.slotReelRotX[i] = num3;
+				int imageIndex = (int)slotReelCont.stopImgType - 1;
+				float stopRotX = this.slotTempReelImage[imageIndex] * this.slotReelRotBaseX;
+				transform.localRotation = Quaternion.AngleAxis(stopRotX, Vector3.right);
+				this.slotReelRotX[i] = stopRotX;
 				// The stop sound plays once per reel because stop is set right after and stopped
 				// reels are skipped.
 				this.slotGoEventSkillSE(slotReelCont.seEventSkillIndex);
@@ -818,26 +818,26 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 	{
 		float aspect = GoeSceneManager.Instance.UICamera.aspect;
 		Rect rect = NorvaLixManager.Instance.battle2DCamera.rect;
-		float num = rect.width / rect.height;
+		float rectAspect = rect.width / rect.height;
 		// Scales the slot by the 2D camera's viewport ratio times the UI aspect, relative to
 		// 1.6666, so at that combined ratio the configured scale is unchanged; with a ratio of 2
 		// it is 1.2 times larger.
-		float num2 = num * aspect / 1.66666663f;
-		float num3;
+		float aspectScale = rectAspect * aspect / 1.66666663f;
+		float baseScale;
 		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
-			num3 = this.scrRotStretch.scaleH.x;
+			baseScale = this.scrRotStretch.scaleH.x;
 		}
 		else
 		{
-			num3 = this.scrRotStretch.scaleV.x;
+			baseScale = this.scrRotStretch.scaleV.x;
 		}
-		float num4 = num3 * num2;
+		float scale = baseScale * aspectScale;
 		Vector3 localScale = this.slotTargetObjTrans.localScale;
 		// The scale is only written when it differs, so it is not assigned every frame.
-		if (localScale.x != num4)
+		if (localScale.x != scale)
 		{
-			localScale.Set(num4, num4, num4);
+			localScale.Set(scale, scale, scale);
 			this.slotTargetObjTrans.localScale = localScale;
 		}
 	}
@@ -1053,8 +1053,8 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		{
 			// The upper bound is +1 because int Random.Range excludes it; with 1..100 and
 			// defaultDownOdds 30, a roll of 1..30 (30%) chooses the down-odds action.
-			int num = UnityEngine.Random.Range(this.defaultRandRangeMin, this.defaultRandRangeMax + 1);
-			if (num <= this.defaultDownOdds)
+			int draw = UnityEngine.Random.Range(this.defaultRandRangeMin, this.defaultRandRangeMax + 1);
+			if (draw <= this.defaultDownOdds)
 			{
 				return this.defaultDownOddsActType;
 			}
@@ -1062,8 +1062,8 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		}
 		else
 		{
-			int num2 = UnityEngine.Random.Range(this.ohMyGodRandRangeMin, this.ohMyGodRandRangeMax + 1);
-			if (num2 <= this.ohMyGodDownOdds)
+			int ohMyGodDraw = UnityEngine.Random.Range(this.ohMyGodRandRangeMin, this.ohMyGodRandRangeMax + 1);
+			if (ohMyGodDraw <= this.ohMyGodDownOdds)
 			{
 				return this.ohMyGodDownOddsActType;
 			}
@@ -1107,7 +1107,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 
 	private bool slotGoEventSkill(NorvaLix.GamblerSlotType slot_type, bool isMiracle, bool skip, BriterenSlotBattleController2.EventSkillIndex seIndex, bool isMain, bool pos_flag, Vector2 pos)
 	{
-		int num = 0;
+		int effectIndex = 0;
 		if (!skip)
 		{
 			if (isMiracle)
@@ -1115,31 +1115,31 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// Main result effect index: slot type, plus 10 during the bonus re-spin (the _MIC
 				// entries), plus 30 in vertical layout (the V_ entries). For example a result of 3
 				// in vertical during the bonus gives 43.
-				num = 10;
+				effectIndex = 10;
 			}
-			num += (int)slot_type;
+			effectIndex += (int)slot_type;
 			if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
 			{
-				num += 30;
+				effectIndex += 30;
 			}
 		}
 		else
 		{
-			num = (int)seIndex;
+			effectIndex = (int)seIndex;
 		}
 		// Returns false without firing when the index falls outside eventSkillNames or its name is
 		// empty, so result types with no asset are silently skipped.
-		if (num < 0 || this.eventSkillNames == null || num >= this.eventSkillNames.Length || string.IsNullOrEmpty(this.eventSkillNames[num]))
+		if (effectIndex < 0 || this.eventSkillNames == null || effectIndex >= this.eventSkillNames.Length || string.IsNullOrEmpty(this.eventSkillNames[effectIndex]))
 		{
 			return false;
 		}
 		if (!pos_flag)
 		{
-			this.GoEventSkill(num, isMain, false);
+			this.GoEventSkill(effectIndex, isMain, false);
 		}
 		else
 		{
-			this.slotGoEventSkill(num, isMain, false, pos);
+			this.slotGoEventSkill(effectIndex, isMain, false, pos);
 		}
 		return true;
 	}
@@ -1148,10 +1148,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 	{
 		if (this.eventSkillNames != null && index >= 0 && index < this.eventSkillNames.Length)
 		{
-			string text = this.eventSkillNames[index];
+			string skillName = this.eventSkillNames[index];
 			if (base.mySkillManager)
 			{
-				if (string.IsNullOrEmpty(text))
+				if (string.IsNullOrEmpty(skillName))
 				{
 					return;
 				}
@@ -1159,20 +1159,20 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				{
 					if (isWait)
 					{
-						base.mySkillManager.ExecMainAssetSkill(this.GetTopOwnerID(), this.GetID(), text, this.GetAtkPower(), this.GetAtkAttribute(), this.GetAtkCriticalPower(), this.GetAtkHitRitu(), 0);
+						base.mySkillManager.ExecMainAssetSkill(this.GetTopOwnerID(), this.GetID(), skillName, this.GetAtkPower(), this.GetAtkAttribute(), this.GetAtkCriticalPower(), this.GetAtkHitRitu(), 0);
 					}
 					else
 					{
-						base.mySkillManager.ExecMainAssetPoolSkill(this.GetTopOwnerID(), this.GetID(), text, this.GetAtkPower(), this.GetAtkAttribute(), this.GetAtkCriticalPower(), this.GetAtkHitRitu(), 0);
+						base.mySkillManager.ExecMainAssetPoolSkill(this.GetTopOwnerID(), this.GetID(), skillName, this.GetAtkPower(), this.GetAtkAttribute(), this.GetAtkCriticalPower(), this.GetAtkHitRitu(), 0);
 					}
 				}
 				else if (isWait)
 				{
-					base.mySkillManager.ExecParallelAssetSkill(this.GetTopOwnerID(), this.GetID(), text, this.GetAtkPower(), this.GetAtkAttribute(), this.GetAtkCriticalPower(), this.GetAtkHitRitu(), 0);
+					base.mySkillManager.ExecParallelAssetSkill(this.GetTopOwnerID(), this.GetID(), skillName, this.GetAtkPower(), this.GetAtkAttribute(), this.GetAtkCriticalPower(), this.GetAtkHitRitu(), 0);
 				}
 				else
 				{
-					base.mySkillManager.ExecParallelAssetPoolSkill(new Vector3(pos.x, pos.y, 0f), base.gameObject.transform.localRotation, this.GetTopOwnerID(), this.GetID(), text, this.GetAtkPower(), this.GetAtkAttribute(), 0, 10000, 0);
+					base.mySkillManager.ExecParallelAssetPoolSkill(new Vector3(pos.x, pos.y, 0f), base.gameObject.transform.localRotation, this.GetTopOwnerID(), this.GetID(), skillName, this.GetAtkPower(), this.GetAtkAttribute(), 0, 10000, 0);
 				}
 			}
 		}
@@ -1194,19 +1194,19 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		{
 			return;
 		}
-		int num = 50;
+		int indexOffset = 50;
 		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.VERTICAL)
 		{
-			num = 60;
+			indexOffset = 60;
 		}
 		// Loop effect indices are the slot type plus 50 for horizontal or 60 for vertical,
 		// matching the LH_ and LV_ entries of EventSkillIndex.
-		int index = (int)slot_type + num;
+		int index = (int)slot_type + indexOffset;
 		Vector2 effectLoopRandomPos = this.getEffectLoopRandomPos();
-		bool flag = this.slotGoEventSkill(NorvaLix.GamblerSlotType.OH_MY_GOD, false, true, (BriterenSlotBattleController2.EventSkillIndex)index, false, true, effectLoopRandomPos);
+		bool executed = this.slotGoEventSkill(NorvaLix.GamblerSlotType.OH_MY_GOD, false, true, (BriterenSlotBattleController2.EventSkillIndex)index, false, true, effectLoopRandomPos);
 		// Only effects that actually fired count towards slotDropNum, which caps how many
 		// scattered effects are spawned.
-		if (flag && this.slotLoopEffectNumCount < this.slotDropNum)
+		if (executed && this.slotLoopEffectNumCount < this.slotDropNum)
 		{
 			this.slotLoopEffectNumCount += 1f;
 			if (this.slotLoopEffectNumCount >= this.slotDropNum)
@@ -1245,12 +1245,12 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			zero3.y = this.slotLoopEffectRandomRangeMin4.y;
 			zero4.y = this.slotLoopEffectRandomRangeMax4.y;
 		}
-		bool flag = true;
-		while (flag)
+		bool retry = true;
+		while (retry)
 		{
 			BriterenSlotBattleController2.EffectRandomPos effectRandomPos = BriterenSlotBattleController2.EffectRandomPos._A;
 			BriterenSlotBattleController2.EffectRandomPos effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._NONE;
-			bool flag2 = false;
+			bool eUsed = false;
 			for (int i = 0; i < this.slotLoopEffectRandomTemp.Length; i++)
 			{
 				BriterenSlotBattleController2.EffectRandomPos effectRandomPos3 = this.slotLoopEffectRandomTemp[i];
@@ -1259,11 +1259,11 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// skips the first offset entirely.
 				if (effectRandomPos3 == BriterenSlotBattleController2.EffectRandomPos._E)
 				{
-					flag2 = true;
+					eUsed = true;
 					break;
 				}
 			}
-			if (!flag2)
+			if (!eUsed)
 			{
 				effectRandomPos = (BriterenSlotBattleController2.EffectRandomPos)UnityEngine.Random.Range(0, 5);
 			}
@@ -1274,10 +1274,10 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// Ranges are handled in tenths: with min -0.2 and max 0.2 this is Range(-2, 3),
 				// giving -0.2..0.2 in steps of 0.1. Adding 0.1 before scaling makes the max value
 				// reachable, since the int Range excludes its upper bound.
-				int num = UnityEngine.Random.Range((int)(zero.x * 10f), (int)((zero2.x + 0.1f) * 10f));
-				int num2 = UnityEngine.Random.Range((int)(zero.y * 10f), (int)((zero2.y + 0.1f) * 10f));
-				result.x = num * 0.1f;
-				result.y = num2 * 0.1f;
+				int tenthsX = UnityEngine.Random.Range((int)(zero.x * 10f), (int)((zero2.x + 0.1f) * 10f));
+				int tenthsY = UnityEngine.Random.Range((int)(zero.y * 10f), (int)((zero2.y + 0.1f) * 10f));
+				result.x = tenthsX * 0.1f;
+				result.y = tenthsY * 0.1f;
 				// The first offset is classified by quadrant (A..D); any offset on an axis,
 				// including zero, counts as E.
 				if (result.x > 0f && result.y > 0f)
@@ -1305,16 +1305,16 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			{
 				effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._E;
 			}
-			int num3 = UnityEngine.Random.Range((int)(zero3.x * 10f), (int)((zero4.x + 0.1f) * 10f));
-			int num4 = UnityEngine.Random.Range((int)(zero3.y * 10f), (int)((zero4.y + 0.1f) * 10f));
-			result.x += num3 * 0.1f;
-			result.y += num4 * 0.1f;
+			int extraTenthsX = UnityEngine.Random.Range((int)(zero3.x * 10f), (int)((zero4.x + 0.1f) * 10f));
+			int extraTenthsY = UnityEngine.Random.Range((int)(zero3.y * 10f), (int)((zero4.y + 0.1f) * 10f));
+			result.x += extraTenthsX * 0.1f;
+			result.y += extraTenthsY * 0.1f;
 			// A candidate whose quadrant was already used in this round is rejected and redrawn,
 			// so scattered effects spread over different quadrants until all five slots are
 			// filled.
 			if (this.slotLoopEffectRandomCount != 0)
 			{
-				bool flag3 = false;
+				bool usedBefore = false;
 				for (int j = 0; j < this.slotLoopEffectRandomTemp.Length; j++)
 				{
 					BriterenSlotBattleController2.EffectRandomPos effectRandomPos4 = this.slotLoopEffectRandomTemp[j];
@@ -1324,38 +1324,38 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 					}
 					if (effectRandomPos4 == effectRandomPos2)
 					{
-						flag3 = true;
+						usedBefore = true;
 						break;
 					}
 				}
-				if (!flag3)
+				if (!usedBefore)
 				{
-					flag = false;
+					retry = false;
 				}
 			}
 			else
 			{
-				flag = false;
+				retry = false;
 			}
-			if (!flag)
+			if (!retry)
 			{
 				this.slotLoopEffectRandomTemp[this.slotLoopEffectRandomCount] = effectRandomPos2;
 				this.slotLoopEffectRandomCount++;
-				bool flag4 = true;
+				bool allFilled = true;
 				BriterenSlotBattleController2.EffectRandomPos last_pos = BriterenSlotBattleController2.EffectRandomPos._NONE;
 				for (int k = 0; k < this.slotLoopEffectRandomTemp.Length; k++)
 				{
 					BriterenSlotBattleController2.EffectRandomPos effectRandomPos5 = this.slotLoopEffectRandomTemp[k];
 					if (effectRandomPos5 == BriterenSlotBattleController2.EffectRandomPos._NONE)
 					{
-						flag4 = false;
+						allFilled = false;
 						break;
 					}
 					last_pos = effectRandomPos5;
 				}
 				// When all five slots are filled the history is reset but keeps the last position,
 				// so the next round cannot start in the same quadrant as the one just used.
-				if (flag4)
+				if (allFilled)
 				{
 					this.slotLoopEffectRandomInitBase(true, last_pos);
 				}
@@ -1451,9 +1451,9 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 	/// </summary>
 	private bool slotEffectUpdate(NorvaLix.GamblerSlotType slot_type)
 	{
-		bool flag = this.isSlotMainEventSkillInterval();
-		bool flag2 = this.slotLoopEffectUpdate(slot_type);
-		return flag || flag2;
+		bool inInterval = this.isSlotMainEventSkillInterval();
+		bool loopUpdated = this.slotLoopEffectUpdate(slot_type);
+		return inInterval || loopUpdated;
 	}
 
 	private void setReelStopState(bool is_kakuhen, bool stop)
@@ -1516,20 +1516,20 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		{
 			if (this.scrRotStretch != null)
 			{
-				bool flag = false;
+				bool previewPosition = false;
 				NorvaLix.SkillPreviewType skillPreviewType = GoeDynamicStatusManager.Instance.BattleData.skillPreviewType;
 				// Item skill-upgrade and character previews use separate slot positions.
 				if (skillPreviewType != NorvaLix.SkillPreviewType.ITEM_EQUIP_SKILL_UP_GRADE && skillPreviewType != NorvaLix.SkillPreviewType.CHARACTER)
 				{
-					flag = false;
+					previewPosition = false;
 				}
 				else
 				{
-					flag = true;
+					previewPosition = true;
 				}
 				if (set_screenAspect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 				{
-					if (!flag)
+					if (!previewPosition)
 					{
 						this.scrRotStretch.positionH = this.slotPosH;
 					}
@@ -1542,7 +1542,7 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				}
 				else
 				{
-					if (!flag)
+					if (!previewPosition)
 					{
 						this.scrRotStretch.positionV = this.slotPosV;
 					}

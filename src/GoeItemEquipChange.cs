@@ -96,12 +96,12 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	public void ChangeScreenRotation()
 	{
-		bool flag = false;
+		bool activatedHere = false;
 		// The object is turned on for a short time so that BroadcastMessage and the coroutine can
 		// reach it. It is turned off again at the end.
 		if (!base.gameObject.activeSelf)
 		{
-			flag = true;
+			activatedHere = true;
 			EquipScene.ActhiveController.SetActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.EQUIP_CHANGE);
 		}
 		this.GUIType = 0;
@@ -125,7 +125,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			base.StartCoroutine(this.ReCreateItemList());
 		}
-		if (flag)
+		if (activatedHere)
 		{
 			EquipScene.ActhiveController.SetNotActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.EQUIP_CHANGE);
 		}
@@ -378,41 +378,41 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private int UpdateCategory()
 	{
-		int num = 0;
+		int equipId = 0;
 		switch (this.ItemCategory)
 		{
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON:
-			num = this.EquipWeaponID;
+			equipId = this.EquipWeaponID;
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE:
-			num = this.EquipAccseID;
+			equipId = this.EquipAccseID;
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS:
-			num = this.EquipPrincessID;
+			equipId = this.EquipPrincessID;
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE:
 			if (this.PrincessAccseNo == 0)
 			{
-				num = this.EquipPrincessAccseID[0];
+				equipId = this.EquipPrincessAccseID[0];
 			}
 			else if (this.PrincessAccseNo == 1)
 			{
-				num = this.EquipPrincessAccseID[1];
+				equipId = this.EquipPrincessAccseID[1];
 			}
 			break;
 		}
 		this.UpdateHelpButton();
-		int num2 = 0;
+		int category = 0;
 		// An empty princess accessory slot has no item to read, so it maps to the folded page 201.
-		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE && num <= 0)
+		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE && equipId <= 0)
 		{
-			num2 = 201;
+			category = 201;
 		}
-		else if (GoeDataTableManager.Instance.ContainsId("itemdatas", num))
+		else if (GoeDataTableManager.Instance.ContainsId("itemdatas", equipId))
 		{
-			num2 = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", num, "category");
+			category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", equipId, "category");
 		}
-		return GoeGenericFunction.Instance.RoundingPrincessAccseCategory(num2);
+		return GoeGenericFunction.Instance.RoundingPrincessAccseCategory(category);
 	}
 
 	private void SetCharaIconDrawState(bool _state)
@@ -549,9 +549,9 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				int intFromId3 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
 				if (intFromId3 > 0)
 				{
-					string text = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", ID, "param_text"));
-					text = text.Replace("%d", intFromId3.ToString());
-					this.PrincessAccseParam.text = text;
+					string accseParam = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", ID, "param_text"));
+					accseParam = accseParam.Replace("%d", intFromId3.ToString());
+					this.PrincessAccseParam.text = accseParam;
 				}
 				else
 				{
@@ -616,9 +616,9 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			this.RemoveIcon.transform.parent = this.Range.transform;
 			this.RemoveIcon.transform.localScale = Vector3.one;
 			this.RemoveIcon.transform.localPosition = this.CreateIconPosition(0, false);
-			BriterenNPCRemoveIcon component = this.RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
-			component.SetIconDown(base.gameObject, "SceneTap");
-			component.SetIconClick(base.gameObject, "RemoveClick");
+			BriterenNPCRemoveIcon removeIcon = this.RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
+			removeIcon.SetIconDown(base.gameObject, "SceneTap");
+			removeIcon.SetIconClick(base.gameObject, "RemoveClick");
 		}
 	}
 
@@ -727,33 +727,33 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	private int CalculationNotCatchFilterPointOffset()
 	{
 		int result = 0;
-		int num = BriterenSortMain.CcatchFilterItemIDCount;
+		int filteredCount = BriterenSortMain.CcatchFilterItemIDCount;
 		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE)
 		{
-			num++;
+			filteredCount++;
 		}
 		// This counts the blank cells needed to finish the last row of items that pass the filter,
 		// and counts the remove button when it is shown. Items that fail the filter are pushed
 		// past these cells so they start on a fresh row. Example: with 5 items passing, 4 per row
 		// and a remove button, 6%4=2, which gives an offset of 2.
-		int num2 = num % this.ListXnum[this.GUIType];
-		if (num2 != 0)
+		int remainder = filteredCount % this.ListXnum[this.GUIType];
+		if (remainder != 0)
 		{
-			result = this.ListXnum[this.GUIType] - num2;
+			result = this.ListXnum[this.GUIType] - remainder;
 		}
 		return result;
 	}
 
 	private void DeleteDisableIcon(int newStart, int newEnd, int oldStart, int oldEnd)
 	{
-		int num = int.MinValue;
-		int num2 = int.MinValue;
-		this.goeCalcIconRowArea.GetDeleteIconIndex(ref num, ref num2, newStart, newEnd, oldStart, oldEnd);
-		if (num < 0 && num2 < 0)
+		int start = int.MinValue;
+		int end = int.MinValue;
+		this.goeCalcIconRowArea.GetDeleteIconIndex(ref start, ref end, newStart, newEnd, oldStart, oldEnd);
+		if (start < 0 && end < 0)
 		{
 			return;
 		}
-		for (int i = num; i < num2; i++)
+		for (int i = start; i < end; i++)
 		{
 			this.DeleteIconFromIndex(i);
 		}
@@ -761,10 +761,10 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void CreateEnableIcon(List<GoeItemClass> arr, GoeInventoryInfo info, int newStart, int newEnd, int oldStart, int oldEnd, int pointOffset, int NotCatchFilterPointOffset)
 	{
-		int num = int.MinValue;
-		int num2 = int.MinValue;
-		this.goeCalcIconRowArea.GetCreateIconIndex(ref num, ref num2, newStart, newEnd, oldStart, oldEnd);
-		for (int i = num; i < num2; i++)
+		int start = int.MinValue;
+		int end = int.MinValue;
+		this.goeCalcIconRowArea.GetCreateIconIndex(ref start, ref end, newStart, newEnd, oldStart, oldEnd);
+		for (int i = start; i < end; i++)
 		{
 			if (!this.CreateIconFromIndex(i, arr, info, pointOffset, NotCatchFilterPointOffset))
 			{
@@ -783,12 +783,12 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// The grid slot is the list index, moved by 1 for the remove button and moved further for
 		// items that fail the filter. Grid slots can therefore differ from the list index, while
 		// dicItemIcon is keyed by the list index.
-		int num = index + pointOffset;
+		int pointIndex = index + pointOffset;
 		// This reads from CaughtFilterItemID, so SetFilterState must have run for every item in
 		// SortItemList before icons are built.
 		if (!BriterenSortMain.CaughtFilterItemID[goeItemClass.itemId])
 		{
-			num += NotCatchFilterPointOffset;
+			pointIndex += NotCatchFilterPointOffset;
 		}
 		// During the tutorial only the one item the step asks for is shown, and it is placed in
 		// slot 0 so the tutorial pointer can find it.
@@ -800,7 +800,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				{
 					return false;
 				}
-				num = 0;
+				pointIndex = 0;
 			}
 			if (EquipScene.TutorialController.GetTutorialsStep() == 4 || EquipScene.TutorialController.GetTutorialsStep() == 5)
 			{
@@ -808,7 +808,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				{
 					return false;
 				}
-				num = 0;
+				pointIndex = 0;
 			}
 			if (EquipScene.TutorialController.GetTutorialsStep() == 8 || EquipScene.TutorialController.GetTutorialsStep() == 9)
 			{
@@ -816,52 +816,52 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				{
 					return false;
 				}
-				num = 0;
+				pointIndex = 0;
 			}
 		}
 		GameObject gameObject = GoeIconPoolManager.Instance.CreateItemIcon(goeItemClass.itemId, false, false, goeItemClass.itemLevel, goeItemClass.itemNum, 0, false, this.Range.transform);
 		if (gameObject != null)
 		{
 			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = this.CreateIconPosition(num, this.openRank6);
-			GoeItemIcon component = gameObject.GetComponent<GoeItemIcon>();
-			component.DisableZIcon();
-			component.SetIconDown(base.gameObject, "SceneTap");
-			component.SetIconClick(base.gameObject, "IconClick");
-			component.SetDisableUse(true);
+			gameObject.transform.localPosition = this.CreateIconPosition(pointIndex, this.openRank6);
+			GoeItemIcon itemIcon = gameObject.GetComponent<GoeItemIcon>();
+			itemIcon.DisableZIcon();
+			itemIcon.SetIconDown(base.gameObject, "SceneTap");
+			itemIcon.SetIconClick(base.gameObject, "IconClick");
+			itemIcon.SetDisableUse(true);
 			if (!BriterenSortMain.CaughtFilterItemID[goeItemClass.itemId])
 			{
-				component.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
+				itemIcon.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
 			}
 			else if (GoeGenericFunction.Instance.CheckWeaponCategory(this.SelectCategory))
 			{
 				if (GoeGenericFunction.Instance.CheckTransJobCategory(this.SelectCategory))
 				{
-					component.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
+					itemIcon.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
 				}
 				else if (info == null)
 				{
-					component.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
+					itemIcon.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
 				}
 				else
 				{
-					component.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
+					itemIcon.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
 				}
 			}
 			else
 			{
-				component.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
+				itemIcon.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
 			}
 			if (!GoeUserStatusManager.Instance.GetEquipItemIDList(goeItemClass.itemId) && goeItemClass.itemLevel == 0 && goeItemClass.itemExp == 0)
 			{
-				component.DrawNew();
+				itemIcon.DrawNew();
 			}
-			this.ItemIconScript[goeItemClass.itemId] = component;
+			this.ItemIconScript[goeItemClass.itemId] = itemIcon;
 			this.ItemIconList.Add(gameObject);
-			this.dicItemIcon[index] = component;
+			this.dicItemIcon[index] = itemIcon;
 			if (goeItemClass.itemId == this.SelectDeckInfo.WeaponID || goeItemClass.itemId == this.SelectDeckInfo.AccesID || goeItemClass.itemId == this.SelectDeckInfo.DressID || goeItemClass.itemId == this.SelectDeckInfo.PrincessAccesID[0] || goeItemClass.itemId == this.SelectDeckInfo.PrincessAccesID[1])
 			{
-				component.CheckIconSet(true);
+				itemIcon.CheckIconSet(true);
 			}
 		}
 		return true;
@@ -885,10 +885,10 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// Slots fill left to right in rows of ListXnum. Each row moves down by IconYOffset, and
 		// the whole grid drops a further 65 units when openRank6 is true.
 		Vector3 result = this.IconStartPos[this.GUIType];
-		int num = count / this.ListXnum[this.GUIType];
-		int num2 = count % this.ListXnum[this.GUIType];
-		result.x += num2 * this.IconXOffset;
-		result.y += num * this.IconYOffset;
+		int row = count / this.ListXnum[this.GUIType];
+		int column = count % this.ListXnum[this.GUIType];
+		result.x += column * this.IconXOffset;
+		result.y += row * this.IconYOffset;
 		if (openRank6)
 		{
 			result.y -= 65f;
@@ -1015,8 +1015,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 					return;
 				}
 			}
-			GoeItemIcon component = gameobj.GetComponent<GoeItemIcon>();
-			this.ClickItemID = component.iconId;
+			GoeItemIcon itemIcon = gameobj.GetComponent<GoeItemIcon>();
+			this.ClickItemID = itemIcon.iconId;
 			this.DrawItemConfirmationDialog(false);
 		}
 	}
@@ -1035,8 +1035,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			return;
 		}
-		float num = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
-		if (Mathf.Abs(num) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
+		float distance = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
+		if (Mathf.Abs(distance) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
 		{
 			return;
 		}
@@ -1076,8 +1076,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			// If the list moved further than ClickCheckVal since SceneTap, the touch counts as a
 			// drag, not a tap.
-			float num = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
-			if (Mathf.Abs(num) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
+			float distance = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
+			if (Mathf.Abs(distance) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
 			{
 				return;
 			}
@@ -1139,8 +1139,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			return;
 		}
 		int nowIndex = this.NowIndex;
-		string text = gameobject.name.Replace("Arrow", string.Empty);
-		if (text == "R")
+		string side = gameobject.name.Replace("Arrow", string.Empty);
+		if (side == "R")
 		{
 			this.NowIndex++;
 		}
@@ -1469,8 +1469,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void TapMaskScreen()
 	{
-		float num = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
-		if (Mathf.Abs(num) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
+		float distance = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
+		if (Mathf.Abs(distance) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
 		{
 			return;
 		}
@@ -1599,11 +1599,11 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void MoveTypeCheck(Vector2 pos)
 	{
-		float num = Mathf.Abs(pos.x);
-		float num2 = Mathf.Abs(pos.y);
+		float absX = Mathf.Abs(pos.x);
+		float absY = Mathf.Abs(pos.y);
 		// A drag counts as horizontal only when x is larger than y by more than FlickCorrectionY.
 		// Ties go to vertical scrolling.
-		if (num > num2 + GoeDynamicStatusManager.Instance.FlickCorrectionY)
+		if (absX > absY + GoeDynamicStatusManager.Instance.FlickCorrectionY)
 		{
 			this.MoveType = GoeItemEquipChangeParamater.MOVETYPE.H;
 		}
@@ -1852,11 +1852,11 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			return;
 		}
 		int nowIndex = this.NowIndex;
-		float num = (this.horizontalScrollBar != null) ? this.horizontalScrollBar.scrollValue : 0f;
+		float scrollValue = (this.horizontalScrollBar != null) ? this.horizontalScrollBar.scrollValue : 0f;
 		// The bar value maps to a page by dividing it into MaxIndex equal bands. Example: with
 		// MaxIndex 4, a value of 0.6 gives 0.6/0.25=2.4, which becomes page 2. A value of 1.0
 		// gives 4, which the clamp below brings back to 3.
-		this.NowIndex = (int)(num / (1f / this.MaxIndex));
+		this.NowIndex = (int)(scrollValue / (1f / this.MaxIndex));
 		if (this.NowIndex < 0)
 		{
 			this.NowIndex = 0;
@@ -1876,37 +1876,36 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	public void UpdateItemUpGradeAchievement(int category)
 	{
 		List<GoeItemClass> list = (List<GoeItemClass>)this.ItemCategoryCount[category];
-		int num = GoeUpGradeScene.MaxUpgradeLevel * 2;
-		float num2 = 0f;
+		int maxLevelPoints = GoeUpGradeScene.MaxUpgradeLevel * 2;
+		float achievement = 0f;
 		if (list != null)
 		{
-			int num3 = 0;
+			int points = 0;
 			for (int i = 0; i < list.Count; i++)
 			{
 				if (list[i] != null)
 				{
-					int num4 = num3;
-					int num5;
+					int fullExpPoint;
 					if (list[i].itemExp >= list[i].itemMaxExp)
 					{
-						num5 = 1;
+						fullExpPoint = 1;
 					}
 					else
 					{
-						num5 = 0;
+						fullExpPoint = 0;
 					}
-					num3 = num4 + (num5 + list[i].itemLevel * 2);
+					points += fullExpPoint + list[i].itemLevel * 2;
 				}
 			}
 			// Achievement is points earned over points possible. Each item scores level*2 plus 1
 			// when its exp has reached the max for that level. The cap per item is
 			// MaxUpgradeLevel*2+1. Example: with MaxUpgradeLevel 5 and two items at level 3 and
 			// level 5 (exp full), the sum is 6+11=17 over 2*11=22, which gives 77.2%.
-			num2 = num3 / (float)(list.Count * (num + 1));
+			achievement = points / (float)(list.Count * (maxLevelPoints + 1));
 			// This truncates to one decimal place of a percent instead of rounding, so 0.77272
 			// becomes 772.72, then 772, then 77.2.
-			num2 = Mathf.Floor(num2 * 1000f) / 10f;
+			achievement = Mathf.Floor(achievement * 1000f) / 10f;
 		}
-		this.UpGradeAchievement.text = num2.ToString() + "%";
+		this.UpGradeAchievement.text = achievement.ToString() + "%";
 	}
 }
