@@ -188,8 +188,8 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		{
 			for (int m = 0; m < SkipScrList.Count; m++)
 			{
-				GoeAchivementSkipListObject component = (GoeAchivementSkipListObject)SkipScrList[m];
-				UnityEngine.Object.DestroyObject(component.gameObject);
+				GoeAchivementSkipListObject skipListObject = (GoeAchivementSkipListObject)SkipScrList[m];
+				UnityEngine.Object.DestroyObject(skipListObject.gameObject);
 			}
 			SkipScrList.Clear();
 		}
@@ -248,10 +248,10 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		case 1:
 			if (tableData.GetIntFromId(DrawAcievementID, "condition1") == 1)
 			{
-				string text = GoeDataTableManager.Instance.GetText(2002132);
+				string clearText = GoeDataTableManager.Instance.GetText(2002132);
 				int intFromId = tableData.GetIntFromId(DrawAcievementID, "condition1_num_1");
-				text = text.Replace("%d", intFromId.ToString());
-				ClearText.text = text;
+				clearText = clearText.Replace("%d", intFromId.ToString());
+				ClearText.text = clearText;
 			}
 			else
 			{
@@ -323,13 +323,13 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			SalariesTitle.text = GoeDataTableManager.Instance.GetText(ID_TYPE_SEASON);
 			break;
 		}
-		string text = GoeDataTableManager.Instance.GetText(2002133);
+		string salariesText = GoeDataTableManager.Instance.GetText(2002133);
 		switch (Type)
 		{
 		case 1:
 			if (tableData.GetIntFromId(DrawAcievementID, "condition1") == 1)
 			{
-				SalariesTitle.text += text.Replace("%s", GoeDataTableManager.Instance.GetText(2002136));
+				SalariesTitle.text += salariesText.Replace("%s", GoeDataTableManager.Instance.GetText(2002136));
 			}
 			else
 			{
@@ -362,33 +362,33 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		int intFromId = tableData2.GetIntFromId(GetItemID, "category");
 		if (intFromId == 256)
 		{
-			text = GoeDataTableManager.Instance.GetText(2002198);
+			salariesText = GoeDataTableManager.Instance.GetText(2002198);
 		}
 		else if (intFromId == 257)
 		{
-			text = GoeDataTableManager.Instance.GetText(2002134);
+			salariesText = GoeDataTableManager.Instance.GetText(2002134);
 		}
 		else
 		{
-			text = GoeDataTableManager.Instance.GetText(2002199);
+			salariesText = GoeDataTableManager.Instance.GetText(2002199);
 		}
-		SalariesText1.text = text.Replace("%s", GetItemName(GetItemID, DrawAcievementID, forceID));
+		SalariesText1.text = salariesText.Replace("%s", GetItemName(GetItemID, DrawAcievementID, forceID));
 		// A reward of several items names only the first and appends the count of the others. For
 		// example, three items add text with %d set to 2.
 		if (rewardVariety > 1)
 		{
-			string text2 = GoeDataTableManager.Instance.GetText(2002166);
-			int num = rewardVariety - 1;
-			text2 = text2.Replace("%d", num.ToString());
-			SalariesText1.text += text2;
+			string varietyText = GoeDataTableManager.Instance.GetText(2002166);
+			int otherVariety = rewardVariety - 1;
+			varietyText = varietyText.Replace("%d", otherVariety.ToString());
+			SalariesText1.text += varietyText;
 		}
 		NextQuestIcon.enabled = false;
 		SalariesText2.text = "-";
 		int intFromId2 = tableData.GetIntFromId(DrawAcievementID, "next");
 		if (tableData.ContainsId(intFromId2))
 		{
-			int num2 = 0;
-			int num3 = 0;
+			int conditionNum = 0;
+			int nextItemId = 0;
 			bool forceID2 = false;
 			switch (Type)
 			{
@@ -403,23 +403,23 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			case 9:
 			case 10:
 			case 11:
-				num2 = tableData.GetIntFromId(intFromId2, "condition1_num_1");
-				num3 = tableData.GetIntFromId(intFromId2, "item_id_1");
-				num3 = GoeGenericFunction.Instance.CheckNPCMAX(num3, intFromId2, out forceID2);
+				conditionNum = tableData.GetIntFromId(intFromId2, "condition1_num_1");
+				nextItemId = tableData.GetIntFromId(intFromId2, "item_id_1");
+				nextItemId = GoeGenericFunction.Instance.CheckNPCMAX(nextItemId, intFromId2, out forceID2);
 				if (tableData.GetIntFromId(intFromId2, "condition1") == 1)
 				{
-					int intFromId3 = tableData2.GetIntFromId(num3, "category");
+					int intFromId3 = tableData2.GetIntFromId(nextItemId, "category");
 					if (intFromId3 == 257)
 					{
-						text = GoeDataTableManager.Instance.GetText(2002200);
+						salariesText = GoeDataTableManager.Instance.GetText(2002200);
 					}
 					else
 					{
-						text = GoeDataTableManager.Instance.GetText(2002135);
+						salariesText = GoeDataTableManager.Instance.GetText(2002135);
 					}
-					text = text.Replace("%d", num2.ToString());
-					text = text.Replace("%s", GetItemName(num3, intFromId2, forceID2));
-					SalariesText2.text = text;
+					salariesText = salariesText.Replace("%d", conditionNum.ToString());
+					salariesText = salariesText.Replace("%s", GetItemName(nextItemId, intFromId2, forceID2));
+					SalariesText2.text = salariesText;
 				}
 				else
 				{
@@ -444,20 +444,20 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			else
 			{
 				NextQuestIcon.enabled = false;
-				int num4 = tableData.GetIntFromId(intFromId2, "item_id_1");
+				int nextIconItemId = tableData.GetIntFromId(intFromId2, "item_id_1");
 				if (forceID2)
 				{
-					num4 = num3;
+					nextIconItemId = nextItemId;
 				}
-				NextItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(num4, false, false, 0, -1, -1, false, NextItemIconRoot.transform);
+				NextItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(nextIconItemId, false, false, 0, -1, -1, false, NextItemIconRoot.transform);
 				if (NextItemIcon != null)
 				{
 					NextItemIcon.transform.localScale = Vector3.one;
 					NextItemIcon.transform.localPosition = Vector3.zero;
-					GoeItemIcon component = NextItemIcon.GetComponent<GoeItemIcon>();
-					component.DisableZIcon();
-					component.SetDisableAllText();
-					component.DisableMaxSprite();
+					GoeItemIcon nextIcon = NextItemIcon.GetComponent<GoeItemIcon>();
+					nextIcon.DisableZIcon();
+					nextIcon.SetDisableAllText();
+					nextIcon.DisableMaxSprite();
 				}
 			}
 		}
@@ -476,20 +476,20 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		else
 		{
 			QuestIcon.enabled = false;
-			int num5 = tableData.GetIntFromId(DrawAcievementID, "item_id_1");
+			int itemId = tableData.GetIntFromId(DrawAcievementID, "item_id_1");
 			if (forceID)
 			{
-				num5 = GetItemID;
+				itemId = GetItemID;
 			}
-			ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(num5, false, false, 0, -1, -1, false, ItemIconRoot.transform);
+			ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(itemId, false, false, 0, -1, -1, false, ItemIconRoot.transform);
 			if (ItemIcon != null)
 			{
 				ItemIcon.transform.localScale = Vector3.one;
 				ItemIcon.transform.localPosition = Vector3.zero;
-				GoeItemIcon component2 = ItemIcon.GetComponent<GoeItemIcon>();
-				component2.DisableZIcon();
-				component2.SetDisableAllText();
-				component2.DisableMaxSprite();
+				GoeItemIcon icon = ItemIcon.GetComponent<GoeItemIcon>();
+				icon.DisableZIcon();
+				icon.SetDisableAllText();
+				icon.DisableMaxSprite();
 			}
 			if (rewardVariety > 1)
 			{
@@ -497,13 +497,13 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 				TreasureBox[1].enabled = true;
 				// The box sprite is chosen by rarity plus one, capped at 3. For example, maxRarity
 				// 0 gives "ic_treasurebox01", and maxRarity 5 gives "ic_treasurebox03".
-				int num6 = maxRarity + 1;
-				if (3 < num6)
+				int boxRarity = maxRarity + 1;
+				if (3 < boxRarity)
 				{
-					num6 = 3;
+					boxRarity = 3;
 				}
-				TreasureBox[0].spriteName = "ic_treasurebox0" + num6;
-				TreasureBox[1].spriteName = "ic_treasurebox0" + num6;
+				TreasureBox[0].spriteName = "ic_treasurebox0" + boxRarity;
+				TreasureBox[1].spriteName = "ic_treasurebox0" + boxRarity;
 			}
 			else
 			{
@@ -546,8 +546,8 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 	{
 		rewardVariety = 0;
 		maxRarity = 0;
-		int num = 0;
-		int num2 = 1;
+		int itemId = 0;
+		int index = 1;
 		string empty = string.Empty;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_achievements");
 		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
@@ -556,30 +556,30 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		// an id missing from itemdatas still counts toward variety but not rarity.
 		do
 		{
-			num = 0;
-			empty = "item_id_" + num2;
+			itemId = 0;
+			empty = "item_id_" + index;
 			if (tableData.ContainsKey(empty))
 			{
-				num = tableData.GetIntFromId(DrawAcievementID, empty);
-				if (num == 0)
+				itemId = tableData.GetIntFromId(DrawAcievementID, empty);
+				if (itemId == 0)
 				{
 					break;
 				}
-				if (tableData2.ContainsId(num))
+				if (tableData2.ContainsId(itemId))
 				{
-					int intFromId = tableData2.GetIntFromId(num, "rank");
+					int intFromId = tableData2.GetIntFromId(itemId, "rank");
 					if (maxRarity < intFromId)
 					{
 						maxRarity = intFromId;
 					}
 				}
 				rewardVariety++;
-				num2++;
+				index++;
 				continue;
 			}
 			break;
 		}
-		while (num != 0);
+		while (itemId != 0);
 	}
 
 	private string GetItemName(int id, int acievementId, bool forceID)
@@ -595,14 +595,14 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
 			if (tableData2.ContainsId(id))
 			{
-				int num = 0;
+				int textId = 0;
 				if (tableData2.ContainsKey("text"))
 				{
-					num = tableData2.GetIntFromId(id, "text");
+					textId = tableData2.GetIntFromId(id, "text");
 				}
-				if (num > 0)
+				if (textId > 0)
 				{
-					result = GoeDataTableManager.Instance.GetText(num);
+					result = GoeDataTableManager.Instance.GetText(textId);
 				}
 			}
 		}
@@ -701,11 +701,11 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		yield return new WaitForSeconds(0.3f);
 		GoeTableData adata = GoeDataTableManager.Instance.GetTableData("mst_achievements");
 		SkipScrList.Clear();
-		int num = 0;
+		int count = 0;
 		for (int i = 0; i < GoeDynamicStatusManager.Instance.ClearAchievementList.Count; i++)
 		{
 			GoeAcievementSalariesClass Class = (GoeAcievementSalariesClass)GoeDynamicStatusManager.Instance.ClearAchievementList[i];
-			// Goals with no row in mst_achievements get no list entry, and the row index num
+			// Goals with no row in mst_achievements get no list entry, and the row index count
 			// advances only for rows actually created, so no gaps are left in the list.
 			if (!adata.ContainsId(Class.AcievementID))
 			{
@@ -715,14 +715,14 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			if (gameObject != null)
 			{
 				gameObject.transform.parent = SkipListRoot.transform;
-				gameObject.transform.localPosition = CreatePosision(num);
+				gameObject.transform.localPosition = CreatePosision(count);
 				gameObject.transform.localRotation = Quaternion.identity;
 				gameObject.transform.localScale = Vector3.one;
 				GoeAchivementSkipListObject goeAchivementSkipListObject = gameObject.GetComponent<GoeAchivementSkipListObject>();
 				goeAchivementSkipListObject.SetAchievementData(Class.AcievementID, Class);
 				goeAchivementSkipListObject.DragPanelContents.draggablePanel = DraggablePanel;
 				SkipScrList.Add(goeAchivementSkipListObject);
-				num++;
+				count++;
 			}
 		}
 		for (int j = 0; j < SKipCollider.Length; j++)
@@ -809,12 +809,12 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		// cleared above in one step.
 		while (true)
 		{
-			int num = sManager.GetTask().IndexOf(NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR);
-			if (num == -1)
+			int taskIndex = sManager.GetTask().IndexOf(NorvaLix.STAGE_PHASE.ACHIEVEMENT_CLEAR);
+			if (taskIndex == -1)
 			{
 				break;
 			}
-			sManager.GetTask().RemoveAt(num);
+			sManager.GetTask().RemoveAt(taskIndex);
 		}
 		DisabledAchievementClearPopUp();
 		sManager.sController.CheckEffectCount();

@@ -234,10 +234,10 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 					{
 						// In a fresh battle, not a resume, HP already lost before the restore is
 						// taken off the wave total so the total matches this enemy's real HP.
-						int num = (int)(this.hpPower - this.hpMaxPower);
-						if (num < 0)
+						int hpOver = (int)(this.hpPower - this.hpMaxPower);
+						if (hpOver < 0)
 						{
-							GoeDynamicStatusManager.Instance.BattleData.AddTotalHp(NorvaLixManager.Instance.nowWaveIndex, num, 0);
+							GoeDynamicStatusManager.Instance.BattleData.AddTotalHp(NorvaLixManager.Instance.nowWaveIndex, hpOver, 0);
 						}
 					}
 				}
@@ -255,14 +255,14 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	{
 		if (this.mySpringJoint && this.damageSpringJoint)
 		{
-			float num = this.mySpringJoint.spring;
-			if (num < this.maxSpringPower)
+			float spring = this.mySpringJoint.spring;
+			if (spring < this.maxSpringPower)
 			{
 				// minSpringPower and recoverySpringPower are stored unscaled and are multiplied by
 				// the same 4.304 factor at each use. Example: min 1 and recovery 0.5 give a floor
 				// of 4.304 and a step of 2.152 per call.
-				num = Mathf.Clamp(num + this.recoverySpringPower * GoeEnemyBattleController2.springPowerUnity5, this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5, this.maxSpringPower);
-				this.mySpringJoint.spring = num;
+				spring = Mathf.Clamp(spring + this.recoverySpringPower * GoeEnemyBattleController2.springPowerUnity5, this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5, this.maxSpringPower);
+				this.mySpringJoint.spring = spring;
 				return true;
 			}
 		}
@@ -379,18 +379,18 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		this.calcNextHpPercent();
 		float hpPercentIncludedRevivalEnemy = this.GetHpPercentIncludedRevivalEnemy();
 		List<BriterenDropItem> list = new List<BriterenDropItem>();
-		int num = this.GetNowDropCount();
+		int dropCount = this.GetNowDropCount();
 		// One HP drop is emitted per threshold crossed, so a single big hit can yield several
 		// drops. The count is capped at hpDropCount so an old or restored count cannot overshoot.
-		while (hpPercentIncludedRevivalEnemy < this.nextHpPercent && num < this.hpDropCount)
+		while (hpPercentIncludedRevivalEnemy < this.nextHpPercent && dropCount < this.hpDropCount)
 		{
-			list.Add(new BriterenDropItem(false, num, hitpos, isThief));
-			if (num >= this.hpDropCount)
+			list.Add(new BriterenDropItem(false, dropCount, hitpos, isThief));
+			if (dropCount >= this.hpDropCount)
 			{
 				break;
 			}
 			this.nowDropCount++;
-			num = this.GetNowDropCount();
+			dropCount = this.GetNowDropCount();
 			this.calcNextHpPercent();
 		}
 		if (dead)
@@ -498,17 +498,17 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			this.NotifyBlock(NorvaLix.NotifyBlockType.Dodge, hitpos);
 			return new GoeDamageData(false, 0f, 0f, NorvaLix.NotifyBlockType.Dodge);
 		}
-		bool flag = false;
+		bool reflect = false;
 		if (allowReflect)
 		{
 			// Eligibility is read before the base damage call, which can change state such as
 			// death, so reflection uses the state from before the hit.
-			flag = this.EnableReflectDamage(topAssailantBc);
+			reflect = this.EnableReflectDamage(topAssailantBc);
 		}
 		GoeDamageData result = base.execDamage(topAssailantBc, alldamage, attributeDamage, damageTarget, hitpos, weak, criticalData, damageBuffBreak, blockBuffType, allowReflect, animeTypeDamageGUI, nonStopRevival, modifiedHpPower);
 		if (allowReflect && topAssailantBc != null)
 		{
-			this.ReflectDamage(topAssailantBc, alldamage, flag);
+			this.ReflectDamage(topAssailantBc, alldamage, reflect);
 		}
 		return result;
 	}
@@ -531,114 +531,114 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		{
 			return false;
 		}
-		float num = UnityEngine.Random.Range(0, 100);
+		float roll = UnityEngine.Random.Range(0, 100);
 		// Random.Range with ints leaves out the upper bound, giving 0 to 99. So runawayRate is a
 		// percent chance and 100 or more always flees.
-		return num < this.runawayRate;
+		return roll < this.runawayRate;
 	}
 
 	protected override float GetDamageReflectRate(NorvaLixController2 assailantBC)
 	{
 		if (GoeEnemyBattleController2.reflectRates == null)
 		{
-			string text = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.REFLACT_RATE_ID);
-			if (!string.IsNullOrEmpty(text))
+			string reflectRateText = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.REFLACT_RATE_ID);
+			if (!string.IsNullOrEmpty(reflectRateText))
 			{
-				string[] array = text.Split(new char[]
+				string[] rateTexts = reflectRateText.Split(new char[]
 				{
 					'$'
 				});
-				int num = 0;
-				int num2 = 0;
+				int index = 0;
+				int rate = 0;
 				// Parsed once and shared by all enemies. Entries that fail to parse fall back to
 				// the default at the same index. A table longer than 8 entries would index past
 				// the defaults.
-				GoeEnemyBattleController2.reflectRates = new float[array.Length];
-				foreach (string text2 in array)
+				GoeEnemyBattleController2.reflectRates = new float[rateTexts.Length];
+				foreach (string rateText in rateTexts)
 				{
-					if (!int.TryParse(text2, out num2))
+					if (!int.TryParse(rateText, out rate))
 					{
-						num2 = GoeEnemyBattleController2.reflectRatesDefault[num];
+						rate = GoeEnemyBattleController2.reflectRatesDefault[index];
 					}
-					GoeEnemyBattleController2.reflectRates[num] = num2 * GoeEnemyBattleController2.TABLE_VALUE_RATE;
-					num++;
+					GoeEnemyBattleController2.reflectRates[index] = rate * GoeEnemyBattleController2.TABLE_VALUE_RATE;
+					index++;
 				}
 			}
 		}
 		if (GoeEnemyBattleController2.distancePoints == null || GoeEnemyBattleController2.distanceRates == null)
 		{
-			string text3 = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.DISTANCE_POINTS_ID);
-			if (string.IsNullOrEmpty(text3))
+			string distancePointsText = GoeDataTableManager.Instance.GetText(GoeEnemyBattleController2.DISTANCE_POINTS_ID);
+			if (string.IsNullOrEmpty(distancePointsText))
 			{
 				Debug.LogError("テキストスタートアップテーブルにデータがありません");
 				return 0f;
 			}
-			string[] array2 = text3.Split(new char[]
+			string[] pointTexts = distancePointsText.Split(new char[]
 			{
 				'$'
 			});
-			int num3 = 0;
-			int num4 = 0;
-			GoeEnemyBattleController2.distancePoints = new float[array2.Length];
-			GoeEnemyBattleController2.distanceRates = new float[array2.Length];
-			for (int num5 = 0; num5 < array2.Length; num5++)
+			int distancePoint = 0;
+			int ratePercent = 0;
+			GoeEnemyBattleController2.distancePoints = new float[pointTexts.Length];
+			GoeEnemyBattleController2.distanceRates = new float[pointTexts.Length];
+			for (int n = 0; n < pointTexts.Length; n++)
 			{
 				// Each entry is "distance:percent". An entry without ':' throws, and a bad number
 				// stops the parse and returns 0. The static arrays are then left partly filled and
 				// are not parsed again.
-				string[] array3 = array2[num5].Split(new char[]
+				string[] pointAndRate = pointTexts[n].Split(new char[]
 				{
 					':'
 				});
-				if (!int.TryParse(array3[0], out num3))
+				if (!int.TryParse(pointAndRate[0], out distancePoint))
 				{
 					Debug.LogError("数値でないデータが入力されています");
 					return 0f;
 				}
-				if (!int.TryParse(array3[1], out num4))
+				if (!int.TryParse(pointAndRate[1], out ratePercent))
 				{
 					Debug.LogError("数値でないデータが入力されています");
 					return 0f;
 				}
-				GoeEnemyBattleController2.distancePoints[num5] = num3;
-				GoeEnemyBattleController2.distanceRates[num5] = num4 * 0.01f;
+				GoeEnemyBattleController2.distancePoints[n] = distancePoint;
+				GoeEnemyBattleController2.distanceRates[n] = ratePercent * 0.01f;
 			}
 		}
-		float num6 = 1f;
+		float result = 1f;
 		if (GoeEnemyBattleController2.reflectRates != null)
 		{
 			// The rate row is chosen by stunResistNo and scaled by enemy level.
-			num6 = GoeEnemyBattleController2.reflectRates[this.stunResistNo];
+			result = GoeEnemyBattleController2.reflectRates[this.stunResistNo];
 		}
 		else
 		{
-			num6 = GoeEnemyBattleController2.reflectRatesDefault[this.stunResistNo] * GoeEnemyBattleController2.TABLE_VALUE_RATE;
+			result = GoeEnemyBattleController2.reflectRatesDefault[this.stunResistNo] * GoeEnemyBattleController2.TABLE_VALUE_RATE;
 		}
-		num6 *= this.level;
+		result *= this.level;
 		Vector3 b;
-		float num7;
-		this.GetTargetPointAndRadius(out b, out num7);
+		float targetRadius;
+		this.GetTargetPointAndRadius(out b, out targetRadius);
 		b.x = 0f;
 		Vector3 a;
-		float num8;
-		assailantBC.GetTargetPointAndRadius(out a, out num8);
+		float assailantRadius;
+		assailantBC.GetTargetPointAndRadius(out a, out assailantRadius);
 		a.x = 0f;
-		float num9 = Vector3.Distance(a, b);
-		float num10 = 0f;
+		float distance = Vector3.Distance(a, b);
+		float distanceRate = 0f;
 		// Distance is measured in the Y-Z plane only, gap minus both radii, with a floor of 1.
-		num9 = Mathf.Max(num9 - (num7 + num8), 1f);
+		distance = Mathf.Max(distance - (targetRadius + assailantRadius), 1f);
 		// Uses the rate of the last point strictly below the distance. Nearer than the first point
 		// gives 0, so there is no reflection. Points must be in ascending order.
 		for (int i = 0; i < GoeEnemyBattleController2.distancePoints.Length; i++)
 		{
-			if (num9 <= GoeEnemyBattleController2.distancePoints[i])
+			if (distance <= GoeEnemyBattleController2.distancePoints[i])
 			{
 				break;
 			}
-			num10 = GoeEnemyBattleController2.distanceRates[i];
+			distanceRate = GoeEnemyBattleController2.distanceRates[i];
 		}
-		num6 *= num10;
-		return num6;
+		result *= distanceRate;
+		return result;
 	}
 
 	protected override string getDamageSkillName(bool weak, bool damageBuffBreak, NorvaLix.BuffType blockBuffType, NorvaLixController2 assailantBC)
@@ -661,18 +661,18 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 
 	public override void GoNormalSkill(int index, bool isMain)
 	{
-		string[] array;
+		string[] skillNames;
 		if (this.leftNormalSkillNames != null && this.leftNormalSkillNames.Length > 0 && !this.CheckRightDirection())
 		{
-			array = this.leftNormalSkillNames;
+			skillNames = this.leftNormalSkillNames;
 		}
 		else
 		{
-			array = this.normalSkillNames;
+			skillNames = this.normalSkillNames;
 		}
-		if (array != null && index >= 0 && index < array.Length)
+		if (skillNames != null && index >= 0 && index < skillNames.Length)
 		{
-			this.goSkill(array[index], isMain, false);
+			this.goSkill(skillNames[index], isMain, false);
 		}
 	}
 
@@ -694,14 +694,14 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 			}
 			else if (this.damageSpringJoint)
 			{
-				float num = turedamage / this.GetMaxHp();
+				float damageRatio = turedamage / this.GetMaxHp();
 				// The spring loses the share of its usable range equal to the share of max HP
 				// taken. Example: max 100, min 10 (floor 43.04) and 25% of max HP as damage take
 				// 14.24 off, clamped to the floor.
-				float num2 = (this.maxSpringPower - this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5) * num;
-				float num3 = this.mySpringJoint.spring;
-				num3 = Mathf.Clamp(num3 - num2, this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5, this.maxSpringPower);
-				this.mySpringJoint.spring = num3;
+				float springLoss = (this.maxSpringPower - this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5) * damageRatio;
+				float spring = this.mySpringJoint.spring;
+				spring = Mathf.Clamp(spring - springLoss, this.minSpringPower * GoeEnemyBattleController2.springPowerUnity5, this.maxSpringPower);
+				this.mySpringJoint.spring = spring;
 			}
 		}
 		this.ChangeState(true);
@@ -763,7 +763,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 	{
 		NorvaLix.CharaMode charaMode = this.nowMode;
 		this.SetNowMode(NorvaLix.CharaMode.Out);
-		int num = (int)this.hpPower;
+		int hp = (int)this.hpPower;
 		// The HP taken out is subtracted from the wave total and the HP gauge so the totals stay
 		// consistent when an enemy leaves the field.
 		this.hpPower = 0f;
@@ -777,10 +777,10 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 		this.myGameObject.SetActive(false);
 		this.checkItemDrop(this, Vector3.zero, true, false);
 		GoeDynamicStatusManager.Instance.BattleData.SetQuestDeadFlag(NorvaLixManager.Instance.nowWaveIndex, this.popID);
-		GoeDynamicStatusManager.Instance.BattleData.SubTotalHp(NorvaLixManager.Instance.nowWaveIndex, num, num);
+		GoeDynamicStatusManager.Instance.BattleData.SubTotalHp(NorvaLixManager.Instance.nowWaveIndex, hp, hp);
 		if (NorvaLixManager.Instance.battleStageGUI != null)
 		{
-			NorvaLixManager.Instance.battleStageGUI.AddHp(-num);
+			NorvaLixManager.Instance.battleStageGUI.AddHp(-hp);
 		}
 		NorvaLixManager.Instance.NotifyOutOfField(this, charaMode, false);
 	}
@@ -816,15 +816,15 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 
 	public override void DecrementAllSkillBuff()
 	{
-		int num = 0;
-		while (num < this.buffStatus.Count)
+		int index = 0;
+		while (index < this.buffStatus.Count)
 		{
-			GoeBuff2 goeBuff = this.buffStatus[num];
+			GoeBuff2 goeBuff = this.buffStatus[index];
 			// Darkness debuffs are skipped, so they do not count down here. The index only moves
 			// forward when nothing was removed, because Remove shifts the items that follow.
 			if (GoeBuff2.IsBadBuff(goeBuff.buffType) && goeBuff.buffType == NorvaLix.BuffType.Darkness)
 			{
-				num++;
+				index++;
 			}
 			else
 			{
@@ -834,7 +834,7 @@ public class GoeEnemyBattleController2 : NorvaLixController2
 					goeBuff = null;
 					continue;
 				}
-				num++;
+				index++;
 			}
 		}
 		this.NotifyChangeBuff();

@@ -347,18 +347,18 @@ public class GoeShopHire : BriterenSceneBase
         GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
         for (int i = 0; i < GoeDynamicStatusManager.Instance.CharacterIDList.Count; i++)
         {
-            int num = GoeDynamicStatusManager.Instance.CharacterIDList[i];
-            GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(num);
+            int characterId = GoeDynamicStatusManager.Instance.CharacterIDList[i];
+            GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(characterId);
             if (itemInfo != null)
             {
                 GoeNPCSortClass goeNPCSortClass = new GoeNPCSortClass();
-                goeNPCSortClass.ID = num;
+                goeNPCSortClass.ID = characterId;
                 // JobID is the last two digits of item_id. ScriptList and FrameBaseList are keyed
                 // by JobID, so two companions sharing those digits would overwrite each other's
                 // entry.
-                goeNPCSortClass.JobID = tableData.GetIntFromId(num, "item_id") % 100;
+                goeNPCSortClass.JobID = tableData.GetIntFromId(characterId, "item_id") % 100;
                 goeNPCSortClass.LV = itemInfo.itemLevel;
-                goeNPCSortClass.Sort = tableData.GetIntFromId(num, "sort");
+                goeNPCSortClass.Sort = tableData.GetIntFromId(characterId, "sort");
                 this.NPCList.Add(goeNPCSortClass);
             }
         }
@@ -412,23 +412,23 @@ public class GoeShopHire : BriterenSceneBase
         }
         if (this.NPCList != null && this.NPCList.Count != 0)
         {
-            int num = 0;
+            int frameIndex = 0;
             for (int j = 0; j < this.NPCList.Count; j++)
             {
-                GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(this.FramePrefab[this.GUIType]);
-                GoeHireFrame component = gameObject2.GetComponent<GoeHireFrame>();
-                component.Shophire = this;
+                GameObject frame = UnityEngine.Object.Instantiate<GameObject>(this.FramePrefab[this.GUIType]);
+                GoeHireFrame hireFrame = frame.GetComponent<GoeHireFrame>();
+                hireFrame.Shophire = this;
                 GoeNPCSortClass goeNPCSortClass2 = (GoeNPCSortClass)this.NPCList[j];
-                this.ScriptList[goeNPCSortClass2.JobID] = component;
-                this.ListObject.Add(gameObject2);
-                GameObject gameObject3 = (GameObject)this.FrameBaseList[goeNPCSortClass2.JobID];
-                gameObject2.transform.parent = gameObject3.transform;
+                this.ScriptList[goeNPCSortClass2.JobID] = hireFrame;
+                this.ListObject.Add(frame);
+                GameObject frameBase = (GameObject)this.FrameBaseList[goeNPCSortClass2.JobID];
+                frame.transform.parent = frameBase.transform;
                 // CreateListPosition stacks frames that share a JobID downward by YOffset,
                 // counting from the FrameBaseCount reset above.
-                gameObject2.transform.localPosition = this.CreateListPosition(goeNPCSortClass2.JobID);
-                gameObject2.transform.localScale = UnityEngine.Vector3.one;
-                component.UpdateFrame(goeNPCSortClass2.JobID, goeNPCSortClass2.ID, goeNPCSortClass2.LV, false, num);
-                num++;
+                frame.transform.localPosition = this.CreateListPosition(goeNPCSortClass2.JobID);
+                frame.transform.localScale = UnityEngine.Vector3.one;
+                hireFrame.UpdateFrame(goeNPCSortClass2.JobID, goeNPCSortClass2.ID, goeNPCSortClass2.LV, false, frameIndex);
+                frameIndex++;
             }
         }
         if (init)
@@ -463,17 +463,17 @@ public class GoeShopHire : BriterenSceneBase
     private UnityEngine.Vector3 CreateListPosition(int job)
     {
         UnityEngine.Vector3 zero = UnityEngine.Vector3.zero;
-        int num = 0;
+        int count = 0;
         if (this.FrameBaseCount.ContainsKey(job))
         {
-            num = (int)this.FrameBaseCount[job];
-            this.FrameBaseCount[job] = num + 1;
+            count = (int)this.FrameBaseCount[job];
+            this.FrameBaseCount[job] = count + 1;
         }
         else
         {
             this.FrameBaseCount[job] = 1;
         }
-        zero.y = num * this.YOffset;
+        zero.y = count * this.YOffset;
         return zero;
     }
 
@@ -573,7 +573,7 @@ public class GoeShopHire : BriterenSceneBase
         GoeNPCSortClass goeNPCSortClass = (GoeNPCSortClass)this.NPCList[this.GetListIndex(job)];
         int iD = goeNPCSortClass.ID;
         GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(iD);
-        int num = 0;
+        int needGold = 0;
         GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("levelups");
         int lv;
         if (itemInfo != null)
@@ -584,7 +584,7 @@ public class GoeShopHire : BriterenSceneBase
         {
             lv = 0;
         }
-        num = tableData.GetIntFromId(lv, "npc_gold");
+        needGold = tableData.GetIntFromId(lv, "npc_gold");
         // The global maximum level is checked first, then the cap tied to the player level, then
         // gold. Each failure shows its own dialog.
         if (goeNPCSortClass.LV >= GoeDynamicStatusManager.Instance.MaxCharaLV)
@@ -603,25 +603,25 @@ public class GoeShopHire : BriterenSceneBase
             }
             else
             {
-                if (num > this.NowGold)
+                if (needGold > this.NowGold)
                 {
                     // isMove stays true until ErrorCallBack closes the dialog, which blocks other
                     // input meanwhile.
                     this.isMove = true;
-                    int text = 20000000;
+                    int messageId = 20000000;
                     if (itemInfo == null)
                     {
-                        text = 20000001;
+                        messageId = 20000001;
                     }
                     CallBack.CallBack ok3 = new CallBack.CallBack(this.ErrorCallBack);
-                    GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, ok3, text, null);
+                    GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, ok3, messageId, null);
                 }
                 else
                 {
                     // Gold is deducted only locally here. TotalNeedGold and the PostNPC lists
                     // accumulate the pending level-ups.
-                    this.TotalNeedGold += num;
-                    this.NowGold -= num;
+                    this.TotalNeedGold += needGold;
+                    this.NowGold -= needGold;
                     this.NowIndex = this.GetListIndex(job);
                     this.FinLevelUpNPC();
                 }
@@ -650,19 +650,19 @@ public class GoeShopHire : BriterenSceneBase
         goeHireFrame.UpdateFrame(goeNPCSortClass.JobID, goeNPCSortClass.ID, goeNPCSortClass.LV, true, this.NowIndex);
         goeHireFrame.GoEventSkill();
         this.Gold[this.GUIType].text = this.NowGold.ToString();
-        int num = -1;
+        int index = -1;
         // PostNPCID and PostNPCLV are parallel lists: one entry per companion, holding how many
         // levels it has gained during this visit.
         if (this.PostNPCID.IndexOf(goeNPCSortClass.ID) != -1)
         {
-            num = this.PostNPCID.IndexOf(goeNPCSortClass.ID);
-            int num2 = (int)this.PostNPCLV[num];
-            num2++;
-            this.PostNPCLV[num] = num2;
+            index = this.PostNPCID.IndexOf(goeNPCSortClass.ID);
+            int level = (int)this.PostNPCLV[index];
+            level++;
+            this.PostNPCLV[index] = level;
         }
         else
         {
-            num = this.PostNPCID.Count;
+            index = this.PostNPCID.Count;
             this.PostNPCID.Add(goeNPCSortClass.ID);
             this.PostNPCLV.Add(1);
         }
@@ -677,29 +677,29 @@ public class GoeShopHire : BriterenSceneBase
 
     private IEnumerator UpdateChangeStatus(GoeHireFrame Scr, GoeNPCSortClass Class)
     {
-        string text = string.Empty;
+        string status = string.Empty;
         string name = GoeDataTableManager.Instance.GetText(4000133);
         name = name.Replace("%s", GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", Class.ID, "text")));
-        text = name;
+        status = name;
         if (Scr.ChangeItem)
         {
-            string text2 = GoeDataTableManager.Instance.GetText(4000134);
-            text2 = text2.Replace("%s", GoeDataTableManager.Instance.GetText(Scr.OldItemID));
-            text = text + "\n" + text2;
+            string itemText = GoeDataTableManager.Instance.GetText(4000134);
+            itemText = itemText.Replace("%s", GoeDataTableManager.Instance.GetText(Scr.OldItemID));
+            status = status + "\n" + itemText;
             Scr.ChangeItem = false;
         }
         if (Scr.ChangeSkill)
         {
-            string text3 = GoeDataTableManager.Instance.GetText(4000135);
+            string skillText = GoeDataTableManager.Instance.GetText(4000135);
             // The skill row ID is the companion ID times 100 plus 1. For example, ID 7 gives skill
             // 701.
             int skillID = Class.ID * 100 + 1;
-            text3 = text3.Replace("%s", GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("skilldatas", skillID, "text")));
-            text3 = text3.Replace("%d", Scr.OldSkillLV.ToString());
-            text = text + "\n" + text3;
+            skillText = skillText.Replace("%s", GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("skilldatas", skillID, "text")));
+            skillText = skillText.Replace("%d", Scr.OldSkillLV.ToString());
+            status = status + "\n" + skillText;
             Scr.ChangeSkill = false;
         }
-        this.LVUPLabel.text = text;
+        this.LVUPLabel.text = status;
         yield return new WaitForSeconds(0.2f);
         this.LVUPTween.Play(true);
         this.Mask.enabled = true;
@@ -718,14 +718,14 @@ public class GoeShopHire : BriterenSceneBase
     {
         for (int i = 0; i < GoeDynamicStatusManager.Instance.CharacterIDList.Count; i++)
         {
-            int num = GoeDynamicStatusManager.Instance.CharacterIDList[i];
-            GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(num);
+            int characterId = GoeDynamicStatusManager.Instance.CharacterIDList[i];
+            GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(characterId);
             if (itemInfo != null)
             {
                 // Achievement conditions start at 501 for character ID 1, so the condition is 501
                 // + ID - 1.
-                GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = (GoeQuestAchievementManagerParamater.QuestAchievementCondition)(501 + num - 1);
-                bool flag = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, itemInfo.itemLevel, GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
+                GoeQuestAchievementManagerParamater.QuestAchievementCondition condition = (GoeQuestAchievementManagerParamater.QuestAchievementCondition)(501 + characterId - 1);
+                bool newCleared = GoeQuestAchievementManagerParamater.Instance.CheckQuestNewClearedByCondition(condition, itemInfo.itemLevel, GoeQuestAchievementManagerParamater.CompareType.MoreThanAndEqual);
             }
         }
         GoeQuestAchievementManagerParamater.Instance.RequestUpdateQuestListData(null);
@@ -765,7 +765,7 @@ public class GoeShopHire : BriterenSceneBase
         {
             return;
         }
-        int num = this.NowIndex;
+        int oldIndex = this.NowIndex;
         string a = Gameobject.name.Replace("Button", string.Empty);
         if (a == "R")
         {
@@ -784,7 +784,7 @@ public class GoeShopHire : BriterenSceneBase
             this.NowIndex = this.MaxIndex - 1;
         }
         this.MoveOffset = this.NowIndex * this.XOffset * -1f;
-        if (num != this.NowIndex)
+        if (oldIndex != this.NowIndex)
         {
             this.tPotision.duration = 0.3f;
             this.tPotision.from = this.ListBase.transform.localPosition;
@@ -804,7 +804,7 @@ public class GoeShopHire : BriterenSceneBase
         {
             return;
         }
-        int num = this.V_NowIndex;
+        int oldIndex = this.V_NowIndex;
         string a = Gameobject.name.Replace("Button", string.Empty);
         if (a == "T")
         {
@@ -824,7 +824,7 @@ public class GoeShopHire : BriterenSceneBase
             this.V_NowIndex = this.V_MaxIndex;
         }
         this.V_MoveOffset = this.V_NowIndex * this.YOffset * -1f;
-        if (num != this.V_NowIndex)
+        if (oldIndex != this.V_NowIndex)
         {
             this.BaseTween.from = this.SelectListBase.transform.localPosition;
             this.BaseTween.to = new UnityEngine.Vector3(this.BaseTween.from.x, this.V_MoveOffset, this.BaseTween.from.z);
@@ -837,20 +837,19 @@ public class GoeShopHire : BriterenSceneBase
 
     private void CheckNextMove()
     {
-        int num = this.NowIndex;
-        float num2 = this.NowIndex * this.XOffset * -1f;
+        float pageOffset = this.NowIndex * this.XOffset * -1f;
         // Snapping rule: if the drag has moved more than 100 units away from the current page's
         // resting offset, the list advances one page in the drag direction. Otherwise it springs
         // back to the same page.
-        if (UnityEngine.Mathf.Abs(UnityEngine.Mathf.Abs(num2) - UnityEngine.Mathf.Abs(this.MoveOffset)) > 100f)
+        if (UnityEngine.Mathf.Abs(UnityEngine.Mathf.Abs(pageOffset) - UnityEngine.Mathf.Abs(this.MoveOffset)) > 100f)
         {
             // Offsets are negative going right, so a resting offset greater than the current
             // offset means the list was dragged left, toward the next page.
-            if (num2 > this.MoveOffset)
+            if (pageOffset > this.MoveOffset)
             {
                 this.NowIndex++;
             }
-            else if (num2 < this.MoveOffset)
+            else if (pageOffset < this.MoveOffset)
             {
                 this.NowIndex--;
             }
@@ -875,15 +874,14 @@ public class GoeShopHire : BriterenSceneBase
 
     private void CheckNextMove_V()
     {
-        int num = this.V_NowIndex;
-        float num2 = this.V_NowIndex * this.YOffset * -1f;
-        if (UnityEngine.Mathf.Abs(UnityEngine.Mathf.Abs(num2) - UnityEngine.Mathf.Abs(this.V_MoveOffset)) > 100f)
+        float pageOffset = this.V_NowIndex * this.YOffset * -1f;
+        if (UnityEngine.Mathf.Abs(UnityEngine.Mathf.Abs(pageOffset) - UnityEngine.Mathf.Abs(this.V_MoveOffset)) > 100f)
         {
-            if (num2 > this.V_MoveOffset)
+            if (pageOffset > this.V_MoveOffset)
             {
                 this.V_NowIndex++;
             }
-            else if (num2 < this.V_MoveOffset)
+            else if (pageOffset < this.V_MoveOffset)
             {
                 this.V_NowIndex--;
             }
@@ -942,8 +940,8 @@ public class GoeShopHire : BriterenSceneBase
         // A second UI camera renders the skill preview and is switched off again in
         // TapPreViewStopButton.
         GoeSceneManager.Instance.UICamera2.active = true;
-        int num = GoeGenericFunction.Instance.GetNPCSkillLevel(job, slv);
-        NorvaLixManager.Instance.StartSkillPreview(job, num, true, 0, this.PreViewCollider, NorvaLix.SkillPreviewType.SHOP_HIRE, 0);
+        int skillLevel = GoeGenericFunction.Instance.GetNPCSkillLevel(job, slv);
+        NorvaLixManager.Instance.StartSkillPreview(job, skillLevel, true, 0, this.PreViewCollider, NorvaLix.SkillPreviewType.SHOP_HIRE, 0);
     }
 
     public void TapPreViewStopButton()
@@ -1121,45 +1119,45 @@ public class GoeShopHire : BriterenSceneBase
             this.isFlick = true;
             // Flick speed sets how many pages to skip. The result is rounded and is never less
             // than 1. A negative x moves forward (right), so the index increases.
-            float num = UnityEngine.Mathf.Abs(pos.x) / GoeDynamicStatusManager.Instance.FlickCoefficient;
-            num = UnityEngine.Mathf.Round(num);
-            if (num <= 0f)
+            float pages = UnityEngine.Mathf.Abs(pos.x) / GoeDynamicStatusManager.Instance.FlickCoefficient;
+            pages = UnityEngine.Mathf.Round(pages);
+            if (pages <= 0f)
             {
-                num = 1f;
+                pages = 1f;
             }
             if (pos.x < 0f)
             {
-                this.NowIndex += (int)num;
+                this.NowIndex += (int)pages;
             }
             else
             {
-                this.NowIndex -= (int)num;
+                this.NowIndex -= (int)pages;
             }
-            // When a flick overshoots, num is reduced by the overshoot. The tween duration then
+            // When a flick overshoots, pages is reduced by the overshoot. The tween duration then
             // counts only the pages that are actually travelled.
             if (this.NowIndex < 0)
             {
-                num += this.NowIndex;
+                pages += this.NowIndex;
                 this.NowIndex = 0;
             }
             if (this.NowIndex >= this.MaxIndex)
             {
-                // Recomputes num as the real distance to the last page. For example, with MaxIndex
-                // 5, a start at page 2 and a flick of 4: NowIndex becomes 6, so num = 4 - (6 - 4)
+                // Recomputes pages as the real distance to the last page. For example, with MaxIndex
+                // 5, a start at page 2 and a flick of 4: NowIndex becomes 6, so pages = 4 - (6 - 4)
                 // = 2.
-                num = (this.MaxIndex - 1) - (this.NowIndex - num);
+                pages = (this.MaxIndex - 1) - (this.NowIndex - pages);
                 this.NowIndex = this.MaxIndex - 1;
             }
             this.MoveOffset = this.NowIndex * this.XOffset * -1f;
             this.tPotision.from = this.ListBase.transform.localPosition;
             // Each travelled page takes 0.3 seconds, and WaitListMove below waits the same total
             // before input is accepted again.
-            this.tPotision.duration = num * 0.3f;
+            this.tPotision.duration = pages * 0.3f;
             this.tPotision.to = new UnityEngine.Vector3(this.NowIndex * this.XOffset * -1f, this.tPotision.from.y, this.tPotision.from.z);
             this.tPotision.Reset();
             this.tPotision.Play(true);
             this.isMove = true;
-            base.StartCoroutine("WaitListMove", num * 0.3f);
+            base.StartCoroutine("WaitListMove", pages * 0.3f);
         }
         this.MoveType = GoeShopHire.MOVETYPE.NONE;
     }
@@ -1194,11 +1192,11 @@ public class GoeShopHire : BriterenSceneBase
             return;
         }
         this.isMove = true;
-        float num = (this.horizontalScrollBar[this.GUIType] != null) ? this.horizontalScrollBar[this.GUIType].scrollValue : 0f;
+        float scrollValue = (this.horizontalScrollBar[this.GUIType] != null) ? this.horizontalScrollBar[this.GUIType].scrollValue : 0f;
         // Maps the 0..1 scroll value onto a page by dividing by 1/MaxIndex. For example, with 4
         // pages a value of 0.6 gives (int)(0.6 / 0.25) = 2. A value of exactly 1 gives MaxIndex,
         // so the clamp below is needed.
-        this.NowIndex = (int)(num / (1f / this.MaxIndex));
+        this.NowIndex = (int)(scrollValue / (1f / this.MaxIndex));
         if (this.NowIndex < 0)
         {
             this.NowIndex = 0;
@@ -1235,8 +1233,8 @@ public class GoeShopHire : BriterenSceneBase
         // Recomputes the page from where the list actually sits rather than from NowIndex. For
         // example, x = -1494 gives 1494 / 747 = page 2. This still works while a tween is
         // mid-flight, because it rounds to the nearest page.
-        int num = UnityEngine.Mathf.Abs(UnityEngine.Mathf.RoundToInt(x / this.XOffset));
-        GoeNPCSortClass goeNPCSortClass = (GoeNPCSortClass)this.NPCList[num];
+        int page = UnityEngine.Mathf.Abs(UnityEngine.Mathf.RoundToInt(x / this.XOffset));
+        GoeNPCSortClass goeNPCSortClass = (GoeNPCSortClass)this.NPCList[page];
         GoeHireFrame goeHireFrame = (GoeHireFrame)this.ScriptList[goeNPCSortClass.JobID];
         this.SelectFrame = goeHireFrame;
         goeHireFrame.SendMessage("ShowStatusPopupWindow", SendMessageOptions.DontRequireReceiver);
