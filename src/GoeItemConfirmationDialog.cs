@@ -249,11 +249,11 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			if (intFromId2 > 0)
 			{
 				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
-				string text = GoeDataTableManager.Instance.GetText(tableData2.GetIntFromId(ID, "param_text"));
+				string princessParam = GoeDataTableManager.Instance.GetText(tableData2.GetIntFromId(ID, "param_text"));
 				// The "%d" placeholder in the table text is replaced with the power value for the
 				// current level.
-				text = text.Replace("%d", tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel).ToString());
-				PrincessParam.text = text;
+				princessParam = princessParam.Replace("%d", tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel).ToString());
+				PrincessParam.text = princessParam;
 			}
 			else
 			{
@@ -291,30 +291,30 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 				ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(ID, false, false, ItemInfo.itemLevel, -1, -1, false, ItemIconBase.transform);
 				ItemIcon.transform.localScale = Vector3.one;
 				ItemIcon.transform.localPosition = Vector3.zero;
-				GoeItemIcon component = ItemIcon.GetComponent<GoeItemIcon>();
-				if (component != null)
+				GoeItemIcon itemIcon = ItemIcon.GetComponent<GoeItemIcon>();
+				if (itemIcon != null)
 				{
-					component.DisableZIcon();
+					itemIcon.DisableZIcon();
 				}
 			}
 			else
 			{
-				GoeItemIcon component2 = ItemIcon.GetComponent<GoeItemIcon>();
-				if (component2 != null)
+				GoeItemIcon itemIcon = ItemIcon.GetComponent<GoeItemIcon>();
+				if (itemIcon != null)
 				{
-					component2.AllErase();
-					component2.Init(ID, false, false, ItemInfo.itemLevel, -1, -1, false);
-					component2.changeComit(false);
-					component2.DisableZIcon();
+					itemIcon.AllErase();
+					itemIcon.Init(ID, false, false, ItemInfo.itemLevel, -1, -1, false);
+					itemIcon.changeComit(false);
+					itemIcon.DisableZIcon();
 				}
 			}
 		}
 		else
 		{
-			GoeItemIcon component3 = ItemIcon.GetComponent<GoeItemIcon>();
-			if (component3 != null)
+			GoeItemIcon itemIcon = ItemIcon.GetComponent<GoeItemIcon>();
+			if (itemIcon != null)
 			{
-				component3.SetMaxSprite();
+				itemIcon.SetMaxSprite();
 			}
 		}
 		// The difference preview only applies to weapons and accessories, compared against
@@ -334,33 +334,33 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(id);
 			int intFromId4 = tableData.GetIntFromId(id, "power_lv" + itemInfo.itemLevel);
 			int intFromId5 = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
-			int num = 0;
+			int nowStat = 0;
 			if (EquipChange.GetItemCategory() == GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON)
 			{
-				num = EquipChange.EquipScene.Status.PlayerStatus.NowAtk;
+				nowStat = EquipChange.EquipScene.Status.PlayerStatus.NowAtk;
 			}
 			if (EquipChange.GetItemCategory() == GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE)
 			{
-				num = EquipChange.EquipScene.Status.PlayerStatus.NowHP;
+				nowStat = EquipChange.EquipScene.Status.PlayerStatus.NowHP;
 			}
 			// This removes the equipped item's power from the current stat and adds the selected
 			// item's power. For example, NowAtk 120, equipped 30, selected 45 gives 135, shown
 			// green as "135(+15)". A loss is shown red, and the sign comes from the number itself.
-			int num2 = num - intFromId4;
-			int num3 = num2 + intFromId5;
-			string text2 = "+";
+			int statWithout = nowStat - intFromId4;
+			int newStat = statWithout + intFromId5;
+			string diffText = "+";
 			if (intFromId5 - intFromId4 < 0)
 			{
-				text2 = string.Empty;
+				diffText = string.Empty;
 			}
-			text2 += (intFromId5 - intFromId4);
+			diffText += (intFromId5 - intFromId4);
 			if (intFromId5 - intFromId4 < 0)
 			{
-				DiffParam.text = "[ffffff]" + num3 + "([-][ff0000]" + text2 + "[-][ffffff])[-]";
+				DiffParam.text = "[ffffff]" + newStat + "([-][ff0000]" + diffText + "[-][ffffff])[-]";
 			}
 			else
 			{
-				DiffParam.text = "[ffffff]" + num3 + "([-][00ff00]" + text2 + "[-][ffffff])[-]";
+				DiffParam.text = "[ffffff]" + newStat + "([-][00ff00]" + diffText + "[-][ffffff])[-]";
 			}
 		}
 		// Once the item's experience reaches its cap, granting is disabled and the upgrade hint is
@@ -379,28 +379,28 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		}
 		// An item already equipped in any slot, including either princess accessory slot, shows
 		// the grayed equip button.
-		bool flag = false;
+		bool equipped = false;
 		if (EquipChange.EquipWeaponID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipAccseID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[0] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[1] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
-		if (flag)
+		if (equipped)
 		{
 			EquipButtonGray.SetActive(true);
 			EquipButton.SetActive(false);
@@ -451,15 +451,15 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		}
 		CharaEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.None);
 		CharaEXPLabel.text = playerCharacterInfo.charaExp + "/" + CharaMaxEXP;
-		int num4 = 0;
+		int job = 0;
 		// The job icon comes from a weapon category: the selected weapon when a weapon is shown,
 		// otherwise the equipped weapon.
-		num4 = ((EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON) ? GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", EquipChange.EquipWeaponID, "category") : GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", SelectItemID, "category"));
+		job = ((EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON) ? GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", EquipChange.EquipWeaponID, "category") : GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", SelectItemID, "category"));
 		Icon.SetLevel(playerCharacterInfo.charaLevel);
-		Icon.SetIconJob(num4, false);
+		Icon.SetIconJob(job, false);
 		if (GoeGenericFunction.Instance.CheckOpenRank6())
 		{
-			Icon.SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(num4));
+			Icon.SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(job));
 		}
 		else
 		{
@@ -567,29 +567,29 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool equipped = false;
 		if (EquipChange.EquipWeaponID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipAccseID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[0] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[1] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		// An item that is already equipped only raises a notice and the dialog stays open.
-		if (flag)
+		if (equipped)
 		{
 			CallBack.CallBack msg = PopupClose;
 			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, msg, 20000083);
@@ -718,9 +718,9 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		GameObject gameObject = Object.Instantiate(TrajectoryEffectPrefab, position, Quaternion.identity) as GameObject;
 		Transform transform = gameObject.transform;
 		transform.localScale = Vector3.one;
-		BriterenHomingSkill component = gameObject.GetComponent<BriterenHomingSkill>();
-		component.SetNotifyFunction(base.gameObject, "EndFffect", 0);
-		component.GoMove(ItemIconBase.transform, 0);
+		BriterenHomingSkill homingSkill = gameObject.GetComponent<BriterenHomingSkill>();
+		homingSkill.SetNotifyFunction(base.gameObject, "EndFffect", 0);
+		homingSkill.GoMove(ItemIconBase.transform, 0);
 		// The counters start from the values saved before the grant, not from the updated data.
 		NumberAnimation[1].SetNum(OldCharaEXP);
 		NumberAnimation[2].SetNum(OldItemEXP);
@@ -800,8 +800,8 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private void SetCharaEXPDataFromAddLevel()
 	{
 		NowLevel++;
-		int num = CharaMaxEXP - OldCharaEXP;
-		NowGrantEXP -= num;
+		int expToLevelUp = CharaMaxEXP - OldCharaEXP;
+		NowGrantEXP -= expToLevelUp;
 		OldCharaEXP = 0;
 		CharaMaxEXP = GoeDataTableManager.Instance.GetIntFromLabel("levelups", NowLevel, "exp_ball_0");
 	}
@@ -809,9 +809,9 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private void StartNumberEffectGrant()
 	{
 		// The item bar is not capped, but the grant button is already disabled at the cap.
-		int num = OldItemEXP + ItemGrantUpgradeCheckDialog.GetgrantEXP();
-		NumberAnimation[2].SetNum(OldItemEXP, num, 1f);
-		float value = num / (float)MaxItemEXP;
+		int newExp = OldItemEXP + ItemGrantUpgradeCheckDialog.GetgrantEXP();
+		NumberAnimation[2].SetNum(OldItemEXP, newExp, 1f);
+		float value = newExp / (float)MaxItemEXP;
 		ItemEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.EaseOut);
 		EXPEffectTweenColor.Reset();
 		EXPEffectTweenColor2.Reset();
@@ -870,18 +870,18 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private void CharaEXPEffectSingleItem(bool _second)
 	{
 		Icon.SetLevel(NowLevel);
-		int num = OldCharaEXP + NowGrantEXP;
-		if (CharaMaxEXP <= num)
+		int newExp = OldCharaEXP + NowGrantEXP;
+		if (CharaMaxEXP <= newExp)
 		{
-			num = CharaMaxEXP;
+			newExp = CharaMaxEXP;
 		}
-		NumberAnimation[1].SetNum(OldCharaEXP, num, 1f);
+		NumberAnimation[1].SetNum(OldCharaEXP, newExp, 1f);
 		// On a repeated level-up the bar first snaps to empty so it refills from 0.
 		if (_second)
 		{
 			CharaEXPBar.SetHp(0f, NorvaLixHpAnimation.AnimeType.None);
 		}
-		float value = num / (float)CharaMaxEXP;
+		float value = newExp / (float)CharaMaxEXP;
 		CharaEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.EaseOut);
 		NowGrantEffect = true;
 	}

@@ -428,10 +428,10 @@ public class GoeResultIconController : GoeResultController
 			// 掛けられる値に限りを設ける（経験値100％以上増加なし）
 			if( isGetOK_EXP )
 			{
-				int num = iconScript.Num;
+				int pos = iconScript.Num;
 				// setExp may lower num to the part that fits in the gauge; the rest is stored in
 				// NormalNumTooMuch.
-				if( !setExp( ref num ) ) {
+				if( !setExp( ref pos ) ) {
 					isAll = false;
 					return false;
 				}
@@ -439,7 +439,7 @@ public class GoeResultIconController : GoeResultController
 				// the MAX effect.
 				if( expCount == expMax ) {
 					isExpMaxWait = true;
-					iconScript.SetNum( num );
+					iconScript.SetNum( pos );
 					
 					// 延長秒数
 					invalidProcessTime = Time.time + 2f;
@@ -536,14 +536,14 @@ public class GoeResultIconController : GoeResultController
 			if( !isSkip ) {
 				// The remaining icons slide down one slot each, starting from the base position,
 				// over half of the current interval.
-				Vector3 num = new Vector3( base_point_x, base_point_y+between_length*0.5f, base_point_z );
+				Vector3 pos = new Vector3( base_point_x, base_point_y+between_length*0.5f, base_point_z );
 				IEnumerator _itr = iconQueue.GetEnumerator();
 				while( _itr.MoveNext() ) {
 					resultObject = _itr.Current as GameObject;
 					iconScript = resultObject.GetComponent<GoeResultIcon>();
 					float time = ( isStartChain ? getDelayTime : startChainTime ) * 0.5f;
-					iconScript.startMove( num, time );
-					num.y += between_length;
+					iconScript.startMove( pos, time );
+					pos.y += between_length;
 				}
 			}
 			
