@@ -125,12 +125,12 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             Gizmos.color = Color.yellow;
         }
 
-        float num = 1f;
+        float skillScale = 1f;
         if ((parentSkillManagerScr)) {
-            num = parentSkillManagerScr.GetSkillScale();
+            skillScale = parentSkillManagerScr.GetSkillScale();
         }
 
-        Gizmos.DrawWireSphere(transform.position, hitRadius * num);
+        Gizmos.DrawWireSphere(transform.position, hitRadius * skillScale);
     }
 
     /// <summary>
@@ -200,9 +200,9 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             return;
         }
 
-        float num = 1f;
+        float skillScale = 1f;
         if (powerUpScale) {
-            num = parentSkillManagerScr.GetSkillScale();
+            skillScale = parentSkillManagerScr.GetSkillScale();
         }
 
         string assetName = null;
@@ -214,7 +214,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             // range; a wide band placed first would hide the closer ones.
             foreach (BriterenSkillAreaTargetRange range in generateCriticalSkills) {
                 // Example: range 2 with skill scale 1.5 covers distances up to 3.
-                if (dist <= range.range * num) {
+                if (dist <= range.range * skillScale) {
                     atkPower *= range.atkPowerRate;
                     assetName = range.generateSkillAssetName;
                     break;
@@ -225,7 +225,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
                 return;
             }
             foreach (BriterenSkillAreaTargetRange range2 in generateNormalSkills) {
-                if (dist <= range2.range * num) {
+                if (dist <= range2.range * skillScale) {
                     atkPower *= range2.atkPowerRate;
                     assetName = range2.generateSkillAssetName;
                     break;
@@ -356,15 +356,15 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
 
         Vector3 position = myTransform.position;
 
-        float num = 1f;
+        float skillScale = 1f;
         if (powerUpScale) {
-            num = parentSkillManagerScr.GetSkillScale();
+            skillScale = parentSkillManagerScr.GetSkillScale();
         }
 
         int hitLayer = parentSkill.GetHitLayer();
         // The radius grows with skill scale when powerUpScale is on, e.g. 3 with scale 2 searches
         // 6.
-        Collider[] cols = Physics.OverlapSphere(position, hitRadius * num, hitLayer);
+        Collider[] cols = Physics.OverlapSphere(position, hitRadius * skillScale, hitLayer);
         if (cols != null && cols.Length > 0) {
             for (int i = 0; i < cols.Length; i++) {
                 Collider col = cols[i];
@@ -415,7 +415,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
     /// so one body is not listed twice.
     /// </summary>
     private void hit(int id, Collider weakcol) {
-        float num = 1f;
+        float partsAtkRate = 1f;
 
         BriterenSkillManager2 skillManager = GoeSkillPoolManager.Instance.GetSkillManager(id);
         if (skillManager == null) {
@@ -482,7 +482,7 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
                 {
                     // A weak-point collider replaces the default 1.0 parts rate with its own rate
                     // and damage part.
-                    num = avatarWeakPoint.atkPowerRate;
+                    partsAtkRate = avatarWeakPoint.atkPowerRate;
                     partsType = avatarWeakPoint.damagePartsTarget;
                     if (avatarWeakPoint.pointType == NorvaLix.PointType.WeakDamagePoint)
                     {
@@ -495,9 +495,9 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             float atkpower = parentSkill.GetSkillAtkPower();
             int crit = parentSkill.GetSkillCriticalPower();
 
-            float num2 = 1f;
+            float skillScale = 1f;
             if (powerUpScale) {
-                num2 = parentSkillManagerScr.GetSkillScale();
+                skillScale = parentSkillManagerScr.GetSkillScale();
             }
 
             if (!battleController.IsActive()) {
@@ -512,15 +512,15 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
             // X is dropped, so distance is measured only in the Y–Z plane; e.g. offset (5,3,4)
             // gives 5.
             vector.x = 0f;
-            float num3 = vector.magnitude;
+            float distance = vector.magnitude;
 
             targetList.Add(id);
-            targetDistList.Add(num3);
+            targetDistList.Add(distance);
             targetAtkList.Add(atkpower);
             targetCriticalList.Add(crit);
             targetPartsTargetList.Add(partsType);
             targetweakPointList.Add(weakPointFlag);
-            targetPartsAtkList.Add(num);
+            targetPartsAtkList.Add(partsAtkRate);
 
 
         }
@@ -547,9 +547,9 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
         } else {
             // Random modes shuffle by swapping each slot with a random one.
             for (int i = 0; i < targetList.Count; i++) {
-                int num = UnityEngine.Random.Range(0, targetList.Count);
-                if (i != num) {
-                    swapTargetList(i, num);
+                int other = UnityEngine.Random.Range(0, targetList.Count);
+                if (i != other) {
+                    swapTargetList(i, other);
                 }
             }
 
@@ -561,13 +561,13 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
     }
 
     private void swapTargetList(int i, int j) {
-        float num = (float)targetDistList[i];
-        int num2 = (int)targetList[i];
-        float num3 = (float)targetAtkList[i];
-        int num4 = (int)targetCriticalList[i];
+        float distance = (float)targetDistList[i];
+        int target = (int)targetList[i];
+        float atk = (float)targetAtkList[i];
+        int critical = (int)targetCriticalList[i];
         NorvaLix.PartsType partsType = (NorvaLix.PartsType)((int)targetPartsTargetList[i]);
-        bool flag = (bool)targetweakPointList[i];
-        float num5 = (float)targetPartsAtkList[i];
+        bool weakPoint = (bool)targetweakPointList[i];
+        float partsAtk = (float)targetPartsAtkList[i];
 
         targetDistList[i] = targetDistList[j];
         targetList[i] = targetList[j];
@@ -577,13 +577,13 @@ public class BriterenSkillAreaRangeTargetElement2 : BriterenSkillBaseElement2 {
         targetweakPointList[i] = targetweakPointList[j];
         targetPartsAtkList[i] = targetPartsAtkList[j];
 
-        targetDistList[j] = num;
-        targetList[j] = num2;
-        targetAtkList[j] = num3;
-        targetCriticalList[j] = num4;
+        targetDistList[j] = distance;
+        targetList[j] = target;
+        targetAtkList[j] = atk;
+        targetCriticalList[j] = critical;
         targetPartsTargetList[j] = partsType;
-        targetweakPointList[j] = flag;
-        targetPartsAtkList[j] = num5;
+        targetweakPointList[j] = weakPoint;
+        targetPartsAtkList[j] = partsAtk;
     }
 
     public enum TargetSelectMode {

@@ -323,10 +323,10 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		gameObject.transform.localRotation = Quaternion.identity;
 		gameObject.transform.localScale = Vector3.one;
 		int skillLevel = GoeUserStatusManager.Instance.GetSkillLevel(this.Job - 1);
-		GoeCollectionSkillPreview component = gameObject.GetComponent<GoeCollectionSkillPreview>();
+		GoeCollectionSkillPreview preview = gameObject.GetComponent<GoeCollectionSkillPreview>();
 		// The demo calls back "EndSkillPreview" on this object by name, so that method must keep
 		// its name.
-		component.Init(this.Job, skillLevel, false, this.weaponItemID, base.gameObject, "EndSkillPreview");
+		preview.Init(this.Job, skillLevel, false, this.weaponItemID, base.gameObject, "EndSkillPreview");
 		this.GuiTopObjectNonActive();
 		this.ObjectSkillPreview = gameObject;
 		this.CollectionItemSrc.NowProgress = GoeCollectionItem.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW;
@@ -348,21 +348,21 @@ public class GoeCollectionItemPreview : MonoBehaviour
 			this.ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(iconId, false, false, lv, -1, -1, false, this.iconBase.transform);
 			this.ItemIcon.transform.localScale = Vector3.one;
 			this.ItemIcon.transform.localPosition = Vector3.zero;
-			GoeItemIcon component = this.ItemIcon.GetComponent<GoeItemIcon>();
-			if (component != null)
+			GoeItemIcon itemIcon = this.ItemIcon.GetComponent<GoeItemIcon>();
+			if (itemIcon != null)
 			{
-				component.DisableZIcon();
+				itemIcon.DisableZIcon();
 			}
 		}
 		else
 		{
-			GoeItemIcon component2 = this.ItemIcon.GetComponent<GoeItemIcon>();
-			if (component2 != null)
+			GoeItemIcon itemIcon = this.ItemIcon.GetComponent<GoeItemIcon>();
+			if (itemIcon != null)
 			{
-				component2.AllErase();
-				component2.Init(iconId, false, false, lv, -1, -1, false);
-				component2.changeComit(false);
-				component2.DisableZIcon();
+				itemIcon.AllErase();
+				itemIcon.Init(iconId, false, false, lv, -1, -1, false);
+				itemIcon.changeComit(false);
+				itemIcon.DisableZIcon();
 			}
 		}
 	}
@@ -406,10 +406,10 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		this.ExpTitle.enabled = false;
 		this.PointTitle.enabled = false;
 		this.RateTitle.enabled = true;
-		string text = GoeDataTableManager.Instance.GetText(2008538);
-		int num = 0;
-		GoeGenericFunction.Instance.GetItemTableDataRateVaule(GoeGenericFunction.DataType.DaiseikouStone, null, tdata, targetId, 0, true, out num);
-		this.labelItemExp.text = text.Replace("%d", num.ToString());
+		string expText = GoeDataTableManager.Instance.GetText(2008538);
+		int rate = 0;
+		GoeGenericFunction.Instance.GetItemTableDataRateVaule(GoeGenericFunction.DataType.DaiseikouStone, null, tdata, targetId, 0, true, out rate);
+		this.labelItemExp.text = expText.Replace("%d", rate.ToString());
 		this.PrincessParamDress.gameObject.SetActive(false);
 		this.PrincessParamPanel.enabled = false;
 		this.UpHyphon.enabled = true;
@@ -536,9 +536,9 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		// or less shows a fixed text instead.
 		if (power > 0)
 		{
-			string text = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", acce1, "param_text"));
-			text = text.Replace("%d", power.ToString());
-			this.labelPrincessItem.text = text;
+			string princessItemText = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", acce1, "param_text"));
+			princessItemText = princessItemText.Replace("%d", power.ToString());
+			this.labelPrincessItem.text = princessItemText;
 		}
 		else
 		{
@@ -558,36 +558,36 @@ public class GoeCollectionItemPreview : MonoBehaviour
 	/// </summary>
 	private void AvatarSetting(BriterenAvatar ava, Vector3 position)
 	{
-		float num = 1f;
+		float viewScale = 1f;
 		Vector3 b = Vector3.zero;
 		BriterenAvatarStatusViewParam avatarStatusViewData = GoeDynamicStatusManager.Instance.GetAvatarStatusViewData(this.Job);
 		if (avatarStatusViewData != null)
 		{
-			num = avatarStatusViewData.strengthViewScale;
+			viewScale = avatarStatusViewData.strengthViewScale;
 			b = avatarStatusViewData.strengthViewOffsetPos;
 		}
 		ava.transform.parent = this.modelAttachTransform;
 		ava.transform.localPosition = position + b;
-		ava.SetScale(this.modelScale.x * num);
+		ava.SetScale(this.modelScale.x * viewScale);
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_npc_equip_allow_item_categories");
 		// A negative index means the job has no row; then the default angleY is used. The drag
 		// angle starts from the same rotation so the first drag does not jump.
-		int num2 = tableData.ContainsIntData("npc_id", this.Job);
-		if (num2 < 0)
+		int npcIndex = tableData.ContainsIntData("npc_id", this.Job);
+		if (npcIndex < 0)
 		{
 			ava.transform.rotation = Quaternion.AngleAxis(this.angleY, Vector3.up);
 		}
 		else
 		{
-			ava.transform.rotation = Quaternion.AngleAxis(tableData.GetIntFromIndex(num2, "rotation"), Vector3.up);
+			ava.transform.rotation = Quaternion.AngleAxis(tableData.GetIntFromIndex(npcIndex, "rotation"), Vector3.up);
 		}
-		if (num2 < 0)
+		if (npcIndex < 0)
 		{
 			this.rotAnglePlayer = this.angleY;
 		}
 		else
 		{
-			this.rotAnglePlayer = tableData.GetIntFromIndex(num2, "rotation");
+			this.rotAnglePlayer = tableData.GetIntFromIndex(npcIndex, "rotation");
 		}
 		ava.SetRendererLayer(8);
 	}
@@ -608,9 +608,9 @@ public class GoeCollectionItemPreview : MonoBehaviour
 	{
 		// Dragging right turns the model the other way: the delta is subtracted. The velocity is
 		// reset to zero on every call, so no motion carries over between events.
-		float num = this.rotationSpeed * pos.x * Time.deltaTime;
-		float num2 = 0f;
-		this.rotAnglePlayer = Mathf.SmoothDamp(this.rotAnglePlayer, this.rotAnglePlayer - num, ref num2, 0.1f);
+		float delta = this.rotationSpeed * pos.x * Time.deltaTime;
+		float velocity = 0f;
+		this.rotAnglePlayer = Mathf.SmoothDamp(this.rotAnglePlayer, this.rotAnglePlayer - delta, ref velocity, 0.1f);
 		if (this.Ava != null)
 		{
 			this.Ava.transform.localEulerAngles = new Vector3(0f, this.rotAnglePlayer, 0f);
@@ -624,7 +624,7 @@ public class GoeCollectionItemPreview : MonoBehaviour
 	private void SetTitleBaseLength(string text)
 	{
 		Encoding encoding = Encoding.GetEncoding("utf-8");
-		int num = 0;
+		int byteTotal = 0;
 		for (int i = 0; i < text.Length; i++)
 		{
 			string @string = text.Substring(i, 1);
@@ -633,10 +633,10 @@ public class GoeCollectionItemPreview : MonoBehaviour
 			{
 				byteCount = 2;
 			}
-			num += byteCount;
+			byteTotal += byteCount;
 		}
 		Vector3 localScale = this.baseTitle.transform.localScale;
-		localScale.x = this.defaultTitleSize + num * 20;
+		localScale.x = this.defaultTitleSize + byteTotal * 20;
 		this.baseTitle.transform.localScale = localScale;
 	}
 

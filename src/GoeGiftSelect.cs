@@ -219,10 +219,10 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			this.V_Hit_Collider[0].enabled = true;
 			this.V_Hit_Collider[1].enabled = true;
 		}
-		string text = GoeDataTableManager.Instance.GetText(4000122);
+		string title = GoeDataTableManager.Instance.GetText(4000122);
 		if (this.FriendData != null)
 		{
-			this.Text[this.GUIType].text = text.Replace("%s", this.FriendData.UserName);
+			this.Text[this.GUIType].text = title.Replace("%s", this.FriendData.UserName);
 		}
 	}
 	
@@ -314,33 +314,33 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			// Pages are laid out in ascending category order, so page index n is the nth smallest
 			// category key, not dictionary insertion order.
 			SortedDictionary<int, ArrayList> sortedDictionary = new SortedDictionary<int, ArrayList>(this.ItemList);
-			int num = 0;
+			int count = 0;
 			foreach (ArrayList list in sortedDictionary.Values)
 			{
 				GameObject gameObject = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
 				gameObject.transform.parent = this.ListBase.transform;
-				gameObject.transform.localPosition = this.CreatePosition(num);
+				gameObject.transform.localPosition = this.CreatePosition(count);
 				gameObject.transform.localScale = Vector3.one;
-				GoeGiftFrame component = gameObject.GetComponent<GoeGiftFrame>();
-				component.GiftSelect = this;
-				component.UpdateFrame(list);
-				component.UpdateCheckRange(true);
-				this.ScriptList.Add(component);
+				GoeGiftFrame giftFrame = gameObject.GetComponent<GoeGiftFrame>();
+				giftFrame.GiftSelect = this;
+				giftFrame.UpdateFrame(list);
+				giftFrame.UpdateCheckRange(true);
+				this.ScriptList.Add(giftFrame);
 				this.ListObject.Add(gameObject);
-				num++;
+				count++;
 			}
 		}
 		else
 		{
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
-			gameObject2.transform.parent = this.ListBase.transform;
-			gameObject2.transform.localPosition = this.CreatePosition(0);
-			gameObject2.transform.localScale = Vector3.one;
-			GoeGiftFrame component2 = gameObject2.GetComponent<GoeGiftFrame>();
-			component2.GiftSelect = this;
-			component2.UpdateFrame(null);
-			this.ScriptList.Add(component2);
-			this.ListObject.Add(gameObject2);
+			GameObject emptyFrame = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
+			emptyFrame.transform.parent = this.ListBase.transform;
+			emptyFrame.transform.localPosition = this.CreatePosition(0);
+			emptyFrame.transform.localScale = Vector3.one;
+			GoeGiftFrame emptyGiftFrame = emptyFrame.GetComponent<GoeGiftFrame>();
+			emptyGiftFrame.GiftSelect = this;
+			emptyGiftFrame.UpdateFrame(null);
+			this.ScriptList.Add(emptyGiftFrame);
+			this.ListObject.Add(emptyFrame);
 		}
 		if (init)
 		{
@@ -380,18 +380,18 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	private void CheckNextMove()
 	{
 		int nowIndex = this.NowIndex;
-		float num = this.NowIndex * this.XOffset * -1f;
+		float pageOffset = this.NowIndex * this.XOffset * -1f;
 		// A drag snaps to the neighbouring page only when it has moved more than 100 units away
 		// from the current page's resting x; otherwise it springs back.
-		if (Mathf.Abs(Mathf.Abs(num) - Mathf.Abs(this.MoveOffset)) > 100f)
+		if (Mathf.Abs(Mathf.Abs(pageOffset) - Mathf.Abs(this.MoveOffset)) > 100f)
 		{
 			// A less negative target than the current offset means the list was dragged left,
 			// towards a higher page.
-			if (num > this.MoveOffset)
+			if (pageOffset > this.MoveOffset)
 			{
 				this.NowIndex++;
 			}
-			else if (num < this.MoveOffset)
+			else if (pageOffset < this.MoveOffset)
 			{
 				this.NowIndex--;
 			}
@@ -523,8 +523,8 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			return;
 		}
 		int nowIndex = this.NowIndex;
-		string text = Gameobject.name.Replace("Button", string.Empty);
-		if (text == "R")
+		string side = Gameobject.name.Replace("Button", string.Empty);
+		if (side == "R")
 		{
 			this.NowIndex++;
 		}
@@ -588,10 +588,10 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	{
 		this.Mask.enabled = true;
 		this.MaskCollider.enabled = true;
-		string text = GoeDataTableManager.Instance.GetText(4000123);
+		string checkText = GoeDataTableManager.Instance.GetText(4000123);
 		if (this.FriendData != null)
 		{
-			this.CheckText.text = text.Replace("%s", this.FriendData.UserName);
+			this.CheckText.text = checkText.Replace("%s", this.FriendData.UserName);
 		}
 		this.GiftIcon.SetIcon(this.SelectItemID, 0);
 		this.CheckTween.Play(true);
@@ -719,11 +719,11 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		if (this.DownInput)
 		{
 			this.DownInput = false;
-			float num = Mathf.Abs(pos.x);
-			float num2 = Mathf.Abs(pos.y);
+			float absX = Mathf.Abs(pos.x);
+			float absY = Mathf.Abs(pos.y);
 			// The first move event decides the axis: horizontal needs |x| to exceed |y| plus
 			// FlickCorrectionY, anything else scrolls the current page vertically.
-			if (num > num2 + GoeDynamicStatusManager.Instance.FlickCorrectionY)
+			if (absX > absY + GoeDynamicStatusManager.Instance.FlickCorrectionY)
 			{
 				this.MoveType = GoeGiftSelect.MOVETYPE.H;
 			}
@@ -803,40 +803,40 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			this.isFlick = true;
 			// Pages skipped scale with flick speed divided by FlickCoefficient, rounded, and at
 			// least 1; a leftward flick (negative x) advances.
-			float num = Mathf.Abs(pos.x) / GoeDynamicStatusManager.Instance.FlickCoefficient;
-			num = Mathf.Round(num);
-			if (num <= 0f)
+			float pages = Mathf.Abs(pos.x) / GoeDynamicStatusManager.Instance.FlickCoefficient;
+			pages = Mathf.Round(pages);
+			if (pages <= 0f)
 			{
-				num = 1f;
+				pages = 1f;
 			}
 			if (pos.x < 0f)
 			{
-				this.NowIndex += (int)num;
+				this.NowIndex += (int)pages;
 			}
 			else
 			{
-				this.NowIndex -= (int)num;
+				this.NowIndex -= (int)pages;
 			}
 			if (this.NowIndex < 0)
 			{
-				// When clamped at either end, num is reduced to the pages actually travelled so
+				// When clamped at either end, pages is reduced to the pages actually travelled so
 				// the tween lasts 0.3 s per page.
-				num += this.NowIndex;
+				pages += this.NowIndex;
 				this.NowIndex = 0;
 			}
 			if (this.NowIndex >= this.MaxIndex)
 			{
-				num = this.MaxIndex - 1 - (this.NowIndex - (int)num);
+				pages = this.MaxIndex - 1 - (this.NowIndex - (int)pages);
 				this.NowIndex = this.MaxIndex - 1;
 			}
 			this.MoveOffset = this.NowIndex * this.XOffset * -1f;
 			this.ListTween.from = this.ListBase.transform.localPosition;
-			this.ListTween.duration = num * 0.3f;
+			this.ListTween.duration = pages * 0.3f;
 			this.ListTween.to = new Vector3(this.NowIndex * this.XOffset * -1f, this.ListTween.from.y, this.ListTween.from.z);
 			this.ListTween.Reset();
 			this.ListTween.Play(true);
 			this.isMove = true;
-			base.StartCoroutine("WaitListMove", num * 0.3f);
+			base.StartCoroutine("WaitListMove", pages * 0.3f);
 		}
 		else if (this.SelectFrame != null)
 		{
@@ -857,10 +857,10 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			return;
 		}
 		this.isMove = true;
-		float num = (!(this.horizontalScrollBar != null)) ? 0f : this.horizontalScrollBar.scrollValue;
+		float scrollValue = (!(this.horizontalScrollBar != null)) ? 0f : this.horizontalScrollBar.scrollValue;
 		// The scroll value 0..1 is split into MaxIndex equal bands, e.g. 0.6 with 4 pages gives
 		// 0.6 / 0.25 = page 2; value 1 is clamped to the last page.
-		this.NowIndex = (int)(num / (1f / this.MaxIndex));
+		this.NowIndex = (int)(scrollValue / (1f / this.MaxIndex));
 		if (this.NowIndex < 0)
 		{
 			this.NowIndex = 0;

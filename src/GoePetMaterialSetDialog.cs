@@ -171,14 +171,14 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// If the dialog object is inactive, it is activated just long enough to restretch the
 		// balloon for the new rotation, then deactivated again.
-		bool flag = false;
+		bool activatedHere = false;
 		if (!base.gameObject.activeSelf)
 		{
-			flag = true;
+			activatedHere = true;
 			this.PetUpGrade.EquipScene.ActhiveController.SetActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.MATERIAL_SELECT);
 		}
 		this.GrowthOKBallonStretch.ChangeScreenRotationStretch();
-		if (flag)
+		if (activatedHere)
 		{
 			this.PetUpGrade.EquipScene.ActhiveController.SetNotActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.MATERIAL_SELECT);
 		}
@@ -387,51 +387,51 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// The current points are converted to a 0–1 fill against the next level's requirement and
 		// clamped, so surplus points show as a full bar.
-		float num = 1f * this.PetUpGrade.GetBeforeGagePoint() / this.NextLevelGage;
-		if (num > 1f)
+		float value = 1f * this.PetUpGrade.GetBeforeGagePoint() / this.NextLevelGage;
+		if (value > 1f)
 		{
-			num = 1f;
+			value = 1f;
 		}
-		if (num < 0f)
+		if (value < 0f)
 		{
-			num = 0f;
+			value = 0f;
 		}
-		this.PointGageRed.sliderValue = num;
+		this.PointGageRed.sliderValue = value;
 	}
 
 	private void UpdateMaterialItemSlider()
 	{
-		float num = 0f;
+		float value = 0f;
 		if (this.ProvisionalUseNum != 0)
 		{
-			num = 1f * this.ProvisionalUseNum / this.maxSliderSteps;
-			if (num > 1f)
+			value = 1f * this.ProvisionalUseNum / this.maxSliderSteps;
+			if (value > 1f)
 			{
-				num = 1f;
+				value = 1f;
 			}
-			if (num < 0f)
+			if (value < 0f)
 			{
-				num = 0f;
+				value = 0f;
 			}
 		}
-		this.ItemNumSetSlider.sliderValue = num;
+		this.ItemNumSetSlider.sliderValue = value;
 	}
 
 	private void UpdateAfterUpGradeSlider(bool amime)
 	{
-		float num = 1f * this.ProvisionalGageVal / this.NextLevelGage;
-		if (num > 1f)
+		float value = 1f * this.ProvisionalGageVal / this.NextLevelGage;
+		if (value > 1f)
 		{
-			num = 1f;
+			value = 1f;
 		}
-		if (num < 0f)
+		if (value < 0f)
 		{
-			num = 0f;
+			value = 0f;
 		}
 		if (amime)
 		{
 			this.StartEffectVal = this.PointGageOrange.sliderValue;
-			this.EndEffectVal = num;
+			this.EndEffectVal = value;
 			this.NowEffectVal = this.StartEffectVal;
 			// The orange bar animates only when the count changed and the target fill differs.
 			// Otherwise its current value is kept as is.
@@ -443,7 +443,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		}
 		else
 		{
-			this.PointGageOrange.sliderValue = num;
+			this.PointGageOrange.sliderValue = value;
 		}
 	}
 
@@ -459,19 +459,19 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 			{
 				this.TextincrementDirection = ((this.EndTextEffectVal <= this.StartTextEffectVal) ? -1 : 1);
 				this.DrawTextEffect = true;
-				float num = 0f;
+				float distance = 0f;
 				if (this.TextincrementDirection == 1)
 				{
-					num = this.EndTextEffectVal - this.StartTextEffectVal;
+					distance = this.EndTextEffectVal - this.StartTextEffectVal;
 				}
 				else
 				{
-					num = this.StartTextEffectVal - this.EndTextEffectVal;
+					distance = this.StartTextEffectVal - this.EndTextEffectVal;
 				}
 				// The counting speed is proportional to the distance, so every count change takes
 				// about 1/1.5 ≈ 0.67 seconds. Going from 2 to 8 runs at 9 per second, and going
 				// from 2 to 3 runs at 1.5 per second.
-				this.TextEffectTimeReal = num * 1.5f;
+				this.TextEffectTimeReal = distance * 1.5f;
 			}
 		}
 	}
@@ -697,18 +697,18 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// SliderEffectTime is a rate in bar fractions per second. At 0.3, a move across the whole
 		// bar takes about 3.3 seconds.
-		float num = this.SliderEffectTime * this.incrementDirection * Time.deltaTime;
-		this.NowEffectVal += num;
-		bool flag = false;
+		float step = this.SliderEffectTime * this.incrementDirection * Time.deltaTime;
+		this.NowEffectVal += step;
+		bool arrived = false;
 		if (this.StartEffectVal < this.EndEffectVal && this.NowEffectVal >= this.EndEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
 		if (this.StartEffectVal > this.EndEffectVal && this.NowEffectVal <= this.EndEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
-		if (flag)
+		if (arrived)
 		{
 			this.DrawSliderEffect = false;
 			this.NowEffectVal = this.EndEffectVal;
@@ -724,36 +724,36 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 
 	private void UpdateTextEffect()
 	{
-		float num = this.TextEffectTimeReal * this.TextincrementDirection * Time.deltaTime;
-		this.NowTextEffectVal += num;
-		bool flag = false;
+		float step = this.TextEffectTimeReal * this.TextincrementDirection * Time.deltaTime;
+		this.NowTextEffectVal += step;
+		bool arrived = false;
 		if (this.StartTextEffectVal < this.EndTextEffectVal && this.NowTextEffectVal >= this.EndTextEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
 		if (this.StartTextEffectVal > this.EndTextEffectVal && this.NowTextEffectVal <= this.EndTextEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
-		if (flag)
+		if (arrived)
 		{
 			this.DrawTextEffect = false;
 			this.NowTextEffectVal = this.EndTextEffectVal;
 		}
-		int num2 = this.PetUpGrade.GetPlusGageValue(this.SelectItemID);
+		int gage = this.PetUpGrade.GetPlusGageValue(this.SelectItemID);
 		// The in-between count is rounded up so the labels reach the final total as soon as the
 		// counter passes the previous integer. At the end NowTextEffectVal equals the target
 		// exactly.
-		num2 += this.GagePlusPoint * Mathf.CeilToInt(this.NowTextEffectVal);
-		if (num2 > this.NextLevelGage)
+		gage += this.GagePlusPoint * Mathf.CeilToInt(this.NowTextEffectVal);
+		if (gage > this.NextLevelGage)
 		{
-			num2 = this.NextLevelGage;
+			gage = this.NextLevelGage;
 		}
-		this.NeedPointLabel.text = "[ff8600]" + num2 + "[-]/" + this.NextLevelGage;
-		long num3 = this.PetUpGrade.GetUseCoin(this.SelectItemID);
-		num3 += this.CostCoin * Mathf.CeilToInt(this.NowTextEffectVal);
-		this.TotalCoinLabel.text = num3.ToString();
-		if (num3 > GoeUserStatusManager.Instance.GetGold())
+		this.NeedPointLabel.text = "[ff8600]" + gage + "[-]/" + this.NextLevelGage;
+		long coin = this.PetUpGrade.GetUseCoin(this.SelectItemID);
+		coin += this.CostCoin * Mathf.CeilToInt(this.NowTextEffectVal);
+		this.TotalCoinLabel.text = coin.ToString();
+		if (coin > GoeUserStatusManager.Instance.GetGold())
 		{
 			this.TotalCoinLabel.color = Color.red;
 		}
@@ -761,7 +761,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		{
 			this.TotalCoinLabel.color = Color.white;
 		}
-		if (num3 > GoeUserStatusManager.Instance.GetGold())
+		if (coin > GoeUserStatusManager.Instance.GetGold())
 		{
 			this.UpdateOKButton(false);
 		}
