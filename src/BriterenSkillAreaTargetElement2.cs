@@ -61,9 +61,9 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
 
     public override void GetAssetBundles(ArrayList abnames) {
         if (generateSkillAssetNames != null) {
-            string[] array = generateSkillAssetNames;
-            for (int i = 0; i < array.Length; i++) {
-                string item = array[i];
+            string[] assetNames = generateSkillAssetNames;
+            for (int i = 0; i < assetNames.Length; i++) {
+                string item = assetNames[i];
                 abnames.Add(item);
             }
         }
@@ -199,19 +199,19 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
         }
         if (this.skillGenerateMode == BriterenSkillAreaTargetElement2.SkillGenerateMode.Random2) {
             for (int j = 0; j < this.workSkillIndexs.Length; j++) {
-                int num = UnityEngine.Random.Range(0, this.workSkillIndexs.Length);
-                if (j != num) {
-                    int num2 = this.workSkillIndexs[j];
-                    this.workSkillIndexs[j] = this.workSkillIndexs[num];
-                    this.workSkillIndexs[num] = num2;
+                int other = UnityEngine.Random.Range(0, this.workSkillIndexs.Length);
+                if (j != other) {
+                    int swap = this.workSkillIndexs[j];
+                    this.workSkillIndexs[j] = this.workSkillIndexs[other];
+                    this.workSkillIndexs[other] = swap;
                 }
             }
             // The earlier pick is moved away from the front so the same asset is not chosen twice
             // in a row across a reshuffle.
             if (this.workSkillIndexs.Length > 1 && this.workSkillIndexs[0] == this.oldSelectSkillIndex) {
-                int num3 = this.workSkillIndexs[0];
+                int first = this.workSkillIndexs[0];
                 this.workSkillIndexs[0] = this.workSkillIndexs[this.workSkillIndexs.Length - 1];
-                this.workSkillIndexs[this.workSkillIndexs.Length - 1] = num3;
+                this.workSkillIndexs[this.workSkillIndexs.Length - 1] = first;
             }
         }
     }
@@ -310,9 +310,9 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
             }
         } else {
             for (int i = 0; i < this.targetList.Count; i++) {
-                int num = UnityEngine.Random.Range(0, this.targetList.Count);
-                if (i != num) {
-                    this.swapTargetList(i, num);
+                int other = UnityEngine.Random.Range(0, this.targetList.Count);
+                if (i != other) {
+                    this.swapTargetList(i, other);
                 }
             }
             if (this.targetList.Count > 1 && (int)this.targetList[0] == this.oldSelectId) {
@@ -322,12 +322,12 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
     }
 
     private void swapTargetList(int i, int j) {
-        float num = (float)this.targetDistList[i];
-        int num2 = (int)this.targetList[i];
+        float distance = (float)this.targetDistList[i];
+        int target = (int)this.targetList[i];
         this.targetDistList[i] = this.targetDistList[j];
         this.targetList[i] = this.targetList[j];
-        this.targetDistList[j] = num;
-        this.targetList[j] = num2;
+        this.targetDistList[j] = distance;
+        this.targetList[j] = target;
     }
 
     /// <summary>
@@ -380,12 +380,12 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
                 Vector3 val = targetPoint - this.myTransform.position;
                 // X is dropped, so both area tests work in the Y–Z plane only.
                 val.x = 0f;
-                float num = val.magnitude;
+                float distance = val.magnitude;
                 // Distance to the unit's surface; e.g. centre 6 away with radius 1.5 passes a
                 // sphere of 4.5.
-                float num2 = num - collSize;
+                float surfaceDistance = distance - collSize;
                 if (this.areaMode == BriterenSkillAreaTargetElement2.AreaMode.Sphere) {
-                    if (num2 > this.areaLength * scale) {
+                    if (surfaceDistance > this.areaLength * scale) {
                         continue;
                     }
                 } else if (this.areaMode == BriterenSkillAreaTargetElement2.AreaMode.Box) {
@@ -409,7 +409,7 @@ public class BriterenSkillAreaTargetElement2 : BriterenSkillBaseElement2 {
                 this.targetList.Add(btcr.GetID());
                 // The stored distance is to the centre, not the surface, so ranking ignores unit
                 // size.
-                this.targetDistList.Add(num);
+                this.targetDistList.Add(distance);
             }
         }
     }

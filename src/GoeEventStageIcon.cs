@@ -164,10 +164,10 @@ public class GoeEventStageIcon : MonoBehaviour
 				return RemainingTime;
 			}
 		}
-		int num = (int)((EventStageList.sManager.WorldMapInitStartTime.Ticks - 621355968000000000L) / 10000000);
+		int initSeconds = (int)((EventStageList.sManager.WorldMapInitStartTime.Ticks - 621355968000000000L) / 10000000);
 		// Integer division drops partial minutes, so 59 elapsed seconds subtract nothing.
-		int num2 = (StartTime - num) / 60;
-		RemainingTime -= num2;
+		int minutes = (StartTime - initSeconds) / 60;
+		RemainingTime -= minutes;
 		return RemainingTime;
 	}
 
@@ -183,7 +183,7 @@ public class GoeEventStageIcon : MonoBehaviour
 		if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 		{
 			int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", sID, "stage_num");
-			int num = 0;
+			int percentTotal = 0;
 			for (int i = 1; i <= intFromLabel; i++)
 			{
 				StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(sID * 100 + i);
@@ -191,11 +191,11 @@ public class GoeEventStageIcon : MonoBehaviour
 				{
 					return;
 				}
-				num += stageClearData.ClearPercent;
+				percentTotal += stageClearData.ClearPercent;
 			}
 			// Dividing by stage_num assumes it is above zero; zero would throw
 			// DivideByZeroException.
-			int clearPercent = num / intFromLabel;
+			int clearPercent = percentTotal / intFromLabel;
 			UpdateStagePercent(clearPercent);
 			MissionClearPercnt = clearPercent;
 			return;
@@ -288,7 +288,7 @@ public class GoeEventStageIcon : MonoBehaviour
 		DropItemHyphen.enabled = true;
 		GetDropItemPercent = -1;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("world_map_drop_item_list");
-		int num = 0;
+		int gotCount = 0;
 		List<int> list = new List<int>();
 		list.Clear();
 		for (int i = 1; i <= 3; i++)
@@ -320,15 +320,15 @@ public class GoeEventStageIcon : MonoBehaviour
 			GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(list[k]);
 			if (itemInfo != null)
 			{
-				num++;
+				gotCount++;
 			}
 		}
 		int val = 0;
-		if (num > 0)
+		if (gotCount > 0)
 		{
 			// Truncated rather than rounded: 2 owned of 3 shows 66.
-			float num2 = num / (float)list.Count * 100f;
-			val = (int)num2;
+			float percent = gotCount / (float)list.Count * 100f;
+			val = (int)percent;
 		}
 		DropItemPercent.text = val.ToString();
 		DropItemPercent.enabled = true;
@@ -416,22 +416,22 @@ public class GoeEventStageIcon : MonoBehaviour
 		else if (TimeLimit >= 1440)
 		{
 			// 3000 minutes shows as 2 days; the remainder is dropped.
-			int num = TimeLimit / 1440;
-			rTime.text = num.ToString();
+			int days = TimeLimit / 1440;
+			rTime.text = days.ToString();
 			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 		else if (TimeLimit >= 60)
 		{
-			int num2 = TimeLimit / 60;
-			rTime.text = num2.ToString();
+			int hours = TimeLimit / 60;
+			rTime.text = hours.ToString();
 			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 			rTime.transform.localPosition = HourPos;
 		}
 		else
 		{
-			int num3 = TimeLimit;
-			rTime.text = num3.ToString();
+			int minutes = TimeLimit;
+			rTime.text = minutes.ToString();
 			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
@@ -538,9 +538,9 @@ public class GoeEventStageIcon : MonoBehaviour
 		}
 		else
 		{
-			int num = (int)((GoeGenericFunction.Instance.GetOffsetNowClientTime().Ticks - 621355968000000000L) / 10000000);
-			int num2 = (num - StartTime) / 60;
-			TimeLimit = StartLimit - num2;
+			int nowSeconds = (int)((GoeGenericFunction.Instance.GetOffsetNowClientTime().Ticks - 621355968000000000L) / 10000000);
+			int minutes = (nowSeconds - StartTime) / 60;
+			TimeLimit = StartLimit - minutes;
 			SetText();
 		}
 	}

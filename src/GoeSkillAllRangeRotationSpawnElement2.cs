@@ -125,12 +125,12 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 		{
 			Gizmos.color = Color.blue;
 		}
-		float num = 1f;
+		float skillScale = 1f;
 		if (parentSkillManagerScr != null)
 		{
-			num = parentSkillManagerScr.GetSkillScale();
+			skillScale = parentSkillManagerScr.GetSkillScale();
 		}
-		Gizmos.DrawWireSphere(base.transform.position, hitRadius * num);
+		Gizmos.DrawWireSphere(base.transform.position, hitRadius * skillScale);
 	}
 
 	/// <summary>
@@ -208,7 +208,7 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 	/// </summary>
 	private void generatoObject()
 	{
-		bool flag = false;
+		bool spawnSecond = false;
 		switch (spawnMode)
 		{
 		case SpawnMode.Loop:
@@ -230,12 +230,12 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 			spawnIndex = UnityEngine.Random.Range(0, spawnAssetNames.Length);
 			break;
 		case SpawnMode.Penetration:
-			flag = true;
+			spawnSecond = true;
 			spawnIndex = 0;
 			break;
 		}
 		generatoObject(isSecond: false);
-		if (flag)
+		if (spawnSecond)
 		{
 			generatoObject(isSecond: true);
 		}
@@ -243,12 +243,12 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 
 	private void generatoObject(bool isSecond)
 	{
-		int num = spawnIndex;
+		int index = spawnIndex;
 		if (isSecond)
 		{
-			num = spawnIndex + 1;
+			index = spawnIndex + 1;
 		}
-		string assetName = spawnAssetNames[num];
+		string assetName = spawnAssetNames[index];
 		// A negative angle is stored flipped so Random.Range below always gets min <= max.
 		if (rotationRandomAngle < 0f)
 		{
@@ -271,10 +271,10 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 			Quaternion quaternion2 = Quaternion.AngleAxis(UnityEngine.Random.Range(0f - rotationRandomAngle, rotationRandomAngle), Vector3.right);
 			quaternion *= quaternion2;
 		}
-		float num2 = 1f;
+		float skillScale = 1f;
 		if (parentSkillManagerScr != null)
 		{
-			num2 = parentSkillManagerScr.GetSkillScale();
+			skillScale = parentSkillManagerScr.GetSkillScale();
 		}
 		// The target aim is applied on the left, after the random tilt, so the tilt stays relative
 		// to the aimed direction.
@@ -283,9 +283,9 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 		GameObject gameObject = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, resource, position, quaternion);
 		if (gameObject != null)
 		{
-			NorvaLixController2 component = gameObject.GetComponent<NorvaLixController2>();
-			component.myTransform.parent = NorvaLixManager.Instance.battleObjectsNode;
-			component.GetSkillManager().SetTopOwnerID(GetTopOwnerID());
+			NorvaLixController2 spawned = gameObject.GetComponent<NorvaLixController2>();
+			spawned.myTransform.parent = NorvaLixManager.Instance.battleObjectsNode;
+			spawned.GetSkillManager().SetTopOwnerID(GetTopOwnerID());
 			if (parentSkillManagerScr != null)
 			{
 				gameObject.layer = parentSkillManagerScr.myGameObject.layer;
@@ -296,17 +296,17 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 			{
 				gameObject.layer = 15;
 			}
-			component.myTransform.localScale = new Vector3(num2, num2, num2);
-			component.GetSkillManager().SetSkillScale(num2);
+			spawned.myTransform.localScale = new Vector3(skillScale, skillScale, skillScale);
+			spawned.GetSkillManager().SetSkillScale(skillScale);
 			if (parentBattleController != null)
 			{
 				if (copyAtkPower)
 				{
-					component.atkPower = parentBattleController.GetAtkPower();
+					spawned.atkPower = parentBattleController.GetAtkPower();
 				}
-				component.hitRituPower = parentBattleController.GetAtkHitPower();
-				component.SetParentBattleController(parentBattleController);
-				component.attributeType = parentBattleController.GetAtkAttribute();
+				spawned.hitRituPower = parentBattleController.GetAtkHitPower();
+				spawned.SetParentBattleController(parentBattleController);
+				spawned.attributeType = parentBattleController.GetAtkAttribute();
 			}
 		}
 	}
@@ -379,18 +379,18 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 			return;
 		}
 		Vector3 position = myTransform.position;
-		float num = 1f;
+		float skillScale = 1f;
 		if (powerUpScale)
 		{
-			num = parentSkillManagerScr.GetSkillScale();
+			skillScale = parentSkillManagerScr.GetSkillScale();
 		}
 		int hitLayer = parentSkill.GetHitLayer();
-		Collider[] array = Physics.OverlapSphere(position, hitRadius * num, hitLayer);
-		if (array != null && array.Length > 0)
+		Collider[] colliders = Physics.OverlapSphere(position, hitRadius * skillScale, hitLayer);
+		if (colliders != null && colliders.Length > 0)
 		{
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < colliders.Length; i++)
 			{
-				Collider collider = array[i];
+				Collider collider = colliders[i];
 				int instanceID = collider.attachedRigidbody.gameObject.GetInstanceID();
 				// When the parent skill has a fixed hitTargetID, every other body is ignored.
 				if (parentSkill.hitTargetID != 0 && instanceID != parentSkill.hitTargetID)
@@ -412,8 +412,8 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 				{
 					Collider coll = id2weak[key];
 					targetList.Add(coll.transform.position);
-					float num2 = Vector3.Distance(myTransform.position, coll.transform.position);
-					targetDistList.Add(num2);
+					float distance = Vector3.Distance(myTransform.position, coll.transform.position);
+					targetDistList.Add(distance);
 				}
 				else
 				{
@@ -444,8 +444,8 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 						float radius;
 						battleController.GetTargetPointAndRadius(out point, out radius);
 						targetList.Add(point);
-						float num3 = Vector3.Distance(myTransform.position, point);
-						targetDistList.Add(num3);
+						float distance = Vector3.Distance(myTransform.position, point);
+						targetDistList.Add(distance);
 					}
 				}
 			}

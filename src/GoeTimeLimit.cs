@@ -91,10 +91,10 @@ public class GoeTimeLimit : MonoBehaviour
 				return RemainingTime;
 			}
 		}
-		int num = (int)((sManager.WorldMapInitStartTime.Ticks - 621355968000000000L) / 10000000);
+		int initSeconds = (int)((sManager.WorldMapInitStartTime.Ticks - 621355968000000000L) / 10000000);
 		// Integer division drops partial minutes, so at most 59 seconds of drift are ignored.
-		int num2 = (StartTime - num) / 60;
-		RemainingTime -= num2;
+		int minutes = (StartTime - initSeconds) / 60;
+		RemainingTime -= minutes;
 		return RemainingTime;
 	}
 
@@ -122,20 +122,20 @@ public class GoeTimeLimit : MonoBehaviour
 		}
 		else if (RemainingTime >= 1440)
 		{
-			int num = RemainingTime / 1440;
-			text += num.ToString();
+			int days = RemainingTime / 1440;
+			text += days.ToString();
 			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 		}
 		else if (RemainingTime >= 60)
 		{
-			int num2 = RemainingTime / 60;
-			text += num2.ToString();
+			int hours = RemainingTime / 60;
+			text += hours.ToString();
 			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 		}
 		else
 		{
-			int num3 = RemainingTime;
-			text += num3.ToString();
+			int minutes = RemainingTime;
+			text += minutes.ToString();
 			text += GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 		}
 		LimitLabel.text = text;
@@ -163,9 +163,9 @@ public class GoeTimeLimit : MonoBehaviour
 		}
 		else
 		{
-			int num = (int)((GoeGenericFunction.Instance.GetOffsetNowClientTime().Ticks - 621355968000000000L) / 10000000);
-			int num2 = (num - StartTime) / 60;
-			SetText(StartLimit - num2, MaxTime);
+			int nowSeconds = (int)((GoeGenericFunction.Instance.GetOffsetNowClientTime().Ticks - 621355968000000000L) / 10000000);
+			int minutes = (nowSeconds - StartTime) / 60;
+			SetText(StartLimit - minutes, MaxTime);
 		}
 	}
 
