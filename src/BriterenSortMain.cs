@@ -323,13 +323,13 @@ public class BriterenSortMain : MonoBehaviour
 	/// </summary>
 	public static int CompareFilter(GoeItemClass x, GoeItemClass y)
 	{
-		bool flag = BriterenSortMain.CaughtFilterItemID[x.itemId];
-		bool flag2 = BriterenSortMain.CaughtFilterItemID[y.itemId];
-		if (!flag && flag2)
+		bool xCaught = BriterenSortMain.CaughtFilterItemID[x.itemId];
+		bool yCaught = BriterenSortMain.CaughtFilterItemID[y.itemId];
+		if (!xCaught && yCaught)
 		{
 			return 1;
 		}
-		if (flag && !flag2)
+		if (xCaught && !yCaught)
 		{
 			return -1;
 		}
@@ -510,13 +510,13 @@ public class BriterenSortMain : MonoBehaviour
 	/// </summary>
 	public static int CompareDressPower(GoeItemClass x, GoeItemClass y)
 	{
-		int num = BriterenSortMain.DressPowerSortOrdering[x.DressType];
-		int num2 = BriterenSortMain.DressPowerSortOrdering[y.DressType];
-		if (num > num2)
+		int xOrder = BriterenSortMain.DressPowerSortOrdering[x.DressType];
+		int yOrder = BriterenSortMain.DressPowerSortOrdering[y.DressType];
+		if (xOrder > yOrder)
 		{
 			return 1;
 		}
-		if (num < num2)
+		if (xOrder < yOrder)
 		{
 			return -1;
 		}
@@ -529,12 +529,12 @@ public class BriterenSortMain : MonoBehaviour
 	/// </summary>
 	public static void SetFilterState(GoeItemClass Class)
 	{
-		bool flag = BriterenSortMain.CheckFilter(Class);
+		bool caught = BriterenSortMain.CheckFilter(Class);
 		if (!BriterenSortMain.CaughtFilterItemID.ContainsKey(Class.itemId))
 		{
-			BriterenSortMain.CaughtFilterItemID.Add(Class.itemId, flag);
+			BriterenSortMain.CaughtFilterItemID.Add(Class.itemId, caught);
 		}
-		if (!flag)
+		if (!caught)
 		{
 			BriterenSortMain.NoCcatchFilterItemID = true;
 		}
@@ -558,8 +558,8 @@ public class BriterenSortMain : MonoBehaviour
 		{
 			return false;
 		}
-		int num = 3;
-		for (int i = 0; i < num; i++)
+		int filterCount = 3;
+		for (int i = 0; i < filterCount; i++)
 		{
 			if (BriterenSortMain.ItemFilterState.Count <= i)
 			{
@@ -582,10 +582,10 @@ public class BriterenSortMain : MonoBehaviour
 		{
 			return true;
 		}
-		int num2 = BriterenSortMain.DressPowerFilterIndex[Class.DressType];
+		int filterIndex = BriterenSortMain.DressPowerFilterIndex[Class.DressType];
 		// Needs at least DressPowerFilterIndex[DressType] + 1 flags, e.g. DressType 1 reads flag
 		// 8, or the index throws.
-		if (BriterenSortMain.ItemFilterState[num2] == 0)
+		if (BriterenSortMain.ItemFilterState[filterIndex] == 0)
 		{
 			return false;
 		}

@@ -108,8 +108,8 @@ public class GoeCollectionFrameControl : MonoBehaviour
 			{
 				gameObject.transform.localPosition = new Vector3(160f, 40f, -200f);
 			}
-			GoeZokuseiPlate component = gameObject.GetComponent<GoeZokuseiPlate>();
-			component.SetZokusei(tableData.GetIntFromId(goeCollectionObjectInfo.dataId, "category"));
+			GoeZokuseiPlate zokuseiPlate = gameObject.GetComponent<GoeZokuseiPlate>();
+			zokuseiPlate.SetZokusei(tableData.GetIntFromId(goeCollectionObjectInfo.dataId, "category"));
 		}
 		if (isItem)
 		{
@@ -117,32 +117,32 @@ public class GoeCollectionFrameControl : MonoBehaviour
 			// CreateItemIcon.
 			return;
 		}
-		int num = 0;
-		while (num < listObject.Count)
+		int index = 0;
+		while (index < listObject.Count)
 		{
 			// Index to grid: column is num % rowMaxNum and row num / rowMaxNum, e.g. index 7 with
 			// 5 per row sits at column 2, row 1.
-			float x = intervalRowPosition * (num % rowMaxNum);
-			float num2 = intervalColumnPosition * (num / rowMaxNum);
+			float x = intervalRowPosition * (index % rowMaxNum);
+			float y = intervalColumnPosition * (index / rowMaxNum);
 			if (openRank6)
 			{
-				num2 -= 65f;
+				y -= 65f;
 			}
 			GameObject gameObject = Object.Instantiate(iconPrefab);
 			gameObject.transform.parent = iconListTop.transform;
-			gameObject.transform.localPosition = new Vector3(x, num2, 0f);
+			gameObject.transform.localPosition = new Vector3(x, y, 0f);
 			gameObject.transform.localRotation = Quaternion.identity;
 			gameObject.transform.localScale = Vector3.one;
-			GoeCollectionIconControl component2 = gameObject.GetComponent<GoeCollectionIconControl>();
-			component2.TopObject = TopObject;
+			GoeCollectionIconControl iconControl = gameObject.GetComponent<GoeCollectionIconControl>();
+			iconControl.TopObject = TopObject;
 			if (CollectionListControl != null)
 			{
-				component2.CollectionListControl = CollectionListControl;
+				iconControl.CollectionListControl = CollectionListControl;
 			}
-			component2.SettingIconList(listObject[num]);
-			num++;
+			iconControl.SettingIconList(listObject[index]);
+			index++;
 		}
-		IconCount = num;
+		IconCount = index;
 		if (IconCount > 0)
 		{
 			CallBack.RangeCallBack cb = RangeCallBack;
@@ -232,14 +232,14 @@ public class GoeCollectionFrameControl : MonoBehaviour
 	{
 		Vector3 result = Vector3.zero;
 		// Same layout as CreateIconList, moved 10 units right and placed at z -250.
-		float num = intervalRowPosition * (count % rowMaxNum) + 10f;
-		float num2 = intervalColumnPosition * (count / rowMaxNum);
+		float x = intervalRowPosition * (count % rowMaxNum) + 10f;
+		float y = intervalColumnPosition * (count / rowMaxNum);
 		if (bOpenRank6)
 		{
-			num2 -= 65f;
+			y -= 65f;
 		}
-		result.x = num;
-		result.y = num2;
+		result.x = x;
+		result.y = y;
 		result.z = -250f;
 		return result;
 	}
@@ -259,8 +259,8 @@ public class GoeCollectionFrameControl : MonoBehaviour
 		{
 			return;
 		}
-		GoeItemIcon component = gameobj.GetComponent<GoeItemIcon>();
-		GoeInventoryInfo info = (GoeInventoryInfo)IconDataList[component.iconId];
+		GoeItemIcon itemIcon = gameobj.GetComponent<GoeItemIcon>();
+		GoeInventoryInfo info = (GoeInventoryInfo)IconDataList[itemIcon.iconId];
 		TopObject.SendMessage("EnablePreview", info);
 	}
 

@@ -123,11 +123,11 @@ public class GoeProfileMyStatus : MonoBehaviour
 				if( param > 0 )
 				{
 					// Param text ids hold %d, replaced by the bonus value.
-					string text = GoeDataTableManager.Instance.GetText( princess_table.GetIntFromId(item_id,"param_text") );
+					string paramText = GoeDataTableManager.Instance.GetText( princess_table.GetIntFromId(item_id,"param_text") );
 						
-					text = text.Replace( "%d",param.ToString() );
+					paramText = paramText.Replace( "%d",param.ToString() );
 						
-					AvatarParamLabel.text = text;
+					AvatarParamLabel.text = paramText;
 				}
 			}
 			
@@ -184,7 +184,7 @@ public class GoeProfileMyStatus : MonoBehaviour
 	/// </summary>
 	string GetPrincessAccseParam( int id )
 	{
-		string text = GoeDataTableManager.Instance.GetText(4000052);
+		string paramText = GoeDataTableManager.Instance.GetText(4000052);
 		
 		//バトル用文字列生成
 		if( id > 0 )
@@ -198,15 +198,15 @@ public class GoeProfileMyStatus : MonoBehaviour
 				
 				if( param > 0 )
 				{
-					string text2 = GoeDataTableManager.Instance.GetText( GoeDataTableManager.Instance.GetIntFromLabel( "mst_princess_datas", id,"param_text" ));
-					text2 = text2.Replace("%d",param.ToString() );
+					string princessParamText = GoeDataTableManager.Instance.GetText( GoeDataTableManager.Instance.GetIntFromLabel( "mst_princess_datas", id,"param_text" ));
+					princessParamText = princessParamText.Replace("%d",param.ToString() );
 					
-					text = text2;
+					paramText = princessParamText;
 				}
 			}
 		}
 		
-		return text;
+		return paramText;
 	}
 
 	/// <summary>

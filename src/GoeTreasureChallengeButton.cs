@@ -178,14 +178,14 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 			remainingTime = 1;
 		}
 		string empty = string.Empty;
-		int num = remainingTime / 3600;
-		remainingTime -= num * 3600;
-		int num2 = remainingTime / 60;
-		remainingTime -= num2 * 60;
-		string text = GoeDataTableManager.Instance.GetText(2015034);
+		int hours = remainingTime / 3600;
+		remainingTime -= hours * 3600;
+		int minutes = remainingTime / 60;
+		remainingTime -= minutes * 60;
+		string separator = GoeDataTableManager.Instance.GetText(2015034);
 		// Hours are not padded, but minutes and seconds use two digits: 3725 s shows hours 1,
 		// minutes 02 and seconds 05, with the text 2015034 between them.
-		empty = num + text + $"{num2:D2}" + text + $"{remainingTime:D2}";
+		empty = hours + separator + $"{minutes:D2}" + separator + $"{remainingTime:D2}";
 		TextLabel.text = empty;
 	}
 
@@ -329,8 +329,8 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 		{
 			Timer = Time.realtimeSinceStartup;
 			DateTime dateTime = GoeGenericFunction.Instance.GetOffsetNowClientTime();
-			long num = (dateTime.Ticks - 621355968000000000L) / 10000000;
-			RemainingOpenTime = (int)(endTime - num);
+			long nowSeconds = (dateTime.Ticks - 621355968000000000L) / 10000000;
+			RemainingOpenTime = (int)(endTime - nowSeconds);
 			if (RemainingOpenTime < 0)
 			{
 				RemainingOpenTime = 0;

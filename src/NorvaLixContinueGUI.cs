@@ -130,10 +130,10 @@ public class NorvaLixContinueGUI : NorvaLixGUIBase {
         nextCheckTime -= Time.deltaTime;
         if(nextCheckTime < 0){
             nextCheckTime = nextCheckTimeInterval;
-            int num = GoeUserStatusManager.Instance.getTicket(true);
-            if(oldTicketNum != num){
-                SetTicketCount(num, true, true);
-                oldTicketNum = num;
+            int ticketNum = GoeUserStatusManager.Instance.getTicket(true);
+            if(oldTicketNum != ticketNum){
+                SetTicketCount(ticketNum, true, true);
+                oldTicketNum = ticketNum;
             }
         }
     }
@@ -143,7 +143,7 @@ public class NorvaLixContinueGUI : NorvaLixGUIBase {
     /// buttonCheck set, a count of zero or less shows Buy in place of OK.
     /// </summary>
     public void SetTicketCount(int num, bool anime, bool buttonCheck){
-        bool flag = GoeDynamicStatusManager.Instance.IsChaseTreasureShipBattle();
+        bool chaseTreasureShip = GoeDynamicStatusManager.Instance.IsChaseTreasureShipBattle();
         
         ticketCount = num;
         if(ticketCountGUI){
@@ -163,12 +163,12 @@ public class NorvaLixContinueGUI : NorvaLixGUIBase {
         }
 
         if(CapLabel){
-            string text = GoeDataTableManager.Instance.GetText(2005012);
+            string capText = GoeDataTableManager.Instance.GetText(2005012);
 
             // In treasure-chase battles only ticketCount counts toward the cap text; otherwise
             // continue tickets are added, e.g. 3 tickets and 2 continue tickets give 5.
             int total = 0;
-            if(flag)
+            if(chaseTreasureShip)
             {
                 total = ticketCount;
             }
@@ -179,10 +179,10 @@ public class NorvaLixContinueGUI : NorvaLixGUIBase {
 
             // Fills the "%d" placeholder of the table text; if the text has none it is shown
             // unchanged.
-            if(text.IndexOf("%d") >= 0){
-                text = text.Replace("%d", total.ToString());
+            if(capText.IndexOf("%d") >= 0){
+                capText = capText.Replace("%d", total.ToString());
             }
-            CapLabel.text = text;
+            CapLabel.text = capText;
         }
         
         if(buttonCheck){
@@ -206,7 +206,7 @@ public class NorvaLixContinueGUI : NorvaLixGUIBase {
         // Treasure-chase layout: hides the challenge-ticket button and boxes and pulls the
         // remaining buttons inward to x = -100 and 100. The normal branch below must undo every
         // change made here, because the same object can be laid out either way.
-        if(flag)
+        if(chaseTreasureShip)
         {
             if(challengeTicketContinueButtonObject != null)
             {

@@ -787,9 +787,9 @@ public class NorvaLixExShipBonusGUI : NorvaLixGUIBase {
 		}
 		
 		long price = tiara_price;
-		long num = tiara_get_num;
-		long num2 = use_ticket_num_range;
-		long ret = price * num * num2;
+		long getNum = tiara_get_num;
+		long ticketRange = use_ticket_num_range;
+		long ret = price * getNum * ticketRange;
 		
 		return ret;
 	}
