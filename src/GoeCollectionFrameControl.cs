@@ -120,7 +120,7 @@ public class GoeCollectionFrameControl : MonoBehaviour
 		int index = 0;
 		while (index < listObject.Count)
 		{
-			// Index to grid: column is num % rowMaxNum and row num / rowMaxNum, e.g. index 7 with
+			// Index to grid: column is index % rowMaxNum and row index / rowMaxNum, e.g. index 7 with
 			// 5 per row sits at column 2, row 1.
 			float x = intervalRowPosition * (index % rowMaxNum);
 			float y = intervalColumnPosition * (index / rowMaxNum);
