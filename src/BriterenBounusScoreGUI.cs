@@ -9,14 +9,14 @@ public class BriterenBounusScoreGUI : MonoBehaviour
 	public void SetNumber(int number)
 	{
 		// A negative number counts its minus sign as a digit.
-		string text = string.Empty + number;
-		this.numberLabel.text = "×" + text;
-		float num = text.Length * this.fontSize;
-		float num2 = 40f + num;
+		string numberText = string.Empty + number;
+		this.numberLabel.text = "×" + numberText;
+		float textWidth = numberText.Length * this.fontSize;
+		float width = 40f + textWidth;
 		Vector3 localScale = this.backSprite.transform.localScale;
-		localScale.x = num2;
+		localScale.x = width;
 		this.backSprite.transform.localScale = localScale;
-		this.centerTransform.localPosition = new Vector3(-num2 / 2f * this.centerTransform.localScale.x, 0f, 0f);
+		this.centerTransform.localPosition = new Vector3(-width / 2f * this.centerTransform.localScale.x, 0f, 0f);
 	}
 
 	private void Awake()

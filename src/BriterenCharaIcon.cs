@@ -56,8 +56,8 @@ public class BriterenCharaIcon : MonoBehaviour
 		this.Level.text = _lv.ToString();
 		// Count beyond the first copy; the label text is set even while hidden, so it can show a
 		// negative number.
-		int num = GoeUserStatusManager.Instance.GetItemNumInfo(GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(this.CharaID)) - 1;
-		if (num <= 0)
+		int itemNum = GoeUserStatusManager.Instance.GetItemNumInfo(GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(this.CharaID)) - 1;
+		if (itemNum <= 0)
 		{
 			this.Plus.enabled = false;
 		}
@@ -65,10 +65,7 @@ public class BriterenCharaIcon : MonoBehaviour
 		{
 			this.Plus.enabled = true;
 		}
-		UILabel plus = this.Plus;
-		string str = "+";
-		int num2 = num;
-		plus.text = str + num2.ToString();
+		this.Plus.text = "+" + itemNum.ToString();
 		// zIcon is left as it was when the check passes but CharaID is 0 or below.
 		if (GoeGenericFunction.Instance.CheckOpenRank6())
 		{

@@ -224,18 +224,18 @@ public class BriterenInviteList : MonoBehaviour
 					{
 						component.ID = (string)arrayList[i];
 					}
-					int num2 = -1;
+					int inviteIndex = -1;
 					if (this.isTwitter)
 					{
-						num2 = GoeUserStatusManager.Instance.GetInviteTwitterID().IndexOf((string)arrayList[i]);
+						inviteIndex = GoeUserStatusManager.Instance.GetInviteTwitterID().IndexOf((string)arrayList[i]);
 					}
 					else
 					{
-						num2 = GoeUserStatusManager.Instance.GetInviteFaceBookID().IndexOf((string)arrayList[i]);
+						inviteIndex = GoeUserStatusManager.Instance.GetInviteFaceBookID().IndexOf((string)arrayList[i]);
 					}
 					// Friends not yet invited get an active button. Already-invited ones get the
 					// other sprite and a disabled collider, so they can't be tapped again.
-					if (num2 == -1)
+					if (inviteIndex == -1)
 					{
 						component.InviteButtonLabel.text = GoeDataTableManager.Instance.GetText(4000060);
 						component.InviteButtonBG.spriteName = "bt_invite01_a";

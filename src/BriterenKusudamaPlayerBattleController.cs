@@ -6,10 +6,9 @@ public class BriterenKusudamaPlayerBattleController : GoeOdateButaPlayerBattleCo
 	public static int GetExtraCoin(int charaCount) {
 		// One coin unit per character beyond the first, capped at 10: 4 characters give 3 units,
 		// 15 give 10.
-		int num = Mathf.Clamp(charaCount - 1, 0, 10);
+		int units = Mathf.Clamp(charaCount - 1, 0, 10);
 		int intFromTextStartupData = GoeDataTableManager.Instance.GetIntFromTextStartupData(ID_BASE_COIN_VALUE);
-		int num2 = intFromTextStartupData * num;
-		return num2;
+		return intFromTextStartupData * units;
 	}
 
     //スキル継続後にスキルプレビューを再開した時に呼ばれるコールバック

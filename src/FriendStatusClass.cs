@@ -24,13 +24,13 @@ public class GoeFriendPlaySortClass : IComparer
 		{
 			return 1;
 		}
-		int num = GoeGenericFunction.Instance.TimeComparison(((GoeFriendStatusClass.FriendStatusStr)x).LastTime);
-		int num2 = GoeGenericFunction.Instance.TimeComparison(((GoeFriendStatusClass.FriendStatusStr)y).LastTime);
-		if (num < num2)
+		int xTime = GoeGenericFunction.Instance.TimeComparison(((GoeFriendStatusClass.FriendStatusStr)x).LastTime);
+		int yTime = GoeGenericFunction.Instance.TimeComparison(((GoeFriendStatusClass.FriendStatusStr)y).LastTime);
+		if (xTime < yTime)
 		{
 			return -1;
 		}
-		if (num > num2)
+		if (xTime > yTime)
 		{
 			return 1;
 		}

@@ -1579,10 +1579,10 @@ public class GoeExBulletBattleController : NorvaLixController2
 			{
 				return;
 			}
-			GameObject gameObject = skillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, 0, false);
+			GameObject skill = skillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, 0, false);
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject);
+				CopyTargetInfo(skill);
 			}
 		}
 		else if (targetId != 0)
@@ -1614,10 +1614,10 @@ public class GoeExBulletBattleController : NorvaLixController2
 			{
 				return;
 			}
-			GameObject gameObject2 = goeSkillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, targetId, false);
+			GameObject skill = goeSkillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, targetId, false);
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject2);
+				CopyTargetInfo(skill);
 			}
 		}
 	}

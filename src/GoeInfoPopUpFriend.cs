@@ -54,9 +54,9 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 					int intFromId = tableData2.GetIntFromId(friendStatusStr.PrincessID, "power_lv" + friendStatusStr.PrincessLV);
 					if (intFromId > 0)
 					{
-						string text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(friendStatusStr.PrincessID, "param_text"));
-						text = text.Replace("%d", intFromId.ToString());
-						this.Menu.AvatarParamLabel.text = text;
+						string paramText = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(friendStatusStr.PrincessID, "param_text"));
+						paramText = paramText.Replace("%d", intFromId.ToString());
+						this.Menu.AvatarParamLabel.text = paramText;
 					}
 				}
 			}
@@ -87,19 +87,19 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 				this.Menu.ParamPanel[0].enabled = true;
 			}
 		}
-		string text2;
+		string newsText;
 		// The text id is one higher when the sender is already a friend, so the table must hold
 		// both variants next to each other.
 		if (GoeUserStatusManager.Instance.GetFriendData(friendStatusStr.FriendCode) == null)
 		{
-			text2 = GoeDataTableManager.Instance.GetText((int)Data["news_text"]);
+			newsText = GoeDataTableManager.Instance.GetText((int)Data["news_text"]);
 		}
 		else
 		{
-			text2 = GoeDataTableManager.Instance.GetText((int)Data["news_text"] + 1);
+			newsText = GoeDataTableManager.Instance.GetText((int)Data["news_text"] + 1);
 		}
-		text2 = text2.Replace("%s", (string)Data["news_name"]);
-		this.Text.text = text2;
+		newsText = newsText.Replace("%s", (string)Data["news_name"]);
+		this.Text.text = newsText;
 	}
 
 	public void TapFriendStatus()

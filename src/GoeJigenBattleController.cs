@@ -9,7 +9,7 @@ public class GoeJigenBattleController : GoeLT3BattleController {
 
     protected override bool searchTargetPoint(bool far, NorvaLix.UnitType ttype, out Vector3 outpos,
                                               out float outr, out float outdist, out int outtargetid) {
-        bool flag = base.searchTargetPoint(far, ttype, out outpos, out outr, out outdist, out outtargetid);
+        bool found = base.searchTargetPoint(far, ttype, out outpos, out outr, out outdist, out outtargetid);
         if (isTargetPos) {
             // Like the Roy controller: aims at the locked target's weak point nearest this unit,
             // except for enemies whose pop ID is listed.
@@ -17,23 +17,23 @@ public class GoeJigenBattleController : GoeLT3BattleController {
             if (bc && bc.myAvatar) {
                 BriterenAvatarWeakPoint nearwp = bc.myAvatar.GetNearWeakPoint(myTransform.position);
                 if (nearwp) {
-                    bool flag2 = true;
+                    bool aimAtWeakPoint = true;
                     if (getPlayerBodyData() != null) {
                         GoeEnemyBattleController2 ebc = bc as GoeEnemyBattleController2;
                         if (ebc != null) {
                             if (getPlayerBodyData().SearchIdList(ebc.popEnemyID)) {
-                                flag2 = false;
+                                aimAtWeakPoint = false;
                             }
                         }
                     }
-                    if (flag2) {
+                    if (aimAtWeakPoint) {
                         outpos = nearwp.GetPosition();
                         outdist = Vector3.Distance(myTransform.position, outpos);
                     }
                 }
             }
         }
-        return flag;
+        return found;
     }
 
 

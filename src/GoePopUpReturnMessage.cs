@@ -23,22 +23,22 @@ public class GoePopUpReturnMessage : MonoBehaviour
 	public void TapOkButton()
 	{
 		Encoding encoding = Encoding.GetEncoding("utf-8");
-		string text = this.Message.text;
-		int num = 0;
+		string message = this.Message.text;
+		int size = 0;
 		// Counts each character as its UTF-8 byte size capped at 2, so "ab" counts 2 and two kana
 		// count 4.
-		for (int i = 0; i < text.Length; i++)
+		for (int i = 0; i < message.Length; i++)
 		{
-			string s = text.Substring(i, 1);
-			int num2 = encoding.GetByteCount(s);
-			if (num2 > 2)
+			string s = message.Substring(i, 1);
+			int charSize = encoding.GetByteCount(s);
+			if (charSize > 2)
 			{
-				num2 = 2;
+				charSize = 2;
 			}
-			num += num2;
+			size += charSize;
 		}
 		// Empty text or a weighted size over 320 shows an error dialog and sends nothing.
-		if (num <= 0 || num > 320)
+		if (size <= 0 || size > 320)
 		{
 			CallBack.CallBack callBack = new CallBack.CallBack(this.ErrorCallBack);
 			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, callBack, 20000019, null);

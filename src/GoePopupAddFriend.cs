@@ -29,17 +29,17 @@ public class GoePopupAddFriend : MonoBehaviour
 	/// </summary>
 	public void SetFriendData()
 	{
-		string text = GoeDataTableManager.Instance.GetText(4000062);
-		string text2 = GoeDynamicStatusManager.Instance.SearchFriendCode.ToString();
-		text2 = GoeGenericFunction.Instance.ShuffleFriendCode(text2.ToString());
+		string title = GoeDataTableManager.Instance.GetText(4000062);
+		string friendCode = GoeDynamicStatusManager.Instance.SearchFriendCode.ToString();
+		friendCode = GoeGenericFunction.Instance.ShuffleFriendCode(friendCode.ToString());
 		// Inserting shifts later characters, so a step of 4 puts a comma after every three
 		// characters; a 9-character code gives "abc,def,ghi".
-		for (int i = 3; i < text2.Length; i += 4)
+		for (int i = 3; i < friendCode.Length; i += 4)
 		{
-			text2 = text2.Insert(i, ",");
+			friendCode = friendCode.Insert(i, ",");
 		}
-		text = text.Replace("%s", text2);
-		this.TitleLabel.text = text;
+		title = title.Replace("%s", friendCode);
+		this.TitleLabel.text = title;
 		this.FrienMenu.SetMyData(null, GoeDynamicStatusManager.Instance.SearchFriendData, false);
 		// Cycling uses the real panel count so PanelType never goes past the friend menu's panels.
 		this.MaxPanelCnt = this.FrienMenu.ParamPanel.Length;

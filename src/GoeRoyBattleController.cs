@@ -19,7 +19,7 @@ public class GoeRoyBattleController : BriterenHagarenBattleController {
 
     protected override bool searchTargetPoint(bool far , NorvaLix.UnitType ttype , out Vector3 outpos,
                                    out float outr , out float outdist , out int outtargetid ) {
-        bool flag = base.searchTargetPoint(far, ttype , out outpos , out outr , out outdist , out outtargetid );
+        bool found = base.searchTargetPoint(far, ttype , out outpos , out outr , out outdist , out outtargetid );
         // When a target is locked, aim at that target's weak point nearest this unit, not its
         // centre.
         if (isTargetPos) {
@@ -27,18 +27,18 @@ public class GoeRoyBattleController : BriterenHagarenBattleController {
             if( bc && bc.myAvatar) {
                 BriterenAvatarWeakPoint nearwp = bc.myAvatar.GetNearWeakPoint(myTransform.position);
                 if( nearwp) {
-                    bool flag2 = true;
+                    bool aimAtWeakPoint = true;
                     if ( getPlayerBodyData()!=null) {
                         GoeEnemyBattleController2 ebc = bc as GoeEnemyBattleController2;
                         if( ebc!=null) {
                             // Enemies whose pop ID is in the body data's list keep the base aim
                             // point.
                             if( getPlayerBodyData().SearchIdList( ebc.popEnemyID ) ) {
-                                flag2 = false;
+                                aimAtWeakPoint = false;
                             }
                         }
                     }
-                    if( flag2 ) {
+                    if( aimAtWeakPoint ) {
                         outpos = nearwp.GetPosition();
                         // Distance is recomputed so callers get the distance to the weak point,
                         // not to the original target point.
@@ -49,7 +49,7 @@ public class GoeRoyBattleController : BriterenHagarenBattleController {
         }
         // The return value stays the base search result; only the aim position and distance
         // change.
-        return flag;
+        return found;
     }
 
     ////処理が重いためオーバーライドして一部キャンセル
