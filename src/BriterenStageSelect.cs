@@ -82,7 +82,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
             foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
             {
                 // The looked-up icon is never used; this loop only walks the clear data.
-                GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
+                GoeStageIcon stageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
             }
             StageIconBase.transform.localScale = UnityEngine.Vector3.one;
         }
@@ -177,10 +177,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
-            GoeStageIcon briterenStageIcon = iObj.GetComponent<GoeStageIcon>();
-            if (briterenStageIcon != null)
+            GoeStageIcon stageIcon = iObj.GetComponent<GoeStageIcon>();
+            if (stageIcon != null)
             {
-                briterenStageIcon.UpdateEventEffect(true);
+                stageIcon.UpdateEventEffect(true);
             }
         }
         EventStageList.ChangeScreenRotation();
@@ -195,10 +195,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
             SetChildPanelState(false);
             foreach (UnityEngine.GameObject iObj2 in EventStageIcon.Values)
             {
-                GoeStageIcon briterenStageIcon2 = iObj2.GetComponent<GoeStageIcon>();
-                if (briterenStageIcon2 != null)
+                GoeStageIcon otherStageIcon = iObj2.GetComponent<GoeStageIcon>();
+                if (otherStageIcon != null)
                 {
-                    briterenStageIcon2.UpdateEventEffect(false);
+                    otherStageIcon.UpdateEventEffect(false);
                 }
             }
         }
@@ -241,16 +241,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
         Player = GoeAvatarManager.Instance.GetAvatar("player", true);
         if (MVPBossList.Count != 0)
         {
-            foreach (BriterenAvatar briterenAvatar in MVPBossList.Values)
+            foreach (BriterenAvatar mvpBoss in MVPBossList.Values)
             {
-                briterenAvatar.gameObject.SetActiveRecursively(true);
+                mvpBoss.gameObject.SetActiveRecursively(true);
             }
         }
         if (TreasureShipList.Count != 0)
         {
-            foreach (BriterenAvatar briterenAvatar2 in TreasureShipList.Values)
+            foreach (BriterenAvatar treasureShip in TreasureShipList.Values)
             {
-                briterenAvatar2.gameObject.SetActiveRecursively(true);
+                treasureShip.gameObject.SetActiveRecursively(true);
             }
         }
         Princess.gameObject.SetActiveRecursively(true);
@@ -618,14 +618,14 @@ public class BriterenStageSelect : GoeStageSelectVariable
             PremiumSlotLimitTime.Clear();
             GoeDynamicStatusManager.Instance.DrawSlotLimit = false;
             GoeSlotData slotData = GoeDynamicStatusManager.Instance.SlotData;
-            foreach (GoeSlotInfo briterenSlotInfo in slotData.SlotInfos)
+            foreach (GoeSlotInfo slotInfo in slotData.SlotInfos)
             {
-                int limitTime = briterenSlotInfo.LimitTime;
+                int limitTime = slotInfo.LimitTime;
                 // A limit of -1 means no limit. 18000 seconds is 5 hours, so only slots ending
                 // within 5 hours are listed.
-                if (briterenSlotInfo.DisplayLimitTime == 1 && limitTime != -1 && limitTime <= 18000)
+                if (slotInfo.DisplayLimitTime == 1 && limitTime != -1 && limitTime <= 18000)
                 {
-                    PremiumSlotLimitTime.Add(briterenSlotInfo);
+                    PremiumSlotLimitTime.Add(slotInfo);
                 }
             }
             RestartGetTicker();
@@ -707,12 +707,12 @@ public class BriterenStageSelect : GoeStageSelectVariable
             {
                 GoeDynamicStatusManager.Instance.DrawSlotLimit = false;
                 GoeSlotData slotData = GoeDynamicStatusManager.Instance.SlotData;
-                foreach (GoeSlotInfo briterenSlotInfo in slotData.SlotInfos)
+                foreach (GoeSlotInfo slotInfo in slotData.SlotInfos)
                 {
-                    int limitTime = briterenSlotInfo.LimitTime;
-                    if (briterenSlotInfo.DisplayLimitTime == 1 && limitTime != -1 && limitTime <= 18000)
+                    int limitTime = slotInfo.LimitTime;
+                    if (slotInfo.DisplayLimitTime == 1 && limitTime != -1 && limitTime <= 18000)
                     {
-                        PremiumSlotLimitTime.Add(briterenSlotInfo);
+                        PremiumSlotLimitTime.Add(slotInfo);
                     }
                 }
             }
@@ -935,20 +935,20 @@ public class BriterenStageSelect : GoeStageSelectVariable
     /// </summary>
     private void SetStartStagePotition()
     {
-        GoeStageIcon briterenStageIcon = null;
+        GoeStageIcon stageIcon = null;
         if (GoeDynamicStatusManager.Instance.OpenStageID != 0)
         {
-            briterenStageIcon = (StageIcon.StageIconTable[GoeDynamicStatusManager.Instance.OpenStageID.ToString()] as GoeStageIcon);
+            stageIcon = (StageIcon.StageIconTable[GoeDynamicStatusManager.Instance.OpenStageID.ToString()] as GoeStageIcon);
             StageIconBaseMoveController.SetSelectAreaID(GoeDynamicStatusManager.Instance.OpenStageID);
         }
         else if (GoeUserStatusManager.Instance.GetSelectStageID() < GoeUserStatusManager.Instance.StartEventStageID)
         {
-            briterenStageIcon = (StageIcon.StageIconTable[GoeUserStatusManager.Instance.GetSelectStageID().ToString()] as GoeStageIcon);
+            stageIcon = (StageIcon.StageIconTable[GoeUserStatusManager.Instance.GetSelectStageID().ToString()] as GoeStageIcon);
             StageIconBaseMoveController.SetSelectAreaID(GoeUserStatusManager.Instance.GetSelectStageID());
         }
-        if (briterenStageIcon != null)
+        if (stageIcon != null)
         {
-            int stageID = briterenStageIcon.GetStageID();
+            int stageID = stageIcon.GetStageID();
             // Area index from stage ID: 305 / 100 - 1 = 2, which is AreaTrans[2]. The base is
             // moved by the negated area offset so that area sits at the origin.
             int area = stageID / 100 - 1;
@@ -969,9 +969,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         UIScr.UpdateMenuButtonState(false);
         UIScr.UpdateDragStageState(false);
         UpdateCameraSize();
-        foreach (GoeStageIcon briterenStageIcon in StageIcon.StageIconTable.Values)
+        foreach (GoeStageIcon stageIcon in StageIcon.StageIconTable.Values)
         {
-            briterenStageIcon.UpdateColliderState(false);
+            stageIcon.UpdateColliderState(false);
         }
         // GameStart and ReGetStartGameData take the full path through character info; the
         // similarly named ReGetStartGamaData is a separate one-shot flag for a start-data refetch
@@ -1091,18 +1091,18 @@ public class BriterenStageSelect : GoeStageSelectVariable
         GoeGenericFunction.Instance.RotateObject(Player.transform, 12f, 157f, 0f);
         if (GoeUserStatusManager.Instance.GetSelectStageID() < GoeUserStatusManager.Instance.StartEventStageID)
         {
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[GoeUserStatusManager.Instance.GetSelectStageID().ToString()] as GoeStageIcon;
-            if (briterenStageIcon != null)
+            GoeStageIcon stageIcon = StageIcon.StageIconTable[GoeUserStatusManager.Instance.GetSelectStageID().ToString()] as GoeStageIcon;
+            if (stageIcon != null)
             {
-                SetModelPos(briterenStageIcon.transform.localPosition);
+                SetModelPos(stageIcon.transform.localPosition);
             }
             else
             {
                 // If the saved stage has no icon, the first stage, "101", is used as the fallback.
-                briterenStageIcon = (StageIcon.StageIconTable["101"] as GoeStageIcon);
-                if (briterenStageIcon != null)
+                stageIcon = (StageIcon.StageIconTable["101"] as GoeStageIcon);
+                if (stageIcon != null)
                 {
-                    SetModelPos(briterenStageIcon.transform.localPosition);
+                    SetModelPos(stageIcon.transform.localPosition);
                 }
             }
         }
@@ -1536,20 +1536,20 @@ public class BriterenStageSelect : GoeStageSelectVariable
         Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
-            if (briterenStageIcon != null)
+            GoeStageIcon stageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
+            if (stageIcon != null)
             {
                 if (stageStatusStr.StageID == GoeDynamicStatusManager.Instance.OpenStageID)
                 {
-                    briterenStageIcon.EraseIcon();
+                    stageIcon.EraseIcon();
                 }
                 else if (!stageStatusStr.Open)
                 {
-                    briterenStageIcon.EraseIcon();
+                    stageIcon.EraseIcon();
                 }
                 else if (stageStatusStr.Open && stageStatusStr.StageID / 100 > GoeDynamicStatusManager.Instance.MaxAreaNum)
                 {
-                    briterenStageIcon.EraseIcon();
+                    stageIcon.EraseIcon();
                 }
             }
         }
@@ -1725,16 +1725,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
                                 ItemInfoObject.transform.localScale = new UnityEngine.Vector3(0.5f, 0.5f, 1f);
                                 ItemInfoObject.transform.localPosition = UnityEngine.Vector3.zero;
                                 ItemInfoObject.transform.localEulerAngles = new UnityEngine.Vector3(0f, 0f, 12f);
-                                GoeEventItemInfo briterenEventItemInfo = ItemInfoObject.GetComponent<GoeEventItemInfo>();
+                                GoeEventItemInfo eventItemInfo = ItemInfoObject.GetComponent<GoeEventItemInfo>();
                                 // The info object's transforms are appended to the icon
                                 // controller's list so both move as one.
-                                UnityEngine.Transform[] mergedArray = new UnityEngine.Transform[Icon.AreaIconController.ObjectList.Length + briterenEventItemInfo.ObjectList.Length];
+                                UnityEngine.Transform[] mergedArray = new UnityEngine.Transform[Icon.AreaIconController.ObjectList.Length + eventItemInfo.ObjectList.Length];
                                 Array.Copy(Icon.AreaIconController.ObjectList, mergedArray, Icon.AreaIconController.ObjectList.Length);
-                                Array.Copy(briterenEventItemInfo.ObjectList, 0, mergedArray, Icon.AreaIconController.ObjectList.Length, briterenEventItemInfo.ObjectList.Length);
+                                Array.Copy(eventItemInfo.ObjectList, 0, mergedArray, Icon.AreaIconController.ObjectList.Length, eventItemInfo.ObjectList.Length);
                                 Icon.AreaIconController.ObjectList = new UnityEngine.Transform[mergedArray.Length];
                                 Array.Copy(mergedArray, Icon.AreaIconController.ObjectList, mergedArray.Length);
                                 mergedArray = null;
-                                briterenEventItemInfo.SetItemIcon(ID);
+                                eventItemInfo.SetItemIcon(ID);
                             }
                             Icon.gameObject.SetActiveRecursively(false);
                             EventStageIcon[ID] = EventIcon;
@@ -1886,16 +1886,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
             }
             else
             {
-                GoeStageIcon briterenStageIcon = StageIcon.StageIconTable["101"] as GoeStageIcon;
+                GoeStageIcon stageIcon = StageIcon.StageIconTable["101"] as GoeStageIcon;
                 StageIconBaseMoveController.SetSelectAreaID(101);
-                int stageID = briterenStageIcon.GetStageID();
+                int stageID = stageIcon.GetStageID();
                 int area = stageID / 100 - 1;
                 StageIconBaseMoveController.NowArea = area;
                 StageIconBaseMoveController.SetSelectAreaID(101);
                 UnityEngine.GameObject areaObject = StageIcon.AreaTrans[area];
-                UnityEngine.Vector3 localPosition2 = areaObject.transform.localPosition * -1f;
-                StageIconBase.transform.localPosition = localPosition2;
-                SetModelPos(briterenStageIcon.transform.localPosition);
+                UnityEngine.Vector3 areaPosition = areaObject.transform.localPosition * -1f;
+                StageIconBase.transform.localPosition = areaPosition;
+                SetModelPos(stageIcon.transform.localPosition);
             }
         }
     }
@@ -1947,8 +1947,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             UIScr.OpenLevelBase(true);
             if (GoeDynamicStatusManager.Instance.SelectStageID < GoeUserStatusManager.Instance.StartEventStageID)
             {
-                GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[GoeDynamicStatusManager.Instance.SelectStageID.ToString()] as GoeStageIcon;
-                SetModelPos(briterenStageIcon.transform.localPosition);
+                GoeStageIcon stageIcon = StageIcon.StageIconTable[GoeDynamicStatusManager.Instance.SelectStageID.ToString()] as GoeStageIcon;
+                SetModelPos(stageIcon.transform.localPosition);
                 SetStartStagePotition();
             }
             else
@@ -1963,7 +1963,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
         else if (GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.STAGE || GoeDynamicStatusManager.Instance.OpenStageType == GoeDynamicStatusManager.OPEN_STAGE_TYPE.AREA)
         {
             int openStageId = GoeDynamicStatusManager.Instance.OpenStageID;
-            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[openStageId.ToString()] as GoeStageIcon;
+            GoeStageIcon openStageIcon = StageIcon.StageIconTable[openStageId.ToString()] as GoeStageIcon;
         }
     }
 
@@ -2023,11 +2023,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
         Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
+            GoeStageIcon stageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
-            GoeStageIcon briterenStageIcon2 = iObj.GetComponent<GoeStageIcon>();
+            GoeStageIcon stageIcon = iObj.GetComponent<GoeStageIcon>();
         }
     }
 
@@ -2036,7 +2036,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
         Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
+            GoeStageIcon stageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
         }
         foreach (UnityEngine.GameObject iObj in EventStageIcon.Values)
         {
@@ -2437,10 +2437,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
         int stageId = _area * 100 + GoeUserStatusManager.Instance.GetMVPBossPosition(_area);
         int fromStageId = stageId;
         int steps = 0;
-        int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
-        ArrayList arrayList = new ArrayList();
-        ArrayList arrayList2 = new ArrayList();
-        ArrayList arrayList3 = new ArrayList();
+        int stageNum = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
+        ArrayList route = new ArrayList();
+        ArrayList routePositions = new ArrayList();
+        ArrayList routeDirections = new ArrayList();
         for (;;)
         {
             int direction = UnityEngine.Random.Range(1, 3);
@@ -2459,9 +2459,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
             }
             else
             {
-                if (stageId % 100 <= intFromLabel)
+                if (stageId % 100 <= stageNum)
                 {
-                    arrayList.Add(stageId);
+                    route.Add(stageId);
                     steps++;
                     if (steps >= moveCount)
                     {
@@ -2472,44 +2472,44 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 stageId--;
             }
         }
-        for (int i = 0; i < arrayList.Count; i++)
+        for (int i = 0; i < route.Count; i++)
         {
-            int nextStageId = (int)arrayList[i];
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[nextStageId.ToString()] as GoeStageIcon;
-            GoeStageIcon briterenStageIcon2 = StageIcon.StageIconTable[fromStageId.ToString()] as GoeStageIcon;
-            float f = briterenStageIcon2.transform.localPosition.x - briterenStageIcon.transform.localPosition.x;
-            float f2 = briterenStageIcon2.transform.localPosition.y - briterenStageIcon.transform.localPosition.y;
+            int nextStageId = (int)route[i];
+            GoeStageIcon nextIcon = StageIcon.StageIconTable[nextStageId.ToString()] as GoeStageIcon;
+            GoeStageIcon fromIcon = StageIcon.StageIconTable[fromStageId.ToString()] as GoeStageIcon;
+            float f = fromIcon.transform.localPosition.x - nextIcon.transform.localPosition.x;
+            float f2 = fromIcon.transform.localPosition.y - nextIcon.transform.localPosition.y;
             // 57.29578 converts radians to degrees. The angle is measured from the new stage to
             // the previous one, and each quadrant picks a facing.
             float angle = UnityEngine.Mathf.Atan2(f2, f) * 57.29578f;
             if (angle >= 0f && angle <= 90f)
             {
-                arrayList3.Add(GoeStageSelectVariable.DIRECTION.BL);
+                routeDirections.Add(GoeStageSelectVariable.DIRECTION.BL);
             }
             else if (angle > 90f && angle <= 180f)
             {
-                arrayList3.Add(GoeStageSelectVariable.DIRECTION.BR);
+                routeDirections.Add(GoeStageSelectVariable.DIRECTION.BR);
             }
             else if (angle < 0f && angle >= -90f)
             {
-                arrayList3.Add(GoeStageSelectVariable.DIRECTION.TL);
+                routeDirections.Add(GoeStageSelectVariable.DIRECTION.TL);
             }
             else
             {
-                arrayList3.Add(GoeStageSelectVariable.DIRECTION.TR);
+                routeDirections.Add(GoeStageSelectVariable.DIRECTION.TR);
             }
-            UnityEngine.Vector3 localPosition = briterenStageIcon.transform.localPosition;
+            UnityEngine.Vector3 localPosition = nextIcon.transform.localPosition;
             localPosition.z = MVPBossZPos;
-            arrayList2.Add(localPosition);
+            routePositions.Add(localPosition);
             fromStageId = nextStageId;
         }
         // The longest path decides how many steps the move loop runs.
-        if (MaxMoveMVPBossCount < arrayList.Count)
+        if (MaxMoveMVPBossCount < route.Count)
         {
-            MaxMoveMVPBossCount = arrayList.Count;
+            MaxMoveMVPBossCount = route.Count;
         }
-        MoveStageIDList[_area] = arrayList2;
-        MVPDirection[_area] = arrayList3;
+        MoveStageIDList[_area] = routePositions;
+        MVPDirection[_area] = routeDirections;
         GoeUserStatusManager.Instance.SetMVPBossPosition(_area, fromStageId % 100);
         MVPBossStageID.Add(fromStageId);
     }
@@ -2668,8 +2668,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         // ship.
         for (;;)
         {
-            int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
-            int stageNo = UnityEngine.Random.Range(1, intFromLabel + 1);
+            int stageNum = GoeDataTableManager.Instance.GetIntFromLabel("areadata", _area, "stage_num");
+            int stageNo = UnityEngine.Random.Range(1, stageNum + 1);
             int candidateId = _area * 100 + stageNo;
             if (!TreasureEventID.ContainsKey(candidateId) && candidateId != _stageid)
             {
@@ -2679,7 +2679,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
             }
         }
         int routeStageId = _stageid;
-        ArrayList arrayList = new ArrayList();
+        ArrayList routePositions = new ArrayList();
         for (;;)
         {
             if (shipStageId < _stageid)
@@ -2691,11 +2691,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 routeStageId++;
             }
             int intVal = routeStageId;
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[intVal.ToString()] as GoeStageIcon;
-            UnityEngine.Vector3 localPosition = briterenStageIcon.transform.localPosition;
+            GoeStageIcon stageIcon = StageIcon.StageIconTable[intVal.ToString()] as GoeStageIcon;
+            UnityEngine.Vector3 localPosition = stageIcon.transform.localPosition;
             localPosition.x += 100f;
             localPosition.z = TreasureShipZPos;
-            arrayList.Add(localPosition);
+            routePositions.Add(localPosition);
             // The assignment does not change routeStageId.
             routeStageId = intVal;
             if (routeStageId == shipStageId)
@@ -2703,11 +2703,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 break;
             }
         }
-        if (MaxMoveTreasureShipCount < arrayList.Count)
+        if (MaxMoveTreasureShipCount < routePositions.Count)
         {
-            MaxMoveTreasureShipCount = arrayList.Count;
+            MaxMoveTreasureShipCount = routePositions.Count;
         }
-        MoveShipStageIDList[_eventid] = arrayList;
+        MoveShipStageIDList[_eventid] = routePositions;
         GoeUserStatusManager.Instance.SetTreasureShipPosition(_eventid, routeStageId);
         TreasureShipStageID.Add(routeStageId);
     }
@@ -2893,11 +2893,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
         bool eventHeaderAdded = false;
         bool otherHeaderAdded = false;
         message = GoeDataTableManager.Instance.GetText(2002101) + "\n";
-        foreach (GoeSlotInfo briterenSlotInfo in PremiumSlotLimitTime)
+        foreach (GoeSlotInfo slotInfo in PremiumSlotLimitTime)
         {
-            if (!string.IsNullOrEmpty(briterenSlotInfo.SlotName))
+            if (!string.IsNullOrEmpty(slotInfo.SlotName))
             {
-                if (briterenSlotInfo.slotId < 100)
+                if (slotInfo.slotId < 100)
                 {
                     if (!normalHeaderAdded)
                     {
@@ -2906,7 +2906,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                         message += "\n";
                     }
                 }
-                else if (briterenSlotInfo.slotId < 10000)
+                else if (slotInfo.slotId < 10000)
                 {
                     if (!eventHeaderAdded)
                     {
@@ -2921,10 +2921,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
                     message += GoeDataTableManager.Instance.GetText(2002104);
                     message += "\n";
                 }
-                message += briterenSlotInfo.SlotName;
+                message += slotInfo.SlotName;
                 message += "[ffaa00]";
                 string hoursText = GoeDataTableManager.Instance.GetText(4000166);
-                int hours = briterenSlotInfo.LimitTime / 60 / 60 + 1;
+                int hours = slotInfo.LimitTime / 60 / 60 + 1;
                 message += hoursText.Replace("%d", hours.ToString());
                 message += GoeDataTableManager.Instance.GetText(2002116);
             }
@@ -3103,11 +3103,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
         int intVal = GoeDynamicStatusManager.Instance.SelectStageID;
         if (tableData.ContainsId(intVal) && tableData.ContainsKey("need_npc_id"))
         {
-            int intFromId = tableData.GetIntFromId(intVal, "need_npc_id");
-            if (intFromId != 0)
+            int needNpcId = tableData.GetIntFromId(intVal, "need_npc_id");
+            if (needNpcId != 0)
             {
                 gotoLevelBase = false;
-                UpdateNeedNPCPopUp(intFromId);
+                UpdateNeedNPCPopUp(needNpcId);
             }
         }
         if (gotoLevelBase)
@@ -3719,16 +3719,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
         UIScr.UpdateMenuPanel();
         if (MVPBossList.Count != 0)
         {
-            foreach (BriterenAvatar briterenAvatar in MVPBossList.Values)
+            foreach (BriterenAvatar mvpBoss in MVPBossList.Values)
             {
-                briterenAvatar.gameObject.SetActiveRecursively(true);
+                mvpBoss.gameObject.SetActiveRecursively(true);
             }
         }
         if (TreasureShipList.Count != 0)
         {
-            foreach (BriterenAvatar briterenAvatar2 in TreasureShipList.Values)
+            foreach (BriterenAvatar treasureShip in TreasureShipList.Values)
             {
-                briterenAvatar2.gameObject.SetActiveRecursively(true);
+                treasureShip.gameObject.SetActiveRecursively(true);
             }
         }
         Princess.gameObject.SetActiveRecursively(true);
@@ -3818,16 +3818,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
         Player.gameObject.SetActiveRecursively(false);
         if (MVPBossList.Count != 0)
         {
-            foreach (BriterenAvatar briterenAvatar in MVPBossList.Values)
+            foreach (BriterenAvatar mvpBoss in MVPBossList.Values)
             {
-                briterenAvatar.gameObject.SetActiveRecursively(false);
+                mvpBoss.gameObject.SetActiveRecursively(false);
             }
         }
         if (TreasureShipList.Count != 0)
         {
-            foreach (BriterenAvatar briterenAvatar2 in TreasureShipList.Values)
+            foreach (BriterenAvatar treasureShip in TreasureShipList.Values)
             {
-                briterenAvatar2.gameObject.SetActiveRecursively(false);
+                treasureShip.gameObject.SetActiveRecursively(false);
             }
         }
         GoeSceneManager.Instance.StageSelectBG.enabled = false;
@@ -4040,8 +4040,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             GoeDynamicStatusManager.Instance.SelectStageRatioEnt = stageStatusStr.RatioEnt;
             GoeDynamicStatusManager.Instance.SelectStageRatioCoin = stageStatusStr.RatioCoin;
         }
-        GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[sID.ToString()] as GoeStageIcon;
-        SetModelPos(briterenStageIcon.transform.localPosition);
+        GoeStageIcon stageIcon = StageIcon.StageIconTable[sID.ToString()] as GoeStageIcon;
+        SetModelPos(stageIcon.transform.localPosition);
         changeStageSelectState(PHASE.LEVEL_SELECT);
         GoeUserStatusManager.Instance.SetSelectStageID(sID);
         isMVPBossStage = false;
@@ -4165,11 +4165,11 @@ public class BriterenStageSelect : GoeStageSelectVariable
             Hashtable hashtable = null;
             foreach (object obj in stageEventData)
             {
-                Hashtable hashtable2 = (Hashtable)obj;
-                int eventStageId = (int)hashtable2["stage_id"];
+                Hashtable eventData = (Hashtable)obj;
+                int eventStageId = (int)eventData["stage_id"];
                 if (SelectStageID == eventStageId)
                 {
-                    hashtable = hashtable2;
+                    hashtable = eventData;
                     break;
                 }
             }
@@ -4266,29 +4266,29 @@ public class BriterenStageSelect : GoeStageSelectVariable
         if (tableData.ContainsId(intVal))
         {
             ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
-            Hashtable hashtable2 = null;
+            Hashtable selectedEvent = null;
             foreach (object obj in stageEventData)
             {
-                Hashtable hashtable3 = (Hashtable)obj;
-                int stageId = (int)hashtable3["stage_id"];
+                Hashtable eventData = (Hashtable)obj;
+                int stageId = (int)eventData["stage_id"];
                 if (SelectStageID == stageId)
                 {
-                    hashtable2 = hashtable3;
+                    selectedEvent = eventData;
                     break;
                 }
             }
-            if (hashtable2 != null && (int)hashtable2["event_type"] == 4)
+            if (selectedEvent != null && (int)selectedEvent["event_type"] == 4)
             {
                 changeStageSelectState(PHASE.LIMIT_CHECK);
                 return;
             }
             if (tableData.ContainsKey("need_npc_id"))
             {
-                int intFromId = tableData.GetIntFromId(intVal, "need_npc_id");
-                if (intFromId != 0)
+                int needNpcId = tableData.GetIntFromId(intVal, "need_npc_id");
+                if (needNpcId != 0)
                 {
                     openLevelBase = false;
-                    UpdateNeedNPCPopUp(intFromId);
+                    UpdateNeedNPCPopUp(needNpcId);
                 }
                 else
                 {
@@ -4483,13 +4483,13 @@ public class BriterenStageSelect : GoeStageSelectVariable
             string col = "need_coin_rank" + level.ToString();
             if (tableData.ContainsKey(col))
             {
-                int intFromId = tableData.GetIntFromId(intVal, col);
+                int needCoin = tableData.GetIntFromId(intVal, col);
                 StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(GoeDynamicStatusManager.Instance.SelectStageID);
                 if (stageClearData != null && stageClearData.RatioEnt != 0)
                 {
-                    intFromId -= intFromId * stageClearData.RatioEnt / 100;
+                    needCoin -= needCoin * stageClearData.RatioEnt / 100;
                 }
-                if (intFromId != 0)
+                if (needCoin != 0)
                 {
                     ArrayList stageEventData = GoeDynamicStatusManager.Instance.StageEventData;
                     foreach (object obj in stageEventData)
@@ -4507,8 +4507,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
                         }
                     }
                     selectBacker = false;
-                    UpdateNeedCoinPopUp(intFromId, EventStageisSecond);
-                    GoeDynamicStatusManager.Instance.eventStagePrice = intFromId;
+                    UpdateNeedCoinPopUp(needCoin, EventStageisSecond);
+                    GoeDynamicStatusManager.Instance.eventStagePrice = needCoin;
                 }
             }
         }
@@ -4562,16 +4562,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 GoeAvatarManager.Instance.RecycleAvatar("player");
                 if (MVPBossList.Count != 0)
                 {
-                    foreach (BriterenAvatar briterenAvatar in MVPBossList.Values)
+                    foreach (BriterenAvatar mvpBoss in MVPBossList.Values)
                     {
-                        GoeAvatarManager.Instance.RecycleAvatar(briterenAvatar);
+                        GoeAvatarManager.Instance.RecycleAvatar(mvpBoss);
                     }
                 }
                 if (TreasureShipList.Count != 0)
                 {
-                    foreach (BriterenAvatar briterenAvatar2 in TreasureShipList.Values)
+                    foreach (BriterenAvatar treasureShip in TreasureShipList.Values)
                     {
-                        GoeAvatarManager.Instance.RecycleAvatar(briterenAvatar2);
+                        GoeAvatarManager.Instance.RecycleAvatar(treasureShip);
                     }
                 }
                 PartyVerification.RecycleItemIcon();
@@ -4722,10 +4722,10 @@ public class BriterenStageSelect : GoeStageSelectVariable
         Hashtable hashtable = GoeUserStatusManager.Instance.GetAllStageClearData();
         foreach (StageStatusClass.StageStatusStr stageStatusStr in hashtable.Values)
         {
-            GoeStageIcon briterenStageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
-            if (briterenStageIcon != null && stageStatusStr.Open && stageStatusStr.StageID / 100 <= GoeDynamicStatusManager.Instance.MaxAreaNum)
+            GoeStageIcon stageIcon = StageIcon.StageIconTable[stageStatusStr.StageID.ToString()] as GoeStageIcon;
+            if (stageIcon != null && stageStatusStr.Open && stageStatusStr.StageID / 100 <= GoeDynamicStatusManager.Instance.MaxAreaNum)
             {
-                briterenStageIcon.ResetStageBuff();
+                stageIcon.ResetStageBuff();
             }
         }
         WaitCreateEventStage = true;
