@@ -50,8 +50,8 @@ public class BriterenCharaIcon : MonoBehaviour
 		this.ButtonHoldPress.SetUIAnchor(_anchor);
 		this.Icon.enabled = true;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
-		int intFromId = tableData.GetIntFromId(this.CharaID, "icon");
-		GoeIconManager2.Instance.ApplyIcon(this.Icon, intFromId);
+		int iconId = tableData.GetIntFromId(this.CharaID, "icon");
+		GoeIconManager2.Instance.ApplyIcon(this.Icon, iconId);
 		this.Level.enabled = true;
 		this.Level.text = _lv.ToString();
 		// Count beyond the first copy; the label text is set even while hidden, so it can show a

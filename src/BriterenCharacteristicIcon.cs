@@ -73,15 +73,15 @@ public class BriterenCharacteristicIcon : MonoBehaviour
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("characteristic_details_datas");
 		this.Text.text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(aid, "name_text"));
 		this.infoTextID = tableData.GetIntFromId(aid, "info_text");
-		int intFromId = tableData.GetIntFromId(aid, "type");
-		if (intFromId == 6)
+		int type = tableData.GetIntFromId(aid, "type");
+		if (type == 6)
 		{
 			this.Line.enabled = false;
 		}
 		else
 		{
 			this.Line.enabled = true;
-			this.Line.spriteName = this.LineColorSprite[intFromId];
+			this.Line.spriteName = this.LineColorSprite[type];
 		}
 	}
 

@@ -84,12 +84,12 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 		// read.
 		for (int i = 1; i <= this.MaxAbilityNum; i++)
 		{
-			int intFromId = tableData.GetIntFromId(did, "abi_" + i.ToString());
-			if (intFromId <= 0)
+			int abilityId = tableData.GetIntFromId(did, "abi_" + i.ToString());
+			if (abilityId <= 0)
 			{
 				break;
 			}
-			this.AbilityIDList.Add(intFromId);
+			this.AbilityIDList.Add(abilityId);
 		}
 		for (int j = 0; j < this.AbilityIDList.Count; j++)
 		{
@@ -106,10 +106,10 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 
 	private Vector3 CreatePosition(int index)
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 pos = Vector3.zero;
 		// Icons stack downward, 48 units apart. Example: index 2 sits at y = -96.
-		zero.y -= index * this.yInterval;
-		return zero;
+		pos.y -= index * this.yInterval;
+		return pos;
 	}
 
 	/// <summary>

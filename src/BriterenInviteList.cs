@@ -366,11 +366,11 @@ public class BriterenInviteList : MonoBehaviour
 	public void UpdateCollider(bool _state)
 	{
 		this.DragArea.enabled = _state;
-		foreach (BriterenInviteMenu briterenInviteMenu in this.ScriptList)
+		foreach (BriterenInviteMenu inviteMenu in this.ScriptList)
 		{
-			if (briterenInviteMenu != null)
+			if (inviteMenu != null)
 			{
-				briterenInviteMenu.UpdateCollider(false);
+				inviteMenu.UpdateCollider(false);
 			}
 		}
 	}

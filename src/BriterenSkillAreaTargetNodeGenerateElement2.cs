@@ -522,12 +522,12 @@ public class BriterenSkillAreaTargetNodeGenerateElement2 : BriterenSkillBaseElem
 				if(    generateType == GenerateType.ParallelSkillToTarget
 					&& go )
 				{
-					GoeObjectTracer2 briterenTracer = go.GetComponent<GoeObjectTracer2>();
-					if( briterenTracer )
+					GoeObjectTracer2 tracer = go.GetComponent<GoeObjectTracer2>();
+					if( tracer )
 					{
 						// Without a target the tracer follows this unit's own centre.
 						Transform tarCenter = ( tbc != null ) ? tbc.GetTargetTransform() : parentBattleController.GetTargetTransform();
-						briterenTracer.SetTraceTarget( tarCenter, null, NorvaLix.LinkMode.CenterTrace, null, false, 0.0f, true );
+						tracer.SetTraceTarget( tarCenter, null, NorvaLix.LinkMode.CenterTrace, null, false, 0.0f, true );
 					}
 				}
 			}

@@ -143,11 +143,11 @@ public class BriterenSkillAttributeChangeElement : BriterenSkillBaseElement2
 		}
 		
 		//UIアイコン変更
-		NorvaLixHpGUI briterenHpUI = parentBattleController.GetMyHPGUI();
-		if( briterenHpUI )
+		NorvaLixHpGUI hpGUI = parentBattleController.GetMyHPGUI();
+		if( hpGUI )
 		{
-			briterenHpUI.ReInit( parentBattleController );
-			briterenHpUI.Show(true, 3.0f);
+			hpGUI.ReInit( parentBattleController );
+			hpGUI.Show(true, 3.0f);
 		}
 	}
 	

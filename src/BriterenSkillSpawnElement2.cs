@@ -230,18 +230,18 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 		spawnedObject = BriterenObjectPoolManager.Instance.CreatePooled (myGameObject, tg, pos, rot);
 
 		if (spawnedObject) {
-			NorvaLixController2 briterenBC = spawnedObject.GetComponent<NorvaLixController2>();
-			if(briterenBC == null) return;
+			NorvaLixController2 spawnedBC = spawnedObject.GetComponent<NorvaLixController2>();
+			if(spawnedBC == null) return;
 			
 			// Skill方に設定
-			if (briterenBC.myUnitType != NorvaLix.UnitType.Gimmick)
+			if (spawnedBC.myUnitType != NorvaLix.UnitType.Gimmick)
 			{
-				briterenBC.GetSkillManager ().SetTopOwnerID (GetTopOwnerID ());
+				spawnedBC.GetSkillManager ().SetTopOwnerID (GetTopOwnerID ());
 			}
 			
-			briterenBC.myTransform.parent = NorvaLixManager.Instance.battleObjectsNode;
+			spawnedBC.myTransform.parent = NorvaLixManager.Instance.battleObjectsNode;
 			
-			if (briterenBC.myUnitType != NorvaLix.UnitType.Gimmick)
+			if (spawnedBC.myUnitType != NorvaLix.UnitType.Gimmick)
 			{
 				if (parentSkillManagerScr)
 				{
@@ -262,17 +262,17 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 				}
 			}
 			
-			briterenBC.myTransform.localScale = new Vector3(sc,sc,sc);
-			briterenBC.GetSkillManager ().SetSkillScale (sc);
+			spawnedBC.myTransform.localScale = new Vector3(sc,sc,sc);
+			spawnedBC.GetSkillManager ().SetSkillScale (sc);
 			
 			if (positionAdjustMode == PositionAdjustMode.Ground) {
 				Vector3 result = Vector3.zero;
 				if (GetGroundSpawnPosition(ref result))
-					briterenBC.myTransform.position = result;
+					spawnedBC.myTransform.position = result;
 			} else if (positionAdjustMode == PositionAdjustMode.TargetLink) {
 				Transform target = parentSkill.GetSkillTargetNode();
 				if (target)
-					briterenBC.AttachNode(target,parentSkill.GetSkillTargetId());
+					spawnedBC.AttachNode(target,parentSkill.GetSkillTargetId());
 			}
 			
 			NorvaLixController2 parentbc = null;
@@ -285,37 +285,37 @@ public class BriterenSkillSpawnElement2 : BriterenSkillBaseElement2 {
 			}
 			if (parentbc != null) {
 				if(copyAtkPower){
-					briterenBC.atkPower = parentbc.GetAtkPower();
+					spawnedBC.atkPower = parentbc.GetAtkPower();
 				}
-				briterenBC.hitRituPower = parentbc.GetAtkHitPower();
+				spawnedBC.hitRituPower = parentbc.GetAtkHitPower();
 
 				// Gimmickはパッシブのパターン１パイプで指定していない限り、攻撃しないようにする
-				if (briterenBC.myUnitType != NorvaLix.UnitType.Gimmick)
+				if (spawnedBC.myUnitType != NorvaLix.UnitType.Gimmick)
 				{
-					briterenBC.SetParentBattleController(parentbc);
-					briterenBC.attributeType = parentbc.GetAtkAttribute();
+					spawnedBC.SetParentBattleController(parentbc);
+					spawnedBC.attributeType = parentbc.GetAtkAttribute();
 				}
 			}
 			
 			// Bulletに速度を足し算する
-			if(briterenBC && parentSkillManagerScr){
-				Rigidbody rigid = briterenBC.myRigidbody;
+			if(spawnedBC && parentSkillManagerScr){
+				Rigidbody rigid = spawnedBC.myRigidbody;
 				if(rigid && !rigid.isKinematic && parentSkillManagerScr.myRigidbody){
 					rigid.velocity = parentSkillManagerScr.myRigidbody.velocity * forceMultiply;
 				}
 			}
 
 			if (copyOwnerEquipModel) {
-				CopyOwnerWeaponModel(briterenBC);
+				CopyOwnerWeaponModel(spawnedBC);
 			}
 			
-			if ( briterenBC.myUnitType == NorvaLix.UnitType.Gimmick )
+			if ( spawnedBC.myUnitType == NorvaLix.UnitType.Gimmick )
 			{
-				GoeGimmickBattleController3 bc = briterenBC as GoeGimmickBattleController3;
+				GoeGimmickBattleController3 bc = spawnedBC as GoeGimmickBattleController3;
 				
 				if ( bc != null )
 				{
-					NorvaLixManager.Instance.AddBattleObject( briterenBC.myGameObject, briterenBC.myUnitType );
+					NorvaLixManager.Instance.AddBattleObject( spawnedBC.myGameObject, spawnedBC.myUnitType );
 					
 					bc.IsSpawnedGimmick	= true;
 

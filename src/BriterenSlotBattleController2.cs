@@ -331,14 +331,14 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				this.scrRotStretch = stretch;
 			}
 		}
-		Animation[] componentsInChildren = base.gameObject.GetComponentsInChildren<Animation>();
-		if (componentsInChildren != null)
+		Animation[] animations = base.gameObject.GetComponentsInChildren<Animation>();
+		if (animations != null)
 		{
 			if (this.slotBodyAnim == null)
 			{
-				for (int i = 0; i < componentsInChildren.Length; i++)
+				for (int i = 0; i < animations.Length; i++)
 				{
-					Animation animation = componentsInChildren[i];
+					Animation animation = animations[i];
 					if (!(animation == null))
 					{
 						// Only the first Animation found among the children is used as the slot
@@ -352,12 +352,12 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				}
 			}
 		}
-		Transform[] componentsInChildren2 = base.gameObject.GetComponentsInChildren<Transform>();
-		if (componentsInChildren2 == null)
+		Transform[] transforms = base.gameObject.GetComponentsInChildren<Transform>();
+		if (transforms == null)
 		{
 			return;
 		}
-		Transform[] bones = componentsInChildren2;
+		Transform[] bones = transforms;
 		for (int j = 0; j < bones.Length; j++)
 		{
 			Transform transform = bones[j];
@@ -959,21 +959,21 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 		{
 			return;
 		}
-		GoeGamblerPlayerBattleController2 briterenGamblerPlayerBattleController = parentBattleController as GoeGamblerPlayerBattleController2;
-		if (briterenGamblerPlayerBattleController != null)
+		GoeGamblerPlayerBattleController2 gambler = parentBattleController as GoeGamblerPlayerBattleController2;
+		if (gambler != null)
 		{
-			this.gamblerPlayerBattleController = briterenGamblerPlayerBattleController;
-			this.skillPreview = briterenGamblerPlayerBattleController.slotSkillPreview;
+			this.gamblerPlayerBattleController = gambler;
+			this.skillPreview = gambler.slotSkillPreview;
 			if (!this.skillPreview)
 			{
-				this.slotStopType = (NorvaLix.GamblerSlotType)briterenGamblerPlayerBattleController.SlotResult;
-				this.slotStopMiracle = briterenGamblerPlayerBattleController.isPrincessMiracle;
+				this.slotStopType = (NorvaLix.GamblerSlotType)gambler.SlotResult;
+				this.slotStopMiracle = gambler.isPrincessMiracle;
 			}
 			else
 			{
 				// In skill preview a random result is generated and no re-spin is ever played.
-				briterenGamblerPlayerBattleController.SetRandomResultForSkillPreview();
-				this.slotStopType = (NorvaLix.GamblerSlotType)briterenGamblerPlayerBattleController.SlotResult;
+				gambler.SetRandomResultForSkillPreview();
+				this.slotStopType = (NorvaLix.GamblerSlotType)gambler.SlotResult;
 				this.slotStopMiracle = false;
 			}
 			// On a miracle, the real result moves to the second spin and the first spin is forced
@@ -988,8 +988,8 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				this.slotStopMiracleType = NorvaLix.GamblerSlotType.OH_MY_GOD;
 			}
 			this.isSlotMiracleRunning = false;
-			this.slotDropNum = briterenGamblerPlayerBattleController.SlotDropNum;
-			briterenGamblerPlayerBattleController.SetSlotBattleController(this);
+			this.slotDropNum = gambler.SlotDropNum;
+			gambler.SetSlotBattleController(this);
 		}
 	}
 
@@ -1219,45 +1219,45 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 	private Vector2 getEffectLoopRandomPos()
 	{
 		Vector2 result = Vector2.zero;
-		Vector2 zero = Vector2.zero;
-		Vector2 zero2 = Vector2.zero;
-		Vector2 zero3 = Vector2.zero;
-		Vector2 zero4 = Vector2.zero;
+		Vector2 rangeMin = Vector2.zero;
+		Vector2 rangeMax = Vector2.zero;
+		Vector2 extraRangeMin = Vector2.zero;
+		Vector2 extraRangeMax = Vector2.zero;
 		if (GoeSceneManager.Instance.ScreenAcpect == GoeSceneManager.SCREEN_ACPECT.HORIZONTAL)
 		{
-			zero.x = this.slotLoopEffectRandomRangeMin.x;
-			zero2.x = this.slotLoopEffectRandomRangeMax.x;
-			zero.y = this.slotLoopEffectRandomRangeMin.y;
-			zero2.y = this.slotLoopEffectRandomRangeMax.y;
-			zero3.x = this.slotLoopEffectRandomRangeMin2.x;
-			zero4.x = this.slotLoopEffectRandomRangeMax2.x;
-			zero3.y = this.slotLoopEffectRandomRangeMin2.y;
-			zero4.y = this.slotLoopEffectRandomRangeMax2.y;
+			rangeMin.x = this.slotLoopEffectRandomRangeMin.x;
+			rangeMax.x = this.slotLoopEffectRandomRangeMax.x;
+			rangeMin.y = this.slotLoopEffectRandomRangeMin.y;
+			rangeMax.y = this.slotLoopEffectRandomRangeMax.y;
+			extraRangeMin.x = this.slotLoopEffectRandomRangeMin2.x;
+			extraRangeMax.x = this.slotLoopEffectRandomRangeMax2.x;
+			extraRangeMin.y = this.slotLoopEffectRandomRangeMin2.y;
+			extraRangeMax.y = this.slotLoopEffectRandomRangeMax2.y;
 		}
 		else
 		{
-			zero.x = this.slotLoopEffectRandomRangeMin3.x;
-			zero2.x = this.slotLoopEffectRandomRangeMax3.x;
-			zero.y = this.slotLoopEffectRandomRangeMin3.y;
-			zero2.y = this.slotLoopEffectRandomRangeMax3.y;
-			zero3.x = this.slotLoopEffectRandomRangeMin4.x;
-			zero4.x = this.slotLoopEffectRandomRangeMax4.x;
-			zero3.y = this.slotLoopEffectRandomRangeMin4.y;
-			zero4.y = this.slotLoopEffectRandomRangeMax4.y;
+			rangeMin.x = this.slotLoopEffectRandomRangeMin3.x;
+			rangeMax.x = this.slotLoopEffectRandomRangeMax3.x;
+			rangeMin.y = this.slotLoopEffectRandomRangeMin3.y;
+			rangeMax.y = this.slotLoopEffectRandomRangeMax3.y;
+			extraRangeMin.x = this.slotLoopEffectRandomRangeMin4.x;
+			extraRangeMax.x = this.slotLoopEffectRandomRangeMax4.x;
+			extraRangeMin.y = this.slotLoopEffectRandomRangeMin4.y;
+			extraRangeMax.y = this.slotLoopEffectRandomRangeMax4.y;
 		}
 		bool retry = true;
 		while (retry)
 		{
 			BriterenSlotBattleController2.EffectRandomPos effectRandomPos = BriterenSlotBattleController2.EffectRandomPos._A;
-			BriterenSlotBattleController2.EffectRandomPos effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._NONE;
+			BriterenSlotBattleController2.EffectRandomPos drawnPos = BriterenSlotBattleController2.EffectRandomPos._NONE;
 			bool eUsed = false;
 			for (int i = 0; i < this.slotLoopEffectRandomTemp.Length; i++)
 			{
-				BriterenSlotBattleController2.EffectRandomPos effectRandomPos3 = this.slotLoopEffectRandomTemp[i];
+				BriterenSlotBattleController2.EffectRandomPos usedPos = this.slotLoopEffectRandomTemp[i];
 				// Once E has been used in the current round it is not forced again; otherwise
 				// position kind A is the default, and a draw of 0..4 replaces it, where 4 (E)
 				// skips the first offset entirely.
-				if (effectRandomPos3 == BriterenSlotBattleController2.EffectRandomPos._E)
+				if (usedPos == BriterenSlotBattleController2.EffectRandomPos._E)
 				{
 					eUsed = true;
 					break;
@@ -1274,39 +1274,39 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				// Ranges are handled in tenths: with min -0.2 and max 0.2 this is Range(-2, 3),
 				// giving -0.2..0.2 in steps of 0.1. Adding 0.1 before scaling makes the max value
 				// reachable, since the int Range excludes its upper bound.
-				int tenthsX = UnityEngine.Random.Range((int)(zero.x * 10f), (int)((zero2.x + 0.1f) * 10f));
-				int tenthsY = UnityEngine.Random.Range((int)(zero.y * 10f), (int)((zero2.y + 0.1f) * 10f));
+				int tenthsX = UnityEngine.Random.Range((int)(rangeMin.x * 10f), (int)((rangeMax.x + 0.1f) * 10f));
+				int tenthsY = UnityEngine.Random.Range((int)(rangeMin.y * 10f), (int)((rangeMax.y + 0.1f) * 10f));
 				result.x = tenthsX * 0.1f;
 				result.y = tenthsY * 0.1f;
 				// The first offset is classified by quadrant (A..D); any offset on an axis,
 				// including zero, counts as E.
 				if (result.x > 0f && result.y > 0f)
 				{
-					effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._A;
+					drawnPos = BriterenSlotBattleController2.EffectRandomPos._A;
 				}
 				else if (result.x > 0f && result.y < 0f)
 				{
-					effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._B;
+					drawnPos = BriterenSlotBattleController2.EffectRandomPos._B;
 				}
 				else if (result.x < 0f && result.y > 0f)
 				{
-					effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._C;
+					drawnPos = BriterenSlotBattleController2.EffectRandomPos._C;
 				}
 				else if (result.x < 0f && result.y < 0f)
 				{
-					effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._D;
+					drawnPos = BriterenSlotBattleController2.EffectRandomPos._D;
 				}
 				else
 				{
-					effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._E;
+					drawnPos = BriterenSlotBattleController2.EffectRandomPos._E;
 				}
 			}
 			else
 			{
-				effectRandomPos2 = BriterenSlotBattleController2.EffectRandomPos._E;
+				drawnPos = BriterenSlotBattleController2.EffectRandomPos._E;
 			}
-			int extraTenthsX = UnityEngine.Random.Range((int)(zero3.x * 10f), (int)((zero4.x + 0.1f) * 10f));
-			int extraTenthsY = UnityEngine.Random.Range((int)(zero3.y * 10f), (int)((zero4.y + 0.1f) * 10f));
+			int extraTenthsX = UnityEngine.Random.Range((int)(extraRangeMin.x * 10f), (int)((extraRangeMax.x + 0.1f) * 10f));
+			int extraTenthsY = UnityEngine.Random.Range((int)(extraRangeMin.y * 10f), (int)((extraRangeMax.y + 0.1f) * 10f));
 			result.x += extraTenthsX * 0.1f;
 			result.y += extraTenthsY * 0.1f;
 			// A candidate whose quadrant was already used in this round is rejected and redrawn,
@@ -1317,12 +1317,12 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 				bool usedBefore = false;
 				for (int j = 0; j < this.slotLoopEffectRandomTemp.Length; j++)
 				{
-					BriterenSlotBattleController2.EffectRandomPos effectRandomPos4 = this.slotLoopEffectRandomTemp[j];
-					if (effectRandomPos4 == BriterenSlotBattleController2.EffectRandomPos._NONE)
+					BriterenSlotBattleController2.EffectRandomPos usedPos = this.slotLoopEffectRandomTemp[j];
+					if (usedPos == BriterenSlotBattleController2.EffectRandomPos._NONE)
 					{
 						break;
 					}
-					if (effectRandomPos4 == effectRandomPos2)
+					if (usedPos == drawnPos)
 					{
 						usedBefore = true;
 						break;
@@ -1339,19 +1339,19 @@ public class BriterenSlotBattleController2 : NorvaLixController2
 			}
 			if (!retry)
 			{
-				this.slotLoopEffectRandomTemp[this.slotLoopEffectRandomCount] = effectRandomPos2;
+				this.slotLoopEffectRandomTemp[this.slotLoopEffectRandomCount] = drawnPos;
 				this.slotLoopEffectRandomCount++;
 				bool allFilled = true;
 				BriterenSlotBattleController2.EffectRandomPos last_pos = BriterenSlotBattleController2.EffectRandomPos._NONE;
 				for (int k = 0; k < this.slotLoopEffectRandomTemp.Length; k++)
 				{
-					BriterenSlotBattleController2.EffectRandomPos effectRandomPos5 = this.slotLoopEffectRandomTemp[k];
-					if (effectRandomPos5 == BriterenSlotBattleController2.EffectRandomPos._NONE)
+					BriterenSlotBattleController2.EffectRandomPos usedPos = this.slotLoopEffectRandomTemp[k];
+					if (usedPos == BriterenSlotBattleController2.EffectRandomPos._NONE)
 					{
 						allFilled = false;
 						break;
 					}
-					last_pos = effectRandomPos5;
+					last_pos = usedPos;
 				}
 				// When all five slots are filled the history is reset but keeps the last position,
 				// so the next round cannot start in the same quadrant as the one just used.

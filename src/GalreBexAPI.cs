@@ -1037,8 +1037,8 @@ public class GalreBexAPI : GalreBexVariable
 		if (_at == 2)
 		{
 			GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
-			int intFromId = tableData.GetIntFromId(itemID, "category");
-			if ((intFromId >= 1 && intFromId <= 89) || (intFromId >= 600 && intFromId <= 689))
+			int category = tableData.GetIntFromId(itemID, "category");
+			if ((category >= 1 && category <= 89) || (category >= 600 && category <= 689))
 			{
 				hashtable["cewi"] = _cewi;
 			}

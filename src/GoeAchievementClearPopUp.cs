@@ -249,8 +249,8 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			if (tableData.GetIntFromId(DrawAcievementID, "condition1") == 1)
 			{
 				string clearText = GoeDataTableManager.Instance.GetText(2002132);
-				int intFromId = tableData.GetIntFromId(DrawAcievementID, "condition1_num_1");
-				clearText = clearText.Replace("%d", intFromId.ToString());
+				int conditionNum = tableData.GetIntFromId(DrawAcievementID, "condition1_num_1");
+				clearText = clearText.Replace("%d", conditionNum.ToString());
 				ClearText.text = clearText;
 			}
 			else
@@ -358,13 +358,13 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			// text, and makes the icon below use this replaced id.
 			GetItemID = GoeGenericFunction.Instance.CheckNPCMAX(GetItemID, DrawAcievementID, out forceID);
 		}
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
-		int intFromId = tableData2.GetIntFromId(GetItemID, "category");
-		if (intFromId == 256)
+		GoeTableData itemTable = GoeDataTableManager.Instance.GetTableData("itemdatas");
+		int category = itemTable.GetIntFromId(GetItemID, "category");
+		if (category == 256)
 		{
 			salariesText = GoeDataTableManager.Instance.GetText(2002198);
 		}
-		else if (intFromId == 257)
+		else if (category == 257)
 		{
 			salariesText = GoeDataTableManager.Instance.GetText(2002134);
 		}
@@ -384,8 +384,8 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		}
 		NextQuestIcon.enabled = false;
 		SalariesText2.text = "-";
-		int intFromId2 = tableData.GetIntFromId(DrawAcievementID, "next");
-		if (tableData.ContainsId(intFromId2))
+		int nextAchievementId = tableData.GetIntFromId(DrawAcievementID, "next");
+		if (tableData.ContainsId(nextAchievementId))
 		{
 			int conditionNum = 0;
 			int nextItemId = 0;
@@ -403,13 +403,13 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			case 9:
 			case 10:
 			case 11:
-				conditionNum = tableData.GetIntFromId(intFromId2, "condition1_num_1");
-				nextItemId = tableData.GetIntFromId(intFromId2, "item_id_1");
-				nextItemId = GoeGenericFunction.Instance.CheckNPCMAX(nextItemId, intFromId2, out forceID2);
-				if (tableData.GetIntFromId(intFromId2, "condition1") == 1)
+				conditionNum = tableData.GetIntFromId(nextAchievementId, "condition1_num_1");
+				nextItemId = tableData.GetIntFromId(nextAchievementId, "item_id_1");
+				nextItemId = GoeGenericFunction.Instance.CheckNPCMAX(nextItemId, nextAchievementId, out forceID2);
+				if (tableData.GetIntFromId(nextAchievementId, "condition1") == 1)
 				{
-					int intFromId3 = tableData2.GetIntFromId(nextItemId, "category");
-					if (intFromId3 == 257)
+					int nextCategory = itemTable.GetIntFromId(nextItemId, "category");
+					if (nextCategory == 257)
 					{
 						salariesText = GoeDataTableManager.Instance.GetText(2002200);
 					}
@@ -418,12 +418,12 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 						salariesText = GoeDataTableManager.Instance.GetText(2002135);
 					}
 					salariesText = salariesText.Replace("%d", conditionNum.ToString());
-					salariesText = salariesText.Replace("%s", GetItemName(nextItemId, intFromId2, forceID2));
+					salariesText = salariesText.Replace("%s", GetItemName(nextItemId, nextAchievementId, forceID2));
 					SalariesText2.text = salariesText;
 				}
 				else
 				{
-					SalariesText2.text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(intFromId2, "mDetailTxtID"));
+					SalariesText2.text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(nextAchievementId, "mDetailTxtID"));
 				}
 				break;
 			}
@@ -436,15 +436,15 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			}
 			// A "-" in mIconImageID means the achievement has no sprite of its own, so the reward
 			// item's icon is shown instead.
-			if (tableData.GetStringFromId(intFromId2, "mIconImageID") != "-")
+			if (tableData.GetStringFromId(nextAchievementId, "mIconImageID") != "-")
 			{
 				NextQuestIcon.enabled = true;
-				NextQuestIcon.spriteName = tableData.GetStringFromId(intFromId2, "mIconImageID");
+				NextQuestIcon.spriteName = tableData.GetStringFromId(nextAchievementId, "mIconImageID");
 			}
 			else
 			{
 				NextQuestIcon.enabled = false;
-				int nextIconItemId = tableData.GetIntFromId(intFromId2, "item_id_1");
+				int nextIconItemId = tableData.GetIntFromId(nextAchievementId, "item_id_1");
 				if (forceID2)
 				{
 					nextIconItemId = nextItemId;
@@ -550,7 +550,7 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		int index = 1;
 		string empty = string.Empty;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
+		GoeTableData itemTable = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		// Walks item_id_1, item_id_2, ... until a column is missing or holds 0. For example, item
 		// ids 501, 502, 0 give rewardVariety 2 and maxRarity equal to the higher rank of the two;
 		// an id missing from itemdatas still counts toward variety but not rarity.
@@ -565,12 +565,12 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 				{
 					break;
 				}
-				if (tableData2.ContainsId(itemId))
+				if (itemTable.ContainsId(itemId))
 				{
-					int intFromId = tableData2.GetIntFromId(itemId, "rank");
-					if (maxRarity < intFromId)
+					int rank = itemTable.GetIntFromId(itemId, "rank");
+					if (maxRarity < rank)
 					{
-						maxRarity = intFromId;
+						maxRarity = rank;
 					}
 				}
 				rewardVariety++;
@@ -592,13 +592,13 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 		}
 		else
 		{
-			GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
-			if (tableData2.ContainsId(id))
+			GoeTableData itemTable = GoeDataTableManager.Instance.GetTableData("itemdatas");
+			if (itemTable.ContainsId(id))
 			{
 				int textId = 0;
-				if (tableData2.ContainsKey("text"))
+				if (itemTable.ContainsKey("text"))
 				{
-					textId = tableData2.GetIntFromId(id, "text");
+					textId = itemTable.GetIntFromId(id, "text");
 				}
 				if (textId > 0)
 				{

@@ -160,16 +160,16 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		// the skill demo, so it is set before any branch runs.
 		this.Job = GoeUserStatusManager.Instance.GetJobFromWeaponID(inventoryInfo.itemId);
 		this.updateCatergoryTextSync();
-		int intFromId = tableData.GetIntFromId(inventoryInfo.itemId, "text");
-		this.labelItemName.text = GoeDataTableManager.Instance.GetText(intFromId);
+		int textId = tableData.GetIntFromId(inventoryInfo.itemId, "text");
+		this.labelItemName.text = GoeDataTableManager.Instance.GetText(textId);
 		// The experience cap comes from the column for the current level, e.g. level 3 reads
 		// "expball_lv3" and shows "120/300" for 120 exp against a cap of 300.
-		int intFromId2 = tableData.GetIntFromId(inventoryInfo.itemId, "expball_lv" + inventoryInfo.itemLevel);
-		this.labelItemExp.text = inventoryInfo.itemExp.ToString() + "/" + intFromId2.ToString();
+		int maxExp = tableData.GetIntFromId(inventoryInfo.itemId, "expball_lv" + inventoryInfo.itemLevel);
+		this.labelItemExp.text = inventoryInfo.itemExp.ToString() + "/" + maxExp.ToString();
 		bool max = (inventoryInfo.itemMaster != 1) ? false : true;
 		this.SettingItemIcon(inventoryInfo.itemId, inventoryInfo.itemLevel, max);
-		int intFromId3 = tableData.GetIntFromId(inventoryInfo.itemId, "category");
-		int intFromId4 = tableData.GetIntFromId(inventoryInfo.itemId, string.Format("power_lv{0}", inventoryInfo.itemLevel));
+		int category = tableData.GetIntFromId(inventoryInfo.itemId, "category");
+		int power = tableData.GetIntFromId(inventoryInfo.itemId, string.Format("power_lv{0}", inventoryInfo.itemLevel));
 		// Reset the drag angle before a new avatar exists; AvatarSetting may overwrite it with a
 		// per-job rotation.
 		this.rotAnglePlayer = this.angleY;
@@ -177,49 +177,49 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
 		// Branch order matters: the checks are tested top to bottom and each item takes only the
 		// first that matches, so a category claimed by an earlier check never reaches a later one.
-		if (intFromId3 == 98)
+		if (category == 98)
 		{
-			this.SetPrincess(inventoryInfo.itemId, intFromId4, intFromId3, 0, 0, inventoryInfo.itemLevel);
+			this.SetPrincess(inventoryInfo.itemId, power, category, 0, 0, inventoryInfo.itemLevel);
 			this.goeCollectionItemPreviewInfoParam.Default();
 		}
-		else if (GoeGenericFunction.Instance.CheckPrinncessAccseCategory(intFromId3))
+		else if (GoeGenericFunction.Instance.CheckPrinncessAccseCategory(category))
 		{
 			// A princess accessory is shown on the player's current princess, so the accessory id
 			// goes in as acce1 and the princess id as the model.
-			this.SetPrincessAccse(playerCharacterInfo.princessItemId, intFromId4, intFromId3, inventoryInfo.itemId, 0);
+			this.SetPrincessAccse(playerCharacterInfo.princessItemId, power, category, inventoryInfo.itemId, 0);
 			this.goeCollectionItemPreviewInfoParam.Default();
 		}
-		else if (intFromId3 == 97)
+		else if (category == 97)
 		{
-			this.SetAccessary(inventoryInfo.itemId, intFromId4);
+			this.SetAccessary(inventoryInfo.itemId, power);
 			this.goeCollectionItemPreviewInfoParam.Center();
 		}
-		else if (GoeGenericFunction.Instance.WeaponCategoryCheck(intFromId3))
+		else if (GoeGenericFunction.Instance.WeaponCategoryCheck(category))
 		{
 			// GetSkillLevel takes a zero-based index while Job is one-based here.
 			int skillLevel = GoeUserStatusManager.Instance.GetSkillLevel(this.Job - 1);
-			this.SetWeapon(inventoryInfo.itemId, this.Job, intFromId4, skillLevel);
+			this.SetWeapon(inventoryInfo.itemId, this.Job, power, skillLevel);
 			this.goeCollectionItemPreviewInfoParam.Default();
 		}
-		else if (GoeGenericFunction.Instance.MixedSucssesUpItemCategoryCheck(intFromId3))
+		else if (GoeGenericFunction.Instance.MixedSucssesUpItemCategoryCheck(category))
 		{
 			this.BG.SetActive(false);
 			this.SetMixedSucssesUpItem(tableData, inventoryInfo.itemId);
 			this.goeCollectionItemPreviewInfoParam.Center();
 		}
-		else if (GoeGenericFunction.Instance.UltimateMaterialCategoryCheck(intFromId3))
+		else if (GoeGenericFunction.Instance.UltimateMaterialCategoryCheck(category))
 		{
 			this.BG.SetActive(false);
 			this.SetUltimateMaterial();
 			this.goeCollectionItemPreviewInfoParam.Center();
 		}
-		else if (GoeGenericFunction.Instance.UpgradeCategoryCheck(intFromId3))
+		else if (GoeGenericFunction.Instance.UpgradeCategoryCheck(category))
 		{
 			this.SetUpgradeBall(tableData, inventoryInfo.itemId);
 			this.BG.SetActive(false);
 			this.goeCollectionItemPreviewInfoParam.Center();
 		}
-		else if (GoeGenericFunction.Instance.RecipeCategoryCheck(intFromId3))
+		else if (GoeGenericFunction.Instance.RecipeCategoryCheck(category))
 		{
 			this.BG.SetActive(false);
 			this.SetOther();
@@ -390,8 +390,8 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		this.ExpTitle.enabled = false;
 		this.PointTitle.enabled = true;
 		this.RateTitle.enabled = false;
-		int intFromId = tdata.GetIntFromId(targetId, "refining_value");
-		this.labelItemExp.text = "+" + intFromId.ToString() + GoeDataTableManager.Instance.GetText(2017016);
+		int refiningValue = tdata.GetIntFromId(targetId, "refining_value");
+		this.labelItemExp.text = "+" + refiningValue.ToString() + GoeDataTableManager.Instance.GetText(2017016);
 		this.PrincessParamDress.gameObject.SetActive(false);
 		this.PrincessParamPanel.enabled = false;
 		this.UpHyphon.enabled = true;

@@ -182,9 +182,9 @@ public class GoeEventStageIcon : MonoBehaviour
 		StageHyphen.enabled = true;
 		if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 		{
-			int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", sID, "stage_num");
+			int stageNum = GoeDataTableManager.Instance.GetIntFromLabel("areadata", sID, "stage_num");
 			int percentTotal = 0;
-			for (int i = 1; i <= intFromLabel; i++)
+			for (int i = 1; i <= stageNum; i++)
 			{
 				StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(sID * 100 + i);
 				if (stageClearData == null)
@@ -195,7 +195,7 @@ public class GoeEventStageIcon : MonoBehaviour
 			}
 			// Dividing by stage_num assumes it is above zero; zero would throw
 			// DivideByZeroException.
-			int clearPercent = percentTotal / intFromLabel;
+			int clearPercent = percentTotal / stageNum;
 			UpdateStagePercent(clearPercent);
 			MissionClearPercnt = clearPercent;
 			return;
@@ -255,19 +255,19 @@ public class GoeEventStageIcon : MonoBehaviour
 		{
 			return false;
 		}
-		int intFromId = sdata.GetIntFromId(dataID, "dflg");
-		if (intFromId != 1)
+		int dropFlag = sdata.GetIntFromId(dataID, "dflg");
+		if (dropFlag != 1)
 		{
 			return false;
 		}
 		for (int i = 1; i <= GoeDynamicStatusManager.Instance.DropItemListMaxNum; i++)
 		{
-			int intFromId2 = sdata.GetIntFromId(dataID, "item_id_" + i);
-			if (intFromId2 != 0)
+			int itemId = sdata.GetIntFromId(dataID, "item_id_" + i);
+			if (itemId != 0)
 			{
-				if (idList.IndexOf(intFromId2) == -1)
+				if (idList.IndexOf(itemId) == -1)
 				{
-					idList.Add(intFromId2);
+					idList.Add(itemId);
 				}
 				continue;
 			}
@@ -295,9 +295,9 @@ public class GoeEventStageIcon : MonoBehaviour
 		{
 			if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 			{
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("areadata");
-				int intFromId = tableData2.GetIntFromId(sID, "stage_num");
-				for (int j = 1; j <= intFromId; j++)
+				GoeTableData areaTable = GoeDataTableManager.Instance.GetTableData("areadata");
+				int stageNum = areaTable.GetIntFromId(sID, "stage_num");
+				for (int j = 1; j <= stageNum; j++)
 				{
 					// Row ID layout is (stage*100 + sub-stage)*100 + battle type, e.g. stage 12,
 					// sub-stage 3, type 2 gives 120302.
@@ -560,9 +560,9 @@ public class GoeEventStageIcon : MonoBehaviour
 		{
 			if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 			{
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("areadata");
-				int intFromId = tableData2.GetIntFromId(sID, "stage_num");
-				for (int j = 1; j <= intFromId; j++)
+				GoeTableData areaTable = GoeDataTableManager.Instance.GetTableData("areadata");
+				int stageNum = areaTable.GetIntFromId(sID, "stage_num");
+				for (int j = 1; j <= stageNum; j++)
 				{
 					int dataID = (sID * 100 + j) * 100 + i;
 					CheckAllDropItemID(tableData, dataID, list, i);

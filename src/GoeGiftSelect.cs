@@ -347,8 +347,8 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			this.ListPanel.enabled = false;
 			foreach (object obj2 in this.ScriptList)
 			{
-				GoeGiftFrame goeGiftFrame2 = (GoeGiftFrame)obj2;
-				goeGiftFrame2.UpdatePanel(false);
+				GoeGiftFrame giftFrame = (GoeGiftFrame)obj2;
+				giftFrame.UpdatePanel(false);
 			}
 			base.Invoke("WaitSceneTween", 0.55f);
 		}
@@ -371,10 +371,10 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	
 	private Vector3 CreatePosition(int index)
 	{
-		Vector3 zero = Vector3.zero;
-		zero.x = index * this.XOffset;
-		zero.y = this.FrameYPos[this.GUIType];
-		return zero;
+		Vector3 pos = Vector3.zero;
+		pos.x = index * this.XOffset;
+		pos.y = this.FrameYPos[this.GUIType];
+		return pos;
 	}
 	
 	private void CheckNextMove()
@@ -556,10 +556,10 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 	public void ItemIconTap(int itemID)
 	{
 		this.SelectItemID = itemID;
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemID, "rank");
+		int rank = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemID, "rank");
 		// Rank 2 and above first shows the rare warning; RareOKButtonTap then moves on to the
 		// normal confirmation.
-		if (intFromLabel >= 2)
+		if (rank >= 2)
 		{
 			this.PopUpType = GoeGiftSelect.POPUPTYPE.RARE;
 		}
@@ -760,9 +760,9 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 		}
 		else if (this.MoveType == GoeGiftSelect.MOVETYPE.V)
 		{
-			Vector3 localPosition2 = this.SelectFrame.ListBase.transform.localPosition;
-			localPosition2.y += pos.y;
-			this.SelectFrame.ListBase.transform.localPosition = localPosition2;
+			Vector3 listPosition = this.SelectFrame.ListBase.transform.localPosition;
+			listPosition.y += pos.y;
+			this.SelectFrame.ListBase.transform.localPosition = listPosition;
 		}
 	}
 	

@@ -21,21 +21,21 @@ public class GoeHornorSortAscendingOrderClass : IComparer
 		{
 			return 1;
 		}
-		GoeHornorSortClass goeHornorSortClass = (GoeHornorSortClass)x;
-		GoeHornorSortClass goeHornorSortClass2 = (GoeHornorSortClass)y;
-		if (goeHornorSortClass.SortID > goeHornorSortClass2.SortID)
+		GoeHornorSortClass xHornor = (GoeHornorSortClass)x;
+		GoeHornorSortClass yHornor = (GoeHornorSortClass)y;
+		if (xHornor.SortID > yHornor.SortID)
 		{
 			return 1;
 		}
-		if (goeHornorSortClass.SortID < goeHornorSortClass2.SortID)
+		if (xHornor.SortID < yHornor.SortID)
 		{
 			return -1;
 		}
-		if (goeHornorSortClass.QuestID > goeHornorSortClass2.QuestID)
+		if (xHornor.QuestID > yHornor.QuestID)
 		{
 			return 1;
 		}
-		if (goeHornorSortClass.QuestID < goeHornorSortClass2.QuestID)
+		if (xHornor.QuestID < yHornor.QuestID)
 		{
 			return -1;
 		}

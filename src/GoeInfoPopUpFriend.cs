@@ -46,16 +46,16 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 			if (friendStatusStr.PrincessID != 0)
 			{
 				GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
-				if (tableData.ContainsId(friendStatusStr.PrincessID) && tableData2.ContainsId(friendStatusStr.PrincessID))
+				GoeTableData itemTable = GoeDataTableManager.Instance.GetTableData("itemdatas");
+				if (tableData.ContainsId(friendStatusStr.PrincessID) && itemTable.ContainsId(friendStatusStr.PrincessID))
 				{
 					// The companion's power column is picked by level, so level 3 reads
 					// "power_lv3"; a value of 0 or less keeps the default text.
-					int intFromId = tableData2.GetIntFromId(friendStatusStr.PrincessID, "power_lv" + friendStatusStr.PrincessLV);
-					if (intFromId > 0)
+					int power = itemTable.GetIntFromId(friendStatusStr.PrincessID, "power_lv" + friendStatusStr.PrincessLV);
+					if (power > 0)
 					{
 						string paramText = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(friendStatusStr.PrincessID, "param_text"));
-						paramText = paramText.Replace("%d", intFromId.ToString());
+						paramText = paramText.Replace("%d", power.ToString());
 						this.Menu.AvatarParamLabel.text = paramText;
 					}
 				}
@@ -63,7 +63,7 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 			int supporterID = friendStatusStr.SupporterID;
 			if (supporterID != 0)
 			{
-				GoeTableData tableData3 = GoeDataTableManager.Instance.GetTableData("supporter_data");
+				GoeTableData supporterTable = GoeDataTableManager.Instance.GetTableData("supporter_data");
 				int supporterDataID = GoeDataTableManager.Instance.GetSupporterDataID(supporterID, friendStatusStr.SupporterLV);
 				this.Menu.SupporterLabel.text = GoeGenericFunction.Instance.GetSupporterSkillNameWithSkillLevel(supporterID, friendStatusStr.SupporterLV);
 			}

@@ -39,18 +39,18 @@ public class GoeInfoPopUpGift : MonoBehaviour
 			component.DisableMaxSprite();
 			component.DisableZIcon();
 		}
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemID, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", itemID, "category");
 		// The tutorial help opens only after the main tutorial is done and before the
 		// transmigration one, and only for items that qualify.
-		if (GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.FinishTutorial) == 1 && GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.Transmigration) == 0 && (GoeGenericFunction.Instance.PlayerTransmigrationRecipeIDCheck(intFromLabel) || GoeGenericFunction.Instance.PlayerTransmigrationCategoryCheck(intFromLabel)))
+		if (GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.FinishTutorial) == 1 && GoeUserStatusManager.Instance.GetTutorialsList(NorvaLix.TutorialsType2.Transmigration) == 0 && (GoeGenericFunction.Instance.PlayerTransmigrationRecipeIDCheck(category) || GoeGenericFunction.Instance.PlayerTransmigrationCategoryCheck(category)))
 		{
 			CallBack.TutorialCallBack tutorialCallBack = new CallBack.TutorialCallBack(this.CloseTutorial);
 			GoePopUpManager.Instance.DrawHelp(1019, tutorialCallBack);
 		}
 		// Records each transmigration weapon category once, so a second gift adds no duplicate.
-		if (GoeGenericFunction.Instance.PlayerTransmigrationCategoryCheck(intFromLabel) && GoeDynamicStatusManager.Instance.HavePlayerTransWeapon.IndexOf(intFromLabel) == -1)
+		if (GoeGenericFunction.Instance.PlayerTransmigrationCategoryCheck(category) && GoeDynamicStatusManager.Instance.HavePlayerTransWeapon.IndexOf(category) == -1)
 		{
-			GoeDynamicStatusManager.Instance.HavePlayerTransWeapon.Add(intFromLabel);
+			GoeDynamicStatusManager.Instance.HavePlayerTransWeapon.Add(category);
 		}
 	}
 

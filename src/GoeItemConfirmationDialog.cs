@@ -227,8 +227,8 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		EXPLabel.text = ItemInfo.itemExp + "/" + MaxItemEXP;
 		if (EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS && EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE)
 		{
-			int intFromId = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
-			Param.text = "+" + intFromId;
+			int power = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
+			Param.text = "+" + power;
 			PrincessParam.text = string.Empty;
 			ParamType.enabled = true;
 			PrincessParamDress.gameObject.SetActive(false);
@@ -245,11 +245,11 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			{
 				PrincessParam.color = new Color(0.77f, 0.57f, 0.82f);
 			}
-			int intFromId2 = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
-			if (intFromId2 > 0)
+			int power = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
+			if (power > 0)
 			{
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
-				string princessParam = GoeDataTableManager.Instance.GetText(tableData2.GetIntFromId(ID, "param_text"));
+				GoeTableData princessTable = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
+				string princessParam = GoeDataTableManager.Instance.GetText(princessTable.GetIntFromId(ID, "param_text"));
 				// The "%d" placeholder in the table text is replaced with the power value for the
 				// current level.
 				princessParam = princessParam.Replace("%d", tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel).ToString());
@@ -269,13 +269,13 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			PrincessParamDress.gameObject.SetActive(true);
 			GoeGenericFunction.Instance.SetDressParamater(ID, ItemInfo.itemLevel, PrincessParamDress.MainIcon, PrincessParamDress.SubIcon, PrincessParamDress.MainLabel, PrincessParamDress.SubLabel);
 		}
-		int intFromId3 = tableData.GetIntFromId(ID, "rank");
-		GoeGenericFunction.Instance.UpdateRankStarSpriteIconEquipDialog(intFromId3, RankStar);
+		int rank = tableData.GetIntFromId(ID, "rank");
+		GoeGenericFunction.Instance.UpdateRankStarSpriteIconEquipDialog(rank, RankStar);
 		// Shows rank + 1 stars, so rank 0 lights one star and rank 2 lights three. Stars past the
 		// array length are simply not shown.
 		for (int i = 0; i < RankStar.Length; i++)
 		{
-			if (i < intFromId3 + 1)
+			if (i < rank + 1)
 			{
 				RankStar[i].enabled = true;
 			}
@@ -332,8 +332,8 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 				break;
 			}
 			GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(id);
-			int intFromId4 = tableData.GetIntFromId(id, "power_lv" + itemInfo.itemLevel);
-			int intFromId5 = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
+			int equippedPower = tableData.GetIntFromId(id, "power_lv" + itemInfo.itemLevel);
+			int selectedPower = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
 			int nowStat = 0;
 			if (EquipChange.GetItemCategory() == GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON)
 			{
@@ -346,15 +346,15 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			// This removes the equipped item's power from the current stat and adds the selected
 			// item's power. For example, NowAtk 120, equipped 30, selected 45 gives 135, shown
 			// green as "135(+15)". A loss is shown red, and the sign comes from the number itself.
-			int statWithout = nowStat - intFromId4;
-			int newStat = statWithout + intFromId5;
+			int statWithout = nowStat - equippedPower;
+			int newStat = statWithout + selectedPower;
 			string diffText = "+";
-			if (intFromId5 - intFromId4 < 0)
+			if (selectedPower - equippedPower < 0)
 			{
 				diffText = string.Empty;
 			}
-			diffText += (intFromId5 - intFromId4);
-			if (intFromId5 - intFromId4 < 0)
+			diffText += (selectedPower - equippedPower);
+			if (selectedPower - equippedPower < 0)
 			{
 				DiffParam.text = "[ffffff]" + newStat + "([-][ff0000]" + diffText + "[-][ffffff])[-]";
 			}

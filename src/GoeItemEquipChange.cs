@@ -176,7 +176,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.SupporterIDList.Clear();
 		Dictionary<int, GoeInventoryInfo> inventoryInfoDict = GoeUserStatusManager.Instance.InventoryInfoDict;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
+		GoeTableData princessTable = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
 		// Only regular equipment categories go into the pages. Upgrade materials and supporter
 		// items go into their own lists, and transmigration categories are left out.
 		foreach (GoeInventoryInfo current in inventoryInfoDict.Values)
@@ -184,30 +184,30 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			GoeItemClass goeItemClass = new GoeItemClass();
 			if (tableData.ContainsId(current.itemId))
 			{
-				int intFromId = tableData.GetIntFromId(current.itemId, "category");
-				if (!GoeGenericFunction.Instance.CategoryCheck(intFromId))
+				int category = tableData.GetIntFromId(current.itemId, "category");
+				if (!GoeGenericFunction.Instance.CategoryCheck(category))
 				{
-					if (GoeGenericFunction.Instance.UpgradeCategoryCheck(intFromId))
+					if (GoeGenericFunction.Instance.UpgradeCategoryCheck(category))
 					{
 						this.UpGradeItemList.Add(current.itemId);
 					}
-					if (intFromId == 250)
+					if (category == 250)
 					{
 						this.SupporterIDList.Add(current);
 					}
-					if (intFromId == 251)
+					if (category == 251)
 					{
 						this.SupporterIDList.Add(current);
 					}
 				}
-				else if (intFromId == 250 || intFromId == 251 || intFromId == 260)
+				else if (category == 250 || category == 251 || category == 260)
 				{
 					this.SupporterIDList.Add(current);
 				}
-				else if (!GoeGenericFunction.Instance.MemberTransmigrationCategoryCheck(intFromId))
+				else if (!GoeGenericFunction.Instance.MemberTransmigrationCategoryCheck(category))
 				{
 					// For category 98, only IDs that also have a princess data row are listed.
-					if (intFromId != 98 || tableData2.ContainsId(current.itemId))
+					if (category != 98 || princessTable.ContainsId(current.itemId))
 					{
 						goeItemClass.itemId = current.itemId;
 						goeItemClass.itemLevel = current.itemLevel;
@@ -219,9 +219,9 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 						goeItemClass.Category = tableData.GetIntFromId(current.itemId, "category");
 						goeItemClass.Rank = tableData.GetIntFromId(current.itemId, "rank");
 						goeItemClass.Power = tableData.GetIntFromId(current.itemId, "power_lv" + current.itemLevel);
-						if (tableData2.ContainsId(current.itemId))
+						if (princessTable.ContainsId(current.itemId))
 						{
-							goeItemClass.DressType = tableData2.GetIntFromId(current.itemId, "pow_type");
+							goeItemClass.DressType = princessTable.GetIntFromId(current.itemId, "pow_type");
 						}
 						// Princess accessory categories are folded into one category here, so both
 						// accessory slots share a page. CheckAddCategory and CheckCategoryIndex
@@ -269,10 +269,10 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// remove button can still be reached.
 		if (!this.CheckAddCategory(201))
 		{
-			GoeCategorySortClass goeCategorySortClass2 = new GoeCategorySortClass();
-			goeCategorySortClass2.Category = 201;
-			goeCategorySortClass2.SortID = 1002;
-			this.CategoryList.Add(goeCategorySortClass2);
+			GoeCategorySortClass princessCategory = new GoeCategorySortClass();
+			princessCategory.Category = 201;
+			princessCategory.SortID = 1002;
+			this.CategoryList.Add(princessCategory);
 		}
 		GoeItemCategorySortAscendingOrderClass value = new GoeItemCategorySortAscendingOrderClass();
 		this.CategoryList.Sort(value);
@@ -507,8 +507,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		if (ID > 0)
 		{
-			int intFromId = tableData.GetIntFromId(ID, "expball_lv" + itemInfo.itemLevel);
-			this.Exp.text = itemInfo.itemExp + "/" + intFromId;
+			int maxExp = tableData.GetIntFromId(ID, "expball_lv" + itemInfo.itemLevel);
+			this.Exp.text = itemInfo.itemExp + "/" + maxExp;
 		}
 		else
 		{
@@ -530,8 +530,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			if (ID > 0)
 			{
-				int intFromId2 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
-				this.ItmeParam.text = "+" + intFromId2;
+				int power = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
+				this.ItmeParam.text = "+" + power;
 			}
 			else
 			{
@@ -546,11 +546,11 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			this.PrincessAccseParam.color = new Color(1f, 0.4f, 0f, 1f);
 			if (ID > 0)
 			{
-				int intFromId3 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
-				if (intFromId3 > 0)
+				int power = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
+				if (power > 0)
 				{
 					string accseParam = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", ID, "param_text"));
-					accseParam = accseParam.Replace("%d", intFromId3.ToString());
+					accseParam = accseParam.Replace("%d", power.ToString());
 					this.PrincessAccseParam.text = accseParam;
 				}
 				else
@@ -1429,29 +1429,29 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			return false;
 		}
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", id, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", id, "category");
 		switch (this.ItemCategory)
 		{
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON:
-			if (!GoeGenericFunction.Instance.WeaponCategoryCheck(intFromLabel))
+			if (!GoeGenericFunction.Instance.WeaponCategoryCheck(category))
 			{
 				return false;
 			}
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE:
-			if (intFromLabel != 97)
+			if (category != 97)
 			{
 				return false;
 			}
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS:
-			if (intFromLabel != 98)
+			if (category != 98)
 			{
 				return false;
 			}
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE:
-			if (!GoeGenericFunction.Instance.CheckPrinncessAccseCategory(intFromLabel))
+			if (!GoeGenericFunction.Instance.CheckPrinncessAccseCategory(category))
 			{
 				return false;
 			}
@@ -1756,9 +1756,9 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		else if (this.MoveType == GoeItemEquipChangeParamater.MOVETYPE.V)
 		{
-			Vector3 localPosition2 = this.Offset.transform.localPosition;
-			localPosition2.y += pos.y;
-			this.Offset.transform.localPosition = localPosition2;
+			Vector3 offsetPosition = this.Offset.transform.localPosition;
+			offsetPosition.y += pos.y;
+			this.Offset.transform.localPosition = offsetPosition;
 		}
 	}
 

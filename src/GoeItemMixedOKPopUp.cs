@@ -65,12 +65,12 @@ public class GoeItemMixedOKPopUp : MonoBehaviour
 			return false;
 		}
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_item_unions");
+		GoeTableData unionTable = GoeDataTableManager.Instance.GetTableData("mst_item_unions");
 		if (!tableData.ContainsId(this.sManager.ItemMixedAppealID))
 		{
 			return false;
 		}
-		if (!tableData2.ContainsId(this.sManager.ItemMixedAppealID))
+		if (!unionTable.ContainsId(this.sManager.ItemMixedAppealID))
 		{
 			return false;
 		}
@@ -84,17 +84,17 @@ public class GoeItemMixedOKPopUp : MonoBehaviour
 		component.DisableZIcon();
 		component.SetDisableAllText();
 		component.DisableMaxSprite();
-		int intFromId = tableData2.GetIntFromId(this.sManager.ItemMixedAppealID, "rid");
+		int resultId = unionTable.GetIntFromId(this.sManager.ItemMixedAppealID, "rid");
 		// A failure here leaves ItemIcon1 already created; it is returned to the pool by
 		// DisabledItemMixedOKPopUp.
-		if (!tableData.ContainsId(intFromId))
+		if (!tableData.ContainsId(resultId))
 		{
 			return false;
 		}
 		this.ItemName2.text = "[aa77cc]" + GoeDataTableManager.Instance.GetText(2008505) + "[-]";
 		this.ItemName2.text += Environment.NewLine;
-		this.ItemName2.text += GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(intFromId, "text"));
-		this.ItemIcon2 = GoeIconPoolManager.Instance.CreateItemIcon(intFromId, false, false, 0, -1, -1, false, this.ItemIconBase2.transform);
+		this.ItemName2.text += GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(resultId, "text"));
+		this.ItemIcon2 = GoeIconPoolManager.Instance.CreateItemIcon(resultId, false, false, 0, -1, -1, false, this.ItemIconBase2.transform);
 		this.ItemIcon2.transform.localPosition = Vector3.zero;
 		this.ItemIcon2.transform.localScale = Vector3.one;
 		component = this.ItemIcon2.GetComponent<GoeItemIcon>();

@@ -214,11 +214,11 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 			this.ProvisionalUseNum = 1;
 		}
 		this.NextLevelGage = tableData.GetIntFromId(supporterDataID, "exp");
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
 		this.HaveNum = this.ItemInfo.itemNum;
 		// For every item category other than 251, one held item is left out of the count the
 		// player may spend, so holding 5 allows at most 4. For category 251 all 5 can be spent.
-		if (intFromLabel != 251)
+		if (category != 251)
 		{
 			this.HaveNum--;
 		}
@@ -232,10 +232,10 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 			int supporterDataID2 = GoeDataTableManager.Instance.GetSupporterDataID(this.SelectItemID, 1);
 			if (tableData.ContainsId(supporterDataID2) && tableData.ContainsKey("exp_up_val"))
 			{
-				int intFromId = tableData.GetIntFromId(supporterDataID2, "exp_up_val");
+				int expUpVal = tableData.GetIntFromId(supporterDataID2, "exp_up_val");
 				// The exp-up mark is shown only when exp_up_val is present and is neither 0 nor
 				// 999. It is also shown only when the patch flag is on.
-				if (intFromId != 0 && intFromId != 999)
+				if (expUpVal != 0 && expUpVal != 999)
 				{
 					this.isExpUp = true;
 				}
@@ -277,7 +277,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 			// 999 - 149 = 850, because the remainder is dropped.
 			this.CostCoin -= this.CostCoin * GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal / 100L;
 		}
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
 		// Spending the same item as the one being levelled costs nothing and doubles the points
 		// per item. The cost label then shows a text entry instead of a number.
 		if (this.UpGradeItemID == this.SelectItemID)

@@ -55,9 +55,9 @@ public class GoePetMenuButton : MonoBehaviour
 		this.PetName.text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(supporterDataID, "name_text_id"));
 		this.Lebel.text = lv.ToString();
 		this.SkillName.text = GoeGenericFunction.Instance.GetSupporterSkillNameWithSkillLevel(this.PetID, lv);
-		int intFromId = tableData.GetIntFromId(supporterDataID, "skill");
+		int skill = tableData.GetIntFromId(supporterDataID, "skill");
 		// Skill ids 3 and 101 get a smaller label scale (20 instead of 22).
-		if (intFromId == 3 || intFromId == 101)
+		if (skill == 3 || skill == 101)
 		{
 			this.SkillName.transform.localScale = new Vector3(20f, 20f, 1f);
 		}

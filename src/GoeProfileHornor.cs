@@ -272,13 +272,13 @@ public class GoeProfileHornor : MonoBehaviour
 		{
 			if (tableData.ContainsId(num))
 			{
-				int intFromId = tableData.GetIntFromId(num, "mGetNameTxtID");
-				if (intFromId > 0)
+				int nameTextId = tableData.GetIntFromId(num, "mGetNameTxtID");
+				if (nameTextId > 0)
 				{
 					GoeHornorSortClass goeHornorSortClass = new GoeHornorSortClass();
 					goeHornorSortClass.QuestID = num;
 					goeHornorSortClass.SortID = tableData.GetIntFromId(num, "sort");
-					goeHornorSortClass.Text = GoeDataTableManager.Instance.GetText(intFromId);
+					goeHornorSortClass.Text = GoeDataTableManager.Instance.GetText(nameTextId);
 					arrayList.Add(goeHornorSortClass);
 					this.ListItemNum++;
 				}
@@ -288,9 +288,9 @@ public class GoeProfileHornor : MonoBehaviour
 		arrayList.Sort(comparer);
 		for (int i = 0; i < arrayList.Count; i++)
 		{
-			GoeHornorSortClass goeHornorSortClass2 = (GoeHornorSortClass)arrayList[i];
-			this.hornorList[goeHornorSortClass2.QuestID] = goeHornorSortClass2.Text;
-			this.IDList.Add(goeHornorSortClass2.QuestID);
+			GoeHornorSortClass sorted = (GoeHornorSortClass)arrayList[i];
+			this.hornorList[sorted.QuestID] = sorted.Text;
+			this.IDList.Add(sorted.QuestID);
 		}
 	}
 

@@ -418,24 +418,24 @@ public class GoeShopHire : BriterenSceneBase
                 GameObject frame = UnityEngine.Object.Instantiate<GameObject>(this.FramePrefab[this.GUIType]);
                 GoeHireFrame hireFrame = frame.GetComponent<GoeHireFrame>();
                 hireFrame.Shophire = this;
-                GoeNPCSortClass goeNPCSortClass2 = (GoeNPCSortClass)this.NPCList[j];
-                this.ScriptList[goeNPCSortClass2.JobID] = hireFrame;
+                GoeNPCSortClass npc = (GoeNPCSortClass)this.NPCList[j];
+                this.ScriptList[npc.JobID] = hireFrame;
                 this.ListObject.Add(frame);
-                GameObject frameBase = (GameObject)this.FrameBaseList[goeNPCSortClass2.JobID];
+                GameObject frameBase = (GameObject)this.FrameBaseList[npc.JobID];
                 frame.transform.parent = frameBase.transform;
                 // CreateListPosition stacks frames that share a JobID downward by YOffset,
                 // counting from the FrameBaseCount reset above.
-                frame.transform.localPosition = this.CreateListPosition(goeNPCSortClass2.JobID);
+                frame.transform.localPosition = this.CreateListPosition(npc.JobID);
                 frame.transform.localScale = UnityEngine.Vector3.one;
-                hireFrame.UpdateFrame(goeNPCSortClass2.JobID, goeNPCSortClass2.ID, goeNPCSortClass2.LV, false, frameIndex);
+                hireFrame.UpdateFrame(npc.JobID, npc.ID, npc.LV, false, frameIndex);
                 frameIndex++;
             }
         }
         if (init)
         {
-            foreach (GoeHireFrame goeHireFrame2 in this.ScriptList.Values)
+            foreach (GoeHireFrame hireFrame in this.ScriptList.Values)
             {
-                goeHireFrame2.UpdateModel(false);
+                hireFrame.UpdateModel(false);
             }
             // On the first build models stay hidden and the list panel disabled. WaitSceneTween
             // shows them half a second later.
@@ -455,14 +455,14 @@ public class GoeShopHire : BriterenSceneBase
 
     private UnityEngine.Vector3 CreatePosition(int index)
     {
-        UnityEngine.Vector3 zero = UnityEngine.Vector3.zero;
-        zero.x = index * this.XOffset;
-        return zero;
+        UnityEngine.Vector3 pos = UnityEngine.Vector3.zero;
+        pos.x = index * this.XOffset;
+        return pos;
     }
 
     private UnityEngine.Vector3 CreateListPosition(int job)
     {
-        UnityEngine.Vector3 zero = UnityEngine.Vector3.zero;
+        UnityEngine.Vector3 pos = UnityEngine.Vector3.zero;
         int count = 0;
         if (this.FrameBaseCount.ContainsKey(job))
         {
@@ -473,8 +473,8 @@ public class GoeShopHire : BriterenSceneBase
         {
             this.FrameBaseCount[job] = 1;
         }
-        zero.y = count * this.YOffset;
-        return zero;
+        pos.y = count * this.YOffset;
+        return pos;
     }
 
     private void UpdateBuyButton()

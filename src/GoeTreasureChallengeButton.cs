@@ -63,13 +63,13 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 			RemainingOpenTime = GoeGenericFunction.Instance.CheckTreasureChallengeAchievementWhetheritCanOpen(stringCrypt, out endTime);
 			return;
 		}
-		int intFromId = tdata.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
+		int achievementId = tdata.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		int intFromId2 = tableData.GetIntFromId(intFromId, "condition1_num_1");
+		int waitMinutes = tableData.GetIntFromId(achievementId, "condition1_num_1");
 		// condition1_num_1 is read as minutes; RemainingOpenTime is kept in seconds, so 30 becomes
 		// 1800.
-		RemainingOpenTime = intFromId2 * 60;
-		now = now.AddMinutes(intFromId2);
+		RemainingOpenTime = waitMinutes * 60;
+		now = now.AddMinutes(waitMinutes);
 		// endTime is the unlock moment in Unix seconds, compared against the current time in
 		// Update.
 		endTime = (now.Ticks - 621355968000000000L) / 10000000;
@@ -200,12 +200,12 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 			return;
 		}
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_treasure_system_datas");
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		int intFromId = tableData.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
-		int intFromId2 = tableData2.GetIntFromId(intFromId, "item_id_1");
+		GoeTableData achievementTable = GoeDataTableManager.Instance.GetTableData("mst_achievements");
+		int achievementId = tableData.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
+		int itemId = achievementTable.GetIntFromId(achievementId, "item_id_1");
 		// The reminder is set with the remaining seconds and the reward item id from the
 		// achievement.
-		sManager.sMiscellaneous.SetNoticeTreasureChallenge(RemainingOpenTime, intFromId2);
+		sManager.sMiscellaneous.SetNoticeTreasureChallenge(RemainingOpenTime, itemId);
 	}
 
 	private void TapTreasureChallengeButton()

@@ -13,10 +13,10 @@ public class GoeEquipItemStatus : MonoBehaviour
 		this.Name.text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(ID, "text"));
 		// Stat columns are named per level, for example level 3 reads "power_lv3" and
 		// "expball_lv3", so itemLevel must match a column that exists in the table.
-		int intFromId = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel.ToString());
-		this.Param.text = "+" + intFromId.ToString();
-		int intFromId2 = tableData.GetIntFromId(ID, "expball_lv" + itemInfo.itemLevel.ToString());
-		this.Exp.text = itemInfo.itemExp.ToString() + "/" + intFromId2.ToString();
+		int power = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel.ToString());
+		this.Param.text = "+" + power.ToString();
+		int maxExp = tableData.GetIntFromId(ID, "expball_lv" + itemInfo.itemLevel.ToString());
+		this.Exp.text = itemInfo.itemExp.ToString() + "/" + maxExp.ToString();
 		GoeItemIcon goeItemIcon = null;
 		// The icon is created from the pool only once; later calls reinitialise the same object,
 		// which must be erased first so old sprites do not linger.

@@ -19,15 +19,15 @@ public class GoePlayerStatus : MonoBehaviour
 		this.NowExp.text = playerCharacterInfo.charaExp.ToString();
 		// Experience needed for the next level; a table value of 0 would make the bar fraction
 		// divide by zero.
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("levelups", playerCharacterInfo.charaLevel, "exp_ball_0");
-		this.MaxExp.text = intFromLabel.ToString();
+		int maxExp = GoeDataTableManager.Instance.GetIntFromLabel("levelups", playerCharacterInfo.charaLevel, "exp_ball_0");
+		this.MaxExp.text = maxExp.ToString();
 		NorvaLixHpAnimation.AnimeType type = NorvaLixHpAnimation.AnimeType.None;
 		// No animation at zero experience, since there is nothing to grow to.
 		if (playerCharacterInfo.charaExp != 0)
 		{
 			type = NorvaLixHpAnimation.AnimeType.EaseOut;
 		}
-		this.EXPBar.SetHp(playerCharacterInfo.charaExp / (float)intFromLabel, type);
+		this.EXPBar.SetHp(playerCharacterInfo.charaExp / (float)maxExp, type);
 		this.Icon.SetLevel(playerCharacterInfo.charaLevel);
 		this.Icon.SetIconJob(playerCharacterInfo.charaJob, false);
 		int attrType = GoeGenericFunction.Instance.ChangeTransJobIDtoNormalJobID(playerCharacterInfo.charaJob);
