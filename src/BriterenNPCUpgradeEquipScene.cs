@@ -698,7 +698,7 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 		}
 		else
 		{
-			BackButtonScr.SetTitleLabel(2200000 + Class.JobID);	
+			BackButtonScr.SetTitleLabel(GoeGenericFunction.CategoryTextID + Class.JobID);	
 		}
 
 		HelpButton.HelpID = 17;

@@ -165,7 +165,7 @@ public class BriterenRecipeListMenu : MonoBehaviour
 		// Weapon category text ids sit in one block starting at 2200000, so category 3 maps to
 		// text id 2200003. A category with no matching text entry shows whatever GetText returns
 		// for that id.
-		int _id =  2200000 + _category;
+		int _id =  GoeGenericFunction.CategoryTextID + _category;
         return _id;
     }
 

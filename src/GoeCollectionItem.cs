@@ -295,7 +295,7 @@ public class GoeCollectionItem : GoeOtherBase
     /// </summary>
     public void UpdateTitleLabel(int index)
     {
-        int titleid = 2200000;
+        int titleid = GoeGenericFunction.CategoryTextID;
         if (index < categorylist.Count)
         {
             int category = categorylist[index];

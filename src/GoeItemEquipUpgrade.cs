@@ -974,7 +974,7 @@ public class GoeItemEquipUpgrade : BriterenSceneBase
                 }
                 else
                 {
-                    SecondBackButtonScr.StartChangeEffect(2200000 + EquipChange.GetSelectCategory());
+                    SecondBackButtonScr.StartChangeEffect(GoeGenericFunction.CategoryTextID + EquipChange.GetSelectCategory());
                 }
                 EqipUpGradeTween.Play(false);
                 ItemUpGrade.TapBackButton();         
@@ -1409,7 +1409,7 @@ public class GoeItemEquipUpgrade : BriterenSceneBase
         ActhiveController.SetActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.EQUIP_CHANGE);
         WaitEqipChangeTween = true;
         SceneType = SCENE_TYPE.CHANGE;
-        SecondBackButtonScr.StartChangeEffect(2200000 + EquipChange.GetSelectCategory() );
+        SecondBackButtonScr.StartChangeEffect(GoeGenericFunction.CategoryTextID + EquipChange.GetSelectCategory() );
         EqipUpGradeTween.Play(false);
         ItemUpGrade.TapBackButton();
         EquipChange.AllResetScene();

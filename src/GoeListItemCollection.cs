@@ -358,7 +358,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 	public void UpdateTitleLabel (int index, bool isEffect)
 	{
 		// タイトル名ID取得
-		int titleTextId = 2200000;		// 初期処理用
+		int titleTextId = GoeGenericFunction.CategoryTextID;		// 初期処理用
 
 		// If the index is out of range, or the category is not matched below, the base text ID
 		// 2200000 is used.
@@ -369,7 +369,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			if (GoeGenericFunction.Instance.CheckWeaponCategory (category)) {
 				if (GoeGenericFunction.Instance.CheckTransJobCategory (category)) {
 					// Both branches add the category to 2200000, e.g. category 3 gives 2200003.
-					titleTextId = 2200000 + category; 
+					titleTextId = GoeGenericFunction.CategoryTextID + category; 
 				} else {
 					titleTextId += category; 
 				}

@@ -527,9 +527,9 @@ public class GoeNPCEquipChange : BriterenNPCEquipChangeMove
         if( NowIndex == 1 ){
             // Title text IDs are 2200000 plus the category, shifted by 200 more on the advanced
             // list.
-            Parent.BackButtonScr.SetTitleLabel( 2200000 + npcCategory + 200 );
+            Parent.BackButtonScr.SetTitleLabel( GoeGenericFunction.CategoryTextID + npcCategory + 200 );
         }else {
-            Parent.BackButtonScr.SetTitleLabel( 2200000 + npcCategory );
+            Parent.BackButtonScr.SetTitleLabel( GoeGenericFunction.CategoryTextID + npcCategory );
         }
 
         RemoveIcon.transform.localPosition = CreateIconPosition( i, openRank6 );

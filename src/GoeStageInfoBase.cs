@@ -298,7 +298,7 @@ public class GoeStageInfoBase : MonoBehaviour {
     }
     private string CreateBonusPowerText(POWER_TYPE _type,int _category,int _rate) {
         string Text=GoeDataTableManager.Instance.GetText(4000004+_category);
-        Text+=GoeDataTableManager.Instance.GetText(4000000+(int)_type);
+        Text+=GoeDataTableManager.Instance.GetText(Constants_Define.GUI_Text_Base_ID+(int)_type);
 
         float Value=_rate/100.0f;
 
