@@ -2479,9 +2479,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
             GoeStageIcon fromIcon = StageIcon.StageIconTable[fromStageId.ToString()] as GoeStageIcon;
             float f = fromIcon.transform.localPosition.x - nextIcon.transform.localPosition.x;
             float f2 = fromIcon.transform.localPosition.y - nextIcon.transform.localPosition.y;
-            // 57.29578 converts radians to degrees. The angle is measured from the new stage to
-            // the previous one, and each quadrant picks a facing.
-            float angle = UnityEngine.Mathf.Atan2(f2, f) * 57.29578f;
+            // The angle is measured from the new stage to the previous one, and each quadrant picks a
+            // facing.
+            float angle = UnityEngine.Mathf.Atan2(f2, f) * UnityEngine.Mathf.Rad2Deg;
             if (angle >= 0f && angle <= 90f)
             {
                 routeDirections.Add(GoeStageSelectVariable.DIRECTION.BL);

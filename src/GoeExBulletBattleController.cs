@@ -692,7 +692,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 				// The angle is measured in the Y/Z plane only (x is zeroed). Vector3.Angle gives
 				// 0..180 degrees, so a half turn is added for upward directions to reach the other
 				// half circle.
-				spiralAngle = Vector3.Angle(myDir, baseDir) * 0.0174532924f;
+				spiralAngle = Vector3.Angle(myDir, baseDir) * Mathf.Deg2Rad;
 				if (myDir.y >= 0f && myDir != baseDir && myDir != backDir)
 				{
 					spiralAngle += Mathf.PI;
@@ -701,7 +701,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 			}
 			else if (spiralStartAngle != 0f)
 			{
-				spiralAngle = spiralStartAngle * 0.0174532924f;
+				spiralAngle = spiralStartAngle * Mathf.Deg2Rad;
 			}
 			setMoveMode(MoveMode.ArchimedeanSpiral);
 		}

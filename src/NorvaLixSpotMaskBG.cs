@@ -287,15 +287,14 @@ public class NorvaLixSpotMaskBG : NorvaLixUltimateBG
             if (!Application.isPlaying)
             {
                 planeRenderer.sharedMaterial.SetFloat("_MaskTexScale", maskScale);
-                // The inspector value is in degrees; the shader gets radians (0.01745329252 is pi
-                // / 180).
-                planeRenderer.sharedMaterial.SetFloat("_MaskTexRotation", 0.01745329252f * maskRotation);
+                // The inspector value is in degrees; the shader gets radians.
+                planeRenderer.sharedMaterial.SetFloat("_MaskTexRotation", Mathf.Deg2Rad * maskRotation);
                 planeRenderer.sharedMaterial.SetFloat("_MaskTexMove", maskMove);
             }
             else
             {
                 planeRenderer.material.SetFloat("_MaskTexScale", maskScale);
-                planeRenderer.material.SetFloat("_MaskTexRotation", 0.01745329252f * maskRotation);
+                planeRenderer.material.SetFloat("_MaskTexRotation", Mathf.Deg2Rad * maskRotation);
                 // With useMaskMove off, the move value is never pushed at runtime and the material
                 // keeps whatever it already holds.
                 if (useMaskMove)
