@@ -953,8 +953,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             // moved by the negated area offset so that area sits at the origin.
             int area = stageID / 100 - 1;
             StageIconBaseMoveController.NowArea = area;
-            UnityEngine.GameObject gameObject = StageIcon.AreaTrans[area];
-            UnityEngine.Vector3 localPosition = gameObject.transform.localPosition * -1f;
+            UnityEngine.GameObject areaObject = StageIcon.AreaTrans[area];
+            UnityEngine.Vector3 localPosition = areaObject.transform.localPosition * -1f;
             StageIconBase.transform.localPosition = localPosition;
             StageIconBaseMoveController.UpdateCursorUI();
         }
@@ -1854,16 +1854,16 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 {
                     stageId = LimitStageTopID;
                 }
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[stageId];
-                if (gameObject != null)
+                UnityEngine.GameObject eventIcon = (UnityEngine.GameObject)EventStageIcon[stageId];
+                if (eventIcon != null)
                 {
                     bool hasStandPoint = false;
-                    GoeStageIcon stageIcon = gameObject.GetComponent<GoeStageIcon>();
+                    GoeStageIcon stageIcon = eventIcon.GetComponent<GoeStageIcon>();
                     if (stageIcon != null && stageIcon.StandPoint != null)
                     {
                         hasStandPoint = true;
                     }
-                    UnityEngine.Vector3 localPosition = gameObject.transform.localPosition;
+                    UnityEngine.Vector3 localPosition = eventIcon.transform.localPosition;
                     // Each event slot is taken as 1200 units wide, so an icon at x = 2500 is event
                     // area 2.
                     int eventArea = (int)(localPosition.x / 1200f);
@@ -1872,7 +1872,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
                     StageIconBase.transform.localPosition = new UnityEngine.Vector3(localPosition.x * -1f, -70f, 0f);
                     if (hasStandPoint)
                     {
-                        SetModelPos(gameObject.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
+                        SetModelPos(eventIcon.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
                     }
                     else
                     {
@@ -1953,8 +1953,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
             }
             else
             {
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[GoeDynamicStatusManager.Instance.SelectStageID];
-                SetModelPos(gameObject.transform.localPosition);
+                UnityEngine.GameObject eventIcon = (UnityEngine.GameObject)EventStageIcon[GoeDynamicStatusManager.Instance.SelectStageID];
+                SetModelPos(eventIcon.transform.localPosition);
                 CheckEventStagePosition();
             }
             StartCoroutine(EfffectMoveLevelBasePosition());
@@ -3022,12 +3022,12 @@ public class BriterenStageSelect : GoeStageSelectVariable
         if (GoeUserStatusManager.Instance.GetTutorialsBonusEffect() == 0)
         {
             GoeUserStatusManager.Instance.SetTutorialsBonusEffect();
-            UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(ticketGetPerformPrefab);
-            gameObject.transform.parent = base.transform;
-            gameObject.transform.localPosition = UnityEngine.Vector3.zero;
-            gameObject.transform.localRotation = UnityEngine.Quaternion.identity;
-            gameObject.transform.localScale = UnityEngine.Vector3.one;
-            BriterenTicketGetPerform ticketGetPerform = gameObject.GetComponent<BriterenTicketGetPerform>();
+            UnityEngine.GameObject perform = UnityEngine.Object.Instantiate(ticketGetPerformPrefab);
+            perform.transform.parent = base.transform;
+            perform.transform.localPosition = UnityEngine.Vector3.zero;
+            perform.transform.localRotation = UnityEngine.Quaternion.identity;
+            perform.transform.localScale = UnityEngine.Vector3.one;
+            BriterenTicketGetPerform ticketGetPerform = perform.GetComponent<BriterenTicketGetPerform>();
             if (ticketGetPerform == null)
             {
                 return;
@@ -3548,9 +3548,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         UnityEngine.Debug.LogWarning("TapMenuOpenButton() stage phase lock!");
     }
 
-    public void TapMenuButton(UnityEngine.GameObject gameObject)
+    public void TapMenuButton(UnityEngine.GameObject tapped)
     {
-        string name = gameObject.name;
+        string name = tapped.name;
         TapMenuButton(name);
     }
 
@@ -3978,9 +3978,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         }
     }
 
-    public void TapStageButton(UnityEngine.GameObject gameObject)
+    public void TapStageButton(UnityEngine.GameObject tapped)
     {
-        string name = gameObject.name;
+        string name = tapped.name;
         TapStageButton(name);
     }
 
@@ -4091,9 +4091,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         SetSelectEventStageInfo(SelectStageID);
     }
 
-    public void TapEventStageButton(UnityEngine.GameObject gameObject)
+    public void TapEventStageButton(UnityEngine.GameObject tapped)
     {
-        string name = gameObject.name;
+        string name = tapped.name;
         TapEventStageIDButton(name);
     }
 
@@ -4141,17 +4141,17 @@ public class BriterenStageSelect : GoeStageSelectVariable
                 {
                     stageId = LimitStageTopID;
                 }
-                UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[stageId];
-                if (gameObject != null)
+                UnityEngine.GameObject eventIcon = (UnityEngine.GameObject)EventStageIcon[stageId];
+                if (eventIcon != null)
                 {
-                    GoeStageIcon stageIcon = gameObject.GetComponent<GoeStageIcon>();
+                    GoeStageIcon stageIcon = eventIcon.GetComponent<GoeStageIcon>();
                     if (stageIcon != null && stageIcon.StandPoint != null)
                     {
-                        SetModelPos(gameObject.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
+                        SetModelPos(eventIcon.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
                     }
                     else
                     {
-                        SetModelPos(gameObject.transform.localPosition);
+                        SetModelPos(eventIcon.transform.localPosition);
                     }
                 }
                 else
@@ -4210,24 +4210,24 @@ public class BriterenStageSelect : GoeStageSelectVariable
         GoeUserStatusManager.Instance.SetSelectStageID(sID);
         if (!NotUpdateModelPos)
         {
-            UnityEngine.GameObject gameObject = (UnityEngine.GameObject)EventStageIcon[sID];
-            if (gameObject != null)
+            UnityEngine.GameObject eventIcon = (UnityEngine.GameObject)EventStageIcon[sID];
+            if (eventIcon != null)
             {
-                GoeStageIcon stageIcon = gameObject.GetComponent<GoeStageIcon>();
+                GoeStageIcon stageIcon = eventIcon.GetComponent<GoeStageIcon>();
                 if (stageIcon != null)
                 {
                     if (stageIcon.StandPoint != null)
                     {
-                        SetModelPos(gameObject.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
+                        SetModelPos(eventIcon.transform.localPosition + stageIcon.StandPoint.transform.localPosition);
                     }
                     else
                     {
-                        SetModelPos(gameObject.transform.localPosition);
+                        SetModelPos(eventIcon.transform.localPosition);
                     }
                 }
                 else
                 {
-                    SetModelPos(gameObject.transform.localPosition);
+                    SetModelPos(eventIcon.transform.localPosition);
                 }
             }
             else
@@ -4454,9 +4454,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
         yield break;
     }
 
-    public void TapStageStartButton(UnityEngine.GameObject gameObject)
+    public void TapStageStartButton(UnityEngine.GameObject tapped)
     {
-        string name = gameObject.name;
+        string name = tapped.name;
         TapStageStartButton(name);
     }
 

@@ -443,10 +443,10 @@ public class GoeExBulletBattleController : NorvaLixController2
 		int index = Mathf.Clamp(level - 1, 0, 4);
 		if (index < extraEnterSkillName.Length)
 		{
-			string text = extraEnterSkillName[index];
-			if (!string.IsNullOrEmpty(text))
+			string skillName = extraEnterSkillName[index];
+			if (!string.IsNullOrEmpty(skillName))
 			{
-				result = text;
+				result = skillName;
 			}
 		}
 		return result;
@@ -542,14 +542,14 @@ public class GoeExBulletBattleController : NorvaLixController2
 		string skillPath = GetEnterSkillName();
 		if (!string.IsNullOrEmpty(skillPath))
 		{
-			GameObject gameObject = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), 0);
+			GameObject skill = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), 0);
 			if (exitDestroyEnterSkill)
 			{
-				enterSkillObject = gameObject;
+				enterSkillObject = skill;
 			}
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject);
+				CopyTargetInfo(skill);
 			}
 		}
 		nowHomingPower = 0f;
@@ -733,14 +733,14 @@ public class GoeExBulletBattleController : NorvaLixController2
 		string skillPath = GetNormalSkillName(0);
 		if (!string.IsNullOrEmpty(skillPath))
 		{
-			GameObject gameObject = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower() * 1f, GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), (!targetOnlySkillHit) ? 0 : targetId);
+			GameObject skill = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower() * 1f, GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), (!targetOnlySkillHit) ? 0 : targetId);
 			if (exitDestroyNormalSkill)
 			{
-				normalSkillObject = gameObject;
+				normalSkillObject = skill;
 			}
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject);
+				CopyTargetInfo(skill);
 			}
 		}
 	}
@@ -1708,17 +1708,17 @@ public class GoeExBulletBattleController : NorvaLixController2
 		{
 			return;
 		}
-		GoeSkill2 component = obj.GetComponent<GoeSkill2>();
-		if ((bool)component)
+		GoeSkill2 skill = obj.GetComponent<GoeSkill2>();
+		if ((bool)skill)
 		{
-			component.SetSkillTargetId(GetEnemyTargetID());
+			skill.SetSkillTargetId(GetEnemyTargetID());
 			if ((bool)targetTransform)
 			{
-				component.SetSkillTargetNode(targetTransform);
+				skill.SetSkillTargetNode(targetTransform);
 			}
 			else
 			{
-				component.SetSkillTargetPosition(targetLockPosition);
+				skill.SetSkillTargetPosition(targetLockPosition);
 			}
 		}
 	}

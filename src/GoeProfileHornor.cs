@@ -268,16 +268,16 @@ public class GoeProfileHornor : MonoBehaviour
 		ArrayList arrayList = new ArrayList();
 		List<int> clearQuestId = this.GetClearQuestId();
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		foreach (int num in clearQuestId)
+		foreach (int questId in clearQuestId)
 		{
-			if (tableData.ContainsId(num))
+			if (tableData.ContainsId(questId))
 			{
-				int nameTextId = tableData.GetIntFromId(num, "mGetNameTxtID");
+				int nameTextId = tableData.GetIntFromId(questId, "mGetNameTxtID");
 				if (nameTextId > 0)
 				{
 					GoeHornorSortClass goeHornorSortClass = new GoeHornorSortClass();
-					goeHornorSortClass.QuestID = num;
-					goeHornorSortClass.SortID = tableData.GetIntFromId(num, "sort");
+					goeHornorSortClass.QuestID = questId;
+					goeHornorSortClass.SortID = tableData.GetIntFromId(questId, "sort");
 					goeHornorSortClass.Text = GoeDataTableManager.Instance.GetText(nameTextId);
 					arrayList.Add(goeHornorSortClass);
 					this.ListItemNum++;
