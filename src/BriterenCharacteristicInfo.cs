@@ -93,12 +93,12 @@ public class BriterenCharacteristicInfo : MonoBehaviour
 		}
 		for (int j = 0; j < this.AbilityIDList.Count; j++)
 		{
-			GameObject gameObject = GoeCharacteristicIconPoolManager.Instance.CreateCharacteristicIcon();
-			this.CharacteristicIconList.Add(gameObject);
-			gameObject.transform.parent = base.transform;
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = this.CreatePosition(j);
-			BriterenCharacteristicIcon component = gameObject.GetComponent<BriterenCharacteristicIcon>();
+			GameObject icon = GoeCharacteristicIconPoolManager.Instance.CreateCharacteristicIcon();
+			this.CharacteristicIconList.Add(icon);
+			icon.transform.parent = base.transform;
+			icon.transform.localScale = Vector3.one;
+			icon.transform.localPosition = this.CreatePosition(j);
+			BriterenCharacteristicIcon component = icon.GetComponent<BriterenCharacteristicIcon>();
 			component.SetCharacteristicIcon(this.AbilityIDList[j]);
 			this.BriterenCharacteristicIconScriptList.Add(component);
 		}

@@ -190,11 +190,11 @@ public class BriterenInviteList : MonoBehaviour
 				string value = (string)arrayList[i];
 				if (this.NonPlayID.IndexOf(value) != -1)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.InviteMenuPrefab);
-					gameObject.transform.parent = this.InviteList.transform;
-					gameObject.transform.localScale = Vector3.one;
-					gameObject.transform.localPosition = Vector3.zero;
-					BriterenInviteMenu component = gameObject.GetComponent<BriterenInviteMenu>();
+					GameObject inviteMenuObject = UnityEngine.Object.Instantiate<GameObject>(this.InviteMenuPrefab);
+					inviteMenuObject.transform.parent = this.InviteList.transform;
+					inviteMenuObject.transform.localScale = Vector3.one;
+					inviteMenuObject.transform.localPosition = Vector3.zero;
+					BriterenInviteMenu component = inviteMenuObject.GetComponent<BriterenInviteMenu>();
 					if (this.isTwitter)
 					{
 						component.AccountName.text = GoeUserStatusManager.Instance.GetOtherTwitterScreenName(i);
@@ -247,7 +247,7 @@ public class BriterenInviteList : MonoBehaviour
 						component.InviteButtonBG.spriteName = "bt_invite01_c";
 						component.UpdateCollider(false);
 					}
-					this.ObjectList.Add(gameObject);
+					this.ObjectList.Add(inviteMenuObject);
 					this.ScriptList.Add(component);
 				}
 			}

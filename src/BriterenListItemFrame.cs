@@ -158,19 +158,19 @@ public class BriterenListItemFrame : MonoBehaviour
 		if (this.ZokuseiPlatePrefab != null && GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck(this.ListCategory))
 		{
 			this.openRank6 = true;
-			UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(this.ZokuseiPlatePrefab);
-			gameObject.transform.parent = this.Range.transform;
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
+			UnityEngine.GameObject zokuseiPlate = UnityEngine.Object.Instantiate(this.ZokuseiPlatePrefab);
+			zokuseiPlate.transform.parent = this.Range.transform;
+			zokuseiPlate.transform.localScale = UnityEngine.Vector3.one;
 			// A 5-per-row grid is wider, so the plate goes further right.
 			if (this.rowMaxNum == 5)
 			{
-				gameObject.transform.localPosition = new UnityEngine.Vector3(320f, 40f, -200f);
+				zokuseiPlate.transform.localPosition = new UnityEngine.Vector3(320f, 40f, -200f);
 			}
 			else
 			{
-				gameObject.transform.localPosition = new UnityEngine.Vector3(160f, 40f, -200f);
+				zokuseiPlate.transform.localPosition = new UnityEngine.Vector3(160f, 40f, -200f);
 			}
-			GoeZokuseiPlate component = gameObject.GetComponent<GoeZokuseiPlate>();
+			GoeZokuseiPlate component = zokuseiPlate.GetComponent<GoeZokuseiPlate>();
 			component.SetZokusei(this.ListCategory);
 		}
 	}

@@ -711,14 +711,14 @@ public class GoeAchievementClearPopUp : MonoBehaviour
 			{
 				continue;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate(SkipListObjectPrefab);
-			if (gameObject != null)
+			GameObject skipListObject = UnityEngine.Object.Instantiate(SkipListObjectPrefab);
+			if (skipListObject != null)
 			{
-				gameObject.transform.parent = SkipListRoot.transform;
-				gameObject.transform.localPosition = CreatePosision(count);
-				gameObject.transform.localRotation = Quaternion.identity;
-				gameObject.transform.localScale = Vector3.one;
-				GoeAchivementSkipListObject goeAchivementSkipListObject = gameObject.GetComponent<GoeAchivementSkipListObject>();
+				skipListObject.transform.parent = SkipListRoot.transform;
+				skipListObject.transform.localPosition = CreatePosision(count);
+				skipListObject.transform.localRotation = Quaternion.identity;
+				skipListObject.transform.localScale = Vector3.one;
+				GoeAchivementSkipListObject goeAchivementSkipListObject = skipListObject.GetComponent<GoeAchivementSkipListObject>();
 				goeAchivementSkipListObject.SetAchievementData(Class.AcievementID, Class);
 				goeAchivementSkipListObject.DragPanelContents.draggablePanel = DraggablePanel;
 				SkipScrList.Add(goeAchivementSkipListObject);

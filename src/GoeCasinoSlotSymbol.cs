@@ -56,23 +56,23 @@ public class GoeCasinoSlotSymbol : MonoBehaviour
 
 	public void CreateSpriteFreeGameNumber()
 	{
-		GameObject gameObject = Instantiate(FreeGameNumberPrefab);
-		if (gameObject == null)
+		GameObject numberObject = Instantiate(FreeGameNumberPrefab);
+		if (numberObject == null)
 		{
 			GoeLogManager.Instance.LogError("Error CreateSpriteFreeGameNumber");
 			return;
 		}
 		// On either failure the instance is left where it is and spriteFreeGameNumber may stay
 		// null.
-		spriteFreeGameNumber = gameObject.GetComponentInChildren<UISprite>();
+		spriteFreeGameNumber = numberObject.GetComponentInChildren<UISprite>();
 		if (spriteFreeGameNumber == null)
 		{
 			GoeLogManager.Instance.LogError("Error GetUISprite");
 			return;
 		}
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localScale = Vector3.one;
+		numberObject.transform.parent = base.transform;
+		numberObject.transform.localPosition = Vector3.zero;
+		numberObject.transform.localScale = Vector3.one;
 		spriteFreeGameNumber.enabled = false;
 	}
 

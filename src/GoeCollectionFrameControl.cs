@@ -97,18 +97,18 @@ public class GoeCollectionFrameControl : MonoBehaviour
 		if (ZokuseiPlatePrefab != null && GoeGenericFunction.Instance.CheckOpenRank6() && GoeGenericFunction.Instance.WeaponCategoryCheck(tableData.GetIntFromId(goeCollectionObjectInfo.dataId, "category")))
 		{
 			openRank6 = true;
-			GameObject gameObject = Object.Instantiate(ZokuseiPlatePrefab);
-			gameObject.transform.parent = Range.transform;
-			gameObject.transform.localScale = Vector3.one;
+			GameObject icon = Object.Instantiate(ZokuseiPlatePrefab);
+			icon.transform.parent = Range.transform;
+			icon.transform.localScale = Vector3.one;
 			if (rowMaxNum == 5)
 			{
-				gameObject.transform.localPosition = new Vector3(320f, 40f, -200f);
+				icon.transform.localPosition = new Vector3(320f, 40f, -200f);
 			}
 			else
 			{
-				gameObject.transform.localPosition = new Vector3(160f, 40f, -200f);
+				icon.transform.localPosition = new Vector3(160f, 40f, -200f);
 			}
-			GoeZokuseiPlate zokuseiPlate = gameObject.GetComponent<GoeZokuseiPlate>();
+			GoeZokuseiPlate zokuseiPlate = icon.GetComponent<GoeZokuseiPlate>();
 			zokuseiPlate.SetZokusei(tableData.GetIntFromId(goeCollectionObjectInfo.dataId, "category"));
 		}
 		if (isItem)
@@ -128,12 +128,12 @@ public class GoeCollectionFrameControl : MonoBehaviour
 			{
 				y -= 65f;
 			}
-			GameObject gameObject = Object.Instantiate(iconPrefab);
-			gameObject.transform.parent = iconListTop.transform;
-			gameObject.transform.localPosition = new Vector3(x, y, 0f);
-			gameObject.transform.localRotation = Quaternion.identity;
-			gameObject.transform.localScale = Vector3.one;
-			GoeCollectionIconControl iconControl = gameObject.GetComponent<GoeCollectionIconControl>();
+			GameObject icon = Object.Instantiate(iconPrefab);
+			icon.transform.parent = iconListTop.transform;
+			icon.transform.localPosition = new Vector3(x, y, 0f);
+			icon.transform.localRotation = Quaternion.identity;
+			icon.transform.localScale = Vector3.one;
+			GoeCollectionIconControl iconControl = icon.GetComponent<GoeCollectionIconControl>();
 			iconControl.TopObject = TopObject;
 			if (CollectionListControl != null)
 			{

@@ -317,18 +317,18 @@ public class GoeCollectionItemPreview : MonoBehaviour
 		{
 			return;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.skillPreview);
-		gameObject.transform.parent = this.itemListControl.transform;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.transform.localRotation = Quaternion.identity;
-		gameObject.transform.localScale = Vector3.one;
+		GameObject previewObject = UnityEngine.Object.Instantiate<GameObject>(this.skillPreview);
+		previewObject.transform.parent = this.itemListControl.transform;
+		previewObject.transform.localPosition = Vector3.zero;
+		previewObject.transform.localRotation = Quaternion.identity;
+		previewObject.transform.localScale = Vector3.one;
 		int skillLevel = GoeUserStatusManager.Instance.GetSkillLevel(this.Job - 1);
-		GoeCollectionSkillPreview preview = gameObject.GetComponent<GoeCollectionSkillPreview>();
+		GoeCollectionSkillPreview preview = previewObject.GetComponent<GoeCollectionSkillPreview>();
 		// The demo calls back "EndSkillPreview" on this object by name, so that method must keep
 		// its name.
 		preview.Init(this.Job, skillLevel, false, this.weaponItemID, base.gameObject, "EndSkillPreview");
 		this.GuiTopObjectNonActive();
-		this.ObjectSkillPreview = gameObject;
+		this.ObjectSkillPreview = previewObject;
 		this.CollectionItemSrc.NowProgress = GoeCollectionItem.COLLECTION_ITEM_PROGRESS.CIP_SKILL_PREVIEW;
 	}
 

@@ -139,9 +139,9 @@ public class GoeEvolutionEffect : MonoBehaviour
 		this.SetIconSprite(bsid, asid, mid);
 		if (this.EvolutionText != null && 0 < this.EvolutionText.Length)
 		{
-			foreach (GameObject gameObject in this.EvolutionText)
+			foreach (GameObject text in this.EvolutionText)
 			{
-				gameObject.SetActive(false);
+				text.SetActive(false);
 			}
 		}
 		this.beforeSupporterIcon.gameObject.SetActive(false);

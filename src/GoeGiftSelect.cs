@@ -317,16 +317,16 @@ public class GoeGiftSelect : GoeFriendListPopUpBase
 			int count = 0;
 			foreach (ArrayList list in sortedDictionary.Values)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
-				gameObject.transform.parent = this.ListBase.transform;
-				gameObject.transform.localPosition = this.CreatePosition(count);
-				gameObject.transform.localScale = Vector3.one;
-				GoeGiftFrame giftFrame = gameObject.GetComponent<GoeGiftFrame>();
+				GameObject frame = UnityEngine.Object.Instantiate(this.GiftSelectPrefab[this.GUIType]);
+				frame.transform.parent = this.ListBase.transform;
+				frame.transform.localPosition = this.CreatePosition(count);
+				frame.transform.localScale = Vector3.one;
+				GoeGiftFrame giftFrame = frame.GetComponent<GoeGiftFrame>();
 				giftFrame.GiftSelect = this;
 				giftFrame.UpdateFrame(list);
 				giftFrame.UpdateCheckRange(true);
 				this.ScriptList.Add(giftFrame);
-				this.ListObject.Add(gameObject);
+				this.ListObject.Add(frame);
 				count++;
 			}
 		}

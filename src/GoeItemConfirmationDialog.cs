@@ -715,10 +715,10 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		// The pool GUI is indexed by the category's enum value, which must match the pool slot
 		// order used in UpdateDialogFunction.
 		Vector3 position = poolEXPGUI[(int)EquipChange.GetItemCategory()].gameObject.transform.position + new Vector3(0f, 0f, -2f);
-		GameObject gameObject = Object.Instantiate(TrajectoryEffectPrefab, position, Quaternion.identity) as GameObject;
-		Transform transform = gameObject.transform;
+		GameObject trajectory = Object.Instantiate(TrajectoryEffectPrefab, position, Quaternion.identity) as GameObject;
+		Transform transform = trajectory.transform;
 		transform.localScale = Vector3.one;
-		BriterenHomingSkill homingSkill = gameObject.GetComponent<BriterenHomingSkill>();
+		BriterenHomingSkill homingSkill = trajectory.GetComponent<BriterenHomingSkill>();
 		homingSkill.SetNotifyFunction(base.gameObject, "EndFffect", 0);
 		homingSkill.GoMove(ItemIconBase.transform, 0);
 		// The counters start from the values saved before the grant, not from the updated data.

@@ -819,12 +819,12 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				pointIndex = 0;
 			}
 		}
-		GameObject gameObject = GoeIconPoolManager.Instance.CreateItemIcon(goeItemClass.itemId, false, false, goeItemClass.itemLevel, goeItemClass.itemNum, 0, false, this.Range.transform);
-		if (gameObject != null)
+		GameObject icon = GoeIconPoolManager.Instance.CreateItemIcon(goeItemClass.itemId, false, false, goeItemClass.itemLevel, goeItemClass.itemNum, 0, false, this.Range.transform);
+		if (icon != null)
 		{
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = this.CreateIconPosition(pointIndex, this.openRank6);
-			GoeItemIcon itemIcon = gameObject.GetComponent<GoeItemIcon>();
+			icon.transform.localScale = UnityEngine.Vector3.one;
+			icon.transform.localPosition = this.CreateIconPosition(pointIndex, this.openRank6);
+			GoeItemIcon itemIcon = icon.GetComponent<GoeItemIcon>();
 			itemIcon.DisableZIcon();
 			itemIcon.SetIconDown(base.gameObject, "SceneTap");
 			itemIcon.SetIconClick(base.gameObject, "IconClick");
@@ -857,7 +857,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				itemIcon.DrawNew();
 			}
 			this.ItemIconScript[goeItemClass.itemId] = itemIcon;
-			this.ItemIconList.Add(gameObject);
+			this.ItemIconList.Add(icon);
 			this.dicItemIcon[index] = itemIcon;
 			if (goeItemClass.itemId == this.SelectDeckInfo.WeaponID || goeItemClass.itemId == this.SelectDeckInfo.AccesID || goeItemClass.itemId == this.SelectDeckInfo.DressID || goeItemClass.itemId == this.SelectDeckInfo.PrincessAccesID[0] || goeItemClass.itemId == this.SelectDeckInfo.PrincessAccesID[1])
 			{

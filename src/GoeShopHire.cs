@@ -253,8 +253,8 @@ public class GoeShopHire : BriterenSceneBase
         {
             while (enumerator2.MoveNext())
             {
-                GameObject gameObject = (GameObject)enumerator2.Current;
-                UnityEngine.Object.DestroyObject(gameObject);
+                GameObject frameBase = (GameObject)enumerator2.Current;
+                UnityEngine.Object.DestroyObject(frameBase);
             }
         }
         this.ScriptList.Clear();
@@ -402,12 +402,12 @@ public class GoeShopHire : BriterenSceneBase
         {
             for (int i = 0; i < this.NPCList.Count; i++)
             {
-                GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.FrameBasePrefab);
-                gameObject.transform.parent = this.ListBase.transform;
-                gameObject.transform.localPosition = this.CreatePosition(i);
-                gameObject.transform.localScale = UnityEngine.Vector3.one;
+                GameObject frameBase = UnityEngine.Object.Instantiate<GameObject>(this.FrameBasePrefab);
+                frameBase.transform.parent = this.ListBase.transform;
+                frameBase.transform.localPosition = this.CreatePosition(i);
+                frameBase.transform.localScale = UnityEngine.Vector3.one;
                 GoeNPCSortClass goeNPCSortClass = (GoeNPCSortClass)this.NPCList[i];
-                this.FrameBaseList[goeNPCSortClass.JobID] = gameObject;
+                this.FrameBaseList[goeNPCSortClass.JobID] = frameBase;
             }
         }
         if (this.NPCList != null && this.NPCList.Count != 0)

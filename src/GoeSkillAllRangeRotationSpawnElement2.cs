@@ -280,21 +280,21 @@ public class GoeSkillAllRangeRotationSpawnElement2 : BriterenSkillBaseElement2
 		// to the aimed direction.
 		quaternion = adjustRotatoin * quaternion;
 		GameObject resource = BriterenPatchManager.Instance.GetAssetBundleObject(myGameObject, assetName) as GameObject;
-		GameObject gameObject = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, resource, position, quaternion);
-		if (gameObject != null)
+		GameObject spawnedObject = BriterenObjectPoolManager.Instance.CreatePooled(myGameObject, resource, position, quaternion);
+		if (spawnedObject != null)
 		{
-			NorvaLixController2 spawned = gameObject.GetComponent<NorvaLixController2>();
+			NorvaLixController2 spawned = spawnedObject.GetComponent<NorvaLixController2>();
 			spawned.myTransform.parent = NorvaLixManager.Instance.battleObjectsNode;
 			spawned.GetSkillManager().SetTopOwnerID(GetTopOwnerID());
 			if (parentSkillManagerScr != null)
 			{
-				gameObject.layer = parentSkillManagerScr.myGameObject.layer;
+				spawnedObject.layer = parentSkillManagerScr.myGameObject.layer;
 			}
 			// Layer 31 is swapped for 15 only when throughWallWithoutBullet is set, after the
 			// layer is copied from the manager.
-			if (throughWallWithoutBullet && gameObject.layer == 31)
+			if (throughWallWithoutBullet && spawnedObject.layer == 31)
 			{
-				gameObject.layer = 15;
+				spawnedObject.layer = 15;
 			}
 			spawned.myTransform.localScale = new Vector3(skillScale, skillScale, skillScale);
 			spawned.GetSkillManager().SetSkillScale(skillScale);
