@@ -190,11 +190,11 @@ public class BriterenInviteList : MonoBehaviour
 				string value = (string)arrayList[i];
 				if (this.NonPlayID.IndexOf(value) != -1)
 				{
-					GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.InviteMenuPrefab);
-					gameObject.transform.parent = this.InviteList.transform;
-					gameObject.transform.localScale = Vector3.one;
-					gameObject.transform.localPosition = Vector3.zero;
-					BriterenInviteMenu component = gameObject.GetComponent<BriterenInviteMenu>();
+					GameObject inviteMenuObject = UnityEngine.Object.Instantiate<GameObject>(this.InviteMenuPrefab);
+					inviteMenuObject.transform.parent = this.InviteList.transform;
+					inviteMenuObject.transform.localScale = Vector3.one;
+					inviteMenuObject.transform.localPosition = Vector3.zero;
+					BriterenInviteMenu component = inviteMenuObject.GetComponent<BriterenInviteMenu>();
 					if (this.isTwitter)
 					{
 						component.AccountName.text = GoeUserStatusManager.Instance.GetOtherTwitterScreenName(i);
@@ -224,18 +224,18 @@ public class BriterenInviteList : MonoBehaviour
 					{
 						component.ID = (string)arrayList[i];
 					}
-					int num2 = -1;
+					int inviteIndex = -1;
 					if (this.isTwitter)
 					{
-						num2 = GoeUserStatusManager.Instance.GetInviteTwitterID().IndexOf((string)arrayList[i]);
+						inviteIndex = GoeUserStatusManager.Instance.GetInviteTwitterID().IndexOf((string)arrayList[i]);
 					}
 					else
 					{
-						num2 = GoeUserStatusManager.Instance.GetInviteFaceBookID().IndexOf((string)arrayList[i]);
+						inviteIndex = GoeUserStatusManager.Instance.GetInviteFaceBookID().IndexOf((string)arrayList[i]);
 					}
 					// Friends not yet invited get an active button. Already-invited ones get the
 					// other sprite and a disabled collider, so they can't be tapped again.
-					if (num2 == -1)
+					if (inviteIndex == -1)
 					{
 						component.InviteButtonLabel.text = GoeDataTableManager.Instance.GetText(4000060);
 						component.InviteButtonBG.spriteName = "bt_invite01_a";
@@ -247,7 +247,7 @@ public class BriterenInviteList : MonoBehaviour
 						component.InviteButtonBG.spriteName = "bt_invite01_c";
 						component.UpdateCollider(false);
 					}
-					this.ObjectList.Add(gameObject);
+					this.ObjectList.Add(inviteMenuObject);
 					this.ScriptList.Add(component);
 				}
 			}
@@ -366,11 +366,11 @@ public class BriterenInviteList : MonoBehaviour
 	public void UpdateCollider(bool _state)
 	{
 		this.DragArea.enabled = _state;
-		foreach (BriterenInviteMenu briterenInviteMenu in this.ScriptList)
+		foreach (BriterenInviteMenu inviteMenu in this.ScriptList)
 		{
-			if (briterenInviteMenu != null)
+			if (inviteMenu != null)
 			{
-				briterenInviteMenu.UpdateCollider(false);
+				inviteMenu.UpdateCollider(false);
 			}
 		}
 	}

@@ -164,10 +164,10 @@ public class GoeEventStageIcon : MonoBehaviour
 				return RemainingTime;
 			}
 		}
-		int num = (int)((EventStageList.sManager.WorldMapInitStartTime.Ticks - 621355968000000000L) / 10000000);
+		int initSeconds = (int)((EventStageList.sManager.WorldMapInitStartTime.Ticks - 621355968000000000L) / 10000000);
 		// Integer division drops partial minutes, so 59 elapsed seconds subtract nothing.
-		int num2 = (StartTime - num) / 60;
-		RemainingTime -= num2;
+		int minutes = (StartTime - initSeconds) / 60;
+		RemainingTime -= minutes;
 		return RemainingTime;
 	}
 
@@ -182,20 +182,20 @@ public class GoeEventStageIcon : MonoBehaviour
 		StageHyphen.enabled = true;
 		if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 		{
-			int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("areadata", sID, "stage_num");
-			int num = 0;
-			for (int i = 1; i <= intFromLabel; i++)
+			int stageNum = GoeDataTableManager.Instance.GetIntFromLabel("areadata", sID, "stage_num");
+			int percentTotal = 0;
+			for (int i = 1; i <= stageNum; i++)
 			{
 				StageStatusClass.StageStatusStr stageClearData = GoeUserStatusManager.Instance.GetStageClearData(sID * 100 + i);
 				if (stageClearData == null)
 				{
 					return;
 				}
-				num += stageClearData.ClearPercent;
+				percentTotal += stageClearData.ClearPercent;
 			}
 			// Dividing by stage_num assumes it is above zero; zero would throw
 			// DivideByZeroException.
-			int clearPercent = num / intFromLabel;
+			int clearPercent = percentTotal / stageNum;
 			UpdateStagePercent(clearPercent);
 			MissionClearPercnt = clearPercent;
 			return;
@@ -255,19 +255,19 @@ public class GoeEventStageIcon : MonoBehaviour
 		{
 			return false;
 		}
-		int intFromId = sdata.GetIntFromId(dataID, "dflg");
-		if (intFromId != 1)
+		int dropFlag = sdata.GetIntFromId(dataID, "dflg");
+		if (dropFlag != 1)
 		{
 			return false;
 		}
 		for (int i = 1; i <= GoeDynamicStatusManager.Instance.DropItemListMaxNum; i++)
 		{
-			int intFromId2 = sdata.GetIntFromId(dataID, "item_id_" + i);
-			if (intFromId2 != 0)
+			int itemId = sdata.GetIntFromId(dataID, "item_id_" + i);
+			if (itemId != 0)
 			{
-				if (idList.IndexOf(intFromId2) == -1)
+				if (idList.IndexOf(itemId) == -1)
 				{
-					idList.Add(intFromId2);
+					idList.Add(itemId);
 				}
 				continue;
 			}
@@ -288,16 +288,16 @@ public class GoeEventStageIcon : MonoBehaviour
 		DropItemHyphen.enabled = true;
 		GetDropItemPercent = -1;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("world_map_drop_item_list");
-		int num = 0;
+		int gotCount = 0;
 		List<int> list = new List<int>();
 		list.Clear();
 		for (int i = 1; i <= 3; i++)
 		{
 			if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 			{
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("areadata");
-				int intFromId = tableData2.GetIntFromId(sID, "stage_num");
-				for (int j = 1; j <= intFromId; j++)
+				GoeTableData areaTable = GoeDataTableManager.Instance.GetTableData("areadata");
+				int stageNum = areaTable.GetIntFromId(sID, "stage_num");
+				for (int j = 1; j <= stageNum; j++)
 				{
 					// Row ID layout is (stage*100 + sub-stage)*100 + battle type, e.g. stage 12,
 					// sub-stage 3, type 2 gives 120302.
@@ -320,15 +320,15 @@ public class GoeEventStageIcon : MonoBehaviour
 			GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(list[k]);
 			if (itemInfo != null)
 			{
-				num++;
+				gotCount++;
 			}
 		}
 		int val = 0;
-		if (num > 0)
+		if (gotCount > 0)
 		{
 			// Truncated rather than rounded: 2 owned of 3 shows 66.
-			float num2 = (float)num / (float)list.Count * 100f;
-			val = (int)num2;
+			float percent = gotCount / (float)list.Count * 100f;
+			val = (int)percent;
 		}
 		DropItemPercent.text = val.ToString();
 		DropItemPercent.enabled = true;
@@ -410,29 +410,29 @@ public class GoeEventStageIcon : MonoBehaviour
 		if (sType == 4)
 		{
 			rTime.text = TimeLimit.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002085);
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 		else if (TimeLimit >= 1440)
 		{
 			// 3000 minutes shows as 2 days; the remainder is dropped.
-			int num = TimeLimit / 1440;
-			rTime.text = num.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002083);
+			int days = TimeLimit / 1440;
+			rTime.text = days.ToString();
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.DayTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 		else if (TimeLimit >= 60)
 		{
-			int num2 = TimeLimit / 60;
-			rTime.text = num2.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002084);
+			int hours = TimeLimit / 60;
+			rTime.text = hours.ToString();
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.HourTextID);
 			rTime.transform.localPosition = HourPos;
 		}
 		else
 		{
-			int num3 = TimeLimit;
-			rTime.text = num3.ToString();
-			TimeUnit.text = GoeDataTableManager.Instance.GetText(2002085);
+			int minutes = TimeLimit;
+			rTime.text = minutes.ToString();
+			TimeUnit.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.MinuteTextID);
 			rTime.transform.localPosition = DayMinPos;
 		}
 	}
@@ -538,9 +538,9 @@ public class GoeEventStageIcon : MonoBehaviour
 		}
 		else
 		{
-			int num = (int)((GoeGenericFunction.Instance.GetOffsetNowClientTime().Ticks - 621355968000000000L) / 10000000);
-			int num2 = (num - StartTime) / 60;
-			TimeLimit = StartLimit - num2;
+			int nowSeconds = (int)((GoeGenericFunction.Instance.GetOffsetNowClientTime().Ticks - 621355968000000000L) / 10000000);
+			int minutes = (nowSeconds - StartTime) / 60;
+			TimeLimit = StartLimit - minutes;
 			SetText();
 		}
 	}
@@ -560,9 +560,9 @@ public class GoeEventStageIcon : MonoBehaviour
 		{
 			if (sID < GoeUserStatusManager.Instance.StartEventStageID)
 			{
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("areadata");
-				int intFromId = tableData2.GetIntFromId(sID, "stage_num");
-				for (int j = 1; j <= intFromId; j++)
+				GoeTableData areaTable = GoeDataTableManager.Instance.GetTableData("areadata");
+				int stageNum = areaTable.GetIntFromId(sID, "stage_num");
+				for (int j = 1; j <= stageNum; j++)
 				{
 					int dataID = (sID * 100 + j) * 100 + i;
 					CheckAllDropItemID(tableData, dataID, list, i);

@@ -443,10 +443,10 @@ public class GoeExBulletBattleController : NorvaLixController2
 		int index = Mathf.Clamp(level - 1, 0, 4);
 		if (index < extraEnterSkillName.Length)
 		{
-			string text = extraEnterSkillName[index];
-			if (!string.IsNullOrEmpty(text))
+			string skillName = extraEnterSkillName[index];
+			if (!string.IsNullOrEmpty(skillName))
 			{
-				result = text;
+				result = skillName;
 			}
 		}
 		return result;
@@ -542,14 +542,14 @@ public class GoeExBulletBattleController : NorvaLixController2
 		string skillPath = GetEnterSkillName();
 		if (!string.IsNullOrEmpty(skillPath))
 		{
-			GameObject gameObject = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), 0);
+			GameObject skill = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower(), GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), 0);
 			if (exitDestroyEnterSkill)
 			{
-				enterSkillObject = gameObject;
+				enterSkillObject = skill;
 			}
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject);
+				CopyTargetInfo(skill);
 			}
 		}
 		nowHomingPower = 0f;
@@ -692,7 +692,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 				// The angle is measured in the Y/Z plane only (x is zeroed). Vector3.Angle gives
 				// 0..180 degrees, so a half turn is added for upward directions to reach the other
 				// half circle.
-				spiralAngle = Vector3.Angle(myDir, baseDir) * 0.0174532924f;
+				spiralAngle = Vector3.Angle(myDir, baseDir) * Mathf.Deg2Rad;
 				if (myDir.y >= 0f && myDir != baseDir && myDir != backDir)
 				{
 					spiralAngle += Mathf.PI;
@@ -701,7 +701,7 @@ public class GoeExBulletBattleController : NorvaLixController2
 			}
 			else if (spiralStartAngle != 0f)
 			{
-				spiralAngle = spiralStartAngle * 0.0174532924f;
+				spiralAngle = spiralStartAngle * Mathf.Deg2Rad;
 			}
 			setMoveMode(MoveMode.ArchimedeanSpiral);
 		}
@@ -733,14 +733,14 @@ public class GoeExBulletBattleController : NorvaLixController2
 		string skillPath = GetNormalSkillName(0);
 		if (!string.IsNullOrEmpty(skillPath))
 		{
-			GameObject gameObject = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower() * 1f, GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), (!targetOnlySkillHit) ? 0 : targetId);
+			GameObject skill = mySkillManager.ExecMainAssetPoolSkill(GetTopOwnerID(), GetID(), skillPath, GetAtkPower() * 1f, GetAtkAttribute(), GetAtkCriticalPower(), GetAtkHitRitu(), (!targetOnlySkillHit) ? 0 : targetId);
 			if (exitDestroyNormalSkill)
 			{
-				normalSkillObject = gameObject;
+				normalSkillObject = skill;
 			}
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject);
+				CopyTargetInfo(skill);
 			}
 		}
 	}
@@ -1579,10 +1579,10 @@ public class GoeExBulletBattleController : NorvaLixController2
 			{
 				return;
 			}
-			GameObject gameObject = skillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, 0, false);
+			GameObject skill = skillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, 0, false);
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject);
+				CopyTargetInfo(skill);
 			}
 		}
 		else if (targetId != 0)
@@ -1614,10 +1614,10 @@ public class GoeExBulletBattleController : NorvaLixController2
 			{
 				return;
 			}
-			GameObject gameObject2 = goeSkillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, targetId, false);
+			GameObject skill = goeSkillManager.ExecParallelAssetPoolSkill(pos, rot, GetTopOwnerID(), id, skillPath, atkPower, GetAtkAttribute(), NorvaLix.PartsType.Body, false, 1f, atkCriticalPower, atkHitRitu, targetId, false);
 			if (copyTargetInfoToSkill)
 			{
-				CopyTargetInfo(gameObject2);
+				CopyTargetInfo(skill);
 			}
 		}
 	}
@@ -1708,17 +1708,17 @@ public class GoeExBulletBattleController : NorvaLixController2
 		{
 			return;
 		}
-		GoeSkill2 component = obj.GetComponent<GoeSkill2>();
-		if ((bool)component)
+		GoeSkill2 skill = obj.GetComponent<GoeSkill2>();
+		if ((bool)skill)
 		{
-			component.SetSkillTargetId(GetEnemyTargetID());
+			skill.SetSkillTargetId(GetEnemyTargetID());
 			if ((bool)targetTransform)
 			{
-				component.SetSkillTargetNode(targetTransform);
+				skill.SetSkillTargetNode(targetTransform);
 			}
 			else
 			{
-				component.SetSkillTargetPosition(targetLockPosition);
+				skill.SetSkillTargetPosition(targetLockPosition);
 			}
 		}
 	}

@@ -46,24 +46,24 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 			if (friendStatusStr.PrincessID != 0)
 			{
 				GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("itemdatas");
-				if (tableData.ContainsId(friendStatusStr.PrincessID) && tableData2.ContainsId(friendStatusStr.PrincessID))
+				GoeTableData itemTable = GoeDataTableManager.Instance.GetTableData("itemdatas");
+				if (tableData.ContainsId(friendStatusStr.PrincessID) && itemTable.ContainsId(friendStatusStr.PrincessID))
 				{
 					// The companion's power column is picked by level, so level 3 reads
 					// "power_lv3"; a value of 0 or less keeps the default text.
-					int intFromId = tableData2.GetIntFromId(friendStatusStr.PrincessID, "power_lv" + friendStatusStr.PrincessLV);
-					if (intFromId > 0)
+					int power = itemTable.GetIntFromId(friendStatusStr.PrincessID, "power_lv" + friendStatusStr.PrincessLV);
+					if (power > 0)
 					{
-						string text = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(friendStatusStr.PrincessID, "param_text"));
-						text = text.Replace("%d", intFromId.ToString());
-						this.Menu.AvatarParamLabel.text = text;
+						string paramText = GoeDataTableManager.Instance.GetText(tableData.GetIntFromId(friendStatusStr.PrincessID, "param_text"));
+						paramText = paramText.Replace("%d", power.ToString());
+						this.Menu.AvatarParamLabel.text = paramText;
 					}
 				}
 			}
 			int supporterID = friendStatusStr.SupporterID;
 			if (supporterID != 0)
 			{
-				GoeTableData tableData3 = GoeDataTableManager.Instance.GetTableData("supporter_data");
+				GoeTableData supporterTable = GoeDataTableManager.Instance.GetTableData("supporter_data");
 				int supporterDataID = GoeDataTableManager.Instance.GetSupporterDataID(supporterID, friendStatusStr.SupporterLV);
 				this.Menu.SupporterLabel.text = GoeGenericFunction.Instance.GetSupporterSkillNameWithSkillLevel(supporterID, friendStatusStr.SupporterLV);
 			}
@@ -87,19 +87,19 @@ public class GoeInfoPopUpFriend : MonoBehaviour
 				this.Menu.ParamPanel[0].enabled = true;
 			}
 		}
-		string text2;
+		string newsText;
 		// The text id is one higher when the sender is already a friend, so the table must hold
 		// both variants next to each other.
 		if (GoeUserStatusManager.Instance.GetFriendData(friendStatusStr.FriendCode) == null)
 		{
-			text2 = GoeDataTableManager.Instance.GetText((int)Data["news_text"]);
+			newsText = GoeDataTableManager.Instance.GetText((int)Data["news_text"]);
 		}
 		else
 		{
-			text2 = GoeDataTableManager.Instance.GetText((int)Data["news_text"] + 1);
+			newsText = GoeDataTableManager.Instance.GetText((int)Data["news_text"] + 1);
 		}
-		text2 = text2.Replace("%s", (string)Data["news_name"]);
-		this.Text.text = text2;
+		newsText = newsText.Replace("%s", (string)Data["news_name"]);
+		this.Text.text = newsText;
 	}
 
 	public void TapFriendStatus()

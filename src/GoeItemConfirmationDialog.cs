@@ -227,8 +227,8 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		EXPLabel.text = ItemInfo.itemExp + "/" + MaxItemEXP;
 		if (EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS && EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE)
 		{
-			int intFromId = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
-			Param.text = "+" + intFromId;
+			int power = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
+			Param.text = "+" + power;
 			PrincessParam.text = string.Empty;
 			ParamType.enabled = true;
 			PrincessParamDress.gameObject.SetActive(false);
@@ -245,15 +245,15 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			{
 				PrincessParam.color = new Color(0.77f, 0.57f, 0.82f);
 			}
-			int intFromId2 = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
-			if (intFromId2 > 0)
+			int power = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
+			if (power > 0)
 			{
-				GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
-				string text = GoeDataTableManager.Instance.GetText(tableData2.GetIntFromId(ID, "param_text"));
+				GoeTableData princessTable = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
+				string princessParam = GoeDataTableManager.Instance.GetText(princessTable.GetIntFromId(ID, "param_text"));
 				// The "%d" placeholder in the table text is replaced with the power value for the
 				// current level.
-				text = text.Replace("%d", tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel).ToString());
-				PrincessParam.text = text;
+				princessParam = princessParam.Replace("%d", tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel).ToString());
+				PrincessParam.text = princessParam;
 			}
 			else
 			{
@@ -269,13 +269,13 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 			PrincessParamDress.gameObject.SetActive(true);
 			GoeGenericFunction.Instance.SetDressParamater(ID, ItemInfo.itemLevel, PrincessParamDress.MainIcon, PrincessParamDress.SubIcon, PrincessParamDress.MainLabel, PrincessParamDress.SubLabel);
 		}
-		int intFromId3 = tableData.GetIntFromId(ID, "rank");
-		GoeGenericFunction.Instance.UpdateRankStarSpriteIconEquipDialog(intFromId3, RankStar);
+		int rank = tableData.GetIntFromId(ID, "rank");
+		GoeGenericFunction.Instance.UpdateRankStarSpriteIconEquipDialog(rank, RankStar);
 		// Shows rank + 1 stars, so rank 0 lights one star and rank 2 lights three. Stars past the
 		// array length are simply not shown.
 		for (int i = 0; i < RankStar.Length; i++)
 		{
-			if (i < intFromId3 + 1)
+			if (i < rank + 1)
 			{
 				RankStar[i].enabled = true;
 			}
@@ -291,30 +291,30 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 				ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon(ID, false, false, ItemInfo.itemLevel, -1, -1, false, ItemIconBase.transform);
 				ItemIcon.transform.localScale = Vector3.one;
 				ItemIcon.transform.localPosition = Vector3.zero;
-				GoeItemIcon component = ItemIcon.GetComponent<GoeItemIcon>();
-				if (component != null)
+				GoeItemIcon itemIcon = ItemIcon.GetComponent<GoeItemIcon>();
+				if (itemIcon != null)
 				{
-					component.DisableZIcon();
+					itemIcon.DisableZIcon();
 				}
 			}
 			else
 			{
-				GoeItemIcon component2 = ItemIcon.GetComponent<GoeItemIcon>();
-				if (component2 != null)
+				GoeItemIcon itemIcon = ItemIcon.GetComponent<GoeItemIcon>();
+				if (itemIcon != null)
 				{
-					component2.AllErase();
-					component2.Init(ID, false, false, ItemInfo.itemLevel, -1, -1, false);
-					component2.changeComit(false);
-					component2.DisableZIcon();
+					itemIcon.AllErase();
+					itemIcon.Init(ID, false, false, ItemInfo.itemLevel, -1, -1, false);
+					itemIcon.changeComit(false);
+					itemIcon.DisableZIcon();
 				}
 			}
 		}
 		else
 		{
-			GoeItemIcon component3 = ItemIcon.GetComponent<GoeItemIcon>();
-			if (component3 != null)
+			GoeItemIcon itemIcon = ItemIcon.GetComponent<GoeItemIcon>();
+			if (itemIcon != null)
 			{
-				component3.SetMaxSprite();
+				itemIcon.SetMaxSprite();
 			}
 		}
 		// The difference preview only applies to weapons and accessories, compared against
@@ -332,35 +332,35 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 				break;
 			}
 			GoeInventoryInfo itemInfo = GoeUserStatusManager.Instance.GetItemInfo(id);
-			int intFromId4 = tableData.GetIntFromId(id, "power_lv" + itemInfo.itemLevel);
-			int intFromId5 = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
-			int num = 0;
+			int equippedPower = tableData.GetIntFromId(id, "power_lv" + itemInfo.itemLevel);
+			int selectedPower = tableData.GetIntFromId(ID, "power_lv" + ItemInfo.itemLevel);
+			int nowStat = 0;
 			if (EquipChange.GetItemCategory() == GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON)
 			{
-				num = EquipChange.EquipScene.Status.PlayerStatus.NowAtk;
+				nowStat = EquipChange.EquipScene.Status.PlayerStatus.NowAtk;
 			}
 			if (EquipChange.GetItemCategory() == GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE)
 			{
-				num = EquipChange.EquipScene.Status.PlayerStatus.NowHP;
+				nowStat = EquipChange.EquipScene.Status.PlayerStatus.NowHP;
 			}
 			// This removes the equipped item's power from the current stat and adds the selected
 			// item's power. For example, NowAtk 120, equipped 30, selected 45 gives 135, shown
 			// green as "135(+15)". A loss is shown red, and the sign comes from the number itself.
-			int num2 = num - intFromId4;
-			int num3 = num2 + intFromId5;
-			string text2 = "+";
-			if (intFromId5 - intFromId4 < 0)
+			int statWithout = nowStat - equippedPower;
+			int newStat = statWithout + selectedPower;
+			string diffText = "+";
+			if (selectedPower - equippedPower < 0)
 			{
-				text2 = string.Empty;
+				diffText = string.Empty;
 			}
-			text2 += (intFromId5 - intFromId4);
-			if (intFromId5 - intFromId4 < 0)
+			diffText += (selectedPower - equippedPower);
+			if (selectedPower - equippedPower < 0)
 			{
-				DiffParam.text = "[ffffff]" + num3 + "([-][ff0000]" + text2 + "[-][ffffff])[-]";
+				DiffParam.text = "[ffffff]" + newStat + "([-][ff0000]" + diffText + "[-][ffffff])[-]";
 			}
 			else
 			{
-				DiffParam.text = "[ffffff]" + num3 + "([-][00ff00]" + text2 + "[-][ffffff])[-]";
+				DiffParam.text = "[ffffff]" + newStat + "([-][00ff00]" + diffText + "[-][ffffff])[-]";
 			}
 		}
 		// Once the item's experience reaches its cap, granting is disabled and the upgrade hint is
@@ -379,28 +379,28 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		}
 		// An item already equipped in any slot, including either princess accessory slot, shows
 		// the grayed equip button.
-		bool flag = false;
+		bool equipped = false;
 		if (EquipChange.EquipWeaponID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipAccseID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[0] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[1] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
-		if (flag)
+		if (equipped)
 		{
 			EquipButtonGray.SetActive(true);
 			EquipButton.SetActive(false);
@@ -439,7 +439,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		if (ItemInfo.itemExp > 0)
 		{
 			// For example, 30 out of a cap of 120 fills the bar to 0.25.
-			value = (float)ItemInfo.itemExp / (float)MaxItemEXP;
+			value = ItemInfo.itemExp / (float)MaxItemEXP;
 		}
 		ItemEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.None);
 		GoeCharacterInfo playerCharacterInfo = GoeUserStatusManager.Instance.GetPlayerCharacterInfo();
@@ -447,19 +447,19 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		value = 0f;
 		if (playerCharacterInfo.charaExp > 0)
 		{
-			value = (float)playerCharacterInfo.charaExp / (float)CharaMaxEXP;
+			value = playerCharacterInfo.charaExp / (float)CharaMaxEXP;
 		}
 		CharaEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.None);
 		CharaEXPLabel.text = playerCharacterInfo.charaExp + "/" + CharaMaxEXP;
-		int num4 = 0;
+		int job = 0;
 		// The job icon comes from a weapon category: the selected weapon when a weapon is shown,
 		// otherwise the equipped weapon.
-		num4 = ((EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON) ? GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", EquipChange.EquipWeaponID, "category") : GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", SelectItemID, "category"));
+		job = ((EquipChange.GetItemCategory() != GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON) ? GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", EquipChange.EquipWeaponID, "category") : GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", SelectItemID, "category"));
 		Icon.SetLevel(playerCharacterInfo.charaLevel);
-		Icon.SetIconJob(num4, false);
+		Icon.SetIconJob(job, false);
 		if (GoeGenericFunction.Instance.CheckOpenRank6())
 		{
-			Icon.SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(num4));
+			Icon.SetAttribute(GoeGenericFunction.Instance.GetCharaAttributeID(job));
 		}
 		else
 		{
@@ -567,29 +567,29 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = false;
+		bool equipped = false;
 		if (EquipChange.EquipWeaponID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipAccseID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessID == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[0] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		if (EquipChange.EquipPrincessAccseID[1] == SelectItemID)
 		{
-			flag = true;
+			equipped = true;
 		}
 		// An item that is already equipped only raises a notice and the dialog stays open.
-		if (flag)
+		if (equipped)
 		{
 			CallBack.CallBack msg = PopupClose;
 			GoePopUpManager.Instance.CreateDialog(NorvaLix.DialogType.OK, msg, 20000083);
@@ -715,12 +715,12 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 		// The pool GUI is indexed by the category's enum value, which must match the pool slot
 		// order used in UpdateDialogFunction.
 		Vector3 position = poolEXPGUI[(int)EquipChange.GetItemCategory()].gameObject.transform.position + new Vector3(0f, 0f, -2f);
-		GameObject gameObject = Object.Instantiate(TrajectoryEffectPrefab, position, Quaternion.identity) as GameObject;
-		Transform transform = gameObject.transform;
+		GameObject trajectory = Object.Instantiate(TrajectoryEffectPrefab, position, Quaternion.identity) as GameObject;
+		Transform transform = trajectory.transform;
 		transform.localScale = Vector3.one;
-		BriterenHomingSkill component = gameObject.GetComponent<BriterenHomingSkill>();
-		component.SetNotifyFunction(base.gameObject, "EndFffect", 0);
-		component.GoMove(ItemIconBase.transform, 0);
+		BriterenHomingSkill homingSkill = trajectory.GetComponent<BriterenHomingSkill>();
+		homingSkill.SetNotifyFunction(base.gameObject, "EndFffect", 0);
+		homingSkill.GoMove(ItemIconBase.transform, 0);
 		// The counters start from the values saved before the grant, not from the updated data.
 		NumberAnimation[1].SetNum(OldCharaEXP);
 		NumberAnimation[2].SetNum(OldItemEXP);
@@ -735,7 +735,7 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private IEnumerator WaitHomingEffect()
 	{
 		// The pool counter runs from the held amount down by the granted amount over 1 second.
-		NumberAnimation[0].SetNum(HavePoolExpVal, (long)(HavePoolExpVal - ItemGrantUpgradeCheckDialog.GetgrantEXP()), 1f);
+		NumberAnimation[0].SetNum(HavePoolExpVal, HavePoolExpVal - ItemGrantUpgradeCheckDialog.GetgrantEXP(), 1f);
 		NowGrantEffect = true;
 		yield return new WaitForSeconds(0.5f);
 		NowGrantEXP = ItemGrantUpgradeCheckDialog.GetgrantEXP();
@@ -800,8 +800,8 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private void SetCharaEXPDataFromAddLevel()
 	{
 		NowLevel++;
-		int num = CharaMaxEXP - OldCharaEXP;
-		NowGrantEXP -= num;
+		int expToLevelUp = CharaMaxEXP - OldCharaEXP;
+		NowGrantEXP -= expToLevelUp;
 		OldCharaEXP = 0;
 		CharaMaxEXP = GoeDataTableManager.Instance.GetIntFromLabel("levelups", NowLevel, "exp_ball_0");
 	}
@@ -809,9 +809,9 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private void StartNumberEffectGrant()
 	{
 		// The item bar is not capped, but the grant button is already disabled at the cap.
-		int num = OldItemEXP + ItemGrantUpgradeCheckDialog.GetgrantEXP();
-		NumberAnimation[2].SetNum(OldItemEXP, num, 1f);
-		float value = (float)num / (float)MaxItemEXP;
+		int newExp = OldItemEXP + ItemGrantUpgradeCheckDialog.GetgrantEXP();
+		NumberAnimation[2].SetNum(OldItemEXP, newExp, 1f);
+		float value = newExp / (float)MaxItemEXP;
 		ItemEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.EaseOut);
 		EXPEffectTweenColor.Reset();
 		EXPEffectTweenColor2.Reset();
@@ -870,18 +870,18 @@ public class GoeItemConfirmationDialog : MonoBehaviour
 	private void CharaEXPEffectSingleItem(bool _second)
 	{
 		Icon.SetLevel(NowLevel);
-		int num = OldCharaEXP + NowGrantEXP;
-		if (CharaMaxEXP <= num)
+		int newExp = OldCharaEXP + NowGrantEXP;
+		if (CharaMaxEXP <= newExp)
 		{
-			num = CharaMaxEXP;
+			newExp = CharaMaxEXP;
 		}
-		NumberAnimation[1].SetNum(OldCharaEXP, num, 1f);
+		NumberAnimation[1].SetNum(OldCharaEXP, newExp, 1f);
 		// On a repeated level-up the bar first snaps to empty so it refills from 0.
 		if (_second)
 		{
 			CharaEXPBar.SetHp(0f, NorvaLixHpAnimation.AnimeType.None);
 		}
-		float value = (float)num / (float)CharaMaxEXP;
+		float value = newExp / (float)CharaMaxEXP;
 		CharaEXPBar.SetHp(value, NorvaLixHpAnimation.AnimeType.EaseOut);
 		NowGrantEffect = true;
 	}

@@ -83,7 +83,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.MaxIndex = this.CategoryList.Count;
 		// MaxIndex is at least 1, because category 201 is always added in CreateItemList. With a
 		// single category the divisor is zero and the float result is infinity.
-		this.horizontalScrollBar.barSize = 1f / (float)(this.MaxIndex - 1);
+		this.horizontalScrollBar.barSize = 1f / (this.MaxIndex - 1);
 		if (this.GUIType == 0)
 		{
 			this.RangeCheckController.clipRange = new Vector4(0f, -85f, 770f, 290f);
@@ -96,12 +96,12 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	public void ChangeScreenRotation()
 	{
-		bool flag = false;
+		bool activatedHere = false;
 		// The object is turned on for a short time so that BroadcastMessage and the coroutine can
 		// reach it. It is turned off again at the end.
 		if (!base.gameObject.activeSelf)
 		{
-			flag = true;
+			activatedHere = true;
 			EquipScene.ActhiveController.SetActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.EQUIP_CHANGE);
 		}
 		this.GUIType = 0;
@@ -125,7 +125,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			base.StartCoroutine(this.ReCreateItemList());
 		}
-		if (flag)
+		if (activatedHere)
 		{
 			EquipScene.ActhiveController.SetNotActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.EQUIP_CHANGE);
 		}
@@ -176,7 +176,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.SupporterIDList.Clear();
 		Dictionary<int, GoeInventoryInfo> inventoryInfoDict = GoeUserStatusManager.Instance.InventoryInfoDict;
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("itemdatas");
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
+		GoeTableData princessTable = GoeDataTableManager.Instance.GetTableData("mst_princess_datas");
 		// Only regular equipment categories go into the pages. Upgrade materials and supporter
 		// items go into their own lists, and transmigration categories are left out.
 		foreach (GoeInventoryInfo current in inventoryInfoDict.Values)
@@ -184,30 +184,30 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			GoeItemClass goeItemClass = new GoeItemClass();
 			if (tableData.ContainsId(current.itemId))
 			{
-				int intFromId = tableData.GetIntFromId(current.itemId, "category");
-				if (!GoeGenericFunction.Instance.CategoryCheck(intFromId))
+				int category = tableData.GetIntFromId(current.itemId, "category");
+				if (!GoeGenericFunction.Instance.CategoryCheck(category))
 				{
-					if (GoeGenericFunction.Instance.UpgradeCategoryCheck(intFromId))
+					if (GoeGenericFunction.Instance.UpgradeCategoryCheck(category))
 					{
 						this.UpGradeItemList.Add(current.itemId);
 					}
-					if (intFromId == 250)
+					if (category == 250)
 					{
 						this.SupporterIDList.Add(current);
 					}
-					if (intFromId == 251)
+					if (category == 251)
 					{
 						this.SupporterIDList.Add(current);
 					}
 				}
-				else if (intFromId == 250 || intFromId == 251 || intFromId == 260)
+				else if (category == 250 || category == 251 || category == 260)
 				{
 					this.SupporterIDList.Add(current);
 				}
-				else if (!GoeGenericFunction.Instance.MemberTransmigrationCategoryCheck(intFromId))
+				else if (!GoeGenericFunction.Instance.MemberTransmigrationCategoryCheck(category))
 				{
 					// For category 98, only IDs that also have a princess data row are listed.
-					if (intFromId != 98 || tableData2.ContainsId(current.itemId))
+					if (category != 98 || princessTable.ContainsId(current.itemId))
 					{
 						goeItemClass.itemId = current.itemId;
 						goeItemClass.itemLevel = current.itemLevel;
@@ -219,9 +219,9 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 						goeItemClass.Category = tableData.GetIntFromId(current.itemId, "category");
 						goeItemClass.Rank = tableData.GetIntFromId(current.itemId, "rank");
 						goeItemClass.Power = tableData.GetIntFromId(current.itemId, "power_lv" + current.itemLevel);
-						if (tableData2.ContainsId(current.itemId))
+						if (princessTable.ContainsId(current.itemId))
 						{
-							goeItemClass.DressType = tableData2.GetIntFromId(current.itemId, "pow_type");
+							goeItemClass.DressType = princessTable.GetIntFromId(current.itemId, "pow_type");
 						}
 						// Princess accessory categories are folded into one category here, so both
 						// accessory slots share a page. CheckAddCategory and CheckCategoryIndex
@@ -269,10 +269,10 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// remove button can still be reached.
 		if (!this.CheckAddCategory(201))
 		{
-			GoeCategorySortClass goeCategorySortClass2 = new GoeCategorySortClass();
-			goeCategorySortClass2.Category = 201;
-			goeCategorySortClass2.SortID = 1002;
-			this.CategoryList.Add(goeCategorySortClass2);
+			GoeCategorySortClass princessCategory = new GoeCategorySortClass();
+			princessCategory.Category = 201;
+			princessCategory.SortID = 1002;
+			this.CategoryList.Add(princessCategory);
 		}
 		GoeItemCategorySortAscendingOrderClass value = new GoeItemCategorySortAscendingOrderClass();
 		this.CategoryList.Sort(value);
@@ -378,41 +378,41 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private int UpdateCategory()
 	{
-		int num = 0;
+		int equipId = 0;
 		switch (this.ItemCategory)
 		{
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON:
-			num = this.EquipWeaponID;
+			equipId = this.EquipWeaponID;
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE:
-			num = this.EquipAccseID;
+			equipId = this.EquipAccseID;
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS:
-			num = this.EquipPrincessID;
+			equipId = this.EquipPrincessID;
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE:
 			if (this.PrincessAccseNo == 0)
 			{
-				num = this.EquipPrincessAccseID[0];
+				equipId = this.EquipPrincessAccseID[0];
 			}
 			else if (this.PrincessAccseNo == 1)
 			{
-				num = this.EquipPrincessAccseID[1];
+				equipId = this.EquipPrincessAccseID[1];
 			}
 			break;
 		}
 		this.UpdateHelpButton();
-		int num2 = 0;
+		int category = 0;
 		// An empty princess accessory slot has no item to read, so it maps to the folded page 201.
-		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE && num <= 0)
+		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE && equipId <= 0)
 		{
-			num2 = 201;
+			category = 201;
 		}
-		else if (GoeDataTableManager.Instance.ContainsId("itemdatas", num))
+		else if (GoeDataTableManager.Instance.ContainsId("itemdatas", equipId))
 		{
-			num2 = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", num, "category");
+			category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", equipId, "category");
 		}
-		return GoeGenericFunction.Instance.RoundingPrincessAccseCategory(num2);
+		return GoeGenericFunction.Instance.RoundingPrincessAccseCategory(category);
 	}
 
 	private void SetCharaIconDrawState(bool _state)
@@ -437,7 +437,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		else
 		{
-			this.ItemCategoryLabel.text = GoeDataTableManager.Instance.GetText(2200000 + category);
+			this.ItemCategoryLabel.text = GoeDataTableManager.Instance.GetText(GoeGenericFunction.CategoryTextID + category);
 		}
 		switch (this.ItemCategory)
 		{
@@ -507,8 +507,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		if (ID > 0)
 		{
-			int intFromId = tableData.GetIntFromId(ID, "expball_lv" + itemInfo.itemLevel);
-			this.Exp.text = itemInfo.itemExp + "/" + intFromId;
+			int maxExp = tableData.GetIntFromId(ID, "expball_lv" + itemInfo.itemLevel);
+			this.Exp.text = itemInfo.itemExp + "/" + maxExp;
 		}
 		else
 		{
@@ -530,8 +530,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			if (ID > 0)
 			{
-				int intFromId2 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
-				this.ItmeParam.text = "+" + intFromId2;
+				int power = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
+				this.ItmeParam.text = "+" + power;
 			}
 			else
 			{
@@ -546,12 +546,12 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			this.PrincessAccseParam.color = new Color(1f, 0.4f, 0f, 1f);
 			if (ID > 0)
 			{
-				int intFromId3 = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
-				if (intFromId3 > 0)
+				int power = tableData.GetIntFromId(ID, "power_lv" + itemInfo.itemLevel);
+				if (power > 0)
 				{
-					string text = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", ID, "param_text"));
-					text = text.Replace("%d", intFromId3.ToString());
-					this.PrincessAccseParam.text = text;
+					string accseParam = GoeDataTableManager.Instance.GetText(GoeDataTableManager.Instance.GetIntFromLabel("mst_princess_datas", ID, "param_text"));
+					accseParam = accseParam.Replace("%d", power.ToString());
+					this.PrincessAccseParam.text = accseParam;
 				}
 				else
 				{
@@ -612,13 +612,13 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	{
 		if (this.RemoveIcon == null)
 		{
-			this.RemoveIcon = (UnityEngine.Object.Instantiate(this.RemoveIconPrefab) as GameObject);
-			this.RemoveIcon.transform.parent = ((Component)this.Range).transform;
+			this.RemoveIcon = UnityEngine.Object.Instantiate(this.RemoveIconPrefab);
+			this.RemoveIcon.transform.parent = this.Range.transform;
 			this.RemoveIcon.transform.localScale = Vector3.one;
 			this.RemoveIcon.transform.localPosition = this.CreateIconPosition(0, false);
-			BriterenNPCRemoveIcon component = this.RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
-			component.SetIconDown(base.gameObject, "SceneTap");
-			component.SetIconClick(base.gameObject, "RemoveClick");
+			BriterenNPCRemoveIcon removeIcon = this.RemoveIcon.GetComponent<BriterenNPCRemoveIcon>();
+			removeIcon.SetIconDown(base.gameObject, "SceneTap");
+			removeIcon.SetIconClick(base.gameObject, "RemoveClick");
 		}
 	}
 
@@ -637,7 +637,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			itemList = this.SortItemList(itemList);
 		}
 		this.Range.StopCheckRange = true;
-		((Component)this.Range).transform.localPosition = Vector3.zero;
+		this.Range.transform.localPosition = Vector3.zero;
 		// These maps are cleared here without recycling, because ClearItemIcon has already sent
 		// the icons back to the pool.
 		this.ItemIconScript.Clear();
@@ -727,33 +727,33 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	private int CalculationNotCatchFilterPointOffset()
 	{
 		int result = 0;
-		int num = BriterenSortMain.CcatchFilterItemIDCount;
+		int filteredCount = BriterenSortMain.CcatchFilterItemIDCount;
 		if (this.ItemCategory == GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE)
 		{
-			num++;
+			filteredCount++;
 		}
 		// This counts the blank cells needed to finish the last row of items that pass the filter,
 		// and counts the remove button when it is shown. Items that fail the filter are pushed
 		// past these cells so they start on a fresh row. Example: with 5 items passing, 4 per row
 		// and a remove button, 6%4=2, which gives an offset of 2.
-		int num2 = num % this.ListXnum[this.GUIType];
-		if (num2 != 0)
+		int remainder = filteredCount % this.ListXnum[this.GUIType];
+		if (remainder != 0)
 		{
-			result = this.ListXnum[this.GUIType] - num2;
+			result = this.ListXnum[this.GUIType] - remainder;
 		}
 		return result;
 	}
 
 	private void DeleteDisableIcon(int newStart, int newEnd, int oldStart, int oldEnd)
 	{
-		int num = int.MinValue;
-		int num2 = int.MinValue;
-		this.goeCalcIconRowArea.GetDeleteIconIndex(ref num, ref num2, newStart, newEnd, oldStart, oldEnd);
-		if (num < 0 && num2 < 0)
+		int start = int.MinValue;
+		int end = int.MinValue;
+		this.goeCalcIconRowArea.GetDeleteIconIndex(ref start, ref end, newStart, newEnd, oldStart, oldEnd);
+		if (start < 0 && end < 0)
 		{
 			return;
 		}
-		for (int i = num; i < num2; i++)
+		for (int i = start; i < end; i++)
 		{
 			this.DeleteIconFromIndex(i);
 		}
@@ -761,10 +761,10 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void CreateEnableIcon(List<GoeItemClass> arr, GoeInventoryInfo info, int newStart, int newEnd, int oldStart, int oldEnd, int pointOffset, int NotCatchFilterPointOffset)
 	{
-		int num = int.MinValue;
-		int num2 = int.MinValue;
-		this.goeCalcIconRowArea.GetCreateIconIndex(ref num, ref num2, newStart, newEnd, oldStart, oldEnd);
-		for (int i = num; i < num2; i++)
+		int start = int.MinValue;
+		int end = int.MinValue;
+		this.goeCalcIconRowArea.GetCreateIconIndex(ref start, ref end, newStart, newEnd, oldStart, oldEnd);
+		for (int i = start; i < end; i++)
 		{
 			if (!this.CreateIconFromIndex(i, arr, info, pointOffset, NotCatchFilterPointOffset))
 			{
@@ -783,12 +783,12 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// The grid slot is the list index, moved by 1 for the remove button and moved further for
 		// items that fail the filter. Grid slots can therefore differ from the list index, while
 		// dicItemIcon is keyed by the list index.
-		int num = index + pointOffset;
+		int pointIndex = index + pointOffset;
 		// This reads from CaughtFilterItemID, so SetFilterState must have run for every item in
 		// SortItemList before icons are built.
 		if (!BriterenSortMain.CaughtFilterItemID[goeItemClass.itemId])
 		{
-			num += NotCatchFilterPointOffset;
+			pointIndex += NotCatchFilterPointOffset;
 		}
 		// During the tutorial only the one item the step asks for is shown, and it is placed in
 		// slot 0 so the tutorial pointer can find it.
@@ -800,7 +800,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				{
 					return false;
 				}
-				num = 0;
+				pointIndex = 0;
 			}
 			if (EquipScene.TutorialController.GetTutorialsStep() == 4 || EquipScene.TutorialController.GetTutorialsStep() == 5)
 			{
@@ -808,7 +808,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				{
 					return false;
 				}
-				num = 0;
+				pointIndex = 0;
 			}
 			if (EquipScene.TutorialController.GetTutorialsStep() == 8 || EquipScene.TutorialController.GetTutorialsStep() == 9)
 			{
@@ -816,52 +816,52 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 				{
 					return false;
 				}
-				num = 0;
+				pointIndex = 0;
 			}
 		}
-		GameObject gameObject = GoeIconPoolManager.Instance.CreateItemIcon(goeItemClass.itemId, false, false, goeItemClass.itemLevel, goeItemClass.itemNum, 0, false, this.Range.transform);
-		if (gameObject != null)
+		GameObject icon = GoeIconPoolManager.Instance.CreateItemIcon(goeItemClass.itemId, false, false, goeItemClass.itemLevel, goeItemClass.itemNum, 0, false, this.Range.transform);
+		if (icon != null)
 		{
-			gameObject.transform.localScale = UnityEngine.Vector3.one;
-			gameObject.transform.localPosition = this.CreateIconPosition(num, this.openRank6);
-			GoeItemIcon component = gameObject.GetComponent<GoeItemIcon>();
-			component.DisableZIcon();
-			component.SetIconDown(base.gameObject, "SceneTap");
-			component.SetIconClick(base.gameObject, "IconClick");
-			component.SetDisableUse(true);
+			icon.transform.localScale = UnityEngine.Vector3.one;
+			icon.transform.localPosition = this.CreateIconPosition(pointIndex, this.openRank6);
+			GoeItemIcon itemIcon = icon.GetComponent<GoeItemIcon>();
+			itemIcon.DisableZIcon();
+			itemIcon.SetIconDown(base.gameObject, "SceneTap");
+			itemIcon.SetIconClick(base.gameObject, "IconClick");
+			itemIcon.SetDisableUse(true);
 			if (!BriterenSortMain.CaughtFilterItemID[goeItemClass.itemId])
 			{
-				component.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
+				itemIcon.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
 			}
 			else if (GoeGenericFunction.Instance.CheckWeaponCategory(this.SelectCategory))
 			{
 				if (GoeGenericFunction.Instance.CheckTransJobCategory(this.SelectCategory))
 				{
-					component.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
+					itemIcon.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
 				}
 				else if (info == null)
 				{
-					component.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
+					itemIcon.SetColor(new UnityEngine.Color(0.2f, 0.2f, 0.2f, 1f));
 				}
 				else
 				{
-					component.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
+					itemIcon.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
 				}
 			}
 			else
 			{
-				component.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
+				itemIcon.SetColor(new UnityEngine.Color(1f, 1f, 1f, 1f));
 			}
 			if (!GoeUserStatusManager.Instance.GetEquipItemIDList(goeItemClass.itemId) && goeItemClass.itemLevel == 0 && goeItemClass.itemExp == 0)
 			{
-				component.DrawNew();
+				itemIcon.DrawNew();
 			}
-			this.ItemIconScript[goeItemClass.itemId] = component;
-			this.ItemIconList.Add(gameObject);
-			this.dicItemIcon[index] = component;
+			this.ItemIconScript[goeItemClass.itemId] = itemIcon;
+			this.ItemIconList.Add(icon);
+			this.dicItemIcon[index] = itemIcon;
 			if (goeItemClass.itemId == this.SelectDeckInfo.WeaponID || goeItemClass.itemId == this.SelectDeckInfo.AccesID || goeItemClass.itemId == this.SelectDeckInfo.DressID || goeItemClass.itemId == this.SelectDeckInfo.PrincessAccesID[0] || goeItemClass.itemId == this.SelectDeckInfo.PrincessAccesID[1])
 			{
-				component.CheckIconSet(true);
+				itemIcon.CheckIconSet(true);
 			}
 		}
 		return true;
@@ -885,10 +885,10 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		// Slots fill left to right in rows of ListXnum. Each row moves down by IconYOffset, and
 		// the whole grid drops a further 65 units when openRank6 is true.
 		Vector3 result = this.IconStartPos[this.GUIType];
-		int num = count / this.ListXnum[this.GUIType];
-		int num2 = count % this.ListXnum[this.GUIType];
-		result.x += (float)num2 * this.IconXOffset;
-		result.y += (float)num * this.IconYOffset;
+		int row = count / this.ListXnum[this.GUIType];
+		int column = count % this.ListXnum[this.GUIType];
+		result.x += column * this.IconXOffset;
+		result.y += row * this.IconYOffset;
 		if (openRank6)
 		{
 			result.y -= 65f;
@@ -1015,8 +1015,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 					return;
 				}
 			}
-			GoeItemIcon component = gameobj.GetComponent<GoeItemIcon>();
-			this.ClickItemID = component.iconId;
+			GoeItemIcon itemIcon = gameobj.GetComponent<GoeItemIcon>();
+			this.ClickItemID = itemIcon.iconId;
 			this.DrawItemConfirmationDialog(false);
 		}
 	}
@@ -1035,8 +1035,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			return;
 		}
-		float num = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
-		if (Mathf.Abs(num) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
+		float distance = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
+		if (Mathf.Abs(distance) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
 		{
 			return;
 		}
@@ -1076,8 +1076,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			// If the list moved further than ClickCheckVal since SceneTap, the touch counts as a
 			// drag, not a tap.
-			float num = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
-			if (Mathf.Abs(num) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
+			float distance = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
+			if (Mathf.Abs(distance) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
 			{
 				return;
 			}
@@ -1139,8 +1139,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			return;
 		}
 		int nowIndex = this.NowIndex;
-		string text = gameobject.name.Replace("Arrow", string.Empty);
-		if (text == "R")
+		string side = gameobject.name.Replace("Arrow", string.Empty);
+		if (side == "R")
 		{
 			this.NowIndex++;
 		}
@@ -1183,7 +1183,7 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			return;
 		}
-		this.SortFilter = (UnityEngine.Object.Instantiate(this.SortFilterPrefab) as GameObject);
+		this.SortFilter = UnityEngine.Object.Instantiate(this.SortFilterPrefab);
 		this.SortFilter.transform.parent = base.gameObject.transform;
 		this.SortFilter.transform.localScale = UnityEngine.Vector3.one;
 		this.SortFilter.transform.localPosition = new Vector3(0f, 0f, -350f);
@@ -1429,29 +1429,29 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		{
 			return false;
 		}
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", id, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", id, "category");
 		switch (this.ItemCategory)
 		{
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.WEAPON:
-			if (!GoeGenericFunction.Instance.WeaponCategoryCheck(intFromLabel))
+			if (!GoeGenericFunction.Instance.WeaponCategoryCheck(category))
 			{
 				return false;
 			}
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.ACCSE:
-			if (intFromLabel != 97)
+			if (category != 97)
 			{
 				return false;
 			}
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS:
-			if (intFromLabel != 98)
+			if (category != 98)
 			{
 				return false;
 			}
 			break;
 		case GoeItemEquipChangeParamater.ITEM_CATEGORY.PRINCESS_ACCSE:
-			if (!GoeGenericFunction.Instance.CheckPrinncessAccseCategory(intFromLabel))
+			if (!GoeGenericFunction.Instance.CheckPrinncessAccseCategory(category))
 			{
 				return false;
 			}
@@ -1469,8 +1469,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void TapMaskScreen()
 	{
-		float num = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
-		if (Mathf.Abs(num) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
+		float distance = Vector3.Distance(this.TapListPos, this.Offset.transform.localPosition);
+		if (Mathf.Abs(distance) >= GoeDynamicStatusManager.Instance.ClickCheckVal)
 		{
 			return;
 		}
@@ -1555,8 +1555,8 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		this.Range.StopCheckRange = true;
 		this.Range.reMove = false;
 		this.ListTween.duration = 0.3f;
-		this.ListTween.from = new Vector3(((Component)this.Range).transform.localPosition.x, ((Component)this.Range).transform.localPosition.y, 0f);
-		this.ListTween.to = new Vector3((float)d, 0f, 0f);
+		this.ListTween.from = new Vector3(this.Range.transform.localPosition.x, this.Range.transform.localPosition.y, 0f);
+		this.ListTween.to = new Vector3(d, 0f, 0f);
 		this.ListTween.Reset();
 		this.ListTween.Play(true);
 		// The wait is set just longer than the 0.3 s tween, so the list is rebuilt after the slide
@@ -1581,29 +1581,29 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 
 	private void UpdateScrollBar()
 	{
-		Vector3 localPosition = ((Component)this.ScrollbarFront).transform.localPosition;
+		Vector3 localPosition = this.ScrollbarFront.transform.localPosition;
 		if (this.MaxIndex <= 1)
 		{
 			// With MaxIndex of 1 or less the usual divisor MaxIndex-1 would be zero, so the whole
 			// width is divided by MaxIndex instead. With MaxIndex 0 this still divides by zero.
-			localPosition.x = (float)this.BackGroundSize / (float)this.MaxIndex * (float)this.NowIndex + this.PagePointSize;
+			localPosition.x = this.BackGroundSize / (float)this.MaxIndex * this.NowIndex + this.PagePointSize;
 		}
 		else
 		{
 			// The page marker spreads evenly so the first page sits at PagePointSize and the last
 			// page at BackGroundSize+PagePointSize.
-			localPosition.x = (float)this.BackGroundSize / (float)(this.MaxIndex - 1) * (float)this.NowIndex + this.PagePointSize;
+			localPosition.x = this.BackGroundSize / (float)(this.MaxIndex - 1) * this.NowIndex + this.PagePointSize;
 		}
-		((Component)this.ScrollbarFront).transform.localPosition = localPosition;
+		this.ScrollbarFront.transform.localPosition = localPosition;
 	}
 
 	private void MoveTypeCheck(Vector2 pos)
 	{
-		float num = Mathf.Abs(pos.x);
-		float num2 = Mathf.Abs(pos.y);
+		float absX = Mathf.Abs(pos.x);
+		float absY = Mathf.Abs(pos.y);
 		// A drag counts as horizontal only when x is larger than y by more than FlickCorrectionY.
 		// Ties go to vertical scrolling.
-		if (num > num2 + GoeDynamicStatusManager.Instance.FlickCorrectionY)
+		if (absX > absY + GoeDynamicStatusManager.Instance.FlickCorrectionY)
 		{
 			this.MoveType = GoeItemEquipChangeParamater.MOVETYPE.H;
 		}
@@ -1756,9 +1756,9 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 		}
 		else if (this.MoveType == GoeItemEquipChangeParamater.MOVETYPE.V)
 		{
-			Vector3 localPosition2 = this.Offset.transform.localPosition;
-			localPosition2.y += pos.y;
-			this.Offset.transform.localPosition = localPosition2;
+			Vector3 offsetPosition = this.Offset.transform.localPosition;
+			offsetPosition.y += pos.y;
+			this.Offset.transform.localPosition = offsetPosition;
 		}
 	}
 
@@ -1852,11 +1852,11 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 			return;
 		}
 		int nowIndex = this.NowIndex;
-		float num = (this.horizontalScrollBar != null) ? this.horizontalScrollBar.scrollValue : 0f;
+		float scrollValue = (this.horizontalScrollBar != null) ? this.horizontalScrollBar.scrollValue : 0f;
 		// The bar value maps to a page by dividing it into MaxIndex equal bands. Example: with
 		// MaxIndex 4, a value of 0.6 gives 0.6/0.25=2.4, which becomes page 2. A value of 1.0
 		// gives 4, which the clamp below brings back to 3.
-		this.NowIndex = (int)(num / (1f / (float)this.MaxIndex));
+		this.NowIndex = (int)(scrollValue / (1f / this.MaxIndex));
 		if (this.NowIndex < 0)
 		{
 			this.NowIndex = 0;
@@ -1876,37 +1876,36 @@ public class GoeItemEquipChange : GoeItemEquipChangeParamater
 	public void UpdateItemUpGradeAchievement(int category)
 	{
 		List<GoeItemClass> list = (List<GoeItemClass>)this.ItemCategoryCount[category];
-		int num = GoeUpGradeScene.MaxUpgradeLevel * 2;
-		float num2 = 0f;
+		int maxLevelPoints = GoeUpGradeScene.MaxUpgradeLevel * 2;
+		float achievement = 0f;
 		if (list != null)
 		{
-			int num3 = 0;
+			int points = 0;
 			for (int i = 0; i < list.Count; i++)
 			{
 				if (list[i] != null)
 				{
-					int num4 = num3;
-					int num5;
+					int fullExpPoint;
 					if (list[i].itemExp >= list[i].itemMaxExp)
 					{
-						num5 = 1;
+						fullExpPoint = 1;
 					}
 					else
 					{
-						num5 = 0;
+						fullExpPoint = 0;
 					}
-					num3 = num4 + (num5 + list[i].itemLevel * 2);
+					points += fullExpPoint + list[i].itemLevel * 2;
 				}
 			}
 			// Achievement is points earned over points possible. Each item scores level*2 plus 1
 			// when its exp has reached the max for that level. The cap per item is
 			// MaxUpgradeLevel*2+1. Example: with MaxUpgradeLevel 5 and two items at level 3 and
 			// level 5 (exp full), the sum is 6+11=17 over 2*11=22, which gives 77.2%.
-			num2 = (float)num3 / (float)(list.Count * (num + 1));
+			achievement = points / (float)(list.Count * (maxLevelPoints + 1));
 			// This truncates to one decimal place of a percent instead of rounding, so 0.77272
 			// becomes 772.72, then 772, then 77.2.
-			num2 = Mathf.Floor(num2 * 1000f) / 10f;
+			achievement = Mathf.Floor(achievement * 1000f) / 10f;
 		}
-		this.UpGradeAchievement.text = num2.ToString() + "%";
+		this.UpGradeAchievement.text = achievement.ToString() + "%";
 	}
 }

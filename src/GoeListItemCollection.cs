@@ -358,7 +358,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 	public void UpdateTitleLabel (int index, bool isEffect)
 	{
 		// タイトル名ID取得
-		int titleTextId = 2200000;		// 初期処理用
+		int titleTextId = GoeGenericFunction.CategoryTextID;		// 初期処理用
 
 		// If the index is out of range, or the category is not matched below, the base text ID
 		// 2200000 is used.
@@ -369,7 +369,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			if (GoeGenericFunction.Instance.CheckWeaponCategory (category)) {
 				if (GoeGenericFunction.Instance.CheckTransJobCategory (category)) {
 					// Both branches add the category to 2200000, e.g. category 3 gives 2200003.
-					titleTextId = 2200000 + category; 
+					titleTextId = GoeGenericFunction.CategoryTextID + category; 
 				} else {
 					titleTextId += category; 
 				}
@@ -421,7 +421,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			int key = keylist [i];
 			List<GoeCollectionObjectInfo> kvp = itemList [key];
 			
-			GameObject go = Instantiate (framePrefab [GUIType]) as GameObject;//リストスクロールフレーム
+			GameObject go = Instantiate (framePrefab [GUIType]);//リストスクロールフレーム
 			go.transform.parent = frameTop.transform;
 			// Each frame is placed at CreateCount × intervalPosition; the same counter acts as the
 			// page index, so resuming picks up at the next slot.
@@ -442,7 +442,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			listFrame.Add (frameControl);
 
 			// FrameInit
-			if (((int)i) == NowIndex) {
+			if (i == NowIndex) {
 				FrameEnable(NowIndex, true);
 
 				// ItemIcon生成
@@ -461,7 +461,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 			CreateCount++;
 			// Builds two frames, then waits until the end of the frame to spread the cost over
 			// several frames. Input can move NowIndex while it waits.
-			if ((int)icnt >= 2) {
+			if (icnt >= 2) {
 				icnt = 0;
 				yield return new WaitForEndOfFrame ();
 			}
@@ -488,7 +488,7 @@ public class GoeListItemCollection : GoeListItemCollectionListControl
 	private void StartPreview (GoeInventoryInfo inventoryInfo, bool layoutChange)
 	{
 		// アイテムプレビューのインスタンス生成
-		ItemPreviewObject = Instantiate (ItemPreviewPrafab) as GameObject;
+		ItemPreviewObject = Instantiate (ItemPreviewPrafab);
 		//プレビューの生成が取れない場合は、動作させない。
 		if(ItemPreviewObject == null) { return ; }
 		

@@ -77,7 +77,7 @@ public class GoeNPCEquipChange : BriterenNPCEquipChangeMove
              !GoeDynamicStatusManager.Instance.ForcingDrawTutorials ){
             // 属性の描画プレハブを作成する
             openRank6 = true;
-            ZokuseiPlate = (GameObject)UnityEngine.Object.Instantiate(ZokuseiPlatePrefab);
+            ZokuseiPlate = UnityEngine.Object.Instantiate(ZokuseiPlatePrefab);
             ZokuseiPlate.transform.parent = this.Range.transform;
             ZokuseiPlate.transform.localScale = Vector3.one;
             ZokuseiPlateScr = ZokuseiPlate.GetComponent<GoeZokuseiPlate>();
@@ -527,9 +527,9 @@ public class GoeNPCEquipChange : BriterenNPCEquipChangeMove
         if( NowIndex == 1 ){
             // Title text IDs are 2200000 plus the category, shifted by 200 more on the advanced
             // list.
-            Parent.BackButtonScr.SetTitleLabel( 2200000 + npcCategory + 200 );
+            Parent.BackButtonScr.SetTitleLabel( GoeGenericFunction.CategoryTextID + npcCategory + 200 );
         }else {
-            Parent.BackButtonScr.SetTitleLabel( 2200000 + npcCategory );
+            Parent.BackButtonScr.SetTitleLabel( GoeGenericFunction.CategoryTextID + npcCategory );
         }
 
         RemoveIcon.transform.localPosition = CreateIconPosition( i, openRank6 );

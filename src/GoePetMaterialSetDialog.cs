@@ -171,14 +171,14 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// If the dialog object is inactive, it is activated just long enough to restretch the
 		// balloon for the new rotation, then deactivated again.
-		bool flag = false;
+		bool activatedHere = false;
 		if (!base.gameObject.activeSelf)
 		{
-			flag = true;
+			activatedHere = true;
 			this.PetUpGrade.EquipScene.ActhiveController.SetActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.MATERIAL_SELECT);
 		}
 		this.GrowthOKBallonStretch.ChangeScreenRotationStretch();
-		if (flag)
+		if (activatedHere)
 		{
 			this.PetUpGrade.EquipScene.ActhiveController.SetNotActive(GoeItemEquipUpGradeActhiveController.OBJECT_INDEX.MATERIAL_SELECT);
 		}
@@ -214,11 +214,11 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 			this.ProvisionalUseNum = 1;
 		}
 		this.NextLevelGage = tableData.GetIntFromId(supporterDataID, "exp");
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
 		this.HaveNum = this.ItemInfo.itemNum;
 		// For every item category other than 251, one held item is left out of the count the
 		// player may spend, so holding 5 allows at most 4. For category 251 all 5 can be spent.
-		if (intFromLabel != 251)
+		if (category != 251)
 		{
 			this.HaveNum--;
 		}
@@ -232,10 +232,10 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 			int supporterDataID2 = GoeDataTableManager.Instance.GetSupporterDataID(this.SelectItemID, 1);
 			if (tableData.ContainsId(supporterDataID2) && tableData.ContainsKey("exp_up_val"))
 			{
-				int intFromId = tableData.GetIntFromId(supporterDataID2, "exp_up_val");
+				int expUpVal = tableData.GetIntFromId(supporterDataID2, "exp_up_val");
 				// The exp-up mark is shown only when exp_up_val is present and is neither 0 nor
 				// 999. It is also shown only when the patch flag is on.
-				if (intFromId != 0 && intFromId != 999)
+				if (expUpVal != 0 && expUpVal != 999)
 				{
 					this.isExpUp = true;
 				}
@@ -254,9 +254,9 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		this.UpdateBeforeUpGradeSlider();
 		this.UpdateOrangeBar(true);
 		this.UpdateAfterUpGradeSlider(false);
-		this.StartTextEffectVal = (float)this.ProvisionalUseNum;
-		this.EndTextEffectVal = (float)this.ProvisionalUseNum;
-		this.NowTextEffectVal = (float)this.ProvisionalUseNum;
+		this.StartTextEffectVal = this.ProvisionalUseNum;
+		this.EndTextEffectVal = this.ProvisionalUseNum;
+		this.NowTextEffectVal = this.ProvisionalUseNum;
 		this.CostOffPopUp.ErasePercent();
 		this.DrawMaterialSetDialog = true;
 		this.DialogTween.Play(true);
@@ -269,15 +269,15 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		this.GagePlusPoint = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "refining_value");
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("supporter_data");
 		int supporterDataID = GoeDataTableManager.Instance.GetSupporterDataID(this.UpGradeItemID, this.UpGradeItemInfo.itemLevel);
-		this.CostCoin = (long)tableData.GetIntFromId(supporterDataID, "gold");
+		this.CostCoin = tableData.GetIntFromId(supporterDataID, "gold");
 		if (GoeDynamicStatusManager.Instance.PetUpGradeCostOff && !GoeDynamicStatusManager.Instance.PetUpGradeCostOffPatch && GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal != 0)
 		{
 			// The price is multiplied before dividing so the integer division keeps precision. For
 			// example, 1000 gold at 15 off gives 1000 - 15000/100 = 850, and 999 at 15 off gives
 			// 999 - 149 = 850, because the remainder is dropped.
-			this.CostCoin -= this.CostCoin * (long)GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal / 100L;
+			this.CostCoin -= this.CostCoin * GoeDynamicStatusManager.Instance.PetUpGradeCostOffVal / 100L;
 		}
-		int intFromLabel = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
+		int category = GoeDataTableManager.Instance.GetIntFromLabel("itemdatas", this.SelectItemID, "category");
 		// Spending the same item as the one being levelled costs nothing and doubles the points
 		// per item. The cost label then shows a text entry instead of a number.
 		if (this.UpGradeItemID == this.SelectItemID)
@@ -387,51 +387,51 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// The current points are converted to a 0–1 fill against the next level's requirement and
 		// clamped, so surplus points show as a full bar.
-		float num = 1f * (float)this.PetUpGrade.GetBeforeGagePoint() / (float)this.NextLevelGage;
-		if (num > 1f)
+		float value = 1f * this.PetUpGrade.GetBeforeGagePoint() / this.NextLevelGage;
+		if (value > 1f)
 		{
-			num = 1f;
+			value = 1f;
 		}
-		if (num < 0f)
+		if (value < 0f)
 		{
-			num = 0f;
+			value = 0f;
 		}
-		this.PointGageRed.sliderValue = num;
+		this.PointGageRed.sliderValue = value;
 	}
 
 	private void UpdateMaterialItemSlider()
 	{
-		float num = 0f;
+		float value = 0f;
 		if (this.ProvisionalUseNum != 0)
 		{
-			num = 1f * (float)this.ProvisionalUseNum / (float)this.maxSliderSteps;
-			if (num > 1f)
+			value = 1f * this.ProvisionalUseNum / this.maxSliderSteps;
+			if (value > 1f)
 			{
-				num = 1f;
+				value = 1f;
 			}
-			if (num < 0f)
+			if (value < 0f)
 			{
-				num = 0f;
+				value = 0f;
 			}
 		}
-		this.ItemNumSetSlider.sliderValue = num;
+		this.ItemNumSetSlider.sliderValue = value;
 	}
 
 	private void UpdateAfterUpGradeSlider(bool amime)
 	{
-		float num = 1f * (float)this.ProvisionalGageVal / (float)this.NextLevelGage;
-		if (num > 1f)
+		float value = 1f * this.ProvisionalGageVal / this.NextLevelGage;
+		if (value > 1f)
 		{
-			num = 1f;
+			value = 1f;
 		}
-		if (num < 0f)
+		if (value < 0f)
 		{
-			num = 0f;
+			value = 0f;
 		}
 		if (amime)
 		{
 			this.StartEffectVal = this.PointGageOrange.sliderValue;
-			this.EndEffectVal = num;
+			this.EndEffectVal = value;
 			this.NowEffectVal = this.StartEffectVal;
 			// The orange bar animates only when the count changed and the target fill differs.
 			// Otherwise its current value is kept as is.
@@ -443,7 +443,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		}
 		else
 		{
-			this.PointGageOrange.sliderValue = num;
+			this.PointGageOrange.sliderValue = value;
 		}
 	}
 
@@ -454,24 +454,24 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		if (this.FinInit)
 		{
 			this.StartTextEffectVal = this.NowTextEffectVal;
-			this.EndTextEffectVal = (float)this.ProvisionalUseNum;
+			this.EndTextEffectVal = this.ProvisionalUseNum;
 			if (this.ProvisionalUseNum != this.ProvisionalUseNumOld && this.EndTextEffectVal != this.StartTextEffectVal)
 			{
 				this.TextincrementDirection = ((this.EndTextEffectVal <= this.StartTextEffectVal) ? -1 : 1);
 				this.DrawTextEffect = true;
-				float num = 0f;
+				float distance = 0f;
 				if (this.TextincrementDirection == 1)
 				{
-					num = this.EndTextEffectVal - this.StartTextEffectVal;
+					distance = this.EndTextEffectVal - this.StartTextEffectVal;
 				}
 				else
 				{
-					num = this.StartTextEffectVal - this.EndTextEffectVal;
+					distance = this.StartTextEffectVal - this.EndTextEffectVal;
 				}
 				// The counting speed is proportional to the distance, so every count change takes
 				// about 1/1.5 ≈ 0.67 seconds. Going from 2 to 8 runs at 9 per second, and going
 				// from 2 to 3 runs at 1.5 per second.
-				this.TextEffectTimeReal = num * 1.5f;
+				this.TextEffectTimeReal = distance * 1.5f;
 			}
 		}
 	}
@@ -491,7 +491,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	private void UpdateProvisionalTotalCoin()
 	{
 		this.ProvisionalTotalCoin = this.PetUpGrade.GetUseCoin(this.SelectItemID);
-		this.ProvisionalTotalCoin += this.CostCoin * (long)this.ProvisionalUseNum;
+		this.ProvisionalTotalCoin += this.CostCoin * this.ProvisionalUseNum;
 	}
 
 	public void UpdateThirdMask(bool _state)
@@ -517,7 +517,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		}
 		// The slider fraction is mapped to an item count. With 4 steps, 0.5 gives 2.
 		// Mathf.RoundToInt rounds halves to even, so 0.625 × 4 = 2.5 gives 2.
-		this.ProvisionalUseNum = Mathf.RoundToInt(val * (float)this.maxSliderSteps);
+		this.ProvisionalUseNum = Mathf.RoundToInt(val * this.maxSliderSteps);
 		if (this.ProvisionalUseNum < 0)
 		{
 			this.ProvisionalUseNum = 0;
@@ -697,18 +697,18 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 	{
 		// SliderEffectTime is a rate in bar fractions per second. At 0.3, a move across the whole
 		// bar takes about 3.3 seconds.
-		float num = this.SliderEffectTime * (float)this.incrementDirection * Time.deltaTime;
-		this.NowEffectVal += num;
-		bool flag = false;
+		float step = this.SliderEffectTime * this.incrementDirection * Time.deltaTime;
+		this.NowEffectVal += step;
+		bool arrived = false;
 		if (this.StartEffectVal < this.EndEffectVal && this.NowEffectVal >= this.EndEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
 		if (this.StartEffectVal > this.EndEffectVal && this.NowEffectVal <= this.EndEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
-		if (flag)
+		if (arrived)
 		{
 			this.DrawSliderEffect = false;
 			this.NowEffectVal = this.EndEffectVal;
@@ -724,36 +724,36 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 
 	private void UpdateTextEffect()
 	{
-		float num = this.TextEffectTimeReal * (float)this.TextincrementDirection * Time.deltaTime;
-		this.NowTextEffectVal += num;
-		bool flag = false;
+		float step = this.TextEffectTimeReal * this.TextincrementDirection * Time.deltaTime;
+		this.NowTextEffectVal += step;
+		bool arrived = false;
 		if (this.StartTextEffectVal < this.EndTextEffectVal && this.NowTextEffectVal >= this.EndTextEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
 		if (this.StartTextEffectVal > this.EndTextEffectVal && this.NowTextEffectVal <= this.EndTextEffectVal)
 		{
-			flag = true;
+			arrived = true;
 		}
-		if (flag)
+		if (arrived)
 		{
 			this.DrawTextEffect = false;
 			this.NowTextEffectVal = this.EndTextEffectVal;
 		}
-		int num2 = this.PetUpGrade.GetPlusGageValue(this.SelectItemID);
+		int gage = this.PetUpGrade.GetPlusGageValue(this.SelectItemID);
 		// The in-between count is rounded up so the labels reach the final total as soon as the
 		// counter passes the previous integer. At the end NowTextEffectVal equals the target
 		// exactly.
-		num2 += this.GagePlusPoint * Mathf.CeilToInt(this.NowTextEffectVal);
-		if (num2 > this.NextLevelGage)
+		gage += this.GagePlusPoint * Mathf.CeilToInt(this.NowTextEffectVal);
+		if (gage > this.NextLevelGage)
 		{
-			num2 = this.NextLevelGage;
+			gage = this.NextLevelGage;
 		}
-		this.NeedPointLabel.text = "[ff8600]" + num2 + "[-]/" + this.NextLevelGage;
-		long num3 = this.PetUpGrade.GetUseCoin(this.SelectItemID);
-		num3 += this.CostCoin * (long)Mathf.CeilToInt(this.NowTextEffectVal);
-		this.TotalCoinLabel.text = num3.ToString();
-		if (num3 > GoeUserStatusManager.Instance.GetGold())
+		this.NeedPointLabel.text = "[ff8600]" + gage + "[-]/" + this.NextLevelGage;
+		long coin = this.PetUpGrade.GetUseCoin(this.SelectItemID);
+		coin += this.CostCoin * Mathf.CeilToInt(this.NowTextEffectVal);
+		this.TotalCoinLabel.text = coin.ToString();
+		if (coin > GoeUserStatusManager.Instance.GetGold())
 		{
 			this.TotalCoinLabel.color = Color.red;
 		}
@@ -761,7 +761,7 @@ public class GoePetMaterialSetDialog : MonoBehaviour
 		{
 			this.TotalCoinLabel.color = Color.white;
 		}
-		if (num3 > GoeUserStatusManager.Instance.GetGold())
+		if (coin > GoeUserStatusManager.Instance.GetGold())
 		{
 			this.UpdateOKButton(false);
 		}

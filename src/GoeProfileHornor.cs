@@ -268,17 +268,17 @@ public class GoeProfileHornor : MonoBehaviour
 		ArrayList arrayList = new ArrayList();
 		List<int> clearQuestId = this.GetClearQuestId();
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		foreach (int num in clearQuestId)
+		foreach (int questId in clearQuestId)
 		{
-			if (tableData.ContainsId(num))
+			if (tableData.ContainsId(questId))
 			{
-				int intFromId = tableData.GetIntFromId(num, "mGetNameTxtID");
-				if (intFromId > 0)
+				int nameTextId = tableData.GetIntFromId(questId, "mGetNameTxtID");
+				if (nameTextId > 0)
 				{
 					GoeHornorSortClass goeHornorSortClass = new GoeHornorSortClass();
-					goeHornorSortClass.QuestID = num;
-					goeHornorSortClass.SortID = tableData.GetIntFromId(num, "sort");
-					goeHornorSortClass.Text = GoeDataTableManager.Instance.GetText(intFromId);
+					goeHornorSortClass.QuestID = questId;
+					goeHornorSortClass.SortID = tableData.GetIntFromId(questId, "sort");
+					goeHornorSortClass.Text = GoeDataTableManager.Instance.GetText(nameTextId);
 					arrayList.Add(goeHornorSortClass);
 					this.ListItemNum++;
 				}
@@ -288,9 +288,9 @@ public class GoeProfileHornor : MonoBehaviour
 		arrayList.Sort(comparer);
 		for (int i = 0; i < arrayList.Count; i++)
 		{
-			GoeHornorSortClass goeHornorSortClass2 = (GoeHornorSortClass)arrayList[i];
-			this.hornorList[goeHornorSortClass2.QuestID] = goeHornorSortClass2.Text;
-			this.IDList.Add(goeHornorSortClass2.QuestID);
+			GoeHornorSortClass sorted = (GoeHornorSortClass)arrayList[i];
+			this.hornorList[sorted.QuestID] = sorted.Text;
+			this.IDList.Add(sorted.QuestID);
 		}
 	}
 
@@ -308,7 +308,7 @@ public class GoeProfileHornor : MonoBehaviour
 			string hornor = this.hornorList[questId];
 			GameObject listObject = UnityEngine.Object.Instantiate<GameObject>(this.hornorListObjectPrefab);
 			listObject.transform.parent = this.listRootObject.transform;
-			listObject.transform.localPosition = new Vector3(0f, -this.intervalHeight * (float)this.CreateCount, 0f);
+			listObject.transform.localPosition = new Vector3(0f, -this.intervalHeight * this.CreateCount, 0f);
 			listObject.transform.localRotation = Quaternion.identity;
 			listObject.transform.localScale = Vector3.one;
 			GoeProfileHornorListObject src = listObject.GetComponent<GoeProfileHornorListObject>();
@@ -339,8 +339,8 @@ public class GoeProfileHornor : MonoBehaviour
 		Vector3[] posList = new Vector3[]
 		{
 			new Vector3(0f, -this.intervalHeight * 0f, 0f),
-			new Vector3(0f, -this.intervalHeight * (float)this.ListItemNum, 0f),
-			new Vector3(0f, -this.intervalHeight * (float)this.ListItemNum, 0f),
+			new Vector3(0f, -this.intervalHeight * this.ListItemNum, 0f),
+			new Vector3(0f, -this.intervalHeight * this.ListItemNum, 0f),
 			new Vector3(0f, -this.intervalHeight * 0f, 0f)
 		};
 		this.Range.ResetOriginPos();

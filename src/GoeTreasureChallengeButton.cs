@@ -63,13 +63,13 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 			RemainingOpenTime = GoeGenericFunction.Instance.CheckTreasureChallengeAchievementWhetheritCanOpen(stringCrypt, out endTime);
 			return;
 		}
-		int intFromId = tdata.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
+		int achievementId = tdata.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		int intFromId2 = tableData.GetIntFromId(intFromId, "condition1_num_1");
+		int waitMinutes = tableData.GetIntFromId(achievementId, "condition1_num_1");
 		// condition1_num_1 is read as minutes; RemainingOpenTime is kept in seconds, so 30 becomes
 		// 1800.
-		RemainingOpenTime = intFromId2 * 60;
-		now = now.AddMinutes(intFromId2);
+		RemainingOpenTime = waitMinutes * 60;
+		now = now.AddMinutes(waitMinutes);
 		// endTime is the unlock moment in Unix seconds, compared against the current time in
 		// Update.
 		endTime = (now.Ticks - 621355968000000000L) / 10000000;
@@ -178,14 +178,14 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 			remainingTime = 1;
 		}
 		string empty = string.Empty;
-		int num = remainingTime / 3600;
-		remainingTime -= num * 3600;
-		int num2 = remainingTime / 60;
-		remainingTime -= num2 * 60;
-		string text = GoeDataTableManager.Instance.GetText(2015034);
+		int hours = remainingTime / 3600;
+		remainingTime -= hours * 3600;
+		int minutes = remainingTime / 60;
+		remainingTime -= minutes * 60;
+		string separator = GoeDataTableManager.Instance.GetText(2015034);
 		// Hours are not padded, but minutes and seconds use two digits: 3725 s shows hours 1,
 		// minutes 02 and seconds 05, with the text 2015034 between them.
-		empty = num + text + $"{num2:D2}" + text + $"{remainingTime:D2}";
+		empty = hours + separator + $"{minutes:D2}" + separator + $"{remainingTime:D2}";
 		TextLabel.text = empty;
 	}
 
@@ -200,12 +200,12 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 			return;
 		}
 		GoeTableData tableData = GoeDataTableManager.Instance.GetTableData("mst_treasure_system_datas");
-		GoeTableData tableData2 = GoeDataTableManager.Instance.GetTableData("mst_achievements");
-		int intFromId = tableData.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
-		int intFromId2 = tableData2.GetIntFromId(intFromId, "item_id_1");
+		GoeTableData achievementTable = GoeDataTableManager.Instance.GetTableData("mst_achievements");
+		int achievementId = tableData.GetIntFromId(tID, "aID" + (AchievementIndex + 1));
+		int itemId = achievementTable.GetIntFromId(achievementId, "item_id_1");
 		// The reminder is set with the remaining seconds and the reward item id from the
 		// achievement.
-		sManager.sMiscellaneous.SetNoticeTreasureChallenge(RemainingOpenTime, intFromId2);
+		sManager.sMiscellaneous.SetNoticeTreasureChallenge(RemainingOpenTime, itemId);
 	}
 
 	private void TapTreasureChallengeButton()
@@ -329,8 +329,8 @@ public class GoeTreasureChallengeButton : MonoBehaviour
 		{
 			Timer = Time.realtimeSinceStartup;
 			DateTime dateTime = GoeGenericFunction.Instance.GetOffsetNowClientTime();
-			long num = (dateTime.Ticks - 621355968000000000L) / 10000000;
-			RemainingOpenTime = (int)(endTime - num);
+			long nowSeconds = (dateTime.Ticks - 621355968000000000L) / 10000000;
+			RemainingOpenTime = (int)(endTime - nowSeconds);
 			if (RemainingOpenTime < 0)
 			{
 				RemainingOpenTime = 0;
