@@ -178,8 +178,8 @@ public class GoeGimmickBattleController2 : NorvaLixController2
         if (mySpringJoint && Application.isPlaying)
         {
             // Multiplied, not assigned: each prefab's joint values keep their relative tuning.
-            mySpringJoint.spring *= 4.304f;
-            mySpringJoint.damper *= 7.11f;
+            mySpringJoint.spring *= GoeEnemyBattleController2.springPowerUnity5;
+            mySpringJoint.damper *= GoeEnemyBattleController2.springDamperUnity5;
         }
 
     }
