@@ -37,8 +37,11 @@ public class BriterenAssetBundleCollection : MonoBehaviour
 
 	// Awake
 	protected virtual void Awake() {
-		// Loads run in Awake, so names must already be serialized into useAssetBundleNames by
-		// then; names added later are not loaded.
+		// In the editor, outside play mode, the subclass's names are copied into
+		// useAssetBundleNames so they are serialized and loaded here when the game runs.
+		if( Application.isEditor == true && Application.isPlaying == false ) {
+			editorSetup();
+		}
 		autoLoadAssetBundle();
 	}
 
