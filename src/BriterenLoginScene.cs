@@ -775,7 +775,9 @@ public class BriterenLoginScene : BriterenSceneBase
 		if (eCode == ErrorCode.s_OK)
 		{
 			// After the server deletes character data the slot is shown as empty and both flags
-			// are set, so confirming a name goes through the rename path.
+			// are set, so confirming a name goes through the rename path. The lock held since
+			// login is handed to the same short timer that StartRegist uses for the name panel.
+			StartStopAllTap(0.31f);
 			SLotName[GoeUserStatusManager.Instance.SelectSlot].text = string.Empty;
 			DataResetFlg[GoeUserStatusManager.Instance.SelectSlot] = true;
 			DeleateLogin[GoeUserStatusManager.Instance.SelectSlot] = true;

@@ -193,6 +193,27 @@ public class LoginTests
         Assert.Equal("Alice", scene.SLotName[0].text);
     }
 
+    // A login whose reply warns that the character data was cleared deletes it once the player says
+    // OK; the name panel that opens then takes the new name.
+    [Fact]
+    public void ALoginToClearedCharacterDataAsksForANewName()
+    {
+        Setup("A");
+        UserRecord account = Account("Alice");
+        BriterenLoginScene scene = SlotScreen();
+        // As the slot tap leaves the screen while the login runs, and as the reply's warning sets the flag.
+        scene.StopAllTap = true;
+        GoeDynamicStatusManager.Instance.DeleateCharaData = true;
+        scene.SendMessage("LoginCallBack", ErrorCode.s_OK);
+        Assert.True(DialogUp);
+        Press("OK");
+        Assert.True(EngineHost.RunUntil(() => scene.NameInputTop.activeSelf, 600));
+        EngineHost.Run(30);
+        scene.NameChangeLabel.text = "Bob";
+        scene.NameChangeOK();
+        Assert.True(EngineHost.RunUntil(() => Server.Users.ByLogin(account.LoginId).Name == "Bob", 600));
+    }
+
     // The option page's data delete starts the account over; the slot screen then shows the slot as
     // empty and naming it renames the same account.
     [Fact]
