@@ -246,8 +246,12 @@ public class BriterenNPCUpgradeEquipScene : BriterenSceneBase
 			if (CheckNPCEquipChange()==false)
 			{//エラーの為通常画面
 				GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
+				WaitBackEffectFunctionFromOther(GoeDynamicStatusManager.Instance.FadeTime);
 			}
-			StartCoroutine(ChangeEquipScene(true));
+			else
+			{
+				StartCoroutine(ChangeEquipScene(true));
+			}
 			GoeDynamicStatusManager.Instance.MixedItemCategory = 0;
 		}
 		else if(GoeDynamicStatusManager.Instance.NextAddScene==GoeSceneManager.SCENE.MEMBER_UPGRADE && GoeDynamicStatusManager.Instance.MemberPlusUpGradeCharaID!=0)
