@@ -93,6 +93,7 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
         {
             if (SkillIconImage != null)
             {
+                SkillIconImage.enabled = true;
                 GoeGenericFunction.Instance.SetPrincessSkillIconImage(SkillIconImage, pid);        //!< オシャレ度スキルアイコン設定
             }
 
@@ -106,6 +107,23 @@ public class BriterenRankingStatusPrincessData : MonoBehaviour {
                 int iNeedKickCount = GoeGenericFunction.Instance.GetPrincessSkillNeedKickCount(pid, plevel);
                 // The "%d" in the text is replaced by the kick count for this item and level.
                 NeedKickCountLabel.text = GoeDataTableManager.Instance.GetText(4000260).Replace("%d", iNeedKickCount.ToString() );
+            }
+        }
+        else
+        {
+            // A lower-rank dress or no dress has no dress skill, so the previous item's skill is
+            // cleared.
+            if (SkillIconImage != null)
+            {
+                SkillIconImage.enabled = false;
+            }
+            if (SkillName != null)
+            {
+                SkillName.text = "";
+            }
+            if (NeedKickCountLabel != null)
+            {
+                NeedKickCountLabel.text = "";
             }
         }
     }

@@ -152,6 +152,7 @@ public class GoeItemEquipPrincessStatus : MonoBehaviour
             {
                 if (SkillIconImage != null)
                 {// スキルの画像を更新
+                    SkillIconImage.enabled = true;
                     GoeGenericFunction.Instance.SetPrincessSkillIconImage(SkillIconImage, tId);
                 }
 
@@ -164,6 +165,21 @@ public class GoeItemEquipPrincessStatus : MonoBehaviour
                 {// スキルの必要回数
                     int count = GoeGenericFunction.Instance.GetPrincessSkillNeedKickCount(tId, info.itemLevel);
                     NeedKickCountLabel.text = GoeDataTableManager.Instance.GetText(4000260).Replace("%d", count.ToString());
+                }
+            }
+            else
+            {// A lower-rank dress has no skill, so the previous dress's skill is cleared.
+                if (SkillIconImage != null)
+                {
+                    SkillIconImage.enabled = false;
+                }
+                if (SkillName != null)
+                {
+                    SkillName.text = "";
+                }
+                if (NeedKickCountLabel != null)
+                {
+                    NeedKickCountLabel.text = "";
                 }
             }
         }
@@ -288,6 +304,7 @@ public class GoeItemEquipPrincessStatus : MonoBehaviour
             {
                 if (SkillIconImage != null)
                 {// スキルの画像を更新
+                    SkillIconImage.enabled = true;
                     GoeGenericFunction.Instance.SetPrincessSkillIconImage(SkillIconImage, tId);
                 }
 
@@ -300,6 +317,21 @@ public class GoeItemEquipPrincessStatus : MonoBehaviour
                 {// スキルの必要回数
                     int count = GoeGenericFunction.Instance.GetPrincessSkillNeedKickCount(tId, info.item_level);
                     NeedKickCountLabel.text = GoeDataTableManager.Instance.GetText(4000260).Replace("%d", count.ToString());
+                }
+            }
+            else
+            {// A lower-rank dress has no skill, so the previous dress's skill is cleared.
+                if (SkillIconImage != null)
+                {
+                    SkillIconImage.enabled = false;
+                }
+                if (SkillName != null)
+                {
+                    SkillName.text = "";
+                }
+                if (NeedKickCountLabel != null)
+                {
+                    NeedKickCountLabel.text = "";
                 }
             }
         }
