@@ -48,12 +48,14 @@ public class BriterenResultTreasureListController : MonoBehaviour {
 	/// </summary>
 	private void Start() {
 		NorvaLixResultManager manager = NorvaLixResultManager.Instance;
+		// The count starts at zero and the item table is loaded before the items are added, so
+		// each item's score is counted.
+		this.coinAnim.SetNumber(0, true);
+		this.itemdatas = GoeDataTableManager.Instance.GetTableData("itemdatas");
 		foreach (ST_BATTLE_RESULT_ITEM_DATA data in manager.treasureArray)
 		{
 			this.setTreasurePanelIcon(data.itemID, data.isNewItem);
 		}
-		this.coinAnim.SetNumber(0, true);
-		this.itemdatas = GoeDataTableManager.Instance.GetTableData("itemdatas");
 	}
 
 
