@@ -326,10 +326,11 @@ public class BriterenSkillPolygonFitMovingElement2 : BriterenSkillBaseElement2
 		Quaternion q = Quaternion.AngleAxis(angle, Vector3.right);
 		Vector3 vec = q * collisionVector;
 		// Starts 0.2 units out from the surface and casts back toward it, so a point slightly
-		// inside still registers.
+		// inside still registers. The ray covers those 0.2 units and then testDistance past the
+		// surface.
 		Vector3 testpos = newpos + vec * 0.2f;
 		RaycastHit hitInfo;
-		if (GoePhysics.RaycastNoTrigger(testpos, -vec, out hitInfo, testDistance, hitLayerMask)) {
+		if (GoePhysics.RaycastNoTrigger(testpos, -vec, out hitInfo, testDistance + 0.2f, hitLayerMask)) {
 			newpos = hitInfo.point;
 			calcMoveDirection(ref hitInfo);
 			return true;
