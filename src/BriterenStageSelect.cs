@@ -2601,7 +2601,7 @@ public class BriterenStageSelect : GoeStageSelectVariable
 
     /// <summary>
     /// Moves every boss one step each second until the longest path ends. A boss with a shorter
-    /// path stops tweening but still reads its direction list at the current index.
+    /// path stops and keeps its last facing.
     /// </summary>
     private IEnumerator MoveMVPBossFunction()
     {
@@ -2622,9 +2622,9 @@ public class BriterenStageSelect : GoeStageSelectVariable
                     tPos.duration = 1f;
                     tPos.Reset();
                     tPos.Play(true);
+                    ArrayList darr = MVPDirection[Area] as ArrayList;
+                    ChangeMVPBossDirection((GoeStageSelectVariable.DIRECTION)((int)darr[MoveMVPBossCount]), ava);
                 }
-                ArrayList darr = MVPDirection[Area] as ArrayList;
-                ChangeMVPBossDirection((GoeStageSelectVariable.DIRECTION)((int)darr[MoveMVPBossCount]), ava);
                 i++;
             }
             yield return new WaitForSeconds(1f);
