@@ -25,6 +25,8 @@ public class GoeMixedResultData
 		if ( _ht == null) {
 			return ;
 		}
+		// Valid unless a key below is missing or unusable.
+		isValid = true;
 
 		string		afterGoldKey	= "after_gold";
 		if ( _ht.ContainsKey(afterGoldKey) ){
@@ -178,8 +180,6 @@ public class GoeMixedResultData
 
 
 
-		// Set unconditionally after parsing, so IsValid returns true whenever _ht was not null.
-		isValid = true;
 	}
 
     public bool IsValid()
