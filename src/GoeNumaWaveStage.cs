@@ -279,8 +279,8 @@ public class GoeNumaWaveStage : BriterenWaveStage
         BriterenNumaWaterLevel numa = getActiveNumaWaterLevel();
         if ( numa ){
 
-            // Snaps to the active wave's initial level without animation and stops any running
-            // tween.
+            // Snaps to the active wave's current level, which its Recovery restored, without
+            // animation and stops any running tween.
             nowNumaLevel = numa.GetNumaWaterLevel( true );
             SetNumaWaterLevel( nowNumaLevel, false );
 
