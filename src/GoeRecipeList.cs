@@ -168,6 +168,7 @@ public class GoeRecipeList : MonoBehaviour {
 		targetObj = target;
 		FunctionName = function;
 		isPopUp = _isPopUp;
+		CloseScene = false;
 		// Items must be gathered before the list coroutine starts, since the coroutine filters
 		// ItemList straight away.
 		CheckRecipeItem();
@@ -595,9 +596,8 @@ public class GoeRecipeList : MonoBehaviour {
 		// コルーチン止める
 		StopCoroutine("CreateListMenu");
 		
-		// This keeps CloseScene false, so the earlier guard does not block a second close while
-		// the tween runs.
-		CloseScene = false;
+		// Set until the list is opened again, so a second close is ignored while the tween runs.
+		CloseScene = true;
 		// マスクOFF
 		GoeMaskManager.Instance.CloseMask(ma, 0.2f);
 		MainTween.Play(false);
