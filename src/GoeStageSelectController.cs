@@ -29,7 +29,7 @@ public class GoeStageSelectController : MonoBehaviour
                                            400020401, 
                                            400020501, 
                                            400020601,
-                                           410000007
+                                           400020701
     };
 
     /// <summary>
@@ -42,7 +42,7 @@ public class GoeStageSelectController : MonoBehaviour
                                             410000004, 
                                             410000005, 
                                             410000006,
-                                            400020701
+                                            410000007
     };
 
     /// <summary>
