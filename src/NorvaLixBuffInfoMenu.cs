@@ -53,6 +53,9 @@ public class NorvaLixBuffInfoMenu : MonoBehaviour {
 		}
 		// Hidden by default; only the princess skill types turn it back on.
 		PrincessSkillIcon.enabled = false;
+		// Returns any icon this row already holds before showing the new entry, so reusing the
+		// row never leaves an earlier icon parented under IconBase.
+		RecycleItemIcon();
 
 		if ( BuffInfo.BuffType == BUFFTYPE.NPC ) {
 			CharaIcon.SetDrawLevel( false );
@@ -62,9 +65,6 @@ public class NorvaLixBuffInfoMenu : MonoBehaviour {
 			PrincessSkillIcon.enabled = true;
 			GoeGenericFunction.Instance.SetPrincessSkillIconImage( PrincessSkillIcon, BuffInfo.ID );
 		} else {
-			// Returns any icon this row already holds before taking a new one, so reusing the row
-			// never leaves an earlier icon parented under IconBase.
-			RecycleItemIcon();
 			ItemIcon = GoeIconPoolManager.Instance.CreateItemIcon( BuffInfo.ID , false , false , 0, -1 , -1, false,  IconBase.transform );
 
 			if ( ItemIcon != null ) {
