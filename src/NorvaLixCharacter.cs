@@ -358,9 +358,8 @@ public class NorvaLixCharacter : MonoBehaviour
 			int baseAtk = 0;
 			int baseHp = 0;
 			int baseMagic = 0;
-			// itemInfo is dereferenced here with no null check, although the weapon block above
-			// allowed it to be null.
-			int level = itemInfo.itemLevel;
+			// If the job's item is missing, the level falls back to 1, as for the pet.
+			int level = (itemInfo != null) ? itemInfo.itemLevel : 1;
 			int weaponId = GoeGenericFunction.Instance.GetNPCWeapon(job, level);
 			bool isTransmigration = GoeGenericFunction.Instance.CheckTransmigrationItem(weaponId);
 			GoeUserStatusManager.Instance.GetCharacterBaseStatus(job, level, out baseAtk, out baseMagic, out baseHp, isTransmigration);
@@ -456,7 +455,7 @@ public class NorvaLixCharacter : MonoBehaviour
 			int baseAtk = 0;
 			int baseHp = 0;
 			int baseMagic = 0;
-			int level = itemInfo.itemLevel;
+			int level = (itemInfo != null) ? itemInfo.itemLevel : 1;
 			int weaponId = GoeGenericFunction.Instance.GetNPCWeapon(job, level);
 			bool isTransmigration = GoeGenericFunction.Instance.CheckTransmigrationItem(weaponId);
 			GoeUserStatusManager.Instance.GetCharacterBaseStatus(job, level, out baseAtk, out baseMagic, out baseHp, isTransmigration);
