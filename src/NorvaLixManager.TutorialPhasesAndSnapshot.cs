@@ -781,7 +781,7 @@ public partial class NorvaLixManager : MonoBehaviour {
 							int levelDif = bc.level - nowLv;
 							battleHpManagerGUI.AddCharacterHp(obj.GetInstanceID(), bc.GetCharacterName(), hpType, false, bc.GetRare(), levelDif, bc.GetDefAttribute());
 						}
-						if (battleShotLineManagerGUI && battleMode == NorvaLixManager.BattleMode.Game) {
+						if (battleShotLineManagerGUI && battleMode == NorvaLixManager.BattleMode.Game && avatar) {
 							// Weak points are added to the shot line only in Game mode.
 							GoeAvatarBody aab = avatar.GetAvatarBody();
 							if (aab && aab.myWeakPoints != null) {
