@@ -246,10 +246,10 @@ public class GoeEquipScene : BriterenSceneBase
 		case "AccseButton":
 			this.DrawEquipChange(GoeEquipScene.ITEM_TYPE.ACCSE);
 			break;
-		// Both companion categories are opened in turn; the second call leaves the list on
-		// PRINCESS_ACCSE.
 		case "PrincessButton":
 			this.DrawEquipChange(GoeEquipScene.ITEM_TYPE.PRINCESS);
+			break;
+		case "PrincessAccseButton":
 			this.DrawEquipChange(GoeEquipScene.ITEM_TYPE.PRINCESS_ACCSE);
 			break;
 		}
