@@ -627,8 +627,6 @@ int pPrincessItemID, int pWeaponID, int pSkillLv, bool IsHorizontal, int index, 
             return;
         }
 
-        avaSolider = GoeAvatarManager.Instance.CreatePlayerEmptyAvatar(soliderAvatarName, job, pWeaponID, pSkillLv);
-
         avaSolider.myTransform.parent = parentObj.transform;
         // Job 618 uses its own fixed scale and position instead of the per-slot table values.
         if (job == 618)//!< タナトス
