@@ -927,6 +927,7 @@ public class BriterenUserDataUpdate : GoeUserData
 				Debug.LogError("Null Data -> " + _stageid.ToString());
 			}
 		}
+		if(str == null)	return;
 
 		ArrayList amission = str.Mission;
 		// Only the slots that already exist in the stored mission list are updated. Extra entries
