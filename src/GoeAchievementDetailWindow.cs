@@ -354,7 +354,8 @@ public class GoeAchievementDetailWindow : GoeAchivementStateController
 				GoeAchievementDetailContents cont=listObj.GetComponent<GoeAchievementDetailContents>();
 				if(cont!=null)
 				{
-					cont.Init(idArray[i],numArray[i],QuestID);
+					// Only the quest reward's row, the one with count 0, shows the quest.
+					cont.Init(idArray[i],numArray[i],numArray[i]==0 ? QuestID : "-");
 				}
 				rewardNum++;
 			}

@@ -19,6 +19,7 @@ public class OtherScreensTests
     // and the detail window.
     static GoeAchievementListBase Achievements()
     {
+        ItemIcons();
         Make<GoeAchievementListContentsPoolManager>().AchievementListContentsPrefab = Prefab(Fill(Make<GoeAchievementListContents>(), AchievementRow));
         GoeAchievementListBase scene = Scene<GoeAchievementListBase>("MainTween", "SortButton", "SortLabel", "backButtonScr",
             "backButtonScr.Tween");
@@ -90,6 +91,9 @@ public class OtherScreensTests
         Assert.Equal(new[] { 3 }, rows.Select(r => r.myData.ID));
         window.TapListContents(rows[0].myData);
         Assert.Equal("1" + GoeDataTableManager.Instance.GetText(2015031) + "5", window.detailWindow.AchivementNum.text);
+        // The item reward's row shows the item and its count, though the achievement has a quest icon.
+        GoeAchievementDetailContents reward = All<GoeAchievementDetailContents>().Single();
+        Assert.Equal("×1", ((UILabel)Field(reward, "labelRewardNum")).text);
         NoExceptions();
     }
 
