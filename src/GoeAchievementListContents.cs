@@ -51,8 +51,8 @@ public class GoeAchievementListContents : MonoBehaviour
 		SetAchievementData(contents, null);
 	}
 	/// <summary>
-	/// Also resets the owner to the achievement window. A null parentObj, passed by the
-	/// one-argument overload, makes OnClickListContents dereference null on tap.
+	/// Also resets the owner to the achievement window. With a null parentObj, passed by the
+	/// one-argument overload, the row ignores taps and presses.
 	/// </summary>
 	public void SetAchievementData(AchievementListContents contents, GoeAchievementListWindow parentObj) {
 		if(contents == null) {
@@ -189,7 +189,7 @@ public class GoeAchievementListContents : MonoBehaviour
 	/// </summary>
 	public void OnClickListContents() {
 		if(isSceneAchievement) {
-			if (parentObject.ListBase.isMoveScene) {
+			if (parentObject == null || parentObject.ListBase.isMoveScene) {
 				return;
 			}
 			if(!parentObject.TapJudgmentCheck())
@@ -230,8 +230,10 @@ public class GoeAchievementListContents : MonoBehaviour
 
 
 	private void PressListContents() {
-		if(isSceneAchievement)
-			parentObject.PressDragArea();
+		if(isSceneAchievement) {
+			if (parentObject != null)
+				parentObject.PressDragArea();
+		}
 		else
 			parentObject2.PressDragArea();
 	}
