@@ -473,7 +473,7 @@ public class BriterenAvatar : MonoBehaviour {
     public void LoadAvatar(string bodyAssetName, string[] equipAssetNames)
     {
         // ケリ姫Avatarの場合は初期アセットなしの場合はリクエストを行わない.
-        if (string.IsNullOrEmpty (initBodyAssetName) && 
+        if (string.IsNullOrEmpty (bodyAssetName) && 
             (equipAssetNames == null || equipAssetNames.Length == 0)) {
             return;
         }
