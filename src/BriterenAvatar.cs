@@ -115,6 +115,10 @@ public class BriterenAvatar : MonoBehaviour {
     // 現在のアルファ値(0～1).
     private float nowModelAlpha = 1f;
     
+    // The first fade's own value (0-1), kept after it ends.
+    [System.NonSerialized]
+    private float nowModelAlpha1 = 1f;
+    
     // 現在のアルファ値2(0～1).
     [System.NonSerialized]
     private float nowModelAlpha2 = 1f;
@@ -243,20 +247,20 @@ public class BriterenAvatar : MonoBehaviour {
         // アルファ値.
         if (alphaFadeAnimation != null || alphaFadeAnimation2 != null) {
             
-            float alphaA = 1f;
+            float alphaA = nowModelAlpha1;
             if (alphaFadeAnimation != null) {
                 alphaFadeAnimation.Update();
-                alphaA = alphaFadeAnimation.getValue();
+                alphaA = nowModelAlpha1 = alphaFadeAnimation.getValue();
                 
                 if (alphaFadeAnimation.isEnd()) {
                     alphaFadeAnimation = null;
                 }
             }
             
-            float alphaB = 1f;
+            float alphaB = nowModelAlpha2;
             if (alphaFadeAnimation2 != null) {
                 alphaFadeAnimation2.Update();
-                alphaB = alphaFadeAnimation2.getValue();
+                alphaB = nowModelAlpha2 = alphaFadeAnimation2.getValue();
                 
                 if (alphaFadeAnimation2.isEnd()) {
                     alphaFadeAnimation2 = null;
@@ -264,7 +268,8 @@ public class BriterenAvatar : MonoBehaviour {
             }
             
             // The two fades multiply. For example, 0.5 from the first and 0.6 from the second give
-            // an alpha of 0.3, so either one can hide the model without undoing the other.
+            // an alpha of 0.3, so either one can hide the model without undoing the other. A fade
+            // that has ended keeps its last value.
             float alpha = alphaA * alphaB;
             if (nowModelAlpha != alpha) {
                 nowModelAlpha = alpha;
@@ -1245,9 +1250,9 @@ public class BriterenAvatar : MonoBehaviour {
     public void SetAlphaAnimation(float alpha, float animeTime, bool no2 = false)
     {
         if (!no2) {
-            alphaFadeAnimation = new GoeAnimeLinearFloat ("alpha", nowModelAlpha, alpha, animeTime, GoeAnimeBase.LoopMode.None);
+            alphaFadeAnimation = new GoeAnimeLinearFloat ("alpha", nowModelAlpha1, alpha, animeTime, GoeAnimeBase.LoopMode.None);
         } else {
-            alphaFadeAnimation2 = new GoeAnimeLinearFloat ("alpha", nowModelAlpha, alpha, animeTime, GoeAnimeBase.LoopMode.None);
+            alphaFadeAnimation2 = new GoeAnimeLinearFloat ("alpha", nowModelAlpha2, alpha, animeTime, GoeAnimeBase.LoopMode.None);
         }
         
         // For a zero or near-zero duration the change is applied at once rather than on the next
