@@ -115,6 +115,23 @@ public class BattleRuleTests
 			Assert.False(data.CheckWaveClear(0));
 		}
 	}
+
+	// The two fades multiply and one that has ended keeps its value: a unit faded out stays hidden
+	// while the ultimate's background fades the others with the second one.
+	[Fact]
+	public void AnEndedFadeKeepsItsValueUnderTheOther()
+	{
+		using (BattleWorld w = new BattleWorld())
+		{
+			w.StartBattle();
+			NorvaLixController2 slime = w.Enemy(1, 1);
+			slime.SetAlphaAnimation(0f, 0f);
+			slime.SetAlphaAnimation(0.5f, 0f, true);
+			Assert.Equal(0f, (float)GameWorld.Field(slime.GetAvatar(), "nowModelAlpha"));
+			slime.SetAlphaAnimation(1f, 0f);
+			Assert.Equal(0.5f, (float)GameWorld.Field(slime.GetAvatar(), "nowModelAlpha"));
+		}
+	}
 }
 
 /// <summary>A skill element that writes its runs into a log and ends after a number of them.</summary>
