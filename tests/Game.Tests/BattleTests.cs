@@ -41,6 +41,24 @@ public class BattleTests
 		}
 	}
 
+	// A companion in the party whose item is not in the inventory, as the debug battle sets them,
+	// joins at level 1.
+	[Fact]
+	public void ACompanionWithoutItsItemJoinsAtLevelOne()
+	{
+		using (BattleWorld w = world())
+		{
+			w.Build();
+			GoeUserStatusManager.Instance.CreateNPCWeaponInfo();	// as the login makes them
+			GoeUserStatusManager.Instance.GetPlayerCharacterInfo().partyNpcIds[0] = 1;
+			w.Plan(102, 1);
+			w.EnterScene();
+			w.WaitTurn();
+			BriterenAvatar npc = GoeAvatarManager.Instance.GetAvatar("npc_1");
+			Assert.Equal(1, npc.GetBattleController().level);
+		}
+	}
+
 	[Fact]
 	public void AShotDamagesTheEnemy()
 	{
