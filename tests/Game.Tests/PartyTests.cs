@@ -212,6 +212,23 @@ public class PartyTests
         Assert.Equal(2500, u.Gold);
     }
 
+    // Another screen opens a companion's weapon change; below the level it needs the error shows
+    // and the screen stays on the companion's level-up, taking input after the fade.
+    [Fact]
+    public void AWeaponChangeOpenedFromElsewhereBelowItsLevelStaysOnTheLevelUp()
+    {
+        Party();
+        GoeDynamicStatusManager.Instance.NextAddScene = GoeSceneManager.SCENE.MEMBER_UPGRADE;
+        GoeDynamicStatusManager.Instance.MixedItemCategory = 2;
+        BriterenNPCUpgradeEquipScene scene = CompanionScreen();
+        Assert.True(DialogUp);
+        Press("OK");
+        EngineHost.Run(60);
+        Assert.Equal(BriterenNPCUpgradeEquipScene.SCENE_TYPE.LVUP, scene.SceneType);
+        Assert.False(scene.EquipPanel.enabled);
+        Assert.False(scene.GetWaitBackEffect());
+    }
+
     // The +1 screen with the parts its code looks up, after its start.
     static GoeMemberPlusOneScene PlusOneScreen()
     {
