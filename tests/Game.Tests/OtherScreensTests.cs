@@ -94,6 +94,8 @@ public class OtherScreensTests
         // The item reward's row shows the item and its count, though the achievement has a quest icon.
         GoeAchievementDetailContents reward = All<GoeAchievementDetailContents>().Single();
         Assert.Equal("×1", ((UILabel)Field(reward, "labelRewardNum")).text);
+        // The detail's own row has no window to hand a tap to.
+        window.detailWindow.myContents.OnClickListContents();
         NoExceptions();
     }
 
