@@ -169,18 +169,7 @@ public class GoeItemEquipPrincessStatus : MonoBehaviour
             }
             else
             {// A lower-rank dress has no skill, so the previous dress's skill is cleared.
-                if (SkillIconImage != null)
-                {
-                    SkillIconImage.enabled = false;
-                }
-                if (SkillName != null)
-                {
-                    SkillName.text = "";
-                }
-                if (NeedKickCountLabel != null)
-                {
-                    NeedKickCountLabel.text = "";
-                }
+                ClearPrincessSkill();
             }
         }
     }
@@ -321,22 +310,31 @@ public class GoeItemEquipPrincessStatus : MonoBehaviour
             }
             else
             {// A lower-rank dress has no skill, so the previous dress's skill is cleared.
-                if (SkillIconImage != null)
-                {
-                    SkillIconImage.enabled = false;
-                }
-                if (SkillName != null)
-                {
-                    SkillName.text = "";
-                }
-                if (NeedKickCountLabel != null)
-                {
-                    NeedKickCountLabel.text = "";
-                }
+                ClearPrincessSkill();
             }
         }
 
     }
+
+    /// <summary>
+    /// Hides the dress skill's icon and empties its name and kick count.
+    /// </summary>
+    private void ClearPrincessSkill()
+    {
+        if (SkillIconImage != null)
+        {
+            SkillIconImage.enabled = false;
+        }
+        if (SkillName != null)
+        {
+            SkillName.text = "";
+        }
+        if (NeedKickCountLabel != null)
+        {
+            NeedKickCountLabel.text = "";
+        }
+    }
+
     public void RecyclingIcon()
     {
         if (ItemIcon != null)
