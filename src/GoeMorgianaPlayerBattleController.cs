@@ -82,8 +82,8 @@ public class GoeMorgianaPlayerBattleController : GoeMagiPlayerBattleController
 			GoeSkill2 skill = mySkillManager.GetRunningSkill();
 			if (skill == null)
 			{
-				// Without a running skill the chain stops here, leaving waitForSkillFinish and
-				// gravity set until StopAttackSkill runs.
+				// Without a running skill the chain stops here and restores gravity and skill input.
+				FinishSkill();
 				yield break;
 			}
 			yield return StartCoroutine("WaitTime", skill.endTime);
