@@ -625,6 +625,9 @@ public class GoeRecipeList : MonoBehaviour {
 			{
 				GoeRecipeInfoPoolManager.Instance.RecycleRecipeInfo(MenuList[i]);
 			}
+			MenuScrList.Clear();
+			MenuList.Clear();
+			dicRecipeMenu.Clear();
 
 			// The caller is told through SendMessage by method name, and only when both the target
 			// and the name are set.
