@@ -43,6 +43,7 @@ public class NorvaLixBuffInfoMenu : MonoBehaviour {
 		if ( BuffInfo.BuffType == BUFFTYPE.NONE ) {
 			RecycleItemIcon();
 			CharaIcon.gameObject.SetActive( false );
+			PrincessSkillIcon.enabled = false;
 			return;
 		}
 
