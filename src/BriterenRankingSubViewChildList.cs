@@ -181,9 +181,9 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                 if (scrollPanelItemList[i].gameObject.transform.localPosition.y < draggableCamera.transform.localPosition.y - 500 ||
                     scrollPanelItemList[i].gameObject.transform.localPosition.y > draggableCamera.transform.localPosition.y + 700)
                 {
-                    // The first two and last two items are never hidden by culling, so the extent
-                    // computed above always includes the list ends.
-                    if (i > 1 && i < scrollPanelItemList.Count - 2)
+                    // The first two and last two data items are never hidden by culling, so the
+                    // extent computed above always includes the list ends.
+                    if (i > 1 && i < dataCount - 2)
                     {
                         scrollPanelItemList[i].SetActive(false);
                     }
@@ -367,7 +367,7 @@ public class BriterenRankingSubViewChildList : MonoBehaviour
                     value = (long)hashData["value"];
                 }
 
-                if (viewScoreValue == value)
+                if (dataIndex > 0 && viewScoreValue == value)
                 {
                     rank = viewRanking;
                     ++skipRankCount;
