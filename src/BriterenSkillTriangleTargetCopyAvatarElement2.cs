@@ -124,6 +124,7 @@ public class BriterenSkillTriangleTargetCopyAvatarElement2 : BriterenSkillBaseEl
 	{
 		// Taken from runCount so NearToFarAverage knows how many shots to share out.
 		targetRunCount = runCount;
+		targetRunCountList.Clear();
 	}
 
 	public override void RunElement()
@@ -357,12 +358,12 @@ public class BriterenSkillTriangleTargetCopyAvatarElement2 : BriterenSkillBaseEl
 		targetList.Clear();
 		targetDistList.Clear();
 		// -1 makes the first NearToFar pick index 0 and the first FarToNear pick the last index.
-		targetIndex = -1;
+		// NearToFarAverage keeps its place in its shares instead.
+		if (targetSelectMode != TargetSelectMode.NearToFarAverage) targetIndex = -1;
 		
 		randomSelectList.Clear();
-		// Skill and run-share pools are rebuilt against the new target list.
+		// The skill pool is rebuilt with each search.
 		randomSkillSelectList.Clear();
-		targetRunCountList.Clear();
 		
 		if (parentSkillManagerScr == null) return;
 		
@@ -409,6 +410,8 @@ public class BriterenSkillTriangleTargetCopyAvatarElement2 : BriterenSkillBaseEl
 				}
 			}
 		}
+		// Run shares carry over to the next search while the number of targets stays the same.
+		if (targetRunCountList.Count != targetList.Count) targetRunCountList.Clear();
 	}
 
 	void searchTargetSub1(NorvaLix.UnitType ttype)
