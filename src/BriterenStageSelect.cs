@@ -224,8 +224,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         UpdateAnchorPos(true);
         UIScr.ButtonList[UIScr.MenuButtonIndex].enabled = false;
         UIScr.ButtonList[UIScr.TickeBtuttonIndex].enabled = false;
-        // The help button is also disabled here; it is enabled again only in the non-fade branch
-        // further down.
+        // The help button is also disabled here; it is enabled again further down, or after the
+        // fade.
         UIScr.ButtonList[UIScr.HelpButtonIndex].enabled = false;
         UIScr.FirestCheckTutorials();
         UIScr.UpdateMenuButtonDrawState(MenuType);
@@ -311,8 +311,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         {
             startReGetHelperList();
         }
-        // When returning through a fade, the menu button is enabled by ReleaseAddScene once the
-        // fade has finished. The ticket and help buttons are enabled only in the else branch.
+        // When returning through a fade, the menu, ticket and help buttons are enabled by
+        // ReleaseAddScene once the fade has finished.
         if (FadeInOut)
         {
             StartCoroutine(ReleaseAddScene());
@@ -341,6 +341,8 @@ public class BriterenStageSelect : GoeStageSelectVariable
         GoeFadeSingleton.Instance.FadeIn(GoeDynamicStatusManager.Instance.FadeTime);
         yield return new WaitForSeconds(GoeDynamicStatusManager.Instance.FadeTime);
         UIScr.ButtonList[UIScr.MenuButtonIndex].enabled = true;
+        UIScr.ButtonList[UIScr.TickeBtuttonIndex].enabled = true;
+        UIScr.ButtonList[UIScr.HelpButtonIndex].enabled = true;
     }
 
     private void SetChildPanelState(bool _State)
