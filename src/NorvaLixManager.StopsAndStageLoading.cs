@@ -339,7 +339,7 @@ public partial class NorvaLixManager : MonoBehaviour
 			// Each player slot is restored twice: the unit itself as owner, then its transform
 			// form.
 			resumeRecoveryOnePlayerCharacter(pbc, true, index);
-			resumeRecoveryOnePlayerCharacter(pbc.GetTransformPlayerBattleController(), false, index);
+			resumeRecoveryOnePlayerCharacter((pbc != null) ? pbc.GetTransformPlayerBattleController() : null, false, index);
 		}
 
 		for(int index=0; index<enemyUnits.Count; index++)
