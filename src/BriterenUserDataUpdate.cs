@@ -1213,7 +1213,7 @@ public class BriterenUserDataUpdate : GoeUserData
 		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherName"+ SelectSlot.ToString ());
 		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FollowEachOtherScreenName"+ SelectSlot.ToString ());
 		
-		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("tInviteID"+ SelectSlot.ToString ());		
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("InviteTwitterID"+ SelectSlot.ToString ());		
 		GoeCryptPlayerPrefs.Instance.Flash();
 	}
 
@@ -1340,7 +1340,7 @@ public class BriterenUserDataUpdate : GoeUserData
 		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("myFaceBookName"+ SelectSlot.ToString ());
 		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FaceBookFriendID" + SelectSlot.ToString ());
 		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("FaceBookFriendName"+ SelectSlot.ToString ());
-		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("fInviteID"+ SelectSlot.ToString ());
+		GoeCryptPlayerPrefs.Instance.DeleteKeyCrypt("InviteFaceBookID"+ SelectSlot.ToString ());
 		GoeCryptPlayerPrefs.Instance.Flash();		
 	}
 	#endregion	 
@@ -1385,11 +1385,11 @@ public class BriterenUserDataUpdate : GoeUserData
 	
 	public void SetItemInfo(int itemid, GoeInventoryInfo info)
 	{
-		// Storing any item invalidates the evolution cache. The master cache is invalidated only
-		// when the item is mastered.
+		// Storing any item invalidates the evolution cache. The master cache is invalidated when
+		// the item is levelled or mastered.
 		InventoryInfoDict[itemid] = info;
 		// 更新フラグ
-		if(info.itemMaster == 1)
+		if(info.itemLevel > 0 || info.itemMaster == 1)
 			UpdateMasterItemList = true;
 		UpdateEvolutionItemList = true;
 	}
@@ -2102,7 +2102,13 @@ public class BriterenUserDataUpdate : GoeUserData
 				info = InventoryInfoDict[itemid];
 				info.itemId = itemid;
 				// For an existing item, a negative argument means "keep the current value".
-				if( itemlevel >= 0 )	info.itemLevel = itemlevel;
+				if( itemlevel >= 0 )
+				{
+					// 更新フラグ
+					if(info.itemLevel != itemlevel)
+						UpdateMasterItemList = true;
+					info.itemLevel = itemlevel;
+				}
 				if( itemnum >= 0 )		info.itemNum = itemnum;
 				if( itemexp >= 0 )		info.itemExp = itemexp;
 				if( masterflg >= 0 )
@@ -2125,10 +2131,12 @@ public class BriterenUserDataUpdate : GoeUserData
 				if( itemGage < 0 )		itemGage = 0;
 				info = new GoeInventoryInfo(itemid, itemlevel, itemnum, itemexp , masterflg, itemGage);
 				// Only newly added items are flagged as new, and only they invalidate the
-				// evolution cache.
+				// evolution cache. A levelled or mastered one also invalidates the master cache.
 				info.SetItemNewFlg();
 				InventoryInfoDict[itemid] = info;
 				UpdateEvolutionItemList = true;
+				if( itemlevel > 0 || masterflg == 1 )
+					UpdateMasterItemList = true;
 			}
 		}
 	}

@@ -114,6 +114,8 @@ public class GachaShopTests
 		Assert.Equal(new[] { GoeSlotTypes.FriendSlot, GoeSlotTypes.PremiumSlot, GoeSlotTypes.GoldSlot },
 			screen.mainFrameManagers.Select(f => f.SlotType));
 		Assert.Equal("5", screen.FrameManager.Run1PriceLabel.text);
+		// The party's status, as the map shows it before the gacha, builds the mastery list.
+		GoeUserStatusManager.Instance.SetPlayerDeckCharacterStatus(GoeUserStatusManager.Instance.GetPlayerCharacterInfo());
 
 		screen.PushSlot1Button();
 		Drawn(screen);
@@ -121,6 +123,8 @@ public class GachaShopTests
 		int item = account.Items.Single().Key;
 		Assert.Contains(item, new[] { 10101, 970001, 980001 });
 		Assert.Equal(1, GoeUserStatusManager.Instance.GetItemInfo(item).itemNum);
+		// The drawn item comes at level 1, so it adds to the player's mastery bonuses.
+		Assert.Contains(GoeUserStatusManager.Instance.GetAllMasterItemList().Values, l => l.Any(c => c.itemId == item));
 		Assert.Equal(0, GoeUserStatusManager.Instance.getTicket(true));
 		Assert.Equal(0, screen.redTicketNumberGUI.nowNumber);
 	}

@@ -222,6 +222,8 @@ public class LoginTests
         Setup("A");
         UserRecord account = Account("Alice");
         account.Gold = 99;
+        GoeUserStatusManager.Instance.SetInviteTwitterID("21");
+        GoeUserStatusManager.Instance.SetInviteFaceBookID("31");
         var page = Make<GoeOtherDataDelete>();
         page.WarningTween = Make<TweenPosition>();
         page.ma = Mask();
@@ -229,6 +231,10 @@ public class LoginTests
         Press(Yes);
         Assert.True(EngineHost.RunUntil(() => Server.Users.ByLogin(account.LoginId).Name == "zenvitia", 600));
         Assert.Equal(3000, Server.Users.ByLogin(account.LoginId).Gold);
+        // The invites are gone from the save too.
+        GoeUserStatusManager.Instance.LoadUserData();
+        Assert.Empty(GoeUserStatusManager.Instance.GetInviteTwitterID());
+        Assert.Empty(GoeUserStatusManager.Instance.GetInviteFaceBookID());
 
         BriterenLoginScene scene = SlotScreen();
         Assert.Equal(string.Empty, scene.SLotName[0].text);
