@@ -40,10 +40,11 @@ public class NorvaLixBuffInfoMenu : MonoBehaviour {
 	}
 
 	private void SetIcon() {
+		// Hidden by default, an empty entry included; only the princess skill types turn it back on.
+		PrincessSkillIcon.enabled = false;
 		if ( BuffInfo.BuffType == BUFFTYPE.NONE ) {
 			RecycleItemIcon();
 			CharaIcon.gameObject.SetActive( false );
-			PrincessSkillIcon.enabled = false;
 			return;
 		}
 
@@ -52,8 +53,6 @@ public class NorvaLixBuffInfoMenu : MonoBehaviour {
 		} else {
 			CharaIcon.gameObject.SetActive( false );
 		}
-		// Hidden by default; only the princess skill types turn it back on.
-		PrincessSkillIcon.enabled = false;
 		// Returns any icon this row already holds before showing the new entry, so reusing the
 		// row never leaves an earlier icon parented under IconBase.
 		RecycleItemIcon();
